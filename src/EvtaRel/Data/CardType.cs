@@ -1,0 +1,16 @@
+using System;
+
+namespace EvtaRel.Data
+{
+    /// <summary>
+    /// Two character card kinds, plus event and leader cards.
+    /// </summary>
+    [Serializable]
+    public enum CardType
+    {
+        MeleeCharacterCard,
+        RangeCharacterCard,
+        EventCard,
+        LeaderCard,
+    }
+}

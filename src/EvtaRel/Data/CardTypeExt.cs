@@ -1,0 +1,13 @@
+namespace EvtaRel.Data
+{
+	public static class CardTypeExt
+	{
+		/// <summary>
+		/// キャラクターカードか判定。
+		/// </summary>
+		public static bool IsCharacterCard(this CardType cardType)
+		{
+			return cardType == CardType.CharacterCard || cardType == CardType.RangeCharacterCard;
+		}
+	}
+}

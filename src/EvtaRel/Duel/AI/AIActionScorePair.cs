@@ -1,0 +1,13 @@
+using EvtaRel.Duel.Action;
+
+namespace EvtaRel.Duel.AI
+{
+    /// <summary>
+    /// Pairs a candidate action with the score the AI gave it.
+    /// </summary>
+    public class AIActionScorePair
+    {
+        public readonly IDuelAction Action;
+        public readonly float Score;
+    }
+}

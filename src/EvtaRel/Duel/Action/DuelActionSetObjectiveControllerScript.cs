@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using EvtaRel.Duel.Action;
+using EvtaRel.Duel.Execution;
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Action
+{
+    public class DuelActionSetObjectiveControllerScript : DuelActionBase
+    {
+        [JsonProperty]
+        public readonly ObjectiveControllerType type;
+
+        [JsonProperty]
+        public string textKey;
+
+        [JsonProperty]
+        public string text;
+        
+        [JsonProperty]
+        public readonly bool isShow;
+
+        public override bool Validate(Duel duel)
+        {
+            if (duel.DuelType.IsPvp())
+            {
+                return false;
+            }
+            
+            return true;
+        }
+
+        public override List<IExecution> Process(Duel duel)
+        {
+            return new List<IExecution>
+            {
+                new EvtaRel.Duel.Execution.SetObjectiveController(type, textKey, text, isShow),
+            };
+        }
+    }
+}

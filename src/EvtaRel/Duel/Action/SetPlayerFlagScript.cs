@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using EvtaRel.Duel.Action;
+using EvtaRel.Duel.Execution;
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Action
+{
+    public class SetPlayerFlagScript : DuelActionBase
+    {
+        [JsonProperty]
+        private readonly PlayerNo targetPlayerNo;
+        
+        [JsonProperty]
+        private readonly PlayerFlag flag;
+
+        [JsonProperty]
+        private readonly bool value;
+
+        public override bool Validate(Duel duel)
+        {
+            return !duel.DuelType.IsPvp();
+        }
+
+        public override List<IExecution> Process(Duel duel)
+        {
+            var executionList = new List<IExecution>();
+            
+            if (value)
+            {
+                executionList.Add(new EvtaRel.Duel.Execution.SetPlayerFlag(targetPlayerNo, flag));
+            }
+            else
+            {
+                executionList.Add(new EvtaRel.Duel.Execution.UnsetPlayerFlag(targetPlayerNo, flag));                
+            }
+
+            return executionList;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+using System;
+
+namespace EvtaRel.Duel
+{
+    /// <summary>
+    /// 申告ログ
+    /// </summary>
+    public class ActionLogBase : ICloneable
+    {
+        /// <summary>
+        /// Fields are readonly and set in the constructor, so a log does not change after it is
+        /// made; Json.NET still reads them through JsonProperty.
+        /// </summary>
+        [JsonProperty]
+        public readonly ActionLogType Type;
+
+        [JsonProperty]
+        public readonly int Turn;
+
+        /// <summary>
+        /// Only Type and Turn are copied, so a clone of a subclass loses its extra fields.
+        /// </summary>
+        public object Clone()
+        {
+            return new ActionLogBase(Type, Turn);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// ルートのドロップ
+    /// </summary>
+    public class DropLoot : ExecutionBase
+    {
+        #region フィールド
+
+        /// <summary>
+        /// プレイヤー番号
+        /// </summary>
+        [JsonProperty]
+        public readonly PlayerNo PlayerNo;
+
+        /// <summary>
+        /// スロット
+        /// </summary>
+        [JsonProperty]
+        public readonly SlotEnum SlotEnum;
+
+        /// <summary>
+        /// ルートのID
+        /// </summary>
+        [JsonProperty]
+        public readonly string LootId;
+
+        /// <summary>
+        /// アイテム数
+        /// </summary>
+        [JsonProperty]
+        public readonly int ItemCount;
+
+        #endregion フィールド
+    }
+}

@@ -1,0 +1,12 @@
+namespace EvtaRel.Duel.Execution
+{
+	/// <summary>
+	/// Carries only data; Execute is not overridden here.
+	/// </summary>
+	internal class ExileAfterKnockOut : AddCardToUsedZone
+	{
+		public readonly PlayerNo PlayerNo;
+		public readonly int CardId;
+		public readonly bool IsToken;
+	}
+}

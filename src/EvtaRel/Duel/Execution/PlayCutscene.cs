@@ -1,0 +1,20 @@
+using System;
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Cutscene cue with a dialogue key, a raw JSON payload and parameters.
+    /// </summary>
+    class PlayCutscene : ExecutionBase
+    {
+        [JsonProperty]
+        public readonly CutsceneType Type;
+        [JsonProperty]
+        public readonly String DialogueKey;
+        [JsonProperty]
+        public readonly String JsonString;
+        [JsonProperty]
+        public readonly String[] Parameters;
+    }
+}

@@ -1,0 +1,19 @@
+using EvtaRel.Data;
+using Newtonsoft.Json;
+using System;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Presentation cue naming the source card and the trigger type.
+    /// </summary>
+    public class PresentationTriggerExecution : ExecutionBase
+    {
+
+        [JsonProperty]
+        public readonly String SourceCardName;
+
+        [JsonProperty]
+        public readonly TriggerType Trigger;
+    }
+}

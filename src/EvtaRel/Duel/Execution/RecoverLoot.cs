@@ -1,0 +1,32 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// ルートの復帰
+    /// </summary>
+    public class RecoverLoot : ExecutionBase
+    {
+        #region フィールド
+
+        /// <summary>
+        /// スロット
+        /// </summary>
+        [JsonProperty]
+        public readonly SlotEnum SlotEnum;
+
+        /// <summary>
+        /// ルートのID
+        /// </summary>
+        [JsonProperty]
+        public readonly string LootId;
+
+        /// <summary>
+        /// アイテム数
+        /// </summary>
+        [JsonProperty]
+        public readonly int ItemCount;
+
+        #endregion フィールド
+    }
+}

@@ -1,0 +1,25 @@
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Removes a condition from a slot chosen by enum, not by card.
+    /// </summary>
+    class RemoveSlotCondition : ExecutionBase
+    {
+        [JsonProperty]
+        public SlotEnum SlotEnum;
+
+        [JsonProperty]
+        public int ConditionId;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Execute(Duel duel)
+        {
+            Battlefield battlefield = duel.Battlefield;
+            Slot slot = battlefield.GetSlot(this.SlotEnum);
+            slot.RemoveSlotCondition(this.ConditionId);
+        }
+    }
+}

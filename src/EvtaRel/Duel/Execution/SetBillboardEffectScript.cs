@@ -1,0 +1,41 @@
+using Newtonsoft.Json;
+using System.Runtime.CompilerServices;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// ビルボードエフェクトを演出
+    /// </summary>
+    internal class SetBillboardEffectScript : ExecutionBase
+    {
+        #region フィールド
+
+        /// <summary>
+        /// スロット
+        /// </summary>
+        [JsonProperty]
+        public readonly SlotEnum SlotEnum;
+
+        /// <summary>
+        /// 演出するエフェクト
+        /// </summary>
+        [JsonProperty]
+        public readonly string EffectName;
+
+        #endregion フィールド
+
+        #region メソッド
+
+        /// <summary>
+        /// 演出の実行
+        /// </summary>
+        /// <param name="duel">デュエル</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Execute(Data.Duel duel)
+        {
+            //特に演出はない
+        }
+
+        #endregion メソッド
+    }
+}

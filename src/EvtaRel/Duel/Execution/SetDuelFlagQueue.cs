@@ -1,0 +1,27 @@
+using Newtonsoft.Json;
+using Shared;
+using Melvezo;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Carries a flag and a value, but Execute leaves the match state unchanged.
+    /// </summary>
+    public class SetDuelFlagQueue : ExecutionBase
+    {
+        /// <summary>
+        /// 対象フラグ
+        /// </summary>
+        [JsonProperty]
+        public readonly DuelFlag Flag;
+
+        /// <summary>
+        /// フラグの値
+        /// </summary>
+        [JsonProperty]
+        public readonly bool Value;
+        public override void Execute(Duel duel)
+        {
+        }
+    }
+}

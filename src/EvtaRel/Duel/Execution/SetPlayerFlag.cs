@@ -1,0 +1,25 @@
+using Newtonsoft.Json;
+using Shared;
+
+namespace EvtaRel.Duel.Execution
+{
+    class SetPlayerFlag : ExecutionBase
+    {
+        [JsonProperty]
+        private readonly PlayerNo PlayerNo;
+        [JsonProperty]
+        private readonly PlayerFlag Flag;
+        [JsonProperty]
+        private readonly int Value;
+
+        /// <summary>
+        /// プレイヤーに設定する
+        /// </summary>
+        public override void Execute(Duel duel)
+        {
+            // Stores an integer value for the flag on the given player.
+            Player player = duel.GetPlayer(PlayerNo);
+            player.SetFlag(Flag, Value);
+        }
+    }
+}

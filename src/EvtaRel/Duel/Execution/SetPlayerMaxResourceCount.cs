@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Sets the cap on a player's resources; the current count is set separately.
+    /// </summary>
+    class SetPlayerMaxResourceCount : ExecutionBase
+    {
+        [JsonProperty] public readonly PlayerNo PlayerNo;
+        [JsonProperty] public readonly int ResourceMaxCount;
+
+        public override void Execute(Duel duel)
+        {
+            var player = duel.GetPlayer(this.PlayerNo);
+            player.SetMaxResourceCount(ResourceMaxCount);
+        }
+    }
+}

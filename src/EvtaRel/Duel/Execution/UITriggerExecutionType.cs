@@ -1,0 +1,12 @@
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Kinds of UI-only trigger executions.
+    /// </summary>
+    public enum UITriggerExecutionType
+    {
+        Cost,
+        Trigger,
+        CardAvailable,
+    }
+}

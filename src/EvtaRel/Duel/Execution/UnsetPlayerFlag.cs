@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Execution
+{
+    internal class UnsetPlayerFlag : ExecutionBase
+    {
+        [JsonProperty] private readonly PlayerNo playerNo;
+        [JsonProperty] private readonly PlayerFlag flag;
+        [JsonProperty] private readonly int Value;
+
+        public override void Execute(Duel duel)
+        {
+            // Value is passed through with the flag; what it means for the flag is decided by the
+            // player's UnsetFlag.
+            var player = duel.GetPlayer(playerNo);
+            player.UnsetFlag(flag, Value);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Scenario.Condition
+{
+    /// <summary>
+    /// Always true, whatever the match state.
+    /// </summary>
+    public class IsConfigDev : ICondition
+    {
+        public bool Check(Silvervine.DuelSystem.Duel duel)
+        {
+			return true;
+        }
+    }
+}

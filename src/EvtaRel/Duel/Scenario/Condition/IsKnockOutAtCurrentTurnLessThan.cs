@@ -1,0 +1,23 @@
+using Newtonsoft.Json;
+
+namespace EvtaRel.Duel.Scenario.Condition
+{
+/// <summary>
+/// Strict comparison: Count 0 can never be satisfied.
+/// </summary>
+public class IsKnockOutAtCurrentTurnLessThan : ICondition
+{
+	[JsonProperty]
+	public PlayerNo PlayerNo;
+	[JsonProperty]
+	public int Count;
+
+	public bool Check(Duel duel)
+	{
+		var player = duel.GetPlayer(PlayerNo);
+		var list = player.GetActionLogList(ActionLogType.KnockOut, duel.Turn);
+		return list.Count < Count;
+	}
+}
+
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using DG.Tweening;
+
+namespace IxmeZa
+{
+    public static class DOVirtualEx
+    {
+        /// <summary>
+        /// Built as a Sequence using AppendDelayedCallback, so a delay of zero or less still runs
+        /// through a short tween.
+        /// </summary>
+        public static Sequence DelayedCallFix(float delay, TweenCallback action, bool ignoreTimeScale = false)
+        {
+            Sequence s = DOTween.Sequence();
+
+            s.AppendDelayedCallback(delay,action);
+            s.SetUpdate(UpdateType.Normal, ignoreTimeScale);
+            return s;
+        }
+    }
+}

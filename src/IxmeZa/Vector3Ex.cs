@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace IxmeZa {
+	public static class Vector3Ex {
+		/// <summary>
+		/// 각 성분끼리 연산시켜줍니다.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Vector3 BinOpPerElement(Vector3 lhs, Vector3 rhs, Func<float, float, float> op) {
+			// op is applied to x, then y, then z.
+			return new Vector3(op(lhs.x, rhs.x), op(lhs.y, rhs.y), op(lhs.z, rhs.z));
+		}
+	}
+}

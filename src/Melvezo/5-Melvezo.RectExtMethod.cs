@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Melvezo
+{
+    public static class RectExtMethod
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Rect Inflate(this Rect rect, float amount)
+        {
+            // For a positive amount, each side grows by amount: (10,10,100,50) with 5 gives
+            // (5,5,110,60).
+            int magnifier = amount > 0 ? 2 : 1;
+
+            return new Rect(rect.xMin - amount, rect.yMin - amount,
+                rect.width + amount * magnifier, rect.height + amount * magnifier);
+        }
+    }
+}

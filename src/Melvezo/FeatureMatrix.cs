@@ -1,0 +1,81 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using ZenviRen.UnlockMessage;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Melvezo
+{
+    public static class FeatureMatrix
+    {
+        static Dictionary<string, Dictionary<string, string>> data;
+        static Config config;
+
+        public static FeatureOption Get(string featureName)
+        {
+            if (config == null)
+                config = GameSystem.Config;
+            if (data == null)
+            {
+                data = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, Dictionary<string, string>>>("Data/FeatureMatrixData");
+            }
+
+            if (data != null &&
+                featureName != null &&
+                data.TryGetValue(featureName, out var featureMatrix))
+            {
+                var platform = config.Get("FeatureMatrix");
+                if (featureMatrix.TryGetValue(platform, out var state))
+                {
+                    return (FeatureOption)System.Enum.Parse(typeof(FeatureOption), state);
+                }
+
+                return FeatureOption.None;
+            }
+            
+            return FeatureOption.None;
+        }
+        
+        public static void SetFeatureButtonState(string featureName, GameObject menu)
+        {
+            var hide = Get(featureName);
+
+            if (menu != null)
+            {
+                Button button = menu.GetComponentInChildren<Button>();
+                switch (hide)
+                {
+                    case FeatureOption.Enable:
+                        menu.SetActive(true);
+                        if (button != null)
+                        {
+                            button.interactable = true;
+                        }
+                        FeatureHideCall msg = new FeatureHideCall();
+                        msg.FeatureKey = featureName;
+                        msg.FeatureObject = menu;
+                        msg.Dispatch();
+                        break;
+                    case FeatureOption.Hide:
+                        menu.SetActive(false);
+                        break;
+                    case FeatureOption.Disable:
+                        menu.SetActive(true);
+                        if (button != null)
+                        {
+                            button.interactable = false;
+                        }
+                        break;
+                    case FeatureOption.None:
+                        FeatureHideCall msg2 = new FeatureHideCall();
+                        msg2.FeatureKey = featureName;
+                        msg2.FeatureObject = menu;
+                        msg2.Dispatch();
+                        break;
+                    default:
+                        break;
+                }
+            }
+        }
+    }
+}

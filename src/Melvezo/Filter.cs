@@ -1,0 +1,11 @@
+namespace Melvezo
+{
+    /// <summary>
+    /// This or Override.
+    /// </summary>
+    public enum Filter
+    {
+        This,
+        Override,
+    }
+}

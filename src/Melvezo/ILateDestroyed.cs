@@ -1,0 +1,10 @@
+namespace Melvezo
+{
+    /// <summary>
+    /// Called after the object is destroyed.
+    /// </summary>
+    public interface ILateDestroyed
+    {
+        void OnLateDestroyed();
+    }
+}

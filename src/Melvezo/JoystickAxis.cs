@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace Melvezo
+{
+    /// <summary>
+    /// Logical joystick axes; None means no axis.
+    /// </summary>
+    public enum JoystickAxis
+    {
+        None,
+        LeftAxisX,
+        LeftAxisY,
+        RightAxisX,
+        RightAxisY,
+        LeftTrigger,
+        RightTrigger,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Melvezo
+{
+    /// <summary>
+    /// Levels listed from least to most severe.
+    /// </summary>
+    public enum LogLevel
+    {
+        Info,
+        Warning,
+        Error,
+        Critical,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Melvezo
+{
+    /// <summary>
+    /// Whether a log came from Unity or from the debug system.
+    /// </summary>
+    public enum LogSource
+    {
+        Unity,
+        DebugSystem,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Melvezo
+{
+    /// <summary>
+    /// Target platforms; Etc covers any other.
+    /// </summary>
+    public enum PlatformKind
+    {
+        Windows,
+        OSX,
+        Android,
+        IOS,
+        WebGL,
+        Etc,
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+
+namespace Melvezo
+{
+    public class ProcessEx
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Process FindByExePath(string exePath)
+        {
+            var processes = Process.GetProcesses();
+            foreach(var p in processes)
+            {
+                // Reading Modules of another process can throw for access or bitness reasons, and
+                // one failure ends the whole search.
+                foreach(ProcessModule m in p.Modules)
+                {
+                    // Full paths are compared ignoring case, and any loaded module counts, not
+                    // just the main executable.
+                    if(string.Compare(m.FileName, exePath, StringComparison.OrdinalIgnoreCase) != 0)
+                        continue;
+
+                    return p;
+                }
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+using Newtonsoft.Json;
+using System;
+
+namespace Melvezo
+{
+    /// <summary>
+    /// Stores a Vector4 as {"x","y","z","w"}; the reader takes fields strictly in this order.
+    /// </summary>
+    public class Vector4JsonConverter : JsonConverter
+    {
+        public Vector4JsonConverter()
+        {
+        }
+        public override bool CanConvert(Type type)
+        {
+            return type == typeof(Vector4);
+        }
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            Vector4 vec = (Vector4)value;
+            writer.WriteStartObject();
+            writer.WritePropertyName("x");
+            writer.WriteValue(vec.x);
+            writer.WritePropertyName("y");
+            writer.WriteValue(vec.y);
+            writer.WritePropertyName("z");
+            writer.WriteValue(vec.z);
+            writer.WritePropertyName("w");
+            writer.WriteValue(vec.w);
+            writer.WriteEndObject();
+        }
+
+        /// <summary>
+        /// Each pair of Read calls skips a name to reach its value. Values must be JSON floats:
+        /// Json.NET boxes them as double, while an integer literal comes as long and the cast
+        /// throws.
+        /// </summary>
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            Vector4 returnValue = new Vector4();
+            reader.Read();
+            reader.Read();
+            returnValue.x = (System.Single)(double)reader.Value;
+            reader.Read();
+            reader.Read();
+            returnValue.y = (System.Single)(double)reader.Value;
+            reader.Read();
+            reader.Read();
+            returnValue.z = (System.Single)(double)reader.Value;
+            reader.Read();
+            reader.Read();
+            returnValue.w = (System.Single)(double)reader.Value;
+            // Ends on the end object so the surrounding read can continue.
+            reader.Read();
+            return returnValue;
+        }
+    }
+}

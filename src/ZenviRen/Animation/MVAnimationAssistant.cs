@@ -1,0 +1,128 @@
+using System.Runtime.CompilerServices;
+using System.Text;
+using Melvezo;
+using Melvezo.GameSystem;
+using UnityEngine;
+
+namespace ZenviRen.Animation;
+
+[RequireComponent(typeof(Animator))]
+public partial class MVAnimationAssistant : MonoBehaviour
+{
+	public class MVAnimationMessageBase : MessageBase
+	{
+	}
+
+	public class AnimationBegin : MVAnimationMessageBase
+	{
+	}
+
+	public class AnimationEnd : MVAnimationMessageBase
+	{
+	}
+
+	private static AnimationBegin beginMsg;
+
+	private static AnimationEnd endMsg;
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public void PrintMessageFilter()
+	{
+		Debug.Log((object)("FullPath: " + transform.GetFullName() + " / MessageFilter: " + messageFilter));
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public void Dispatch(MVAnimationMessageBase msg)
+	{
+		// Both messages are static and shared by every instance, so the sender is attached only
+		// for this send; listeners must not keep the message.
+		msg.GameObject = gameObj;
+		msg.Animator = animator;
+		Dispatcher.Dispatch(null, msg, messageFilter);
+		msg.GameObject = null;
+		msg.Animator = null;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void Start()
+	{
+		gameObj = base.gameObject;
+		animator = gameObj.GetComponent<Animator>();
+		RegisterEvents();
+		// A non-empty EventName is the filter; otherwise the scene path is.
+		messageFilter = ((!(EventName != string.Empty)) ? BuildMessageFilter() : EventName);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void RegisterEvents()
+	{
+		AnimationClip[] animationClips = animator.runtimeAnimatorController.animationClips;
+		for (int i = 0; i < animationClips.Length; i++)
+		{
+			AnimationClip animationClip = animationClips[i];
+			checked
+			{
+				// Events at 0 and at the clip's length report every clip's start and end;
+				// DontRequireReceiver allows a missing handler.
+				AnimationEvent animationEvent = new AnimationEvent
+				{
+					time = 0f,
+					functionName = "OnBegin",
+					messageOptions = SendMessageOptions.DontRequireReceiver
+				};
+				AnimationEvent item = animationEvent;
+				AnimationEvent animationEvent2 = new AnimationEvent
+				{
+					time = animationClip.length,
+					functionName = "OnEnd",
+					messageOptions = SendMessageOptions.DontRequireReceiver
+				};
+				AnimationEvent item2 = animationEvent2;
+				animationClip.AddEvent(item);
+				animationClip.AddEvent(item2);
+			}
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private string BuildMessageFilter()
+	{
+		string value = "/";
+		StringBuilder stringBuilder = new StringBuilder();
+		stringBuilder.Append(base.gameObject.name);
+		GameObject gameObject = gameObj;
+		// Prefixes each parent's name and a slash up to the root: "Card" under "Board" under
+		// "Root" gives "Root/Board/Card".
+		while (gameObject.transform.parent != null)
+		{
+			string value2 = gameObject.transform.parent.gameObject.name;
+			stringBuilder.Insert(0, value2);
+			stringBuilder.Insert(value2.Length, value);
+			gameObject = gameObject.transform.parent.gameObject;
+		}
+		return stringBuilder.ToString();
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnBegin()
+	{
+		// Begin is skipped while the Animator is disabled; end is always sent.
+		if (animator.enabled)
+		{
+			Dispatch(beginMsg);
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnEnd()
+	{
+		Dispatch(endMsg);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	static MVAnimationAssistant()
+	{
+		beginMsg = new AnimationBegin();
+		endMsg = new AnimationEnd();
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Utility;
+
+namespace ZenviRen.AssetBundle
+{
+    /// <summary>
+    /// Holds no state; its queries come from extension methods in ValidAssetBundleQueristExt.
+    /// </summary>
+    public class ValidAssetBundleQuerist
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Utility;
+
+namespace ZenviRen.AssetBundle
+{
+    public static class ValidAssetBundleQueristExt
+    {
+        /// <summary>
+        /// Returns an empty list, not null, when the query fails, so callers can iterate without
+        /// checking.
+        /// </summary>
+        public static List<string> QueryValidCardAssetBundleNames(this ValidAssetBundleQuerist querist)
+        {
+            var query = GetValidCardAssetBundlesQuery();
+            // The query is run with a null argument.
+            if (query.Query(null))
+            {
+                // Copied into a new list so callers own the result.
+                var validBundles = query.ValidAssetBundleNames.ToList();
+                return validBundles;
+            }
+            else
+                return new List<string>();
+        }
+
+        private static AssetBundleModule.ValidBundlesQuery GetValidCardAssetBundlesQuery()
+        {
+            var query = new AssetBundleModule.ValidBundlesQuery();
+            query.FilterType = AssetBundleModule.ValidBundlesQuery.BundleType.CardData;
+
+            return query;
+        }
+    }
+}

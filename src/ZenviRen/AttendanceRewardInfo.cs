@@ -1,0 +1,12 @@
+namespace ZenviRen
+{
+    public class AttendanceRewardInfo
+    {
+        /// <summary>
+        /// Key used to look up the reward name.
+        /// </summary>
+        public string RewardNameKey;
+        public int CurrentIndex;
+        public bool IsReceive;
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+
+using UnityEngine;
+
+using EvtaRel.Data;
+using EvtaRel.Duel;
+
+using Melvezo;
+
+namespace ZenviRen
+{
+    /// <summary>
+    /// Holds battle configs keyed by name, such as a duel type name, "TrialA" or "TrialB".
+    /// </summary>
+    public class BattleConfigDataRepository
+    {
+        readonly string BattleConfigDataPath;
+        public readonly Dictionary<string, BattleConfigData> BattleConfigData;
+    }
+}

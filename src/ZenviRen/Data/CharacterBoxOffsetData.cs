@@ -1,0 +1,45 @@
+using System.ComponentModel;
+using EvtaRel.Data;
+using Melvezo;
+using Newtonsoft.Json;
+
+namespace ZenviRen.Data
+{
+	/// <summary>
+	/// 캐릭터 오프셋 저장 데이터
+	/// </summary>
+	public class CharacterBoxOffsetData
+	{
+		[JsonProperty]
+		public string Name { get; private set; }
+		[JsonProperty]
+		public SerializableVector2 FigurePositionLarge { get; private set; }
+		[JsonProperty]
+		public SerializableVector2 FigurePositionSmall { get; private set; }
+		[JsonProperty]
+		public SerializableColor BackgroundColor { get; private set; }
+		/// <summary>
+		/// Populate fills a missing scale key with 1 on load, so older entries without scale fields
+		/// still draw at normal size rather than zero.
+		/// </summary>
+		[DefaultValue(1f), JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+		public float CharacterLargeScaleX { get; private set; }
+		[JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+		[DefaultValue(1f)]
+		public float CharacterLargeScaleY { get; private set; }
+		[JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+		[DefaultValue(1f)]
+		public float CharacterSmallScaleX { get; private set; }
+		[JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+		[DefaultValue(1f)]
+		public float CharacterSmallScaleY { get; private set; }
+		/// <summary>
+		/// Built on each read from the two stored floats and never serialized, so only the X and Y
+		/// fields reach the JSON.
+		/// </summary>
+		[JsonIgnore]
+		public PointF CharacterLargeScale => new PointF(CharacterLargeScaleX, CharacterLargeScaleY);
+		[JsonIgnore]
+		public PointF CharacterSmallScale => new PointF(CharacterSmallScaleX, CharacterSmallScaleY);
+	}
+}

@@ -1,0 +1,76 @@
+using EvtaRel.Duel;
+using EvtaRel.Data;
+using System.Reflection;
+using System.Collections.Generic;
+using DB = ZenviRen.Data.DataRepository;
+
+namespace ZenviRen.Data
+{
+    public class TriggerDataRepository : TriggerTable
+    {
+        static readonly string dataPath;
+        static readonly string oldDataPath;
+        static readonly string notReadyCardPath;
+
+        public bool IsImplemented(string name)
+        {
+            return TriggerDataTable.Get(name) != null;
+        }
+
+        /// <summary>
+        /// Returns the three trigger values for a card at the given level. Level 1 and any level
+        /// above maxCardLevel + 1 use the base fields. Any other level reads the fields suffixed
+        /// with level - 1, so level 3 reads triggerValue1Level2.
+        /// </summary>
+        public static List<string> GetTriggerValueByLevel(CardData cardData, int level)
+        {
+            List<string> triggerValueList = new List<string>();
+            if (level == 1 || (cardData.maxCardLevel + 1) < level)
+            {
+                triggerValueList.Add(cardData.triggerValue1);
+                triggerValueList.Add(cardData.triggerValue2);
+                triggerValueList.Add(cardData.triggerValue3);
+            }
+            else
+            {
+                string triggerText1 = $"triggerValue1Level{level - 1}";
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText1));
+
+                string triggerText2 = $"triggerValue2Level{level - 1}";
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText2));
+
+                string triggerText3 = $"triggerValue3Level{level - 1}";
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText3));
+            }
+            return triggerValueList;
+        }
+
+        /// <summary>
+        /// Looks up a public CardData property by its exact name. If no property has that name, the
+        /// result is an empty string instead of an exception.
+        /// </summary>
+        static string GetCardDataPropertyByName(CardData cardData, string name)
+        {
+            string value;
+            PropertyInfo info = typeof(CardData).GetProperty(name);
+            if (info != null)
+            {
+                // A property that exists but holds null throws here, because ToString is called on
+                // the returned value.
+                value = info.GetValue(cardData, null).ToString();
+            }
+            else
+            {
+                value = string.Empty;
+            }
+            return value;
+        }
+
+        static TriggerDataRepository()
+        {
+            dataPath = "Data/TriggerData";
+            oldDataPath = "Data/TriggerData_Old";
+            notReadyCardPath = "Data/TriggerNotReadyCardList";
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Uses the melee base as it stands, with no changes.
+	/// </summary>
+	public class AbombCombatShot : MeleeCombatShotBase
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel.Execution;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene {
+    /// <summary>
+    /// Empty shot type with no messages of its own.
+    /// </summary>
+    public class AbominationBuffTriggerShot:TriggerShotBase {
+        
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    public class BaronMordoCombatLeaderShot : SkillCombatShotBase
+    {
+		/// <summary>
+		/// Reports the hit when the shot starts (ShootStartTime), with no added travel time.
+		/// </summary>
+		public override float GetHitTiming()
+		{
+			return Data.Timing["ShootStartTime"];
+		}
+    }
+}

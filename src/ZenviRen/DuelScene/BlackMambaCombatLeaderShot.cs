@@ -1,0 +1,17 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    public class BlackMambaCombatLeaderShot : SkillCombatShotBase
+    {
+		/// <summary>
+		/// The hit moment is taken directly from HitStartTime.
+		/// </summary>
+		public override float GetHitTiming()
+		{
+			return Data.Timing["HitStartTime"];
+		}
+    }
+}

@@ -1,0 +1,11 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+
+namespace ZenviRen.DuelScene
+{
+    public class CalamitousPortalAppearEachTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+using ZenviRen.UI;
+
+namespace ZenviRen.DuelScene
+{
+    public class CaptainAmericaCombatLeaderShot : SkillCombatShotBase
+    {
+		/// <summary>
+		/// The hit moment is taken directly from HitStartTime.
+		/// </summary>
+		public override float GetHitTiming()
+		{
+			return Data.Timing["HitStartTime"];
+		}
+    }
+}

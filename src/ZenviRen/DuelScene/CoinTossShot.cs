@@ -1,0 +1,16 @@
+using ZenviRen.Data;
+using ZenviRen.Data.DB;
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using System.Runtime.CompilerServices;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// コイントス演出
+    /// </summary>
+    public class CoinTossShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Melvezo;
+using ZenviRen.Presentation;
+using ZenviRen.Data.DB;
+using EvtaRel;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Shot for battle line attacks; holds no messages of its own.
+    /// </summary>
+    class CustomizeBattleLineAttackShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ZenviRen.Data.DB;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Debug output shot; holds no messages of its own.
+    /// </summary>
+    class DebugOutShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the target as a position.
+    /// </summary>
+    public class DestroyerCombatMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+    }
+}

@@ -1,0 +1,19 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Animation;
+using ZenviRen.Animation.Function;
+using DG.Tweening;
+using ZenviRen.Data;
+using Anima2D;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Carries only the base fields from its shot.
+	/// </summary>
+	public class DestroyerTriggerMessage : TriggerPresentationMessageBase
+	{
+	}
+}

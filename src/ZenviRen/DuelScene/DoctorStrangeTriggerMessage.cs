@@ -1,0 +1,14 @@
+using EvtaRel;
+using UnityEngine;
+
+using System.Runtime.CompilerServices;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Marker message for the Doctor Strange trigger; its slot sets are filled in by the shot.
+    /// </summary>
+    public class DoctorStrangeTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Animation;
+using ZenviRen.Animation.Function;
+using DG.Tweening;
+using ZenviRen.Data;
+using Anima2D;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// 효과 제공자: 도르마무
+    /// </summary>
+    public class DormammuTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ZenviRen.Presentation;
+using ZenviRen.Data.DB;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Attack and HP enhancement shot; holds no messages of its own.
+	/// </summary>
+	public class EnhanceAttackAndHpShot : PresentationShotBase
+	{
+    }
+}

@@ -1,0 +1,24 @@
+using EvtaRel;
+using ZenviRen.Presentation;
+using ZenviRen.Data.DB;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the exiled card and how long it appears and holds.
+    /// </summary>
+    public class ExlieAfterKnockOutMessage : PresentationMessageBase
+    {
+        public CardDesc CardDesc;
+
+        public float CardAppearDuration;
+
+        public float CardHoldDuration;
+    }
+    /// <summary>
+    /// Exile after knock out shot; holds no messages of its own.
+    /// </summary>
+    class ExileAfterKnockOutShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Animation;
+using ZenviRen.Animation.Function;
+using DG.Tweening;
+using ZenviRen.Data;
+using Anima2D;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// 죽음으로 가는 안내자
+	/// </summary>
+	public class GuideToTheAfterlifeTriggerMessage : TriggerPresentationMessageBase
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+using DataEntity;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// TargetPosition gives the direction the speed lines are drawn toward.
+    /// </summary>
+    public class HulkCombatSpeedlineMessage : PresentationMessageBase
+    {
+        public Vector3 TargetPosition;
+        public CombatPresentationData Data;
+    }
+}

@@ -1,0 +1,8 @@
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    public class HulkMeleeAttackOnHitTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

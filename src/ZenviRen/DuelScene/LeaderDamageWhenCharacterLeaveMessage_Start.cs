@@ -1,0 +1,12 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+using System.Runtime.CompilerServices;
+
+namespace ZenviRen.DuelScene
+{
+    public class LeaderDamageWhenCharacterLeaveMessage_Start : PresentationMessageBase
+    {
+        public TriggerPresentationData Trigger;
+    }
+}

@@ -1,0 +1,10 @@
+using ZenviRen.Data;
+using EvtaRel;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    public class LeaderDamageWhenCharacterLeaveShot_Start : ZenviRen.Presentation.TriggerShotBase
+    {
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using EvtaRel;
+using Melvezo;
+using ZenviRen.Sound;
+using ZenviRen.UI;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    public partial class MatchingLine : MonoBehaviour
+    {
+        public bool ReservedDespawn { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Awake()
+        {
+            statusSelector = GetComponent<StatusSelector>();
+            actualLine = base.transform.Find("Slot_MatchingLine").GetComponent<RectTransform>();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<SlotEnum> GetSlots()
+        {
+            return slots;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MatchingLine SetLine(List<SlotEnum> line, BattlefieldModule battlefield, MatchingLineModule.LineState state)
+        {
+            slots = line;
+            SlotEnum key = line[0];
+            RectTransform component = battlefield.GetSlot(key).GetComponent<RectTransform>();
+            SlotEnum key2 = line.LastElement();
+            RectTransform component2 = battlefield.GetSlot(key2).GetComponent<RectTransform>();
+            Vector2 anchoredPosition = (component.anchoredPosition + component2.anchoredPosition) / 2f;
+            Vector2 normalized = (component.anchoredPosition - component2.anchoredPosition).normalized;
+            // Atan2 gives the angle from the x axis; the 90 degrees is added because the line
+            // graphic is drawn along its local Y.
+            float num = Mathf.Atan2(normalized.y, normalized.x) * 180f / (float)Math.PI + 90f;
+            // Lengthens the gap past the end slots: 2 slots give 1.3 + 2 = 3.3 times the distance,
+            // 3 slots give 1.3 + 1 = 2.3 times.
+            float y = Vector2.Distance(component.anchoredPosition, component2.anchoredPosition) * (1.3f + 2f / (float)(line.Count - 1));
+            actualLine.sizeDelta = new Vector2(actualLine.rect.width, y * 100f);
+            GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
+            base.transform.localRotation = Quaternion.Euler(0f, 0f, num);
+            statusSelector.Set(state.ToString());
+            ReservedDespawn = false;
+            return this;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Despawn()
+        {
+            MatchingLineModule matchingLineModule = GameSystem.FindModule<MatchingLineModule>();
+            Stack<MatchingLine> stack = matchingLineModule.Pool;
+            slots = new List<SlotEnum>();
+            base.gameObject.SetActive(false);
+            stack.Push(this);
+            SoundModule.PlaySoundGroup("Bf_Stage_3Line_cancel");
+        }
+    }
+}

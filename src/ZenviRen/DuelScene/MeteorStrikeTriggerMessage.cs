@@ -1,0 +1,19 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Animation;
+using ZenviRen.Animation.Function;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// 효과: 메테오 스트라이크
+    /// 8턴 누적 애니메이션
+    /// </summary>
+    public class MeteorStrikeTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Move step that adds nothing to the base class.
+	/// </summary>
+	public class MoveCharacterShot : MoveCharacterShotBase
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using EvtaRel;
+using EvtaRel.Card;
+using Melvezo;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Requests moving a card to the used pile for the given player.
+	/// </summary>
+	public class MoveToUsedZoneMessage : MessageBase
+	{
+		public PlayerNo PlayerNo;
+		public int TargetIndex;
+		public int CardID;
+	}
+}

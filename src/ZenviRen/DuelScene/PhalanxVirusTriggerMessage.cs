@@ -1,0 +1,19 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Animation;
+using ZenviRen.Animation.Function;
+using DG.Tweening;
+using ZenviRen.Data;
+using Anima2D;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Used twice per shot: first for the centre target, then for the rest.
+	/// </summary>
+	public class PhalanxVirusTriggerMessage : TriggerPresentationMessageBase
+	{
+	}
+}

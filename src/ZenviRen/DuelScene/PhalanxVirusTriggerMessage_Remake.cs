@@ -1,0 +1,10 @@
+using EvtaRel;
+using ZenviRen.Presentation;
+using EvtaRel.Duel;
+
+namespace ZenviRen.DuelScene
+{
+    public class PhalanxVirusTriggerMessage_Remake : TriggerPresentationMessageBase
+    {
+    }
+}

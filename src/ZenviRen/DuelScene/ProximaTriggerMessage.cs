@@ -1,0 +1,15 @@
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Data;
+using ZenviRen.Data.DB;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries nothing beyond the base trigger fields.
+    /// </summary>
+    public class ProximaTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

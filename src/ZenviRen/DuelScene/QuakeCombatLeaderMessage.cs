@@ -1,0 +1,11 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    public class QuakeCombatLeaderMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+    }
+}

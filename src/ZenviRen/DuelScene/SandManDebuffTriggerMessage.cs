@@ -1,0 +1,12 @@
+using UnityEngine;
+
+using ZenviRen.Data;
+using Melvezo;
+
+
+namespace ZenviRen.DuelScene
+{
+	public class SandManDebuffTriggerMessage : TriggerPresentationMessageBase
+	{
+	}
+}

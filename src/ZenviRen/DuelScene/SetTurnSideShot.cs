@@ -1,0 +1,14 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries no messages of its own, so it takes only the base duration.
+    /// </summary>
+    public class SetTurnSideShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel.Component;
+
+namespace ZenviRen.DuelScene
+{
+	/// <summary>
+	/// Tells the handler which side the leader damage comes from.
+	/// </summary>
+	public class ShadowStrikeLeaderTriggerMessage : PresentationMessageBase
+	{
+		public TriggerPresentationData Trigger;
+		public bool IsFromMyPlayer;
+	}
+}

@@ -1,0 +1,15 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using Melvezo;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries no messages of its own, so it takes only the base duration.
+    /// </summary>
+    class SpawnLeaderShot : PresentationShotBase
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using ZenviRen.Presentation;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Component;
+
+namespace ZenviRen.DuelScene
+{
+	public class SpiderManWebShootToCardTriggerShot : TriggerShotBase
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using ZenviRen.Data;
+using ZenviRen.Effect;
+using ZenviRen.Presentation;
+using ZenviRen.UI;
+using EvtaRel.Duel;
+
+namespace ZenviRen.DuelScene
+{
+    public class SquirrelGirlTriggerMessage : TriggerPresentationMessageBase { }
+    
+    /// <summary>
+    /// Declares no members of its own, so it only inherits the base behaviour.
+    /// </summary>
+    public class SquirrelGirlTriggerShot : TriggerShotBase
+    {
+    }
+}

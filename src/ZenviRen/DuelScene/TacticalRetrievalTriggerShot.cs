@@ -1,0 +1,25 @@
+using ZenviRen.Data;
+using ZenviRen.Data.DB;
+using ZenviRen.Presentation;
+using Copy_Main.Library;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    public class TacticalRetrievalTriggerMessage : TriggerPresentationMessageBase
+    {
+        /// <summary>
+        /// The shard count and the change to it are carried to whatever shows this trigger.
+        /// </summary>
+        public int ShardCount;
+        public int ChangeShardCount;
+        public bool IsBattleLineAttack;
+    }
+
+    /// <summary>
+    /// No messages are added, so this shot has zero length.
+    /// </summary>
+    public class TacticalRetrievalTriggerShot : TriggerShotBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+namespace ZenviRen.DuelScene
+{
+    public class ThanosCombatLeaderMessage : CombatLeaderMessageBase
+    {
+        
+    }
+
+    /// <summary>
+    /// Skill shot whose hit moment comes straight from the presentation data.
+    /// </summary>
+    public class ThanosCombatLeaderShot : SkillCombatShotBase
+    {
+        public override float GetHitTiming()
+        {
+            // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.
+            return Data.Timing["HitStartTime"];
+        }
+    }
+}

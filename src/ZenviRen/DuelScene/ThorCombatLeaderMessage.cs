@@ -1,0 +1,15 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Holds the defender as a whole combat target, not a single position.
+    /// </summary>
+    public class ThorCombatLeaderMessage : PresentationMessageBase
+    {
+		public CombatPresentationData Data;
+		public CombatTargetData Defender;
+    }
+}

@@ -1,0 +1,17 @@
+using PresentationShotFactory =  ZenviRen.Presentation.PresentationShotFactoryBase;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Data;
+using ZenviRen.Data.DB;
+using ZenviRen.DuelScene.PresentationShot;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries nothing beyond the base trigger fields.
+    /// </summary>
+    public class ThunderBallTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

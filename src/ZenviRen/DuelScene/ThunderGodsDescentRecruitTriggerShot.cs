@@ -1,0 +1,16 @@
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using Assets.Scripts.Utils.Common.Data.Value;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No constructor or fields are declared here.
+    /// </summary>
+    public class ThunderGodsDescentRecruitTriggerShot : TriggerShotBase
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using Assets.Scripts.Utils.Common.Data.Value;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries nothing beyond the base trigger fields.
+    /// </summary>
+    public class ThunderGodsDescentTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+
+    public class ThunderGodsDescentTriggerShot : TriggerShotBase
+    {
+    }
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Utils;
+using EvtaRel.Behaviour;
+
+namespace ZenviRen.DuelScene
+{
+    public abstract class TriggerShotBase : PresentationShotBase
+    {
+        protected void MakeShotAndMerge(
+            IExecution execution, Duel duel, ref float refDuration)
+        {
+            // Null inputs are logged and ignored, leaving refDuration as it was.
+            if (execution == null)
+            {
+                Debug.LogError("Execution이 null입니다");
+                return;
+            }
+
+            if (duel == null)
+            {
+                Debug.LogError("duel이 null입니다");
+                return;
+            }
+
+            var query = new PresentationShotFactoryBase.QueryShot(execution, duel);
+            // An execution with no matching shot is skipped and refDuration is left unchanged.
+            if (query.Query())
+            {
+                refDuration = Merge(query.Shot, refDuration);
+            }
+        }
+    }
+}

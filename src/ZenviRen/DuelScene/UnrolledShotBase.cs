@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using UnityEngine;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Cost;
+using EvtaRel.Duel.Execution;
+using ZenviRen.Utils;
+using EvtaRel.Pooling;
+
+
+namespace ZenviRen.DuelScene
+{
+    public abstract class UnrolledShotBase : TriggerShotBase
+    {
+        #region SetCharacterHPShot
+        protected void MakeSetCharacterHPShotAt(float time, List<IExecution> executions, Duel duel)
+        {
+			float setCharacterHpTime = time;
+            // Walks backwards so RemoveAt does not shift the items still to be visited.
+            for (int i = executions.Count - 1; i >= 0; i--)
+            {
+                var setCharacterHp = executions[i] as SetCharacterHp;
+				if (setCharacterHp == null) continue;
+				// Each HP shot starts where the previous merged one ended, laying them out in
+				// sequence from time.
+				MakeShotAndMerge(setCharacterHp, duel, ref setCharacterHpTime);
+				executions.RemoveAt(i);
+            }
+        }
+        #endregion
+    }
+}

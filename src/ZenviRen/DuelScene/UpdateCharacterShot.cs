@@ -1,0 +1,11 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No members are declared here, so it adds nothing to PresentationShotBase.
+    /// </summary>
+    public class UpdateCharacterShot : PresentationShotBase { };
+}

@@ -1,0 +1,270 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Melvezo;
+using EvtaRel;
+using ZenviRen.Presentation;
+using IxmeZa;
+using System;
+using ZenviRen.Sound;
+using DG.Tweening;
+using EvtaRel.Presentation;
+using EvtaRel.Data;
+using ZenviRen.Data.DB;
+
+namespace ZenviRen.DuelScene
+{
+    public partial class UsedZone : MonoBehaviour
+    {
+        private class UsedZoneHolder
+        {
+            public GameObject Object;
+
+            public int CardID;
+        }
+
+        private DuelModule DuelModule
+        {
+            get
+            {
+                if (duelModule == null)
+                {
+                    duelModule = GameSystem.FindModule<DuelModule>();
+                }
+                return duelModule;
+            }
+        }
+
+        public int Count => cardGOList.Count;
+
+        /// <summary>
+        /// Must run before any message arrives, since it creates the list that every handler uses.
+        /// </summary>
+        public void Initialize(PlayerNo playerNo)
+        {
+            player = playerNo;
+            cardGOList = new List<UsedZoneHolder>();
+            Handlers.Add(this);
+        }
+
+        [Handler]
+        private void OnHandlePresentation(AddCardToUsedZoneMessage msg)
+        {
+            // Only the zone owned by the card's owner reacts; each player has one zone.
+            PlayerNo nO = this.DuelModule.Duel.GetCardOwner(msg.CardID);
+            
+            if (player == nO)
+            {
+                AddUsedCard(msg.CardID);
+            }
+        }
+
+        [Handler]
+        private void OnHandlePresentation(RemoveUsedZoneCardMessage msg)
+        {
+            PlayerNo nO = this.DuelModule.Duel.GetCardOwner(msg.CardID);
+            if (player == nO)
+            {
+                RemoveUsedCard(msg.CardID);
+            }
+        }
+
+        [Handler]
+        private void OnHandlePresentation(ClearUsedZoneMessage msg)
+        {
+            if (player == msg.Player)
+            {
+                RemoveUsedCards();
+            }
+        }
+
+        [Handler]
+        private bool OnHandlePresentation(CountCardInUsedZoneQuery msg)
+        {
+            if (player == msg.Player)
+            {
+                msg.Output = Count;
+                return true;
+            }
+            return false;
+        }
+
+        [Handler]
+        private void OnHandlePresentation(MoveToUsedZoneMessage msg)
+        {
+            if (player == msg.PlayerNo)
+            {
+                Move(msg.CardObject, msg.TargetIndex, msg.CardID);
+            }
+        }
+
+        public void AddUsedCard(int cardID)
+        {
+            CardDesc cardDesc = DuelModule.Duel.FindCardDesc(cardID);
+            GameObject gameObject = UnityEngine.Object.Instantiate(cardSprite, base.gameObject.transform);
+            CardView component = gameObject.GetComponent<CardView>();
+            CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
+            component.Set(cardData, cardDesc.Level);
+            SoundModule.PlaySoundGroup("Card_Gotolibrary");
+            Drop(gameObject);
+            UsedZoneHolder item = new UsedZoneHolder
+            {
+                Object = gameObject,
+                CardID = cardID
+            };
+            cardGOList.Add(item);
+        }
+
+        private void RemoveUsedCard(int cardID)
+        {
+            UsedZoneHolder usedZoneHolder = null;
+            foreach (UsedZoneHolder cardGO in cardGOList)
+            {
+                if (cardGO.CardID == cardID)
+                {
+                    usedZoneHolder = cardGO;
+                    break;
+                }
+            }
+
+            // An unknown card ID leaves the pile and list untouched.
+            if (!(usedZoneHolder == null))
+            {
+                GameObject @object = usedZoneHolder.Object;
+                cardGOList.Remove(usedZoneHolder);
+                Sequence sequence = DOTween.Sequence();
+                // Computed after the removal, so the total removal time is split over the cards
+                // that remain. With one card left before removal the count is zero and the float
+                // division gives infinity.
+                float num = removeTweenDuration / (float)cardGOList.Count;
+                UnityEngine.Object.Destroy(@object);
+                // Each remaining card is re-stacked to offset times its new list index, closing
+                // the gap left by the removed card.
+                for (int num2 = 0; num2 < cardGOList.Count; num2++)
+                {
+                    GameObject @object2 = cardGOList[num2].Object;
+                    sequence.Join(@object2.transform.DOLocalMoveZ(offset * (float)num2, num).SetEase(removeEase));
+                }
+                Holder.Add(sequence);
+            }
+        }
+
+        public void RemoveUsedCards()
+        {
+            // Per-step time so the whole clear lasts about removeTweenDuration; for example 1.0
+            // over 4 cards gives 0.25 per step. An empty pile divides by zero, but RemoveRecursive
+            // then returns at once, so the value goes unused.
+            float inTime = removeTweenDuration / (float)cardGOList.Count;
+            RemoveRecursive(inTime);
+        }
+
+        public void Move(GameObject obj, int index, int cardID)
+        {
+            Transform transform = null;
+            CardView cardView = null;
+            GameObject cardObj = null;
+            Vector3 endPosition = default(Vector3);
+            Quaternion endRotation = default(Quaternion);
+            Vector3 endScale = default(Vector3);
+            transform = obj.transform;
+            cardView = obj.GetComponentInChildren<CardView>();
+            cardObj = cardView.gameObject;
+            Transform cardTr = cardObj.transform;
+            SoundModule.PlaySoundGroup("Card_Gotolibrary");
+            // Builds a temporary copy under this zone at the target slot, reparents it to the
+            // moving card's parent, and reads its local transform. This gives the end pose in the
+            // moving card's own space; the copy is then destroyed.
+            Vector3 localPosition = new Vector3(0f, 0f, offset * (float)index);
+            Vector3 vector = new Vector3(scale, scale, scale);
+            GameObject gameObject = UnityEngine.Object.Instantiate(obj, base.transform);
+            gameObject.transform.localPosition = localPosition;
+            gameObject.transform.localRotation = Quaternion.identity;
+            gameObject.transform.localScale = vector;
+            gameObject.transform.SetParent(transform.parent);
+            endPosition = gameObject.transform.localPosition;
+            // A face-down card ends turned 180 degrees on Y at the root, while the inner card is
+            // flipped back by -180, so the face shows on arrival.
+            endRotation = gameObject.transform.localRotation * ((!cardView.IsBackSide) ? Quaternion.identity : Quaternion.Euler(0f, 180f, 0f));
+            endScale = gameObject.transform.localScale;
+            UnityEngine.Object.Destroy(gameObject);
+            Sequence sequence = DOTween.Sequence();
+            // Zero-length interval, then a callback, so glow and grayscale clear at the start
+            // before the joined tweens run.
+            DOTweenEx.AppendIntervalFix(sequence, 0f);
+            DOTweenEx.AppendCallbackFix(sequence, delegate
+            {
+                cardView.IsGrayscale = false;
+                cardView.VisibleGlow = false;
+            });
+            sequence.Join(transform.DOLocalMoveX(endPosition.x, moveTweenDuration.x).SetEase(moveEaseX).SetDelay(moveTweenDelay.x));
+            sequence.Join(transform.DOLocalMoveY(endPosition.y, moveTweenDuration.y).SetEase(moveEaseY).SetDelay(moveTweenDelay.y));
+            sequence.Join(transform.DOLocalMoveZ(endPosition.z, moveTweenDuration.z).SetEase(moveEaseZ).SetDelay(moveTweenDelay.z));
+            sequence.Join(transform.DOScale(endScale, scaleDuration).SetEase(scaleEase).SetDelay(scaleDelay));
+            sequence.Join(transform.DOLocalRotate(endRotation.eulerAngles, rotationTweenDuration).SetEase(rotationEase).SetDelay(rotationDelay));
+            if (cardView.IsBackSide)
+            {
+                sequence.Join(cardTr.DOLocalRotate(new Vector3(0f, -180f, 0f), flipDuration, RotateMode.LocalAxisAdd).SetEase(flipEase).SetDelay(flipDelay));
+            }
+            sequence.OnComplete(delegate
+            {
+                // On completion the inner card view moves into the pile at the given sibling
+                // index, its hand slot is despawned, and the carrier object is destroyed.
+                cardTr.SetParent(base.transform);
+                cardTr.SetSiblingIndex(index);
+                GameSystem.FindModule<MyPlayerHandModule>().DespawnCard(cardObj.name, cardView);
+                UnityEngine.Object.Destroy(obj);
+            });
+            Holder.Add(sequence);
+            sequence.Play();
+            // The card is listed immediately, before its animation ends, so Count already includes
+            // it.
+            UsedZoneHolder item = new UsedZoneHolder
+            {
+                Object = cardObj,
+                CardID = cardID
+            };
+            cardGOList.Add(item);
+        }
+
+        private void Drop(GameObject obj)
+        {
+            // The landing height is computed before the card joins the list, so the new card sits
+            // one offset above the current top.
+            float num = offset * (float)cardGOList.Count;
+            // Z scale starts at zero and is not tweened back here.
+            obj.transform.localScale = new Vector3(scale, scale, 0f);
+            obj.transform.localRotation = Quaternion.identity;
+            obj.transform.localPosition = new Vector3(0f, 0f, startHeight + num);
+            Tweener item = obj.transform.DOLocalMoveZ(num, dropTweenDuration).SetEase(dropEase);
+            Holder.Add(item);
+        }
+
+        private void RemoveRecursive(float duration)
+        {
+            if (cardGOList.Count <= 0)
+            {
+                return;
+            }
+            // Removes the bottom card first and then lowers every remaining card by one offset.
+            // The next step starts only after this sequence completes, so cards clear one after
+            // another.
+            UsedZoneHolder removeTarget = cardGOList[0];
+            cardGOList.RemoveAt(0);
+            Sequence sequence = DOTween.Sequence();
+            foreach (UsedZoneHolder cardGO in cardGOList)
+            {
+                GameObject @object = cardGO.Object;
+                Vector3 localPosition = @object.transform.localPosition;
+                float z = localPosition.z;
+                sequence.Join(@object.transform.DOLocalMoveZ(z - offset, duration).SetEase(removeEase));
+            }
+            sequence.OnComplete(delegate
+            {
+                // The removed card is destroyed only once the others have finished moving, so it
+                // stays visible during the step.
+                UnityEngine.Object.Destroy(removeTarget.Object);
+                RemoveRecursive(duration);
+            });
+            Holder.Add(sequence);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+using DataEntity;
+using ZenviRen.UI;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the web target as a position.
+    /// </summary>
+    public class WebShootCombatLeaderMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data;
+
+using ZenviRen.UI;
+
+using Constants;
+
+namespace ZenviRen.DuelScene
+{
+    public class WhiplashCombatMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+        /// <summary>
+        /// Lets one message type serve both leader and non-leader attacks.
+        /// </summary>
+        public bool IsLeader;
+    }
+}

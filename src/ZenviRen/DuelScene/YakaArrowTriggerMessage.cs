@@ -1,0 +1,20 @@
+using ZenviRen.Data;
+using ZenviRen.Data.DB;
+using ZenviRen.Effect;
+using ZenviRen.Presentation;
+using ZenviRen.UI;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the owner of the card in addition to the base message fields.
+    /// </summary>
+    public class YakaArrowTriggerMessage : TriggerPresentationMessageBase
+    {
+        public PlayerNo CardOwner;
+    }
+    
+}

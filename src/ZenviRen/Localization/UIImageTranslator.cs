@@ -1,0 +1,89 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Melvezo;
+using ZenviRen.Data;
+
+namespace ZenviRen.Localization
+{
+    [AddComponentMenu("Localization/UI Image Translator")]
+    [DisallowMultipleComponent]
+    [RequireComponent(typeof(Image))]
+    public partial class UIImageTranslator : TranslatorBase
+    {
+        public UIImageTranslator()
+        {
+        }
+
+        public void ApplyTranslate(
+            Language? forceLanguage = null)
+        {
+            var language = Language.English;
+            if (DB.LocalizationDataRepository != null)
+            {
+                language = DB.LocalizationDataRepository.TargetLanguage;
+            }
+            var targetLanguage = forceLanguage.HasValue ? forceLanguage.Value : language;
+
+
+            // Sprites are indexed by the language's enum value, so a language at or past the array
+            // length leaves the current sprite unchanged.
+            if (sprites != null && sprites.Length > (int)targetLanguage)
+            {
+                // Awake normally sets this, but a call arriving before Awake would otherwise hit a
+                // null image.
+                if (image == null)
+                {
+                    image = GetComponent<Image>();
+                }
+
+                image.sprite = sprites[(int)targetLanguage];
+            }
+        }
+
+        /// <summary>
+        /// Applies the stored target language at once, before any language-change message arrives.
+        /// </summary>
+        void Awake()
+        {
+            image = GetComponent<Image>();
+            ApplyTranslate();
+        }
+
+        void Start()
+        {
+            GameSystem.RegisterObject(this);
+        }
+
+        /// <summary>
+        /// Skips unregistering when the game system is not initialized.
+        /// </summary>
+        void OnDestroy()
+        {
+            if (GameSystem.IsInitialized)
+            {
+                GameSystem.UnregisterObject(this);
+            }
+        }
+
+        /// <summary>
+        /// Editor reset: fills one slot per language with the current sprite, so every language
+        /// shows it until changed.
+        /// </summary>
+        void Reset()
+        {
+            var image = GetComponent<Image>().sprite;
+            sprites = new Sprite[LanguageEx.Count];
+            foreach (var language in LanguageEx.Values)
+            {
+                sprites[(int)language] = image;
+            }
+        }
+
+        [Melvezo.Handler]
+        void OnChangeLanguage(ChangeLanguageMessage msg)
+        {
+            ApplyTranslate(msg.language);
+        }
+    }
+
+}

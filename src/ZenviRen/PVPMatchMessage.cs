@@ -1,0 +1,60 @@
+using Melvezo;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace ZenviRen
+{
+    internal class PVPMatchMessage : MessageBase
+    {
+        /// <summary>
+        /// 듀얼 매치 관련 메시지를 파싱한다.
+        /// </summary>
+        /// <param name="msg">듀얼 매치 메시지</param>
+        /// <returns>파싱한 결과</returns>
+        public static PVPMatchMessage Parse(string msg)
+        {
+            // The message is a JSON array whose first element names the type, for example
+            // ["start", roomInfo, executions].
+            var array = JArray.Parse(msg);
+            var str = array[0].Value<string>();
+
+            switch (str)
+            {
+                case "start":
+                    {
+                        // A "start" message must carry room info at index 1 and executions at
+                        // index 2, or indexing throws.
+                        var serializedRoomInfo = array[1];
+                        var serializedExecutions = array[2];
+                        var roomInfo = serializedRoomInfo.ToObject<Protocol.PVPRoomInfo>();
+
+                        // Executions are kept as raw JSON text for later deserialization.
+                        return new PVPMatchStartMessage(roomInfo, serializedExecutions.ToString());
+                    }
+                case "found":
+                    return new PVPMatchFoundMessage();
+                case "cancel":
+                    return new PVPMatchCancelMessage();
+                case "opponent_canceled":
+                    return new PVPMatchOpponentCancelMessage();
+                case "opponent_rejected":
+                    return new PVPMatchOpponentRejectMessage();
+            }
+
+            // Any unknown type string throws instead of returning null, so callers must handle the
+            // exception.
+            throw new Exception($"알 수 없는 메시지 타입: {str}");
+        }
+    }
+
+    internal class PVPMatchStartMessage : PVPMatchMessage
+    {
+        public Protocol.PVPRoomInfo RoomInfo { get; internal set; }
+        public string SerializedDuel { get; internal set; }
+    }
+
+    internal class PVPMatchFoundMessage : PVPMatchMessage { }
+    internal class PVPMatchCancelMessage : PVPMatchMessage { }
+    internal class PVPMatchOpponentCancelMessage : PVPMatchMessage { }
+    internal class PVPMatchOpponentRejectMessage : PVPMatchMessage { }
+}

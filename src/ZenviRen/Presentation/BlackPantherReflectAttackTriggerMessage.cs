@@ -1,0 +1,17 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.Presentation
+{
+    public class BlackPantherReflectAttackTriggerMessage : TriggerPresentationMessageBase
+    {
+        /// <summary>
+        /// The cloned attack data whose hit triggers this message.
+        /// </summary>
+        public MeleeAttack MeleeAttack;
+    }
+
+    public class BlackPanterStartReflectionMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.Presentation
+{
+    /// <summary>
+    /// Carries no messages of its own, so it takes only the base duration.
+    /// </summary>
+    public class FoggyNelsonGatherResourceTriggerShot : TriggerShotBase
+    {
+    }
+}

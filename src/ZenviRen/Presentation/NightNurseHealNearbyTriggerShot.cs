@@ -1,0 +1,36 @@
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using EvtaRel.Duel.Execution.AttackResult;
+using Melvezo;
+using System.Collections.Generic;
+
+namespace ZenviRen.Presentation
+{
+    public class NightNurseHealNearbyTriggerShot : TriggerShotBase
+    {
+        /// <summary>
+        /// Start effect and heal fire together; the shot lasts trigger.Duration.
+        /// </summary>
+        public NightNurseHealNearbyTriggerShot(TriggerPresentationData trigger, Slot from, List<Slot> targets)
+        {
+            messages.Add(duration, new TriggerStartEffect()
+            {
+                From = from,
+                Trigger = trigger,
+            });
+
+            messages.Add(duration, new NightNurseHealNearbyTriggerMessage()
+            {
+                From = from,
+                Trigger = trigger,
+                Targets = targets,
+            });
+
+            duration += trigger.Duration;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using EvtaRel.Duel.Execution.AttackResult;
+using Melvezo;
+
+namespace ZenviRen.Presentation
+{
+    public class ShowBattleLogTriggerShot : TriggerShotBase
+    {
+        /// <summary>
+        /// Carries no messages of its own, so it takes only the base duration.
+        /// </summary>
+        public ShowBattleLogTriggerShot()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.Presentation
+{
+    /// <summary>
+    /// Marker message for this trigger; it adds no fields of its own.
+    /// </summary>
+    public class ValkyrieTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

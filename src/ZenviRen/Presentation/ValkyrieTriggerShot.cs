@@ -1,0 +1,37 @@
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Execution;
+using EvtaRel.Duel.Execution.AttackResult;
+using Melvezo;
+using System.Collections.Generic;
+
+namespace ZenviRen.Presentation
+{
+    public class ValkyrieTriggerShot : TriggerShotBase
+    {
+        public ValkyrieTriggerShot(TriggerPresentationData trigger, Slot from, List<Slot> targets)
+        {
+            messages.Add(duration, new TriggerStartEffect()
+            {
+                From = from,
+                Trigger = trigger,
+                EffectBlinkList = targets
+            });
+
+            // Queued with the start effect at the same time, so both play together.
+            messages.Add(duration, new ValkyrieTriggerMessage()
+            {
+                From = from,
+                Trigger = trigger,
+                Targets = targets
+            });
+
+            // Shot length comes entirely from trigger.Duration.
+            duration += trigger.Duration;
+
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Runtime.CompilerServices;
+using EvtaRel;
+using SilvervineServerEngine;
+
+namespace ZenviRen.Protocol
+{
+/// <summary>
+/// Groups the request and reply for finishing an instant duel.
+/// </summary>
+public class InstantPVP_FinishDuel
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public InstantPVP_FinishDuel()
+    {
+    }
+
+    public class Arg : IJsonMessage
+    {
+        public DuelFinishRecord finishRecord;
+
+        /// <summary>
+        /// finishRecord is stored as given and is not checked for null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Arg(
+            DuelFinishRecord finishRecord
+            )
+        {
+            this.finishRecord = finishRecord;
+
+        }
+    }
+
+    public class Ret : IJsonMessage
+    {
+        public DocumentPatch userPatch;
+        public PVPResult? serverResult;
+
+        /// <summary>
+        /// userPatch must be non-null, but serverResult may be absent.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Ret(
+            DocumentPatch userPatch,
+            PVPResult? serverResult
+            )
+        {
+            this.userPatch = userPatch;
+            this.serverResult = serverResult;
+
+            // The assignments run before the check, so the fields stay set even if the assert
+            // fails.
+            Assert.IsNotNull(userPatch,
+                             $"must not be null: userPatch {nameof(DocumentPatch)}");
+        }
+    }
+}
+
+} // namespace ZenviRen.Protocol

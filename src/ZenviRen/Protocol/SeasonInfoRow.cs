@@ -1,0 +1,207 @@
+using System;
+using System.Runtime.CompilerServices;
+using SilvervineServerEngine;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// 하나의 행을 나타내는 클래스입니다.
+    /// </summary>
+    /// <remarks>
+    /// 이 인스턴스를 그대로 보유하는 것은 절대 지양하시고, 필요한 경우 ID만 저장해서 사용하시기 바랍니다.
+    /// </remarks>
+    public class SeasonInfoRow : IDocumentSingularRow
+    {
+        /// <summary>
+        /// Index 0, required and non-null; order and isRunning follow at indices 1 and 2.
+        /// </summary>
+        public string groupName;
+        public int order;
+        public bool isRunning;
+        
+        Int64 docId; // 이 행이 속한 문서의 ID
+        Int64 rowId; // 행마다 가지고 있는 고유 ID
+
+        ITableAccessorForRow<SeasonInfoRow> accessor = null;
+
+        /// <summary>
+        /// 이 행이 들어 있는 단일 문서의 ID값을 가져옵니다.
+        /// </summary>
+        public Int64 DocId
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                Assert.IsTrue(docId >= 0, "아직 테이블에 Add되지 않아서 DocId를 알 수 없습니다.");
+                return docId;
+            }
+        }
+
+        /// <summary>
+        /// 서버 엔진에서 내부적으로 사용하는 행의 ID값을 가져옵니다.
+        /// </summary>
+        public Int64 RowId
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                Assert.IsTrue(docId >= 0, "아직 테이블에 Add되지 않아서 RowId를 알 수 없습니다.");
+                return rowId;
+            }
+        }
+        
+        /// <summary>
+        /// 행의 유일키(unique key) 값을 가져옵니다.
+        /// 각 행을 식별하는 유일키는 모두 다른 값을 가지기 때문에, 이 값을 통해서 각 행을 그룹화할 수 없습니다.
+        /// </summary>
+        public string Key_INTERNAL
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                // A single-row table keys its one row by String.Empty, which BuildFrom_INTERNAL
+                // asserts on load.
+                return String.Empty;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IRow.RegisterTableAccessor_INTERNAL(ITableAccessorForRow accessor)
+        {
+            // The accessor comes from the engine; until this runs, writes through this row throw.
+            this.accessor = (ITableAccessorForRow<SeasonInfoRow>)accessor;
+        }
+
+        /// <summary>
+        /// 현재 객체에 변경이 일어났음을 수동으로 통지합니다.
+        /// DB 엔진은 일반적인 필드 설정에 대한 변경 여부는 자동으로 파악합니다.
+        /// 다만, List 등의 참조 타입을 저장하는 필드의 경우는 내부 값이 변해도 엔진이 자동으로 파악하지 못하므로,
+        /// 그 때 이 함수를 호출해서 데이터 변경이 일어났음을 통지해 주셔야 합니다.
+        /// </summary>
+        /// <param name="changeReason">
+        /// 이번 통신이 일어나게 된 이유를 디버그용 문자열로 기입하시면 됩니다.
+        /// 프로젝트 설정에서 '깊은 통신 로그 남기기' 옵션을 설정하면 이 문자열이 로그에 표시되므로,
+        /// 데이터 변경 원인 추적이 쉬워집니다.
+        /// </param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void MarkAsChanged(string changeReason)
+        {
+            if (accessor == null)
+                throw new InvalidOperationException("이 Row 객체는 트랜잭션에 연결되어 있지 않으므로, 이 객체를 통해서 변경 작업을 할 수 없습니다.");
+            accessor.MarkAsChanged(this, changeReason);
+        }
+
+        /// <summary>
+        /// 이 행을 삭제합니다.
+        /// </summary>
+        /// <param name="deleteReason">
+        /// 이번 통신이 일어나게 된 이유를 디버그용 문자열로 기입하시면 됩니다.
+        /// 프로젝트 설정에서 '깊은 통신 로그 남기기' 옵션을 설정하면 이 문자열이 로그에 표시되므로,
+        /// 데이터 변경 원인 추적이 쉬워집니다.
+        /// </param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Delete(string deleteReason)
+        {
+            // Deleting the only row leaves the table empty; readers must handle no current season.
+            if (accessor == null)
+                throw new InvalidOperationException("이 Row 객체는 트랜잭션에 연결되어 있지 않으므로, 이 객체를 통해서 변경 작업을 할 수 없습니다.");
+            accessor.Delete(this, deleteReason);
+        }
+        
+        /// <summary>
+        /// 자신이 가지고 있던 Key값과 DocId값은 유지한 채, Row에서 가져온 새로운 rowId값으로 자기 자신을 업데이트합니다.
+        /// </summary>
+        /// <param name="docId"></param>
+        /// <param name="rowId"></param>
+        /// <remarks>
+        /// 이 함수는 Write-Ahead Logging을 통한 리플레이 시 엔진에서 내부 자동 호출합니다.
+        /// 클라이언트 프로그램에서 직접 호출하지 않도록 주의해 주시기 바랍니다.
+        /// </remarks>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IRow.RegisterToDocument_INTERNAL(Int64 docId, Int64 rowId)
+        {
+            // Zero or negative document IDs are rejected; the row ID is stored without checks.
+            Assert.IsTrue(docId > 0);
+            this.docId = docId;
+            this.rowId = rowId;
+        }
+
+        /// <summary>
+        /// Row의 serialize된 필드 데이터를 현재 인스턴스로 불러들입니다.
+        /// Dummy queue 에서만 사용됩니다.
+        /// </summary>
+        /// <param name="reader"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void BuildFieldFrom_INTERNAL(string key, FieldListReader reader)
+        {
+            // With a null reader the fields keep their defaults: null groupName, order 0,
+            // isRunning false, and a later export would fail the null check on groupName.
+            if (reader != null)
+            {
+                groupName = reader.GetClassOrThrow<string>(0);
+                // Read as Int32 to match the int field and the type declared by GetFieldInfo for
+                // index 1.
+                order = reader.GetStructOrThrow<Int32>(1);
+                isRunning = reader.GetStructOrThrow<bool>(2);
+            }
+        }
+        
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IRow.BuildFrom_INTERNAL(Int64 docId, Int64 rowId, string key, FieldListReader reader)
+        {
+            // The key check runs before registration so a wrong key fails before the row takes on
+            // document and row IDs.
+            Assert.IsTrue(key == String.Empty, "단수 테이블에 들어가는 행은 키가 반드시 String.Empty여야 합니다.");
+
+            ((IRow)this).RegisterToDocument_INTERNAL(docId, rowId);
+
+            BuildFieldFrom_INTERNAL(key, reader);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        object[] IRow.ExportFieldList_INTERNAL()
+        {
+            // Three slots in the fixed order groupName, order, isRunning; changing this order also
+            // requires changing GetFieldInfo and the reader indices.
+            var vs = new object[3];
+			Assert.IsNotNull(groupName, "groupName: null이어서는 안 되는 타입입니다.");
+            vs[0] = groupName;
+            // order and isRunning are boxed value types and can never be null, so only groupName
+            // needs checking.
+            vs[1] = order;
+            vs[2] = isRunning;
+
+            return vs;
+        }
+        
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static SeasonInfoRow CreateDummyFromLog(Int64 rowId, string key, FieldListReader reader)
+        {
+            var dummy = new SeasonInfoRow();
+            dummy.rowId = rowId;
+            // Log replay skips the String.Empty key check, which runs only in BuildFrom_INTERNAL.
+            dummy.BuildFieldFrom_INTERNAL(key, reader);
+            return dummy;
+        }
+        
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DBFieldInfo GetFieldInfo(int index)
+        {
+            switch (index)
+            {
+                case 0:
+                    return new DBFieldInfo("groupName", typeof(string));
+                case 1:
+                    return new DBFieldInfo("order", typeof(Int32));
+                case 2:
+                    return new DBFieldInfo("isRunning", typeof(bool));
+                default:
+                    // Any index outside 0 to 2 throws, so callers can walk indices upward and stop
+                    // at the first exception.
+                    throw new ArgumentException();
+            }
+        }
+        
+        
+    }
+}

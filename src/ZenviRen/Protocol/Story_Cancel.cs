@@ -1,0 +1,18 @@
+namespace ZenviRen.Protocol {
+    using SilvervineServerEngine;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+
+    /// <summary>
+    /// Cancels a stage by type, sending the duel record without a stageId.
+    /// </summary>
+    public class Story_Cancel {
+        public class Arg : IJsonMessage {
+            public string stageType;
+            public DuelFinishRecord finishRecord;
+        }
+        public class Ret : IJsonMessage {
+            public DocumentPatch userPatch;
+        }
+    }
+}

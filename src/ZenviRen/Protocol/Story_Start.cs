@@ -1,0 +1,19 @@
+namespace ZenviRen.Protocol {
+    using SilvervineServerEngine;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+
+    /// <summary>
+    /// Starts a story stage, identified by stageType and stageId, using the deck at deckIndex.
+    /// </summary>
+    public class Story_Start {
+        public class Arg : IJsonMessage {
+            public string stageType;
+            public string stageId;
+            public int deckIndex;
+        }
+        public class Ret : IJsonMessage {
+            public DocumentPatch userPatch;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace ZenviRen.Protocol {
+	/// <summary>
+	/// Test command granting a booster ticket for boosterPackKey.
+	/// </summary>
+	public class Testing_AddBoosterTicket {
+		public class Arg : SilvervineServerEngine.IJsonMessage {
+  public string boosterPackKey;
+		}
+
+		public class Ret : SilvervineServerEngine.IJsonMessage {
+  public SilvervineServerEngine.DocumentPatch userPatch;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that adds a leader by name. The reply carries the patch to the
+    /// player's saved data.
+    /// </summary>
+    public class Testing_AddLeader
+    {
+        public class Arg : IJsonMessage
+        {
+            public string leaderName;
+        }
+
+        public class Ret : IJsonMessage
+        {
+            public DocumentPatch userPatch;
+
+            public Ret(DocumentPatch userPatch)
+            {
+                this.userPatch = userPatch;
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace ZenviRen.Protocol {
+	/// <summary>
+	/// Test command adding amount of the currency named by moneyType.
+	/// </summary>
+	public class Testing_AddMoney {
+		public class Arg : SilvervineServerEngine.IJsonMessage {
+  public string moneyType;
+  public int amount;
+		}
+
+		public class Ret : SilvervineServerEngine.IJsonMessage {
+  public SilvervineServerEngine.DocumentPatch userPatch;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that blocks a feature by name. The reply carries no data.
+    /// </summary>
+    public class Testing_Block
+    {
+        public class Arg : IJsonMessage
+        {
+            public string featureName;
+        }
+
+        public class Ret : IJsonMessage
+        {
+        }
+    }
+}

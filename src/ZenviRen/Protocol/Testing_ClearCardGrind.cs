@@ -1,0 +1,28 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that clears card grind state. It needs no arguments, so Arg stays
+    /// empty.
+    /// </summary>
+    public class Testing_ClearCardGrind
+    {
+        public class Arg : IJsonMessage
+        {
+        }
+
+        public class Ret : IJsonMessage
+        {
+            public DocumentPatch userPatch;
+
+            public Ret(DocumentPatch userPatch)
+            {
+                this.userPatch = userPatch;
+            }
+        }
+    }
+}

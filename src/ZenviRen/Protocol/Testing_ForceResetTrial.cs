@@ -1,0 +1,27 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that forces a trial reset. It needs no arguments, so Arg stays empty.
+    /// </summary>
+    public class Testing_ForceResetTrial
+    {
+        public class Arg : IJsonMessage
+        {
+        }
+
+        public class Ret : IJsonMessage
+        {
+            public DocumentPatch userPatch;
+
+            public Ret(DocumentPatch userPatch)
+            {
+                this.userPatch = userPatch;
+            }
+        }
+    }
+}

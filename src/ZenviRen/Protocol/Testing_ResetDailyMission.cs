@@ -1,0 +1,28 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that resets daily missions. It needs no arguments, so Arg stays
+    /// empty.
+    /// </summary>
+    public class Testing_ResetDailyMission
+    {
+        public class Arg : IJsonMessage
+        {
+        }
+
+        public class Ret : IJsonMessage
+        {
+            public DocumentPatch userPatch;
+
+            public Ret(DocumentPatch userPatch)
+            {
+                this.userPatch = userPatch;
+            }
+        }
+    }
+}

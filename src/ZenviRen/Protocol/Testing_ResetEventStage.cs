@@ -1,0 +1,28 @@
+using EvtaRel;
+using SilvervineServerEngine;
+using Assert = SilvervineServerEngine.Assert;
+using CheckedSystem;
+
+namespace ZenviRen.Protocol
+{
+    /// <summary>
+    /// Request and reply pair that resets a single event stage, which is chosen by eventStageId.
+    /// </summary>
+    public class Testing_ResetEventStage
+    {
+        public class Arg : IJsonMessage
+        {
+            public string eventStageId;
+        }
+
+        public class Ret : IJsonMessage
+        {
+            public DocumentPatch userPatch;
+
+            public Ret(DocumentPatch userPatch)
+            {
+                this.userPatch = userPatch;
+            }
+        }
+    }
+}

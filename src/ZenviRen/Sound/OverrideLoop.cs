@@ -1,0 +1,12 @@
+namespace ZenviRen.Sound
+{
+	/// <summary>
+	/// Default holds 0, so an OverrideLoop that was never set reads as Default, not Loop.
+	/// </summary>
+	public enum OverrideLoop
+	{
+		Default,
+		Loop,
+		Single
+	}
+}

@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using EvtaRel;
+using EvtaRel.Extension;
+using EvtaRel.Duel.Wave;
+using EvtaRel.Duel.Status;
+using EvtaRel.Duel.Target;
+using EvtaRel.Duel.Trigger;
+using EvtaRel.Duel.Modifier;
+using EvtaRel.Duel.Stat;
+using EvtaRel.Duel.Cost;
+using EvtaRel.Duel.Choice;
+using EvtaRel.Duel.Passive;
+using EvtaRel.Duel.ID;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Executions;
+using EvtaRel.Duel.Objective;
+using EvtaRel.Duel.Scenario;
+using EvtaRel.Duel.Scenario.Condition;
+using EvtaRel.Duel.Scenario.Filter;
+using Melvezo.Core.Text;
+using EvtaRel.Duel.Execution;
+using EvtaRel.Duel.Cost.Type;
+using EvtaRel.Duel.Action;
+using ZenviRen.Duel.Effect;
+using ZenviRen.Duel.Execution;
+using UnityEngine;
+using IxmeZa;
+using ZenviRen.Duel.UnitController;
+using ZenviRen.Duel.Passive;
+using ZenviRen.Data.DB;
+using ZenviRen.Duel.Action;
+
+namespace ZenviRen.StageFactory
+{
+    /// <summary>
+    /// Holds the shared state for building one wave instruction. Subclasses fill the objectives and
+    /// the stage plan.
+    /// </summary>
+    public class InstructionFactoryBase
+    {
+        public Instruction WaveInstruction { get; set; }
+        public MissionInstructionData Data { get; set; }
+        public PlayerNo EndSide { get; set; }
+        public Phase EndPhase { get; set; }
+        public List<IObjective> ObjectiveToWin { get; set; }
+        public List<IObjective> ObjectiveToLose { get; set; }
+        public string WaveMessage { get; set; }
+        private string waveMessageFormat = "Text/DuelScene/InstructionFactoryBase/WaveMessageFormat";
+
+        /// <summary>
+        /// Only builds the localized wave message. The format is expected to take the stage number
+        /// as {0}, so stage 5 becomes that text with 5 filled in.
+        /// </summary>
+        public void SetCondition(int stageNum)
+        {
+            var translatedText = LocalizationDataRepository.TranslateText(waveMessageFormat);
+            WaveMessage = string.Format(translatedText, stageNum);
+        }
+
+        /// <summary>
+        /// Must run before SetStagePlan, which reads both values.
+        /// </summary>
+        public void SetBase(Instruction instruction, MissionInstructionData data)
+        {
+            WaveInstruction = instruction;
+            Data = data;
+        }
+
+        /// <summary>
+        /// The base does nothing, so the objective lists stay null unless a subclass assigns them.
+        /// </summary>
+        public virtual void SetObjective(PlayerNo player, PlayerNo enemy)
+        {
+
+        }
+
+        public virtual void SetStagePlan(PlayerNo player, PlayerNo enemy)
+        {
+
+        }
+
+    }
+}

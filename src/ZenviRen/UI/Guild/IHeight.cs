@@ -1,0 +1,10 @@
+namespace ZenviRen.UI.Guild
+{
+	/// <summary>
+	/// Height is read-only through this interface.
+	/// </summary>
+	public interface IHeight
+	{
+		float Height { get; }
+	}
+}

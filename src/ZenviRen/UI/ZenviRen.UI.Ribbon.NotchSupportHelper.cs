@@ -1,0 +1,88 @@
+using Melvezo;
+using UnityEngine;
+namespace ZenviRen.UI
+{
+	// Token: 0x02000389 RID: 905
+	[ExecuteInEditMode]
+	public partial class NotchSupportHelper : MonoBehaviour
+	{
+		// Token: 0x170004F6 RID: 1270
+		// (get) Token: 0x0600247B RID: 9339 RVA: 0x0018E8C2 File Offset: 0x0018CAC2
+		private RectTransform rectTransform
+		{
+			get
+			{
+				// The component is looked up once and cached, so the getter can be called
+				// repeatedly without repeated searches.
+				if (this.rectTm == null)
+				{
+					this.rectTm = base.GetComponent<RectTransform>();
+				}
+				return this.rectTm;
+			}
+		}
+
+		// Token: 0x0600247D RID: 9341 RVA: 0x00029EB3 File Offset: 0x000280B3
+		public void Refresh()
+		{
+			this.UpdateCoverMode();
+		}
+
+		// Token: 0x0600247E RID: 9342 RVA: 0x00041E84 File Offset: 0x00040084
+		private void UpdateCoverMode()
+		{
+			// Cover mode applies only when a parent NotchSupport exists and NotchSupport.Enabled
+			// is true; otherwise the plain layout at the bottom is used.
+			if (this.useCover)
+			{
+				NotchSupport notchSupport = this.rectTransform.GetComponentInParent<NotchSupport>();
+				if (notchSupport != null && NotchSupport.Enabled)
+				{
+					// The old tracker is cleared and replaced, so ownership of the driven
+					// properties is registered again rather than added twice.
+					this.tracker.Clear();
+					this.tracker = default(DrivenRectTransformTracker);
+					this.tracker.Add(this, this.rectTransform, DrivenTransformProperties.All);
+					this.rectTransform.anchorMax = Vector2.one;
+					this.rectTransform.anchorMin = Vector2.zero;
+					this.rectTransform.anchoredPosition3D = Vector3.zero;
+					this.rectTransform.pivot = Vector2.one * 0.5f;
+					this.rectTransform.sizeDelta = Vector2.zero;
+					RectTransform rectTransform = this.rectTransform;
+					// The margins are negated and swapped, left/top against right/bottom, so the
+					// panel grows past the safe area to cover the notch. For example, with
+					// MarginRight 40, MarginBottom 20 and ratio 0.5, offsetMin becomes (-20,-10)
+					// plus (left,bottom).
+					Vector2 a = -new Vector2(notchSupport.MarginRight, notchSupport.MarginBottom) * notchSupport.MarginRatio;
+					Vector2 b = new Vector2(this.left, this.bottom);
+					rectTransform.offsetMin = a + b;
+					RectTransform rectTransform2 = this.rectTransform;
+					a = new Vector2(notchSupport.MarginLeft, notchSupport.MarginTop) * notchSupport.MarginRatio;
+					b = new Vector2(this.right, this.top);
+					rectTransform2.offsetMax = a + b;
+					return;
+				}
+			}
+			// Clearing the tracker gives the RectTransform back to editing when cover mode is off,
+			// and then the panel is stretched with only the serialized insets.
+			this.tracker.Clear();
+			this.rectTransform.anchorMax = Vector2.one;
+			this.rectTransform.anchorMin = Vector2.zero;
+			this.rectTransform.anchoredPosition3D = Vector3.zero;
+			this.rectTransform.pivot = Vector2.one * 0.5f;
+			this.rectTransform.sizeDelta = Vector2.zero;
+			this.rectTransform.offsetMin = new Vector2(this.left, this.bottom);
+			this.rectTransform.offsetMax = new Vector2(this.right, this.top);
+		}
+
+		// Token: 0x0600247F RID: 9343 RVA: 0x0018E8E8 File Offset: 0x0018CAE8
+		[UnityHandler]
+		private void Start()
+		{
+			this.Refresh();
+		}
+
+		// Token: 0x04001C22 RID: 7202
+		private DrivenRectTransformTracker tracker;
+	}
+}

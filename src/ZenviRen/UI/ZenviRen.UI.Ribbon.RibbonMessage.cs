@@ -1,0 +1,221 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ZenviRen.Localization;
+using ZenviRen.Presentation;
+using Melvezo;
+using UnityEngine;
+using UnityEngine.UI;
+namespace ZenviRen.UI
+{
+	// Token: 0x0200038A RID: 906
+	public partial class RibbonMessage : MonoBehaviour, IHolderable
+	{
+		// Token: 0x06002480 RID: 9344 RVA: 0x00041FBC File Offset: 0x000401BC
+		public static RibbonMessage Get(RibbonMessage.Type type)
+		{
+			foreach (RibbonMessage ribbonMessage in RibbonMessage.ribbonMessageList)
+			{
+				// Type is used as a bit flag. A ribbon matches when any requested bit is in its
+				// combined type, and the first match in registration order is returned.
+				if ((ribbonMessage.type & type) > (RibbonMessage.Type)0)
+				{
+					return ribbonMessage;
+				}
+			}
+			return null;
+		}
+
+		// Token: 0x06002481 RID: 9345 RVA: 0x00042018 File Offset: 0x00040218
+		public static void Show(string text, RibbonMessage.Type type, IEnumerator showComplete = null)
+		{
+			RibbonMessage ribbonMessage = null;
+			// Unlike Get, this loop keeps the last matching ribbon, so when several ribbons share
+			// a bit the most recently registered one gets the message.
+			foreach (RibbonMessage ribbonMessage2 in RibbonMessage.ribbonMessageList)
+			{
+				if ((ribbonMessage2.type & type) > (RibbonMessage.Type)0)
+				{
+					ribbonMessage = ribbonMessage2;
+				}
+			}
+			if (ribbonMessage == null)
+			{
+				Debug.Log(string.Format("There are no {0} ribbons in Hierachy.", type.ToString()));
+				return;
+			}
+			ribbonMessage.messageQueue.Enqueue(new RibbonMessage.MessageInfo(text, type, showComplete));
+			// Activating the object lets Update run and drain the queue. Ribbons are inactive
+			// while idle.
+			ribbonMessage.gameObject.SetActive(true);
+		}
+
+		// Token: 0x06002482 RID: 9346 RVA: 0x000420E4 File Offset: 0x000402E4
+		public static bool IsShown()
+		{
+			foreach (RibbonMessage ribbonMessage in RibbonMessage.ribbonMessageList)
+			{
+				if (ribbonMessage.gameObject.activeSelf)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// Token: 0x06002483 RID: 9347 RVA: 0x00042148 File Offset: 0x00040348
+		private void Awake()
+		{
+			using (List<RibbonMessage.RibbonObj>.Enumerator enumerator = this.ribbonObjList.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					RibbonMessage.RibbonObj ribbonObj = enumerator.Current;
+					// The ribbon's type is the OR of all its RibbonObj types, so one ribbon can
+					// serve several banner kinds.
+					this.type |= ribbonObj.type;
+				}
+			}
+			this.animator = base.GetComponent<Animator>();
+			// The ribbon registers itself and then starts hidden. Show reactivates it when a
+			// message is queued.
+			base.gameObject.SetActive(false);
+			RibbonMessage.ribbonMessageList.Add(this);
+			Holder.Add(this);
+		}
+
+		// Token: 0x06002484 RID: 9348 RVA: 0x000421CC File Offset: 0x000403CC
+		private void OnDestroy()
+		{
+			RibbonMessage.ribbonMessageList.Remove(this);
+		}
+
+		// Token: 0x06002485 RID: 9349 RVA: 0x000421DC File Offset: 0x000403DC
+		private void Update()
+		{
+			RibbonMessage.State state = this.state;
+			if (state != RibbonMessage.State.Ready)
+			{
+				if (state == RibbonMessage.State.Show)
+				{
+					if (Input.GetMouseButtonDown(0))
+					{
+						// A tap sets the remaining time to zero, so the hide animation starts on
+						// this frame.
+						this.remainWait = 0f;
+					}
+					this.remainWait -= Time.deltaTime * this.timeScale;
+					if (this.remainWait > 0f)
+					{
+						AnimatorStateInfo currentAnimatorStateInfo = this.animator.GetCurrentAnimatorStateInfo(0);
+						// The hide is held off until the show animation has left its "Show" state,
+						// even when the wait is still positive.
+						if (currentAnimatorStateInfo.IsName("Show"))
+						{
+							return;
+						}
+					}
+					this.animator.Play("Hide");
+					this.state = RibbonMessage.State.Hide;
+				}
+				else if (state == RibbonMessage.State.Hide)
+				{
+					AnimatorStateInfo currentAnimatorStateInfo2 = this.animator.GetCurrentAnimatorStateInfo(0);
+					if (currentAnimatorStateInfo2.IsName("Hide"))
+					{
+						return;
+					}
+					this.state = RibbonMessage.State.Ready;
+					// The ribbon deactivates only when nothing is queued. Otherwise the next Ready
+					// frame dequeues the next message.
+					if (this.messageQueue.Count == 0)
+					{
+						base.gameObject.SetActive(false);
+						return;
+					}
+				}
+			}
+			else
+			{
+				if (this.messageQueue.Count == 0)
+				{
+					return;
+				}
+				RibbonMessage.MessageInfo messageInfo = this.messageQueue.Dequeue();
+				foreach (RibbonMessage.RibbonObj ribbonObj in this.ribbonObjList)
+				{
+					// Only the RibbonObj whose type equals the message type exactly is shown. All
+					// other RibbonObjs are hidden.
+					if (ribbonObj.type == messageInfo.type)
+					{
+						FontManager.CheckDefaultFont(ribbonObj.text).text = messageInfo.text;
+						foreach (GameObject gameObject in ribbonObj.objectList)
+						{
+							gameObject.SetActive(true);
+						}
+					}
+					else
+					{
+						foreach (GameObject gameObject2 in ribbonObj.objectList)
+						{
+							gameObject2.SetActive(false);
+						}
+					}
+				}
+				// When more messages are waiting, the shorter fastDelay is used to move through
+				// the backlog.
+				this.remainWait = (float)((this.messageQueue.Count > 0) ? this.fastDelay : this.defaultDelay) / this.timeScale;
+				this.animator.Play("Show");
+				this.state = RibbonMessage.State.Show;
+			}
+		}
+
+		// Token: 0x06002486 RID: 9350 RVA: 0x0004243C File Offset: 0x0004063C
+		public void JumpTime(float seconds)
+		{
+			// Seconds are divided by timeScale, so the animation jump and the wait reduction
+			// agree.
+			this.animator.Update(seconds / this.timeScale);
+			this.remainWait -= seconds / this.timeScale;
+		}
+
+		// Token: 0x06002487 RID: 9351 RVA: 0x0004246C File Offset: 0x0004066C
+		public void SetTimeScale(float scale)
+		{
+			this.timeScale = scale;
+			this.animator.speed = scale;
+		}
+
+		// Token: 0x06002488 RID: 9352 RVA: 0x00008BF4 File Offset: 0x00006DF4
+		public bool IsComplete()
+		{
+			return false;
+		}
+
+		// Token: 0x06002489 RID: 9353 RVA: 0x00042481 File Offset: 0x00040681
+		public void ShowRibbon()
+		{
+			base.transform.FindChildByName("Ribbon").SetActive(true);
+		}
+
+		// Token: 0x0600248A RID: 9354 RVA: 0x00042499 File Offset: 0x00040699
+		public void HideRibbon()
+		{
+			base.transform.FindChildByName("Ribbon").SetActive(false);
+		}
+
+		// Token: 0x04001C25 RID: 7205
+		private static List<RibbonMessage> ribbonMessageList = new List<RibbonMessage>();
+
+		// Token: 0x0200038B RID: 907
+		[Serializable]
+		public partial class RibbonObj
+		{
+		}
+
+		// Token: 0x0200038C RID: 908
+		public partial class MessageInfo
+		{
+		}
+	}
+}
