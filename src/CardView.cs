@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.AssetBundle;
 
 /// <summary>

@@ -6,7 +6,7 @@ using EvtaRel.Data;
 using MV = EvtaRel.Data;
 using ZenviRen;
 using ZenviRen.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Sirenix.OdinInspector;
 

@@ -2,7 +2,7 @@ using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;

@@ -6,10 +6,9 @@ using Melvezo;
 using IxmeZa;
 using ZenviRen;
 using ZenviRen.AssetBundle;
-using EvtaRel.Rule;
 using EvtaRel.Data;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 /// <summary>
 /// Also runs in the editor, so the box layout can be adjusted and read back through GetOffsetData
@@ -18,6 +17,7 @@ using ZenviRen.Data.DB;
 [ExecuteInEditMode]
 public class CardViewEtcLayout : CardViewLayout
 {
+	private Color backgroundColor = Color.white;
 	protected Image SmallBoxCharacter;
 	protected Image LargeBoxCharacter;
 	protected Image SmallBoxBackground;

@@ -7,7 +7,7 @@ using IxmeZa;
 using ZenviRen;
 using EvtaRel.Data;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 public static class CardViewEx

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using MidaLor;
 using ZenviRen.Data;
 using ZenviRen.Localization;
 using EvtaRel.Data;

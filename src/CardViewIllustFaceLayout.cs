@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using MidaLor;
 using ZenviRen;
 using ZenviRen.Data;
 using EvtaRel.Data;

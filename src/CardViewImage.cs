@@ -1,6 +1,6 @@
 using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using DG.Tweening.Core;
 using System.Collections;
@@ -10,7 +10,6 @@ using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.Localization;
 using Melvezo;
-using ZenviRen.DataBinding;
 using Sirenix.OdinInspector;
 
 

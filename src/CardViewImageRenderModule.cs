@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ZenviRen.AssetBundle;
-using ZenviRen.Runtime;
 using EvtaRel.Data;
-using EvtaRel.Defines;
 using Melvezo;
 using IxmeZa;
 

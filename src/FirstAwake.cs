@@ -15,6 +15,7 @@ public class FirstAwake : MonoBehaviour
 			gameObject.SetActive(false);
 			InitialExecution initialExecution = gameObject.AddComponent<InitialExecution>();
 			initialExecution.BootstrapName = "MVEditorBootstrap";
+			gameObject.AddComponent<LastExecution>();
 			gameObject.SetActive(true);
 		}
 	}

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -11,10 +11,8 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.UI;
-using ZenviRen.UI.Contents;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Controller;
 
 public class MVBootstrap : Bootstrap
 {
@@ -46,7 +44,7 @@ public class MVBootstrap : Bootstrap
 	public override void InitializeSystem()
 	{
 		GameObject obj = GameObject.Find("Execution");
-		DontDestroyOnLoad(obj);
+		UnityEngine.Object.DontDestroyOnLoad(obj);
 		Platform.Initialize();
 
 		GameSystem.Initialize();

@@ -7,7 +7,7 @@ using Melvezo;
 using ZenviRen;
 using EvtaRel;
 using EvtaRel.Duel;
-using ZenviRen.UI.UserProfile;
+using static ZenviRen.UI.UserProfile;
 using ZenviRen.UI.MainMenu;
 using ZenviRen.UI;
 using ZenviRen.Cutscene;
@@ -89,6 +89,7 @@ public partial class MVStateModule : Module
     public partial class SwitchToState : MessageBase
     {
         public State State;
+        public SwitchToState(State state) { State = state; }
     }
 
     public class StateSwitchComplete : MessageBase
@@ -287,7 +288,7 @@ public partial class MVStateModule : Module
 
     public override void OnUnregistering()
     {
-        fsm.Cleanup(recurrsive: true);
+        fsm.Cleanup(advanceToEndState: true);
     }
 
     #region Get

@@ -1,17 +1,15 @@
 using System.Collections.Generic;
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
-using ZenviRen.Plugin;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.Shop;
 using EvtaRel.Data;
-using EvtaRel.File;
 using DG.Tweening;
 using IxmeZa;
 using Manager;
-using RandomBoxPresentationHelper;
+using static RandomBoxPresentationHelper;
 using UnityEngine;
 
 public partial class RandomBoxIntroPresentation : MonoBehaviour

@@ -8,13 +8,14 @@ using Random = UnityEngine.Random;
 using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
 using Melvezo;
-using MVUIInputModule;
-using RandomBoxPresentationHelper;
+using static MVUIInputModule;
+using static RandomBoxPresentationHelper;
 using ZenviRen.CommonTools;
 using ZenviRen.Sound;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using MainMenu = ZenviRen.UI.MainMenu;
 
 public partial class RandomBoxMainPresentation : MonoBehaviour
 {

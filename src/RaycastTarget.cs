@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public class RaycastTarget : Graphic
 {
+	/// <summary>
+	/// Color of the area's outline in the editor; the graphic itself draws nothing.
+	/// </summary>
+	public Color GizmoColor { get; set; }
+
 	public RaycastTarget()
 	{
 		this.GizmoColor = new Color(0f, 1f, 0f, 0f);

@@ -7,9 +7,7 @@ using ZenviRen.Sound;
 using ZenviRen.AssetBundle;
 using UnityEngine;
 using Melvezo;
-using ZenviRen.Achievement;
 using UnityEngine.UI;
-using ZenviRen.AppsFlyers;
 using Sirenix.OdinInspector;
 
 public class SeasonalControlModule : Module

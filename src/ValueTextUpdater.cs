@@ -10,6 +10,7 @@ using ZenviRen;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using IxmeZa;
+using Presentation = ZenviRen.Presentation;
 
 public partial class ValueTextUpdater : MVUIPartBehaviour
 {

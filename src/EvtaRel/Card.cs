@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
-using Silvervine.Client.NET;
 using ZenviRen.Data;
 using EvtaRel.Data;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using EvtaRel.Duel.Param;
 using Newtonsoft.Json;
 using System;
 using EvtaRel.Duel;
@@ -29,6 +28,12 @@ namespace EvtaRel
         [JsonProperty] public int CardCost { get; set; }
         [JsonProperty] public List<IExecution> HandCardUIExecutions;
         [JsonProperty] public bool IsVisible { get; set; }
+        
+        /// <summary>
+        /// A new card of its owner, controlled by its owner, available and with its triggers usable.
+        /// </summary>
+        public CardDesc(string name, int cardId, int level, PlayerNo owner, int cardCost, bool isToken = false, bool isReplaced = false, bool isVisible = false)
+            : this(name, cardId, level, owner, owner, isToken, isReplaced, 0, 0, true, true, isVisible, cardCost, new List<IExecution>()) { }
 
         /// <summary>
         /// Json.NET matches parameters to properties by name, without regard to case. A renamed

@@ -28,6 +28,9 @@ namespace EvtaRel
         /// インデックス
         /// </summary>
         public long? Index;
+        
+        [Newtonsoft.Json.JsonConstructor]
+        public ChatItem(string type, Timestamp time, IEnumerable<string> data) { Type = type; Time = time; this.data = new List<string>(data); }
     }
 
     public class ChatNotification

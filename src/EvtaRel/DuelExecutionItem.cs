@@ -7,5 +7,6 @@ namespace EvtaRel
 	{
 		public string name;
 		public string data;
+		public DuelExecutionItem(string name, string data) { this.name = name; this.data = data; }
 	}
 }

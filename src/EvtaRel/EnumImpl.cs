@@ -44,6 +44,7 @@ namespace EvtaRel
 		/// Static per closed generic type, so each derived enum class has its own table.
 		/// </summary>
 		private static readonly Dictionary<string, EnumImpl<T>> instances = new Dictionary<string, EnumImpl<T>>();
+		protected EnumImpl(string name) { this.name = name; instances[name] = this; }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T FromRawValue(string strValue)

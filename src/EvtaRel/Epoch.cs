@@ -8,7 +8,7 @@ namespace EvtaRel
 {
 	#region DateEBorderSrc
 
-	namespace EpochDateBorder
+	public static class EpochDateBorder
 	{
 		/// <summary>
 		/// Each border type supplies whether days are counted in UTC or in the user's offset, and

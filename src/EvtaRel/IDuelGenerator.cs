@@ -1,5 +1,5 @@
 using EvtaRel.Duel;
-using EvtaRel.Duel.DuelParameter;
+using static EvtaRel.Duel.DuelParameter;
 
 namespace EvtaRel
 {

@@ -54,5 +54,10 @@ namespace EvtaRel
 
         // OpponentDeck
         AcquireLoot,
+        Knockout,
+        FinishAttackBy,
+        CostPerUseCount,
+        CardTypePerUseCount,
+        CardRarityPerUseCount,
     }
 }

@@ -16,5 +16,6 @@ namespace EvtaRel
         MainPhase,
         DrawPhase,
         TurnEndPhase,
+        Unknown,
     }
 }

@@ -35,7 +35,7 @@ namespace EvtaRel {
             return REVERSE_SLOTS[GetIndex(slotEnum)];
         }
 
-        public static SlotEnum ConvertIndexToSlotEnum(int index) {
+        public static SlotEnum ConvertIndexToSlotEnum(this int index) {
             return (SlotEnum) index;
         }
 
@@ -44,8 +44,8 @@ namespace EvtaRel {
         }
 
         public static bool IsCross(this SlotEnum thisSlot, SlotEnum otherSlot) {
-            // This uses the same diagonal-neighbour check as IsCrossNeighbor, not IsCrossSlotEnum.
-            return SlotEnumHelper.IsCrossNeighborSlotEnum(thisSlot, otherSlot);
+            // Any diagonal (IsCrossSlotEnum); IsCrossNeighbor is the adjacent-diagonal test.
+            return SlotEnumHelper.IsCrossSlotEnum(thisSlot, otherSlot);
         }
 
         public static bool IsNeighbor(this SlotEnum thisSlot, SlotEnum otherSlot) {

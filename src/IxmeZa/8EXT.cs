@@ -379,6 +379,12 @@ namespace IxmeZa {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ShuffledDispensor(params T[] itemArray) {
+			Count = itemArray.Length;
+			items = (T[])itemArray.Clone();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public T Pop() {
 			// When everything has been handed out, the whole array becomes eligible again. The
 			// order is simply reused and reshuffled by the later picks.

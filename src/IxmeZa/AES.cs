@@ -41,7 +41,8 @@ namespace IxmeZa
                 using (var outerStream = new CryptoStream(innerStream, rijDecryptor, CryptoStreamMode.Read))
                 {
                     byte[] count = new byte[fromB64string.Length];
-                    var count1 = outerStream.Read(count, 0, count.Length);
+                    int count1 = 0, read;
+                    while ((read = outerStream.Read(count, count1, count.Length - count1)) > 0) count1 += read;
                     var result = Encoding.Unicode.GetString(count, 0, count1);
                     finalString = result;
                 }

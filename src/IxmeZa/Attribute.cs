@@ -47,6 +47,12 @@ namespace IxmeZa
     {
         public Type ResourceType { get; private set; }
         public string FileExtension { get; private set; }
+
+        public ResourcePathAttribute(Type resourceType, string fileExtension)
+        {
+            ResourceType = resourceType;
+            FileExtension = fileExtension;
+        }
     }
 
     [AttributeUsageAttribute(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
@@ -68,6 +74,12 @@ namespace IxmeZa
     {
         public float Min { get; private set; }
         public float Max { get; private set; }
+
+        public FloatRangeAttribute(float min, float max)
+        {
+            Min = min;
+            Max = max;
+        }
     }
 
     /// <summary>
@@ -78,6 +90,12 @@ namespace IxmeZa
     {
         public int Min { get; private set; }
         public int Max { get; private set; }
+
+        public IntRangeAttribute(int min, int max)
+        {
+            Min = min;
+            Max = max;
+        }
     }
 
     /// <summary>

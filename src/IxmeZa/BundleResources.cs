@@ -12,7 +12,7 @@ namespace IxmeZa
     /// BundleManager를 활용해 Asset을 로드하기 위한 Utility Class.
     /// AssetBundle 로드 경로는 "assetbundle://AssetBundlePath#ResourcePath" 형식.
     /// </summary>
-    public static class BundleResources
+    public static partial class BundleResources
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static IEnumerator<ChoreReturn<T>> LoadAsyncInternal<T>(string assetPath) where T : Object
@@ -21,7 +21,10 @@ namespace IxmeZa
             ZenviRen.AssetBundle.AssetBundleManager.ParseAssetPath(assetPath, out var assetBundlePath, out var resourcesPath);
             if (!assetBundlePath.IsNullOrEmpty())
             {
-                yield return AssetBundleManager.LoadAssetAsync<T>(assetBundlePath, resourcesPath, true);
+                // The bundle load runs as a sub-routine; its result is kept for the caller.
+                var bundleLoad = WaitFor.Return(AssetBundleManager.LoadAssetAsync<T>(assetBundlePath, resourcesPath, true));
+                yield return ChoreReturn.Control(bundleLoad);
+                returnHandle.asset = bundleLoad.Value;
             }
 
             if (returnHandle.asset == null)
@@ -29,15 +32,16 @@ namespace IxmeZa
                 var request = Resources.LoadAsync<T>(assetPath);
                 while (!request.isDone)
                 {
-                    yield return null;
+                    yield return default;
                 }
 
                 returnHandle.asset = request.asset as T;
             }
 
-            yield return null;
+            yield return returnHandle;
         }
 
+#if BUNDLE_RESOURCES_FIRST_LOADASYNC // Left out: the second copy of LoadAsync; BundleResources.2.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerator<ChoreReturn<T>> LoadAsync<T>(string assetPath) where T : Object
         {
@@ -66,6 +70,7 @@ namespace IxmeZa
 
             yield return returnHandle;
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static T LoadInternal<T>(string assetPath) where T : Object

@@ -17,5 +17,20 @@ namespace IxmeZa
             s.SetUpdate(UpdateType.Normal, ignoreTimeScale);
             return s;
         }
+
+        public static Tweener TweenLocalPosition(Transform target, Vector3 endValue, float duration)
+        {
+            return target.DOLocalMove(endValue, duration);
+        }
+
+        public static Tweener TweenLocalRotation(Transform target, Vector3 endValue, float duration)
+        {
+            return target.DOLocalRotate(endValue, duration);
+        }
+
+        public static Tweener TweenLocalScale(Transform target, Vector3 endValue, float duration)
+        {
+            return target.DOScale(endValue, duration);
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using Melvezo;
-using Melvezo.Easing;
+using static Melvezo.Easing;
 using DG.Tweening;
 using UnityEngine.Assertions;
 

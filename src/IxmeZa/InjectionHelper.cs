@@ -20,7 +20,7 @@ namespace IxmeZa
         /// </summary>
         private bool filled;
         // Saves what members are injected to remove them when clear
-        private Dictionary<string, MemberInfo> injectedMembers;
+        private Dictionary<string, MemberInfo> injectedMembers = new Dictionary<string, MemberInfo>();
 
         // Enumerate the 'PrefabAttribute' on the object's type, and instantiate.
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -250,6 +250,13 @@ namespace IxmeZa
 
             // instantiate by pooling
             public bool UsePool = false;
+
+            public PrefabAttribute(string prefabPath, string instanceName = null, string parentPath = null)
+            {
+                PrefabPath = prefabPath;
+                InstanceName = instanceName;
+                ParentPath = parentPath;
+            }
         }
 
         [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -258,6 +265,16 @@ namespace IxmeZa
         {
             public string Path;
             public string[] PathTokens;
+
+            /// <summary>
+            /// Path from the scene root, or from the owner when it starts with "./".
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public SceneObjectAttribute(string path)
+            {
+                Path = path;
+                PathTokens = path.Split(Separator.DIRECTORY_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+            }
 
             public bool IsLocalPath
             {

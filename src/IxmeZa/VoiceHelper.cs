@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using EvtaRel.Duel;
 using DarkTonic.MasterAudio;
@@ -13,6 +12,7 @@ using UnityEngine;
 
 namespace IxmeZa
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Helpers that play leader voice lines through Master Audio and look up their spoken text.
 	/// Every lookup first maps the given name through LeaderDataRepository.GetOriginalLeaderName,
@@ -35,7 +35,15 @@ namespace IxmeZa
 			ShardObtainB,
 			ShardObtainC,
 			StartOfTurn,
-			UsingActionCard
+			UsingActionCard,
+			// Voices played only as sounds ("<leader>_<VoiceType>" groups); they have no speech
+			// script.
+			Victory,
+			Lose,
+			BattleWait,
+			DefeatWin,
+			Cutscene,
+			Eject0,
 		}
 
 		public class SelectedVoice

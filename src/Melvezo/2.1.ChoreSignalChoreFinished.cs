@@ -7,6 +7,20 @@ namespace Melvezo
 public class ChoreSignalChoreFinished : ChoreSignal
 {
 	private Chore chore;
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public ChoreSignalChoreFinished(Chore chore_)
+	{
+		chore = chore_;
+		// A chore that is not running any more has nothing left to wait for.
+		if (chore.IsExecuting == false)
+		{
+			Trigger();
+			return;
+		}
+
+		chore.OnFinished += Callback;
+	}
 	
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,6 +9,14 @@ namespace Melvezo
 {
 public class ChoreSignalCoroutine : ChoreSignal
 {
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public ChoreSignalCoroutine(Coroutine coroutine)
+	{
+		// The coroutine processor (InitialExecution) runs the wrapper, which triggers once the
+		// coroutine is over.
+		GameSystem.CoroutineProcessor.StartCoroutine(WrapperCoroutine(coroutine));
+	}
 	
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private IEnumerator WrapperCoroutine(Coroutine coroutine)

@@ -88,6 +88,14 @@ public class ChoreSignalMessage<T> : ChoreSignalMessages where T : MessageBase
 /// </summary>
 public class ChoreSignalMessages : ChoreSignal
 {
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public ChoreSignalMessages()
+	{
+		entries = new List<Entry>();
+		// Handlers are registered on the dispatcher of the Cord that waits.
+		dispatcher = Cord.GetCurrentDispatcher();
+	}
 	
 	public class Expired : MessageBase
 	{

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -10,8 +11,14 @@ namespace Melvezo
 /// 게임의 시그널을 모아둔 파일
 /// 
 /// </summary>
-public abstract class ChoreSignal
+public abstract class ChoreSignal : IEnumerator
 {
+	// As an enumerator a signal waits (one step per update) until it is triggered or cancelled;
+	// a chore that yields it sleeps on the signal instead.
+	object IEnumerator.Current => null;
+	bool IEnumerator.MoveNext() => !IsTriggered;
+	void IEnumerator.Reset() { }
+
 	
 	
 	public bool IsTriggered
@@ -68,6 +75,15 @@ public abstract class ChoreSignal
 		IsTriggered = true;
 		IsCanceled = true;
 		GameSystem.ChoreScheduler.Trigger(this);
+	}
+	
+	
+	/// <summary>
+	/// Marks the signal done from outside, waking the chores that wait for it.
+	/// </summary>
+	public void SetDone()
+	{
+		Trigger();
 	}
 	
 	

@@ -27,8 +27,8 @@ namespace Melvezo {
         public bool IsEncoding { get; private set; }
         
         private string filePath;
-        private Moments.Encoder.GifEncoder encoder;
-        Stopwatch stopwatch;
+        private Moments.Encoder.GifEncoder encoder = new Moments.Encoder.GifEncoder();
+        Stopwatch stopwatch = new Stopwatch();
         int frameCount;
         long totalEncodingTime;
 
@@ -85,7 +85,7 @@ namespace Melvezo {
             if (msg.ShowInfo)
                 UnityDebug.Log($"Encoding Finished: {filePath} / Frames: {frameCount} / {totalEncodingTime / 1000f:F1}s");
             // The shell opens the file with its associated viewer, and only on Windows.
-            if (msg.OpenFile && UnityPlatform.Kind == UnityPlatforms.Windows) {
+            if (msg.OpenFile && UnityPlatform.Kind == PlatformKind.Windows) {
                 var psi = new ProcessStartInfo();
                 psi.FileName = filePath;
                 psi.UseShellExecute = true;

@@ -21,6 +21,8 @@ namespace Melvezo
 		/// </summary>
 		public class Happend : MessageBase
 		{
+			public AnimationEvent Event;
+			public GameObject GameObj;
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public Happend() { }
 		}

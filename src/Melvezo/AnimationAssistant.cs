@@ -27,6 +27,9 @@ namespace Melvezo
 
         public class SoundQuery : QueryBase
         {
+            public string Input;
+            public Dictionary<string, string> Conditions;
+            public string Output;
         }
 
         public class BGMHappened : EventBase
@@ -47,6 +50,9 @@ namespace Melvezo
 
         public class FXQuery : QueryBase
         {
+            public string Input;
+            public Dictionary<string, string> Conditions;
+            public string Output;
         }
 
         public partial class SoundEvent

@@ -1006,6 +1006,7 @@ namespace Melvezo
 		public class PlayCompleted :
 			MessageBase
 		{
+			public IClipInfo ClipInfo;
 		}
 
 		partial class ClipInfo :

@@ -24,6 +24,15 @@ namespace Melvezo
         {
         }
 
+        /// <summary>
+        /// The arguments of a command line (see Parse).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ArgLine(string commandline)
+        {
+            Parse(commandline);
+        }
+
         public int Count { [MethodImpl(MethodImplOptions.NoInlining)] get { return Args.Count; } }
 
 

@@ -10,9 +10,9 @@ namespace Melvezo
 	/// </summary>
 	public class BiDictionary<TFirst, TSecond> : IEnumerable, IEnumerable<KeyValuePair<TFirst, TSecond>>
 	{
-		public Dictionary<TFirst, TSecond> FirstToSecond;
+		public Dictionary<TFirst, TSecond> FirstToSecond = new Dictionary<TFirst, TSecond>();
 
-		public Dictionary<TSecond, TFirst> SecondToFirst;
+		public Dictionary<TSecond, TFirst> SecondToFirst = new Dictionary<TSecond, TFirst>();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Add(TFirst first, TSecond second)

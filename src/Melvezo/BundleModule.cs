@@ -12,6 +12,8 @@ namespace Melvezo
 		public class Initialized : SuccessMessageBase { }
 		public class LoadRequest : RequestBase
 		{
+			[Reply]
+			public UnityEngine.Object Object;
 			public string BundleName;
 			public string AssetName;
 			public Type Type;
@@ -29,6 +31,8 @@ namespace Melvezo
 		}
 		public class InstantiateRequest : RequestBase
 		{
+			[Reply]
+			public GameObject GameObject;
 			public string BundleName;
 			public string PrefabName;
 		}

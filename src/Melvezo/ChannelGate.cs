@@ -12,10 +12,10 @@ namespace Melvezo
 		public IChannel Channel;
 		public bool IsActivated { get; private set; }
 
-		Dictionary<TokenFilter, RequestEntry> tokenToEntry;
-		Dictionary<RequestBase, RequestEntry> reqToEntry;
-		List<RequestEntry> entryPool;
-		TokenFilterBag tokenBag;
+		Dictionary<TokenFilter, RequestEntry> tokenToEntry = new Dictionary<TokenFilter, RequestEntry>();
+		Dictionary<RequestBase, RequestEntry> reqToEntry = new Dictionary<RequestBase, RequestEntry>();
+		List<RequestEntry> entryPool = new List<RequestEntry>();
+		TokenFilterBag tokenBag = new TokenFilterBag();
 		/// <summary>
 		/// Set only while this gate itself hands a received message to the dispatcher. The outgoing
 		/// handlers see it and return, so a message that came off the channel is not sent straight

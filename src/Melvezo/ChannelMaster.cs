@@ -16,7 +16,7 @@ namespace Melvezo
         //--------------------------------
         // Public fields
         //--------------------------------
-        public List<IChannel> AllChannels;   // Readable
+        public List<IChannel> AllChannels = new List<IChannel>();   // Readable
 
         //--------------------------------
         // Private fields
@@ -26,11 +26,11 @@ namespace Melvezo
         bool isInitialized;
 
         // Change Identifier
-        Dictionary<string, IChannel> nameToChannel;
-        List<IChannel> updatingChannels;
+        Dictionary<string, IChannel> nameToChannel = new Dictionary<string, IChannel>();
+        List<IChannel> updatingChannels = new List<IChannel>();
 
         // For threading
-        object lockObj;
+        object lockObj = new object();
 
         // For buffering
         bool isModified;
@@ -38,18 +38,18 @@ namespace Melvezo
         /// Register and Unregister fill these under lockObj, and Update swaps them with the
         /// buffers, so callers never touch the lists being walked.
         /// </summary>
-        List<IChannel> channelsToAdd;
-        List<IChannel> channelsToRemove;
-        List<IChannel> channelsToAddBuffer;
-        List<IChannel> channelsToRemoveBuffer;
+        List<IChannel> channelsToAdd = new List<IChannel>();
+        List<IChannel> channelsToRemove = new List<IChannel>();
+        List<IChannel> channelsToAddBuffer = new List<IChannel>();
+        List<IChannel> channelsToRemoveBuffer = new List<IChannel>();
 
         // For Token
-        object tokenLockObj;
+        object tokenLockObj = new object();
         /// <summary>
         /// Shared token pool; every access goes through tokenLockObj, which is separate from
         /// lockObj so token calls never wait on channel scheduling.
         /// </summary>
-        TokenFilterBag bag;
+        TokenFilterBag bag = new TokenFilterBag();
 
         // Message
         public class Registered : MessageBase
@@ -64,8 +64,8 @@ namespace Melvezo
         /// One message instance each is reused for every dispatch; its Channel field is set just
         /// before Dispatch and cleared after the batch.
         /// </summary>
-        Registered registeredMsg;
-        Unregistered unregisteredMsg;
+        Registered registeredMsg = new Registered();
+        Unregistered unregisteredMsg = new Unregistered();
 
 
         //-----------------------------------------------------

@@ -47,8 +47,8 @@ namespace Melvezo
         /// Keeps each outgoing request's tracker id and ReplyAs as they were before tracking, so
         /// they can be put back.
         /// </summary>
-        Dictionary<RequestBase, Info> outReqToInfo;
-        BiDictionary<int, RequestBase> idToInReq;
+        Dictionary<RequestBase, Info> outReqToInfo = new Dictionary<RequestBase, Info>();
+        BiDictionary<int, RequestBase> idToInReq = new BiDictionary<int, RequestBase>();
         int lastRequestId;
 
 

@@ -42,10 +42,10 @@ namespace Melvezo
 		internal static ChoreInstruction WaitForOnDisplaying;
 		internal static ChoreInstruction Exit;
 
-		private WaitForSecondsInstruction waitForSecond;
-		private ExitableAction exitableAction;
-		private ExitableDispatch exitableDispatch;
-		private ExitableCleanupEntity exitableCleanupEntity;
+		private WaitForSecondsInstruction waitForSecond = new WaitForSecondsInstruction();
+		private ExitableAction exitableAction = new ExitableAction();
+		private ExitableDispatch exitableDispatch = new ExitableDispatch();
+		private ExitableCleanupEntity exitableCleanupEntity = new ExitableCleanupEntity();
 
 		/// <summary>
 		/// Instructions that carry state come from the current Cord's depot and are not shared
@@ -114,6 +114,24 @@ namespace Melvezo
 			return new ChoreReturn<T>() { Value = null, IsReturned = true };
 		}
 
+		/// <summary>
+		/// Runs the routine as a sub-routine of the returning chore before it goes on.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static ChoreReturn<Null> Wait(IEnumerator routine)
+		{
+			return Control(routine);
+		}
+
+		/// <summary>
+		/// Waits one update; a polling loop passes the flag it checks.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static ChoreReturn<Null> Wait(bool isDone)
+		{
+			return Control(Melvezo.WaitFor.Update());
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ChoreReturn<Null> Control(object obj)
 		{
@@ -164,11 +182,36 @@ namespace Melvezo
 		}
 	}
 
-	public struct ChoreReturn<T>
+	public struct ChoreReturn<T> : IChoreReturn
 	{
+		object IChoreReturn.ControlObj => ControlObj;
+		bool IChoreReturn.IsReturned => IsReturned;
+
+		/// <summary>
+		/// The routine's result (same as ChoreReturn.Return(value)).
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ChoreReturn(T value)
+		{
+			Value = value;
+			IsReturned = true;
+			ControlObj = null;
+		}
+
 		public T Value;
 		public bool IsReturned;
 		public object ControlObj;
+
+		/// <summary>
+		/// The loaded asset a routine hands back: setting it makes this the routine's result.
+		/// </summary>
+		public T asset
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get { return Value; }
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set { Value = value; IsReturned = true; }
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static implicit operator T(ChoreReturn<T> ret)

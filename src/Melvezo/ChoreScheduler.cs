@@ -55,6 +55,22 @@ namespace Melvezo
         private List<Chore> syncedChores;
         private List<Chore> syncedChoresBuffer;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ChoreScheduler()
+        {
+            this.fixedUpdateQueue = new FrameQueue { Current = new List<Chore>(), Next = new List<Chore>() };
+            this.updateQueue = new FrameQueue { Current = new List<Chore>(), Next = new List<Chore>() };
+            this.displayingQueue = new FrameQueue { Current = new List<Chore>(), Next = new List<Chore>() };
+            this.timeQueue = new PriorityQueue<float, Chore>();
+            this.nextFrameTimeSleepings = new List<Chore>();
+            this.signalMap = new Dictionary<ChoreSignal, List<Chore>>();
+
+            this.lockObj = new object();
+            this.syncSignalMap = new Dictionary<ChoreSignal, List<Chore>>();
+            this.syncedChores = new List<Chore>();
+            this.syncedChoresBuffer = new List<Chore>();
+        }
+
         public bool IsInitialized
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -12,6 +12,15 @@ namespace Melvezo
         public HTTPResponse Response;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ChoreSignalHTTP(HTTPRequest request)
+        {
+            Request = request;
+            request.Callback += Callback;
+            // The request is sent here; the signal fires when its callback runs.
+            request.Send();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void Callback(HTTPRequest request, HTTPResponse response)
         {
             Response = response;

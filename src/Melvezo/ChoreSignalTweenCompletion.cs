@@ -10,6 +10,13 @@ namespace Melvezo
         Tweener tweener;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ChoreSignalTweenCompletion(Tweener tweener_)
+        {
+            tweener = tweener_;
+            tweener.onComplete += Callback;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void Callback()
         {
             tweener.onComplete -= Callback;

@@ -20,6 +20,18 @@ namespace Melvezo
 
 		public bool Executed;
 
+		public LingeredUpdate()
+		{
+		}
+
+		/// <summary>
+		/// Runs action once, delay seconds after now (see Reset).
+		/// </summary>
+		public LingeredUpdate(Action action, float delay, ClockType clockType = ClockType.UnityFrameTime)
+		{
+			Reset(action, delay, clockType);
+		}
+
 		public void Reset(Action action, float delay, ClockType clockType = ClockType.UnityFrameTime)
 		{
 			Action   = action;

@@ -17,12 +17,14 @@ namespace Melvezo
 		/// </summary>
 		public class MessageBase3D : MessageBase
 		{
+			public Collision Collision;
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public MessageBase3D() { }
 		}
 
 		public class MessageBase2D : MessageBase
 		{
+			public Collision2D Collision;
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public MessageBase2D() { }
 		}

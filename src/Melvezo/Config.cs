@@ -21,6 +21,15 @@ namespace Melvezo
 		{
 		}
 
+		/// <summary>
+		/// Is the key set to true in the game's config (GameSystem.Config)?
+		/// </summary>
+		[MethodImpl (MethodImplOptions.NoInlining)]
+		public static bool IsConfigOn (string key)
+		{
+			return GameSystem.IsConfigOn (key);
+		}
+
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		public void Add (string key, string value)
 		{
@@ -157,6 +166,8 @@ namespace Melvezo
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		public void Load (ConfigAsset asset, bool overwrite = false)
 		{
+			if (asset == null)		return;
+
 			for (var i = 0; i < asset.KeyValues.Count; i++)
 			{
 				var kv = asset.KeyValues [i];

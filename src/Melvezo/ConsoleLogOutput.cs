@@ -17,8 +17,8 @@ namespace Melvezo
 		public LogLevel	Level;
 
 		private bool									enabled;
-		private Dictionary<object, string>				channelToString;
-		private StringBuilder							sb;
+		private Dictionary<object, string>				channelToString = new Dictionary<object, string>();
+		private StringBuilder							sb = new StringBuilder();
 		private Stream									outStream;
 		private StreamWriter							writer;
 		private int										bufferWidth;

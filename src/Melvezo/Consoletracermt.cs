@@ -12,7 +12,7 @@ namespace Melvezo
         /// Both lockObj and tracer must be set before the first call; a null lockObj makes lock
         /// throw.
         /// </summary>
-        private object lockObj;
+        private object lockObj = new object();
         private ConsoleTracer tracer;
 
         public void Info(string str)

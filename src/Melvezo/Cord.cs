@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using ThreadPriority = System.Threading.ThreadPriority;
 
 namespace Melvezo
 {
@@ -140,11 +141,38 @@ namespace Melvezo
 		}
 		
 		/// <summary>
-		/// This class never creates the thread or the service fields below. Run and the loop assume
-		/// they were set before Run is called.
+		/// The constructor creates the thread and the service fields; the services are initialized on
+		/// the thread itself (their pools are per thread) before the loop starts.
 		/// </summary>
 		Thread thread;
 		AutoResetEvent queuedEvent;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected Cord()
+		{
+			Dispatcher = new Dispatcher();
+			DelayedMessageQueue = new DelayedMessageQueue();
+			Bridge = new MessageBridge();
+			Queue = Bridge.Queue;
+			ChannelMaster = new ChannelMaster();
+			TypeCatalog = new TypeCatalog();
+			PartCatalog = new PartCatalog();
+			ModuleManager = new ModuleManager();
+			ChoreScheduler = new ChoreScheduler();
+			ChoreInstructionDepot = new ChoreInstructionDepot();
+
+			thread = new Thread(() =>
+			{
+				Dispatcher.Initialize();
+				TypeCatalog.Initialize(Dispatcher);
+				PartCatalog.Initialize(this);
+				Bridge.Initialize(this);
+				ChannelMaster.Initialize();
+				ChoreScheduler.Initialize();
+				Main();
+			});
+			thread.IsBackground = true;
+		}
 
 		// 정지 신호가 들어왔나.
 		// Thread.IsAlive는 정지 신호가 들어와서 실제 쓰레드가 종료될때 까지 유지되는 flag이므로 따로 둠

@@ -13,9 +13,9 @@ namespace Melvezo
     {
         public bool IsInitialized { get; private set; } = false;
 
-        object lockObj;
-        Dictionary<int, Cord> idToCord;
-        Dictionary<string, Cord> nameToCord;
+        object lockObj = new object();
+        Dictionary<int, Cord> idToCord = new Dictionary<int, Cord>();
+        Dictionary<string, Cord> nameToCord = new Dictionary<string, Cord>();
 
         public bool Initialize()
         {

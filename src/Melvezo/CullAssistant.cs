@@ -20,6 +20,7 @@ namespace Melvezo
 		/// </summary>
 		public class Culled : MessageBase
 		{
+			public bool Visible;
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public Culled() { }
 		}

@@ -29,7 +29,7 @@ namespace Melvezo
             public string Hash;
         }
 
-        public List<ContentFile> Files;
+        public List<ContentFile> Files = new List<ContentFile>();
 
 
         // List.txt를 읽어들여 구성

@@ -12,8 +12,8 @@ namespace Melvezo {
 	public partial class DLCModule : Module {
 		public string BaseFolder;
 		public string BasePath { [MethodImpl(MethodImplOptions.NoInlining)] get { return UnityPath.PlatformCombine(Application.persistentDataPath, BaseFolder); } }
-		public Dictionary<string, LoadedDLC> DLCs;
-		Dictionary<string, LoadingChore> loadings;
+		public Dictionary<string, LoadedDLC> DLCs = new Dictionary<string, LoadedDLC>();
+		Dictionary<string, LoadingChore> loadings = new Dictionary<string, LoadingChore>();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void OnRegistered() {

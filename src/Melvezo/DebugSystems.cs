@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using UnityEngine;
-using Vexe.Runtime;
-using Vexe.Runtime.Types;
 
 namespace Melvezo {
 public class ThreadInfo

@@ -54,6 +54,13 @@ namespace Melvezo
         private MessageCore matchTarget;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public DelayedMessageQueue()
+        {
+            queue = new PriorityQueue<DateTime, DispatchArguments>();
+            matchPredicate = MessageMatch;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnqueueDispatch(float delay, object receiver, MessageBase msg, object filter = null)
         {
             EnqueueDispatch(TimeEx.TimeAfterDelay(delay), receiver, msg, filter);

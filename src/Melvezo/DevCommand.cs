@@ -5,9 +5,6 @@ using System.IO;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Vexe.Runtime;
-using Vexe.Runtime.Extensions;
-using Vexe.Runtime.Types;
 
 namespace Melvezo {
 #region ------------ DevCommand
@@ -19,6 +16,15 @@ public class DevCommandAttribute : Attribute
 	public string Group;
 	public string FriendlyName;
 	public bool Public = false;
+
+	public DevCommandAttribute()
+	{
+	}
+
+	public DevCommandAttribute(string group)
+	{
+		Group = group;
+	}
 }
 
 ///-------------------------------------------------------------------

@@ -60,6 +60,13 @@ namespace Melvezo
         private CommandRemoved removedMsg = new CommandRemoved();
         private Action<InputModule.KeyDowned> keyHandler;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DevCommandManager()
+        {
+            // One delegate instance, so the key handlers registered per command can be removed again.
+            keyHandler = KeyHandler;
+        }
+
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialize()

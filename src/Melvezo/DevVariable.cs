@@ -19,6 +19,20 @@ namespace Melvezo
 
         public bool Dirty;
 
+        /// <summary>
+        /// A tunable field of obj (static when obj is null), listed under group as name (the
+        /// field's name when null).
+        /// </summary>
+        public DevVariable(object obj, FieldInfo fieldInfo, string group, string name)
+        {
+            Name = name ?? fieldInfo.Name;
+            FullName = group.IsNullOrEmpty() ? Name : group + "." + Name;
+            Reference = new VariableReferencer(obj, fieldInfo);
+            ShouldScreenBinded = fieldInfo.GetAttribute<DevVariableBindAttribute>(false) != null;
+            IsSeparatorRequired = fieldInfo.GetAttribute<DevVariableSeparatorAttribute>(false) != null;
+            ParseSliderInfo(fieldInfo);
+        }
+
         public string Serialize()
         {
             // Pipe-separated line with ten fields; an enum type uses its full name, since the

@@ -151,11 +151,11 @@ public class DispatchAgency
     #endregion
 
 
-    private Dictionary<IdKey, DispatchAgent> idToAgent;
-    private Dictionary<object, DispatchAgent> rawToAgent;
-    private Dictionary<string, DispatchAgent> nameToAgent;
-    private IdKeyGenerator keyGen;
-    private Dictionary<System.Type, DispatcherRegistry.ClassInfo> classInfoes;
+    private Dictionary<IdKey, DispatchAgent> idToAgent = new Dictionary<IdKey, DispatchAgent>();
+    private Dictionary<object, DispatchAgent> rawToAgent = new Dictionary<object, DispatchAgent>();
+    private Dictionary<string, DispatchAgent> nameToAgent = new Dictionary<string, DispatchAgent>();
+    private IdKeyGenerator keyGen = new IdKeyGenerator(0);
+    private Dictionary<System.Type, DispatcherRegistry.ClassInfo> classInfoes = new Dictionary<System.Type, DispatcherRegistry.ClassInfo>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private DispatcherRegistry.ClassInfo GetClassInfo(System.Type t)

@@ -6,7 +6,7 @@ namespace Melvezo
 {
     public class DispatchAgent : IDispatchAgent
     {
-        private Dictionary<Type, HandlerGroup> groups;
+        private Dictionary<Type, HandlerGroup> groups = new Dictionary<Type, HandlerGroup>();
 
         public bool IsValid { get; private set; }
 
@@ -15,6 +15,18 @@ namespace Melvezo
         public IdKey Id { get; private set; }
 
         public string Name { get; private set; }
+
+        /// <summary>
+        /// Binds the plain dispatch handlers of obj (from its class info) under id and name.
+        /// </summary>
+        public DispatchAgent(object obj, IdKey id, string name, DispatcherRegistry.ClassInfo classInfo)
+        {
+            Raw = obj;
+            Id = id;
+            Name = name;
+            IsValid = true;
+            Parse(classInfo);
+        }
 
         public bool IsHandleable(MessageCore msg, object filter)
         {

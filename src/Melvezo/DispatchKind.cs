@@ -9,5 +9,7 @@ namespace Melvezo
         Request,
         Reply,
         Default = Dispatch,
+        // A plain call of the handlers, the same as Dispatch.
+        Call = Dispatch,
     }
 }

@@ -33,6 +33,16 @@ namespace Melvezo
         private static TlsSlot<HandlerPool> s_pool = new TlsSlot<HandlerPool>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public Dispatcher()
+        {
+            TypeToGroup = new Dictionary<Type, IHandlerGroup>();
+            handlerPool = new TlsCached<HandlerPool>(s_pool);
+            classInfoes = new Dictionary<Type, DispatcherRegistry.ClassInfo>();
+            handlerCreators = new Dictionary<Type, Func<IHandlerGroup>>();
+            messageStack = new List<Item>();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialize()
         {
             // The thread-local pool is created here so that it exists before any group is set up
@@ -547,6 +557,13 @@ namespace Melvezo
                     filter = obj ?? classInfo.Type;
                 }
 
+                // A local handler's path filter is relative to its node, as the assistants below the
+                // node send it ("./Name").
+                if (isLocal && filter is string localPath && !localPath.StartsWith(HandlerAttribute.LOCAL_PATH_START))
+                {
+                    filter = HandlerAttribute.LOCAL_PATH_START + localPath;
+                }
+
                 // OVERRIDE플래그가 있는 경우는 항상 overrideFilter를 덮어씌운다.
                 if (handlerInfo.Attribute.HasOverrideFilter)
                 {
@@ -634,6 +651,13 @@ namespace Melvezo
                 if (handlerInfo.Attribute.HasThisFilter)
                 {
                     filter = obj ?? classInfo.Type;
+                }
+
+                // A local handler's path filter is relative to its node, as the assistants below the
+                // node send it ("./Name").
+                if (isLocal && filter is string localPath && !localPath.StartsWith(HandlerAttribute.LOCAL_PATH_START))
+                {
+                    filter = HandlerAttribute.LOCAL_PATH_START + localPath;
                 }
 
                 // OVERRIDE플래그가 있는 경우는 항상 overrideFilter를 덮어씌운다.

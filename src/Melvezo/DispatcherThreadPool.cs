@@ -17,10 +17,10 @@ namespace Melvezo
         private bool isStarted;
         private bool isCleaningUp;
 
-        private object lockObj;
-        private Queue<WorkLoad> workLoads;
-        private List<Worker> waitings;
-        private List<Worker> workings;
+        private object lockObj = new object();
+        private Queue<WorkLoad> workLoads = new Queue<WorkLoad>();
+        private List<Worker> waitings = new List<Worker>();
+        private List<Worker> workings = new List<Worker>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialize()

@@ -13,22 +13,22 @@ namespace Melvezo
         /// <summary>
         /// Source folder which contains source files(*.cs)
         /// </summary>
-        public System.Collections.Generic.List<string> SourceFolders ;
+        public System.Collections.Generic.List<string> SourceFolders = new System.Collections.Generic.List<string>();
 
         /// <summary>
         /// Additional source files which should be included
         /// </summary>
-        public System.Collections.Generic.List<string> SourceFiles ;
+        public System.Collections.Generic.List<string> SourceFiles = new System.Collections.Generic.List<string>();
 
         /// <summary>
         /// Compliler defines
         /// </summary>
-        public System.Collections.Generic.List<string> Defines ;
+        public System.Collections.Generic.List<string> Defines = new System.Collections.Generic.List<string>();
 
         /// <summary>
         /// Referenced dll files
         /// </summary>
-        public System.Collections.Generic.List<string> References ;
+        public System.Collections.Generic.List<string> References = new System.Collections.Generic.List<string>();
 
         /// <summary>
         /// (Optional) Generated in memory

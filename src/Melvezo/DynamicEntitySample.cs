@@ -1,4 +1,3 @@
-using Pathfinding;
 
 namespace Melvezo
 {

@@ -23,7 +23,7 @@ public class EntitySystem {
     public bool    UseListing;       // whether use the listing system
     public Type[]  ListingAsTypes;   // list own instances as the sub-type.
     public List<Type>
-                   Interfaces;       // the listing subjects of this type. for unlisting.
+                   Interfaces = new List<Type>();       // the listing subjects of this type. for unlisting.
   }
 
 //------------------------------------------------------------------------------

@@ -497,7 +497,7 @@ namespace Melvezo
             }
 
             public Type Type;
-            public HashSet<Type> StateTypes;
+            public HashSet<Type> StateTypes = new HashSet<Type>();
             public ConstructorInfo DefaultConstructor;
 
             public bool IsFSMPart;
@@ -505,14 +505,14 @@ namespace Melvezo
             public bool IsFormalFSMPart;
             public Type FormalContextType;
 
-            public List<Method> Methods;
-            public List<Part> Parts;
+            public List<Method> Methods = new List<Method>();
+            public List<Part> Parts = new List<Part>();
 
             /// <summary>
             /// Keyed by state enum type and state value together, because one class may be parsed
             /// against several enums.
             /// </summary>
-            public Dictionary<Type, int, List<Method>> StateIntToDispatcherMethods;  // for dispatcher message
+            public Dictionary<Type, int, List<Method>> StateIntToDispatcherMethods = new Dictionary<Type, int, List<Method>>();  // for dispatcher message
         }
 
         protected abstract class StateHandler

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using ZenviRen.UnlockMessage;
+using static ZenviRen.UnlockMessage;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,6 +8,27 @@ namespace Melvezo
 {
     public static class FeatureMatrix
     {
+        /// <summary>
+        /// A feature read as an on/off action (cast from Get's result).
+        /// </summary>
+        public enum ActionType
+        {
+            ENABLE = FeatureOption.Enable,
+            DISABLE = FeatureOption.Disable,
+            HIDE = FeatureOption.Hide,
+            NONE = FeatureOption.None,
+        }
+
+        /// <summary>
+        /// A feature read as a phase switch (cast from Get's result): enabled means the second phase.
+        /// </summary>
+        public enum State
+        {
+            SecondPhase = FeatureOption.Enable,
+            FirstPhase = FeatureOption.Disable,
+            None = FeatureOption.None,
+        }
+
         static Dictionary<string, Dictionary<string, string>> data;
         static Config config;
 

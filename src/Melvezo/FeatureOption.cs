@@ -11,6 +11,13 @@ namespace Melvezo
         Enable,
         Disable,
         Hide,
-        None
+        None,
+
+        // Other names the game code uses for the same options.
+        On = Enable,
+        FeatureON = Enable,
+        Enabled = Enable,
+        Off = Disable,
+        Disabled = Disable,
     }
 }

@@ -124,6 +124,24 @@ namespace Melvezo
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool Exists(string path)
+		{
+			return File.Exists(path);
+		}
+
+		/// <summary>
+		/// Copies on a worker thread (overwriting); yield the result in a chore to wait until the
+		/// copy is over.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static System.Collections.IEnumerator CopyAsync(string fromPath, string toPath)
+		{
+			var task = System.Threading.Tasks.Task.Run(() => Copy(fromPath, toPath, true));
+			while (!task.IsCompleted)
+				yield return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Copy(string fromPath, string toPath, bool overwrite = false)
 		{
 			try

@@ -18,8 +18,8 @@ namespace Melvezo
 		private int		printChannelColumnSize = 14;
 		public LogLevel	Level;
 
-		private Dictionary<object, string>		channelToString;
-		private StringBuilder					sb;
+		private Dictionary<object, string>		channelToString = new Dictionary<object, string>();
+		private StringBuilder					sb = new StringBuilder();
 		private StreamWriter					writer;
 
 		public int PrintChannelColumnSize

@@ -228,7 +228,7 @@ namespace Melvezo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Destroy(GameObject gameObj)
+        public static void Destroy(this GameObject gameObj)
         {
             // Detaching first removes the object from its parent's children at once, even though
             // Destroy in play mode only takes effect at the end of the frame.

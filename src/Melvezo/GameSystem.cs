@@ -485,7 +485,7 @@ namespace Melvezo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool Request(RequestBase req, object replyAs, object filter = null)
+        public static bool Request(RequestBase req, object replyAs = null, object filter = null)
         {
             return Dispatcher.Request(req, replyAs, filter);
         }

@@ -10,6 +10,12 @@ namespace Melvezo
 		public SyncLong Seed;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		public IdKeyGenerator(long seed = 0)
+		{
+			Seed = new SyncLong(seed);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetSeed(long seed)
 		{
 			Seed.Set(seed);

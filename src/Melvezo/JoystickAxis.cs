@@ -14,5 +14,7 @@ namespace Melvezo
         RightAxisY,
         LeftTrigger,
         RightTrigger,
+        // An axis the game maps itself; may be registered more than once.
+        Custom,
     }
 }

@@ -49,7 +49,7 @@ namespace Melvezo
         private ButtonDowned buttonDownedMsg = new ButtonDowned();
         private ButtonUpped buttonUppedMsg = new ButtonUpped();
         private AxisInputted axisInputtedMsg = new AxisInputted();
-        private TimeTracker connectedCheckTracker = null;
+        private TimeTracker connectedCheckTracker;
 
         // Public : Methods
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -15,8 +15,8 @@ namespace Melvezo
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool isInitialized;
-        private List<ILateDestroyed> curFrameList;
-        private List<ILateDestroyed> prevFrameList;
+        private List<ILateDestroyed> curFrameList = new List<ILateDestroyed>();
+        private List<ILateDestroyed> prevFrameList = new List<ILateDestroyed>();
 
         public bool IsInitialized
         {

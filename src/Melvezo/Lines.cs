@@ -32,6 +32,14 @@ namespace Melvezo
         int cursorPos = 0;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public Lines(int capacity = DEFAULT_CAPACITY)
+        {
+            Capacity = capacity;
+            lines = new List<T>(capacity);
+            lines.Fill(capacity);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Append(T line)
         {
             // Until full, entries go into the next free slot. After that, each append overwrites

@@ -151,6 +151,7 @@ namespace Melvezo
 		//
 		public class Loaded : MessageBase
 		{
+			public GameObject GameObject;
 		}
 	}
 }

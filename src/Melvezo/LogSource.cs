@@ -7,5 +7,7 @@ namespace Melvezo
     {
         Unity,
         DebugSystem,
+        // The logger's own messages; not echoed to the Unity console.
+        InternalLog,
     }
 }

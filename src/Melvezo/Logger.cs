@@ -321,6 +321,35 @@ namespace Melvezo
 
 
         /// <summary>
+        /// Logs that a file could not be loaded and returns the exception for the caller to throw.
+        /// </summary>
+        public static Exception LogFileFailed(string path, string reason)
+        {
+            var message = "File failed: " + path + " (" + reason + ")";
+            Debug.LogError(message);
+            return new System.IO.IOException(message);
+        }
+
+        /// <summary>
+        /// Throws for a file that must exist; the object return lets a routine write
+        /// "yield return Logger.ThrowFileNotFound(path)".
+        /// </summary>
+        public static object ThrowFileNotFound(string path)
+        {
+            Debug.LogError("File not found: " + path);
+            throw new System.IO.FileNotFoundException("File not found: " + path, path);
+        }
+
+        /// <summary>
+        /// Throws for a failure the game can't go on from (see ThrowFileNotFound).
+        /// </summary>
+        public static object ThrowFatalFailed(string what)
+        {
+            Debug.LogError("Fatal failure: " + what);
+            throw new InvalidOperationException("Fatal failure: " + what);
+        }
+
+        /// <summary>
         /// Gives a one-letter tag for each level; Critical and any level not listed map to 'C'.
         /// </summary>
         public static char LevelToChar(LogLevel level)

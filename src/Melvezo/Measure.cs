@@ -1,3 +1,4 @@
+#pragma warning disable SYSLIB0011 // BinaryFormatter: obsolete in .NET, kept as the file format
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;

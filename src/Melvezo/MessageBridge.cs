@@ -69,14 +69,14 @@ namespace Melvezo
     }
 
     #region Private
-    public MessageBridgeQueue Queue;
+    public MessageBridgeQueue Queue = new MessageBridgeQueue();
     Cord curCord;
     Dispatcher dispatcher;
     bool stopCommanded;
     List<Link> links = new List<Link>();
     Dictionary<Link, LinkCurator> linkToCurator = new Dictionary<Link, LinkCurator>();
 
-    public void Initialize(Cord cord)
+    public void Initialize(Cord cord = null)
     {
       // Drops anything queued before this cord took the bridge, so old messages never reach the
       // new dispatcher.

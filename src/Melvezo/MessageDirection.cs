@@ -12,5 +12,8 @@ namespace Melvezo
         ToClient = 1 << 0,
         ToServer = 1 << 1,
         Both = (ToClient | ToServer),
+        // Names for a link's direction as seen from the client side.
+        ClientToServer = ToServer,
+        ServerToClient = ToClient,
     }
 }

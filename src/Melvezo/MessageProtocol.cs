@@ -197,10 +197,10 @@ namespace Melvezo
 		}
 
         // members
-		public Dictionary<int, Entry>	IdToEntry;
+		public Dictionary<int, Entry>	IdToEntry = new Dictionary<int, Entry>();
         public int Hash { get; private set; }
         public string Id { get; private set; }
 		private int nextId;
-		private Dictionary<Type, Entry> typeToEntry;
+		private Dictionary<Type, Entry> typeToEntry = new Dictionary<Type, Entry>();
 	}
 }

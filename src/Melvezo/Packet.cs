@@ -20,6 +20,18 @@ namespace Melvezo
         public long Length { get { return Memory.Length; } }		// length of packet
         public long Capacity { get { return Memory.Capacity; } }
 
+        /// <summary>
+        /// An empty packet whose memory starts with room for capacity bytes.
+        /// </summary>
+        public Packet(int capacity)
+        {
+            Memory = new MemoryStream(capacity);
+            Writer = new BinaryWriter(Memory);
+            Reader = new BinaryReader(Memory);
+            headerBuffer = new byte[4];
+            headerIntBuffer = new int[1];
+        }
+
         public void Reset()
         {
             // reset for reuse

@@ -11,10 +11,19 @@ namespace Melvezo
 	/// </summary>
 	public class PacketPool
 	{
-		private object lockObj;
+		private object lockObj = new object();
 
-		private List<Packet> freePackets;
-		private List<Packet> usedPackets;
+		private List<Packet> freePackets = new List<Packet>();
+		private List<Packet> usedPackets = new List<Packet>();
+
+		/// <summary>
+		/// A pool with count free packets made in advance.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public PacketPool(int count)
+		{
+			Reserve(count);
+		}
 
 
 		public int TotalCount

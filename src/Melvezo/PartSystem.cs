@@ -63,7 +63,7 @@ public class PartCatalog
 	{
 	}
 
-	public void Initialize(Cord cord)
+	public void Initialize(Cord cord = null)
 	{
 		curCord = cord;
 	}

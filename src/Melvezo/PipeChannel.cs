@@ -35,22 +35,22 @@ namespace Melvezo
         private static byte[] closeSignalBytes = BitConverter.GetBytes((int)Signal.Close);
 
         // instance members
-        private object lockObj;
+        private object lockObj = new object();
         private State curState;
 
         private int headerValue;
-        private byte[] headerBuffer;
+        private byte[] headerBuffer = new byte[4];
 
         private int bufferReadCount;
         private Packet currentPacket;
 
         private byte[] bodyBuffer;
 
-        private List<Packet> sendingPackets;
-        private List<Packet> sentPackets;
-        private List<Packet> sentPacketsBuffer;
-        private List<Packet> receivedPackets;
-        private List<Packet> receivedPacketBuffer;
+        private List<Packet> sendingPackets = new List<Packet>();
+        private List<Packet> sentPackets = new List<Packet>();
+        private List<Packet> sentPacketsBuffer = new List<Packet>();
+        private List<Packet> receivedPackets = new List<Packet>();
+        private List<Packet> receivedPacketBuffer = new List<Packet>();
 
         public string Name
         {

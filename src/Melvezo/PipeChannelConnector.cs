@@ -113,7 +113,7 @@ namespace Melvezo
             if (tcpClient.Connected)
             {
                 Channel = new TcpChannel();
-                Channel.Initialize(TargetId, tcpClient, isServer: true);
+                Channel.Initialize(TargetId, tcpClient, useHeartBeat: true);
                 // Ownership of the socket passes to the channel, so a later Cleanup must not close
                 // it.
                 tcpClient = null;

@@ -9,6 +9,12 @@ namespace Melvezo
 	public class ProtoServerModule : Module
 	{
 		private int seq;
+
+		/// <summary>
+		/// Root of the server's status UI in the scene.
+		/// </summary>
+		[SceneObject("UIRoot")]
+		private GameObject uiRoot;
 		/// <summary>
 		/// Five-second period measured on DateTime clock.
 		/// </summary>

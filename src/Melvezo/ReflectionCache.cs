@@ -16,17 +16,17 @@ namespace Melvezo
 		/// <summary>
 		/// 타입명으로 FindType()을 사용하여 타입 인스턴스를 얻음
 		/// </summary>
-		private Dictionary<string, Type> nameToType ;
+		private Dictionary<string, Type> nameToType = new Dictionary<string, Type>();
 
 		/// <summary>
 		/// (타입 인스턴스 + 멤버명)으로 GetMember()를 사용하여 멤버 정보 인스턴스를 얻음
 		/// </summary>
-		private Dictionary<Type, Dictionary<string, MemberInfo>> nameToMemberInType ;
+		private Dictionary<Type, Dictionary<string, MemberInfo>> nameToMemberInType = new Dictionary<Type, Dictionary<string, MemberInfo>>();
 
 		/// <summary>
 		/// (타입 인스턴스 + 멤버명)으로 GetMethod()를 사용하여 멤버 정보 인스턴스를 얻음
 		/// </summary>
-		private Dictionary<Type, Dictionary<string, MethodInfo>> nameToMethodInType ;
+		private Dictionary<Type, Dictionary<string, MethodInfo>> nameToMethodInType = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
 		/// <summary>
 		/// 매개변수 타입명 구분자

@@ -9,7 +9,7 @@ namespace Melvezo
         /// One message object is reused for every frame, so a receiver must read its fields during
         /// delivery and must not keep a reference to it.
         /// </summary>
-        public class Rendered : MessageBase {} Rendered renderedMsg = new Rendered();
+        public class Rendered : MessageBase { public Camera Camera; public RenderTexture Source; public RenderTexture Dest; } Rendered renderedMsg = new Rendered();
 
         //////////////////////////////////////////////////////////////////////////
         #region Unity Callbacks

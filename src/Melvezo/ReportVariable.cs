@@ -68,6 +68,20 @@ namespace Melvezo
         public ReportVariable<float> FloatVar;
         public ReportVariable<string> StringVar;
 
+        /// <summary>
+        /// Reports the static ReportVariable field under group.
+        /// </summary>
+        public ReportVariable(FieldInfo field, string group)
+        {
+            Name = field.Name;
+            FullName = group.IsNullOrEmpty() ? Name : group + "." + Name;
+            var value = field.GetValue(null);
+            if (field.FieldType == typeof(ReportVariable<bool>)) { Type = VarType.Bool; BoolVar = (ReportVariable<bool>)value; }
+            else if (field.FieldType == typeof(ReportVariable<int>)) { Type = VarType.Int; IntVar = (ReportVariable<int>)value; }
+            else if (field.FieldType == typeof(ReportVariable<float>)) { Type = VarType.Float; FloatVar = (ReportVariable<float>)value; }
+            else { Type = VarType.String; StringVar = (ReportVariable<string>)value; }
+        }
+
         public bool Dirty
         {
             get

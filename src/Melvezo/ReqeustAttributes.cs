@@ -6,7 +6,7 @@ namespace Melvezo
 	/// <summary>
 	/// Marks a method with the request direction it handles.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Method)]
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
 	public class RequestDirectionAttribute : Attribute
 	{
 		public RequestDirection Direction;
@@ -17,7 +17,7 @@ namespace Melvezo
 			Direction = direction;
 		}
 	}
-	[AttributeUsage(AttributeTargets.Method)]
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
 	public class RequestAttribute : RequestDirectionAttribute
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -25,7 +25,7 @@ namespace Melvezo
 		{
 		}
 	}
-	[AttributeUsage(AttributeTargets.Method)]
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
 	public class ReplyAttribute : RequestDirectionAttribute
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -33,7 +33,7 @@ namespace Melvezo
 		{
 		}
 	}
-	[AttributeUsage(AttributeTargets.Method)]
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
 	public class RequestReplyAttribute : RequestDirectionAttribute
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -45,7 +45,7 @@ namespace Melvezo
 	/// Gives the same direction as ReplyAttribute, Reply, so code that reads only Direction cannot
 	/// tell them apart.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Method)]
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
 	public class QueryReplyAttribute : RequestDirectionAttribute
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]

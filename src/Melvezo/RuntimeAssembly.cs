@@ -27,7 +27,7 @@ namespace Melvezo {
 
 		public Assembly Dll { get; private set; }
 
-		public AssemblyCatalog Catalog;
+		public AssemblyCatalog Catalog = new AssemblyCatalog();
 
 
 		public bool Initialize(DllBuilderSetting setting)

@@ -151,12 +151,12 @@ namespace Melvezo
         /// Index 0 is always the job being or about to be processed; the chore removes it only
         /// after completion messages are sent.
         /// </summary>
-        List<Job> jobs;
+        List<Job> jobs = new List<Job>();
         Chore loadingChore;
-        LoadStarted startedMsg;
-        LoadProgress progressMsg;
-        LoadCompleted completedMsg;
-        LoadStandBy standByMsg;
+        LoadStarted startedMsg = new LoadStarted();
+        LoadProgress progressMsg = new LoadProgress();
+        LoadCompleted completedMsg = new LoadCompleted();
+        LoadStandBy standByMsg = new LoadStandBy();
 
         public override void OnRegistered()
         {

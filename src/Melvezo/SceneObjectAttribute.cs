@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Fasterflect;
 using JetBrains.Annotations;
 using UnityEngine;
 using UObject = UnityEngine.Object;
@@ -18,6 +17,16 @@ namespace Melvezo
         /// Path split into tokens.
         /// </summary>
         public string[] PathTokens;
+
+        /// <summary>
+        /// Path of the object from the scene root, or from the owner when it starts with "./".
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SceneObjectAttribute(string path)
+        {
+            Path = path;
+            PathTokens = path.Split(Separator.DIRECTORY_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+        }
 
         public bool IsLocalPath
         {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GameSystem;
+using static Melvezo.GameSystem;
 using UnityEngine;
 
 namespace Melvezo
@@ -90,7 +90,7 @@ namespace Melvezo
             if (filterType == FilterType.Token)
             {
                 int value = reader.ReadInt32();
-                return ChannelMaster.SpawnToken(value);
+                return GameSystem.ChannelMaster.SpawnToken(value);
             }
 
             return null;

@@ -26,8 +26,8 @@ public partial class SheetLogOutput : Logger.IOutput
         return s;
     }
 
-    private StringBuilder sb;
-    private Queue<LogEntry> logs;
+    private StringBuilder sb = new StringBuilder();
+    private Queue<LogEntry> logs = new Queue<LogEntry>();
     private Chore processChore;
 
     [MethodImpl(MethodImplOptions.NoInlining)]

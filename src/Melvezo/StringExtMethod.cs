@@ -109,7 +109,7 @@ namespace Melvezo
 
         // ToInt
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static int ToInt(this string text, int defaultValue)
+        public static int ToInt(this string text, int defaultValue = 0)
         {
             // Parsing uses the current culture; null, overflow or bad text all give defaultValue.
             if(int.TryParse(text, out int result))
@@ -125,7 +125,7 @@ namespace Melvezo
 
         // ToLong
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static long ToLong(this string text, long defaultValue)
+        public static long ToLong(this string text, long defaultValue = 0L)
         {
             if(long.TryParse(text, out long result))
                 return result;
@@ -134,7 +134,7 @@ namespace Melvezo
 
         // ToFloat
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static float ToFloat(this string text, float defaultValue)
+        public static float ToFloat(this string text, float defaultValue = 0f)
         {
             // Culture-dependent: "1.5" may fail where the decimal separator is a comma.
             if(float.TryParse(text, out float result))

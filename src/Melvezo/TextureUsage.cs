@@ -25,7 +25,7 @@ namespace Melvezo
             }
         }
 
-        public Dictionary<int, Item> TextureInfoes;
+        public Dictionary<int, Item> TextureInfoes = new Dictionary<int, Item>();
 
         public long TotalSize;
 

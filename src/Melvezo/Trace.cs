@@ -32,6 +32,26 @@ namespace Melvezo
             tracer = tracer_;
         }
 
+        /// <summary>
+        /// Debug-only log line; color is a rich-text color such as HighlightColor returns.
+        /// </summary>
+        [System.Diagnostics.Conditional("DEBUG")]
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void DebugLog(string str, string color = null)
+        {
+            tracer.Info(color == null ? str : "<color=" + color + ">" + str + "</color>");
+        }
+
+        /// <summary>
+        /// The color as a rich-text "#RRGGBBAA" string.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string HighlightColor(UnityEngine.Color color)
+        {
+            UnityEngine.Color32 c = color;
+            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Info(string str)
         {

@@ -7,12 +7,12 @@ namespace Melvezo
     {
         //////////////////////////////////////////////////////////////////////////
         #region Message Class
-        public class MessageBase3D : MessageBase { }
+        public class MessageBase3D : MessageBase { public GameObject GameObject; public Collider Collider; }
         /// <summary>
         /// The separate 3D and 2D base types let a receiver handle either physics family by one
         /// base type.
         /// </summary>
-        public class MessageBase2D : MessageBase { }
+        public class MessageBase2D : MessageBase { public GameObject GameObject; public Collider2D Collider; }
 
         /// <summary>
         /// These messages are static and shared by every TriggerAssistant in the scene, so the
@@ -28,6 +28,7 @@ namespace Melvezo
 
         //////////////////////////////////////////////////////////////////////////
         #region Unity Callbacks
+        GameObject gameObj;
         protected override void Awake()
         {
             base.Awake();

@@ -13,11 +13,11 @@ namespace Melvezo
   /// </summary>
   public class TypeCatalog
   {
-    private Dictionary<Type, ClassInfo> classInfoes;
-    private Dictionary<Type, Dictionary<object, object>> typeMap;
-    private Dictionary<string, Type> typeNameToType;
-    private Dictionary<Type, Dictionary<object, List<PostInjectEntry>>> typeToPostInjection;
-    private Dictionary<string, Dictionary<object, List<PostInjectEntry>>> typeNameToPostInjection;
+    private Dictionary<Type, ClassInfo> classInfoes = new Dictionary<Type, ClassInfo>();
+    private Dictionary<Type, Dictionary<object, object>> typeMap = new Dictionary<Type, Dictionary<object, object>>();
+    private Dictionary<string, Type> typeNameToType = new Dictionary<string, Type>();
+    private Dictionary<Type, Dictionary<object, List<PostInjectEntry>>> typeToPostInjection = new Dictionary<Type, Dictionary<object, List<PostInjectEntry>>>();
+    private Dictionary<string, Dictionary<object, List<PostInjectEntry>>> typeNameToPostInjection = new Dictionary<string, Dictionary<object, List<PostInjectEntry>>>();
 
     private Dispatcher dispatcher;
 
@@ -39,8 +39,8 @@ namespace Melvezo
     /// These single message objects are reused for every notification, so a listener must copy what
     /// it needs during dispatch and must not keep the message.
     /// </summary>
-    private Registered registeredMsg;
-    private Unregistered unregisteredMsg;
+    private Registered registeredMsg = new Registered();
+    private Unregistered unregisteredMsg = new Unregistered();
 
     private class InjectionInfo
     {
@@ -58,9 +58,9 @@ namespace Melvezo
     {
       public Type Type;
       public Type ParentType;
-      public List<Type> Types;
+      public List<Type> Types = new List<Type>();
       public List<Type> Interfaces;
-      public List<InjectionInfo> Injections;
+      public List<InjectionInfo> Injections = new List<InjectionInfo>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

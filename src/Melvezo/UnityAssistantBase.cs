@@ -1,5 +1,4 @@
 using System.Text;
-using Melvezo.Core;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,24 +13,28 @@ namespace Melvezo
         /// </summary>
         public class UIMessageBase : MessageBase
         {
+            public GameObject GameObject;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public UIMessageBase() { }
         }
 
         public class PointerMessageBase : UIMessageBase
         {
+            public PointerEventData Data;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public PointerMessageBase() { }
         }
 
         public class DefaultMessageBase : UIMessageBase
         {
+            public BaseEventData Data;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public DefaultMessageBase() { }
         }
 
         public class AxisMessageBase : UIMessageBase
         {
+            public AxisEventData Data;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public AxisMessageBase() { }
         }

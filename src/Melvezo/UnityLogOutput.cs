@@ -20,8 +20,8 @@ namespace Melvezo
             string stacktrace)
         {
             // Entries from InternalLog are dropped so the console does not echo the logger's own
-            // messages.
-            if (source == LogSource.InternalLog)
+            // messages, and entries that came from the Unity console are already on it.
+            if (source == LogSource.InternalLog || source == LogSource.Unity)
             {
                 return;
             }
@@ -48,8 +48,8 @@ namespace Melvezo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LogException(LogSource source, DateTime ts, object channel, Exception e)
         {
-            // Same InternalLog filter as Log, applied to exceptions too.
-            if (source == LogSource.InternalLog)
+            // Same filter as Log, applied to exceptions too.
+            if (source == LogSource.InternalLog || source == LogSource.Unity)
             {
                 return;
             }

@@ -28,6 +28,11 @@ public class UnityPath {
   public static string ToUnityPath(string path) => path.Replace('\\', '/');
 
   /// <summary>
+  /// Path of a file shipped with the application (StreamingAssets); a rooted path stays as it is.
+  /// </summary>
+  public static string MakeLocalPath(string path) => Path.IsPathRooted(path) ? path : UnityCombine(Application.streamingAssetsPath, path);
+
+  /// <summary>
   /// WWW.LoadFromCacheOrDownload()를 위한 경로 변경
   /// </summary>
   public static string ToWebPath(string path) => path.Replace('\\', '/');

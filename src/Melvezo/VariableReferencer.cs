@@ -15,6 +15,16 @@ namespace Melvezo
 
         public Type Type { get; private set; }
 
+        /// <summary>
+        /// Reads and writes the field of obj (a static field when obj is null).
+        /// </summary>
+        public VariableReferencer(object obj, FieldInfo fieldInfo)
+        {
+            Type = fieldInfo.FieldType;
+            getter = () => fieldInfo.GetValue(obj);
+            setter = value => fieldInfo.SetValue(obj, value);
+        }
+
         public bool IsBool => Type == typeof(bool);
         public bool IsInt => Type == typeof(int);
         public bool IsFloat => Type == typeof(float);

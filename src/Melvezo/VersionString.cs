@@ -12,7 +12,7 @@ namespace Melvezo
 
 		bool isNumberOnly = false;
 		public bool IsNumberOnly => isNumberOnly;
-		public List<int> Numbers;
+		public List<int> Numbers = new List<int>();
 		public bool Parse(string str)
 		{
 			// Parse clears earlier state first, so a failed parse leaves the instance empty rather

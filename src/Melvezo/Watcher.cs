@@ -19,7 +19,7 @@ namespace Melvezo {
         [Serializable]
         public class VariablesListed : MessageBase
         {
-            public List<String> VarList;            // list of DevVariable serialized
+            public List<String> VarList = new List<String>();            // list of DevVariable serialized
         }
         
         [Serializable]
@@ -39,7 +39,7 @@ namespace Melvezo {
         public class Reporting : MessageBase
         {
             public int      FrameNumber;
-            public List<ReportVariable.Serialized> Variables;   // serialized ReportVariable
+            public List<ReportVariable.Serialized> Variables = new List<ReportVariable.Serialized>();   // serialized ReportVariable
         }
 
         public class IntChanged : MessageBase

@@ -11,6 +11,18 @@ namespace NHyphenator
         private readonly string patterns;
         private readonly string exceptions;
 
+        /// <summary>
+        /// Reads the language's pattern and exception texts from Resources/Hyphenation; a missing
+        /// text is empty.
+        /// </summary>
+        public ResourceHyphenatePatternsLoader(Language language)
+        {
+            var patternsAsset = UnityEngine.Resources.Load<UnityEngine.TextAsset>("Hyphenation/Patterns_" + language);
+            var exceptionsAsset = UnityEngine.Resources.Load<UnityEngine.TextAsset>("Hyphenation/Exceptions_" + language);
+            patterns = patternsAsset != null ? patternsAsset.text : string.Empty;
+            exceptions = exceptionsAsset != null ? exceptionsAsset.text : string.Empty;
+        }
+
         public string LoadExceptions()
         {
             return exceptions;
@@ -22,13 +34,13 @@ namespace NHyphenator
         }
 
         /// <summary>
-        /// Only Language.Default counts as supported; every other language returns false.
+        /// Only English, the default language, counts as supported; every other language returns false.
         /// </summary>
         public static bool IsSupport(Language language)
         {
             switch (language)
             {
-                case Language.Default:
+                case Language.English:
                     return true;
                 default:
                     break;

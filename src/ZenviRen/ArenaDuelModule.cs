@@ -4,24 +4,14 @@ using System.Net.Mail;
 
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
-using ZenviRen.Utility;
 using EvtaRel;
-using EvtaRel.Battle;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.AI;
-using EvtaRel.Duel.Class;
-using EvtaRel.Duel.Instance;
-using EvtaRel.Duel.Logic;
-using EvtaRel.Duel.Skill;
-using EvtaRel.Duel.Zone;
-using EvtaRel.Factory;
-using EvtaRel.Generic;
-using EvtaRel.State;
 
 using Melvezo;
 

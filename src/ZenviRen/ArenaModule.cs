@@ -7,7 +7,7 @@ using Melvezo;
 using MVTCG.Network;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Battle;
 using ZenviRen.DuelScene;
 

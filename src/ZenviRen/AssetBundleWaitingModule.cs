@@ -8,9 +8,9 @@ using EvtaRel;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using Toy;
-using Melvezo.ToyModule;
-using ZenviRen.Seasonal;
+using SceneObjectAttribute = IxmeZa.InjectionHelper.SceneObjectAttribute;
+using PrefabAttribute = IxmeZa.InjectionHelper.PrefabAttribute;
+using static Melvezo.ToyModule;
 
 namespace ZenviRen
 {
@@ -23,6 +23,12 @@ namespace ZenviRen
 
 		[SceneObject("AssetBundleWaiting")]
 		private Canvas canvas;
+
+		[SceneObject("AssetBundleWaiting")]
+		private GameObject root;
+
+		[SceneObject("AssetBundleWaiting/Contents")]
+		private GameObject contents;
 
 		[SceneObject("AssetBundleWaiting/Overlay")]
         private Image overlayImage;
@@ -56,7 +62,7 @@ namespace ZenviRen
 				canvas.worldCamera = Camera.main;
             }
             // Keeps the loading screen alive across scene loads until this module is unregistered.
-            DontDestroyOnLoad(root);
+            UnityEngine.Object.DontDestroyOnLoad(root);
             
             //초기화
 			overlayImage.gameObject.SetActive(true);

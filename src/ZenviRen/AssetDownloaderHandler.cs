@@ -3,9 +3,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
-using Melvezo.HttpModule;
+using static Melvezo.HttpModule;
 using UnityEngine;
 
 namespace ZenviRen

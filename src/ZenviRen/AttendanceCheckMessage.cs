@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using Melvezo;
-using UnityEngine.Utility;
 
 namespace ZenviRen
 {

@@ -1,6 +1,9 @@
 using Melvezo;
-using IxmeZa.InjectionHelper;
+using static IxmeZa.InjectionHelper;
+using PrefabAttribute = IxmeZa.InjectionHelper.PrefabAttribute;
+using SceneObjectAttribute = IxmeZa.InjectionHelper.SceneObjectAttribute;
 using ZenviRen.AssetBundle;
+using UnityEngine;
 using UnityEngine.UI;
 using IxmeZa;
 using ZenviRen.Localization;
@@ -14,6 +17,9 @@ namespace ZenviRen
 
         [SceneObjectAttribute(nodePath: "BackgroundDownloadIndicator/ProgressText")]
         Text progressText;
+
+        [SceneObjectAttribute("BackgroundDownloadIndicator")]
+        GameObject root;
 
         public class VisibleIndicatorMessage : MessageBase
         {

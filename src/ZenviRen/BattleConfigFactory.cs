@@ -1,15 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using EvtaRel.Battle;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Instance;
 
 using Melvezo;
 
-using Logic.Proto;
 
 using MVTCG.Network;
 

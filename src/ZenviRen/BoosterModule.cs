@@ -3,7 +3,6 @@ namespace ZenviRen
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ZenviRen.Data.DB;
     using MVTCG.Network;
     using Melvezo;
 

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.Data;
-using ZenviRen.Protocol.SilvervineRPC;
-using ZenviRen.Social;
+using static ZenviRen.Protocol.SilvervineRPC;
 using ZenviRen.UI;
 using EvtaRel.Data;
 using Melvezo;
@@ -15,7 +13,6 @@ using MVTCG.Network;
 using Sirenix.Utilities;
 using UnityEngine;
 using CardData = EvtaRel.Data.CardData;
-using DescriptionData = EvtaRel.Data.DescriptionData;
 using IndicatorData = ZenviRen.Data.IndicatorData;
 
 namespace ZenviRen

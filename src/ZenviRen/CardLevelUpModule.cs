@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using MVTCG.Network;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
@@ -13,6 +12,7 @@ using UIMessage = ZenviRen.UI.DeckEditor.DeckEditorMessage;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Module that asks the server to level up a card, keeps the back button locked while the
     /// request is pending, and judges whether a card can be upgraded.

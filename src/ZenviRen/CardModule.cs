@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using EvtaRel;
 using Melvezo;
 using MVTCG.Network;
 
 namespace ZenviRen
 {
+	using static ZenviRen.Data.DB;
 	internal class CardModule : Module
 	{
 		#region Message

@@ -3,12 +3,9 @@ using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
 using IxmeZa;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Title;
-using MVTCG.Event;
 using MVTCG.Network;
 using SilvervineServerEngine;
 using UnityEngine;
@@ -18,6 +15,7 @@ using ZenviRen.Protocol;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     internal class CardRenewalModule : Module
     {
         [Injection]

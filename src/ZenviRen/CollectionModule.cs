@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using Melvezo;
 using MVTCG.Network;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     public class CollectionModule : Module
     {
         [Injection]

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel.Data;
 using Melvezo;
-using Melvezo.Core.Logging;
-using Melvezo.RandomEx;
+using static Melvezo.RandomEx;
 using ZenviRen.DeckEditor;
 
 namespace ZenviRen

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.DeckEditor;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;

@@ -7,7 +7,6 @@ namespace ZenviRen
 	using System.Collections.Generic;
 	using MVTCG.Network;
 	using Melvezo;
-	using EvtaRel.Protocol;
 	using UnityEngine;
 
 	public class DeckData

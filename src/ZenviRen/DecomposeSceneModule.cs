@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.UI;
-using ZenviRen.UI.CardChangeLogPopup;
-using ZenviRen.UI.ChangedCardListUI;
-using ZenviRen.UI.DecomposePopup;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.CardChangeLogPopup;
+using static ZenviRen.UI.ChangedCardListUI;
+using static ZenviRen.UI.DecomposePopup;
+using static ZenviRen.UI.Modal.ModalModule;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;

@@ -4,18 +4,17 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
-using MelvezoExtension;
 using Object = UnityEngine.Object;
 using EvtaRel;
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     partial class DuelLogModule : Module
     {
         public class RecordDuelLog : MessageBase

@@ -4,7 +4,7 @@ using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
 

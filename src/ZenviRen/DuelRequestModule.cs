@@ -3,7 +3,7 @@ using MVTCG.Network;
 using ZenviRen.DuelScene;
 using ZenviRen.UI.Modal;
 using UnityEngine;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen
 {

@@ -17,7 +17,7 @@ using EvtaRel.Duel.Objective;
 using EvtaRel.Duel.Scenario;
 using EvtaRel.Duel.Scenario.Condition;
 using EvtaRel.Snapshot;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 
 
@@ -124,6 +124,12 @@ namespace ZenviRen
             Func<IEnumerator> func = ProcessDeleteData;
             Chore.Execute(func);
         }
+
+        /// <summary>
+        /// True while a saved duel is on disk (DeleteData clears it); unlike CheckLoadDataValid it
+        /// does not read the duel.
+        /// </summary>
+        public static bool HasData => !string.IsNullOrEmpty(LoadText(binaryJsonDuelPath));
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CheckLoadDataValid()

@@ -4,9 +4,7 @@ using System.Linq;
 using ZenviRen.Protocol;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI;
-using ZenviRen.SoundModule;
 using EvtaRel;
 using Melvezo;
 using UnityEngine;
@@ -14,6 +12,7 @@ using MVTCG.Network;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     public class EventNewsModule : Module
     {
         public class ReddotQuery : QueryBase

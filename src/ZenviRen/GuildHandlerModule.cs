@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.UI.Guild.GuildMessage;
+using static ZenviRen.UI.Guild.GuildMessage;
 using Melvezo;
 using MVTCG.Network;
 using SilvervineServerEngine;

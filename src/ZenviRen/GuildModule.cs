@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen;
-using ZenviRen.Data.DB;
-using DMB;
-using DMB.DB.Models;
+using static ZenviRen.Data.DB;
 using Newtonsoft.Json;
-using Table;
 
 namespace ZenviRen {
     public class Highlight : TutorialActivityBase, ILocalizable {

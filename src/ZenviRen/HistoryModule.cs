@@ -4,7 +4,6 @@ namespace ZenviRen
     using EvtaRel.Duel;
     using EvtaRel.Duel.Action;
     using Melvezo;
-    using Melvezo.Core;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

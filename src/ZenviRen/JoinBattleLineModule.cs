@@ -1,8 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
-using ZenviRen.DuelScene.Event;
-using ZenviRen.I18N;
 using ZenviRen.Presentation;
 using ZenviRen.UI.Modal;
 using ZenviRen.Unlock;
@@ -14,6 +11,7 @@ using UnityEngine;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
 // コミック&バトルの流れ
 
 public class JoinBattleLineModule : Melvezo.Module

@@ -1,22 +1,21 @@
 using Assets.Scripts.UserLevelUp;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Player;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
-using LoginModule;
-using MVUIInputModule;
+using static ZenviRen.LoginModule;
+using static MVUIInputModule;
 using TapjoyUnity;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace ZenviRen
 {
+	using static ZenviRen.Data.DB;
 	[InjectionHelper.Prefab("Prefabs/UI/Modal/UserLevelUpInfo", "UserLevelUpInfoCanvas")]
 	public partial class LevelUpPopupController : Module
 	{

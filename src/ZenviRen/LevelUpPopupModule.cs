@@ -1,11 +1,10 @@
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Player;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using MVTCG.Network;
 using TapjoyUnity;
 using UnityEngine;

@@ -2,12 +2,12 @@ using Melvezo;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.AssetBundle.AssetBundleModule;
+using static ZenviRen.AssetBundle.AssetBundleModule;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Drives the loading screen from download, copy and load progress messages and shows or hides
 	/// the play button.

@@ -1,4 +1,3 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
@@ -14,6 +13,7 @@ using ZenviRen.Protocol;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     class LoginModule : Module
     {
         const int MainVersion = 2;

@@ -120,6 +120,10 @@ public class MVUIInputModule : Module
 {
     public class MVInputMessageBase : MessageBase
     {
+        /// <summary>
+        /// The UI object the input happened on; set only during the dispatch.
+        /// </summary>
+        public GameObject GameObject;
     }
 
     public class MVUIClick : MVInputMessageBase
@@ -332,6 +336,10 @@ namespace ZenviRen.UI
     {
         public class MVUIMessageBase : MessageBase
         {
+            /// <summary>
+            /// The UI object that sent the input.
+            /// </summary>
+            public GameObject GameObject;
         }
 
         public class AssistClick : MVUIMessageBase

@@ -1,5 +1,5 @@
 using Melvezo;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using System.Linq;
 using System.Collections.Generic;
 using ZenviRen.Protocol;

@@ -1,6 +1,5 @@
 using Melvezo;
 using MVTCG.Network;
-using Silvervine.DatabaseReplication;
 using UnityEngine;
 using UnityEngine.Networking;
 using Newtonsoft.Json;
@@ -10,7 +9,6 @@ using ZenviRen.Protocol;
 using MVTCG;
 using EvtaRel;
 using ZenviRen.Sound;
-using ZenviRen.Achievement;
 
 namespace ZenviRen
 {

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Melvezo;
 using UnityEngine;
-using NativeAssetDownloader;
-using NativeAssetDownloader.Message;
 using ZenviRen.Localization;
 
 namespace ZenviRen

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using ZenviRen.AssetBundle;
 using ZenviRen.Connect;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using Melvezo;
 using MVTCG.Network;

@@ -10,12 +10,11 @@ namespace ZenviRen
     using UnityEngine;
     using UnityEngine.UI;
 
-    using Silvervine.Extension;
 
     using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.DuelScene;
-    using ZenviRen.DuelScene.BattlefieldModule;
+    using static ZenviRen.DuelScene.BattlefieldModule;
     using ZenviRen.Localization;
     using ZenviRen.Presentation;
     using ZenviRen.UI;

@@ -1,11 +1,11 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI;
 using EvtaRel;
 using Melvezo;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     namespace OperationScene
     {
         public class OperationSceneController : Module

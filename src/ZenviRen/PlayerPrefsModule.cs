@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melvezo;
-using Melvezo.Logic;
 using MVTCG.Network;
 using Newtonsoft.Json;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 
 namespace ZenviRen
 {

@@ -1,6 +1,5 @@
 using MVTCG.Network;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
 using Melvezo;
@@ -8,6 +7,7 @@ using UnityEngine;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     class ProgressRewardModule : Module
     {
         [Melvezo.Handler("update_progressReward")]

@@ -200,6 +200,11 @@ namespace ZenviRen
             {
                 public string account;
                 public string comment;
+                public Arg(string account, string comment)
+                {
+                    this.account = account;
+                    this.comment = comment;
+                }
             }
 
             /// <summary>
@@ -247,6 +252,10 @@ namespace ZenviRen
                 /// constructor.
                 /// </summary>
                 public string userName;
+                public Arg(string userName)
+                {
+                    this.userName = userName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -272,6 +281,10 @@ namespace ZenviRen
             public class Arg : IJsonMessage
             {
                 public string userName;
+                public Arg(string userName)
+                {
+                    this.userName = userName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -303,6 +316,10 @@ namespace ZenviRen
             public class Arg : IJsonMessage
             {
                 public string userName;
+                public Arg(string userName)
+                {
+                    this.userName = userName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -329,6 +346,11 @@ namespace ZenviRen
             {
                 public string userName;
                 public GuildRank rank;
+                public Arg(string userName, GuildRank rank)
+                {
+                    this.userName = userName;
+                    this.rank = rank;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -346,6 +368,10 @@ namespace ZenviRen
             public class Arg : IJsonMessage
             {
                 public string newName;
+                public Arg(string newName)
+                {
+                    this.newName = newName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -445,6 +471,10 @@ namespace ZenviRen
                 /// keyword is not checked, so it may be null or empty when sent.
                 /// </summary>
                 public string keyword;
+                public Arg(string keyword)
+                {
+                    this.keyword = keyword;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -510,6 +540,10 @@ namespace ZenviRen
             public class Arg : IJsonMessage
             {
                 public string userName;
+                public Arg(string userName)
+                {
+                    this.userName = userName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -609,6 +643,11 @@ namespace ZenviRen
                 /// </summary>
                 public long lastChatId;
                 public string message;
+                public Arg(long lastChatId, string message)
+                {
+                    this.lastChatId = lastChatId;
+                    this.message = message;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -636,6 +675,11 @@ namespace ZenviRen
                 /// cardName is a value type and defaults to its zero member when not set.
                 /// </summary>
                 public CardName cardName;
+                public Arg(long lastChatId, CardName cardName)
+                {
+                    this.lastChatId = lastChatId;
+                    this.cardName = cardName;
+                }
             }
 
             public class Ret : IJsonMessage
@@ -666,6 +710,12 @@ namespace ZenviRen
                 public long lastChatId;
                 public long chatId;
                 public long targetUserId;
+                public Arg(long lastChatId, long chatId, long targetUserId)
+                {
+                    this.lastChatId = lastChatId;
+                    this.chatId = chatId;
+                    this.targetUserId = targetUserId;
+                }
             }
 
             public class Ret : IJsonMessage

@@ -11,8 +11,6 @@ namespace ZenviRen
     using ZenviRen.DuelScene;
     using System.Collections.Generic;
     using UnityEngine;
-    using EvtaRel.Protocol;
-    using EvtaRel.ScenarioDatatable;
 	using System.Runtime.CompilerServices;
 
     abstract class PveModule : DuelModule

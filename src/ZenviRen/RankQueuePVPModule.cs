@@ -10,8 +10,8 @@ using System;
 using ZenviRen.Protocol;
 using ZenviRen.UI;
 
-using ZenviRen.Protocol.SilvervineRPC;
-using ZenviRen.Data.DB;
+using static ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen
 {

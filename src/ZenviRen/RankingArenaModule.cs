@@ -5,13 +5,13 @@ using EvtaRel;
 using Melvezo;
 using MVTCG.Network;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using ZenviRen.UI.Modal;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.RankingArena;
 using ZenviRen.UI.Rank;
 using ZenviRen;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using SilvervineServerEngine;
 using UnityEngine;
 

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using EvtaRel.Duel;
 using Melvezo;
 using JetBrains.Annotations;
-using MVStateModule;
+using static MVStateModule;
 using MVTCG.Network;
 
 namespace ZenviRen

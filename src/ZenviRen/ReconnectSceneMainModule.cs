@@ -7,13 +7,10 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Silvervine.DatabaseReplication;
 using SilvervineServerEngine;
 using xxHashSharp;
 using MVTCG.Network;
 using ZenviRen.Data;
-using ZenviRen.GameData;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
@@ -21,6 +18,7 @@ using static ZenviRen.UI.Modal.ModalModule;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Coroutine-driven reconnect flow. It starts once when the module is registered and ends
     /// either on the main menu, in a resume-duel modal, or after a dialog when login fails.

@@ -8,17 +8,17 @@ using Melvezo;
 using DG.Tweening;
 using IxmeZa;
 using Newtonsoft.Json;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;
 using UnityEngine;
 using UnityEngine.UI;
-using MVUIInputModule;
+using static MVUIInputModule;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     partial class RegistrationSceneModule : Module
     {
         [SceneObject("Front UI Layer/RegistrationPopup/Error Text")]

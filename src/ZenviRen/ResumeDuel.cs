@@ -4,27 +4,22 @@ using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Scenario;
 using Melvezo;
-using Melvezo.D2DCommon;
-using Melvezo.GameR.Json;
 using Newtonsoft.Json;
 using UnityEngine;
 using ZenviRen.DuelScene;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using DG.Tweening;
 
 using EvtaRel;
-using ZenviRen.Protocol.EndPoint;
-using Melvezo.DRP.RPC;
 using MVTCG.Network;
-using MVStateModule = ZenviRen.MVStateModule;
 using ToyModule = Melvezo.ToyModule;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     static class ResumeDuel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Numerics;
 using Melvezo;
-using Melvezo.Core.Foundation;
 using ZenviRen.UI;
 using UnityEngine;
 using ZenviRen.Data;
 using ZenviRen.DuelScene;
-using UnityEngine.PlayerLoop;
 
 namespace ZenviRen
 {

@@ -8,7 +8,6 @@ namespace ZenviRen
     using Protocol;
     using EvtaRel;
     using EvtaRel.Duel.Action;
-    using EvtaRel.ScenarioDatatable;
     using UnityEngine;
 	using System.Runtime.CompilerServices;
 

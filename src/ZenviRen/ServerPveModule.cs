@@ -6,7 +6,7 @@ using MVTCG.Network;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 
 namespace ZenviRen

@@ -7,20 +7,18 @@ using DG.Tweening;
 
 using Melvezo;
 
-using ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.UIHistoryModule;
+using static ZenviRen.UI.UIHistoryModule;
 using ZenviRen.UI.SpecialMission;
 
 using EvtaRel.Duel;
-using EvtaRel.Reward;
-using EvtaRel.DB;
 using ZenviRen.DuelScene;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     public class SpecialMissionMessage
     {
         public class RequestSpecialMissionStart : MessageBase//스페셜 미션 시작화면

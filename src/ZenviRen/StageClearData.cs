@@ -1,8 +1,5 @@
 using ZenviRen.Protocol;
-using EvtaRel.ExternalAssets;
-using EvtaRel.Protocol;
 using Melvezo;
-using MVTCG.Asset;
 using MVTCG.Network;
 using Sirenix.OdinInspector;
 using SilvervineServerEngine;

@@ -4,28 +4,20 @@ using UnityEngine;
 
 using EvtaRel;
 using EvtaRel.Duel.Scenario;
-using ZenviRen.Duel;
 using Newtonsoft.Json;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Duel.Execution;
-using ZenviRen.Data.DB;
-using EvtaRel.Duel.Cost;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.MasterData;
-using ZenviRen.Scenario.Action;
 using EvtaRel.Duel.Scenario.Condition;
-using EvtaRel.Duel.Scenario.Filter;
 using EvtaRel.Duel.Action;
-using EvtaRel.Duel.Status;
 using EvtaRel.Duel.Objective;
-using EvtaRel.Duel.Wave;
-using ZenviRen.Duel.UnitStateObservation;
+using static EvtaRel.Duel.Wave;
 using ZenviRen.StageFactory;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Editor-side converter that turns each campaign stage scenario into a list of wave takes and
     /// writes it as a JSON file.

@@ -2,7 +2,6 @@ using Melvezo;
 using ZenviRen.AssetBundle;
 using ZenviRen.UI.Modal;
 using MVTCG.Network;
-using MVTCG.Rule;
 using Newtonsoft.Json;
 using SilvervineServerEngine;
 using System;
@@ -15,10 +14,10 @@ using xxHashSharp;
 using UnityToy = Melvezo.ToyModule;
 using UnityUI = UnityEngine.UI;
 using ZenviRen.Localization;
-using LocalizationDataRepository = ZenviRen.Data.DB.LocalizationDataRepository;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     internal class StartSceneModule : Melvezo.Module
     {
         public class ServerData
@@ -199,7 +198,7 @@ namespace ZenviRen
         {
             sceneLoadModule.Load("SoundScene");
 
-            IEnumerator loadSound = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("SoundScene");
+            var loadSound = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("SoundScene");
             yield return loadSound;
 
             GameSystem.RegisterModule(new SoundSceneController(), ModulePriority.Default);
@@ -207,7 +206,7 @@ namespace ZenviRen
             GameSystem.RegisterModule(new Presentation.SceneTransition(), ModulePriority.Default);
             sceneLoadModule.Load("DebugInfo");
 
-            IEnumerator loadDebugInfo = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("DebugInfo");
+            var loadDebugInfo = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("DebugInfo");
             yield return loadDebugInfo;
 
             GameSystem.RegisterModule(new DebugInfoCanvasController(), ModulePriority.Default);
@@ -337,7 +336,7 @@ namespace ZenviRen
                 openDialogueMessage.Color = FrameColor.Red;
                 openDialogueMessage.Dispatch();
 
-                IEnumerator waitRetry = WaitFor.Message<RetryConfirmed>();
+                var waitRetry = WaitFor.Message<RetryConfirmed>();
                 yield return waitRetry;
             }
         }
@@ -397,7 +396,7 @@ namespace ZenviRen
         {
             // The wait is created before the scene load starts, so a LoadCompleted that arrives at
             // once cannot be missed.
-            IEnumerator loadMainUI = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("MainUI");
+            var loadMainUI = WaitFor.Message<MVSceneLoadModule.LoadCompleted>("MainUI");
 
             {
                 var reportFunnel = new Presentation.ReportFunnelMessage();
@@ -852,7 +851,7 @@ namespace ZenviRen
                 openMessage.OnConfirmAction = () => { new RetryConfirmed().Dispatch(); };
                 openMessage.Dispatch();
 
-                IEnumerator waitRetry = WaitFor.Message<RetryConfirmed>();
+                var waitRetry = WaitFor.Message<RetryConfirmed>();
                 yield return waitRetry;               
             }
 

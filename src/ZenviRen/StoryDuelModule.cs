@@ -2,22 +2,20 @@ using System;
 using System.Collections.Generic;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Frame;
 using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using EvtaRel.Duel.DuelParameter;
+using static EvtaRel.Duel.DuelParameter;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Message;
 using EvtaRel.Duel.Scenario;
 using DG.Tweening;
 using UnityEngine;
 
 namespace ZenviRen
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Story and special-mission battles: sets the stage label, checks bonus goals during play and
     /// reports the result at the end.

@@ -17,6 +17,14 @@ namespace ZenviRen
         /// <summary> StoryHistory(Story) DB에서 출전 히스토리 가져오기 위한 수단</summary>
         public class GetMaxFinishedQuery : QueryBase
         {
+            public GetMaxFinishedQuery() { }
+
+            public GetMaxFinishedQuery(DuelParameter.DuelType type, ZenviRen.Data.StageDifficulty difficulty)
+            {
+                Type = type;
+                Difficulty = difficulty;
+            }
+
             public DuelParameter.DuelType Type { set; get; } 
             
             public ZenviRen.Data.StageDifficulty Difficulty { set; get; }
@@ -44,6 +52,14 @@ namespace ZenviRen
         /// <summary> StoryHistory(Story) DB에서 가장 최근에 출전한 곳 정보를 가져오기 위한 수단</summary>
         public class GetLastPlayedQuery : QueryBase
         {
+            public GetLastPlayedQuery() { }
+
+            public GetLastPlayedQuery(DuelParameter.DuelType type, ZenviRen.Data.StageDifficulty difficulty)
+            {
+                Type = type;
+                Difficulty = difficulty;
+            }
+
             public DuelParameter.DuelType Type { set; get; } 
             
             public ZenviRen.Data.StageDifficulty Difficulty { set; get; }

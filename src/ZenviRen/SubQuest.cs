@@ -2,7 +2,7 @@ using System;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using EvtaRel.Duel.DuelParameter;
+using static EvtaRel.Duel.DuelParameter;
 using EvtaRel.Duel.Execution;
 using EvtaRel.Duel.Scenario;
 using Newtonsoft.Json;
@@ -16,14 +16,14 @@ namespace ZenviRen
     public abstract partial class SubObjectiveBase
     {
         [JsonProperty, JsonConverter(typeof(StringEnumConverter))]
-        public SubObjectiveResult Result { get; private set; } = SubObjectiveResult.Non;
+        public SubObjectiveResult Result { get; private set; } = SubObjectiveResult.NotDetermined;
         [JsonProperty]
         protected readonly string[] values;
         [JsonProperty]
         public string SubObjectiveID { get; private set; } = String.Empty;
 
         /// <summary>
-        /// Called only while Result is still Non.
+        /// Called only while Result is still NotDetermined.
         /// </summary>
         protected abstract bool CheckSuccess(Duel duel);
 
@@ -43,7 +43,7 @@ namespace ZenviRen
         public bool Check(Duel duel)
         {
             // A decided result is final, so each goal reports a change at most once.
-            if (Result != SubObjectiveResult.Non)
+            if (Result != SubObjectiveResult.NotDetermined)
             {
                 return false;
             }

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using EvtaRel;
 using Melvezo;
 using ZenviRen.Protocol;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 using ZenviRen.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using MVTCG.Network;
 
 namespace ZenviRen

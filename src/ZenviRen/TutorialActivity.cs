@@ -3,12 +3,11 @@ namespace ZenviRen
     using System.Collections.Generic;
     using Newtonsoft.Json;
     using Melvezo;
-    using ZenviRen.Data.DB;
+    using DB = ZenviRen.Data.DB;
     using EvtaRel.Data;
     using ZenviRen.UI.Shop;
     using System.Linq;
     using DuelScene;
-    using ZenviRen.Network;
     using System;
     using ZenviRen.UI;
     using UI.Shop;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.TutorialModule;
+using static ZenviRen.TutorialModule;
 using ZenviRen.UI;
 using DG.Tweening;
 using Melvezo;

@@ -7,7 +7,6 @@ using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.Shop;
 using ZenviRen.Worldmap;
 using IxmeZa;
-using IxmeZa.Data;
 using Melvezo;
 using UnityEngine;
 

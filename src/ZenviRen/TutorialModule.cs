@@ -3,29 +3,23 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using MVTCG.Core;
-using Silvervine.DatabaseReplication;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using MVTCG.Common;
 using ZenviRen.UI;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.UI.Shop;
-using ZenviRen.UI.Common;
 using ZenviRen.UI.HomeMenu;
 using EvtaRel.Duel;
 using ZenviRen.UI.Modal;
 using Melvezo;
 using MVTCG.Network;
-using ZenviRen.Data.DB;
-using Silvervine.Client;
 using RPC = ZenviRen.Protocol.SilvervineRPC;
-using Silvervine.NetworkCore;
 using ZenviRen.Cutscene;
 
 namespace ZenviRen
 {
+	using static ZenviRen.Data.DB;
 	public partial class TutorialModule : Melvezo.Module
 	{
 		public class ProgressCall : MessageBase {}

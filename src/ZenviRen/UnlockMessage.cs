@@ -6,6 +6,21 @@ namespace ZenviRen
     {
         public class IsAvailableProgressQuery : QueryBase
         {
+            /// <summary>
+            /// Without arguments the notice is shown when the progress is locked; set IsShowMessage
+            /// to false for a silent check.
+            /// </summary>
+            public IsAvailableProgressQuery(string progress = null, bool isShowMessage = true)
+            {
+                Progress = progress;
+                IsShowMessage = isShowMessage;
+            }
+
+            public IsAvailableProgressQuery(MVStateModule.State state, bool isShowMessage = true)
+                : this(state.ToString(), isShowMessage)
+            {
+            }
+
 	        /// <summary>
 	        /// Name of the progress step to check; the answer comes back in IsAvailable.
 	        /// </summary>

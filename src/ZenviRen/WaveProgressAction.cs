@@ -5,7 +5,7 @@ using System.Text;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using EvtaRel.Duel.Duel;
+using static EvtaRel.Duel.Duel;
 using EvtaRel.Duel.Execution;
 using EvtaRel.Duel.Objective;
 

@@ -1,4 +1,3 @@
-using Ava;
 using ZenviRen;
 using UnityEngine;
 using UnityEngine.Video;

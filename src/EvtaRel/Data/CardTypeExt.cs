@@ -7,7 +7,7 @@ namespace EvtaRel.Data
 		/// </summary>
 		public static bool IsCharacterCard(this CardType cardType)
 		{
-			return cardType == CardType.CharacterCard || cardType == CardType.RangeCharacterCard;
+			return cardType == CardType.MeleeCharacterCard || cardType == CardType.RangeCharacterCard;
 		}
 	}
 }

@@ -24,6 +24,7 @@ namespace EvtaRel.Data
         public ActionType Action { get; private set; }
         
         [JsonProperty] public Dictionary<int, Dictionary<string, string>> Parameters { get; private set; }
+        public TriggerData(TriggerData o) : this(o.Name, o.Trigger, o.TargettingData, o.Action, o.Parameters?.ToDictionary(x => x.Key, x => new Dictionary<string, string>(x.Value))) { }
         
         [JsonConstructor]
         public TriggerData(string name, TriggerType trigger, TargettingData targettingData, ActionType action, Dictionary<int, Dictionary<string, string>> parameters)

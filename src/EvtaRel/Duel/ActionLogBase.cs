@@ -17,6 +17,7 @@ namespace EvtaRel.Duel
 
         [JsonProperty]
         public readonly int Turn;
+        public ActionLogBase(ActionLogType type, int turn) { this.Type = type; this.Turn = turn; }
 
         /// <summary>
         /// Only Type and Turn are copied, so a clone of a subclass loses its extra fields.

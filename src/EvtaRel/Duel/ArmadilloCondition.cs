@@ -13,7 +13,7 @@ namespace EvtaRel.Duel
             var returnList = new List<IExecution>();
             // Only normal attacks are cancelled; every other attack type passes through with its
             // damage unchanged and no trigger reported.
-            if (attackedType != AttackedType.Attack) return returnList;
+            if (attackedType != AttackedType.Battle) return returnList;
             damage = 0;
             // The trigger execution reports that the effect fired, which only happens when damage
             // was actually zeroed.

@@ -32,6 +32,8 @@ namespace EvtaRel.Duel
         private readonly EnumDictionary<SlotEnum, Slot> slots;
 
         public readonly List<AreaCondition> AreaConditions;
+        public Battlefield() { slots = new EnumDictionary<SlotEnum, Slot>(); AreaConditions = new List<AreaCondition>(); InitSlots(); }
+        public Battlefield(Battlefield o) : this(CopyCollection.Clone(o.slots), o.AreaConditions.Select(x => (AreaCondition)x.Clone()).ToList()) { }
 
         static Battlefield()
         {

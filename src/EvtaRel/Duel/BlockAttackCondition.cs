@@ -8,6 +8,7 @@ namespace EvtaRel.Duel {
         private readonly AttackedType blockAttackedType;
         private readonly string blockSide;
         private readonly int probability;
+        public BlockAttackCondition(int sourceCardId, int conditionId, AttackedType blockAttackedType, string blockSide, int probability) : base(sourceCardId, conditionId, null) { this.blockAttackedType = blockAttackedType; this.blockSide = blockSide; this.probability = probability; }
 
         /// <summary>
         /// Blocks only attacks of the configured type whose attacker is on the configured side

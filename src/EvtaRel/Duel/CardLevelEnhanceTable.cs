@@ -30,7 +30,7 @@ namespace EvtaRel.Duel
                 {
                     // Each key must parse as a rarity name; the parsed rarity then indexes a list
                     // created above.
-                    var rarity = pair.Key.ToEnum<Data.CardRarity>();
+                    var rarity = StringConv.ToEnum<Data.CardRarity>(pair.Key);
                     var key = pair.Value;
 
                     // A zero value stops reading the rest of this row, so entries after the first

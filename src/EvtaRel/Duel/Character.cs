@@ -22,6 +22,8 @@ namespace EvtaRel.Duel
 
         public PlayerNo? KnockoutedPlayerNo { get; set; }
         public CombatCharacterResult EngageResult { get; set; }
+        public Character(Character o) : this(o.CardId, o.hp, o.MaxHP, o.attack, o.Turn, o.AttackedResult, o.KnockoutedPlayerNo, o.EngageResult, o.cardDesc, o.CardData,
+            new EnumDictionary<CharacterFlag, int>(o.flags), o.conditions.ConvertAll(x => (Condition)x.Clone()), o.BaseAttack, o.BaseHp) { }
         /// <summary>
         /// Builds a fresh fielded card: attack and HP come from the card's level and rarity, and
         /// current HP starts equal to max HP.

@@ -29,6 +29,7 @@ namespace EvtaRel.Duel
         public readonly int Damage;
         /// <summary>  未使用項目: 将来そんなこともあるかもしれないんで、 0 初期化して無視しておくこと </summary>
         public readonly int Hp;
+        public CombatCharacterResult(int cardID, string cardName, SlotEnum slotEnum, int damage, int hp) { CardID = cardID; CardName = cardName; SlotEnum = slotEnum; Damage = damage; Hp = hp; }
 
     }
     
@@ -43,6 +44,7 @@ namespace EvtaRel.Duel
         
         public readonly int DefenderDamage;
         public readonly bool IsDefenderDead;
+        public CombatSimulationInfo(int attackerDamage, bool isAttackerDead, int defenderDamage, bool isDefenderDead) { AttackerDamage = attackerDamage; IsAttackerDead = isAttackerDead; DefenderDamage = defenderDamage; IsDefenderDead = isDefenderDead; }
     }
     /// <summary>
     /// Outcome when an attack reaches the leader instead of a card: damage dealt and the HP left
@@ -52,6 +54,7 @@ namespace EvtaRel.Duel
     {
         public readonly int Damage;
         public readonly int HpRemains;
+        public CombatLeaderResult(int damage, int hpRemains) { Damage = damage; HpRemains = hpRemains; }
     }
 
     /// <summary> 戦闘1回分の結果情報 </summary>

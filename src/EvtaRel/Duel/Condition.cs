@@ -27,7 +27,7 @@ namespace EvtaRel.Duel
         public abstract object Clone();
 
         [JsonConstructor]
-        protected Condition(int sourceCardId, int conditionId, int? duration)
+        protected Condition(int sourceCardId, int conditionId, int? duration = null)
         {
             SourceCardId = sourceCardId;
             ConditionId = conditionId;

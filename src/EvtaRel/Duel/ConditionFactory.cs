@@ -90,9 +90,9 @@ namespace EvtaRel.Duel
 			    }
                 case "RecruitEnhanceCondition":
 			        {
-			            var increaseAmount = int.Parse(parameters[ParamType.AttackEnhance.ToString()]);
-			            var stack = duel.FindCardDesc(character.CardId).RecruitCount;
-			            return new StackEnhanceCondition(sourceId, conditionId, increaseAmount,stack);
+			            var increaseAmount2 = int.Parse(parameters[ParamType.AttackEnhance.ToString()]);
+			            var stack2 = duel.FindCardDesc(character.CardId).RecruitCount;
+			            return new StackEnhanceCondition(sourceId, conditionId, increaseAmount2,stack2);
 			        }
                 case "MirrorImageCondition":
 			        return new MirrorImageCondition(sourceId, conditionId);
@@ -104,9 +104,9 @@ namespace EvtaRel.Duel
 			    case "EnhanceByLockedSlotCount":
 			    {
 			        var lockedSlotCount = duel.Battlefield.GetSlots().Values.Count(slot => slot.IsLocked());
-			        var addHp = int.Parse(parameters[ParamType.HpEnhance.ToString()])* lockedSlotCount;
-			        var addAttack = int.Parse(parameters[ParamType.AttackEnhance.ToString()])* lockedSlotCount;
-			        return new AddAttackAndHpCondition(sourceId, conditionId, addAttack, addHp, true);
+			        var addHp2 = int.Parse(parameters[ParamType.HpEnhance.ToString()])* lockedSlotCount;
+			        var addAttack2 = int.Parse(parameters[ParamType.AttackEnhance.ToString()])* lockedSlotCount;
+			        return new AddAttackAndHpCondition(sourceId, conditionId, addAttack2, addHp2, true);
 			    }
 			    case "BattleLineTauntCondition":
 			        return new BattleLineTauntCondition(sourceId, conditionId);
@@ -221,7 +221,7 @@ namespace EvtaRel.Duel
 					return new ExileAfterKnockoutCondition(sourceId, conditionId);
 				case "BlockAttackCondition":
 					{
-						var attackedType = parameters[ParamType.AttackedType.ToString()].Parse<AttackedType>();
+						var attackedType = Melvezo.EnumEx.Parse<AttackedType>(parameters[ParamType.AttackedType.ToString()]);
 						var player = parameters[ParamType.TargetPlayer.ToString()];
 						var value = int.Parse(parameters[ParamType.Percent.ToString()]);
 						return new BlockAttackCondition(sourceId, conditionId, attackedType, player, value);
@@ -232,7 +232,7 @@ namespace EvtaRel.Duel
                     return new ArmadilloCondition(sourceId, conditionId);
 				case "ReflectionCondition":
 					{
-						var attackedType = parameters[ParamType.AttackedType.ToString()].Parse<AttackedType>();
+						var attackedType = Melvezo.EnumEx.Parse<AttackedType>(parameters[ParamType.AttackedType.ToString()]);
 						var damageMagnification = int.Parse(parameters[ParamType.Magnification.ToString()]);
 						var targetPlayer = parameters[ParamType.TargetPlayer.ToString()];
 						var reflectTargetType = parameters[ParamType.ReflectTargetType.ToString()];
@@ -281,7 +281,7 @@ namespace EvtaRel.Duel
                 List<TargetInfo> target = new List<TargetInfo>();
                 Slot targetSlot = duel.Battlefield.FindSlot(targetCharacterId);
                 if (targetSlot != null)
-                    target.Add(new TargetInfo(targetSlot));
+                    target.Add(TargetInfo.ConvertSlotToTargetInfo(targetSlot));
                 return target;
             });
         }
@@ -297,7 +297,7 @@ namespace EvtaRel.Duel
 				List<TargetInfo> target = new List<TargetInfo>();
 				Slot targetSlot = duel.Battlefield.FindSlot(targetCharacterId);
 				if (targetSlot != null)
-					target.Add(new TargetInfo(targetSlot));
+					target.Add(TargetInfo.ConvertSlotToTargetInfo(targetSlot));
 				return target;
 			});
 		}
@@ -310,7 +310,7 @@ namespace EvtaRel.Duel
         {
             return CreateConditionTriggerExecution(duel, sourceCardId, conditionId, status, () => {
                 List<TargetInfo> target = new List<TargetInfo>();
-                target.Add(new TargetInfo(targetPlayer));
+                target.Add(new TargetInfo(targetPlayer, null, null, "Leader"));
                 return target;
             });
 		}
@@ -325,7 +325,7 @@ namespace EvtaRel.Duel
 			{
 				var slot = duel.Battlefield.GetSlot(slotEnum);
 				var target = new List<TargetInfo>();
-				target.Add(new TargetInfo(slot.PlayerNo, slot.SlotEnum, null, EffectObject.Slot));
+				target.Add(new TargetInfo(TargetInfo.Type.Slot, slot.PlayerNo, slot.SlotEnum, null, null));
 				return target;
 			});
 		}

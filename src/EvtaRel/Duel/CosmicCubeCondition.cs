@@ -14,6 +14,7 @@ namespace EvtaRel.Duel
         [JsonProperty] public int ShardCount { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
         [JsonProperty] public bool CreateImmediately { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
         [JsonProperty] public DropCosmicCube.CubeState DropState { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public CosmicCubeCondition(int sourceId, int conditionId, int shardCount, bool isRemoveWhenDestoryed, DropCosmicCube.CubeState cubeState) : base(sourceId, conditionId, null) { ShardCount = shardCount; CreateImmediately = isRemoveWhenDestoryed; DropState = cubeState; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override List<IExecution> ProcessAddCondition(Duel duel, SlotEnum slotEnum)

@@ -22,6 +22,10 @@ namespace EvtaRel.Duel
         /// Copies the source deck's cards, so edits to one deck's list do not affect the other.
         /// </summary>
         public Deck(Deck deck) => Cards = CopyCollection.Clone<CardDesc>(deck.GetCards()) as List<CardDesc>;
+        /// <summary>
+        /// The deck's cards get ids from startId on in list order (InstantiateDeck starts Player2 after Player1's cards, so ids stay unique).
+        /// </summary>
+        public Deck(Duel duel, DeckInfo deckInfo, PlayerNo playerNo, int startId) : this() => ChangeCardInfo(duel, playerNo, deckInfo.Cards, startId);
 
         /// <summary>
         /// IsReference makes Json.NET write the list once and refer back to it by id where the same

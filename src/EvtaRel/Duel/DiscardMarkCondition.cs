@@ -5,6 +5,7 @@ namespace EvtaRel.Duel {
 
     public partial class DiscardMarkCondition : StackCondition {
         public readonly string Target;
+        public DiscardMarkCondition(int sourceCardId, int conditionId, string target, int? stackMaxCount) : base(sourceCardId, conditionId, stackMaxCount) { Target = target; }
         /// <summary>
         /// Resets the counter to 0 at the start of the end-turn phase, so discards are only counted
         /// within one turn.

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Melvezo;
-using EvtaRel.Duel.Effect;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
 using EvtaRel.Data;
@@ -97,7 +96,45 @@ namespace EvtaRel.Duel
             BattleConfig = battleConfig;
         }
 
+        /// <summary>
+        /// A new duel as DuelModule.CreateDuel makes it: empty board, both players with their leader, HP and deck (in the
+        /// library, unshuffled until DuelActionStartDuel), one AI seat each; turn 0 in TurnBeginPhase.
+        /// </summary>
+        public Duel(DuelParameter p, ICardFactory cardFactory, TriggerTable triggerTable, CardLevelEnhanceTable cardEnhanceTable, TurnByCosmicFragmentTable turnByCosmicFragmentTable, BattleConfigData battleConfig)
+        {
+            Init();
+            CardFactory = cardFactory; TriggerTable = triggerTable; CardEnhanceTable = cardEnhanceTable; TurnByCosmicFragmentTable = turnByCosmicFragmentTable; BattleConfig = battleConfig;
+            DuelType = p.Type; StageID = p.stageID; MyPlayerNo = p.MyPlayerNo; IsDebugUsable = p.UseDevOption; AIPanelty = p.AIPenaltyStat; TurnTimeTable = p.TurnTimeTable;
+            InitialPlayerResource = p.InitialPlayerResources; InitialFieldResource = p.InitialFieldResource; DuelVersion = DuelConstant.DuelVersion;
+            NotToDrawCardsList = new List<string>(); AIPlayers = new List<AIPlayer>();
+            players = new Player[2];
+            foreach (var pno in new[] { PlayerNo.Player1, PlayerNo.Player2 })
+            {
+                players[(int)pno] = new Player(pno, p.GetInitialHP(pno), p.GetMaxHP(pno), p.GetLeader(pno));
+                players[(int)pno].SetDeck(p.InstantiateDeck(this, pno));
+                AIPlayers.Add(new AIPlayer(p.AIModes == null ? AIMode.Disable : p.AIModes[(int)pno], p.AIScores == null ? null : p.AIScores[(int)pno]));
+            }
+            Turn = 0; TurnSide = PlayerNo.Player1; Phase = Phase.TurnBeginPhase; Winner = PlayerNo.Neutral; DuelTime = TimeSpan.Zero;
+        }
+
+        /// <summary>
+        /// A deep copy for simulation; it shares only the tables and the card factory, and its characters point at its own cards.
+        /// </summary>
+        public Duel(Duel o)
+            : this(o.Turn, o.CampaignStartTurn, o.TurnSide, o.Phase, o.IsDuelEnd, o.Winner, o.DuelType, o.StageID, new Battlefield(o.Battlefield), o.MyPlayerNo,
+                   CopyCollection.Clone(o.UsedEventCardInfos), CopyCollection.Clone(o.UsedTriggerEventCardInfos), o.LastUsedEventCardInfo, o.players.Select(x => new Player(x)).ToArray(),
+                   new List<DuelFlag>(o.Flags), o.conditionId, o.Wave == null ? null : new Wave(o.Wave), o.NotToDrawCardsList == null ? null : new List<string>(o.NotToDrawCardsList),
+                   o.AIPlayers?.Select(x => x == null ? null : new AIPlayer(x)).ToList(), o.CampaignStep, o.Dialogues, o.InitialPlayerResource, o.InitialFieldResource,
+                   o.DuelTimerStartTime, o.DuelTime, o.MainPhaseEndTime, o.AIPanelty, o.IsDebugUsable, o.DuelVersion, o.TurnTimeTable, o.BattleConfig)
+        {
+            CardFactory = o.CardFactory; TriggerTable = o.TriggerTable; CardEnhanceTable = o.CardEnhanceTable; TurnByCosmicFragmentTable = o.TurnByCosmicFragmentTable;
+            LastAttackerName = o.LastAttackerName; MustLastBattleLineAttack = o.MustLastBattleLineAttack; NeedMatchStateUpdate = o.NeedMatchStateUpdate; NeedUnoccupiedStateUpdate = o.NeedUnoccupiedStateUpdate;
+            currentDetailCard = o.currentDetailCard; checkCardName = o.checkCardName; preCheckCardID = o.preCheckCardID; dialogueKeyWhenBlock = o.dialogueKeyWhenBlock; checkDetailPopupCardName = o.checkDetailPopupCardName;
+            Battlefield.ForEachCharacter((slot, character) => { var card = FindCardDesc(character.CardId); if (card != null) character.SetCardDesc(card); });
+        }
+
         public int Turn { get; set; } // 턴이 시작될 때만 증가시킬 것
+
         /// <summary>
         /// Turns since the current wave started; 0 when there is no wave. Example: Turn 7 with a
         /// wave starting at turn 4 gives 3.
@@ -252,7 +289,7 @@ namespace EvtaRel.Duel
 		/// Returns null for any phase without an end action; ExecuteAction treats a null action as
 		/// doing nothing.
 		/// </summary>
-		public static IDuelAction CreateEndPhaseAction(PlayerNo turnSide, Phase phase, bool byTimeout)
+		public static IDuelAction CreateEndPhaseAction(PlayerNo turnSide, Phase phase, bool byTimeout = false)
 		{
 			switch (phase)
 			{
@@ -493,9 +530,9 @@ namespace EvtaRel.Duel
 		}
 		private static IDuelAction InstantiateAction(string actionName, string actionData)
 		{
-			// The name is resolved only within the EvtaRel.Duel.Action namespace of the EvtaRel
-			// assembly. An unknown name gives null, and ExecuteAction then returns an empty list.
-			Type type = Type.GetType("EvtaRel.Duel.Action." + actionName + ", EvtaRel");
+			// The name is resolved only within the EvtaRel.Duel.Action namespace of the assembly
+			// holding Duel. An unknown name gives null, and ExecuteAction then returns an empty list.
+			Type type = typeof(Duel).Assembly.GetType("EvtaRel.Duel.Action." + actionName);
 			if (type != null)
 				return JsonConvert.DeserializeObject(actionData, type) as IDuelAction;
 

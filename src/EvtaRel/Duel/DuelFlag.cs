@@ -94,5 +94,11 @@ namespace EvtaRel.Duel
 
         DisableDropResource,
         AlreadyDropResource,
+        IsUserEndTurn,
+        IsOponentEndTurn,
+        player1_EnableBalanceBreak,
+        player2_EnableBalanceBreak,
+        UsedBalanceLifeForStagePlayer,
+        UsedBalanceLifeForStageOpponent,
     }
 }

@@ -1,4 +1,3 @@
-using Melvezo.Core.CustomExtensionMethod;
 using Newtonsoft.Json;
 using Sirenix.OdinInspector;
 using System;
@@ -25,6 +24,7 @@ namespace EvtaRel.Duel
         }
 
         public Dictionary<ObjectiveType, Dictionary<string, int>> Data { get; private set; }
+        public PlayerRecords(PlayerRecords o) : this(o.Data.ToDictionary(x => x.Key, x => new Dictionary<string, int>(x.Value))) { }
 
         /// <summary>
         /// Returns 0 when the type has no entry or the target has never been counted.
@@ -159,6 +159,8 @@ namespace EvtaRel.Duel
     {
         public Dictionary<string, Records> DataDic = new Dictionary<string, Records>();
         public List<string> DataList = new List<string>();
+        public Records(int data) { Data = data; }
+        public Records(Records o) : this(CopyCollection.Clone(o.DataDic), o.Data, new List<string>(o.DataList)) { }
 
         /// <summary>
         /// Data starts at its default of 0, so a new record holds exactly value.

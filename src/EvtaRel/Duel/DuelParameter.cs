@@ -47,6 +47,8 @@ namespace EvtaRel.Duel
 		public int stageID;
 
 		public readonly List<int> TurnTimeTable;
+		public DuelParameter(DuelParameter o) : this(o.Type, o.MyPlayerNo, (Leader[])o.leaders.Clone(), (int[])o.initialHps.Clone(), (int[])o.maxHps.Clone(), (DeckInfo[])o.deckInfos.Clone(),
+            (AIMode[])o.AIModes?.Clone(), (AIScore[])o.AIScores?.Clone(), o.AIPenaltyStat, (int[])o.InitialPlayerResources?.Clone(), o.InitialFieldResource, o.TurnTimeTable, o.UseDevOption) { stageID = o.stageID; }
 
 		#endregion
 
@@ -148,6 +150,7 @@ namespace EvtaRel.Duel
 			/// it.
 			/// </summary>
 			Replay = 12,
+			Tutorial_Roguelike = 13,
 		}
 
 		#endregion

@@ -17,6 +17,7 @@ namespace  EvtaRel.Duel
 		/// </summary>
 		public Queue<int> TargetIdList { get; set; } = new Queue<int>();
 		public readonly bool IsIncrease = true;
+		protected EnhanceMarkAreaCondition(int sourceId, int conditionId, int mainTargetId, bool isIncrease) : base(sourceId, conditionId, mainTargetId) { IsIncrease = isIncrease; }
 
 
 		public abstract List<IExecution> CreateTargetConditionExecutions(Duel duel, int targetId);
@@ -40,7 +41,7 @@ namespace  EvtaRel.Duel
 				// If the head card is no longer on the field, targetInfo stays empty but the entry
 				// is still taken off the queue, so the queue keeps moving.
 				if (slot != null) {
-					var info = new TargetInfo (slot);
+					var info = TargetInfo.ConvertSlotToTargetInfo (slot);
 					targetInfo.Add (info);
 				}
 

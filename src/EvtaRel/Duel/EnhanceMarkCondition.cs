@@ -10,6 +10,7 @@ namespace EvtaRel.Duel {
         protected readonly int AreaConditionId;
         [JsonProperty]
         protected readonly bool IsIncrease;
+        public EnhanceMarkCondition(int sourceCardId, int conditionId, int areaConditionId, bool isIncrease) : base(sourceCardId, conditionId, null) { this.AreaConditionId = areaConditionId; this.IsIncrease = isIncrease; }
 
         /// <summary>
         /// The area condition is updated only when the change goes in the mark's direction:

@@ -18,7 +18,7 @@ namespace EvtaRel.Duel
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[JsonConstructor]
-		public HpEnhanceCondition(int sourceCardId, int conditionId, int hpEnhance, int? duration) : 
+		public HpEnhanceCondition(int sourceCardId, int conditionId, int hpEnhance, int? duration = null) : 
 				base(sourceCardId, conditionId, duration)
 		{
 			this.HpEnhance = hpEnhance;

@@ -2,7 +2,6 @@ using System;
 
 namespace EvtaRel.Duel
 {
-    using Melvezo.Core.Application;
     using EvtaRel.Duel.Execution;
     using Newtonsoft.Json;
     using UnityEngine;

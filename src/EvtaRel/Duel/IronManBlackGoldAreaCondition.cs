@@ -16,6 +16,7 @@ namespace EvtaRel.Duel
 		private readonly AttackedType blockAttackedType;
 		[JsonProperty]
 		private readonly string blockSide;
+	    public IronManBlackGoldAreaCondition(int sourceId, int conditionId, AttackedType blockAttackedType, string blockSide) : base(sourceId, conditionId, sourceId) { this.blockAttackedType = blockAttackedType; this.blockSide = blockSide; }
 
 
 		public override List<IExecution> UpdateAreaCondition(Duel duel, Slot sourceSlot, Slot targetSlot, int targetCardId)

@@ -6,6 +6,7 @@ namespace EvtaRel.Duel {
     public partial class KnockoutMarkCondiiton : StackCondition {
 
         public readonly string Target;
+        public KnockoutMarkCondiiton(int sourceCardId, int conditionId, string target, int? stackMaxCount) : base(sourceCardId, conditionId, stackMaxCount) { Target = target; }
 
         /// <summary>
         /// At the start of the end-turn phase the mark's counter is set back to 0, so the count

@@ -28,7 +28,7 @@ namespace EvtaRel.Duel
         /// UsedCardId may be null when the action used no card.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public LastUsedAction(LastUsedActionType actionType, int? usedCardId)
+        public LastUsedAction(LastUsedActionType actionType, int? usedCardId = null)
         {
             ActionType = actionType;
             UsedCardId = usedCardId;

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel
         public readonly int DefaultLeaderHp;
         public readonly bool IsLeaderSkillUsable;
         public readonly string OriginalLeaderName;
+        public Leader(string name, int defaultLeaderHp, bool isLeaderSkillUsable, string originalLeaderName) { Name = name; DefaultLeaderHp = defaultLeaderHp; IsLeaderSkillUsable = isLeaderSkillUsable; OriginalLeaderName = originalLeaderName; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetLeaderNameForLeaderSkill()

@@ -7,6 +7,7 @@ namespace EvtaRel.Duel
 {
     public partial class LootCondition : SlotCondition
     {
+        public LootCondition(int sourceId, int conditionId, string lootId, int itemCount = 1) : base(sourceId, conditionId, null) { LootId = lootId; ItemCount = itemCount; }
         [JsonProperty] public string LootId { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
         [JsonProperty] public int ItemCount { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
 

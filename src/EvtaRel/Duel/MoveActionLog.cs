@@ -12,5 +12,6 @@ namespace EvtaRel.Duel
 
         [JsonProperty]
         public readonly int CardId;
+        public MoveActionLog(int turn, int cardId, SlotEnum slotEnum) : base(ActionLogType.Move, turn) { this.CardId = cardId; this.SlotEnum = slotEnum; }
     }
 }

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel
         private readonly RecruitOption option;
         private readonly int noticeValue;
         private readonly PlayerNo playerNo;
+        public NoticeSlotCondition(int sourceId, int conditionId, int noticeValue, CardDesc card, RecruitOption option, PlayerNo playerNo) : base(sourceId, conditionId, null) { this.noticeValue = noticeValue; this.card = card; this.option = option; this.playerNo = playerNo; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override List<IExecution> ProcessAddCondition(Duel duel, SlotEnum slotEnum)

@@ -19,5 +19,6 @@ namespace EvtaRel.Duel
 
         [JsonProperty]
         public List<IExecution> Executions;
+        public ObserveAction(DateTime dateTime, IDuelAction action, List<IExecution> executions = null) { this.DateTime = dateTime; this.Action = action; this.Executions = executions ?? new List<IExecution>(); }
     }
 }

@@ -36,6 +36,23 @@ namespace EvtaRel.Duel
         #endregion
 
         #region コンストラクタ
+        public Player(PlayerNo playerNo, int initialHp, int maxHp, Leader leader)
+        {
+            PlayerNo = playerNo; InitialHp = initialHp; HP = initialHp; MaxHp = maxHp; Leader = leader;
+            Init();
+        }
+
+        public Player(Player o)
+        {
+            InitialHp = o.InitialHp; HP = o.HP; MaxHp = o.MaxHp; Leader = o.Leader; PlayerNo = o.PlayerNo; tokenId = o.tokenId;
+            Records = (PlayerRecords)o.Records.Clone(); deck = o.deck.Clone(); tokenCardList = (List<CardDesc>)CopyCollection.Clone(o.tokenCardList);
+            library = o.library.Clone(deck, tokenCardList); usedZone = o.usedZone.Clone(deck, tokenCardList); hand = o.hand.Clone(deck, tokenCardList);
+            flags = new List<KeyValuePair<PlayerFlag, int>>(o.flags); conditions = o.conditions.Select(c => (PlayerCondition)c.Clone()).ToList();
+            UseCardRecords = (Archive)o.UseCardRecords.Clone(); ShowedCardRecords = new Dictionary<string, int>(o.ShowedCardRecords); LastUsedAction = o.LastUsedAction;
+            ActionLogList = new List<ActionLogBase>(o.ActionLogList); MaxResourceCount = o.MaxResourceCount; ResourceCount = o.ResourceCount;
+            AbleToGetReward = o.AbleToGetReward; IgnoreDamage = o.IgnoreDamage; IgnoreConsumeResource = o.IgnoreConsumeResource;
+        }
+
         /// <summary>
         /// コンストラクタ
         /// </summary>

@@ -19,5 +19,10 @@ namespace EvtaRel.Duel
         public readonly BattlefieldSnapshotResult BattlefieldSnapshotResult;
         [JsonProperty]
         public readonly DuelValueSnapshotResult DuelValueSnapshotResult;
+        
+        public RecoverSnapshot(PlayerSnapshotResult myPlayerSnapshotResult, PlayerSnapshotResult opponentPlayerSnapshotResult, BattlefieldSnapshotResult battlefieldSnapshotResult, DuelValueSnapshotResult duelValueSnapshotResult)
+        {
+            MyPlayerSnapshotResult = myPlayerSnapshotResult; OpponentPlayerSnapshotResult = opponentPlayerSnapshotResult; BattlefieldSnapshotResult = battlefieldSnapshotResult; DuelValueSnapshotResult = duelValueSnapshotResult;
+        }
     }
 }

@@ -12,5 +12,6 @@ namespace EvtaRel.Duel
 
         [JsonProperty]
         public readonly int CardId;
+        public RecruitActionLog(int turn, int cardId, SlotEnum slotEnum) : base(ActionLogType.Recruit, turn) { this.CardId = cardId; this.SlotEnum = slotEnum; }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melvezo;
-using Melvezo.Core.CustomExtensionMethod;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Sirenix.OdinInspector;
@@ -37,6 +36,8 @@ namespace EvtaRel.Duel
         public readonly SlotEnum SlotEnum;
 
         [JsonProperty] private Character character;
+        public Slot(SlotEnum slotEnum, Character character) : this(slotEnum, character, null, null) { }
+        public Slot(Slot o) : this(o.SlotEnum, o.character == null ? null : new Character(o.character), new List<SlotFlag>(o.Flags), o.SlotConditions.Select(x => (SlotCondition)x.Clone()).ToList()) { }
 
         [JsonProperty(ItemConverterType = typeof(StringEnumConverter))]
         public List<SlotFlag> Flags { get; private set; }

@@ -7,6 +7,7 @@ namespace EvtaRel.Duel
         public readonly Slot TargetSlot;
         public readonly Slot Slot;
         public readonly float Distance;
+        public SlotDistancePair(Slot targetSlot, Slot slot) { TargetSlot = targetSlot; Slot = slot; Distance = DuelCalculator.GetSlotDistance(targetSlot.SlotEnum, slot.SlotEnum); }
 
         public bool IsSameDistance(float distance)
         {

@@ -14,5 +14,7 @@ namespace EvtaRel.Duel
         LockedSlot,
         ReserveLockSlot,
         Recruited,
+        IceWall,
+        CanMoveHere,
     }
 }

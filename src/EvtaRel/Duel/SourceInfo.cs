@@ -11,5 +11,6 @@ namespace EvtaRel.Duel
         public readonly PlayerNo PlayerNo;
         public readonly Slot Slot;
         public readonly Character Character;
+        public SourceInfo(PlayerNo playerNo, Slot slot, Character character) { PlayerNo = playerNo; Slot = slot; Character = character; }
     }
 }

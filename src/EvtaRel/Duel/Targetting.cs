@@ -113,10 +113,10 @@ namespace EvtaRel.Duel
                     switch (targettingInfo.TargettingBase)
                     {
                         case TargettingBase.MyLeader:
-                        case TargettingBase.EnemyLeader:
+                        case TargettingBase.OpponentLeader:
                             bool isMyLeader = targettingInfo.TargettingBase == TargettingBase.MyLeader;
                             PlayerNo targetPlayerNo = (isMyLeader) ? usePlayerNo : usePlayerNo.GetOppositePlayerNo();
-                            string targetName = (isMyLeader) ? nameof(TargettingBase.MyLeader) : nameof(TargettingBase.EnemyLeader);
+                            string targetName = (isMyLeader) ? nameof(TargettingBase.MyLeader) : "EnemyLeader";
                             
                             bool isAvailableLeaderTarget = true;  
 
@@ -207,7 +207,7 @@ namespace EvtaRel.Duel
                             }
                                 
                             break;
-                        case TargettingBase.Self:
+                        case TargettingBase.SourceSlot:
                             // Requires a non-null source character; a card no longer on the board
                             // yields no source.
                             Slot triggerSlot = duel.Battlefield.FindSlot(source.CardId);
@@ -256,7 +256,7 @@ namespace EvtaRel.Duel
                     candidates = GetOrderSlot(candidates, targetChoiceType, duel, source, parameters);
                 }
                 
-                finalCandidates.AddRange(candidates);
+                finalCandidates.UnionWith(candidates);
 
             }
             

@@ -452,7 +452,7 @@ namespace EvtaRel.Duel
         /// controller, whatever the target's actual HP was.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<IExecution> KnockOut(Duel duel, List<TargetInfo> targets, int id, AttackedType attackedType)
+        public static List<IExecution> KnockOut(Duel duel, List<TargetInfo> targets, int id, AttackedType attackedType = AttackedType.Battle)
         {
             List<IExecution> list = new List<IExecution>();
             PlayerNo controller = duel.GetController(id);

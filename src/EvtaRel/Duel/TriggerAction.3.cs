@@ -43,7 +43,7 @@ namespace EvtaRel.Duel
 
             foreach (var target in targets)
             {
-                var recruitExecutions = TriggerHelper.RecruitTokenCharacters(duelClone, pno, target, tokenName, duration: null, castLevelAdd: null, combinationLevel: sourceCharacter.Level);
+                var recruitExecutions = TriggerHelper.RecruitTokenCharacters(duelClone, pno, target, tokenName, null, null, sourceCharacter.Level);
                 foreach (var e in recruitExecutions)
                 {
                     e.Execute(duelClone);
@@ -220,14 +220,14 @@ namespace EvtaRel.Duel
         public static List<IExecution> ChainLightningEnemyTarget(Duel duel, Dictionary<string, string> parameters, List<TargetInfo> targets, int id, PlayerNo pno)
         {
             var targetPlayerNo = pno.GetOppositePlayerNo();
-            Func<Duel, List<Slot>> f = (x) => x.Battlefield.LaneSlots[targetPlayerNo].Where(slot => !slot.GetFlag(SlotFlag.IceWall)).ToList();
+            Func<Duel, List<Slot>> f = (x) => x.Battlefield.GetCharacterSlots(targetPlayerNo).Where(slot => !slot.HasFlag(SlotFlag.IceWall)).ToList();
 
             return ChainLightning(duel, parameters, targets, id, f);
         }
 
         public static List<IExecution> ChainLightningAllTarget(Duel duel, Dictionary<string, string> parameters, List<TargetInfo> targets, int id)
         {
-            Func<Duel, List<Slot>> f = (x) => x.Battlefield.FindAliveSlots();
+            Func<Duel, List<Slot>> f = (x) => x.Battlefield.GetCharacterSlots().Where(slot => slot.GetCharacter().GetHp() > 0).ToList();
 
             return ChainLightning(duel, parameters, targets, id, f);
         }
@@ -295,7 +295,7 @@ namespace EvtaRel.Duel
                     
 
                     var ch = slot.GetCharacter();
-                    var newTarget = new TargetInfo(slot.PlayerNo, slot.SlotEnum, ch.CardId, duelTurnLogName: ch.Name);
+                    var newTarget = new TargetInfo(slot.PlayerNo, slot.SlotEnum, ch.CardId, targetName: ch.Name);
                     // The caller's targets list is extended in place with every slot the chain
                     // reaches, so callers see all hit units after the call.
                     targets.Add(newTarget);
@@ -324,14 +324,14 @@ namespace EvtaRel.Duel
             var ret = TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { targets[0] }, damage);
             executions.AddRange(ret);
 
-            // f damages the unit at a given line and lane on the source player's side and lowers
+            // f damages the unit at a given line and lane of the board and lowers
             // damage for the next hit; an empty list means no slot or no unit there, which ends
             // that direction.
             Func<int, int, List<IExecution>> f = (ln, plane) =>
             {
                 var tmpExecutions = new List<IExecution>();
                 // そのスロットが無ければ次へ
-                var duelSlot = duel.Battlefield.LaneSlots[sourcePlayer].Find(ds => ds.GetLane() == plane && ds.GetLine() == ln);
+                var duelSlot = duel.Battlefield.GetSlots().Values.FirstOrDefault(ds => ds.GetLane() == plane && ds.GetLine() == ln);
                 if (duelSlot == null)
                 {
                     return tmpExecutions;
@@ -344,7 +344,7 @@ namespace EvtaRel.Duel
                     return tmpExecutions;
                 }
 
-                var newTarget = new TargetInfo(sourcePlayer, duelSlot.SlotEnum, character.CardId, duelTurnLogName: character.Name);
+                var newTarget = new TargetInfo(sourcePlayer, duelSlot.SlotEnum, character.CardId, targetName: character.Name);
                 tmpExecutions = TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { newTarget }, damage);
                 // damage is shared across all four directions, so each later hit is weaker no
                 // matter which direction it falls in.
@@ -410,7 +410,7 @@ namespace EvtaRel.Duel
             foreach (var slot in targetSlots)
             {
                 var character = slot.GetCharacter();
-                var duelTarget = new TargetInfo(character.Controller, slot.SlotEnum, character.CardId, duelTurnLogName: character.Name);
+                var duelTarget = new TargetInfo(character.Controller, slot.SlotEnum, character.CardId, targetName: character.Name);
                 targets.Add(duelTarget);
             }
 
@@ -550,10 +550,10 @@ namespace EvtaRel.Duel
                     // source card, so stacked locks are all lifted.
                     targetSlot.ForeachSlotCondition((condition) =>
                     {
-                        if (condition is SlotLockCondition)
+                        if (condition is LockSlotCondition)
                         {
-                            var slotLockCondition = condition as SlotLockCondition;
-                            executions.AddRange(DuelCalculator.CreateUnLockSlotExecution(duel, slotLockCondition.SourceCardId, target.SlotEnum.Value));
+                            var slotLockCondition = condition as LockSlotCondition;
+                            executions.AddRange(DuelCalculator.CreateUnLockSlotExecution(duel, slotLockCondition.SourceId, target.SlotEnum.Value));
                         }
                     });
 

@@ -4,7 +4,6 @@ using EvtaRel.Duel.Execution;
 using Melvezo;
 using System;
 using System.Linq;
-using EvtaRel.EngineData;
 
 namespace EvtaRel.Duel
 {

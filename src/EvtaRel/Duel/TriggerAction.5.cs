@@ -39,12 +39,12 @@ namespace EvtaRel.Duel
             Func<PlayerNo, List<int>> getEmptySlotEnums = (pn) =>
             {
                 var cardIds = new List<int>();
-                var slots = simulated.Battlefield.GetSlots(pn);
+                var slots = simulated.Battlefield.GetEmptySlots();
                 for (int i = 0; i < slots.Count; i++)
                 {
-                    // The slot index plus one is stored and later cast to SlotEnum.
+                    // The slot's SlotEnum is stored and later cast back.
                     if (slots[i].GetCharacter() == null)
-                        cardIds.Add(i + 1);
+                        cardIds.Add((int)slots[i].SlotEnum);
                 }
                 return cardIds;
             };
@@ -52,14 +52,14 @@ namespace EvtaRel.Duel
             var anotherPlayerEmptyCardIds = getEmptySlotEnums(anotherPlayerNo);
 
             var emptySlots = simulated.Battlefield.GetEmptySlots();
-            // Each token is recruited, cleared of the Vanished flag and given token 88. The whole
-            // sequence is appended in that order for each slot filled.
+            // Each slot filled gets the TokenName token of the given player, recruited on the clone
+            // first so the next token gets the next id.
             Action<SlotEnum, int> recruitAction = (newSlotEnum, pNo) =>
             {
-                executions.Add(new RecruitToken(sourceId, (SlotEnum)newSlotEnum));
-                executions.Add(new RecruitFromEmpty((PlayerNo)pNo, (SlotEnum)newSlotEnum));
-                executions.Add(new SetCharacterFlag(newSlotEnum, CharacterFlag.Vanished, false));
-                executions.AddRange(new AddToken(TokenInfo.Create((SlotEnum)newSlotEnum, BaseToken.Get(88))).GenerateExecutionList(playerNo, sourceId, 1));
+                if (!parameters.TryGetValue(ParamType.TokenName.ToString(), out var tokenName)) return;
+                var recruitExecutions = TriggerHelper.RecruitTokenCharacters(simulated, (PlayerNo)pNo, new TargetInfo((PlayerNo)pNo, newSlotEnum, null, null), tokenName, null, null, null);
+                recruitExecutions.ForEach(execution => execution.Execute(simulated));
+                executions.AddRange(recruitExecutions);
             };
             var recruitCount = int.Parse(parameters[ParamType.Count.ToString()]);
             var total = 0;
@@ -70,9 +70,9 @@ namespace EvtaRel.Duel
             {
                 if (emptySlotEnums.Count > 0 && emptyCardIds.Count > 0)
                 {
-                    recruitAction((SlotEnum)emptyCardIds[0], (int)emptySlotEnums[0].PlayerNo);
-                    emptyCardIds.RemoveAt(0);
-                    emptySlotEnums.RemoveAt(0);
+                    var slotEnum = (SlotEnum)emptyCardIds[0];
+                    recruitAction(slotEnum, (int)(emptyCardIds == myPlayerEmptyCardIds ? myPlayerNo : anotherPlayerNo));
+                    myPlayerEmptyCardIds.Remove((int)slotEnum); anotherPlayerEmptyCardIds.Remove((int)slotEnum); emptySlotEnums.RemoveAll(slot => slot.SlotEnum == slotEnum);
                     sum = ++sum;
                 }
                 return sum;
@@ -314,25 +314,24 @@ namespace EvtaRel.Duel
                 var character = duel.Battlefield.FindCharacter(targetId);
                 character.ForeachCondition(condition =>
                 {
-                    TriggerCondition triggerCondition = condition as TriggerCondition;
-                    if (triggerCondition != null)
+                    Condition triggerCondition = condition;
+                    if (triggerCondition.SourceCardId == targetId)
                     {
                         executions.Add(new RemoveCondition(targetId, triggerCondition.ConditionId));
                     }
                 });
-                // Area triggers are removed when they target the controlling player of this
-                // character, not only this character. Both the area entry and its per-character
-                // copy are removed.
+                // Area conditions this character is the source of are removed, and what they gave
+                // this character is undone.
                 duel.Battlefield.ForeachAreaCondition(condition =>
                 {
-                    TriggerCondition triggerCondition = condition as TriggerCondition;
-                    if (triggerCondition != null && triggerCondition.TargetPlayerNo == character.Controller)
+                    var triggerCondition = condition;
+                    if (triggerCondition.SourceCardId == targetId)
                     {
                         var areaCondition = condition as AreaCondition;
                         if (areaCondition != null)
                         {
-                            executions.Add(new RemoveAreaCondition(areaCondition.TargetPlayerNo, areaCondition.ConditionId));
-                            executions.AddRange(ConditionFactory.CreateRemoveCharacterAreaConditionExecution(characterId: targetId, conditionId: areaCondition.ConditionId, targetSlot: character.Controller, conditionAreaType: areaCondition.ConditionAreaType));
+                            executions.Add(new RemoveAreaCondition(areaCondition.ConditionId));
+                            executions.AddRange(areaCondition.ProcessCharacterLeave(duel, targetId));
                         }
                     }
                 });
@@ -415,12 +414,12 @@ namespace EvtaRel.Duel
                 //keyにトークン名
                 var recruitTargets = new List<TargetInfo>();
                 recruitTargets.Add(target);
-                PlayerNo targetPlayerNo;
-                // The target's TargetType must parse as a PlayerNo. Otherwise this target recruits
+                PlayerNo targetPlayerNo = target.PlayerNo;
+                // The target must belong to a player (not Neutral). Otherwise this target recruits
                 // nothing but still takes the HP loss below.
-                if (EnumUtility.TryParse<PlayerNo>(target.TargetType, out targetPlayerNo) == false)
+                if (targetPlayerNo.IsPlayer() == false)
                 {
-                    Debug.Log(LogLevel.ASSERT, typeof(TriggerAction), " RecruitToken Failed");
+                    UnityEngine.Debug.LogError("TriggerAction RecruitToken Failed");
                     return;
                 }
                 var recruitExecutions = TokenRecruit(simulated, sourceId, parameter, recruitTargets, targetPlayerNo);

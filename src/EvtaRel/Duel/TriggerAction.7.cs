@@ -120,7 +120,7 @@ namespace EvtaRel.Duel
             // resources. Nothing is spent.
             if (player.ResourceCount >= minCount)
             {
-                executions.AddRange(ChangeSlotResourceCount(duel, targets, parameters, up: true));
+                executions.AddRange(ChangeSlotResourceCount(duel, targets, parameters));
             }
             
             return executions;
@@ -206,7 +206,7 @@ namespace EvtaRel.Duel
             {
                 // Players lose a random amount of HP, characters gain a fixed attack boost, and
                 // any other target type is ignored.
-                if (targetInfo.TargetType == TargetInfo.Type.Player)
+                if (targetInfo.TargetType == TargetInfo.Type.Leader)
                 {
                     var randomMinHpEnhance = int.Parse(parameters[ParamType.RandomMinHpEnhance.ToString()]);
                     var randomMaxHpEnhance = int.Parse(parameters[ParamType.RandomMaxHpEnhance.ToString()]);

@@ -3,18 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel.Data;
 using EvtaRel.Duel.Execution;
-using TOYSDK;
 
 namespace EvtaRel.Duel {
     public static partial class TriggerAction {
+        // The slot a target stands on (none for a leader target).
+        private static List<Slot> TargetSlots(Duel duel, TargetInfo targetInfo) => targetInfo.SlotEnum.HasValue ? new List<Slot> { duel.Battlefield.GetSlot(targetInfo.SlotEnum.Value) } : new List<Slot>();
 
         /// <summary>
         /// Only lock conditions are lifted from each target slot; any other slot condition is left
         /// in place.
         /// </summary>
         private static void ProcessRemoveSlotCondition(Duel duel, TargetInfo targetInfo, List<IExecution> executions, int conditionId) {
-            targetInfo.TargetSlots.ForEach(targetSlot => {
-                targetSlot.GetSlotConditions()
+            TargetSlots(duel, targetInfo).ForEach(targetSlot => {
+                targetSlot.SlotConditions.ToList()
                     .ForEach(slotCondition => {
                         if (slotCondition is LockSlotCondition) {
                             List<IExecution> removeEffectExecutions = SlotConditionFactory.CreateRemoveSlotConditionExecutions(duel, targetSlot.SlotEnum, slotCondition.ConditionId);
@@ -24,9 +25,9 @@ namespace EvtaRel.Duel {
             });
         }
 
-        private static void ProcessRemoveConditionParent(TargetInfo targetInfo, List<IExecution> executions, int conditionId) {
-            SlotEnum startSlotEnum = SlotEnum.None;
-            targetInfo.TargetSlots.ForEach(slot => {
+        private static void ProcessRemoveConditionParent(Duel duel, TargetInfo targetInfo, List<IExecution> executions, int conditionId) {
+            SlotEnum? startSlotEnum = null;
+            TargetSlots(duel, targetInfo).ForEach(slot => {
                 if (slot.HasResource()) {
                     CosmicCubeCondition resourceCondition = slot.GetResourceCondition();
                     if (resourceCondition.ConditionId == conditionId) {
@@ -61,7 +62,7 @@ namespace EvtaRel.Duel {
             Func<PlayerNo, List<int>> getCharacterCardIdList = libraryOwnerNo => {
                 List<int> idList = new List<int>();
                 Player player = simulated.GetPlayer(libraryOwnerNo);
-                CardLibrary library = player.GetLibrary();
+                Library library = player.GetLibrary();
                 var cardList = library.GetCardList();
                 foreach (var cardDesc in cardList) {
                     CardData cardData = simulated.CardFactory.GetCardData(cardDesc);
@@ -93,26 +94,26 @@ namespace EvtaRel.Duel {
             };
 
             List<int> characterIdList = getCharacterCardIdList(targetPlayerNo);
-            List<Slot> targetSlotList = new List<Slot>(targetInfo.TargetSlots);
+            List<Slot> targetSlotList = TargetSlots(duel, targetInfo);
             int recruitedCount = 0;
             // Runs targetInfo.Count times, but recruits only while cards and slots remain. For
             // example, a count of 3 with 2 target slots yields 2 recruits.
-            for (int i = 0; i < targetInfo.Count; i++) {
+            for (int i = 0; i < TargetSlots(duel, targetInfo).Count; i++) {
                 recruitedCount = recruitRandomCharacter(characterIdList, targetSlotList, recruitedCount);
             }
         }
 
         private static void ProcessRemoveTrigger(Duel duel, TargetInfo targetInfo, List<IExecution> executions, int targetId) {
-            foreach (var targetSlot in targetInfo.TargetSlots) {
+            foreach (var targetSlot in TargetSlots(duel, targetInfo)) {
                 // ToList iterates over a copy of the slot's Condition entries rather than the live
                 // collection.
-                targetSlot.GetSlotConditions().OfType<Condition>().ToList().ForEach(condition => {
+                targetSlot.SlotConditions.OfType<Condition>().ToList().ForEach(condition => {
                     var execution = condition.ProcessRemoveTriggerCondition(duel, targetId);
                     executions.AddRange(execution);
                 });
             }
             // Only area conditions whose source card is the target id are processed.
-            duel.GetAreaConditions().ForEach(areaCondition => {
+            duel.Battlefield.AreaConditions.ForEach(areaCondition => {
                 if (areaCondition.SourceCardId == targetId) {
                     var execution = areaCondition.ProcessRemoveTriggerCondition(duel);
                     executions.AddRange(execution);
@@ -121,7 +122,7 @@ namespace EvtaRel.Duel {
         }
 
         private static void ProcessGenerateToken(Duel duel, Duel simulated, TargetInfo targetInfo, List<IExecution> executions, string tokenCardName, int attack, int hp, int sourceId) {
-            var sourceCharacter = duel.GetCharacter(sourceId);
+            var sourceCharacter = duel.Battlefield.FindCharacter(sourceId);
             // The controller and level come from the source character in the real duel, while the
             // tokens are built against the simulated one.
             List<IExecution> generateExecutions = TriggerHelper.RecruitTokenCharacters(simulated, sourceCharacter.Controller, targetInfo, tokenCardName, attack, hp, sourceCharacter.Level, true);
@@ -134,13 +135,13 @@ namespace EvtaRel.Duel {
         }
 
         private static void ProcessSplit(Duel simulated, TargetInfo targetInfo, List<IExecution> executions, int sourceId) {
-            targetInfo.TargetCharacters.ForEach(targetCharacter => {
+            TargetSlots(simulated, targetInfo).Where(slot => slot.GetCharacter() != null).Select(slot => slot.GetCharacter()).ToList().ForEach(targetCharacter => {
                 // Each target character gets its own fresh condition id. The id is registered
                 // before the split condition that uses it is set.
                 int nextConditionId = simulated.GetNextConditionId();
                 executions.Add(new RegisterConditionId(nextConditionId));
                 SplitCondition splitCondition = new SplitCondition(sourceId, nextConditionId);
-                executions.AddRange(ConditionFactory.CreateSetConditionExecution(simulated, targetCharacter.Id, splitCondition));
+                executions.AddRange(ConditionFactory.CreateSetConditionExecution(simulated, targetCharacter.CardId, splitCondition));
             });
         }
     }

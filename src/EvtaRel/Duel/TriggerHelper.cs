@@ -379,7 +379,7 @@ namespace EvtaRel.Duel {
 
 			// The last argument pair records the change as newHp - oldHp, which is negative when
 			// ratio is below 100.
-			executions.Add(new SetCharacterHp(targetId, newHp, newHp - oldHp, forceChange: true, isTrigger: true));
+			executions.Add(new SetCharacterHp(targetId, newHp, newHp - oldHp, true, true));
 
 			return executions;
 		}
@@ -530,9 +530,9 @@ namespace EvtaRel.Duel {
 			var isOpponentTurn = DuelCalculator.IsBattleLineAttackContainsTargetCharacter(duel,
 				playerNo,
 				sourceId,
-				checkMyBattleLine: true,
-				checkTargetType: true,
-				checkAttackedType: true);
+				true,
+				true,
+				true);
 			// isTurnOverride is set when the source is in an attack on this player's battle line.
 			executions.Add(new SetPlayerResourceCount(playerNo, resourceCount, addCount, isTurnOverride: isOpponentTurn));
 			return executions;
@@ -658,9 +658,9 @@ namespace EvtaRel.Duel {
 			if (target.CharacterId != null) {
 				var conditionId = duel.GetNextConditionId();
 				executions.Add(new RegisterConditionId(conditionId));
-				// The boost is a condition with a duration; isRemoveOnMyTurnTurnEnd marks it for
-				// removal at the end of its owner's turn.
-				var attackEnhanceCondition = new AttackEnhanceCondition(sourceId, conditionId, duration, attackEnhance, isRemoveOnMyTurnTurnEnd: true);
+				// The boost is a condition with a duration.
+				// It ends when the duration runs out.
+				var attackEnhanceCondition = new AttackEnhanceCondition(sourceId, conditionId, duration, attackEnhance);
 				executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, (int)target.CharacterId, attackEnhanceCondition));
 			}
 			return executions;

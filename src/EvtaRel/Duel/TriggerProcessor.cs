@@ -793,7 +793,7 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
-        /// Fires OnEnter triggers once for a character flagged CharacterAbility. The flag is
+        /// Fires CharacterAblity triggers once for a character flagged CharacterAbility. The flag is
         /// cleared even if triggers are blocked.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -808,7 +808,7 @@ namespace EvtaRel.Duel
                     executions.Add(new UnsetCharacterFlag(character.CardId, CharacterFlag.CharacterAbility));
                     if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                     {
-                        CreateTriggerExecutions(ref executions, TriggerType.OnEnter, duel, character, pno, (trigger) => { return true; });
+                        CreateTriggerExecutions(ref executions, TriggerType.CharacterAblity, duel, character, pno, (trigger) => { return true; });
                     }
                 }
                 return executions;
@@ -817,7 +817,7 @@ namespace EvtaRel.Duel
 
         /// <summary>
         /// On first entry this clears JustEntered, lets every area condition react to the new
-        /// character, and then fires its AfterEnter triggers. The area reactions are added even
+        /// character, and then fires its EnterTheBattlefield triggers. The area reactions are added even
         /// when triggers are blocked.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -836,7 +836,7 @@ namespace EvtaRel.Duel
                     });
                     if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                     {
-                        CreateTriggerExecutions(ref executions, TriggerType.AfterEnter, duel, character, pno, (trigger) => { return true; });
+                        CreateTriggerExecutions(ref executions, TriggerType.EnterTheBattlefield, duel, character, pno, (trigger) => { return true; });
                     }
                 }
                 return executions;
@@ -1423,7 +1423,7 @@ namespace EvtaRel.Duel
                     List<IExecution> executions = new List<IExecution>();
                     if (character.HasFlag(CharacterFlag.Moved))
                     {
-                        Dictionary<CharacterFlag, int> flags = character.GetFlags();
+                        var flags = character.GetFlags();
                         int afterIndex = flags[CharacterFlag.AfterIndex];
                         SlotEnum afterSlotEnum = SlotEnumExtMethod.ConvertIndexToSlotEnum(afterIndex);
                         Slot destSlot = duel.Battlefield.GetSlot(afterSlotEnum);
@@ -1444,7 +1444,7 @@ namespace EvtaRel.Duel
 
 
         /// <summary>
-        /// After a move, AfterEnterManually triggers run for any character that still has
+        /// After a move, MoveCharacter triggers run for any character that still has
         /// AfterIndex, and then its move index flag is removed. Every character that has a
         /// MoveMarkCondition also gains one stack for this move. ProcessAfterMoveCharacterAbility
         /// consumes those stacks.
@@ -1461,7 +1461,7 @@ namespace EvtaRel.Duel
                         Character updatedCharacter = duel.Battlefield.FindCharacter(character.CardId);
                         if (DuelCalculator.IsTriggerUsable(duel, updatedCharacter.Controller))
                         {
-                            CreateTriggerExecutions(ref executions, TriggerType.AfterEnterManually, duel, character, pno, (triggerData) => { return true; });
+                            CreateTriggerExecutions(ref executions, TriggerType.MoveCharacter, duel, character, pno, (triggerData) => { return true; });
                         }
                         executions.Add(new RemoveCharacterMoveIndexFlag(updatedCharacter.CardId));
                         List<Slot> slots = duel.Battlefield.GetCharacterSlots();
@@ -1648,7 +1648,7 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
-        /// Before a line attack, the turn side's characters fire BangBangBlastBang triggers. A
+        /// Before a line attack, the turn side's characters fire OnBattleLine triggers. A
         /// character that has fired is flagged BattleLineAttack, so it is skipped on later passes
         /// and in slot matching. In a simulation the last action check is skipped and the walk
         /// always runs.
@@ -1668,7 +1668,7 @@ namespace EvtaRel.Duel
                   return new List<IExecution>();
 
               List<IExecution> executions = new List<IExecution>();
-              CreateTriggerExecutions(ref executions, TriggerType.BangBangBlastBang, duel, character, pno, (triggerData) => { return true; });
+              CreateTriggerExecutions(ref executions, TriggerType.OnBattleLine, duel, character, pno, (triggerData) => { return true; });
               // The flag is set only when a trigger actually fired. A character without such a
               // trigger is checked again on each pass and produces nothing.
               if(executions.Count > 0)
@@ -1707,7 +1707,7 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
-        /// Gives the defending side's characters their BeforeBangBlast triggers under the same last
+        /// Gives the defending side's characters their BeforeBattleLineAttacked triggers under the same last
         /// action rule. This stage has no flag to stop a trigger firing again; it stops being
         /// reached once ProcessBattleLineAttack clears the last action.
         /// </summary>
@@ -1723,7 +1723,7 @@ namespace EvtaRel.Duel
                     if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                     {
                         List<IExecution> executions = new List<IExecution>();
-                        CreateTriggerExecutions(ref executions, TriggerType.BeforeBangBlast, duel, character, pno, (triggerData) => { return true; });
+                        CreateTriggerExecutions(ref executions, TriggerType.BeforeBattleLineAttacked, duel, character, pno, (triggerData) => { return true; });
                         return executions;
                     }
                     return new List<IExecution>();
@@ -1791,7 +1791,7 @@ namespace EvtaRel.Duel
 
         /// <summary>
         /// After the attack, each attacking character that has not been handled gets
-        /// ChargeAfterBattleLineAttack, and its AfterBangBang triggers run. The flag marks it as
+        /// ChargeAfterBattleLineAttack, and its AfterBattleLineAttack triggers run. The flag marks it as
         /// handled, so each character fires once.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1810,7 +1810,7 @@ namespace EvtaRel.Duel
                         executions.Add(new SetCharacterFlag(character.CardId, (CharacterFlag.ChargeAfterBattleLineAttack), true));
                         if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                         {
-                            CreateTriggerExecutions(ref executions, TriggerType.AfterBangBang, duel, character, pno, (triggerData) => { return true; });
+                            CreateTriggerExecutions(ref executions, TriggerType.AfterBattleLineAttack, duel, character, pno, (triggerData) => { return true; });
                         }
                     }
 
@@ -1819,7 +1819,7 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
-        /// AfterBangBlast triggers are given to the defending side. Nothing is flagged, so this
+        /// AfterBattleLineAttacked triggers are given to the defending side. Nothing is flagged, so this
         /// depends on the exhaust stage that follows to move the flow on.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1834,7 +1834,7 @@ namespace EvtaRel.Duel
                     if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                     {
                         List<IExecution> executions = new List<IExecution>();
-                        CreateTriggerExecutions(ref executions, TriggerType.AfterBangBlast, duel, character, pno, (triggerData) => { return true; });
+                        CreateTriggerExecutions(ref executions, TriggerType.AfterBattleLineAttacked, duel, character, pno, (triggerData) => { return true; });
                         return executions;
                     }
                     return new List<IExecution>();
@@ -2313,7 +2313,7 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
-        /// Fires OnTransformed triggers once after a transform. The JustTransform flag is cleared
+        /// Fires ProcessTransform triggers once after a transform. The JustTransform flag is cleared
         /// even if triggers are blocked.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -2328,7 +2328,7 @@ namespace EvtaRel.Duel
                         executions.Add(new UnsetCharacterFlag(character.CardId, CharacterFlag.JustTransform));
                         if (DuelCalculator.IsTriggerUsable(duel, character.Controller))
                         {
-                            CreateTriggerExecutions(ref executions, TriggerType.OnTransformed, duel, character, pno, (trigger) => { return true; });
+                            CreateTriggerExecutions(ref executions, TriggerType.ProcessTransform, duel, character, pno, (trigger) => { return true; });
                         }
                     }
                     return executions;

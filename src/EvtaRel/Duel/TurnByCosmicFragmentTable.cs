@@ -1,6 +1,5 @@
 using EvtaRel.Data;
 using JetBrains.Annotations;
-using MessagePack;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

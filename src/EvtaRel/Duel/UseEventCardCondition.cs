@@ -16,13 +16,13 @@ namespace EvtaRel.Duel
 	{
 		
 		[Newtonsoft.Json.JsonProperty]
-		public readonly System.Collections.Generic.List<EvtaRel.Duel.PlayerNo> PlayerList;
+		public readonly System.Collections.Generic.List<EvtaRel.PlayerNo> PlayerList;
 		
 		[Newtonsoft.Json.JsonProperty]
 		public System.Collections.Generic.List<int> ProcessedIdList { get; set; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public UseEventCardCondition(int sourceCardId, int conditionId, System.Collections.Generic.List<EvtaRel.Duel.PlayerNo> playerList) : 
+		public UseEventCardCondition(int sourceCardId, int conditionId, System.Collections.Generic.List<EvtaRel.PlayerNo> playerList) : 
 				base(sourceCardId, conditionId, null)
 		{
 			this.PlayerList = playerList;

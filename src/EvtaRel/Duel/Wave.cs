@@ -5,10 +5,8 @@ using EvtaRel.Editor;
 using UnityEngine;
 using EvtaRel.Duel.Objective;
 using JetBrains.Annotations;
-using MessagePack;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using EvtaRel.Duel.Events;
 using System;
 using TMPro;
 using EvtaRel.Data;
@@ -134,6 +132,18 @@ namespace EvtaRel.Duel
             this.deckIndex = deckIndex_;
             NoticeSlotSet = noticeSlotSet_;
             NeedNextPhase = needNextPhase_;
+        }
+
+        public Wave(Number no_, int startTurn_) : this(no_, startTurn_, new Dictionary<PlayerNo, Archive> { { PlayerNo.Player1, new Archive() }, { PlayerNo.Player2, new Archive() } },
+            new List<IObjective>(), new List<IObjective>(), new List<int>(), false, null, 0, new List<SlotEnum>(), false) { }
+
+        public Wave(Wave o)
+        {
+            No = o.No; StartTurn = o.StartTurn; IsNoticeRecruitTurn = o.IsNoticeRecruitTurn; IsEndWave = o.IsEndWave; WaveDeck = o.WaveDeck; NeedNextPhase = o.NeedNextPhase; deckIndex = o.deckIndex;
+            Records = new Dictionary<PlayerNo, Archive>();
+            foreach (var pair in o.Records) Records.Add(pair.Key, (Archive)pair.Value.Clone());
+            ObjectiveToWin = new List<IObjective>(o.ObjectiveToWin); ObjectiveToLose = new List<IObjective>(o.ObjectiveToLose);
+            SlotConditionID = new List<int>(o.SlotConditionID); NoticeSlotSet = o.NoticeSlotSet == null ? null : new List<SlotEnum>(o.NoticeSlotSet);
         }
 
         #region プロパティ

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel
     /// </summary>
     public partial class WeaknessCondition : AttackEnhanceCondition
     {
+        public WeaknessCondition(int sourceCardId, int conditionId, int attackReduceRate, int minAttack) : base(sourceCardId, conditionId, null, 0) { this.attackReduceRate = attackReduceRate; this.minAttack = minAttack; }
         private readonly int attackReduceRate;
         private readonly int minAttack;
 

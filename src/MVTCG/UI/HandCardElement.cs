@@ -1,5 +1,5 @@
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Data;
 using UnityEngine;
@@ -13,6 +13,9 @@ namespace MVTCG.UI
         /// </summary>
         public bool MarkDiscard { get; set; }
         public bool IsAboveHand { get; set; }
+        public CardDesc CardDesc { get; private set; }
+        public PlayerNo PlayerNo { get; private set; }
+        public bool IsAvailable { get; set; }
 
         /// <summary>
         /// 현재 카드 재전개 사용가능한 상태인지

@@ -5,12 +5,13 @@ namespace Moments.Encoder
 {
 
 /// <summary>
-/// Holds only the size of one frame, not its pixels.
+/// Size and pixels (Color32, bottom row first) of one frame.
 /// </summary>
 public class GifFrame
 {
     public int Width;
     public int Height;
+    public Color32[] Data;
 }
 
 }

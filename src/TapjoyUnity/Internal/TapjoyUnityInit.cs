@@ -10,6 +10,8 @@ namespace TapjoyUnity.Internal
     /// </summary>
     public sealed partial class TapjoyUnityInit : MonoBehaviour
     {
+        private static bool initialized;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Awake()
         {

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Text;
 using Melvezo;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 using UnityEngine;
 
 namespace ZenviRen.Animation;
@@ -9,7 +9,7 @@ namespace ZenviRen.Animation;
 [RequireComponent(typeof(Animator))]
 public partial class MVAnimationAssistant : MonoBehaviour
 {
-	public class MVAnimationMessageBase : MessageBase
+	public partial class MVAnimationMessageBase : MessageBase
 	{
 	}
 
@@ -38,7 +38,7 @@ public partial class MVAnimationAssistant : MonoBehaviour
 		// for this send; listeners must not keep the message.
 		msg.GameObject = gameObj;
 		msg.Animator = animator;
-		Dispatcher.Dispatch(null, msg, messageFilter);
+		GameSystem.Dispatcher.Dispatch(null, msg, messageFilter);
 		msg.GameObject = null;
 		msg.Animator = null;
 	}

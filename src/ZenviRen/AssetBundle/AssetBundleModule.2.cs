@@ -547,6 +547,7 @@ namespace ZenviRen.AssetBundle
             }
         }
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator DropDownWaitingScreenOrder()
         {
@@ -555,6 +556,7 @@ namespace ZenviRen.AssetBundle
 
             yield return this.waitingModule.DropDownWaitingScreenOrder();
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator HideWaitingScreen()
@@ -576,9 +578,10 @@ namespace ZenviRen.AssetBundle
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnMessage(CloseAssetBundleWaitingMessage msg)
         {
-            CloseWaitingScreen();
+            Chore.Execute(CloseWaitingScreen());
         }
         
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         void CloseWaitingScreen()
         {
@@ -589,6 +592,7 @@ namespace ZenviRen.AssetBundle
             GameSystem.UnregisterModule(waitingModule);
             waitingModule = null;
         }
+#endif
         
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -661,12 +665,15 @@ namespace ZenviRen.AssetBundle
             }
         }
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator Initialize(String bundleServerAddress_, bool isTutorialEnd)
         {
             yield break;
         }
+#endif
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator DeactivatePlayButton()
         {
@@ -676,7 +683,9 @@ namespace ZenviRen.AssetBundle
 
             yield break;
         }
+#endif
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator Initialize_FullDownload()
         {
@@ -709,6 +718,7 @@ namespace ZenviRen.AssetBundle
 
             yield break;
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator WaitDoneInitialize()
@@ -717,12 +727,14 @@ namespace ZenviRen.AssetBundle
                 yield return YieldCache.WaitForSeconds(0.01f);
         }
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator WaitAfterLoadingComplete()
         {
             while (isInitializeRelatedModulesAfterLoadingComplete == false)
                 yield return YieldCache.WaitForSeconds(0.01f);
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void InitRelatedModulesAfterSettleAppBundles()

@@ -6,9 +6,7 @@ using UnityEngine;
 using Sirenix.OdinInspector;
 using Melvezo;
 using Silvervine;
-using Silvervine.Client;
-using Silvervine.Core.Diagnostics;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using UnityEngine.SceneManagement;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Melvezo;
-using Melvezo.HttpModule;
+using static Melvezo.HttpModule;
 
 namespace ZenviRen.AssetBundle
 {

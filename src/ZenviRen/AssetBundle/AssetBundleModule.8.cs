@@ -4,16 +4,9 @@ using Melvezo;
 using UnityEngine;
 using System;
 using System.IO;
-using Melvezo.Core.AssetManagement;
-using ZenviRen.Base;
 using ZenviRen.Presentation;
 using ZenviRen.UI.Modal;
-using ZenviRen.Data.DB;
-using Silvervine.Extension;
-using Silvervine.LitJson;
-using ZenviRen.Data.Net;
-using Silvervine.Core.NET;
-using Silvervine.Client.NET;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.AssetBundle
 {

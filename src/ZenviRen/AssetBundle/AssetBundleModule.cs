@@ -267,6 +267,7 @@ namespace ZenviRen.AssetBundle
 			Debug.Log("AssetBundleManager.Module = null");
 		}
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator ShowErrorDialogForRetry(ErrorSituation error)
 		{
@@ -278,7 +279,9 @@ namespace ZenviRen.AssetBundle
 			else
 				Application.Quit();
 		}
+#endif
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadAppBundleList(Dictionary<string, DLCMetaFile.ContentFile> appBundleFiles)
 		{
@@ -287,7 +290,9 @@ namespace ZenviRen.AssetBundle
 			appBundleFiles.Clear();
 			yield return AssetBundleManager.LoadDLCMetaFile(appBundleListPath, appBundleFiles);
 		}
+#endif
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadLocalBundleList(Dictionary<string, DLCMetaFile.ContentFile> localBundleFiles)
 		{
@@ -299,7 +304,9 @@ namespace ZenviRen.AssetBundle
 			if(FileEx.Exists(LocalBundleListPath))
 				yield return AssetBundleManager.LoadDLCMetaFile(LocalBundleListPath, localBundleFiles);
 		}
+#endif
 		
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadServerBundleList(Dictionary<string, DLCMetaFile.ContentFile> serverBundleFiles)
 		{
@@ -313,6 +320,7 @@ namespace ZenviRen.AssetBundle
 			if (serverBundleFiles.Count == 0)
 				yield return ErrorHandling(new DownloadAssetBundleFailed(), ShowErrorDialogForRetry(ErrorSituation.LoadServerBundleListFailed));
 		}
+#endif
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadFakeServerBundleList(Dictionary<string, DLCMetaFile.ContentFile> serverBundleFiles)
@@ -458,6 +466,7 @@ namespace ZenviRen.AssetBundle
 			}
 		}
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator MoveIncludedAssetBundleFiles(List<KeyValuePair<string, string>> files)
 		{
@@ -466,7 +475,9 @@ namespace ZenviRen.AssetBundle
 			if(files.Count > 0)
 				yield return SequentialRoutine.Do(files, it => MoveIncludedAssetBundleFile(it.Key, it.Value));
 		}
+#endif
 
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator SaveBundleFilesDataToLocalBundleList()
 		{
@@ -483,6 +494,7 @@ namespace ZenviRen.AssetBundle
 			
 			yield break;
 		}
+#endif
 
 		[Melvezo.Handler]
 		[MethodImpl(MethodImplOptions.NoInlining)]

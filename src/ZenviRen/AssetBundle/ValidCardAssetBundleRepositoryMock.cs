@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 
 namespace ZenviRen.AssetBundle

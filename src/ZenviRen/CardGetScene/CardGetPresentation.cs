@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
-using ZenviRen.Data.DB;
-using ZenviRen.UI.MVUIMessage;
+using static ZenviRen.UI.MVUIMessage;
 using EvtaRel.Data;
 using DG.Tweening;
 using Melvezo;
@@ -14,6 +13,7 @@ using UnityEngine;
 
 namespace ZenviRen.CardGetScene
 {
+	using static ZenviRen.Data.DB;
 	public partial class CardGetPresentation : MonoBehaviour
 	{
 		public bool IsPlaying { get; private set; } = false;

@@ -9,10 +9,9 @@ using IxmeZa;
 using EvtaRel.Duel;
 using EvtaRel.Data;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.AssetBundle;
 using ZenviRen.UI;
-using ClientAppMV;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.CardLevelUpScene
@@ -44,6 +43,16 @@ namespace ZenviRen.CardLevelUpScene
         private Transform backgroundRoot = null;
 
         private Sequence characterSeq = null;
+
+        [SceneObject("ActionLevelUpRoot/CardLevelUp/Background/UiParticles")]
+        private GameObject background = null;
+        [SceneObject("ActionLevelUpRoot/CardLevelUp")]
+        private ZenviRen.Presentation.PlayableDirectorHelper mainTimeline = null;
+
+        private GameObject detailCard = null;
+        private GameObject upgradeTop = null;
+        private GameObject originalPowerText = null;
+        private GameObject originalLifeText = null;
         #endregion
 
 

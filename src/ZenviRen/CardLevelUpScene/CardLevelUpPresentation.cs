@@ -7,16 +7,18 @@ using IxmeZa;
 using ZenviRen;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
-using static ZenviRen.Data.DB;
 using MVTCG.Network;
 using EvtaRel.Data;
 using ZenviRen.Data;
 using ZenviRen.Localization;
 using EvtaRel.Duel;
 using ZenviRen.Protocol;
+using CardRarity = EvtaRel.Data.CardRarity;
+using CardType = EvtaRel.Data.CardType;
 
 namespace ZenviRen.CardLevelUpScene
 {
+	using static ZenviRen.Data.DB;
 	public partial class CardLevelUpPresentation : MonoBehaviour
 	{
 		public bool IsPlaying

@@ -7,9 +7,7 @@ using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using IxmeZa;
-using I2;
 using Sirenix.OdinInspector;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Object = UnityEngine.Object;
@@ -114,6 +112,21 @@ namespace ZenviRen.CommonTools
 			{
 				Object.Destroy(effectObj);
 			}
+		}
+
+		/// <summary>
+		/// Like Destroy, but the effect always goes back to EffectPrefabPool; wash is passed on to
+		/// the pool.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void Despawn(GameObject effectObj, bool wash = true)
+		{
+			Holder.Remove(effectObj.GetComponent<EffectController>());
+
+			var soundTag = effectObj.GetComponent<SoundTag>();
+			if (soundTag != null) soundTag.StopLoop();
+
+			EffectPrefabPool.Despawn(effectObj, wash);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,7 +5,6 @@ using System.Linq;
 using SilvervineCore.Logging;
 using SilvervineServerEngine;
 using UnityEngine;
-using static AssetBundles.AssetBundleManager;
 
 namespace ZenviRen.Connect
 {

@@ -5,13 +5,11 @@ using Newtonsoft.Json.Linq;
 using NewtonJson = Newtonsoft.Json.JsonConvert;
 using SCEncoding = System.Text.Encoding;
 using System.Text;
-using MVPUShare;
 using SilvervineServerEngine;
 using System.Threading;
 using UnityEngine;
 using SilvervineCore.Logging;
 using Debug = SilvervineCore.Logging.Debug;
-using static AssetBundles.AssetBundleManager;
 using MVTCG.Network;
 using ZenviRen.Protocol;
 
@@ -66,7 +64,14 @@ namespace ZenviRen.Connect
             base.SendAsync(category, method, arg, new Action<ResType>(SetDocument) + callback, errorCallback);
         }
         
-        public SilvervineConnection(Connection rawConnection, ErrorNotifier errorNotifier)
+        public SilvervineConnection(Silvervine.Collection.ConnectionArgument argument, bool enableLog, ErrorNotifier errorNotifier, InboxMessageCallback inboxCallback) : base(enableLog, inboxCallback)
+        {
+            // The raw connection reports to this object through ConnectionCallback and starts connecting at once.
+            this.rawConnection = new Connection(argument, new ConnectionCallback(this));
+            this.errorNotifier = errorNotifier;
+        }
+
+        public SilvervineConnection(Connection rawConnection, ErrorNotifier errorNotifier) : base(false, null)
         {
             this.rawConnection = rawConnection;
             this.errorNotifier = errorNotifier;

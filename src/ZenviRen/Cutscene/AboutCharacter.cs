@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -18,12 +17,14 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using ZenviRen.Protocol;
+using CardData = EvtaRel.Data.CardData;
 using Newtonsoft.Json;
 
 using ZenviRen;
 
 namespace ZenviRen.Cutscene
 {
+    using static ZenviRen.Data.DB;
     public partial class AboutCharacter : BasePopup
     {
         [SerializeField]
@@ -56,7 +57,7 @@ namespace ZenviRen.Cutscene
         [SceneObject("./TouchToClose")]
         private Button closeArea;
         [SceneObject("./")]
-        private StateSelector.StateSelector_V3 stateSelector;
+        private UI.StateSelector.StateSelector_V3 stateSelector;
         [SceneObject("./Button_DownloadHQ")]
         private Button downloadHqButton;
         [SceneObject("./Text_ArtBy")]

@@ -3,7 +3,7 @@ using Melvezo;
 using IxmeZa;
 using ZenviRen.Sound;
 using DG.Tweening;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Cutscene;
 
 namespace ZenviRen.Cutscene

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
@@ -13,6 +12,7 @@ using UnityEngine;
 
 namespace ZenviRen.Cutscene
 {
+	using static ZenviRen.Data.DB;
 	public partial class BattlefieldDialogue : DialogueBase
 	{
 		/// <summary>

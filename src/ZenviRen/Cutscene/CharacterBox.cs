@@ -5,11 +5,10 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.AssetBundle;
 using ZenviRen.DuelScene;
 using IxmeZa;
-using TextTranslatorEx;
+using static TextTranslatorEx;
 using EvtaRel.Data;
 using MVTCG.Network;
 using Sirenix.OdinInspector;
@@ -20,6 +19,7 @@ using ZenviRen.UI.Modal;
 
 namespace ZenviRen.Cutscene
 {
+    using static ZenviRen.Data.DB;
     public partial class CharacterBox : MonoBehaviour
     {
         public string Name { get; private set; }
@@ -117,7 +117,7 @@ namespace ZenviRen.Cutscene
             CharacterBoxBackgroundType backgroundType = template.BackgroundType;
             // A battlefield background falls back to the card's color when no duel scene
             // background sprite can be found.
-            if (backgroundType == CharacterBoxBackgroundType.Battlefield)
+            if (backgroundType == CharacterBoxBackgroundType.BattlefieldBackground)
             {
                 bool succesToChangeBattlefieldBachground = TrySetBGAsBattlefieldBackground();
                 if (succesToChangeBattlefieldBachground == false)

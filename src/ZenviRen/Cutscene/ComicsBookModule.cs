@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -12,6 +12,7 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
+using ScreenEx = IxmeZa.ScreenEx;
 
 namespace ZenviRen.Cutscene
 {

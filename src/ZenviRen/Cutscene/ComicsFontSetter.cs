@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.Cutscene
 {
+    using static ZenviRen.Data.DB;
     public class ComicsFontSetter : MonoBehaviour
     {
         private void Start()

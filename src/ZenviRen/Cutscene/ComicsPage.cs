@@ -1,15 +1,13 @@
 using ZenviRen;
-using ZenviRen.Factory;
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Transition;
-using ZenviRen.Data.DB;
+using static ZenviRen.Presentation.Transition;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using System;
 using Melvezo;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Playables;
-using MV;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using DG.Tweening.Core;

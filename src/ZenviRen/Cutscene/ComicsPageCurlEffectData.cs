@@ -1,5 +1,5 @@
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Transition;
+using static ZenviRen.Presentation.Transition;
 using Melvezo;
 using IxmeZa;
 using System;
@@ -13,6 +13,12 @@ namespace ZenviRen.Cutscene
     {
         public float PerspectiveBias;
         public Vector2 ViewportSize;
+
+        public PagePlaneProjectionViewportModifier(float perspectiveBias, Vector2 viewportSize)
+        {
+            PerspectiveBias = perspectiveBias;
+            ViewportSize = viewportSize;
+        }
 
         public void Modify(ref PagePlane plane)
         {
@@ -58,6 +64,14 @@ namespace ZenviRen.Cutscene
         private float ShadowWidth;
         private float ShadowBulge; // shadow height
         private Vector2 TargetPlaneSize;
+
+        public PagePlaneShadowModifier(float factor, float shadowWidth, float shadowBulge, Vector2 targetPlaneSize)
+        {
+            Factor = factor;
+            ShadowWidth = shadowWidth;
+            ShadowBulge = shadowBulge;
+            TargetPlaneSize = targetPlaneSize;
+        }
 
         public void Modify(ref PagePlane plane)
         {
@@ -264,6 +278,23 @@ namespace ZenviRen.Cutscene
         private Vector4 ClipBorder;
         private SceneTransitionMesh mesh;
         private readonly string pageShadowInstanceName = "PageShadowInstance";
+
+        /// <summary>
+        /// Curls the image: the page-curl material, a page shadow under it and the mesh modifier
+        /// that bends it by Progress. The clip border is the image's own rect.
+        /// </summary>
+        public ComicsPageCurlEffectAppliedImage(RawImage curledImage, ComicsPageCurlEffectData pageCurlEffectData)
+        {
+            this.curledImage = curledImage;
+            this.pageCurlEffectData = pageCurlEffectData;
+
+            Rect rect = curledImage.rectTransform.rect;
+            ClipBorder = new Vector4(rect.xMin, rect.yMin, rect.xMax, rect.yMax);
+
+            InitializeCurledImagesMaterial();
+            CreatePageShadowUnderCurledImage();
+            AttachSceneTransitionMesh();
+        }
 
         public float Progress
         {

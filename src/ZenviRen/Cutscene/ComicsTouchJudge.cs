@@ -3,7 +3,7 @@ using Melvezo;
 using UnityEngine;
 using IxmeZa;
 using ZenviRen.Data;
-using ZenviRen.Presentation.Transition;
+using static ZenviRen.Presentation.Transition;
 
 namespace ZenviRen.Cutscene
 {

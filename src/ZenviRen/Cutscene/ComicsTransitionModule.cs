@@ -31,6 +31,9 @@ namespace ZenviRen.Cutscene
         private RawImage prevRT;
         [Melvezo.SceneObject("ComicsCanvas/ComicsBook/Transition/NextRT")]
         private RawImage nextRT;
+        // The transition object, parent of PrevRT, NextRT and CaptureCamera; shown only while a transition runs.
+        [Melvezo.SceneObject("ComicsCanvas/ComicsBook/Transition")]
+        private GameObject gameObject;
 
 
 
@@ -150,7 +153,7 @@ namespace ZenviRen.Cutscene
         {
             // Pages with no transition type have no gesture effect, so touch input is ignored
             // here.
-            if (nextPage.TransitionType == Transition.Type.None) return;
+            if (nextPage.TransitionType == Transition.EffectType.None) return;
 
             var effectData = Singleton<Transition>.Single.GetData(nextPage.TransitionType);
             if(effectData.OnTouchBegin != null)
@@ -177,7 +180,7 @@ namespace ZenviRen.Cutscene
         /// <param name="nextPage"> Next page </param>
         public void OnTouchTracking(ComicsPage prevPage, ComicsPage nextPage, Action sendForceReleaseTouchSignal)
         {
-            if(nextPage.TransitionType == Transition.Type.None) return;
+            if(nextPage.TransitionType == Transition.EffectType.None) return;
 
             var effectData = Singleton<Transition>.Single.GetData(nextPage.TransitionType);
             if(effectData.OnTouchTracking != null)
@@ -198,7 +201,7 @@ namespace ZenviRen.Cutscene
         /// <param name="nextPage"> Next page </param>
         public void OnTouchReleased(ComicsPage prevPage, ComicsPage nextPage, Action<bool> sendAllowedToTransitToNextPageSignal)
         {
-            if(nextPage.TransitionType == Transition.Type.None) return;
+            if(nextPage.TransitionType == Transition.EffectType.None) return;
 
             var effectData = Singleton<Transition>.Single.GetData(nextPage.TransitionType);
             if(effectData.OnTouchReleased != null)
@@ -247,7 +250,7 @@ namespace ZenviRen.Cutscene
             // The module is shown before branching because both paths end by hiding it again.
             gameObject.SetActive(true);
 
-            if (nextPage.TransitionType == Transition.Type.None)
+            if (nextPage.TransitionType == Transition.EffectType.None)
             {
                 NoneTransit(prevPage, nextPage, onComplete);
                 return;

@@ -17,7 +17,7 @@ namespace ZenviRen.Cutscene
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Initialize(string imagePath, float scale)
         {
-            if (!FeatureMatrix.Get("EnergyImageByAvatar"))
+            if (FeatureMatrix.Get("EnergyImageByAvatar") != FeatureOption.Enable)
             {
                 AssetBundleManager.FindCosmicCubeEnergyImagePath(ref imagePath);
             }

@@ -14,7 +14,6 @@ using UnityEngine.EventSystems;
 using ZenviRen.Presentation;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
@@ -24,6 +23,7 @@ using Object = UnityEngine.Object;
 
 namespace ZenviRen.Cutscene
 {
+    using static ZenviRen.Data.DB;
     public partial class CutsceneController : Module
     {
         [SceneObject("Front UI Layer/Cutscene Layer/TouchToProceedText")]
@@ -743,14 +743,14 @@ namespace ZenviRen.Cutscene
                 duel.StageID,
                 DuelEx.CreateFinishRecord(duel),
                 new List<bool>() { false, false, false },
-                onSuccess: () =>
+                success: () =>
                 {
                     // 성공하면 무조건 세계 지도로 보내준다.
                     var switchTo = new MVStateModule.SwitchToWorldmap();
                     switchTo.InitialStageID = duel.StageID;
                     switchTo.Dispatch();
                 },
-                onFailure: () =>
+                fail: () =>
                 {
                     Trace.Error("StoryModule.FinishStory() is Failed");
                 } 

@@ -1,6 +1,5 @@
-using ZenviRen.Data.Base;
 using Melvezo;
-using FrameworkUI;
+using ZenviRen.Localization;
 
 namespace ZenviRen.Cutscene
 {
@@ -57,6 +56,6 @@ namespace ZenviRen.Cutscene
         /// <summary>
         /// Fallback language that Speech passes to its LocalizableText base.
         /// </summary>
-        public static string DefaultLanguage => "ko-kr";
+        public static Language DefaultLanguage => Language.Korean;
     }
 }

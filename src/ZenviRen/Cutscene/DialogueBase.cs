@@ -1,4 +1,5 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
+using DB = ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Duel;
 using DG.Tweening;
@@ -14,13 +15,14 @@ using UnityEngine.SceneManagement;
 using ZenviRen.UI;
 using Melvezo;
 using TMPro;
-using ZenviRen.Cutscene.Take.Show;
+using static ZenviRen.Cutscene.Take.Show;
 using ZenviRen.Cutscene.Take;
-using static ZenviRen.Main;
 using ZenviRen.CommonTools;
 using DarkTonic.MasterAudio;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;
+using Leader = ZenviRen.DuelScene.Leader;
+using Slot = ZenviRen.DuelScene.Slot;
 
 namespace ZenviRen.Cutscene
 {

@@ -1,20 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Cutscene.Take;
-using ZenviRen.Data.Base;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.Scenario;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using Melvezo;
-using Melvezo.Core.UI.Localization;
 using IxmeZa;
-using FrameworkUI;
 using Newtonsoft.Json;
-using StateFactoryMV;
 using UnityEngine;
 
 namespace ZenviRen.Cutscene
 {
+    using Start = ZenviRen.Cutscene.Take.Start;
+    using End = ZenviRen.Cutscene.Take.End;
     /// <summary>
     /// Loads, parses and saves take lists, and wraps them with Start and End steps.
     /// </summary>

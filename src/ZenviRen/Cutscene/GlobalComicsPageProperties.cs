@@ -5,7 +5,8 @@ using Melvezo;
 using UnityEngine;
 using IxmeZa;
 using ZenviRen.Data;
-using ZenviRen.Presentation.Transition;
+using static ZenviRen.Presentation.Transition;
+using EffectType = ZenviRen.Presentation.Transition.EffectType;
 
 namespace ZenviRen.Cutscene
 {

@@ -1,6 +1,6 @@
 namespace ZenviRen.Cutscene
 {
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using Melvezo;
     using DG.Tweening;
@@ -37,7 +37,7 @@ namespace ZenviRen.Cutscene
         location, string narrateText, string color)
         {
             #region 기초 작업.
-            Language language = LocalizationDataRepository.TargetLanguage;
+            Language language = Data.DB.LocalizationDataRepository.TargetLanguage;
 
             FontManager.CheckDefaultFont(text)
                 .text = FontManager.Fix(narrateText, FontPurpose.Comics, language);

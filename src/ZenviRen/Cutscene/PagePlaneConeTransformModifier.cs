@@ -18,6 +18,19 @@ namespace ZenviRen.Cutscene
 		public float ScrollBurst;
 		public float SkewBias;
 
+		public PagePlaneConeTransformModifier(float factor, float angle, float coneApexStart, float coneApexEnd,
+			float scrollBias, float scrollBurst, float skewBias, Vector3 offset)
+		{
+			Factor = factor;
+			Angle = angle;
+			ConeApexStart = coneApexStart;
+			ConeApexEnd = coneApexEnd;
+			ScrollBias = scrollBias;
+			ScrollBurst = scrollBurst;
+			SkewBias = skewBias;
+			Offset = offset;
+		}
+
 		/// <summary>
 		/// Bends the plane in place. Factor 0 leaves the page flat, 1 fully turned; then rotates by
 		/// Angle in x-z, skews y, and shifts by Offset.

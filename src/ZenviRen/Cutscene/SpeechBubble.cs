@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -21,6 +20,7 @@ using Object = UnityEngine.Object;
 
 namespace ZenviRen.Cutscene
 {
+    using static ZenviRen.Data.DB;
     public partial class SpeechBubble : MonoBehaviour
     {
         private Vector2 TextureSize
@@ -181,7 +181,7 @@ namespace ZenviRen.Cutscene
         private void InitializeText(SpeechBubbleType? type, string text_, float durationPerCharacter = 0.02f)
         {
             var language = LocalizationDataRepository.TargetLanguage;
-            text.CheckDefaultFont().text = text_.Fix(FontPurpose.Comics, language);
+            text.CheckDefaultFont().text = FontManager.Fix(text_, FontPurpose.Comics, language);
             if (type.HasValue && type.Value == SpeechBubbleType.Machine)
                 text.color = new Color32(119, 10, 24, 255);
             else

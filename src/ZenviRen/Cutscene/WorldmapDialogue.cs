@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Melvezo;
 using IxmeZa;
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.Cutscene
 {

@@ -1,4 +1,4 @@
-using ZenviRen.UnlockMessage;
+using static ZenviRen.UnlockMessage;
 using Melvezo;
 using Message = Melvezo.ToyModule.CreateTapjoyPlacement;
 

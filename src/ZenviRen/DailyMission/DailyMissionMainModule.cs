@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
-using ZenviRen.UnlockMessage;
+using static ZenviRen.UnlockMessage;
 using Melvezo;
 using IxmeZa;
 using SilvervineServerEngine;

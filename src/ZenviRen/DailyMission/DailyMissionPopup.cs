@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.UnlockMessage;
+using static ZenviRen.UnlockMessage;
 using Melvezo;
 using IxmeZa;
 using ZenviRen.UI;
@@ -12,6 +12,7 @@ namespace ZenviRen.DailyMission
 {
     public class DailyMissionPopup : BasePopup
     {
+        [SerializeField] private GameObject noData;
         [SceneObject("./Background")] BackgroundTrigger bgTrigger;
         [SceneObject("./ScrollRect")] MVScrollRect scrollRect;
         [SceneObject("./CloseButton")] Button closeButton;

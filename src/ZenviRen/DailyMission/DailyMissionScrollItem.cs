@@ -10,6 +10,7 @@ namespace ZenviRen.DailyMission
 {
     public partial class DailyMissionScrollItem : ScrollItem
     {
+        [SerializeField] private GameObject rewardsItemPrefab;
         [SceneObject("./")]
         private StatusSelector statusSelector;
 
@@ -138,7 +139,7 @@ namespace ZenviRen.DailyMission
             rewardItem.transform.SetAsLastSibling();
             rewardItem.SetActive(true);
 
-            rewardItem.GetComponent<StateSelector.StateSelector_V3>().Set(state);
+            rewardItem.GetComponent<UI.StateSelector.StateSelector_V3>().Set(state);
 
             foreach (Text text in rewardItem.GetComponentsInChildren<Text>())
                 FontManager.CheckDefaultFont(text).text = count.ToString();

@@ -70,6 +70,7 @@ namespace ZenviRen.Data
             return null;
         }
 
+        [JsonObject(MemberSerialization.Fields)]
         public class AIModeData
         {
             public readonly string Brain;

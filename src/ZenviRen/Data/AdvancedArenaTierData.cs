@@ -60,6 +60,16 @@ namespace ZenviRen.Data
         private readonly Dictionary<string, AdvancedArenaTierData> tierData;
         private readonly Dictionary<int, AdvancedArenaPaneltyData> penaltyWiningStreakData;
 
+        public AdvancedArenaDataRepository()
+        {
+            tierDataPath = "Data/AdvancedArenaTierData";
+            penaltyWiningStreakDataPath = "Data/AdvancedArenaPenaltyWiningStreakData";
+            tierData = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, AdvancedArenaTierData>>(tierDataPath)
+                ?? new Dictionary<string, AdvancedArenaTierData>();
+            penaltyWiningStreakData = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<int, AdvancedArenaPaneltyData>>(penaltyWiningStreakDataPath)
+                ?? new Dictionary<int, AdvancedArenaPaneltyData>();
+        }
+
         /// <summary>
         /// Dictionary order is not guaranteed, so tiers are sorted by Index to give a stable
         /// ascending list.

@@ -16,6 +16,18 @@ namespace ZenviRen.Data
         /// <summary>
         /// Throws if the type has no entry; returns null for an unknown group name.
         /// </summary>
+        /// <summary>
+        /// 종류마다 그룹 표(Data/Attendance&lt;종류&gt;GroupData)와 보상 표(Data/Attendance&lt;종류&gt;RewardData)를 읽는다.
+        /// </summary>
+        public AttendanceRewardDataRepository()
+        {
+            Rewards = new Dictionary<AttendanceRewardType, Dictionary<string, AttendanceRewardGroupData>>();
+            foreach (var type in new[] { AttendanceRewardType.Monthly, AttendanceRewardType.Weekly })
+            {
+                Rewards[type] = LoadData($"Data/Attendance{type}GroupData", $"Data/Attendance{type}RewardData");
+            }
+        }
+
         public AttendanceRewardGroupData FindRewards(AttendanceRewardType type, string groupName)
         {
             Rewards[type].TryGetValue(groupName, out var group);
@@ -28,6 +40,8 @@ namespace ZenviRen.Data
 
             var rewards = BundleResources.LoadEncodedJson<Dictionary<string, AttendanceRewardRawData>>(rewardDataPath);
             var rawGroups = BundleResources.LoadEncodedJson<Dictionary<string, AttendanceRewardGroupRawData>>(groupDataPath);
+            if (rewards == null || rawGroups == null)
+                return groups;
 
             // Both files must load: a null result from either throws here.
             foreach (var group in rawGroups.Values)

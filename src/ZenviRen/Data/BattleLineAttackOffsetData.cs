@@ -25,6 +25,15 @@ namespace ZenviRen.Data
 	/// </summary>
 	public class BattleLineAttackOffsetData
 	{
+		/// <summary>
+		/// 데이터가 없는 카드용: 컷별 오프셋이 비어 있어 모든 컷이 DefaultOffset(없음)을 쓴다.
+		/// </summary>
+		public BattleLineAttackOffsetData(string name)
+		{
+			Name = name;
+			CutOffset = new Dictionary<int, BattleLineAttackCutOffset>();
+		}
+
 		[JsonProperty]
 		public string Name { get; private set; }
 

@@ -5,7 +5,6 @@ namespace ZenviRen.Data
 	using Newtonsoft.Json;
 	using System.Collections.Generic;
 	using System.Runtime.CompilerServices;
-	using TOY.DB.Internal;
 	using UnityEngine;
 
 	/// <summary>

@@ -8,7 +8,6 @@ namespace ZenviRen.Data
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Runtime.CompilerServices;
-	using TOY.DB.Internal;
 	using UnityEngine;
 
 	/// <summary>
@@ -32,6 +31,12 @@ namespace ZenviRen.Data
 		/// 스테이지 그룹 데이터 테이블. 진행상황에 대해서 아직 아무런 인식도 가지지 않는다. 따라서 단순히 Table과 동일하다고 생각하면 된다.
 		/// </summary>
 		private Dictionary<int, CampaignStageGroupData> stageGroupDataTable;
+
+		public CampaignStageDataManager()
+		{
+			stageDataPath = @"StageTable/CampaignStageData";
+			stageGroupDataPath = @"StageTable/CampaignStageGroupData";
+		}
 
 		/// <summary>
 		/// 스테이지 데이터를 불러온다: 그룹 데이터와는 연관이 없다 (Load 순서 지킬 필요 없음)

@@ -117,6 +117,17 @@ namespace ZenviRen.Data
             public Node()
             {
             }
+
+            /// <summary>
+            /// "지역/장소" 형식의 토큰. '/'가 없으면 지역만 있다.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public Node(string token)
+            {
+                var index = token.IndexOf('/');
+                RegionName = index < 0 ? token : token.Substring(0, index);
+                LocationName = index < 0 ? string.Empty : token.Substring(index + 1);
+            }
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using IxmeZa;
 using Newtonsoft.Json;
@@ -169,7 +169,7 @@ namespace ZenviRen.Data
             var result = new List<string>();
             foreach (var kv in cardDataTable)
             {
-                if (kv.Value.cardType == CardType.CharacterCard ||
+                if (kv.Value.cardType == CardType.MeleeCharacterCard ||
                     kv.Value.cardType == CardType.RangeCharacterCard)
                 {
                     result.Add(kv.Key.RawValue);
@@ -223,7 +223,7 @@ namespace ZenviRen.Data
             var result = new List<string>();
             foreach (var kv in cardDataTable)
             {
-                if (kv.Value.cardType == CardType.CharacterCard ||
+                if (kv.Value.cardType == CardType.MeleeCharacterCard ||
                     kv.Value.cardType == CardType.RangeCharacterCard)
                 {
                     var name = LocalizationDataRepository.TranslateText(kv.Value.currentAliasKey);
@@ -304,7 +304,7 @@ namespace ZenviRen.Data
             {
                 // Only leader character cards are excluded. Event and every other type can be
                 // drawn.
-                if (cardData.Value.cardType.IsLeaderCharacterCard())
+                if (cardData.Value.cardType == CardType.LeaderCard)
                     continue;
                 
                 characterCardDataTable[cardData.Key.RawValue] = cardData.Value;

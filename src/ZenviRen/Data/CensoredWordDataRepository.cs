@@ -17,6 +17,33 @@ namespace ZenviRen.Data
 
 		private readonly string dataPath;
 
+		/// <summary>
+		/// 금칙어 표(Data/CensoredWordData): "Nick", "Chat", "Character", "NotCharacter" 각각 언어 → 단어 목록.
+		/// 닉네임과 채팅 단어는 대문자로 바꿔 긴 것부터, 캐릭터 단어는 나눠서 NotCharacter에 든 것을 뺀다. 없는 표는 빈 목록이다.
+		/// </summary>
+		public CensoredWordDataRepository()
+		{
+			dataPath = "Data/CensoredWordData";
+			Dictionary<string, Dictionary<Language, List<string>>> table = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, Dictionary<Language, List<string>>>>(dataPath)
+				?? new Dictionary<string, Dictionary<Language, List<string>>>();
+
+			Dictionary<Language, List<string>> Get(string name)
+			{
+				return table.TryGetValue(name, out var words) && words != null ? words : new Dictionary<Language, List<string>>();
+			}
+
+			CensoredNotCharacterDictionary = Get("NotCharacter");
+			CensoredNickDictionary = new Dictionary<Language, List<string>>();
+			foreach (var item in Get("Nick"))
+				CensoredNickDictionary[item.Key] = EditCensordWordList(item.Value);
+			CensoredChatDictionary = new Dictionary<Language, List<string>>();
+			foreach (var item in Get("Chat"))
+				CensoredChatDictionary[item.Key] = EditCensordWordList(item.Value);
+			CensoredCharacterDictionary = new Dictionary<Language, List<string>>();
+			foreach (var item in Get("Character"))
+				CensoredCharacterDictionary[item.Key] = ParseCharacterList(item.Key, item.Value);
+		}
+
 		private List<string> ParseCharacterList(Language language, List<string> wordList)
 		{
 			var resultList = new List<string>();

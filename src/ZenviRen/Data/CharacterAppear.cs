@@ -6,7 +6,6 @@ namespace ZenviRen.Data
     using Cysharp.Threading.Tasks;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
-    using ZenviRen.Attribute;
     using Melvezo;
 
     /// <summary>

@@ -10,6 +10,18 @@ namespace ZenviRen.Data
 	/// </summary>
 	public class CharacterBoxOffsetData
 	{
+		/// <summary>
+		/// 데이터가 없는 카드의 기본값: 크기 1, 나머지는 비어 있다.
+		/// </summary>
+		public CharacterBoxOffsetData(string name)
+		{
+			Name = name;
+			CharacterLargeScaleX = 1f;
+			CharacterLargeScaleY = 1f;
+			CharacterSmallScaleX = 1f;
+			CharacterSmallScaleY = 1f;
+		}
+
 		[JsonProperty]
 		public string Name { get; private set; }
 		[JsonProperty]

@@ -1,5 +1,4 @@
 using EvtaRel.Data;
-using EvtaRel.Expression;
 using IxmeZa;
 using JetBrains.Annotations;
 using Newtonsoft.Json;

@@ -22,6 +22,24 @@ namespace ZenviRen.Data
 
         public Dictionary<string, MinionCollectionData> MinionCollectionDictionary { get; private set; }
 
+        /// <summary>
+        /// 컬렉션 표(이름 → 열 이름 → 값)를 읽어 종류별로 만든다. 시즌 컬렉션이 카드 표를 읽으므로 카드 저장소 다음에 만든다.
+        /// </summary>
+        public CollectionDataRepository()
+        {
+            dataPath = "Data/CollectionData";
+            CollectionDictionary = new Dictionary<string, CollectionData>();
+            MinionCollectionDictionary = new Dictionary<string, MinionCollectionData>();
+
+            var text = BundleResources.LoadEncodedText(dataPath);
+            var data = JsonSheet<string, Dictionary<string, string>>.Deserialize(text ?? "{}");
+            InitializeTeamCollection(data);
+            InitializeSeasonCollection(data);
+            InitializeSpecialCollection(data);
+            InitializeSpecialStarCollection(data);
+            InitializeMinionCollection(data);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void InitializeTeamCollection(JsonSheet<string, Dictionary<string, string>> data)
         {

@@ -1,4 +1,3 @@
-using ZenviRen.Attribute;
 using DG.Tweening;
 using IxmeZa;
 using Newtonsoft.Json;

@@ -32,6 +32,13 @@ namespace ZenviRen.Data
         private readonly string dataPath;
         private readonly Dictionary<string, CompetitiveArenaData> data;
 
+        public CompetitiveArenaDataRepository()
+        {
+            dataPath = "Data/CompetitiveArenaData";
+            data = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, CompetitiveArenaData>>(dataPath)
+                ?? new Dictionary<string, CompetitiveArenaData>();
+        }
+
         /// <summary>
         /// Linear scan over every entry, building a list each call; returns the first match by
         /// Index, or null if none, and duplicate indices yield whichever comes first in dictionary

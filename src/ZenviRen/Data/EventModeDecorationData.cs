@@ -31,6 +31,17 @@ namespace ZenviRen.Data
             public readonly float? Scale;
         }
 
+        /// <summary>
+        /// 크기가 없으면 1.
+        /// </summary>
+        public EventModeDecorationData(RawData rawData)
+        {
+            Id = rawData.Id;
+            ImagePath = rawData.ImagePath;
+            Offset = new Vector3(rawData.OffsetX, rawData.OffsetY, 0f);
+            Scale = rawData.Scale ?? 1f;
+        }
+
         public string Id { get; private set; }
         public string ImagePath { get; private set; }
         public Vector3 Offset { get; private set; }

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using ClientCommon;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -115,6 +115,20 @@ namespace ZenviRen.Data
             }
         }
 
+        public EventModeStageGroupData(RawData rawData)
+        {
+            Id = rawData.Id;
+            CoverImagePath = rawData.CoverImagePath;
+            TitleKey = rawData.TitleKey;
+            Title = rawData.Title;
+            CommentKey = rawData.CommentKey;
+            Comment = rawData.Comment;
+            StartTime = rawData.StartTime;
+            EndTime = rawData.EndTime;
+            StageIdList = rawData.CreateStageIdList();
+            AvailableDayOfWeekSet = rawData.CreateAvailableDayOfWeekList();
+        }
+
         public readonly string Id;
         public readonly string CoverImagePath;
         public readonly string TitleKey;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using ZenviRen.Data.ClientTable;
-using ZenviRen.Data.DB;
 using Assets;
 using ZenviRen.AssetBundle;
 

@@ -16,6 +16,18 @@ namespace ZenviRen.Data
 		
 		private readonly Dictionary<string, EvtaRel.Data.SampleDeckData> Data;
 
+		static InitialDeckDataRepository()
+		{
+			SampleDeckName1 = "SampleDeck1";
+			SampleDeckName2 = "SampleDeck2";
+		}
+
+		public InitialDeckDataRepository()
+		{
+			Data = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EvtaRel.Data.SampleDeckData>>(dataPath)
+				?? new Dictionary<string, EvtaRel.Data.SampleDeckData>();
+		}
+
 		public EvtaRel.Data.SampleDeckData Get(string sampleDeckNo)
 		{
 			// An unknown deck number gives null after a warning, so callers must check before use.

@@ -52,5 +52,26 @@ namespace ZenviRen.Data
         {
             
         }
+
+        /// <summary>
+        /// 다른 리더의 데이터를 그대로 옮겨 받는다 (변형 리더용).
+        /// </summary>
+        protected LeaderData(LeaderData other)
+        {
+            id = other.id;
+            Name = other.Name;
+            DescKey = other.DescKey;
+            Desc = other.Desc;
+            Playable = other.Playable;
+            GetLeader = other.GetLeader;
+            AIPracticeLeader = other.AIPracticeLeader;
+            DefaultHp = other.DefaultHp;
+            MsgKey = other.MsgKey;
+            Msg = other.Msg;
+            LeaderValue1 = other.LeaderValue1;
+            LeaderValue2 = other.LeaderValue2;
+            LeaderValue3 = other.LeaderValue3;
+            LeaderSkillUsable = other.LeaderSkillUsable;
+        }
     }
 }

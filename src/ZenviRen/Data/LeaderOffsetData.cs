@@ -10,6 +10,23 @@ namespace ZenviRen.Data
     /// </summary>
     public class LeaderOffsetData
     {
+        public LeaderOffsetData()
+        {
+        }
+
+        public LeaderOffsetData(float myPositionX, float myPositionY, float myScale, float myRotation, bool myReversal,
+            float opponentPositionX, float opponentPositionY, float opponentScale, float opponentRotation, bool opponentReversal)
+        {
+            MyPosition = new Vector2(myPositionX, myPositionY);
+            MyScale = myScale;
+            MyRotation = myRotation;
+            MyReversal = myReversal;
+            OpponentPosition = new Vector2(opponentPositionX, opponentPositionY);
+            OpponentScale = opponentScale;
+            OpponentRotation = opponentRotation;
+            OpponentReversal = opponentReversal;
+        }
+
         [JsonProperty]
         public string Name { get; private set; }
         /// <summary>

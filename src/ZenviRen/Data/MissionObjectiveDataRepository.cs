@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using ZenviRen.Data;
 using EvtaRel;
 using EvtaRel.Data;
-using Melvezo.Core.Base;
 using IxmeZa;
 using UnityEngine;
 

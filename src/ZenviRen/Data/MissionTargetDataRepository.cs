@@ -4,7 +4,6 @@ using ZenviRen.Data;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
-using Melvezo.Core.Base;
 using IxmeZa;
 using UnityEngine;
 
@@ -60,7 +59,7 @@ namespace ZenviRen.Data
 						
 					case 4: // event story
 						
-						EventModeData eventmodeData = DB.EventModeDataRepository.GetStageData(stageID);
+						EventModeStageData eventmodeData = DB.EventModeDataRepository.GetStageData(stageID);
 
 						// A stage ID unknown to the event repository leaves eventmodeData to be
 						// dereferenced here.

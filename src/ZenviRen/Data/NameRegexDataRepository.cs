@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZenviRen.Data;
 using EvtaRel.Data;
-using Melvezo.Core.Base;
 using IxmeZa;
 using UnityEngine;
 
@@ -25,6 +24,17 @@ namespace ZenviRen.Data
         readonly string dataPath;
 
         public Dictionary<string, NameRegexData> NameRegexDictionary { get; private set; }
+
+        /// <summary>
+        /// 로캘별 이름 규칙 (Data/NameRegexData).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NameRegexDataRepository()
+        {
+            dataPath = "Data/NameRegexData";
+            NameRegexDictionary = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, NameRegexData>>(dataPath)
+                ?? new Dictionary<string, NameRegexData>();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NameRegexData GetData(string locale)

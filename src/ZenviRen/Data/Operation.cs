@@ -6,8 +6,6 @@ using ZenviRen.Protocol;
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using Melvezo.Core.Base;
-using Melvezo.Core.ResourceManagement;
 using IxmeZa;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -47,6 +45,13 @@ namespace ZenviRen.Data
         public bool IsResettable { get; private set; }
 
         public List<TrialOpponent> operationDecks { get; private set; }
+
+        public OperationDataManager()
+        {
+            operationDataPath = "StageTable/OperationData";
+            OperationDataTable = BundleResources.LoadEncodedJson<Dictionary<int, OperationData>>(operationDataPath, new StageDataConverter())
+                ?? new Dictionary<int, OperationData>();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public OperationData GetOperationDataByID(int operationID)

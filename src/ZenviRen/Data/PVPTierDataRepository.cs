@@ -17,6 +17,11 @@ namespace ZenviRen.Data
 
         private Dictionary<string, PVPTierData> data;
 
+        public PVPTierDataRepository()
+        {
+            dataPath = "Data/PVPTierData";
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Load(bool force = false)
         {

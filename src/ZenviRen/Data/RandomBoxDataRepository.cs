@@ -77,6 +77,13 @@ namespace ZenviRen.Data
     public class RandomBoxDataRepository
     {
         private readonly Dictionary<string, RandomBoxData> data;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public RandomBoxDataRepository()
+        {
+            data = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, RandomBoxData>>("Data/RandomBoxData")
+                ?? new Dictionary<string, RandomBoxData>();
+        }
         public Dictionary<string, RandomBoxData> Data
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

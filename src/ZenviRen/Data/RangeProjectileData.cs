@@ -9,6 +9,10 @@ namespace ZenviRen.Data
         /// <summary>
         /// A missing or unknown projectileType becomes ProjectileType.Default.
         /// </summary>
+        public ProjectileData() : this(null, null)
+        {
+        }
+
         [JsonConstructor]
         public ProjectileData(string projectileType, Dictionary<string, ProjectileBaseData> projectileDictionary)
         {

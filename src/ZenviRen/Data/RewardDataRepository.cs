@@ -6,6 +6,12 @@ namespace ZenviRen.Data
     {
         private readonly Dictionary<string, RewardData> data;
 
+        public RewardDataRepository()
+        {
+            this.data = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, RewardData>>("Data/RewardData")
+                ?? new Dictionary<string, RewardData>();
+        }
+
         /// <summary>
         /// Returns null for an unknown key instead of throwing, so callers must check the result.
         /// </summary>

@@ -13,6 +13,11 @@ namespace ZenviRen.Data {
     public class StageDataConverter : JsonConverter {
         private JsonSerializer serializer;
 
+        public StageDataConverter() {
+            // 이 변환기를 모르는 직렬화기: ToObject가 ReadJson으로 되돌아오지 않는다.
+            this.serializer = JsonSerializer.CreateDefault();
+        }
+
         public override bool CanWrite {
             get { return false; }
         }

@@ -62,6 +62,15 @@ namespace ZenviRen.Data
         readonly Dictionary<string, LevelUpSubscriptionData> levelUpSubscriptionDatas;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public SubscriptionDataRepository()
+        {
+            dailySubscriptionDatas = BundleResources.LoadEncodedJson<Dictionary<string, DailySubscriptionData>>("Data/DailySubscriptionData")
+                ?? new Dictionary<string, DailySubscriptionData>();
+            levelUpSubscriptionDatas = BundleResources.LoadEncodedJson<Dictionary<string, LevelUpSubscriptionData>>("Data/LevelUpSubscriptionData")
+                ?? new Dictionary<string, LevelUpSubscriptionData>();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public DailySubscriptionData GetDailySubscriptionData(string key)
         {
             // Unknown keys return null instead of throwing.

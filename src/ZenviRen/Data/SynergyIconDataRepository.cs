@@ -64,6 +64,21 @@ namespace ZenviRen.Data
         }
 
 
+        /// <summary>
+        /// 읽기는 Resources의 Data/SynergyIconData, 저장은 PresentationData처럼 Assets/Resources 아래 같은 파일.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SynergyIconDataRepository()
+        {
+            iconImagePath = "Images/Synergy/";
+            dataResourcePath = "Data/SynergyIconData";
+            dataHddPath = "Assets/Resources/Data/SynergyIconData.json";
+            rawData = new Dictionary<string, string>();
+            battleFieldSpriteData = new Dictionary<string, UnityEngine.Sprite>();
+            detailCardSpriteData = new Dictionary<string, UnityEngine.Sprite>();
+            HandCardSpriteData = new Dictionary<string, UnityEngine.Sprite>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Load()
         {

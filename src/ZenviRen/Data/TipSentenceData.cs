@@ -17,6 +17,10 @@ namespace ZenviRen.Data
         [JsonProperty]
         public int MaxExposureLevel { get; private set; }
 
+        public TipSentenceData() : this(string.Empty, null, null)
+        {
+        }
+
         public TipSentenceData(string sentenceKey, int? minExposureLevel, int? maxExposureLevel)
         {
             SentenceKey = sentenceKey;

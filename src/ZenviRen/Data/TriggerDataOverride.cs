@@ -6,6 +6,11 @@ namespace ZenviRen.Data
 {
     public class TriggerDataOverride
     {
+        public TriggerDataOverride() : this(null, null, null)
+        {
+            UseDefault = true;
+        }
+
         [JsonConstructor]
         public TriggerDataOverride(TriggerDataSource triggerTimingOverride, TriggerDataSource triggerEasingOverride,
             TriggerDataSource triggerPrefabOverride)

@@ -2,7 +2,6 @@ using EvtaRel.Duel;
 using EvtaRel.Data;
 using System.Reflection;
 using System.Collections.Generic;
-using DB = ZenviRen.Data.DataRepository;
 
 namespace ZenviRen.Data
 {
@@ -11,6 +10,26 @@ namespace ZenviRen.Data
         static readonly string dataPath;
         static readonly string oldDataPath;
         static readonly string notReadyCardPath;
+
+        /// <summary>
+        /// 트리거 표를 읽고, 카드와 리더 표로 레벨별 인자를 채운다. 없는 표는 빈 표가 된다 (미대응 목록만 null).
+        /// </summary>
+        public TriggerDataRepository()
+        {
+            TriggerDataTable = LoadSheet<List<TriggerData>>(dataPath) ?? EvtaRel.JsonSheet<string, List<TriggerData>>.Deserialize("{}");
+            OldTriggerDataTable = LoadSheet<List<TriggerData>>(oldDataPath) ?? EvtaRel.JsonSheet<string, List<TriggerData>>.Deserialize("{}");
+            TriggerNotReadyCardList = LoadSheet<TriggerNotReadyCardData>(notReadyCardPath);
+
+            var cardSheet = LoadSheet<CardData>("Data/CardData") ?? EvtaRel.JsonSheet<string, CardData>.Deserialize("{}");
+            var leaderSheet = LoadSheet<LogicLeaderData>($"Design/Character/{Path.LeaderOutput}") ?? EvtaRel.JsonSheet<string, LogicLeaderData>.Deserialize("{}");
+            InitializeTriggerValue(cardSheet, leaderSheet);
+        }
+
+        static EvtaRel.JsonSheet<string, T> LoadSheet<T>(string path) where T : class
+        {
+            var text = IxmeZa.BundleResources.LoadEncodedText(path);
+            return text == null ? null : EvtaRel.JsonSheet<string, T>.Deserialize(text);
+        }
 
         public bool IsImplemented(string name)
         {

@@ -1,9 +1,7 @@
-using ZenviRen.Attribute;
 using IxmeZa;
 using EvtaRel.Data;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using DB = ZenviRen.Data.DataRepository;
 using DG.Tweening;
 
 namespace ZenviRen.Data
@@ -54,6 +52,11 @@ namespace ZenviRen.Data
         /// <summary>
         /// Unset collections become empty, so lookups such as TryGetTriggerTiming never meet null.
         /// </summary>
+        public TriggerPresentationData(string functionName)
+            : this(0f, false, false, null, null, null, null, null, null, null, functionName)
+        {
+        }
+
         [JsonConstructor]
         public TriggerPresentationData(float duration, bool isProjectile, bool isOverrideHit, ProjectileData projectileData, CharacterHitData hitData, Dictionary<string, float> triggerTiming, Dictionary<string, Ease> triggerEasing, Dictionary<string, TriggerPrefab> triggerPrefab, Dictionary<string, string> triggerDiscription, TriggerDataOverride triggerDataOverride, string functionName)
         {

@@ -14,6 +14,15 @@ namespace ZenviRen.Data
     /// </summary>
     public class VariantLeaderData : LeaderData
     {
+        /// <summary>
+        /// 원래 리더의 데이터를 이름만 바꿔 쓴다.
+        /// </summary>
+        public VariantLeaderData(string name, LeaderData originalLeaderData) : base(originalLeaderData)
+        {
+            Name = name;
+            OriginalLeader = originalLeaderData.Name;
+        }
+
         [JsonProperty]
         public string OriginalLeader { get; private set; }
     }

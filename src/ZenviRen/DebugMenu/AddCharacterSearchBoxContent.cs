@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using System;
 using UnityEngine;
 using System.Collections.Generic;

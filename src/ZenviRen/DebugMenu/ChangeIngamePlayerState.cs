@@ -47,10 +47,10 @@ namespace ZenviRen.DebugMenu
 
 			// The opponent's number is derived from the local player's, so both players are
 			// addressed relative to this client.
-			duelModule.AddDuelAction(new SetLeaderHpScript(GetOppositePlayerNo(duelSceneMainModule.Duel.MyPlayerNo), opponentPlayerHp, 0));
+			duelModule.AddDuelAction(new SetLeaderHpScript(duelSceneMainModule.Duel.MyPlayerNo.GetOppositePlayerNo(), opponentPlayerHp, 0));
 			// All five actions are queued on every click, even for values left unchanged.
 			duelModule.AddDuelAction(new SetLeaderHpScript(duelSceneMainModule.Duel.MyPlayerNo, myPlayerHp, 0));
-			duelModule.AddDuelAction(new SetLeaderIgnoreDamageScript(GetOppositePlayerNo(duelSceneMainModule.Duel.MyPlayerNo), toggleIgnoreDamageOpponent.isOn));
+			duelModule.AddDuelAction(new SetLeaderIgnoreDamageScript(duelSceneMainModule.Duel.MyPlayerNo.GetOppositePlayerNo(), toggleIgnoreDamageOpponent.isOn));
 			duelModule.AddDuelAction(new SetLeaderIgnoreDamageScript(duelSceneMainModule.Duel.MyPlayerNo, toggleIgnoreDamageMy.isOn));
 			duelModule.AddDuelAction(new SetLeaderIgnoreConsumeResourceScript(duelSceneMainModule.Duel.MyPlayerNo, toggleIgnoreConsumeResourceMy.isOn));
 

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static EvtaRel.PlayerNoExtMethod;
+using Battlefield = EvtaRel.Duel.Battlefield;
+using Slot = EvtaRel.Duel.Slot;
 
 namespace ZenviRen.DebugMenu
 {

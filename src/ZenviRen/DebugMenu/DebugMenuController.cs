@@ -17,6 +17,9 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
+using Slot = ZenviRen.DuelScene.Slot;
+using Character = ZenviRen.DuelScene.Character;
+using Leader = EvtaRel.Duel.Leader;
 namespace ZenviRen.DebugMenu
 {
     public partial class DebugMenuController : Module
@@ -659,7 +662,7 @@ namespace ZenviRen.DebugMenu
             Duel du = dsm.Duel;
 
             DuelModule dm = GameSystem.FindModule<DuelModule>();
-            dm.AddDuelAction(du.CreateEndPhaseAction());
+            dm.AddDuelAction(du.CreateEndPhaseAction(false));
         }
 
         void AddResource(int delta = 10)

@@ -1,26 +1,20 @@
-using ZenviRen.Analytics;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.ReddotIndicator;
-using ZenviRen.Sfx;
 using ZenviRen.UI;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Scroll;
-using ZenviRen.UI.Scroll.Binder;
-using CommonLib;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
-using ReddotMessage;
+using static ZenviRen.ReddotMessage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ToyMessage;
 using UnityEngine;
 
 namespace ZenviRen.DeckEditor
 {
+    using static ZenviRen.Data.DB;
     public class DeckEditorModule : Module
     {
         [Injection]
@@ -51,7 +45,7 @@ namespace ZenviRen.DeckEditor
         public override void OnRegistered()
         {
             filterData = LoadFilterData();
-            sortType = (SortType)PlayerPrefs.GetInt("BinderSortType", (int)SortType.ATK);
+            sortType = (SortType)PlayerPrefs.GetInt("BinderSortType", (int)SortType.Atk);
 
             // The binder must exist before the editor is initialized and before the new-card names
             // are read below.

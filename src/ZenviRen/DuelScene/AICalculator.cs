@@ -6,7 +6,6 @@ using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.AI;
-using EvtaRel.Duel.Skill;
 using Melvezo;
 using UnityEngine;
 

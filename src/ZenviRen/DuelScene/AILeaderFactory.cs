@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using EvtaRel.Duel;
 using Melvezo;
@@ -11,6 +10,7 @@ using Random = System.Random;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public static class AILeaderFactory
     {
         private static readonly string SHIELDHumanoid = "SHIELDTrainingHumanoid";

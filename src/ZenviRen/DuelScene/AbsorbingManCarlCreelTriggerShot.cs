@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class AbsorbingManTriggerMessage : TriggerPresentationMessageBase
     {
     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene

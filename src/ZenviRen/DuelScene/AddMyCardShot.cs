@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Building is deferred until Build, so effect preload and timing reads happen then, not at
     /// construction.

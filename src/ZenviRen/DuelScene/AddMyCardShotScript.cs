@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Presentation;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {

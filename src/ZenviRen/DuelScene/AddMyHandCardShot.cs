@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using UnityEngine;
@@ -9,6 +8,7 @@ using System.Runtime.CompilerServices;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class AddMyHandCardShot : ZenviRen.Presentation.PresentationShotBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -3,9 +3,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using Assets.Scripts.Utils.Common.Data.Value;
 using EvtaRel;
-using EvtaRel.Data.Scenario;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ZenviRen.AssetBundle;
-using ZenviRen.Clock;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using EvtaRel.Data;
-using EvtaRel.DataManager;
-using EvtaRel.Debug;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
@@ -23,6 +18,7 @@ using Random = UnityEngine.Random;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	public partial class AllOutAttackModule : Module
 	{
 		#region Scene Components

@@ -1,4 +1,3 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using System.Collections.Generic;
 using System;
@@ -16,6 +15,7 @@ using Silvervine.Remix.ContestFramework.Common;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     //全体攻撃
     public class AllOutAttackShot : PresentationShotBase
     {

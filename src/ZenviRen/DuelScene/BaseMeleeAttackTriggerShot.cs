@@ -1,16 +1,15 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Melee ability shot. Subclasses hook OnStart and the per-target callbacks and may lengthen
 	/// each strike with AdditionalPostDelay.

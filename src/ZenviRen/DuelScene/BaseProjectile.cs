@@ -2,13 +2,13 @@ using System;
 using ZenviRen.Sound;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using Melvezo;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public abstract partial class BaseProjectile
     {
         public float Duration { get; set; }

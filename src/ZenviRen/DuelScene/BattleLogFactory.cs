@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
@@ -13,6 +12,7 @@ using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Builds localized battle log lines. Each public method looks up card data by name, translates
     /// its alias key and fills a localized format string with the results.

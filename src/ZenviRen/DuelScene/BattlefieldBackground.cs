@@ -8,18 +8,33 @@ using DG.Tweening;
 using DarkTonic.MasterAudio;
 using ZenviRen.Sound;
 using IxmeZa;
-using ZenviRen.UnityWeb;
 using ZenviRen.UI;
 using Sirenix.OdinInspector;
-using ZenviRen.Debugging;
 using Silvervine;
 using Newtonsoft.Json;
-using ZenviRen.SilvervineDataset;
 
 namespace ZenviRen.DuelScene
 {
     public partial class BattlefieldBackground : MonoBehaviour
     {
+        public enum PresentationType { Legacy, Static, Yoyo, ZoomAndFade }
+
+        [SerializeField] private List<TextureData> data = new List<TextureData>();
+        [SerializeField] private Image image1;
+        [SerializeField] private Image image2;
+        [SerializeField] private Image mask;
+        [SerializeField] private Image cutsceneOverlay;
+        [SerializeField] private Transform layerContainer;
+        [SerializeField] private Transform layerBackContainer;
+        [SerializeField] private GameObject layerContainerObj;
+        [SerializeField] private GameObject layerBackContainerObj;
+        [SerializeField] private GameObject containerObj;
+        [SerializeField] private Vector2 pivot = new Vector2(0.5f, 0.5f);
+        [SerializeField] private float startAlpha;
+        [SerializeField] private float scaleDuration = 1f;
+        [SerializeField] private float fadeDuration = 1f;
+        [SceneObject("Root/GameCamera")] private Camera gameCamera;
+
         [Serializable]
         public class BackgroundElement
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Data;
@@ -32,6 +31,7 @@ using Vector3 = UnityEngine.Vector3;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// 전장을 표현합니다. <br/>
     /// 슬롯, 캐릭터 배치 등을 관리합니다.
@@ -79,6 +79,7 @@ namespace ZenviRen.DuelScene
             /// 슬롯에 표시될 자원의 개수
             /// </summary>
             public int Resource;
+            public Slot Slot;
         }
         #endregion
 

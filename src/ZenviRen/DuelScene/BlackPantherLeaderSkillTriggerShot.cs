@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.EffectPackage;
 using DuelDataAccess;
 using Object = UnityEngine.Object;
 

@@ -4,7 +4,6 @@ using ZenviRen.Data;
 using EvtaRel;
 using Melvezo;
 using DG.Tweening;
-using ZenviRen.Common;
 
 namespace ZenviRen.DuelScene
 {

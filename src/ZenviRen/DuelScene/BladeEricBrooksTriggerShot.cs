@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Effect;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;

@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Portal swap: the targets vanish, then each recruit appears in turn.
 	/// </summary>

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

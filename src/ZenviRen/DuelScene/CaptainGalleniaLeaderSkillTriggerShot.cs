@@ -4,7 +4,6 @@ using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.EffectPackage;
 using DuelDataAccess;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;

@@ -7,9 +7,9 @@ using ZenviRen.DuelScene;
 using ZenviRen.AssetBundle;
 using DG.Tweening;
 using IxmeZa;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
-using ZenviRen.GraphicsConfigModule;
+using static ZenviRen.GraphicsConfigModule;
 
 namespace ZenviRen.DuelScene
 {

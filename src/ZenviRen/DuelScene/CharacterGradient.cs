@@ -12,6 +12,16 @@ namespace ZenviRen.DuelScene
 {
     public partial class CharacterGradient : MonoBehaviour
     {
+        [SerializeField] private Gradient attackableGradient = new Gradient();
+        [SerializeField] private Gradient unreachableGradient = new Gradient();
+        [SerializeField] private Gradient exhaustedGradient = new Gradient();
+        [SerializeField] private GradientType TestType;
+        private Image figureImage;
+        private bool isInitialized;
+        private readonly System.Collections.Generic.List<GradientContainer> gradientList = new System.Collections.Generic.List<GradientContainer>();
+        private readonly System.Collections.Generic.Dictionary<GradientType, GradientContainer> gradient = new System.Collections.Generic.Dictionary<GradientType, GradientContainer>();
+        private Tween gradientTween;
+
         /* 그라디언트 관련 규칙
            1. 그라디언트 타입 추가시 TurnOn / 제거시 TurnOff
 

@@ -1,11 +1,7 @@
 using ZenviRen.Presentation;
-using ZenviRen.Utilities;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.SceneData;
-using EvtaRel.SceneData.Duel.Actor;
-using EvtaRel.SceneData.TransferData.Common.Battle.Combat;
 using Melvezo;
 using UnityEngine.Serialization;
 

@@ -1,6 +1,6 @@
 using Melvezo;
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene

@@ -2,10 +2,10 @@ namespace ZenviRen.DuelScene
 {
     using DG.Tweening;
     using Melvezo;
-    using Data.DB;
+    using static ZenviRen.Data.DB;
     using DuelScene;
     using ZenviRen.UI;
-    using MVUIInputModule;
+    using static MVUIInputModule;
     using System.Runtime.CompilerServices;
     using UnityEngine;
 

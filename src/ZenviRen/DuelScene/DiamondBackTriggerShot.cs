@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Data;
@@ -11,6 +10,7 @@ using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	public class DiamondBackTriggerMessage : TriggerPresentationMessageBase
 	{
 		public float HitEffectStartDelay;

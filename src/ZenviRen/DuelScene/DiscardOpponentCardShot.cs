@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class DiscardOpponentCardShot : PresentationShotBase
     {
         /// <summary>

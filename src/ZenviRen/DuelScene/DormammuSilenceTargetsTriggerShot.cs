@@ -4,7 +4,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 
 namespace ZenviRen.DuelScene

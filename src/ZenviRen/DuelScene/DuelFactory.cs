@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Roguelike;
 using EvtaRel;
@@ -12,16 +11,17 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Scenario;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using DuelScene;
-using MVStateModule;
+using static MVStateModule;
 using MVTCG.Network;
 using Sirenix.Utilities;
 using UnityEngine;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.Protocol.SilvervineRPC;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public static class DuelFactory
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,12 +1,11 @@
 using EvtaRel;
-using EvtaRel.Message;
 using EvtaRel.Duel;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using Protocol = ZenviRen.Protocol;
 using ZenviRen.Data;
 using UnityEngine;

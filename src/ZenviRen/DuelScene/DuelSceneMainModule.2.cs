@@ -6,23 +6,20 @@ using UnityEngine;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using ZenviRen.Input;
 using ZenviRen.Data;
 using ZenviRen.Cutscene;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.DatabaseIntegrityCheckers;
 using ZenviRen.UI;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using IxmeZa;
 using ToyBox;
-using EvtaRel.Duel.Ability;
 using Sirenix.OdinInspector;
 using TOYSDK;
 using UnityEngine.Serialization;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	public partial class DuelSceneMainModule : Module
 	{
 		public void HideDirectHUD(bool isOpponent)

@@ -10,8 +10,7 @@ using EvtaRel.Duel.Action;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using ZenviRen.Sound;
-using ZenviRen.Duel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using MVUIMessage = ZenviRen.UI.MVUIMessage;
 using System.Linq;
 

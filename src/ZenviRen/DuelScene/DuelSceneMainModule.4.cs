@@ -2,36 +2,26 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using ZenviRen.Conditions;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Modules.EffectCreateModules;
 using ZenviRen.Presentation;
-using ZenviRen.Quest;
-using ZenviRen.Quest.RepeatData;
 using ZenviRen.Sound;
-using ZenviRen.SpecialEvent;
 using ZenviRen.UI;
-using ZenviRen.UI.CutScene;
-using ZenviRen.UI.LobbyCutscene.LobbyCutsceneController;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using EvtaRel.Localization;
-using EvtaRel.UI.Duel;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using IxmeZa.PlayerPrefs;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class DuelSceneMainModule : Module
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI;
 using Melvezo;
 using DG.Tweening;
@@ -15,6 +14,7 @@ using System.Collections;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class DuelSceneMainModule : Module
     {
         #region module, member data

@@ -8,7 +8,7 @@ namespace ZenviRen.DuelScene
     using ZenviRen.UI;
     using Melvezo;
     using ZenviRen.DebugMenu;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Sound;
     using IxmeZa;
     using EvtaRel;

@@ -9,13 +9,10 @@ using Fireblue.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Action;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Duel;
 using EvtaRel.Data;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
-using ZenviRen.Duel.View.Character;
 using DG.Tweening;
 using IxmeZa;
 using System.Runtime.CompilerServices;
@@ -24,12 +21,11 @@ using DuelEntranceScene = ZenviRen.DuelEntranceScene;
 using Logger = DevLog.Logger;
 using DuelMessage = ZenviRen.Duel.View.DuelMessage;
 using StateMachine = ZenviRen.StateMachine.StateMachine;
-using ZenviRen.DuelEntranceScene;
 using ZenviRen.PVPEntranceScene;
-using ZenviRen.Presentation.StateMachine;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class DuelSceneMainModule: Module
     {
         #region vs entrance

@@ -14,8 +14,6 @@ using ZenviRen.Protocol;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using ZenviRen.CommonTools;
-using ZenviRen.Factories;
-using ZenviRen.Localize;
 
 namespace ZenviRen.DuelScene
 {

@@ -4,27 +4,22 @@ using DG.Tweening;
 using Melvezo;
 using IxmeZa;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.Presentation;
-using ZenviRen.Extensions;
 using System.Collections.Generic;
 using Utility;
-using ZenviRen.Naninovel;
-using ZenviRen.Presentation.Effects.BackLayers;
 using System.Diagnostics;
 using Sirenix.Utilities;
 using Debug = UnityEngine.Debug;
 using ZenviRen.Sound;
-using ZenviRen.Serialize;
 using CommonFunc = ZenviRen.UI.CommonFunction;
 using EvtaRel;
-using EvtaRel.Extensions;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Scenario;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class DuelSceneMainModule : Module
     {
         DuelModule duelModule;

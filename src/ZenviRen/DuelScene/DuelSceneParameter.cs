@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZenviRen.Master;
 using ZenviRen.Presentation;
 using Newtonsoft.Json;
 

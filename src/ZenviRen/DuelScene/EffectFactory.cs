@@ -2,7 +2,6 @@ using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using EvtaRel;
 using CommonTactics.CommonCase.PlaceResource.Art;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 using DG.Tweening;
 using Newtonsoft.Json;

@@ -4,10 +4,10 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using DG.Tweening;
 using UnityEngine;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class ElektraTriggerShot : ZenviRen.Presentation.TriggerShotBase
     {
         public ElektraTriggerShot(

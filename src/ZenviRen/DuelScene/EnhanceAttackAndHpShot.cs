@@ -1,5 +1,5 @@
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {

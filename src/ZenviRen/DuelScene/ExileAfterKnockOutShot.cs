@@ -1,6 +1,6 @@
 using EvtaRel;
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {

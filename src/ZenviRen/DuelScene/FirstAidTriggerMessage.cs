@@ -1,11 +1,9 @@
-using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
 using ZenviRen.DuelScene;
 using ZenviRen.Animation;
-using ZenviRen.Animation.Function;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Component;
 using EvtaRel.Duel.Execution;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 
 namespace ZenviRen.DuelScene

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Effect;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Carries delays measured from the moment the message is scheduled, so the effect can line up
     /// with the melee motion started at the same time.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

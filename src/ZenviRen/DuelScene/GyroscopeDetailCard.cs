@@ -1,8 +1,8 @@
 namespace ZenviRen.DuelScene
 {
-    using Data.DB;
+    using static ZenviRen.Data.DB;
     using Melvezo;
-    using GyroModule;
+    using static GyroModule;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using UnityEngine;

@@ -9,6 +9,14 @@ namespace ZenviRen.DuelScene
 	{
 		readonly CardDesc cardDesc;
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public HandCard(CardDesc cardDesc)
+		{
+			this.cardDesc = cardDesc;
+			// 카드 종류는 카드 데이터에서 가져온다
+			CardType = ZenviRen.Data.DB.CardDataRepository.GetCardData(cardDesc.Name).cardType;
+		}
+
 		public bool IsAvailable { get; set; } = true;
 		public bool IsMarkedDiscard { get; set; }
 		/// <summary>

@@ -1,11 +1,11 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using EvtaRel.Duel;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using MVUIInputModule;
+using static MVUIInputModule;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,6 +13,29 @@ namespace ZenviRen.DuelScene
 {
     public partial class HandCardBehaviour : MonoBehaviour
     {
+        public enum State { Neutral, Draw, Down, Drag, Detail, Discard }
+
+        private State state;
+        private HandCard card;
+        private RectTransform rect;
+        private RectTransform parentRect;
+        private ParticleSystem ghost;
+        private CanvasGroup ghostCanvasGroup;
+        private CanvasGroup canvasGroup;
+        private Camera worldCamera;
+        private DetailCardModule detailCard;
+        private DuelSceneMainModule main;
+        private MyPlayerHandModule handModule;
+        private Vector2 origin;
+        private Vector2 downPoint;
+        private float thresholdConst;
+        private float selectedScale;
+        private float selectedDuration;
+        private Ease selectedEase;
+        private float? glowTime;
+        private Ease? glowEase;
+        private bool inputLock;
+
         #region Properties
         [HideInInspector]
         public int CardId { get; private set; }

@@ -7,8 +7,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.MessageAssistant;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 
 namespace ZenviRen.DuelScene

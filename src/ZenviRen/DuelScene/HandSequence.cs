@@ -2,7 +2,7 @@ using System;
 using EvtaRel.Duel;
 using Melvezo;
 using DG.Tweening;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using IxmeZa;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
@@ -9,6 +8,7 @@ using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	public class ShootArrowMessage : TriggerPresentationMessageBase
 	{
 		public ProjectileBaseData ProjectileData;

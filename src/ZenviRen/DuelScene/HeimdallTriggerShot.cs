@@ -3,7 +3,6 @@ using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel;
-using EvtaRel.TournamentMode;
 
 namespace ZenviRen.DuelScene
 {

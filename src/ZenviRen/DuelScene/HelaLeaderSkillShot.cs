@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using EvtaRel;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.Views;
 using EvtaRel.Duel.Execution;
 
 namespace ZenviRen.DuelScene

@@ -1,10 +1,8 @@
 using UnityEngine;
 using EvtaRel;
-using EvtaRel.Util;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using DataEntity;
-using ZenviRen.Effect;
 using Sound;
 
 namespace ZenviRen.DuelScene

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

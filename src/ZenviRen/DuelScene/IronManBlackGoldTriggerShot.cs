@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using Client.EntitySpace.Slot;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 
 namespace ZenviRen.DuelScene

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EvtaRel.EffectPackage;
 using DuelDataAccess;
 using UnityEngine;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 
 namespace ZenviRen.DuelScene
 {

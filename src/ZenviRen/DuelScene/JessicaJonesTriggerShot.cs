@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Client.Data.ActionComposite;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Effect;
-using ZenviRen.Effect.ParticleSystemPlayer;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;
@@ -14,6 +11,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class JessicaJonesTriggerMessage : TriggerPresentationMessageBase
     {
         public bool IsMyPlayer; // 自分のプレイヤーか

@@ -1,7 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.Skill;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

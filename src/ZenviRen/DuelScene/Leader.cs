@@ -1,7 +1,6 @@
 using ZenviRen.Cutscene;
 using System;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
 using ZenviRen.Data;
 using EvtaRel;
 using EvtaRel.Duel;
@@ -20,8 +19,41 @@ using Melvezo;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class Leader : MonoBehaviour
     {
+        public enum SpeechType { StartOfTurn, MatchWin, AttackMove, FinishingAttack, UsingActionCard, CardSwitch, FirstShard, InsufficientShards, MaximumShards, ShardObtainA, ShardObtainB, ShardObtainC }
+        // Me/MyLeader는 My, OppoLeader/OpponentLeader는 Opponent와 같다
+        public enum SpeechTarget { My, Opponent, Both, Me = My, MyLeader = My, OppoLeader = Opponent, OpponentLeader = Opponent }
+        public enum SpeechLocation { Normal, AllOutAttack }
+
+        private RectTransform billboardTransform;
+        private RectTransform figureTransform;
+        private RectTransform rearEffectLayer;
+        private Image figureImage;
+        private Camera gameCamera;
+        private DuelModule _duelModule;
+        private LeaderData data;
+        private string leaderDesc;
+        private Vector3 initialPosition;
+        private Vector3 figureOffsetPosition;
+        private Vector3 figureOffscreenPosition;
+        private PlayableDirectorHelper turnEffectTimeline;
+        private ParticleSystem turnLensEffect;
+        private GameObject frontEffect;
+        private GameObject backEffect;
+        private GameObject lootEffect;
+        private GameObject figureImageBreak;
+        [SerializeField] private int defaultSortingOrder;
+        private SpeechBubble speechBubble;
+        private readonly System.Collections.Generic.Dictionary<SpeechLocation, GameObject> bubbleHolderDictionary = new System.Collections.Generic.Dictionary<SpeechLocation, GameObject>();
+        private readonly System.Collections.Generic.Dictionary<string, int> voiceRecordCache = new System.Collections.Generic.Dictionary<string, int>();
+        private Sequence speakingSequence;
+        private bool isSpeakingInQueue;
+        private bool isCutsceneSpeech;
+        private LeaderNormalSpeech lastNormalSpeechMsg;
+        private LeaderCutsceneSpeech lastCursceneSpeechMsg;
+
         #region Game Objects
 
         public RectTransform BillboardTransform
@@ -492,6 +524,13 @@ namespace ZenviRen.DuelScene
 
         public class LeaderNormalSpeech : PresentationMessageBase
         {
+            public SpeechType SpeechType;
+            public SpeechTarget SpeechTarget;
+            public SpeechBubbleType BubbleType;
+            public float Duration;
+            public string LeaderName;
+            public int SpeechIndex;
+
             public LeaderNormalSpeech()
             {
                 SpeechIndex = -1;
@@ -669,9 +708,9 @@ namespace ZenviRen.DuelScene
             return speechWord;
         }
 
-        public class LeaderCutsceneSpeech : PresentationMessageBase { }
+        public class LeaderCutsceneSpeech : PresentationMessageBase { public Func<string> SpeechFunc; public SpeechTarget SpeechTarget; public SpeechBubbleType BubbleType; public float Duration; public string LeaderName; }
 
-        public class HideLeaderCutsceneSpeech : PresentationMessageBase { }
+        public class HideLeaderCutsceneSpeech : PresentationMessageBase { public SpeechTarget SpeechTarget; }
 
         [Handler]
         private void OnHandleCutsceneSpeech(LeaderCutsceneSpeech msg)

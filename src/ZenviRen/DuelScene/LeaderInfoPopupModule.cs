@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using DG.Tweening;
 using System;
 using ZenviRen.AssetBundle;
@@ -15,6 +14,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     internal class LeaderInfoPopupModule : Module, IPopup
     {
         [SceneObject("LeaderInfoPopup/LeaderInfo")]

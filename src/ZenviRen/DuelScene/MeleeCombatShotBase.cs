@@ -4,8 +4,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Protocol;
-using EvtaRel.Command;
-using EvtaRel.Command.Option;
 using ZenviRen.Data;
 
 namespace ZenviRen.DuelScene

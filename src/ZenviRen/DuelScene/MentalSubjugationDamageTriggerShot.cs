@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Utils.Common.Data.Value;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -1,5 +1,5 @@
 using EvtaRel;
-using EvtaRel.Card;
+using static EvtaRel.Card;
 using Melvezo;
 
 namespace ZenviRen.DuelScene

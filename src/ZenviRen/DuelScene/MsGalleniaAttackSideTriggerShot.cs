@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using Assets.Scripts.Utils.Common.Data.Value;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;

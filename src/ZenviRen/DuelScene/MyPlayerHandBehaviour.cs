@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
@@ -14,14 +13,41 @@ using EvtaRel.Duel;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using MVUIInputModule;
+using static MVUIInputModule;
 using UnityEngine;
 using DrawSound = ZenviRen.Sound.DrawSound;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     internal partial class MyPlayerHandBehaviour : MonoBehaviour
     {
+        public struct DrawParameter
+        {
+            public CardDesc CardDesc;
+            public int LibraryCount;
+            public int Index;
+            public HandCard AddedCard;
+            public DrawSound Sound;
+        }
+
+        private List<HandCardBehaviour> cards;
+        private HandCardPool cardPool;
+        private RectTransform handDrawRoot;
+        private Dictionary<int, Vector2> releasedPositionCache;
+        private Queue<DrawParameter> drawCardQueue;
+        private float drawDelay;
+        [SceneObject("Root/MyPlayerHandLayer/RemoveRoot")] private Transform removeRoot;
+        [SceneObject("Root/GameCamera")] private Camera gameCamera;
+        [SceneObject("Root/Front Layers")] private Canvas frontLayersCanvas;
+        private bool isHide;
+        private bool isDiscardingSomething;
+        private bool isWatchVisualized;
+        private MyPlayerHandModule module;
+        private DetailCardDragHandler handler;
+        private ParticleSystem cardInReadyEffect;
+        private CanvasGroup cardInReadyCanvasGroup;
+
         public float CurrentGlowTime { get; private set; }
 
         public bool IsAtBackCycle { get; private set; }

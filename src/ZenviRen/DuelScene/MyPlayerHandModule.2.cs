@@ -7,8 +7,8 @@ namespace ZenviRen.DuelScene
     using EvtaRel;
     using EvtaRel.Duel;
     using Melvezo;
-    using Leader;
-    using MVUIInputModule;
+    using static Leader;
+    using static MVUIInputModule;
     using UnityEngine;
     using UnityEngine.UI;
     using Object = UnityEngine.Object;

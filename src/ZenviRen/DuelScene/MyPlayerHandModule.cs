@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Newtonsoft.Json.Linq;
 using Melvezo;
 using EvtaRel.Data;

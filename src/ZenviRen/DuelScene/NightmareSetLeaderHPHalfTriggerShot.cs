@@ -2,7 +2,6 @@ using ZenviRen.Data;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.EffectPackage;
 using DG.Tweening;
 using DuelDataAccess;
 using UnityEngine;

@@ -7,7 +7,7 @@ namespace ZenviRen.DuelScene
     using System.Linq;
     using ZenviRen.CommonTools;
     using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Presentation;
     using ZenviRen.Sound;
     using ZenviRen.UI;

@@ -2,11 +2,8 @@ using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.PresentationShot;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Extended;
-using ZenviRen.Presentation.Shot;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

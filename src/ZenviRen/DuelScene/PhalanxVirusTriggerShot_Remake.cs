@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;

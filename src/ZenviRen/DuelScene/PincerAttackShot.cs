@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

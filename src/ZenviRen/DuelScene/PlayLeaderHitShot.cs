@@ -1,4 +1,3 @@
-using EvtaRel.EffectPackage;
 using DG.Tweening;
 using DuelDataAccess;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using EvtaRel.Duel;
-using ZenviRen.DuelScene.Protocol.Messages;
+using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,12 +1,10 @@
 using System.Linq;
-using ZenviRen.Battleline.Ability;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Elements;
 using ZenviRen.Presentation;
 using Melvezo;
 using ExileAfterKnockOutShot = ZenviRen.DuelScene.ExileAfterKnockOutShot;

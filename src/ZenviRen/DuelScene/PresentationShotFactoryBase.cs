@@ -70,5 +70,15 @@ namespace ZenviRen.DuelScene
         {
             Filter = filter;
         }
+
+        /// <summary>
+        /// What the routine's shot presents itself (TriggerShotFactory).
+        /// </summary>
+        public RequiredExecutionType[] RequiredExecutionTypes = new RequiredExecutionType[0];
+
+        public ShotAttribute(params RequiredExecutionType[] requiredExecutionTypes)
+        {
+            RequiredExecutionTypes = requiredExecutionTypes;
+        }
     }
 }

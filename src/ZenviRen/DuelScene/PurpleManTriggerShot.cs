@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Effect;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;

@@ -4,11 +4,8 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
 using System;
-using EvtaRel.Command;
-using EvtaRel.Command.Option;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.Views;
 using Melvezo;
 
 namespace ZenviRen.DuelScene

@@ -2,14 +2,13 @@ using System.Collections.Generic;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using PresentationShotFactory = ZenviRen.Presentation.PresentationShotFactoryBase;
 using EvtaRel.Duel.Scenario;
-using EvtaRel.Data.Scenario;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class RewindTimeTriggerMessage : TriggerPresentationMessageBase
     {
     }

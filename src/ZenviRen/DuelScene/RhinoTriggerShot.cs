@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Effect;
 using ZenviRen.Presentation;
-using ZenviRen.Scripts.ParticleStore;
 using ZenviRen.UI;
 using EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class RhinoPrePresentationTriggerMessage : TriggerPresentationMessageBase { }
     
     public class RhinoTriggerMessage : TriggerPresentationMessageBase { }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using ZenviRen.Presentation;
 using ZenviRen.CommonTools;
-using ZenviRen.Client;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.UI;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 using UnityEngine.Rendering;
 using DG.Tweening;
@@ -20,6 +18,9 @@ namespace ZenviRen.DuelScene
     public class TriggerStartLeaderEffect : Presentation.PresentationMessageBase
     {
         public TriggerPresentationData Trigger;
+        public List<Leader> WhiteBlinkList = new List<Leader>();
+        public List<Leader> HitBlinkList;
+        public List<Leader> EffectBlinkList;
 
         public float TriggerBlinkStartTime
         {
@@ -69,6 +70,11 @@ namespace ZenviRen.DuelScene
     public class BaseStartEffect : Presentation.PresentationMessageBase
     {
         public Dictionary<string, float> Timing;
+        // 발동자는 처리 시 WhiteBlinkList에 더해진다
+        public Slot From;
+        public List<Slot> WhiteBlinkList = new List<Slot>();
+        public List<Slot> HitBlinkList;
+        public List<Slot> EffectBlinkList;
 
         public float TriggerBlinkStartTime
         {

@@ -1,7 +1,6 @@
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Module;
 using ZenviRen.Data;
 using UnityEngine;
 using ZenviRen.Presentation;

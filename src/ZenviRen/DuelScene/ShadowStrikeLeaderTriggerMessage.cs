@@ -3,7 +3,6 @@ using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.Duel.Component;
 
 namespace ZenviRen.DuelScene
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using UnityEngine;

@@ -4,10 +4,8 @@ using PresentationShotFactory = ZenviRen.Presentation.PresentationShotFactoryBas
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.PresentationShot;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using Assets.Scripts.Utils.Common.Data.Value;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene

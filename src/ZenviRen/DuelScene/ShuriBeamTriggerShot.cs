@@ -3,7 +3,7 @@ using EvtaRel.Duel.Execution;
 using System.Collections.Generic;
 using PresentationShotFactory =  ZenviRen.Presentation.PresentationShotFactoryBase;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Presentation;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

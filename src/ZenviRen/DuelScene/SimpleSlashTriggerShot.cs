@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public class SimpleSlashTriggerMessage : TriggerPresentationMessageBase
     {
         public bool ReverseEffect;

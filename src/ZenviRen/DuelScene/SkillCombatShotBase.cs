@@ -1,8 +1,6 @@
 using EvtaRel;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Views;
-using EvtaRel.Command;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

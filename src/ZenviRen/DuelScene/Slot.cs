@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.DuelScene.BattlefieldModule;
+using static ZenviRen.DuelScene.BattlefieldModule;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
@@ -15,14 +15,14 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
-using Silvervine.Core.Utility;
 using System.Linq;
-using Silvervine.DatabaseReplication;
-using ZenviRen.Data.DB;
 using ZenviRen.Cutscene;
+using Duel = EvtaRel.Duel;
+using SetResourceMessage = ZenviRen.DuelScene.BattlefieldModule.SetResourceMessage;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     public partial class Slot : MonoBehaviour
     {
         private static readonly string BORDER_RADAR_NAME = "Prefabs/FX/Fx_Duel_BorderRader";
@@ -58,6 +58,51 @@ namespace ZenviRen.DuelScene
         public float YPosition { [MethodImpl(MethodImplOptions.NoInlining)] get;[MethodImpl(MethodImplOptions.NoInlining)] private set; }
         public Transform Back { [MethodImpl(MethodImplOptions.NoInlining)] get { return back; } }
         public int ShardCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return shardCount; } }
+
+        // 슬롯 상태
+        public enum BackState { Nautral, Unoccupied_Single, Occupied_Mine, Occupied_Oppo, Occupied_Mine_Matched, Occupied_Oppo_Matched, Oppo_Single, Oppo_Match, Resources, Broken }
+        public enum GlowState { NoGlow, SelectedCharacter, MoveTarget, AttackTarget, FocusedTarget, CanNotTarget, CannotTargetWhenRecruit_My, CannotTargetWhenRecruit_Opponent }
+        public enum ArrowState { NoArrow, Up, Down, Left, Right, UpLeft, UpRight, DownLeft, DownRight }
+        public enum RecommendationState { NoRecommendation, RecommendMatching }
+
+        // (레인 차, 라인 차) -> 화살표; 이웃하지 않은 칸은 화살표 없음
+        private static readonly Melvezo.Dictionary<int, int, ArrowState> arrowEnumDictionary = new Melvezo.Dictionary<int, int, ArrowState>
+        {
+            { 0, 1, ArrowState.Up }, { 0, -1, ArrowState.Down }, { -1, 0, ArrowState.Left }, { 1, 0, ArrowState.Right },
+            { -1, 1, ArrowState.UpLeft }, { 1, 1, ArrowState.UpRight }, { -1, -1, ArrowState.DownLeft }, { 1, -1, ArrowState.DownRight },
+        };
+
+        [SerializeField] private Image resourcesImage1;
+        [SerializeField] private Image resourcesImage2;
+        [SerializeField] private Image resourcesImage3;
+        [SerializeField] private Transform back;
+        [SerializeField] private Transform borderGroup;
+        [SerializeField] private Image normalBorder;
+        [SerializeField] private Image brokenBorder;
+        [SerializeField] private int defaultSortingOrder;
+        [SerializeField] private Vector3 speechBubbleHolderScale = Vector3.one;
+        [SerializeField] private Vector3 speechBubbleHolderRotation;
+        [SerializeField] private Vector3 speechBubbleRightPosition;
+        [SerializeField] private Vector3 speechBubbleLeftPosition;
+
+        private BackState backState;
+        private GlowState glowState;
+        private ArrowState arrowState;
+        private RecommendationState recommendationState;
+        private StateSelector_V3 stateSelector;
+        private StateSelector_V3 rarityStateSelector;
+        private StateSelector_V3 arrowStateSelector;
+        private Text damageText;
+        private bool isBroken;
+        private bool isPresented;
+        private int shardCount;
+        private PlayableDirectorHelper resourceGlow;
+        private PlayableDirectorHelper resourceGlowTimeline;
+        private PlayableDirectorHelper loot;
+        private GameObject speechBubbleHolder;
+        private SpeechBubble speechBubble;
+        private bool isSpeakingInQueue;
+        private Sequence speakingSequence;
 
         #endregion
 
@@ -753,6 +798,11 @@ namespace ZenviRen.DuelScene
         }
         public class UpdateBackStateMessage : PresentationMessageBase
         {
+            public SlotEnum SlotEnum;
+            public PlayerNo PlayerNo;
+            public bool IsMine;
+            public bool IsMatched;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public UpdateBackStateMessage()
             {

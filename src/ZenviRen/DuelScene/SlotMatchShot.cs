@@ -4,7 +4,6 @@ using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Module;
 using Melvezo;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using DG.Tweening;

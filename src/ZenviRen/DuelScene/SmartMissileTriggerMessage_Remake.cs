@@ -4,7 +4,6 @@ using ZenviRen.Data;
 using Melvezo;
 using DG.Tweening;
 using EvtaRel;
-using ZenviRen.Common;
 
 namespace ZenviRen.DuelScene
 {

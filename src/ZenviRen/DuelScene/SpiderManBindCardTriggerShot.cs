@@ -1,7 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Component;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -1,7 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;
-using EvtaRel.EffectPackage;
 using DuelDataAccess;
 
 

@@ -1,6 +1,5 @@
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Component;
 
 namespace ZenviRen.DuelScene
 {

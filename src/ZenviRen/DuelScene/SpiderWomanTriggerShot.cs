@@ -3,7 +3,6 @@ using ZenviRen.Data;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Client.EntitySpace.Slot;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Effect;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;

@@ -1,7 +1,7 @@
 using EvtaRel;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 using System.Runtime.CompilerServices;
 

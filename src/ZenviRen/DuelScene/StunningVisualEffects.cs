@@ -2,7 +2,6 @@ using ZenviRen.Presentation;
 using ZenviRen.Data;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using EvtaRel.Duel.CardEffect.Trigger;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 

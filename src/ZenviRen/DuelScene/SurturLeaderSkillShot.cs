@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.Views;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene

@@ -1,7 +1,6 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using Copy_Main.Library;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

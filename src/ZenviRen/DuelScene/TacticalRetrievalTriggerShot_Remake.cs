@@ -7,7 +7,6 @@ using ZenviRen.Data;
 using ZenviRen.Presentation;
 using static EvtaRel.Duel.Execution.SetPlayerResourceCount;
 using static ZenviRen.DuelScene.TonyStarkIronManStartTriggerMessage;
-using ZenviRen.Common;
 namespace ZenviRen.DuelScene
 {
 	public class TacticalRetrievalTriggerMessage_Remake : TriggerPresentationMessageBase

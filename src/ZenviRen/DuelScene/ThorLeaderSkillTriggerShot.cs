@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EvtaRel.EffectPackage;
 using DuelDataAccess;
 
 namespace ZenviRen.DuelScene

@@ -2,8 +2,7 @@ using PresentationShotFactory =  ZenviRen.Presentation.PresentationShotFactoryBa
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.PresentationShot;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -3,7 +3,6 @@ using ZenviRen.Data;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Assets.Scripts.Utils.Common.Data.Value;
 
 namespace ZenviRen.DuelScene
 {

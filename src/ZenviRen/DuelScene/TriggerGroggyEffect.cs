@@ -1,9 +1,7 @@
 using ZenviRen.Presentation;
 using ZenviRen.CommonTools;
-using ZenviRen.Client;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.UI;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 using UnityEngine.Rendering;
 using DG.Tweening;
@@ -18,6 +16,7 @@ namespace ZenviRen.DuelScene
     public class TriggerGroggyEffect : Presentation.PresentationMessageBase
     {
         public TriggerPresentationData Trigger;
+        public Slot From;
         public bool SelfDestroy = true;
 
         public float TriggerGroggyStartTime

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using ZenviRen.Presentation;
 using ZenviRen.CommonTools;
-using ZenviRen.Client;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DuelScene.UI;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 using UnityEngine.Rendering;
 using DG.Tweening;
@@ -19,6 +17,12 @@ namespace ZenviRen.DuelScene
     public class TriggerPresentationMessageBase : Presentation.PresentationMessageBase
     {
         public TriggerPresentationData Trigger;
+        // 발동자 슬롯과 대상 슬롯
+        public Slot From;
+        public List<Slot> Targets;
+        public Slot Target;
+        public Slot FirstTarget;
+        public BattlefieldBoard BattlefieldBoard;
 
         public TriggerPresentationMessageBase()
         {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Utils;
-using EvtaRel.Behaviour;
 
 namespace ZenviRen.DuelScene
 {

@@ -10,13 +10,13 @@ using EvtaRel.Duel.Execution;
 
 using ZenviRen.DuelScene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// This factory maps each trigger to an effect. Each private handler's ShotAttribute lists the
 	/// execution types it needs, and a null return means no shot is built. Several handlers pop

@@ -4,20 +4,13 @@ using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using Melvezo;
 using Framework;
 using Framework.Logger;
-using ZenviRen.Presentation.Extensions;
-using ZenviRen.Presentation.Resource;
 using ZenviRen.Cutscene;
-using ZenviRen.Presentation.Effect;
-using ZenviRen.Duel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Networks.Packets;
-using EvtaRel.Resource.ResourceData;
 using EvtaRel.Data;
 using DG.Tweening;
 using IxmeZa;
@@ -33,17 +26,14 @@ using Faction = EvtaRel.Data.FactionType;
 using Random = UnityEngine.Random;
 using Log = Framework.Logger.Log;
 using System.Reflection;
-using IxmeZa.CommandLine;
 using EvtaRel;
 using System.Linq.Expressions;
-using IxmeZa.Popup;
-using ZenviRen.Common;
-using ZenviRen.Popup;
 using static ZenviRen.Common.TroopCollectionManager;
 
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     // 팩토리 클래스는 프리젠테이션이 필요한 효과 별로 정의한다
     public partial class TriggerShotFactoryBase : Melvezo.Module
     {
@@ -66,6 +56,11 @@ namespace ZenviRen.DuelScene
 
         // 룰
         protected Duel Duel;
+
+        // 연출 대상
+        protected Slot From;
+        protected List<Slot> Targets;
+        protected List<Leader> LeaderTargets;
 
         protected MethodInfo MethodInfo;
 

@@ -1,7 +1,7 @@
 namespace ZenviRen.DuelScene
 {
     using ZenviRen.CommonTools;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Presentation;
     using EvtaRel;
     using EvtaRel.Data;

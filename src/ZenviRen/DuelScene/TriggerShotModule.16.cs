@@ -6,7 +6,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using IxmeZa;

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZenviRen.Scheme;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
-using ZenviRen.Config;
-using ZenviRen.Model;
 using IxmeZa;
 using PoolSpawnExtensions = IxmeZa.PoolSpawnExtensions;
 

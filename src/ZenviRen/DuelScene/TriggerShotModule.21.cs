@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using DG.Tweening;
 using UnityEngine.UI;
-using ZenviRen.Message;
+using static ZenviRen.Message;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;

@@ -4,7 +4,6 @@ using ZenviRen.DuelScene;
 using ZenviRen.CommonTools;
 using DG.Tweening;
 using ZenviRen.Presentation;
-using Assets.Data;
 using ZenviRen.Sound;
 using IxmeZa;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.UIEntityModule;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
 using DG.Tweening;
@@ -23,8 +22,6 @@ using ZenviRen;
 using DG.Tweening.Core;
 using Random = System.Random;
 using ZenviRen.UI;
-using ZenviRen.Render;
-using ZenviRen.Info;
 
 namespace ZenviRen.DuelScene
 {

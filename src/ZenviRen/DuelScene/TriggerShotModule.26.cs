@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Foundation;
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Object;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
@@ -19,7 +17,7 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// 트리거 슛 모듈
     /// </summary>
-    internal class TriggerShotModule : TriggerShotModuleBase
+    internal partial class TriggerShotModule : TriggerShotModuleBase
     {
         /// <summary>
         /// 스파이더맨 리더 스킬

@@ -6,7 +6,6 @@ using ZenviRen.Cutscene;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.BM;
 using EvtaRel.Duel.Execution;
 using Melvezo;
 using DG.Tweening;

@@ -11,7 +11,6 @@ using EvtaRel.Duel;
 using ZenviRen;
 using ZenviRen.CommonTools;
 using UnityEngine.UI;
-using EvtaRel.Definition;
 using IxmeZa;
 using EvtaRel.Data;
 

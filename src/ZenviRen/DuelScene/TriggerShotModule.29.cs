@@ -11,7 +11,7 @@ using DarkTonic.MasterAudio;
 
 namespace ZenviRen.DuelScene
 {
-    internal class TriggerShotModule : TriggerShotModuleBase
+    internal partial class TriggerShotModule : TriggerShotModuleBase
     {
         #region LostPowerSource
         internal override void OnImmediateSlotBuffEvent(LostPowerSourceTriggerMessage_Buff msg)

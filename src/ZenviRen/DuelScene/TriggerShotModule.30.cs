@@ -7,7 +7,7 @@ using IxmeZa;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Message;
+using static ZenviRen.Message;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -17,22 +17,12 @@ using DG.Tweening;
 using Silvervine.DatabaseReplication.NET;
 
 using IxmeZa;
-using IxmeZa.Binding;
 
 using ZenviRen.Data;
 using ZenviRen.CommonTools;
-using ZenviRen.CommonData;
-using ZenviRen.CommonModule;
-using ZenviRen.CommonModule.ThreadPool;
-using ZenviRen.CommonInterface;
 using ZenviRen.Presentation;
 using ZenviRen.AssetBundle;
-using ZenviRen.AudioNS;
-using ZenviRen.EffectNS;
-using ZenviRen.Popup;
-using ZenviRen.Tutorial;
-using ZenviRen.TutorialOperation;
-using ZenviRen.DuelScene.Message.Trigger;
+using static ZenviRen.Tutorial;
 
 #endregion
 

@@ -1,14 +1,7 @@
 using System.Collections.Generic;
-using EvtaRel.Data.Message;
-using EvtaRel.Data.Trigger;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
-using ZenviRen.CommonTools.Sound;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DataDownload;
-using ZenviRen.GameMessage;
-using ZenviRen.Network;
 using ZenviRen.Presentation;
 using Melvezo;
 using DG.Tweening;
@@ -22,6 +15,7 @@ using BroadcastMessage = ClientCore.Message.BroadcastMessage;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     partial class TriggerShotModule : TriggerShotModuleBase
     {
         #region TriggerSkill

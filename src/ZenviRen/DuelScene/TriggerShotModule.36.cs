@@ -6,12 +6,11 @@ using ZenviRen.Sound;
 using ZenviRen.Presentation;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.GameCore;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
-    internal class TriggerShotModule : TriggerShotModuleBase
+    internal partial class TriggerShotModule : TriggerShotModuleBase
     {
         #region - Attack -
         public void PlayPlayerTriggerHarley(SandmanTriggerMessage msg)

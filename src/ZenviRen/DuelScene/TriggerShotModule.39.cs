@@ -1,7 +1,6 @@
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.Scripts;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;

@@ -1,8 +1,6 @@
 using ZenviRen.AssetBundle;
-using ZenviRen.Common;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.DuelScene.GamePlay;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using Melvezo;

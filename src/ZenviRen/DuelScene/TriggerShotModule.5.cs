@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.GameData;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -2,19 +2,18 @@ using UnityEngine;
 using System.Collections.Generic;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using Sirenix.Utilities;
-using Melvezo.Reflection;
+using static Melvezo.Reflection;
 using ZenviRen.AssetBundle;
-using ZenviRen.DataCtrl;
 using Melvezo;
 using IxmeZa;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     partial class TriggerShotModule : TriggerShotModuleBase
     {
         [Handler]

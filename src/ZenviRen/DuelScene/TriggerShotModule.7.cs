@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Message;
+using static ZenviRen.Message;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using DG.Tweening;
@@ -19,6 +18,7 @@ using static EvtaRel.PlayerNoExtMethod;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	internal partial class TriggerShotModule : TriggerShotModuleBase
 	{
 		[Handler]

@@ -6,10 +6,6 @@ using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EvtaRel.Constants;
-using EvtaRel.Context.DuelResult;
-using EvtaRel.Data.DrawMeta;
-using EvtaRel.Data.MoveMeta;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using DG.Tweening;
@@ -667,16 +663,7 @@ namespace ZenviRen.DuelScene {
         }
         #endregion
         
-        #region OnTriggerHitMessage
-
-        IEnumerator OnTriggerShotEndMessage (Action onAction) {
-            yield return AlarmPresentation.doOnTriggerShotEnd.DoWait(onAction);
-        }
-        
-        IEnumerator OnTriggerHitMessage (Action onAction, int cardID) {
-            yield return AlarmPresentation.doOnTriggerHit.DoWait(onAction, cardID );
-        }
-        #endregion
+        // OnTriggerShotEndMessage / OnTriggerHitMessage: TriggerShotModule.29.cs
 
         #region SpiderMan_PunkBlockAttack
 

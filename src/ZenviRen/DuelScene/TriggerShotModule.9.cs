@@ -5,7 +5,7 @@ namespace ZenviRen.DuelScene
     using CommonTools;
     using Data;
     using Data.Client;
-    using Data.DB;
+    using static ZenviRen.Data.DB;
     using Melvezo;
     using DG.Tweening;
     using IxmeZa;

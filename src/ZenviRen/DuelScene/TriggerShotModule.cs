@@ -9,7 +9,7 @@ using Melvezo;
 using System;
 
 namespace ZenviRen.DuelScene {
-  internal class TriggerShotModule : TriggerShotModuleBase {
+  internal partial class TriggerShotModule : TriggerShotModuleBase {
     private CardPresentationData defaultData_;
 
     /// <summary>

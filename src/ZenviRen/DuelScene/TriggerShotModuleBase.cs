@@ -16,7 +16,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Object = UnityEngine.Object;
-using ZenviRen.DataQuery.RequestQuery;
 
 /// <summary>
 /// 土台となる発動演出モジュール。DuelSceneで使うためこれを継承することをおすすめ。

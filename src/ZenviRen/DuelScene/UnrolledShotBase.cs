@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Cost;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Utils;
-using EvtaRel.Pooling;
 
 
 namespace ZenviRen.DuelScene

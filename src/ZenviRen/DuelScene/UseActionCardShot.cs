@@ -4,7 +4,7 @@ using Melvezo;
 using UnityEngine;
 using ZenviRen.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.DuelScene

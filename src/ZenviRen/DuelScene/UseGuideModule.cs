@@ -7,13 +7,13 @@ using ZenviRen.UI;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 namespace ZenviRen.DuelScene
 {
+	using static ZenviRen.Data.DB;
 	public partial class UseGuideModule : Module
 	{
 		#region Messages

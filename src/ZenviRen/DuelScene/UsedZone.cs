@@ -7,9 +7,8 @@ using IxmeZa;
 using System;
 using ZenviRen.Sound;
 using DG.Tweening;
-using EvtaRel.Presentation;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,9 +1,7 @@
-using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Animation;
-using ZenviRen.Animation.Function;
 using DG.Tweening;
 using ZenviRen.Data;
 using Anima2D;

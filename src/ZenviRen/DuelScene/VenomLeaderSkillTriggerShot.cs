@@ -4,8 +4,6 @@ using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using EvtaRel.EffectPackage;
-using EvtaRel.ResultView;
 using DuelDataAccess;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvtaRel.EffectPackage;
 using DG.Tweening;
 using DuelDataAccess;
 using IxmeZa;

@@ -3,7 +3,6 @@ using ZenviRen.Data;
 using Melvezo;
 using UnityEngine;
 using DG.Tweening;
-using ZenviRen.Common;
 using EvtaRel.Duel.Execution;
 
 namespace ZenviRen.DuelScene

@@ -1,7 +1,6 @@
 using System;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EvtaRel.EffectPackage;
 using DefaultNamespace;
 using DG.Tweening;
 using DuelDataAccess;

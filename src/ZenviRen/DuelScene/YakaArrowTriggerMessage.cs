@@ -1,6 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Effect;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel;

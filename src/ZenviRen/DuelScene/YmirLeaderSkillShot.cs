@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 
 namespace ZenviRen.DuelScene
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// ユミル個別の演出。コモンリーダースキルを使って演出する
     /// </summary>

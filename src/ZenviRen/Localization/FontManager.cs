@@ -1,9 +1,8 @@
-using ZenviRen.Data.DB;
+using DB = ZenviRen.Data.DB;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen;
-using Commons.Log;
 using System.Text.RegularExpressions;
 using System;
 using System.Collections.Generic;
@@ -23,7 +22,7 @@ namespace ZenviRen.Localization
         public static void Initialize()
         {
             isAssetBundleLoaded = true;
-            _ = GetDefaultFont(LocalizationDataRepository.TargetLanguage);
+            _ = GetDefaultFont(DB.LocalizationDataRepository.TargetLanguage);
         }
 
         private static Font FindFontInternal(FontEnum fontEnum, Language language)
@@ -290,7 +289,7 @@ namespace ZenviRen.Localization
             if (fontEnum != FontEnum.BMDOHYEON)
                 return text;
 
-            text.font = FindFontInternal(fontEnum, LocalizationDataRepository.TargetLanguage);
+            text.font = FindFontInternal(fontEnum, DB.LocalizationDataRepository.TargetLanguage);
             return text;
         }
     }

@@ -24,7 +24,7 @@ namespace ZenviRen.Localization
         /// <summary>
         /// Any language without a case here falls back to en-US, the same code as Default.
         /// </summary>
-        public static string ToLocaleCode(Language language)
+        public static string ToLocaleCode(this Language language)
 		{
 			switch( language )
 			{

@@ -25,6 +25,12 @@ namespace ZenviRen.Localization
         Dict db;
         Dictionary<string, MetaDict> metaDB;
         bool isTsv = false;
+
+        public LocalizationData(bool isTsv)
+        {
+            this.isTsv = isTsv;
+            Clear();
+        }
         
         public void Clear()
         {

@@ -3,14 +3,12 @@ namespace ZenviRen.Localization
     using ZenviRen.Data;
     using Melvezo;
     using IxmeZa;
-    using StructEnum;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
     using UnityEngine;
-    using Language = ZenviRen.Localization.Language;
 
     /// <summary>
     /// Holds every language's texts in one LocalizationData and tracks the display language. Reload
@@ -41,6 +39,11 @@ namespace ZenviRen.Localization
 
         /// <summary>언어 변경 메시지</summary>
         private ChangeLanguageMessage changeLanguageMsg;
+
+        public LocalizationDataRepository()
+        {
+            this.changeLanguageMsg = new ChangeLanguageMessage();
+        }
 
         /// <summary>번역할 언어</summary>
         private Language targetLanguage;
@@ -395,7 +398,7 @@ namespace ZenviRen.Localization
                     // is trimmed before parsing.
                     string jsonStr = Encoding.Unicode.GetString(loader.Data);
                     jsonStr = jsonStr.Trim('\uFEFF');
-                    this.db.LoadJson(jsonStr);
+                    this.db.LoadJson(jsonStr, dlcLocalizationPath);
                 }
             }
         }

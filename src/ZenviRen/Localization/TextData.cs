@@ -11,10 +11,22 @@ namespace ZenviRen.Localization
         public int fontSize;
         public float lineSpacing;
         public Font font;
+        public FontStyle fontStyle;
 
         public TextData()
         {
 
+        }
+
+        /// <summary>
+        /// Text의 현재 글자 설정을 옮겨 받는다.
+        /// </summary>
+        public TextData(Text text)
+        {
+            fontSize = text.fontSize;
+            lineSpacing = text.lineSpacing;
+            fontStyle = text.fontStyle;
+            font = text.font;
         }
 
         public void SetText(Text text, Language language)
@@ -30,9 +42,9 @@ namespace ZenviRen.Localization
             if (font != null)
             {
                 var fontEnum = FontManager.FindFontEnum(font.name);
-                // A font without a registered enum is replaced by the language's lookup for None,
-                // while a registered font is applied as it is.
-                if (fontEnum == FontEnum.None)
+                // A font without a registered enum (FindFontEnum gives Default for it) is replaced by
+                // the language's default font, while a registered font is applied as it is.
+                if (fontEnum == FontEnum.Default)
                 {
                     text.font = FontManager.FindFont(fontEnum, language);
                 }

@@ -8,6 +8,14 @@ namespace ZenviRen.Localization
     [ AddComponentMenu( "Localization/Text Translator" ) ]
     public class TextTranslator : TextTranslatorBase
     {
+        [SerializeField]
+        private string key;
+        /// <summary>언어별 글자 설정. 인덱스는 Language 값.</summary>
+        [SerializeField]
+        private TextData[] fontData;
+        private Language language;
+        private bool isAppliedOnEnable;
+
         public TextTranslator()
         {
             // One slot per language, indexed by the Language value cast to int.

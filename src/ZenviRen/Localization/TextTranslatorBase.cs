@@ -10,6 +10,14 @@ namespace ZenviRen.Localization
     [AddComponentMenu("")]
     public abstract partial class TextTranslatorBase : TranslatorBase
     {
+        public static readonly Color ERROR_COLOR;
+
+        /// <summary>true면 언어별 TextData(크기, 간격, 폰트)를 적용하고, false면 폰트만 바꾼다.</summary>
+        [SerializeField]
+        protected bool localizationFontSetting;
+
+        protected string[] stringFormatArgs;
+
         protected TextTranslatorBase()
         {
             stringFormatArgs = new string[0];
@@ -92,6 +100,12 @@ namespace ZenviRen.Localization
 
         public partial class TextAccessor<T> : ITextAccessor where T : Component
         {
+            private readonly T component;
+            private readonly Action<T, string> valueSetter;
+            private readonly Func<T, string> valueGetter;
+            private readonly Action<T, Font> fontSetter;
+            private readonly Func<T, Font> fontGetter;
+
             public TextAccessor(
                 T component,
                 Action<T, string> valueSetter,

@@ -10,6 +10,11 @@ namespace ZenviRen.Localization
     [RequireComponent(typeof(Image))]
     public partial class UIImageTranslator : TranslatorBase
     {
+        /// <summary>언어별 스프라이트. 인덱스는 Language 값.</summary>
+        [SerializeField]
+        private Sprite[] sprites;
+        private Image image;
+
         public UIImageTranslator()
         {
         }

@@ -1,5 +1,5 @@
 using ZenviRen.DebugMenu;
-using ZenviRen.PVPEntranceScene.EntranceMessage;
+using static ZenviRen.PVPEntranceScene.EntranceMessage;
 using ZenviRen.Sound;
 using Sirenix.OdinInspector;
 using System.Runtime.CompilerServices;

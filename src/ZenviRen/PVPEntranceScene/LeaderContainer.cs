@@ -1,10 +1,8 @@
 using System.Runtime.CompilerServices;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel;
-using EvtaRel.DataSchema;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
@@ -12,6 +10,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.PVPEntranceScene
 {
+    using static ZenviRen.Data.DB;
     public partial class LeaderContainer : MonoBehaviour
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,10 +5,10 @@ using ZenviRen;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Localization;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.PVPEntranceScene
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Rank display for the player-versus-player entrance screen; shows either the "Arena" selector
 	/// (icon plus name and score) or the "RankPVP" object (tier number), never both after a ranked
@@ -17,6 +17,7 @@ namespace ZenviRen.PVPEntranceScene
 	class Tier : MVUIPartBehaviour
 	{
 		StateSelector_V3 challengeTierSelector;
+		GameObject rankPVP;
 
     protected override void Awake()
     {

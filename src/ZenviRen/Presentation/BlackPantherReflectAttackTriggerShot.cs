@@ -1,17 +1,16 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Execution.AttackResult;
 using Melvezo;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZenviRen.Presentation
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Replays the source character's melee attack, with its return wait replaced by the trigger's
     /// WaitDuration.

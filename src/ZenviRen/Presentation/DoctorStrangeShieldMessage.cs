@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using EvtaRel.Duel;
+using ZenviRen.DuelScene;
 using Melvezo;
 
 namespace ZenviRen.Presentation

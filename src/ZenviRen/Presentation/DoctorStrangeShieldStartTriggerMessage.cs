@@ -1,5 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
+using ZenviRen.DuelScene;
 
 namespace ZenviRen.Presentation
 {

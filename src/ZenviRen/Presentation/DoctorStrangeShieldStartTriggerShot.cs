@@ -4,7 +4,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Execution.AttackResult;
 using Melvezo;
 using System.Collections.Generic;
 

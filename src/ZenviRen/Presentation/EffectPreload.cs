@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using EvtaRel.Data;
 
 using Melvezo;
@@ -14,6 +13,7 @@ using Newtonsoft.Json;
 
 namespace ZenviRen.Presentation
 {
+    using static ZenviRen.Data.DB;
     public static partial class EffectPreload
     {
         #region DATA

@@ -1,5 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
+using ZenviRen.DuelScene;
 using EvtaRel.Duel.Execution;
 
 namespace ZenviRen.Presentation

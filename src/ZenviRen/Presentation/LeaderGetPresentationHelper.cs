@@ -1,9 +1,7 @@
 using System;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using ZenviRen.Scenes;
-using ZenviRen.Simulation.EventCutscene;
 using ZenviRen.Sound;
 using EvtaRel.Data;
 using Melvezo;

@@ -5,11 +5,11 @@ using System;
 using EvtaRel;
 using Newtonsoft.Json;
 using UnityEngine;
-using ZenviRen.Op;
 using ZenviRen.Protocol;
 using System.Collections.Generic;
 
 using PVP = ZenviRen.PVP;
+using Duel = EvtaRel.Duel;
 
 namespace ZenviRen.Presentation
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using ZenviRen.Application;
-using EvtaRel.DataTable.Sheet;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;

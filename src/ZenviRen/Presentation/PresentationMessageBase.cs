@@ -2,7 +2,6 @@ using EvtaRel;
 using EvtaRel.Data;
 using UnityEngine;
 using Melvezo;
-using MVTCG.Logic;
 
 namespace ZenviRen.Presentation
 {

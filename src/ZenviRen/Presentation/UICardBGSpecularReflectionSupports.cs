@@ -1,6 +1,6 @@
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.GyroModule;
+using static ZenviRen.GyroModule;
 using UnityEngine;
 using UnityEngine.UI;
 

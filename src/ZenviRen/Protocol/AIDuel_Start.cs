@@ -18,6 +18,12 @@ namespace ZenviRen.Protocol
             public EvtaRel.LeaderName aiLeaderName;
             public string aiDeckString;
 
+            public Arg(int deckIndex, EvtaRel.LeaderName aiLeaderName, string aiDeckString)
+            {
+                this.deckIndex = deckIndex;
+                this.aiLeaderName = aiLeaderName;
+                this.aiDeckString = aiDeckString;
+            }
         }
 
         /// <summary>

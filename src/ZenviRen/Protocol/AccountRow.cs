@@ -50,6 +50,8 @@ namespace ZenviRen.Protocol
         
         private SilvervineServerEngine.ITableAccessorForRow<AccountRow> accessor;
         
+        public AccountRow() { }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public AccountRow(
                 long userId, 

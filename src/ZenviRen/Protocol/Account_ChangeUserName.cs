@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Account_ChangeUserName {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string name;
+			public Arg(string name)
+			{
+				this.name = name;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

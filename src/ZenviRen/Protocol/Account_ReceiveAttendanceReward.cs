@@ -10,6 +10,12 @@ namespace ZenviRen.Protocol {
   /// </summary>
   public string sheet;
   public int index;
+			public Arg(EvtaRel.AttendanceRewardType type, string sheet, int index)
+			{
+				this.type = type;
+				this.sheet = sheet;
+				this.index = index;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -6,6 +6,11 @@ namespace ZenviRen.Protocol {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string toyToken;
   public string coupon;
+			public Arg(string toyToken, string coupon)
+			{
+				this.toyToken = toyToken;
+				this.coupon = coupon;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Account_SetProfileImage {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string profileImage;
+			public Arg(string profileImage)
+			{
+				this.profileImage = profileImage;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

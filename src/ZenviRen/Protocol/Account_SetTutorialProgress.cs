@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Account_SetTutorialProgress {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string newProgress;
+			public Arg(string newProgress)
+			{
+				this.newProgress = newProgress;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Account_WritePlayerPrefs {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string data;
+			public Arg(string data)
+			{
+				this.data = data;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

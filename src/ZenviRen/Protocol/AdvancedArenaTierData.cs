@@ -1,5 +1,4 @@
 using System;
-using SilvervineApi;
 
 
 namespace ZenviRen.Protocol

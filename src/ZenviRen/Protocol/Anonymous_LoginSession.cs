@@ -19,6 +19,21 @@ namespace ZenviRen.Protocol {
   public string deviceInfo;
   public EvtaRel.TimezoneOffset timezoneOffset;
   public string adid;
+			public Arg(LoginType type, string accountId, string token, string locale, string country, string osType, string osVersion, string market, VersionInfo version, string deviceInfo, EvtaRel.TimezoneOffset timezoneOffset, string adid)
+			{
+				this.type = type;
+				this.accountId = accountId;
+				this.token = token;
+				this.locale = locale;
+				this.country = country;
+				this.osType = osType;
+				this.osVersion = osVersion;
+				this.market = market;
+				this.version = version;
+				this.deviceInfo = deviceInfo;
+				this.timezoneOffset = timezoneOffset;
+				this.adid = adid;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

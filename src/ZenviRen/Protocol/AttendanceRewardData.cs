@@ -1,5 +1,4 @@
 using EvtaRel;
-using SilvervineApi;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using EvtaRel;
 using System;
 using SilvervineServerEngine;
-using static EvtaRel.Extensions;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.Protocol
@@ -19,6 +18,8 @@ namespace ZenviRen.Protocol
 		/// </summary>
 		private long docId = -1;
 		private long rowId = long.MinValue;
+
+		public AttendanceRewardRow() { }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AttendanceRewardRow(AttendanceRewardType type, string sheet, EpochDate<EpochDateBorder.BorderAttendance> date, int index)

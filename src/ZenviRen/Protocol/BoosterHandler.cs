@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using EvtaRel;
 
-using Silvervine.Client;
 
 namespace ZenviRen.Protocol
 {

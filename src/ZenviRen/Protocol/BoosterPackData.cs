@@ -1,6 +1,5 @@
 using EvtaRel;
 using Newtonsoft.Json;
-using SilvervineApi;
 
 namespace ZenviRen.Protocol
 {

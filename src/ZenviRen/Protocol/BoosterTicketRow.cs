@@ -12,6 +12,8 @@ namespace ZenviRen.Protocol {
         public Timestamp? endTime;
         private ITableAccessorForRow<BoosterTicketRow> accessor;
         private long docId = -1, rowId = long.MinValue;
+        public BoosterTicketRow() { }
+
         public BoosterTicketRow(string name, string boosterPackKey, Timestamp? endTime) {
             this.name = name;
             this.boosterPackKey = boosterPackKey;

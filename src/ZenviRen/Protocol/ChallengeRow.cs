@@ -1,7 +1,6 @@
 using EvtaRel;
 using System;
 using SilvervineServerEngine;
-using static EvtaRel.Extensions;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.Protocol

@@ -1,7 +1,6 @@
 using EvtaRel;
 using System;
 using SilvervineServerEngine;
-using static EvtaRel.Extensions;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.Protocol
@@ -31,6 +30,8 @@ namespace ZenviRen.Protocol
 		/// </summary>
 		private long docId = -1;
 		private long rowId = long.MinValue;
+
+		public ChallengeSeasonRecordRow() { }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ChallengeSeasonRecordRow(string rankingName, int count, int win, int lose, int concede, ListField<long> recentMatchUserIds, string tier, int tierScore, bool rewarded, int? finalRank, Timestamp lastDate, int winningStreak, int highestWinningStreak, string promoteRewardTier)

@@ -17,6 +17,12 @@ namespace ZenviRen.Protocol
             public PVPResult result;
             public DuelFinishRecord finishRecord;
 
+            public Arg(EvtaRel.ChallengeType challengeType, PVPResult result, DuelFinishRecord finishRecord)
+            {
+                this.challengeType = challengeType;
+                this.result = result;
+                this.finishRecord = finishRecord;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -15,6 +15,10 @@ namespace ZenviRen.Protocol
         {
             public EvtaRel.ChallengeType challengeType;
 
+            public Arg(EvtaRel.ChallengeType challengeType)
+            {
+                this.challengeType = challengeType;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -17,6 +17,11 @@ namespace ZenviRen.Protocol
             public EvtaRel.ChallengeType challengeType;
             public int deckIndex;
 
+            public Arg(EvtaRel.ChallengeType challengeType, int deckIndex)
+            {
+                this.challengeType = challengeType;
+                this.deckIndex = deckIndex;
+            }
         }
 
         public class Ret : IJsonMessage

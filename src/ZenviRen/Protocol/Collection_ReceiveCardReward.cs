@@ -15,6 +15,10 @@ namespace ZenviRen.Protocol
         {
             public string collectionName;
 
+            public Arg(string collectionName)
+            {
+                this.collectionName = collectionName;
+            }
         }
 
         public class Ret : IJsonMessage

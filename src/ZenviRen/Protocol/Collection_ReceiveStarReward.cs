@@ -16,6 +16,11 @@ namespace ZenviRen.Protocol
             public string collectionName;
             public string chapterIndex;
 
+            public Arg(string collectionName, string chapterIndex)
+            {
+                this.collectionName = collectionName;
+                this.chapterIndex = chapterIndex;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -1,5 +1,4 @@
 using EvtaRel;
-using SilvervineApi;
 using System.Collections.Generic;
 
 namespace ZenviRen.Protocol

@@ -1,5 +1,4 @@
 using EvtaRel;
-using SilvervineApi;
 
 namespace ZenviRen.Protocol
 {

@@ -1,6 +1,5 @@
 using System;
 using EvtaRel;
-using SilvervineApi;
 using SilvervineServerEngine;
 using Newtonsoft.Json;
 

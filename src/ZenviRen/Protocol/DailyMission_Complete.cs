@@ -15,6 +15,10 @@ namespace ZenviRen.Protocol
         {
             public string missionName;
 
+            public Arg(string missionName)
+            {
+                this.missionName = missionName;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -23,6 +23,8 @@ namespace ZenviRen.Protocol
         private long docId = -1;
         private long rowId = Int64.MinValue;
 
+        public DailyRewardRow() { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DailyRewardRow(EpochDate < EpochDateBorder.BorderLocalZero> date, bool rewarded)
         {

@@ -10,6 +10,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public int deckIndex;
             public string newName;
+            public Arg(int deckIndex, string newName)
+            {
+                this.deckIndex = deckIndex;
+                this.newName = newName;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

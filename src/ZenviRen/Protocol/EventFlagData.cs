@@ -1,4 +1,3 @@
-using SilvervineApi;
 using SilvervineServerEngine;
 using System;
 

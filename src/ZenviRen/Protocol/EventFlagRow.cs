@@ -18,6 +18,8 @@ namespace ZenviRen.Protocol
         private long docId = -1;
         private long rowId = Int64.MinValue;
 
+        public EventFlagRow() { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventFlagRow(ListField<string> flagNames)
         {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using EvtaRel;
 
-using Silvervine.Client;
 
 namespace ZenviRen.Protocol
 {

@@ -16,6 +16,8 @@ namespace ZenviRen.Protocol
         #endregion
 
         #region 생성자
+        public EventStageRecordRow() { }
+
         /// <summary>
         /// The key eventStageId is passed first; the other fields follow the column order.
         /// </summary>

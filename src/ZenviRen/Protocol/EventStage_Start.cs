@@ -16,6 +16,11 @@ namespace ZenviRen.Protocol
             public string eventStageId;
             public int deckIndex;
 
+            public Arg(string eventStageId, int deckIndex)
+            {
+                this.eventStageId = eventStageId;
+                this.deckIndex = deckIndex;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -11,6 +11,12 @@ namespace ZenviRen.Protocol {
             public DuelType duelType;
             public long targetUserId;
             public string pvpVersion;
+            public Arg(DuelType duelType, long targetUserId, string pvpVersion)
+            {
+                this.duelType = duelType;
+                this.targetUserId = targetUserId;
+                this.pvpVersion = pvpVersion;
+            }
         }
         public class Ret : IJsonMessage {
         }

@@ -20,6 +20,10 @@ public class Friend_AcceptFriend
         /// Names the user who sent the invite, not the target of one.
         /// </summary>
         public string invitingUserName;
+        public Arg(string invitingUserName)
+        {
+            this.invitingUserName = invitingUserName;
+        }
     }
 
     public class Ret : IJsonMessage

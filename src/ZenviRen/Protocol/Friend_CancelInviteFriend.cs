@@ -20,6 +20,10 @@ public class Friend_CancelInviteFriend
         /// The invite is identified by the target's name.
         /// </summary>
         public string targetUserName;
+        public Arg(string targetUserName)
+        {
+            this.targetUserName = targetUserName;
+        }
     }
 
     public class Ret : IJsonMessage

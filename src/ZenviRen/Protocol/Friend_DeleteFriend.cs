@@ -20,6 +20,10 @@ public class Friend_DeleteFriend
         /// The friend is identified by name, not by id.
         /// </summary>
         public string targetUserName;
+        public Arg(string targetUserName)
+        {
+            this.targetUserName = targetUserName;
+        }
     }
 
     public class Ret : IJsonMessage

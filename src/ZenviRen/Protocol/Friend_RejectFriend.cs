@@ -20,6 +20,10 @@ public class Friend_RejectFriend
         /// Names the user who sent the invite.
         /// </summary>
         public string invitingUserName;
+        public Arg(string invitingUserName)
+        {
+            this.invitingUserName = invitingUserName;
+        }
     }
 
     public class Ret : IJsonMessage

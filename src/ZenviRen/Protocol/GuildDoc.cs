@@ -91,6 +91,8 @@ namespace ZenviRen.Protocol
         /// </summary>
         private long rowId = long.MinValue;
 
+        public GuildAccountRow() { }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public GuildAccountRow(string account, string name, long masterUserId, long guildMemberVersion, string emblem, string region, bool open, int? minLevel, int? maxLevel, int weeklyDonation, SilvervineServerEngine.Timestamp nextWeeklyReset, string notice, SilvervineServerEngine.Timestamp createdAt)
         {
@@ -341,6 +343,8 @@ namespace ZenviRen.Protocol
         private SilvervineServerEngine.ITableAccessorForRow<GuildLevelAndExpRow> accessor;
         private long docId = -1;
         private long rowId = long.MinValue;
+
+        public GuildLevelAndExpRow() { }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public GuildLevelAndExpRow(int level, int exp, int? requiredExp)

@@ -21,6 +21,11 @@ public class InstantPVP_Wait
     {
         public int deckIndex;
         public string pvpVersion;
+        public Arg(int deckIndex, string pvpVersion)
+        {
+            this.deckIndex = deckIndex;
+            this.pvpVersion = pvpVersion;
+        }
     }
 
     public class Ret : IJsonMessage

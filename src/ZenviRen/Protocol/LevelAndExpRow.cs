@@ -23,6 +23,8 @@ namespace ZenviRen.Protocol
 		private long rowId = -9223372036854775808;
 		private ITableAccessorForRow<LevelAndExpRow> accessor;
 		
+		public LevelAndExpRow() { }
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LevelAndExpRow(int level, int exp, int? requiredExp)
 		{

@@ -28,6 +28,8 @@ namespace ZenviRen.Protocol
         
         private SilvervineServerEngine.ITableAccessorForRow<LoginTimeRow> accessor;
         
+        public LoginTimeRow() { }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public LoginTimeRow(System.Nullable<SilvervineServerEngine.Timestamp> loginTime, System.Nullable<SilvervineServerEngine.Timestamp> logoutTime, System.Nullable<SilvervineServerEngine.Timestamp> withdrawTime, System.Nullable<SilvervineServerEngine.Timestamp> attendTime)
         {

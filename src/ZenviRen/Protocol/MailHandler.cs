@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using EvtaRel;
 
-using Silvervine.Client;
 
 namespace ZenviRen.Protocol
 {

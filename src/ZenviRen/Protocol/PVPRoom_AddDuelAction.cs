@@ -21,6 +21,11 @@ public class PVPRoom_AddDuelAction
     {
         public string actionName;
         public string action;
+        public Arg(string actionName, string action)
+        {
+            this.actionName = actionName;
+            this.action = action;
+        }
     }
 
     public class Ret : IJsonMessage

@@ -21,6 +21,11 @@ public class PVPRoom_BeginPlayerTurn
     {
         public long userId;
         public int turn;
+        public Arg(long userId, int turn)
+        {
+            this.userId = userId;
+            this.turn = turn;
+        }
     }
 
     /// <summary>

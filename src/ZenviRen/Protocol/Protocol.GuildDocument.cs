@@ -21,5 +21,7 @@ namespace ZenviRen.Protocol
         public readonly ClientDocumentPluralTableWithKeyAccessor<GuildJoinRequestRow, long> JoinRequest;
         //채팅
         public readonly ClientDocumentDequeTableAccessor<GuildChatRow> Chat;
+
+        public GuildDocument(long docId, Silvervine.Collection.IDatabaseReplicationClientCallback callback) : base(docId, new DatabaseMetadata(), callback) { }
     }
 }

@@ -38,6 +38,8 @@ namespace ZenviRen.Protocol
         private long docId = -1L;
         private long rowId = long.MinValue;
 
+        public ScheduleRow() { }
+
         public ScheduleRow(long scheduleId, Timestamp startTime, Timestamp endTime, int maxPreparingPeriodSec, int maxFinishingPeriodSec, int maxArchivingPeriodSec, int? repeatPeriodSec)
         {
             this.scheduleId = scheduleId;

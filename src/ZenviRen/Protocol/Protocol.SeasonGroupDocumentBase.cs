@@ -18,5 +18,7 @@ namespace ZenviRen.Protocol
         /// Seasons are keyed by their int index.
         /// </summary>
         public readonly ClientDocumentPluralTableWithKeyAccessor<SeasonRow, int> Season;
+
+        public SeasonGroupDocument(long docId, Silvervine.Collection.IDatabaseReplicationClientCallback callback) : base(docId, new DatabaseMetadata(), callback) { }
     }
 }

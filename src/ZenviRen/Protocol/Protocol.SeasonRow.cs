@@ -24,6 +24,8 @@ namespace ZenviRen.Protocol
         private long docId = -1L;
         private long rowId = long.MinValue;
 
+        public SeasonRow() { }
+
         public SeasonRow(int index, EvtaRel.SeasonPhase phase, Timestamp scheduleStartTime, Timestamp? startTime, Timestamp? endTime)
         {
             this.index = index;

@@ -54,6 +54,11 @@ namespace ZenviRen.Protocol
             /// </summary>
             public string accountId;
             public bool isActiveOnly;
+            public Arg(string accountId, bool isActiveOnly)
+            {
+                this.accountId = accountId;
+                this.isActiveOnly = isActiveOnly;
+            }
         }
         public class Ret: IJsonMessage
         {
@@ -78,6 +83,10 @@ namespace ZenviRen.Protocol
             /// normalising.
             /// </summary>
             public string name;
+            public Arg(string name)
+            {
+                this.name = name;
+            }
         }
         public class Ret: IJsonMessage
         {
@@ -99,6 +108,10 @@ namespace ZenviRen.Protocol
             /// field in Anonymous_NewUser.Arg.
             /// </summary>
             public VersionInfo version;
+            public Arg(VersionInfo version)
+            {
+                this.version = version;
+            }
         }
         public class Ret: IJsonMessage
         {
@@ -133,6 +146,10 @@ namespace ZenviRen.Protocol
         public class Arg: IJsonMessage
         {
             public string userName;
+            public Arg(string userName)
+            {
+                this.userName = userName;
+            }
         }
         public class Ret: IJsonMessage
         {
@@ -154,6 +171,11 @@ namespace ZenviRen.Protocol
         {
             public string accountId;
             public string entryTicket;
+            public Arg(string accountId, string entryTicket)
+            {
+                this.accountId = accountId;
+                this.entryTicket = entryTicket;
+            }
         }
         public class Ret: IJsonMessage
         {
@@ -192,6 +214,24 @@ namespace ZenviRen.Protocol
             /// adid is kept apart from the other fields and, like them, may be null.
             /// </summary>
             public string adid;
+            public Arg(LoginType type, string accountId, string token, string name, string profileImage, string npa, string locale, string version, string country, string osType, string osVersion, string market, string deviceInfo, TimezoneOffset timezoneOffset, string adid)
+            {
+                this.type = type;
+                this.accountId = accountId;
+                this.token = token;
+                this.name = name;
+                this.profileImage = profileImage;
+                this.npa = npa;
+                this.locale = locale;
+                this.version = version;
+                this.country = country;
+                this.osType = osType;
+                this.osVersion = osVersion;
+                this.market = market;
+                this.deviceInfo = deviceInfo;
+                this.timezoneOffset = timezoneOffset;
+                this.adid = adid;
+            }
         }
         
         public class Ret: IJsonMessage

@@ -20,6 +20,8 @@ namespace ZenviRen.Protocol
         #endregion
 
         #region 생성자
+        public QuestRow() { }
+
         public QuestRow(EvtaRel.QuestKey key, int progress, int limit, bool rewarded, SilvervineServerEngine.Timestamp? lastProgressAt)
         {
             this.key = key;

@@ -15,6 +15,10 @@ namespace ZenviRen.Protocol
         {
             public string questName;
 
+            public Arg(string questName)
+            {
+                this.questName = questName;
+            }
         }
 
         public class Ret : IJsonMessage

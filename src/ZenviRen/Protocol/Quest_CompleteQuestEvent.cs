@@ -15,6 +15,10 @@ namespace ZenviRen.Protocol
         {
             public string questEventName;
 
+            public Arg(string questEventName)
+            {
+                this.questEventName = questEventName;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -24,6 +24,8 @@ namespace ZenviRen.Protocol {
         /// a table; a registered row always has docId &gt; 0.
         /// </summary>
         private long docId = -1, rowId = long.MinValue;
+        public SeasonRecordRow() { }
+
         public SeasonRecordRow(string rankingName, int score_deprecated, int count, int win, int lose, int concede, ListField<long> recentMatchUserIds, bool lastWin, string tier, int tierScore, string promoteRewardTier, bool? rewarded) {
             this.rankingName = rankingName;
             this.score_deprecated = score_deprecated;

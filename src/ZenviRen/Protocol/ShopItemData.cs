@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using EvtaRel;
-using SilvervineApi;
 using SilvervineServerEngine;
 using System;
 using System.Collections.Generic;

@@ -199,6 +199,8 @@ namespace ZenviRen.Protocol
         public string Key_INTERNAL { [MethodImpl(MethodImplOptions.NoInlining)] get { return userId.ToString(); } }
 
         // Row 생성체 생성에 실패하지 않도록, 미리 멤버의 초기화 로직을 추가
+        public FriendRequestRow() { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FriendRequestRow(long userId, string status, Nullable<Timestamp> time)
         {
@@ -355,6 +357,8 @@ namespace ZenviRen.Protocol
         public string Key_INTERNAL { [MethodImpl(MethodImplOptions.NoInlining)] get { return userId.ToString(); } }
 
         // Row 생성체 생성에 실패하지 않도록, 미리 멤버의 초기화 로직을 추가
+        public FriendRow() { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FriendRow(long userId, string status, Nullable<Timestamp> time)
         {

@@ -10,6 +10,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public string shopItemName;
             public bool isBuyingTimeBonus;
+            public Arg(string shopItemName, bool isBuyingTimeBonus)
+            {
+                this.shopItemName = shopItemName;
+                this.isBuyingTimeBonus = isBuyingTimeBonus;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

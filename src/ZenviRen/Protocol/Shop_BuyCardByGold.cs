@@ -11,6 +11,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public CardName cardName;
             public int amount;
+            public Arg(CardName cardName, int amount)
+            {
+                this.cardName = cardName;
+                this.amount = amount;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -9,6 +9,10 @@ namespace ZenviRen.Protocol {
     public class Shop_CheckBuyable {
         public class Arg : IJsonMessage {
             public string shopItemName;
+            public Arg(string shopItemName)
+            {
+                this.shopItemName = shopItemName;
+            }
         }
         public class Ret : IJsonMessage {
             public bool isBuyable;

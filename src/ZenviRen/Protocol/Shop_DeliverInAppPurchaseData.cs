@@ -19,6 +19,16 @@ namespace ZenviRen.Protocol {
             public int currencyType;
             public string currencyCode;
             public string countryCode;
+            public Arg(string stampToken, string productId, long realCashMicros, string market, int currencyType, string currencyCode, string countryCode)
+            {
+                this.stampToken = stampToken;
+                this.productId = productId;
+                this.realCashMicros = realCashMicros;
+                this.market = market;
+                this.currencyType = currencyType;
+                this.currencyCode = currencyCode;
+                this.countryCode = countryCode;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -9,6 +9,10 @@ namespace ZenviRen.Protocol {
     public class Shop_Refresh {
         public class Arg : IJsonMessage {
             public string shopName;
+            public Arg(string shopName)
+            {
+                this.shopName = shopName;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

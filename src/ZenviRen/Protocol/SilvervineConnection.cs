@@ -42,6 +42,13 @@ namespace ZenviRen.Protocol
 
         private static Func<JsonSerializerSettings> jsonSettingsFactory;
 
+        protected SilvervineConnectionBase(bool enableLog, InboxMessageCallback inboxCallback)
+        {
+            this.rpcCallbacks = new Dictionary<int, RPCCallback>();
+            this.enableLog = enableLog;
+            this.inboxCallback = inboxCallback;
+        }
+
 
 
         /// <summary>

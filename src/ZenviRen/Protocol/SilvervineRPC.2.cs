@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using Silvervine.DatabaseReplication;
 using Silvervine;
-using Silvervine.Core;
 
 #nullable disable
 

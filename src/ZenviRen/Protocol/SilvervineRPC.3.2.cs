@@ -1,7 +1,6 @@
 namespace ZenviRen.Protocol
 {
     using System;
-    using Silvervine.Core.NET;
     
     public partial class SilvervineRPC
     {

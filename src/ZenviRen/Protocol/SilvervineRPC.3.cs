@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using UnityEngine;
-using Silvervine.Client.NET;
-using Silvervine.Core.Logging;
 using TOYSDK;
-using Logger = Silvervine.Core.Logging.Logger;
 
 
 namespace ZenviRen.Protocol

@@ -36,6 +36,37 @@ namespace ZenviRen.Protocol
         public readonly EventStageHandler EventStage;
         public readonly ReceiptHandler Receipt;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SilvervineRPC(ISilvervineConnection connection)
+        {
+            Anonymous = new AnonymousHandler(connection);
+            TestingAnonymous = new TestingAnonymousHandler(connection);
+            Account = new AccountHandler(connection);
+            Testing = new TestingHandler(connection);
+            Shop = new ShopHandler(connection);
+            Story = new StoryHandler(connection);
+            Card = new CardHandler(connection);
+            TestingCard = new TestingCardHandler(connection);
+            Deck = new DeckHandler(connection);
+            FriendPVP = new FriendPVPHandler(connection);
+            PVPRoom = new PVPRoomHandler(connection);
+            InstantPVP = new InstantPVPHandler(connection);
+            RankingPVP = new RankingPVPHandler(connection);
+            RankingArena = new RankingArenaHandler(connection);
+            Friend = new FriendHandler(connection);
+            Guild = new GuildHandler(connection);
+            GuildChat = new GuildChatHandler(connection);
+            AIDuel = new AIDuelHandler(connection);
+            Challenge = new ChallengeHandler(connection);
+            Booster = new BoosterHandler(connection);
+            Mail = new MailHandler(connection);
+            DailyMission = new DailyMissionHandler(connection);
+            Collection = new CollectionHandler(connection);
+            Quest = new QuestHandler(connection);
+            EventStage = new EventStageHandler(connection);
+            Receipt = new ReceiptHandler(connection);
+        }
+
         
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public string stageType;
             public DuelFinishRecord finishRecord;
+            public Arg(string stageType, DuelFinishRecord finishRecord)
+            {
+                this.stageType = stageType;
+                this.finishRecord = finishRecord;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -10,6 +10,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public PVPResult result;
             public DuelFinishRecord finishRecord;
+            public Arg(PVPResult result, DuelFinishRecord finishRecord)
+            {
+                this.result = result;
+                this.finishRecord = finishRecord;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -10,6 +10,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public string stageType;
             public string stageId;
+            public Arg(string stageType, string stageId)
+            {
+                this.stageType = stageType;
+                this.stageId = stageId;
+            }
         }
         public class Ret : IJsonMessage {
         }

@@ -11,6 +11,12 @@ namespace ZenviRen.Protocol {
             public string stageType;
             public string stageId;
             public int deckIndex;
+            public Arg(string stageType, string stageId, int deckIndex)
+            {
+                this.stageType = stageType;
+                this.stageId = stageId;
+                this.deckIndex = deckIndex;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

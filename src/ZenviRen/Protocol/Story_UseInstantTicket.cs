@@ -11,6 +11,12 @@ namespace ZenviRen.Protocol {
             public string stageType;
             public string stageId;
             public int count;
+            public Arg(string stageType, string stageId, int count)
+            {
+                this.stageType = stageType;
+                this.stageId = stageId;
+                this.count = count;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

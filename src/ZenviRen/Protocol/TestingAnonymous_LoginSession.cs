@@ -8,6 +8,10 @@ namespace ZenviRen.Protocol {
 	public class TestingAnonymous_LoginSession {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string accountId;
+			public Arg(string accountId)
+			{
+				this.accountId = accountId;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

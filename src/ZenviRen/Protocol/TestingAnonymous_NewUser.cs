@@ -7,6 +7,10 @@ namespace ZenviRen.Protocol {
 	public class TestingAnonymous_NewUser {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string accountKey;
+			public Arg(string accountKey)
+			{
+				this.accountKey = accountKey;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -10,6 +10,10 @@ namespace ZenviRen.Protocol {
     public class TestingCard_Add {
         public class Arg : IJsonMessage {
             public CardName cardName;
+            public Arg(CardName cardName)
+            {
+                this.cardName = cardName;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

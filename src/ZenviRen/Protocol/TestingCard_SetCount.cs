@@ -11,6 +11,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public CardName cardName;
             public int count;
+            public Arg(CardName cardName, int count)
+            {
+                this.cardName = cardName;
+                this.count = count;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -11,6 +11,11 @@ namespace ZenviRen.Protocol {
         public class Arg : IJsonMessage {
             public CardName cardName;
             public int level;
+            public Arg(CardName cardName, int level)
+            {
+                this.cardName = cardName;
+                this.level = level;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

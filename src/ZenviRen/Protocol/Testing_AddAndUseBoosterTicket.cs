@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Testing_AddAndUseBoosterTicket {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string boosterPackKey;
+			public Arg(string boosterPackKey)
+			{
+				this.boosterPackKey = boosterPackKey;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -15,6 +14,11 @@ namespace ZenviRen.Protocol
         {
             public string missionName;
             public int count;
+            public Arg(string missionName, int count)
+            {
+                this.missionName = missionName;
+                this.count = count;
+            }
         }
 
         public class Ret : IJsonMessage

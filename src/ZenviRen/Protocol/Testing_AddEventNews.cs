@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -18,6 +17,13 @@ namespace ZenviRen.Protocol
             public int titleId;
             public int contentId;
             
+            public Arg(string eventStageGroupId, string tableKey, int titleId, int contentId)
+            {
+                this.eventStageGroupId = eventStageGroupId;
+                this.tableKey = tableKey;
+                this.titleId = titleId;
+                this.contentId = contentId;
+            }
         }
 
         public class Ret : IJsonMessage

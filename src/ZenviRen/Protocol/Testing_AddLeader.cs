@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -14,6 +13,10 @@ namespace ZenviRen.Protocol
         public class Arg : IJsonMessage
         {
             public string leaderName;
+            public Arg(string leaderName)
+            {
+                this.leaderName = leaderName;
+            }
         }
 
         public class Ret : IJsonMessage

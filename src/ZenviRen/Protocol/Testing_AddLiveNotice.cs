@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -16,6 +15,11 @@ namespace ZenviRen.Protocol
             public string koKR;
 
             public Timestamp targetTime;
+            public Arg(string koKR, Timestamp targetTime)
+            {
+                this.koKR = koKR;
+                this.targetTime = targetTime;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -6,6 +6,11 @@ namespace ZenviRen.Protocol {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string moneyType;
   public int amount;
+			public Arg(string moneyType, int amount)
+			{
+				this.moneyType = moneyType;
+				this.amount = amount;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 
 namespace ZenviRen.Protocol
@@ -19,6 +18,14 @@ namespace ZenviRen.Protocol
             public ObjectiveType objectiveType;
             public string objectiveTarget;
             public int count;
+            public Arg(string groupName, string questName, ObjectiveType objectiveType, string objectiveTarget, int count)
+            {
+                this.groupName = groupName;
+                this.questName = questName;
+                this.objectiveType = objectiveType;
+                this.objectiveTarget = objectiveTarget;
+                this.count = count;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -15,6 +14,11 @@ namespace ZenviRen.Protocol
         {
             public string groupName;
             public string questName;
+            public Arg(string groupName, string questName)
+            {
+                this.groupName = groupName;
+                this.questName = questName;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -10,6 +9,10 @@ namespace ZenviRen.Protocol
         public class Arg : IJsonMessage
         {
             public string productId;
+            public Arg(string productId)
+            {
+                this.productId = productId;
+            }
         }
 
         /// <summary>

@@ -13,6 +13,11 @@ namespace ZenviRen.Protocol
             public int level;
 
             public int exp;
+            public Arg(int level, int exp)
+            {
+                this.level = level;
+                this.exp = exp;
+            }
         }
 
         public class Ret : IJsonMessage

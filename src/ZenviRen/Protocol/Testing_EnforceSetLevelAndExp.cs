@@ -6,6 +6,11 @@ namespace ZenviRen.Protocol {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public int level;
   public int exp;
+			public Arg(int level, int exp)
+			{
+				this.level = level;
+				this.exp = exp;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

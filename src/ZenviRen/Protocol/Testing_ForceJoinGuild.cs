@@ -5,6 +5,10 @@ namespace ZenviRen.Protocol {
 	public class Testing_ForceJoinGuild {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string account;
+			public Arg(string account)
+			{
+				this.account = account;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -12,6 +12,12 @@ namespace ZenviRen.Protocol {
             public string productType;
             public string productName;
             public int productCount;
+            public Arg(string productType, string productName, int productCount)
+            {
+                this.productType = productType;
+                this.productName = productName;
+                this.productCount = productCount;
+            }
         }
         public class Ret : IJsonMessage {
             public DocumentPatch userPatch;

@@ -6,6 +6,11 @@ namespace ZenviRen.Protocol {
 		public class Arg : SilvervineServerEngine.IJsonMessage {
   public string tier;
   public int tierScore;
+			public Arg(string tier, int tierScore)
+			{
+				this.tier = tier;
+				this.tierScore = tierScore;
+			}
 		}
 
 		public class Ret : SilvervineServerEngine.IJsonMessage {

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -15,6 +14,11 @@ namespace ZenviRen.Protocol
         {
             public string stageType;
             public string stageId;
+            public Arg(string stageType, string stageId)
+            {
+                this.stageType = stageType;
+                this.stageId = stageId;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -1,7 +1,6 @@
 using EvtaRel;
 using SilvervineServerEngine;
 using Assert = SilvervineServerEngine.Assert;
-using CheckedSystem;
 
 namespace ZenviRen.Protocol
 {
@@ -13,6 +12,10 @@ namespace ZenviRen.Protocol
         public class Arg : IJsonMessage
         {
             public string featureName;
+            public Arg(string featureName)
+            {
+                this.featureName = featureName;
+            }
         }
 
         public class Ret : IJsonMessage

@@ -25,6 +25,8 @@ namespace ZenviRen.Protocol {
         // 아직 테이블에 Add되지 않았으면 null.
         private SilvervineServerEngine.ITableAccessorForRow<GuildDailyStorageRow>? accessor;
 
+        public GuildDailyStorageRow() { }
+
         /// <summary>
         /// <see cref="GuildDailyStorageRow"/> 인스턴스를 생성하는 생성자입니다.
         /// </summary>
@@ -196,6 +198,8 @@ namespace ZenviRen.Protocol {
         // 아직 테이블에 Add되지 않았으면 null.
         private SilvervineServerEngine.ITableAccessorForRow<ChallengeDailyStorageRow>? accessor;
 
+        public ChallengeDailyStorageRow() { }
+
         /// <summary>
         /// <see cref="ChallengeDailyStorageRow"/> 인스턴스를 생성하는 생성자입니다.
         /// </summary>
@@ -358,6 +362,8 @@ namespace ZenviRen.Protocol {
 
         // 아직 테이블에 Add되지 않았으면 null.
         private SilvervineServerEngine.ITableAccessorForRow<DailyMissionRow>? accessor;
+
+        public DailyMissionRow() { }
 
         /// <summary>
         /// <see cref="DailyMissionRow"/> 인스턴스를 생성하는 생성자입니다.

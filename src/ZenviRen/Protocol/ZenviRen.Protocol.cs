@@ -24,6 +24,8 @@ namespace ZenviRen.Protocol
         /// </summary>
         public EpochDate<EpochDateBorder.BorderCardRequest>? rareRequestDate;
 
+        public CardRequestDateRow() { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CardRequestDateRow(EpochDate<EpochDateBorder.BorderCardRequest>? rareRequestDate)
         {
@@ -224,6 +226,8 @@ namespace ZenviRen.Protocol
         /// Null means the mail has no expiry; it is the only optional value-type field in this row.
         /// </summary>
         public Timestamp?           expireTime;
+
+        public MailRow() { }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MailRow(string templateMsg, string customMsg, string customMsgTitle, ParcelOutput parcelOutput, Timestamp creationTime, ParcelInput parcelInput, Timestamp? expireTime)

@@ -99,5 +99,7 @@ namespace ZenviRen.Protocol
         public readonly ClientDocumentSingularTableAccessor<DailyRewardRow> DailyReward;
         //카드기부기록
         public readonly ClientDocumentSingularTableAccessor<CardDonationHistoryRow> CardDonationHistory;
+
+        public UserDocument(long docId, Silvervine.Collection.IDatabaseReplicationClientCallback callback) : base(docId, new DatabaseMetadata(), callback) { }
     }
 }

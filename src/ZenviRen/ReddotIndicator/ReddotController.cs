@@ -1,21 +1,12 @@
 using System;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Network.AttendanceCheckPackage;
-using ZenviRen.Network.MVTCG.EventStageProgressPackage;
-using ZenviRen.Network.MVTCG.MissionPackage;
-using ZenviRen.Network.MVTCG.RankedPackage;
-using ZenviRen.UI.Mail.Guide;
-using ZenviRen.UI.Notice.Business;
 using Melvezo;
 using MVTCG.Network;
-using Silvervine.Core.NET;
-using Silvervine.Core.StandardLibrary;
-using Tapjoy;
 
 namespace ZenviRen.ReddotIndicator
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Routes badge events and server table updates to ReddotIndicatorModule. Every handler returns
     /// early until the module reports IsInit, so anything arriving before initialization is

@@ -1,14 +1,12 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.ReddotIndicator
 {
-    using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.DailyMission;
     using ZenviRen.Protocol;
-    using ZenviRen.Protocol.Collection_BookAccept;
-    using ZenviRen.Protocol.Collection_Find;
-    using ZenviRen.Protocol.Collection_RewardAccept;
-    using ZenviRen.Protocol.GuildChat_ReadRecentChatItems;
-    using ZenviRen.Protocol.SilvervineRPC;
+    using static ZenviRen.Protocol.GuildChat_ReadRecentChatItems;
+    using static ZenviRen.Protocol.SilvervineRPC;
     using ZenviRen.UI;
     using ZenviRen.UI.Guild;
     using ZenviRen.UI.MainMenu;
@@ -147,7 +145,7 @@ namespace ZenviRen.ReddotIndicator
                 message.Dispatch();
             }
 
-            this.UpdateIndicator(IndicatorData.DailyMission, dailyMissions.Any());
+            this.UpdateIndicator(Data.IndicatorData.DailyMission, dailyMissions.Any());
         }
 
         /// <summary>
@@ -161,13 +159,13 @@ namespace ZenviRen.ReddotIndicator
                 return;
             }
 
-            this.UpdateIndicator(IndicatorData.AttendanceCheck, attendanceCheckModule.HasNotReceivedReward());
+            this.UpdateIndicator(Data.IndicatorData.AttendanceCheck, attendanceCheckModule.HasNotReceivedReward());
         }
 
         public void UpdateMailIndicatorStatus()
         {
             var mails = this.mailModule.GetMails();
-            this.UpdateIndicator(IndicatorData.Mail, mails.Any());
+            this.UpdateIndicator(Data.IndicatorData.Mail, mails.Any());
 
             // The shop check reads the Mail status set just above, so the two lines must stay in
             // this order.
@@ -183,7 +181,7 @@ namespace ZenviRen.ReddotIndicator
                 return;
             }
 
-            this.UpdateIndicator(IndicatorData.Friend, query.HasFriendRequest);
+            this.UpdateIndicator(Data.IndicatorData.Friend, query.HasFriendRequest);
         }
 
         /// <summary>
@@ -203,7 +201,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             playerPrefsModule.SaveBoolIfChanged_Reddot(targetKey, isInGuild);
-            this.UpdateIndicator(IndicatorData.GuildJoin, true);
+            this.UpdateIndicator(Data.IndicatorData.GuildJoin, true);
         }
 
         /// <summary>
@@ -234,7 +232,7 @@ namespace ZenviRen.ReddotIndicator
                     // handles the UI message below.
                     if (result.response.requests.Any())
                     {
-                        this.UpdateIndicator(IndicatorData.GuildJoinRequest, true);
+                        this.UpdateIndicator(Data.IndicatorData.GuildJoinRequest, true);
                     }
 
                     new GuildMessage.UpdateJoinRequestReddotUI().Dispatch();
@@ -267,7 +265,7 @@ namespace ZenviRen.ReddotIndicator
                     // the newest chat first.
                     if (ret.items.Any() && ret.items.First().Index > lastChatId)
                     {
-                        this.UpdateIndicator(IndicatorData.GuildChat, true);
+                        this.UpdateIndicator(Data.IndicatorData.GuildChat, true);
                     }
                 },
                 err => Trace.Error(err.msg)
@@ -327,7 +325,7 @@ namespace ZenviRen.ReddotIndicator
                 {
                     playerPrefsModule.Save();
                 }
-                this.UpdateIndicator(IndicatorData.GuildCardRequestable, true);
+                this.UpdateIndicator(Data.IndicatorData.GuildCardRequestable, true);
             }
         }
 
@@ -453,13 +451,13 @@ namespace ZenviRen.ReddotIndicator
                 hasNewCardBook = true;
                 // Mission is set directly here to force the bottom button on without recalculating
                 // its sub-statuses; it is only turned on, never off.
-                if (this.IndicatorData.ContentStatus[IndicatorData.Mission] is false)
+                if (this.IndicatorData.ContentStatus[Data.IndicatorData.Mission] is false)
                 {
-                    this.UpdateBottomMenuIndicator(IndicatorData.Mission, true);
+                    this.UpdateBottomMenuIndicator(Data.IndicatorData.Mission, true);
                 }
             }
 
-            this.UpdateIndicator(IndicatorData.NewCardBook, hasNewCardBook);
+            this.UpdateIndicator(Data.IndicatorData.NewCardBook, hasNewCardBook);
         }
 
         /// <summary>
@@ -486,7 +484,7 @@ namespace ZenviRen.ReddotIndicator
                 hasStatus = false;
             }
 
-            this.UpdateIndicator(IndicatorData.Notice, hasStatus);
+            this.UpdateIndicator(Data.IndicatorData.Notice, hasStatus);
         }
 
         /// <summary>
@@ -580,7 +578,7 @@ namespace ZenviRen.ReddotIndicator
 
             // The dots added by AddReddot are only used to work out this status and are then
             // cleared, so each call starts from nothing.
-            this.UpdateIndicator(IndicatorData.EventQuest, this.eventNewsModule.HasReddot());
+            this.UpdateIndicator(Data.IndicatorData.EventQuest, this.eventNewsModule.HasReddot());
             eventNewsModule.CleanReddot();
         }
 
@@ -638,7 +636,7 @@ namespace ZenviRen.ReddotIndicator
                     break;
                 }
             }
-            this.UpdateIndicator(IndicatorData.EventStage, changed);
+            this.UpdateIndicator(Data.IndicatorData.EventStage, changed);
         }
 
         /// <summary>
@@ -655,7 +653,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             List<DailyMissionItem> missions = dailyMissionMainModule.GetCurrentMissions(MVStateModule.State.EventMode);
-            UpdateIndicator(IndicatorData.DailyStage, missions.Any());
+            UpdateIndicator(Data.IndicatorData.DailyStage, missions.Any());
         }
 
         /// <summary>
@@ -670,7 +668,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             List<DailyMissionItem> missions = dailyMissionMainModule.GetCurrentMissions(MVStateModule.State.Operation);
-            UpdateIndicator(IndicatorData.Challenge, missions.Any());
+            UpdateIndicator(Data.IndicatorData.Challenge, missions.Any());
         }
 
         public void UpdateChallengeIndicatorStatus()
@@ -682,7 +680,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             List<DailyMissionItem> missions = dailyMissionMainModule.GetCurrentMissions(MVStateModule.State.ArenaPreparation);
-            UpdateIndicator(IndicatorData.AdvancedArena, missions.Any());
+            UpdateIndicator(Data.IndicatorData.AdvancedArena, missions.Any());
         }
 
         /// <summary>
@@ -697,7 +695,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             List<DailyMissionItem> missions = dailyMissionMainModule.GetCurrentMissions(MVStateModule.State.RankStandby);
-            UpdateIndicator(IndicatorData.RankPVP, missions.Any());
+            UpdateIndicator(Data.IndicatorData.RankPVP, missions.Any());
         }
 
         /// <summary>
@@ -710,9 +708,9 @@ namespace ZenviRen.ReddotIndicator
             {
                 // When the content is locked, a dot that is already lit is turned off, unlike the
                 // other mode checks, which just leave it as it is.
-                if (this.IndicatorData.ContentStatus[IndicatorData.SpecialMission])
+                if (this.IndicatorData.ContentStatus[Data.IndicatorData.SpecialMission])
                 {
-                    UpdateIndicator(IndicatorData.SpecialMission, false);
+                    UpdateIndicator(Data.IndicatorData.SpecialMission, false);
                 }
 
                 return;
@@ -724,13 +722,13 @@ namespace ZenviRen.ReddotIndicator
             if (isAvailableMission || this.collectionModule.HasNotReceivedCardReward(CollectionType.SpecialCard) || this.collectionModule.HasNotReceivedStarReward())
             {
                 isAvailableMission = true;
-                if (this.IndicatorData.ContentStatus[IndicatorData.Mission] is false)
+                if (this.IndicatorData.ContentStatus[Data.IndicatorData.Mission] is false)
                 {
-                    this.UpdateBottomMenuIndicator(IndicatorData.Mission, true);
+                    this.UpdateBottomMenuIndicator(Data.IndicatorData.Mission, true);
                 }
             }
 
-            this.UpdateIndicator(IndicatorData.SpecialMission, isAvailableMission);
+            this.UpdateIndicator(Data.IndicatorData.SpecialMission, isAvailableMission);
         }
 
         /// <summary>
@@ -860,19 +858,19 @@ namespace ZenviRen.ReddotIndicator
         {
             switch (contentData)
             {
-                case IndicatorData.GuildJoin:
+                case Data.IndicatorData.GuildJoin:
                     GuildModule.Guild_State[0] = status;
                     break;
-                case IndicatorData.GuildJoinRequest:
+                case Data.IndicatorData.GuildJoinRequest:
                     GuildModule.Guild_State[1] = status;
                     break;
-                case IndicatorData.DonateCard:
+                case Data.IndicatorData.DonateCard:
                     GuildModule.Guild_State[2] = status;
                     break;
-                case IndicatorData.GuildChat:
+                case Data.IndicatorData.GuildChat:
                     GuildModule.Guild_State[3] = status;
                     break;
-                case IndicatorData.GuildCardRequestable:
+                case Data.IndicatorData.GuildCardRequestable:
                     GuildModule.Guild_State[4] = status;
                     break;
                 default:
@@ -888,7 +886,7 @@ namespace ZenviRen.ReddotIndicator
             if (status && mvStateModule != null
                 && mvStateModule.CurrentState == MVStateModule.State.Guild)
             {
-                if (contentData == IndicatorData.GuildChat || contentData == IndicatorData.GuildCardRequestable)
+                if (contentData == Data.IndicatorData.GuildChat || contentData == Data.IndicatorData.GuildCardRequestable)
                 {
                     return;
                 }
@@ -912,19 +910,19 @@ namespace ZenviRen.ReddotIndicator
                 MVStateModule.State reqConditionMVState = MVStateModule.State.None;
                 switch (contendData)
                 {
-                    case IndicatorData.Mission:
+                    case Data.IndicatorData.Mission:
                         type = ButtonType.Mission;
                         reqConditionMVState = MVStateModule.State.MainMenu;
                         break;
-                    case IndicatorData.DeckEditor:
+                    case Data.IndicatorData.DeckEditor:
                         type = ButtonType.DeckEditor;
                         reqConditionMVState = MVStateModule.State.DeckEditor;
                         break;
-                    case IndicatorData.Guild:
+                    case Data.IndicatorData.Guild:
                         type = ButtonType.Community;
                         reqConditionMVState = MVStateModule.State.Guild;
                         break;
-                    case IndicatorData.Shop:
+                    case Data.IndicatorData.Shop:
                         type = ButtonType.Shop;
                         reqConditionMVState = MVStateModule.State.Shop;
                         break;
@@ -973,13 +971,13 @@ namespace ZenviRen.ReddotIndicator
             {
                 switch (type)
                 {
-                    case IndicatorData.Mission:
-                        this.CheckAndUpdateBottomMenuStatus(IndicatorDataExtMethod.IsMissionType, IndicatorData.Mission);
+                    case Data.IndicatorData.Mission:
+                        this.CheckAndUpdateBottomMenuStatus(IndicatorDataExtMethod.IsMissionType, Data.IndicatorData.Mission);
                         break;
-                    case IndicatorData.Shop:
-                        this.CheckAndUpdateBottomMenuStatus(IndicatorDataExtMethod.IsShopType, IndicatorData.Shop);
+                    case Data.IndicatorData.Shop:
+                        this.CheckAndUpdateBottomMenuStatus(IndicatorDataExtMethod.IsShopType, Data.IndicatorData.Shop);
                         break;
-                    case IndicatorData.Guild:
+                    case Data.IndicatorData.Guild:
                         // Guild uses the type passed in, which here is always Guild, so it matches
                         // the other cases.
                         this.CheckAndUpdateBottomMenuStatus(IndicatorDataExtMethod.IsGuildType, type);
@@ -1021,7 +1019,7 @@ namespace ZenviRen.ReddotIndicator
             }
 
             //우편함에 상품이 있으면 레드닷 갱신
-            if (GetContentStatus(IndicatorData.Mail))
+            if (GetContentStatus(Data.IndicatorData.Mail))
             {
                 available = true;
             }
@@ -1031,18 +1029,18 @@ namespace ZenviRen.ReddotIndicator
             {
                 // With no flagged products and no mail, the free pack and free gold dots are
                 // cleared as well.
-                if (GetContentStatus(IndicatorData.ShopFreeBoosterPackAvaliable))
+                if (GetContentStatus(Data.IndicatorData.ShopFreeBoosterPackAvaliable))
                 {
-                    UpdateIndicator(IndicatorData.ShopFreeBoosterPackAvaliable, false);
+                    UpdateIndicator(Data.IndicatorData.ShopFreeBoosterPackAvaliable, false);
                 }
 
-                if (GetContentStatus(IndicatorData.ShopFreeGoldAvailable))
+                if (GetContentStatus(Data.IndicatorData.ShopFreeGoldAvailable))
                 {
-                    UpdateIndicator(IndicatorData.ShopFreeGoldAvailable, false);
+                    UpdateIndicator(Data.IndicatorData.ShopFreeGoldAvailable, false);
                 }
             }
 
-            UpdateIndicator(IndicatorData.ShopItemUpdated, available);
+            UpdateIndicator(Data.IndicatorData.ShopItemUpdated, available);
         }
 
         /// <summary>
@@ -1100,7 +1098,7 @@ namespace ZenviRen.ReddotIndicator
                 hasMenuIndicator = true;
             }
 
-            this.UpdateBottomMenuIndicator(IndicatorData.DeckEditor, hasMenuIndicator);
+            this.UpdateBottomMenuIndicator(Data.IndicatorData.DeckEditor, hasMenuIndicator);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using ZenviRen.UI.MainMenu;
 using Melvezo;
 using System;
 using UnityEngine.Timeline;
-using static ZenviRen.UI.MainMenu.MainMenu_MainMenuInfoPresenterModule;
 
 namespace ZenviRen.ReddotIndicator
 {

@@ -22,6 +22,12 @@ namespace ZenviRen.Roguelike
 		private List<EventCut> cutList;
 		private int selectedCutIndex;
 
+		public EventPage(int number)
+		{
+			Number = number;
+			cutList = new List<EventCut>();
+		}
+
 
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using ZenviRen.RoguelikeData;
 
 namespace ZenviRen.Roguelike
 {

@@ -9,7 +9,6 @@ using UnityEngine;
 using Melvezo;
 using IxmeZa;
 
-using ZenviRen.Game;
 using ZenviRen.Data;
 
 using EvtaRel;

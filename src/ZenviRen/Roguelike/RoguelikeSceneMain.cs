@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Roguelike;
 using Melvezo;
@@ -9,6 +8,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.Roguelike
 {
+	using static ZenviRen.Data.DB;
 	public partial class RoguelikeSceneMain : MonoBehaviour
 	{
 		private void Awake()

@@ -12,7 +12,6 @@ using IxmeZa;
 
 using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.Game;
 
 namespace ZenviRen.Roguelike
 {

@@ -7,6 +7,9 @@ namespace ZenviRen.Sound
 	{
 		Single,
 		Multiple,
-		None
+		None,
+
+		// The name the hand modules use for the sound of the later cards of a many-card draw.
+		Group = Multiple,
 	}
 }

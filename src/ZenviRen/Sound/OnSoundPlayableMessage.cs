@@ -7,8 +7,7 @@ using ZenviRen.UI;
 
 using EvtaRel;
 using EvtaRel.Data;
-using EvtaRel.DB;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.Sound

@@ -23,6 +23,10 @@ namespace ZenviRen.Sound
 		Shop,
 		RandomBoxIntro,
 		RandomBoxLoop,
-		RandomBoxWaitingLoop
+		RandomBoxWaitingLoop,
+
+		// The duel result music buffered when a duel ends.
+		BattleWinResult = Victory,
+		BattleLoseResult = Defeat,
 	}
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 using DG.Tweening;
@@ -18,6 +17,7 @@ using Random = UnityEngine.Random;
 
 namespace ZenviRen.Sound
 {
+    using static ZenviRen.Data.DB;
     public partial class SoundModule : Module
     {
         public AssetBundleModule.BundleLevel DownloadedBundleLevel { get; set; }
@@ -187,7 +187,7 @@ namespace ZenviRen.Sound
         {
             var voiceEnabled = PlayerPrefs.GetInt("VoiceEnabled", 1);
 
-            if (Melvezo.FeatureMatrix.Get("Voice") == false)
+            if (Melvezo.FeatureMatrix.Get("Voice") != Melvezo.FeatureOption.Enable)
             {
                 if (voiceEnabled == 0)
                     voiceEnabled = 1;
@@ -647,7 +647,7 @@ namespace ZenviRen.Sound
         /// UnLoadByKeyword can remove them.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void LoadSoundGroups(string keyword, string[] groupNames)
+        public void LoadSoundGroups(string keyword, params string[] groupNames)
         {
             HashSet<string> cacheEntity;
 
@@ -1239,7 +1239,7 @@ namespace ZenviRen.Sound
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ReturnToMenuPlaylist(bool playFromLastPoint)
+        public static void ReturnToMenuPlaylist(bool playFromLastPoint = true)
         {
             var soundModule = GameSystem.FindModule<SoundModule>();
 
@@ -1599,7 +1599,7 @@ namespace ZenviRen.Sound
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void PlayToggleSound(bool isOn)
+        public static void PlayToggleSound(bool isOn = true)
         {
             if (isOn)
             {
@@ -1975,7 +1975,7 @@ namespace ZenviRen.Sound
             
             // While the Voice feature flag is on, voice is always muted and stored as disabled,
             // whatever isOn says.
-            if (Melvezo.FeatureMatrix.Get("Voice") != false)
+            if (Melvezo.FeatureMatrix.Get("Voice") == Melvezo.FeatureOption.Enable)
             {
                 MasterAudio.MuteBus(voiceBus.busName);
                 PlayerPrefs.SetInt("VoiceEnabled", 0);

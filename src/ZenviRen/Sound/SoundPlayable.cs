@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using Melvezo;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.Sound
 {
@@ -70,7 +70,7 @@ namespace ZenviRen.Sound
     }
 
     [Serializable]
-    public class SoundPlayableClip : PlayableAsset, ITimelineClipAsset
+    public class SoundPlayableClip : UnityEngine.Playables.PlayableAsset, ITimelineClipAsset
     {
         public SoundPlayable template = new SoundPlayable();
 

@@ -1,33 +1,15 @@
 using System.Collections.Generic;
 using EvtaRel;
-using EvtaRel.Extension;
-using EvtaRel.Duel.Wave;
-using EvtaRel.Duel.Status;
-using EvtaRel.Duel.Target;
-using EvtaRel.Duel.Trigger;
-using EvtaRel.Duel.Modifier;
-using EvtaRel.Duel.Stat;
-using EvtaRel.Duel.Cost;
-using EvtaRel.Duel.Choice;
-using EvtaRel.Duel.Passive;
-using EvtaRel.Duel.ID;
+using static EvtaRel.Duel.Wave;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Executions;
 using EvtaRel.Duel.Objective;
 using EvtaRel.Duel.Scenario;
 using EvtaRel.Duel.Scenario.Condition;
-using EvtaRel.Duel.Scenario.Filter;
 using Melvezo.Core.Text;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Cost.Type;
 using EvtaRel.Duel.Action;
-using ZenviRen.Duel.Effect;
-using ZenviRen.Duel.Execution;
 using UnityEngine;
 using IxmeZa;
-using ZenviRen.Duel.UnitController;
-using ZenviRen.Duel.Passive;
-using ZenviRen.Duel.Action;
 
 namespace ZenviRen.StageFactory
 {

@@ -2,7 +2,7 @@ using CommonAppMV;
 using Melvezo;
 using EvtaRel;
 using EvtaRel.Duel.Scenario;
-using EvtaRel.Duel.Wave;
+using static EvtaRel.Duel.Wave;
 using Stageset;
 using Newtonsoft.Json;
 

@@ -1,7 +1,6 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.SpecialMissionMessage;
+using static ZenviRen.SpecialMissionMessage;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using Melvezo;
@@ -11,12 +10,14 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// One row of the acquirable-stage popup: shows a campaign or special-mission stage, its
     /// cleared state, and a button that moves to it.
     /// </summary>
     public class AcquirableStageItem : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject lineObject;
         [SceneObject("./")]
         private StatusSelector selector = null;
         [SceneObject("./Text")]

@@ -1,6 +1,5 @@
-using ZenviRen.CardModule;
+using static ZenviRen.CardModule;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using EvtaRel.Data;
 using Melvezo;
@@ -9,12 +8,15 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Lists the stages where a card can be won, and offers purchase when the card can be bought
     /// with gold.
     /// </summary>
     public class AcquirableStagePopup : BasePopup
     {
+        [SerializeField] private GameObject itemSample;
+        [SerializeField] private GameObject purchaseGroup;
         /// <summary>
         /// Sent by a stage row to close this popup before it shows the start popup already on
         /// screen.

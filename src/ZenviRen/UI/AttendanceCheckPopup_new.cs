@@ -1,24 +1,26 @@
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.ReddotIndicator;
 using EvtaRel;
 using DG.Tweening;
 using IxmeZa;
-using ZenviRen.AttendanceCheckMessage;
+using static ZenviRen.AttendanceCheckMessage;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI
 {
+	using static ZenviRen.Data.DB;
 	public class AttendanceCheckPopup_new : BasePopup
 	{
+		[SerializeField] private GameObject tabBG;
+		[SerializeField] private TextTranslator weekEventPeriodText;
 		[SceneObject("./Background")]
 		private BackgroundTrigger bgTrigger = null;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.AttendanceCheckMessage;
+using static ZenviRen.AttendanceCheckMessage;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 

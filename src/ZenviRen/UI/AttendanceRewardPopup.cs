@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel;
@@ -13,8 +12,11 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public partial class AttendanceRewardPopup : BasePopup
     {
+        private List<GameObject> rewards;
+        [SerializeField] private GameObject slotSample;
         /// <summary>
         /// Clicking the background closes the popup like the OK button, but plays the cancel sound
         /// instead of the click sound.

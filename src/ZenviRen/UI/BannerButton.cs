@@ -1,13 +1,15 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MVUIInputModule;
+using static MVUIInputModule;
 using Melvezo;
-using Melvezo.UI;
 
 namespace ZenviRen.UI
 {
     public partial class BannerButton : MonoBehaviour
     {
+        enum TargetScene { None, Event, SpecialMission }
+        private Button button;
+        [SerializeField] private TargetScene ClickScene;
         #region MonoBehaviour Method
 
         private void Awake()

@@ -4,9 +4,8 @@ using System.Linq;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
-using ZenviRen.DuelScene.Leader;
+using static ZenviRen.DuelScene.Leader;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using EvtaRel;
@@ -20,8 +19,27 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+	using static ZenviRen.Data.DB;
 	public partial class BattlefieldBoard : MonoBehaviour
 	{
+		private BattlefieldModule battlefield => GameSystem.FindModule<BattlefieldModule>();
+		private int currentMaxResource;
+		private int currentResources;
+		private RectTransform effectTransform;
+		[SerializeField] private Canvas frontLayerCanvas;
+		private Text heroNameText;
+		private bool isFirstShard;
+		[SerializeField] private bool isOpponent;
+		[SerializeField] private CardData leaderCard;
+		[SerializeField] private string playerName;
+		private Text playerNameText;
+		[SerializeField] private PlayerNo playerNo;
+		private RectTransform rectTransform;
+		private ProjectileBaseData resourceProjectileData;
+		[SerializeField] private Transform resourcesIcon;
+		private Tweener shakeTween;
+		private bool somethingActive;
+		private ParticleSystem turnEffect;
 		public Transform ResourcesIcon => resourcesIcon;
 		private BattlefieldLifeGauge lifeGauge;
 		private Transform resource;

@@ -11,6 +11,29 @@ namespace ZenviRen.UI
 {
 	partial class BattlefieldLifeGauge : MonoBehaviour
 	{
+		private Image backBar;
+		[SerializeField] private float backDelay;
+		[SerializeField] private float backDuration;
+		[SerializeField] private Ease backEase;
+		private int current;
+		[SerializeField] private float diffAlphaDelay;
+		[SerializeField] private float diffAlphaDuration;
+		[SerializeField] private Ease diffAlphaEase;
+		[SerializeField] private float diffMoveDuration;
+		[SerializeField] private Ease diffMoveEase;
+		private Text diffText;
+		private float diffTextParentHeight;
+		private Image foreBar;
+		[SerializeField] private float foreDuration;
+		[SerializeField] private Ease foreEase;
+		private bool isHideHp;
+		private bool isToggledLight;
+		private Text lifeText;
+		private Image lightEffect;
+		private float lightEffectParentWidth;
+		[SerializeField] private int max;
+		private Sequence maxTweener;
+		[SerializeField] private Pool pool;
 		private void Awake()
 		{
 			lifeText = transform.FindChildByName<Text>("LifeText");
@@ -227,6 +250,8 @@ namespace ZenviRen.UI
 
 		partial class Pool
 		{
+			private List<Text> list;
+			public Text Original;
 			public Pool()
 			{
 				list = new List<Text>();

@@ -12,11 +12,26 @@ namespace ZenviRen.UI
     /// </summary>
     partial class BattlefieldResourceGauge : MonoBehaviour
     {
+        enum IconState { Empty, Unlocked, Locked, Full }
+        private int current;
+        private double currentOutput;
+        private HorizontalLayoutGroup iconGroup;
+        [SerializeField] private System.Collections.Generic.List<ResourceIcon> icons = new System.Collections.Generic.List<ResourceIcon>();
+        private int max;
         #region Variable
         Text resourceText;
 
         partial class ResourceIcon
         {
+            [SerializeField] private BattlefieldBoard board;
+            [SerializeField] private Image image;
+            [SerializeField] private IconState state;
+
+            public ResourceIcon(Image image, BattlefieldBoard board)
+            {
+                this.image = image;
+                this.board = board;
+            }
             public IconState State { get => state; }
 
             /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Melvezo;
-using UI.Common;
 using ZenviRen.Sound;
 using UnityEngine;
 using UnityEngine.UI;

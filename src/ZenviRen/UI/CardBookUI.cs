@@ -3,7 +3,7 @@ using ZenviRen.ReddotIndicator;
 using ZenviRen.UI.Tab;
 using ZenviRen.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using MVTCG.Network;
 using System.Collections.Generic;
@@ -11,12 +11,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using ZenviRen.Sound;
-using MVStateModule;
+using static MVStateModule;
 
 namespace ZenviRen.UI
 {
     public class CardBookUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject gaugeGroup;
+        [SerializeField] private GameObject sortingGroup;
         [SceneObject("./SortingGroup/CardNumberText")]
         private Text CardCountText;
         [SceneObject("./SortPopupPos")]

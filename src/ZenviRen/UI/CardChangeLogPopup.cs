@@ -1,12 +1,12 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.UI
 {
-    using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.Sound;
     using EvtaRel.Data;
     using EvtaRel.Duel;
-    using EvtaRel.ServerMessage;
     using Melvezo;
     using System.Collections;
     using System.Collections.Generic;
@@ -15,6 +15,8 @@ namespace ZenviRen.UI
 
     public class CardChangeLogPopup : BasePopup
     {
+        [UnityEngine.SerializeField] private TextTranslator decomposableText;
+        [UnityEngine.SerializeField] private UnityEngine.GameObject lineGroup;
         [SceneObject("./Background")]
         private BackgroundTrigger bgTrigger;
         [SceneObject("./ParticleGroup")]

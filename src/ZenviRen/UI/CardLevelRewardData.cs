@@ -1,5 +1,5 @@
 using System;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Newtonsoft.Json;
 
 namespace ZenviRen.UI

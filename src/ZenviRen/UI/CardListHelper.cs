@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using Melvezo;
 using UnityEngine;
 
 namespace ZenviRen.UI {
+    using static ZenviRen.Data.DB;
 public class CardListHelper
 {
     /// <summary>

@@ -14,6 +14,7 @@ namespace ZenviRen.UI
 {
     public partial class CardPointUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject gaugeFullText;
         [SceneObject("./Background")]
         private RelativeLayout relativeLayout;
 

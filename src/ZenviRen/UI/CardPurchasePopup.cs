@@ -4,22 +4,22 @@ using Melvezo;
 using ZenviRen;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.UI;
-using ZenviRen.Data.Map;
 using ZenviRen.Sound;
 
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
-using EvtaRel.EpochDateBorder;
+using static EvtaRel.EpochDateBorder;
 using System;
 
 namespace ZenviRen.UI
 {
     public partial class CardPurchasePopup : BasePopup
     {
+        [SerializeField] private ZenviRen.Localization.TextTranslator subText;
         public class SellData
         {
             public readonly string CardName;
@@ -27,6 +27,16 @@ namespace ZenviRen.UI
             public readonly int Price;
             public readonly string MoneyType;
             public readonly bool SoldOut;
+
+            /// <summary>An offer of count cards of the shop item: the price is per card, sold out when fewer are left.</summary>
+            public SellData(string cardName, int count, ShopItemData itemData, int availableCount)
+            {
+                CardName = cardName;
+                Count = count;
+                Price = (itemData.ShopPrice ?? 0) * count;
+                MoneyType = itemData.ShopPriceType;
+                SoldOut = availableCount < count;
+            }
         }
 
         public partial class ProductGruop
@@ -36,6 +46,7 @@ namespace ZenviRen.UI
             public Text PriceText;
             public StateSelector_V3 MoneyIcon;
             public Button Button;
+            public GameObject SoldOut;
         }
         
         [SceneObject("./Background")]

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel.Data;
 using UnityEngine.UI;
@@ -7,6 +6,7 @@ using Melvezo;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Detailed leader card that adds a localized description built from the leader's trigger
     /// values.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using UnityEngine;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;

@@ -8,6 +8,9 @@ namespace ZenviRen.UI
 {
     public partial class CharacterGauge : MonoBehaviour
     {
+        [SerializeField] private MeterBase attackMeter;
+        [SerializeField] private MeterBase healthMeter;
+        [SerializeField] private GameObject rangeIconGroup;
         /// <summary>
         /// Health starts at zero with a range up to healthMax; the attack meter gets a fixed
         /// ceiling of 9999.

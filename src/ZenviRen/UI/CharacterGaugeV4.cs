@@ -9,6 +9,16 @@ namespace ZenviRen.UI
 {
     public partial class CharacterGaugeV4 : MonoBehaviour
     {
+        [SerializeField] private MeterBase attackMeter;
+        [SerializeField] private Transform attackText;
+        [SerializeField] private Text damageTextP1;
+        [SerializeField] private Text damageTextP2;
+        [SerializeField] private MeterBase healthMeter;
+        [SerializeField] private Transform healthText;
+        [SerializeField] private GameObject killIconP1;
+        [SerializeField] private GameObject killIconP2;
+        [SerializeField] private GameObject lineAttackText;
+        [SerializeField] private StatusSelector statusSelector;
         public RectTransform CenterTransform { get; private set; }
 
         /// <summary>

@@ -31,6 +31,27 @@ namespace ZenviRen.UI
         /// </summary>
         public static ClickInfo NonClick { get { return new ClickInfo(); } }
 
+        private ClickInfo() {}
+
+        /// <summary>A click on a card: the time is taken now, so the hold time can be measured from it.</summary>
+        private ClickInfo(Transform selectedCard, int index)
+        {
+            isClicked = true;
+            this.selectedCard = selectedCard;
+            this.index = index;
+            clickTime = Time.realtimeSinceStartup;
+        }
+
+        private ClickInfo(ClickInfo info)
+        {
+            isClicked = info.isClicked;
+            selectedCard = info.selectedCard;
+            isPicked = info.isPicked;
+            isReleased = info.isReleased;
+            clickTime = info.clickTime;
+            index = info.index;
+        }
+
         public static ClickInfo Click(Transform selectedCard, int index)
         {
             return new ClickInfo(selectedCard, index);

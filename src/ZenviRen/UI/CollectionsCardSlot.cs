@@ -11,6 +11,7 @@ namespace ZenviRen.UI
 {
     public partial class CollectionsCardSlot : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject empty;
         public string CardName
         {
             // An empty slot reports an empty string, not null.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Protocol;
 using EvtaRel.Data;
+using CardData = EvtaRel.Data.CardData;
 
 namespace ZenviRen.UI
 {

@@ -6,13 +6,12 @@ using DG.Tweening;
 using Sirenix.OdinInspector;
 using Melvezo;
 
-using ZenviRen.DataManage;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.DeckEditor;
 using MVTCG.Network;
 using ZenviRen.ReddotIndicator;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
@@ -15,6 +15,9 @@ namespace ZenviRen.UI
     [ExecuteInEditMode]
     public partial class ComicsWebImageHelper : MonoBehaviour
     {
+        [SerializeField] private string imageUrl;
+        private Chore loadingChore;
+        private static string serverUrl;
         /// <summary>
         /// Counts enabled instances so the language-change handler is registered once, by the first
         /// enabled instance, and removed when the last one disables.

@@ -13,6 +13,15 @@ namespace ZenviRen.UI
     /// </summary>
     public partial class DeckEditorHand : HandBase
     {
+        [SerializeField] private float addTweenDuration;
+        [SerializeField] private Ease addTweenEase;
+        private List<CardElement> cards;
+        private GameObject csPrefab;
+        private Canvas handCanvas;
+        private Dictionary<int, CardElement> indexCardDictionary;
+        private Dictionary<int, Transform> indexTransformDictionary;
+        private float originalCenterAngle;
+        private bool updateLock;
         /// <summary>
         /// 핸드에 추가될 수 있는 최대 카드 수
         /// </summary>
@@ -408,6 +417,13 @@ namespace ZenviRen.UI
     /// </summary>
     public abstract partial class HandBase : MonoBehaviour
     {
+        [SerializeField] private float cardSpriteScale;
+        private float centerAngle;
+        [SerializeField] private float centerX;
+        [SerializeField] private float centerY;
+        [SerializeField] private float gapMaxAngle;
+        [SerializeField] private float handAngleMax;
+        [SerializeField] private float radius;
         public float Radius => radius;
 
         public float CenterAngle
@@ -422,5 +438,9 @@ namespace ZenviRen.UI
         public float CenterX => centerX;
         public float CenterY => centerY;
         public float CardSpriteScale => cardSpriteScale;
+
+        public abstract void UpdatePositions();
+        public abstract Vector3 CalculatePosition(int index);
+        public abstract Quaternion CalculateRotation(int index);
     }
 }

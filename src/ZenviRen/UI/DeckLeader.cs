@@ -1,5 +1,5 @@
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.DeckEditor;
 using Melvezo;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel.Data;
@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Protocol;
+using CardInfo = EvtaRel.CardInfo;
 
 
 namespace ZenviRen.UI

@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel.Data;
@@ -6,6 +6,7 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
+using CardName = EvtaRel.CardName;
 
 
 namespace ZenviRen.UI

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using ZenviRen.UI.Modal;
@@ -8,7 +8,7 @@ using EvtaRel;
 using EvtaRel.Data;
 using DG.Tweening;
 using Melvezo;
-using MVUIInputModule;
+using static MVUIInputModule;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Cutscene;
@@ -19,6 +19,9 @@ namespace ZenviRen.UI
 {
     public partial class DetailCardModule : Module, IPopup
     {
+        private GameObject cardSprite;
+        private GameObject cardSpritePosition;
+        [SerializeField] private GameObject gameObject;
         [Melvezo.SceneObject("Front UI Layer/BattlefieldDetailCardPopup")]
         private Transform transform;
         [Melvezo.SceneObject("Front UI Layer/BattlefieldDetailCardPopup/FlowText")]

@@ -7,6 +7,8 @@ namespace ZenviRen.UI
 {
     public partial class DisclaimerSpecialMission : MonoBehaviour
     {
+        [SerializeField] private CanvasGroup canvasGroup;
+        private bool isShowed;
         void Awake()
         {
             // The sequence is created even when it was shown before, so OnComplete is set on a

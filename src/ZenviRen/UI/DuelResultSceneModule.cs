@@ -3,23 +3,25 @@ using System.Collections;
 using System.Linq;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
-using ZenviRen.UI.PVP.ResultView;
+using static ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.PVP.ResultView;
 using EvtaRel.Duel;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
 using Sirenix.Utilities;
 using UnityEngine;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class DuelResultSceneModule : Module
     {
+        static bool Dispatch<T>(T msg) where T : MessageBase => GameSystem.Dispatch(msg);
+        static T FindModule<T>() where T : class, IModule => GameSystem.FindModule<T>();
         private readonly ShowResultView pvpData;
         private readonly StageDataBase stageData;
         private readonly bool isWin;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using ZenviRen.Protocol;
@@ -15,6 +14,7 @@ using UnityEngine;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// 해당 이벤트모드 화면 기능과 UI를 관리하는 모듈
     /// </summary>

@@ -1,4 +1,3 @@
-using ZenviRen.Common;
 using ZenviRen.Data;
 
 namespace ZenviRen.UI;

@@ -3,28 +3,29 @@ using System.Collections;
 using System.Collections.Generic;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.ReddotIndicator;
-using ZenviRen.ReddotMessage;
+using static ZenviRen.ReddotMessage;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using MVStateModule;
+using static MVStateModule;
 using UnityEngine;
 using UnityEngine.UI;
 using SilvervineServerEngine;
 using System.Text;
 using ZenviRen.Protocol;
-using ZenviRen.EventNewsModule;
-using ZenviRen.Scheduler;
+using static ZenviRen.EventNewsModule;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public partial class EventModeScrollItem : ScrollItem
     {
+        [SerializeField] private TextTranslator endDateText;
+        [SerializeField] private TextTranslator startDateText;
         public class SelectEventMode : MessageBase
         {
             public string StageGroupId { get; set; }

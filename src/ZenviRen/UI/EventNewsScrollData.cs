@@ -1,4 +1,3 @@
-using ZenviRen.Common;
 
 namespace ZenviRen.UI;
 

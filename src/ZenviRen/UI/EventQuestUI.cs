@@ -1,4 +1,3 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
@@ -14,10 +13,12 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class EventQuestUI : MVUIPartBehaviour
     {
         public class Initialize : MessageBase
         {
+            public Texture2D CoverImage;
             public EventNewsItem EventNewsData { get; set; }
             public List<ProductData> RewardData { get; set; }
             public List<EventQuestScrollData> ScrollDataList { get; set; }

@@ -1,7 +1,8 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.UI
 {
-	using ZenviRen.Data;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.Localization;
 	using ZenviRen.ReddotIndicator;
 	using ZenviRen.Sound;

@@ -1,8 +1,9 @@
+using ZenviRen.Localization;
+
 namespace ZenviRen.UI
 {
 	using ZenviRen.AssetBundle;
-	using ZenviRen.Data.DB;
-	using ZenviRen.Localization;
+	using static ZenviRen.Data.DB;
 	using DG.Tweening;
 	using Melvezo;
 	using System;
@@ -14,8 +15,11 @@ namespace ZenviRen.UI
 
 	public partial class EventStageUI : MVUIPartBehaviour
 	{
+		[SerializeField] private GameObject dateTimeGroup;
+		[SerializeField] private TextTranslator stageCountText;
 		public partial class Initialize : MessageBase
 		{
+			public Texture2D CoverImage;
 			public ZenviRen.Data.EventModeStageGroupData EventModeData { get; set; }
 			public List<EventStageScrollData> StageScrollDataList { get; set; }
 		}

@@ -6,7 +6,7 @@ namespace ZenviRen.UI
 
 	using Melvezo;
 	using ZenviRen.Localization;
-	using MVStateModule;
+	using static MVStateModule;
 
 	public class FriendDuelResult : UIBehaviour
 	{

@@ -7,6 +7,10 @@ namespace ZenviRen.UI
 	[ExecuteInEditMode]
 	public partial class GradientQuad : BaseMeshEffect
 	{
+		[SerializeField] private Color32 BottomLeft;
+		[SerializeField] private Color32 BottomRight;
+		[SerializeField] private Color32 TopLeft;
+		[SerializeField] private Color32 TopRight;
 		Image image;
 		RectTransform rectTransform;
 

@@ -5,6 +5,8 @@ namespace ZenviRen.UI
 	/// </summary>
 	public interface IPopup
 	{
+		UnityEngine.GameObject GameObject { get; }
+
 		bool UseBackButton { get; }
 
 		bool IsSytemPopup { get; set; }

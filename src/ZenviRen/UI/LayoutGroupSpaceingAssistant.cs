@@ -6,6 +6,13 @@ namespace ZenviRen.UI
     [ExecuteInEditMode]
     public partial class LayoutGroupSpaceingAssistant : MonoBehaviour
     {
+        [SerializeField] private float childToSpacing;
+        private bool isHorizontal;
+        [SerializeField] private HorizontalOrVerticalLayoutGroup layoutGroup;
+        private RectTransform layoutRectTf;
+        [SerializeField] private float spacingDefault;
+        [SerializeField] private float spacingMax;
+        [SerializeField] private float spacingMin;
         #region MonoBehaviour
         void Awake()
         {

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using EvtaRel.Data;
 using DG.Tweening;
@@ -9,8 +8,10 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class LeaderInfoPopup : BasePopup
     {
+        [SerializeField] private GameObject popup;
         [SceneObject("./")]
         private Modal.PopupUIAnimation popupUIAnimation;
 

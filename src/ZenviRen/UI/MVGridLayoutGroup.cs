@@ -16,6 +16,7 @@ namespace ZenviRen.UI
     /// </summary>
     public partial class MVGridLayoutGroup : LayoutGroup
     {
+        [SerializeField] private List<KeyValuePair<GameObject, float>> childList = new List<KeyValuePair<GameObject, float>>();
         /// <summary>
         /// Gap added between items on a row (x) and between rows (y).
         /// </summary>

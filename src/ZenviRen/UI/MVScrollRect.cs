@@ -12,6 +12,10 @@ namespace ZenviRen.UI
 {
     public partial class MVScrollRect : ScrollRect, IPointerDownHandler, IPointerUpHandler
     {
+        [SerializeField] private GameObject itemSample;
+        private List<GameObject> slotList;
+        private Rect slotRect;
+        [SerializeField] private GameObject slotSample;
         /// <summary>
         /// Which edge of the viewport an entry is aligned to when snapping or moving to it.
         /// </summary>

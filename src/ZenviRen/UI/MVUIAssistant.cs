@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Melvezo;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
@@ -10,6 +11,9 @@ namespace ZenviRen.UI
     [AddComponentMenu("")]
     public partial class MVUIAssistant : MonoBehaviour, IPointerDownHandler, IPointerEnterHandler, IPointerExitHandler, IPointerUpHandler
     {
+        private string eventName;
+        [SerializeField] private bool UseHierarchyPrefix;
+        [SerializeField] private bool UseLegacyMode;
         #region Private variables
 
         /// <summary>

@@ -5,7 +5,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 
@@ -17,6 +17,7 @@ namespace ZenviRen.UI
     /// </summary>
     public class MailBoxPopup : BasePopup
     {
+        [SerializeField] private GameObject noMail;
         /****************************************************************
         * SceneObject
         ****************************************************************/

@@ -1,16 +1,15 @@
 using System.Linq;
 using System;
-using ZenviRen.Data.DB;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.Localization;
 using SilvervineServerEngine;
 using ZenviRen.Sound;
-using ZenviRen.UI.React;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class MailBoxScrollItem : ScrollItem
     {
         [SceneObject("./TitleText")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
@@ -16,6 +15,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Popup listing mail rewards in rows of three; it is hidden in Awake and shown again by
     /// Initialize, which must be called before SetData runs.

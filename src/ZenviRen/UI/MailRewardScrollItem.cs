@@ -3,7 +3,7 @@ using EvtaRel;
 using Melvezo;
 using System.Collections.Generic;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,6 +9,7 @@ namespace ZenviRen.UI
 {
     public partial class MessagePopupModule : Module
     {
+        private GameObject commonLayer;
         Transform root;
         Canvas canvas;
 

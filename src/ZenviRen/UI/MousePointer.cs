@@ -10,6 +10,10 @@ namespace ZenviRen.UI
     /// </summary>
     public partial class MousePointer : MonoBehaviour
     {
+        private GameObject currentPointer;
+        private GameObject lastPointer;
+        [SerializeField] private System.Collections.Generic.Dictionary<string, GameObject> pointerPool = new System.Collections.Generic.Dictionary<string, GameObject>();
+        [SerializeField] private System.Collections.Generic.List<GameObject> PointerPrefabList = new System.Collections.Generic.List<GameObject>();
         #region Property
         public bool HasPointer => currentPointer != null;
         #endregion

@@ -9,13 +9,14 @@ using UnityEngine.UI;
 using WeakReference = IxmeZa.WeakReference<ZenviRen.UI.NotchSupport>;
 using NoInline = System.Runtime.CompilerServices.MethodImplAttribute;
 using Melvezo;
-using Melvezo.GameSystem;
 
 namespace ZenviRen.UI
 {
+	using static Melvezo.GameSystem;
 	[ExecuteInEditMode]
 	public partial class NotchSupport : Graphic
 	{
+		private static Color safetyAreaColor;
 		[System.Serializable]
 		public class NotchDeviceData
 		{

@@ -1,12 +1,10 @@
 using Newtonsoft.Json;
 using MVTCG.Network;
 using System.Collections.Generic;
-using Silvervine.DatabaseReplication.NET;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Data;
 using Sirenix.OdinInspector;
@@ -15,6 +13,7 @@ using Melvezo;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class OpponentDeckDetailViewPopup : BasePopup
     {
         [SceneObject("./TitleText")]

@@ -3,27 +3,25 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.CommonTools;
-using ZenviRen.Constant.Path;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.UI;
 using ZenviRen.Presentation;
-using ZenviRen.Presentation.Extentions;
-using ZenviRen.Scene;
-using ZenviRen.UI.Control;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using EvtaRel;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
+using static UnityEngine.Object;
 using UnityEngine.UI;
-using static ZenviRen.Presentation.View.LoadingController;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
     public class PlayRewardModule : Module
     {
+        [SerializeField] private GameObject plusSlotPrefab;
+        [SerializeField] private GameObject product;
         [SceneObject("MainUILayoutCanvas/UserProfile")]
         private UserProfile userProfile;
 

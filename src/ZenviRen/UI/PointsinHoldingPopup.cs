@@ -5,8 +5,6 @@ using Melvezo;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using GLEnums = Melvezo.GLEnums;
-using RDictionary = Melvezo.RDictionary;
 
 namespace ZenviRen.UI
 {

@@ -3,8 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using Melvezo;
 using UnityEngine.UI;
-using GLEnums = Melvezo.GLEnums;
-using RDictionary = Melvezo.RDictionary;
 
 namespace ZenviRen.UI
 {

@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 #pragma warning disable 414
 namespace ZenviRen.UI
@@ -15,6 +15,7 @@ namespace ZenviRen.UI
 
     internal partial class RandomBoxPopup : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject rewardsSlotPrefab;
         /// <summary>
         /// The box's display state. Only Uncommon uses its own timeline and "InitUncommon" state;
         /// Single, Common and Rare all share the single-box setup.

@@ -8,6 +8,7 @@ namespace ZenviRen.UI
 {
 	public partial class RectSizeSync : UIBehaviour
 	{
+		[SerializeField] private GameObject target;
 		[SerializeField, LabelText("Horizontal"), OnValueChanged("OnChangedValue", false), HorizontalGroup("horizontal")]
 		bool horizontalFit;
 
@@ -26,6 +27,7 @@ namespace ZenviRen.UI
 		/// </summary>
 		public class RectSizeSyncDirtyTarget : Graphic
 		{
+			private Color GizmoColor;
 			private CanvasGroup canvasGroup;
 			public RectSizeSyncDirtyTarget()
 			{

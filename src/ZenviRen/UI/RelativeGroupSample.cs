@@ -5,10 +5,10 @@ using ZenviRen.UI.Modal;
 using UnityEngine.Events;
 using ZenviRen.Data;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class RelativeGroupSample : MVUIPartBehaviour
     {
         [SceneObject("./TitleText")] private Text titleText;

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using Melvezo;
 using System;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     public class RewardIcon : MVUIPartBehaviour
     {
         [SceneObject("./")]

@@ -8,6 +8,7 @@ namespace ZenviRen.UI
 {
     public class RewardInfoPopup : BasePopup
     {
+        [SerializeField] private GameObject popup;
         [SceneObject("./")]
         private PopupUIAnimation popupUIAnimation;
 

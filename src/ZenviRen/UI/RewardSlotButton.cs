@@ -9,6 +9,7 @@ namespace ZenviRen.UI
 
     public partial class RewardSlotButton : MVUIPartBehaviour
     {
+        private Action<GameObject> onOpenCard;
         /// <summary>
         /// The root button opens the new card; it stays disabled until SetNewCard is called.
         /// </summary>

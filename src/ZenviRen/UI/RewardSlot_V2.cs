@@ -1,6 +1,5 @@
-using ZenviRen.CardModule;
+using static ZenviRen.CardModule;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using System;
@@ -10,6 +9,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Same type-to-look mapping as RewardIcon, but it also records the product, shows a count and
     /// uses the owned card level.

@@ -14,6 +14,7 @@ namespace ZenviRen.UI
     ]
     public partial class SaveImageButtonHelper : MonoBehaviour
     {
+        private Button button;
         public Action<Action<Texture2D>> ImageFileForSaving { get; set; }
         public Func<string> GetFilenameForSaving { get; set; }
 

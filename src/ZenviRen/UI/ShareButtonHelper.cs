@@ -14,6 +14,7 @@ namespace ZenviRen.UI
     ]
     public partial class ShareButtonHelper : MonoBehaviour
     {
+        private Button button;
         public Action<Action<string>> ImageFileForSharing { get; set; }
         public Func<string> GetTextForSharing { get; set; }
 

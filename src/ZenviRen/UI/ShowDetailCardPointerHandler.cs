@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using EvtaRel.Data;
 using DG.Tweening;
 using Sirenix.OdinInspector;

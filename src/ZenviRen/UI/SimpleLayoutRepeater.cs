@@ -5,6 +5,8 @@ namespace ZenviRen.UI
 {
     public partial class SimpleLayoutRepeater : MonoBehaviour
     {
+        [SerializeField] private Vector2 direction;
+        [SerializeField] private float spacing;
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Awake()
         {

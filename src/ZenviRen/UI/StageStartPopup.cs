@@ -16,15 +16,26 @@ using DG.Tweening;
 using ZenviRen.UI.Modal;
 using ZenviRen.Protocol;
 using ZenviRen.UI.SpecialMission;
-using ZenviRen.OperationMessage;
+using static ZenviRen.OperationMessage;
 using ZenviRen.Presentation;
 using ZenviRen.AssetBundle;
-using ZenviRen.SpecialMissionMessage;
+using static ZenviRen.SpecialMissionMessage;
+using CardData = EvtaRel.Data.CardData;
+using Leader = EvtaRel.Duel.Leader;
+using LeaderData = ZenviRen.Data.LeaderData;
+using RewardData = ZenviRen.Data.RewardData;
 
 namespace ZenviRen.UI
 {
 	partial class StageStartPopup : BasePopup
 	{
+		[SerializeField] private BattlefieldBackground battlefieldBackground;
+		[SerializeField] private GameObject characterNameGroup;
+		[SerializeField] private GameObject deckListGroup;
+		[SerializeField] private GameObject goalGroup;
+		[SerializeField] private GameObject opponentLeaderDescLine;
+		private List<GameObject> speechBubbleInstanceList = new List<GameObject>();
+		[SerializeField] private GameObject csPrefab;
 		[Injection] private StoryModule			storyModule;
 		[Injection] private DeckModule			deckModule;
 		[Injection] private CardModule			cardModule;

@@ -7,6 +7,20 @@ namespace ZenviRen.UI
 {
     partial class StatusSelectorButtonAssistant : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
     {
+        // The state names set on the StatusSelector for each state of the button or toggle.
+        [SerializeField] private string Normal = "Normal";
+        [SerializeField] private string Highlighted = "Highlighted";
+        [SerializeField] private string Pressed = "Pressed";
+        [SerializeField] private string Disabled = "Disabled";
+        [SerializeField] private string Enabled = "Enabled";
+        [SerializeField] private string ToggleOn = "ToggleOn";
+        [SerializeField] private string ToggleOff = "ToggleOff";
+        private Selectable button;
+        private bool interactable;
+        private bool isOn;
+        private bool isPressed;
+        private StatusSelector statusSelector;
+        private Toggle toggle;
         /// <summary>
         /// Editor-only callback: fills the selector reference when the component is first added or
         /// reset.

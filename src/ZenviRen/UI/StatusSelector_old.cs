@@ -110,6 +110,8 @@ namespace ZenviRen.UI
         [Serializable]
         public partial class Property
         {
+            [SerializeField] private GameObject target;
+            public Color Color = Color.white;
             [SerializeField]
             [HideLabel]
             [HorizontalGroup(20f, 5, 0, 0)]
@@ -158,6 +160,8 @@ namespace ZenviRen.UI
         [Serializable]
         public partial class TweenerProperty
         {
+            [SerializeField] private GameObject target;
+            [SerializeField] private Color valueColor;
             [EnableIf("IsEnable")]
             [Indent(1)]
             [SerializeField]

@@ -11,6 +11,9 @@ namespace ZenviRen.UI
     [RequireComponent(typeof(Text))]
     public partial class TextAnimation : MonoBehaviour
     {
+        private float durationPerCharacter;
+        private string originalText;
+        private Tween tween;
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnDestroy()
         {

@@ -7,6 +7,7 @@ namespace ZenviRen.UI
 {
 	public partial class TextSynchronization : UIBehaviour
 	{
+		private TextTranslator textTranslator;
 		[SerializeField]
 		private Text[] textList = default;
 		private Text mainText = default;

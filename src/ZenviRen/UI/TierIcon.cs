@@ -90,6 +90,7 @@ namespace ZenviRen.UI
         [System.Serializable]
         private partial class Icon
         {
+            [SerializeField] private GameObject fx;
             [SerializeField]
             private Image image;
             [SerializeField]

@@ -12,6 +12,15 @@ namespace ZenviRen.UI
     /// </summary>
     public partial class TipPresenter : MonoBehaviour
     {
+        private Sequence crossFadeSequence;
+        private Sequence currentPresentationSequence;
+        private bool isInitialized;
+        [SerializeField] private float StartWaitingDuration;
+        private Text TargetTextComponent;
+        [SerializeField] private float TipPresentationInterval;
+        private TipSentenceKeys tipSentenceKeys;
+        private TipSentenceRandomPicker tipSentencePicker;
+        [SerializeField] private float FadeDuration;
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private void Awake()
         {

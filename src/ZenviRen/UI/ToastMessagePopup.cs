@@ -1,5 +1,4 @@
 using System.Collections;
-using ZenviRen.Parsing;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using DG.Tweening;

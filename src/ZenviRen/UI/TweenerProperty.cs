@@ -9,6 +9,8 @@ namespace ZenviRen.UI
 	[System.Serializable]
 	internal partial class TweenerProperty
 	{
+		[SerializeField] private GameObject target;
+		[SerializeField] private Color valueColor;
 		private enum TweenType
 		{
 			Alpha = 0,

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI {
 public partial class UIElementSizeHelper : BaseMeshEffect {
+    private Rect? bounds;
     [SerializeField] RectTransform targetRectTm;
     private DrivenRectTransformTracker tracker;
 

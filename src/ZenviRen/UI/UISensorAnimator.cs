@@ -11,6 +11,8 @@ namespace ZenviRen.UI
     [RequireComponent(typeof(Animator))]
     public partial class UISensorAnimator : UIBehaviour
     {
+        private void BeginDrawListElement(int index) { } // inspector list drawing only (editor)
+        private void EndDrawListElement(int index) { } // inspector list drawing only (editor)
         [Serializable]
         public enum SensorType
         {

@@ -9,6 +9,8 @@ namespace ZenviRen.UI
 {
     public class UserLevelUpPopup : BasePopup
     {
+        [UnityEngine.SerializeField] private Assets.Scripts.UserLevelUp.UnlockContentsController unlockContents;
+        [UnityEngine.SerializeField] private UnityEngine.GameObject bonusHpPanel;
         [SceneObject("./TopMessageGroup/LevelGroup/NumberText")] private Text levelText;
         [SceneObject("./TopMessageGroup/BonusHpGroup/ValueText")]     private Text totalHpText;
         [SceneObject("./TopMessageGroup/BonusHpGroup/IncreaseText")]  private Text bonusHpText;

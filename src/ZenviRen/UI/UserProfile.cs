@@ -2,10 +2,9 @@ namespace ZenviRen.UI
 {
 	using ZenviRen.Data;
 	using ZenviRen.Localization;
-	using ZenviRen.Message;
+	using static ZenviRen.Message;
 	using ZenviRen.Protocol;
 	using ZenviRen.Sound;
-	using ZenviRen.Script;
 	using ZenviRen.UI.Modal;
 	using ZenviRen.UI.StateSelector;
 	using Melvezo;
@@ -18,6 +17,9 @@ namespace ZenviRen.UI
 
 	public partial class UserProfile : MVUIPartBehaviour
 	{
+		[SerializeField] private GameObject button;
+		[SerializeField] private GameObject expBarGroup;
+		[SerializeField] private GameObject resourcesGroup;
 		/// <summary>
 		/// Each state name is passed as a string to the status selector, so renaming a member
 		/// changes which selector state is used.

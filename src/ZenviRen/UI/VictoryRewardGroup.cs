@@ -9,6 +9,7 @@ namespace ZenviRen.UI
 {
     public class VictoryRewardGroup : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject rewardItem;
         public class Initialize : MessageBase
         {
             public RewardData RewardData;

@@ -3,11 +3,13 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using IxmeZa;
+using ScreenEx = IxmeZa.ScreenEx;
 
 namespace ZenviRen.UI
 {
 	public partial class WaitingIndicatorModule : Module
 	{
+		private GameObject loadingIcon;
 		public class Show : MessageBase
 		{
 			public float Delay;

@@ -17,6 +17,12 @@ namespace ZenviRen.UI
     [DisallowMultipleComponent]
     public partial class WebImageHelper : MonoBehaviour
     {
+        [SerializeField] private Sprite defaultFallback;
+        private string imageUrl;
+        private Chore loadingChore;
+        private Coroutine loadingCoroutine;
+        private Texture2D returnedTexture;
+        [SerializeField] private bool usingFadeInAfterLoading;
         /// <summary>
         /// 是否正在讀取圖片中
         /// </summary>
@@ -196,6 +202,46 @@ namespace ZenviRen.UI
                 // non-readable after upload.
                 Texture2D tex = new Texture2D(0, 0, TextureFormat.RGBA32, false);
                 if (tex.LoadImage(request.Data, true))
+                {
+                    returnedTexture = tex;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fetches the image without the HTTP module (before the framework runs) through UnityWebRequest and keeps
+        /// it in the cache file; when the request fails the cached copy is used. The wait polls once a frame, which
+        /// works the same in a chore (isChore) and in a coroutine.
+        /// </summary>
+        protected IEnumerator LoadingImageThroughUnityOnly(string url, string localPath, bool isChore)
+        {
+            // Cleared first so a failed request cannot leave the previous texture to be applied.
+            returnedTexture = null;
+            byte[] data = null;
+            using (var request = UnityEngine.Networking.UnityWebRequest.Get(url))
+            {
+                request.SendWebRequest();
+                while (!request.isDone)
+                {
+                    yield return null;
+                }
+                if (!request.isNetworkError && !request.isHttpError && request.downloadHandler != null)
+                {
+                    data = request.downloadHandler.data;
+                    if (data != null && !localPath.IsNullOrEmpty())
+                    {
+                        File.WriteAllBytes(localPath, data);
+                    }
+                }
+            }
+            if (data == null && !localPath.IsNullOrEmpty() && File.Exists(localPath))
+            {
+                data = File.ReadAllBytes(localPath);
+            }
+            if (data != null)
+            {
+                Texture2D tex = new Texture2D(0, 0, TextureFormat.RGBA32, false);
+                if (tex.LoadImage(data, true))
                 {
                     returnedTexture = tex;
                 }

@@ -6,6 +6,12 @@ namespace ZenviRen.UI
 	[ExecuteInEditMode]
 	public partial class NotchSupportHelper : MonoBehaviour
 	{
+		[SerializeField] private float left;
+		[SerializeField] private float right;
+		[SerializeField] private float top;
+		[SerializeField] private float bottom;
+		[SerializeField] private bool useCover;
+		private RectTransform rectTm;
 		// Token: 0x170004F6 RID: 1270
 		// (get) Token: 0x0600247B RID: 9339 RVA: 0x0018E8C2 File Offset: 0x0018CAC2
 		private RectTransform rectTransform

@@ -11,6 +11,21 @@ namespace ZenviRen.UI
 	// Token: 0x0200038A RID: 906
 	public partial class RibbonMessage : MonoBehaviour, IHolderable
 	{
+		[Flags]
+		public enum Type { RibbonB_1 = 1 << 0, RibbonB_2 = 1 << 1, RibbonC_1 = 1 << 2, RibbonC_2 = 1 << 3, BattleLog_1 = 1 << 4 }
+		public enum State { Ready, Show, Hide }
+
+		[SerializeField] private List<RibbonMessage.RibbonObj> ribbonObjList = new List<RibbonMessage.RibbonObj>();
+		// Seconds a message stays; fastDelay while more messages wait.
+		[SerializeField] private float defaultDelay = 2f;
+		[SerializeField] private float fastDelay = 1f;
+		private RibbonMessage.Type type;
+		private RibbonMessage.State state;
+		private Animator animator;
+		private Queue<RibbonMessage.MessageInfo> messageQueue = new Queue<RibbonMessage.MessageInfo>();
+		private float remainWait;
+		private float timeScale = 1f;
+
 		// Token: 0x06002480 RID: 9344 RVA: 0x00041FBC File Offset: 0x000401BC
 		public static RibbonMessage Get(RibbonMessage.Type type)
 		{
@@ -211,11 +226,24 @@ namespace ZenviRen.UI
 		[Serializable]
 		public partial class RibbonObj
 		{
+			public RibbonMessage.Type type;
+			public Text text;
+			public List<GameObject> objectList = new List<GameObject>();
 		}
 
 		// Token: 0x0200038C RID: 908
 		public partial class MessageInfo
 		{
+			public readonly string text;
+			public readonly RibbonMessage.Type type;
+			public readonly IEnumerator showComplete;
+
+			public MessageInfo(string text, RibbonMessage.Type type, IEnumerator showComplete)
+			{
+				this.text = text;
+				this.type = type;
+				this.showComplete = showComplete;
+			}
 		}
 	}
 }

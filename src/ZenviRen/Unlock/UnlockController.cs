@@ -3,17 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using Melvezo;
 using IxmeZa;
-using MoreMountains.NiceVibrations;
 using Newtonsoft.Json;
 using UnityEngine;
-using static JoinBattleLineModule;
-using static ReddotMessage;
+using static ZenviRen.JoinBattleLineModule;
+using static ZenviRen.ReddotMessage;
 
 namespace ZenviRen.Unlock
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Module that decides feature unlocks from player level, cleared stages and side-mission
     /// clears, records them in player prefs and raises badges and notices.

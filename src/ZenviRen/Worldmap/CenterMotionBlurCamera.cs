@@ -7,6 +7,12 @@ namespace ZenviRen.Worldmap
     [RequireComponent(typeof(Camera))]
     internal partial class CenterMotionBlurCamera : MonoBehaviour
     {
+        private float aspect;
+        private Camera cameraComponent;
+        private bool changed;
+        private float depth;
+        private Material material;
+        private RenderTexture target;
         private static readonly float ORIGINAL_DEPTH = 10f;
 
         /// <summary>

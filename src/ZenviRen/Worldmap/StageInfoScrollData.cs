@@ -1,3 +1,5 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.Worldmap
 {
     //___EXTENSION_BEGIN___

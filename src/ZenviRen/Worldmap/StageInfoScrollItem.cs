@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using ZenviRen.UI.SpecialMission;
@@ -11,9 +10,11 @@ using ZenviRen.Localization;
 
 namespace ZenviRen.Worldmap
 {
+    using static ZenviRen.Data.DB;
     //___EXTENSION_BEGIN___
     public partial class StageInfoScrollItem : UI.ScrollItem
     {
+        [SerializeField] private GameObject info;
         public class StartCampain : MessageBase
         {
             public int StageID;

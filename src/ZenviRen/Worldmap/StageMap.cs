@@ -1,11 +1,10 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using Melvezo;
 using IxmeZa;
-using MVStateModule;
+using static MVStateModule;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,8 +13,16 @@ using static TextTranslatorEx;
 
 namespace ZenviRen.Worldmap
 {
+	using static ZenviRen.Data.DB;
 	public partial class StageMap : MonoBehaviour
 	{
+		[SerializeField] private Text chapterText;
+		[SerializeField] private Text locationText;
+		[SerializeField] private Button nextButton;
+		[SerializeField] private Button prevButton;
+		[SerializeField] private MVScrollRect scrollRect;
+		[SerializeField] private Image stageBackground;
+		[SerializeField] private Text worldLocationText;
 		/// <summary>
 		/// Chapter shown by this map; set by Initialize and read by the prev/next handlers to
 		/// compute the neighbouring page.
@@ -47,11 +54,11 @@ namespace ZenviRen.Worldmap
 			var worldLocation = data.WorldLocationKey;
 			var location = data.LocationKey;
 
-			SetTextData(chapterText, Language.English, FontEnum.BMDOHYEON);
-			SetTextData(chapterText, Language.Korean, FontEnum.BMDOHYEON);
-			SetTextTranslator(chapterText, "Text/StageMap/ChanpterFormat", chapter);
-			SetTextTranslator(worldLocationText, worldLocation);
-			SetTextTranslator(locationText, location);
+			TextTranslatorEx.SetTextData(chapterText, Language.English, FontEnum.BMDOHYEON);
+			TextTranslatorEx.SetTextData(chapterText, Language.Korean, FontEnum.BMDOHYEON);
+			TextTranslatorEx.SetTextTranslator(chapterText, "Text/StageMap/ChanpterFormat", chapter);
+			TextTranslatorEx.SetTextTranslator(worldLocationText, worldLocation);
+			TextTranslatorEx.SetTextTranslator(locationText, location);
 
 			// A button is interactable only when the neighbouring page is reachable, e.g. page 3
 			// checks pages 2 and 4.

@@ -9,6 +9,13 @@ namespace ZenviRen.Worldmap
 {
     internal partial class StageMarker : MonoBehaviour
     {
+        private GameObject currentObj;
+        private GameObject lightObj;
+        private List<GameObject> lineOffs;
+        private List<GameObject> lineOns;
+        private GameObject lockedObj;
+        private CampaignStageData stageData;
+        private GameObject unlockedObj;
         /// <summary>
         /// Read by SetAsCurrent, so SetEnable must run before it to pick the locked or unlocked
         /// look.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
+using static UnityEngine.Object;
 using UnityEngine.UI;
 
 using IxmeZa;
@@ -11,25 +12,32 @@ using DG.Tweening;
 
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.DuelScene;
 using ZenviRen.CommonTools;
 using ZenviRen.UI;
-using AF;
 
 namespace ZenviRen.Worldmap
 {
+    using static ZenviRen.Data.DB;
     internal partial class WorldmapMainModule : Module
     {
+        [SerializeField] private GameObject blockingMask;
+        private StageMap currentRegion;
+        private StageMap currentStageMap;
+        [SerializeField] private GameObject inputBlock;
+        [SerializeField] private GameObject progressMap;
+        private StageMap stageMapPrefab;
+        [SerializeField] private GameObject transition;
         private class WorldmapContinueMessage : MessageBase
         {
         }
 
         public class FindStageObjectQuery : QueryBase
         {
+            [QueryReply] public GameObject FoundGameObject;
             public int StageNumber;
         }
 

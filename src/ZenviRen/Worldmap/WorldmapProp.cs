@@ -7,6 +7,7 @@ namespace ZenviRen.Worldmap
 	{
 		public Transform Transform;
 		public string StageName;
+		public GameObject Detail;
 		public Transform DetailTransform;
 		public Canvas Layer;
 		public Vector3 CameraOffset;

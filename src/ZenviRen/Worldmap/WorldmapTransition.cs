@@ -15,6 +15,14 @@ namespace ZenviRen.Worldmap
 {
     public partial class WorldmapTransition : MonoBehaviour
     {
+        private static readonly float CAMERA_MOVE_DURATION = 1.6f;
+        private Chore chore;
+        [SerializeField] private MessageBase continueMessage;
+        private Camera gameCamera;
+        private RawImage nextRT;
+        private Action onCompleteAction;
+        private RawImage prevRT;
+        private static readonly float TRANSITION_DELAY = 2f;
         private class ContinueMessage : MessageBase { }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 using UnityEngine;
@@ -7,6 +6,7 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.UserLevelUp
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// 解鎖功能:Controller
     /// </summary>

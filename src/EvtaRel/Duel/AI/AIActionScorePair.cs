@@ -9,5 +9,6 @@ namespace EvtaRel.Duel.AI
     {
         public readonly IDuelAction Action;
         public readonly float Score;
+        public AIActionScorePair(IDuelAction action, float score) { Action = action; Score = score; }
     }
 }

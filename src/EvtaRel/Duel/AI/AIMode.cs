@@ -22,5 +22,8 @@ namespace EvtaRel.Duel.AI
         // AI를 완전히 사용하지 않는 경우
         Disable,
         OnlyMove,
+        Always,
+        Normal,
+        Merge,
     }
 }

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly string cardName;
         [JsonProperty] private readonly int level;
         [JsonProperty] private readonly bool isToken;
+        public AddCardToLibraryScript(PlayerNo playerNo, string cardName, int level, bool isToken) : base(playerNo) { this.cardName = cardName; this.level = level; this.isToken = isToken; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] private readonly SlotEnum slotEnum;
         [JsonProperty] private readonly Condition condition;
+        public AddCharacterConditionScript(PlayerNo playerNo, SlotEnum slotEnum, Condition condition) : base(playerNo) { this.slotEnum = slotEnum; this.condition = condition; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

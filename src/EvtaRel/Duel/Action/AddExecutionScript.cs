@@ -8,6 +8,7 @@ namespace EvtaRel.Duel.Action
     /// </summary>
     public class AddExecutionScript : DuelActionBase
     {
+        public AddExecutionScript(PlayerNo playerNo, Execution.ExecutionBase execution = null) : base(playerNo) { Execution = execution; ExecutionName = execution?.GetType().Name; JsonExecutionString = execution == null ? null : JsonConvert.SerializeObject(execution); }
 
         [JsonIgnore] public Execution.ExecutionBase Execution { get; private set; }
         [JsonProperty] public string ExecutionName { get; private set; }

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly string cardName;
         [JsonProperty] private readonly int level;
         [JsonProperty] private readonly bool isToken;
+        public AddHandCardScript(PlayerNo playerNo, string cardName, int level = 1, bool isToken = false) : base(playerNo) { this.cardName = cardName; this.level = level; this.isToken = isToken; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

@@ -1,6 +1,6 @@
 using Melvezo;
 using Newtonsoft.Json;
-using Melvezo.RandomEx;
+using static Melvezo.RandomEx;
 
 namespace EvtaRel.Duel.Action
 {

@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] private readonly int additionalResourceCount;
         [JsonProperty] private readonly bool clamp;
+        public AddResourceScript(PlayerNo playerNo, int additionalResourceCount, bool clamp) : base(playerNo) { this.additionalResourceCount = additionalResourceCount; this.clamp = clamp; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

@@ -9,11 +9,12 @@ namespace EvtaRel.Duel.Action
     {
         public AllOutAttackAction(PlayerNo playerNo) : base(playerNo) { }
         /// <summary>
-        /// Allowed only in the main phase and only when the player has at least one slot matched by
-        /// GetMatchedSlots.
+        /// Allowed only in the player's own main phase and only when the player has at least one slot
+        /// matched by GetMatchedSlots.
         /// </summary>
         public override bool Validate(Duel duel)
         {
+            if (duel.TurnSide != playerNo) return false;
             if (duel.Phase != Phase.MainPhase) return false;
             var characterSlots = DuelCalculator.GetMatchedSlots(duel, playerNo, true, true, true);
             if (characterSlots.Count <= 0) return false;

@@ -19,6 +19,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         private readonly bool isBlock;
+        public BlockAnotherDetailPopupScript(PlayerNo playerNo, string cardName, bool isBlock) : base(playerNo) { this.cardName = cardName; this.isBlock = isBlock; }
 
         public override bool Validate(Duel duel)
         {

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         private readonly int shardCount;
+        public ChangeCosmicCubeScript(PlayerNo playerNo, SlotEnum slotEnum, int shardCount) : base(playerNo) { this.slotEnum = slotEnum; this.shardCount = shardCount; }
 
         /// <summary>
         /// Three cases: an existing crystal with count 0 is removed, an existing crystal with

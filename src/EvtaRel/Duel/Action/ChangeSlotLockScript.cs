@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         private readonly bool locked;
+        public ChangeSlotLockScript(PlayerNo playerNo, SlotEnum slotEnum, bool locked) : base(playerNo) { this.slotEnum = slotEnum; this.locked = locked; }
 
         public override List<IExecution> Process(Duel duel)
         {

@@ -1,7 +1,6 @@
 using EvtaRel.Duel.Execution;
 using System;
 using System.Collections.Generic;
-using EvtaRel.Battle;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -2,7 +2,6 @@ using EvtaRel.Duel.Execution;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using EvtaRel.Battle;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -18,6 +17,7 @@ namespace EvtaRel.Duel.Action
         readonly SlotEnum slotEnum;
         [JsonProperty]
         readonly int shardCount;
+        public CreateCosmicCubeScript(PlayerNo playerNo, SlotEnum slotEnum, int shardCount) : base(playerNo) { this.slotEnum = slotEnum; this.shardCount = shardCount; }
 
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

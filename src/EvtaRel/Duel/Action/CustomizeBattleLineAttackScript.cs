@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly bool useLastCutIn;
         [JsonProperty] private readonly string overrideLastAttacker;
         [JsonProperty] private readonly bool active;
+        public CustomizeBattleLineAttackScript(PlayerNo playerNo, bool useLeaderPopup, bool useGroupPanel, bool useSideCutIn, bool useLastCutIn, string overrideLastAttacker, bool active) : base(playerNo) { this.useLeaderPopup = useLeaderPopup; this.useGroupPanel = useGroupPanel; this.useSideCutIn = useSideCutIn; this.useLastCutIn = useLastCutIn; this.overrideLastAttacker = overrideLastAttacker; this.active = active; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override List<IExecution> Process(Duel duel)

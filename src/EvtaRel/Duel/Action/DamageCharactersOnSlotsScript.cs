@@ -2,7 +2,6 @@ using EvtaRel.Duel.Execution;
 using Newtonsoft.Json.Converters;
 using System;
 using System.Collections.Generic;
-using EvtaRel.Battle;
 using Newtonsoft.Json;
 
 namespace EvtaRel.Duel.Action

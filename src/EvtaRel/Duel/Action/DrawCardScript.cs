@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using EvtaRel.Battle;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

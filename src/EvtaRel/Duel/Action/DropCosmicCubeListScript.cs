@@ -2,7 +2,6 @@ using EvtaRel.Duel.Execution;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using EvtaRel.Battle;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

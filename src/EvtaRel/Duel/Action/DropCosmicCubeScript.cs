@@ -2,8 +2,7 @@ using EvtaRel.Duel.Execution;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using EvtaRel.Battle;
-using Melvezo.RandomEx;
+using static Melvezo.RandomEx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -20,6 +19,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         readonly int shardCount;
+        public DropCosmicCubeScript(PlayerNo playerNo, SlotEnum slotEnum, int shardCount) : base(playerNo) { this.slotEnum = slotEnum; this.shardCount = shardCount; }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override bool Validate(Duel duel)

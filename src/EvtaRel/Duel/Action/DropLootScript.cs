@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly string lootId;
 
         [JsonProperty] private readonly int lootCount;
+        public DropLootScript(PlayerNo playerNo, string lootId, int lootCount) : base(playerNo) { this.lootId = lootId; this.lootCount = lootCount; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override bool Validate(Duel duel)

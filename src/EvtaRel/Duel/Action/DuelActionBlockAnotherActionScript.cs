@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly string cardName;
         [JsonProperty] private readonly bool isBlock;
         [JsonProperty] public string dialogueKey;
+        public DuelActionBlockAnotherActionScript(PlayerNo playerNo, string cardName, bool isBlock, string dialogueKey) : base(playerNo) { this.cardName = cardName; this.isBlock = isBlock; this.dialogueKey = dialogueKey; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

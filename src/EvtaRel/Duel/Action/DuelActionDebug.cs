@@ -1,6 +1,5 @@
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.DuelResult;
 using EvtaRel.Data;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty]
         private bool byTimeout;
 
-        public DuelActionEndMainPhase(PlayerNo playerNo, bool byTimeout) : base(playerNo)
+        public DuelActionEndMainPhase(PlayerNo playerNo, bool byTimeout = false) : base(playerNo)
         {
             this.byTimeout = byTimeout;
         }

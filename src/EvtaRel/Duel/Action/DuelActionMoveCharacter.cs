@@ -16,6 +16,7 @@ namespace EvtaRel.Duel.Action
 
 		[JsonProperty]
 		public readonly SlotEnum endSlotEnum;
+	    public DuelActionMoveCharacter(PlayerNo playerNo, SlotEnum startSlotEnum, SlotEnum endSlotEnum) : base(playerNo) { this.startSlotEnum = startSlotEnum; this.endSlotEnum = endSlotEnum; }
 
 		/// <summary>
 		/// Checks are ordered from cheapest duel-wide rules to per-slot and trigger rules; every

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] public readonly int cardId;
         [JsonProperty] public readonly SlotEnum slotEnum;
+        public DuelActionRecruitCharacter(PlayerNo playerNo, int cardId, SlotEnum slotEnum) : base(playerNo) { this.cardId = cardId; this.slotEnum = slotEnum; }
 
         public override bool Validate(global::EvtaRel.Duel.Duel duel)
         {

@@ -30,6 +30,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly int level;
+        public DuelActionRecruitCharacterScript(PlayerNo playerNo, SlotEnum slotEnum, string cardName, bool token, RecruitOption option, bool isAIAction, int level) : base(playerNo) { this.slotEnum = slotEnum; this.cardName = cardName; this.token = token; this.option = option; this.isAIAction = isAIAction; this.level = level; }
 
         public override bool Validate(Duel duel)
         {
@@ -186,6 +187,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly RecruitOption option;
+        public RecruitNoticeByHandScript(PlayerNo playerNo, SlotEnum slotEnum, int cardId, int duration, RecruitOption option) : base(playerNo) { this.slotEnum = slotEnum; this.cardId = cardId; this.duration = duration; this.option = option; }
 
         public override bool Validate(Duel duel)
         {
@@ -297,6 +299,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly RecruitOption option;
+        public RecruitNoticeScript(PlayerNo playerNo, string cardName, SlotEnum slotEnum, int duration, RecruitOption option) : base(playerNo) { this.cardName = cardName; this.slotEnum = slotEnum; this.duration = duration; this.option = option; }
 
         public override bool Validate(Duel duel)
         {

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using EvtaRel.Data;
 using EvtaRel.Duel.Execution;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

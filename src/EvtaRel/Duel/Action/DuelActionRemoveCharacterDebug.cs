@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] private readonly SlotEnum slotEnum;
         [JsonProperty] private readonly bool isTrigger;
+        public DuelActionRemoveCharacterDebug(PlayerNo playerNo, SlotEnum slotEnum, bool isTrigger) : base(playerNo) { this.slotEnum = slotEnum; this.isTrigger = isTrigger; }
      
         /// <summary>
         /// Rejects the action when debug is off or when the slot holds no character.

@@ -16,6 +16,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         private readonly bool isTrigger;
+        public DuelActionRemoveCharacterScript(PlayerNo playerNo, string characterName, bool isTrigger) : base(playerNo) { this.characterName = characterName; this.isTrigger = isTrigger; }
 
         public override bool Validate(Duel duel)
         {

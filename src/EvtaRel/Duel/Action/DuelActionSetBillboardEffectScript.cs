@@ -17,6 +17,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         private readonly string effectName;
+        public DuelActionSetBillboardEffectScript(PlayerNo playerNo, SlotEnum slotEnum, string effectName) : base(playerNo) { this.slotEnum = slotEnum; this.effectName = effectName; }
         
         public override bool Validate(Duel duel)
         {

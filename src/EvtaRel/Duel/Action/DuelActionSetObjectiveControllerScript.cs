@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         public readonly bool isShow;
+        public DuelActionSetObjectiveControllerScript(PlayerNo playerNo, ObjectiveControllerType type, string textKey, string text, bool isShow) : base(playerNo) { this.type = type; this.textKey = textKey; this.text = text; this.isShow = isShow; }
 
         public override bool Validate(Duel duel)
         {

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         private readonly Phase phase;
+        public DuelActionSetStepAndPhaseScript(PlayerNo playerNo, int step, Phase phase) : base(playerNo) { this.step = step; this.phase = phase; }
 
         public override bool Validate(Duel duel)
         {

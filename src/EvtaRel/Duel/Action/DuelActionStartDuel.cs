@@ -156,8 +156,8 @@ namespace EvtaRel.Duel.Action
         private bool IsMultiplayReady(Duel duel)
         {
             DuelFlag targetFlag =
-                playerNo == PlayerNo.Player1 ? DuelFlag.WaitForPlayer2 : DuelFlag.WaitForPlayer1;
-            // Each side checks the other side's wait flag, so whoever arrives second triggers the
+                playerNo == PlayerNo.Player1 ? DuelFlag.Player2Ready : DuelFlag.Player1Ready;
+            // Each side checks the other side's ready flag, so whoever arrives second triggers the
             // start.
             return duel.Flags.Contains(targetFlag); // マルチプレイでは相手のフラグがすでにたっていたら開始する
         }
@@ -173,7 +173,7 @@ namespace EvtaRel.Duel.Action
                 // The flag queued here is not in the live duel yet, so the first arrival never
                 // starts the duel in the same call.
                 DuelFlag targetFlag =
-                    playerNo == PlayerNo.Player1 ? DuelFlag.WaitForPlayer1 : DuelFlag.WaitForPlayer2;
+                    playerNo == PlayerNo.Player1 ? DuelFlag.Player1Ready : DuelFlag.Player2Ready;
                 executions.Add(new SetDuelFlag(targetFlag, true)); // フラグをたてる。状態から
             }
 

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] public int Column;
         [JsonProperty] public bool Reverse;
+        public FireColumnSlotsScript(PlayerNo playerNo, int column, bool reverse) : base(playerNo) { this.Column = column; this.Reverse = reverse; }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override bool Validate(Duel duel)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EvtaRel.Data;
 using Newtonsoft.Json;
-using EvtaRel.Duel.Utils;
 using EvtaRel.Duel.Execution;
 
 namespace EvtaRel.Duel.Action

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly string[] parameters;
+        public PlayCutsceneByKey(PlayerNo playerNo, string dialogueKey, string[] parameters = null) : base(playerNo) { this.dialogueKey = dialogueKey; this.parameters = parameters; }
 
         public override bool Validate(Duel duel)
         {

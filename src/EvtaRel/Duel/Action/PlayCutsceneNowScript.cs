@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly string[] parameters;
+        public PlayCutsceneNowScript(PlayerNo playerNo, string dialogueKey, string[] parameters) : base(playerNo) { this.dialogueKey = dialogueKey; this.parameters = parameters; }
 
         public override bool Validate(Duel duel)
         {

@@ -21,6 +21,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         readonly string[] parameters;
+        public PlayCutsceneScript(PlayerNo playerNo, CutsceneType type, string dialogueKey, string jsonString, string[] parameters = null) : base(playerNo) { this.type = type; this.dialogueKey = dialogueKey; this.jsonString = jsonString; this.parameters = parameters; }
 
         public override bool Validate(Duel duel)
         {

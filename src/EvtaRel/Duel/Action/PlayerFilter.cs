@@ -10,5 +10,6 @@ namespace EvtaRel.Duel.Action
         Enemy,
         Ally,
         All,
+        Overlord,
     }
 }

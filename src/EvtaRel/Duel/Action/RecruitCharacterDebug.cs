@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] public readonly string CardName;
         [JsonProperty] public readonly SlotEnum SlotEnum;
         [JsonProperty] public readonly bool IsQuickRecruit;
+        public RecruitCharacterDebug(PlayerNo playerNo, SlotEnum slotEnum, string cardName, bool isQuickRecruit = false) : base(playerNo) { this.SlotEnum = slotEnum; this.CardName = cardName; this.IsQuickRecruit = isQuickRecruit; }
         
         /// <summary>
         /// Usable only when debug is enabled and the named card is a character card.

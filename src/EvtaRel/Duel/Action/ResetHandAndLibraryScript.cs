@@ -116,7 +116,7 @@ namespace EvtaRel.Duel.Action
             // 실제로 뽑아야 하는 카드 수
             var min = Math.Min(deckCount, realDrawCount);
 
-            executions.Add(new DrawCardScript(playerNo, drawIdList, min));
+            executions.Add(new Execution.DrawCardScript(playerNo, drawIdList, min));
             
             return executions;
         }

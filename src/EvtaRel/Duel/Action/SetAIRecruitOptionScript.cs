@@ -19,6 +19,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         private readonly RecruitOption option;
+        public SetAIRecruitOptionScript(PlayerNo playerNo, PlayerNo aiPlayerNo, string cardName, RecruitOption option) : base(playerNo) { this.aiPlayerNo = aiPlayerNo; this.cardName = cardName; this.option = option; }
         
         public override bool Validate(Duel duel)
         {

@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty(ItemConverterType = typeof(StringEnumConverter))]
         private readonly PlayerNo aiPlayerNo;
+        public SetAIScript(PlayerNo playerNo, PlayerNo aiPlayerNo, AIMode aiMode) : base(playerNo) { this.aiPlayerNo = aiPlayerNo; this.aiMode = aiMode; }
         
         public override bool Validate(Duel duel)
         {

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Action
     {
         [JsonProperty] private readonly int hp;
         [JsonProperty] private readonly SlotEnum slotEnum;
+        public SetCharacterHpMaxDebug(PlayerNo playerNo, int hp, SlotEnum slotEnum) : base(playerNo) { this.hp = hp; this.slotEnum = slotEnum; }
 
         /// <summary>
         /// Requires debug to be enabled and a character present in the slot.

@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         public readonly bool value;
+        public SetDuelFlagQueueScript(PlayerNo playerNo, bool value) : base(playerNo) { this.value = value; }
 
         public override bool Validate(Duel duel)
         {

@@ -17,6 +17,7 @@ namespace EvtaRel.Duel.Action
         
         [JsonProperty]
         public readonly bool value;
+        public SetDuelFlagScript(PlayerNo playerNo, DuelFlag flag, bool value) : base(playerNo) { this.flag = flag; this.value = value; }
 
         public override bool Validate(Duel duel)
         {

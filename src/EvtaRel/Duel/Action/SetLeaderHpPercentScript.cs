@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         [JsonProperty] private readonly float percent;
 
         [JsonProperty] private readonly string presentationName;
+        public SetLeaderHpPercentScript(PlayerNo playerNo, float percent, string presentationName) : base(playerNo) { this.percent = percent; this.presentationName = presentationName; }
 
         public override bool Validate(Duel duel)
         {

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Action
         private readonly int hp;
         [JsonProperty]
         private readonly int damage;
+        public SetLeaderHpScript(PlayerNo playerNo, int hp, int damage = 0) : base(playerNo) { this.hp = hp; this.damage = damage; }
 
         public override bool Validate(Duel duel)
         {

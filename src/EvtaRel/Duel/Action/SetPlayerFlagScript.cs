@@ -15,6 +15,7 @@ namespace EvtaRel.Duel.Action
 
         [JsonProperty]
         private readonly bool value;
+        public SetPlayerFlagScript(PlayerNo playerNo, PlayerNo targetPlayerNo, PlayerFlag flag, bool value) : base(playerNo) { this.targetPlayerNo = targetPlayerNo; this.flag = flag; this.value = value; }
 
         public override bool Validate(Duel duel)
         {

@@ -13,5 +13,6 @@ namespace EvtaRel.Duel.Action
         LowestAttack = 3,
         HighestAttack = 4,
         Random = 5,
+        Best,
     }
 }

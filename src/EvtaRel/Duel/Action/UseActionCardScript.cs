@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EvtaRel.Data;
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Execution;
-using EvtaRel.UI.Util;
 using Newtonsoft.Json;
 
 
@@ -93,7 +92,7 @@ namespace EvtaRel.Duel.Action
             //行動ログを貯める
             List<string> cardSource = new List<string>
                                       {
-                                          nameof(CardType.ActionCard),
+                                          "ActionCard",
                                           cardName,
                                       };
             // These records are queued after the use itself, so they run only after the card has

@@ -23,6 +23,7 @@ namespace EvtaRel.Duel.Action
         /// </summary>
         [JsonProperty] [JsonConverter(typeof(StringEnumConverter))] private readonly PlayerFilter targetPlayer;
         [JsonProperty] [JsonConverter(typeof(StringEnumConverter))] private readonly TargetFilter targetFilter;
+        public UseTargetActionCardScript(PlayerNo playerNo, string cardName, int level, PlayerFilter targetPlayer, TargetFilter targetFilter) : base(playerNo) { this.cardName = cardName; this.level = level; this.targetPlayer = targetPlayer; this.targetFilter = targetFilter; }
 
         public override bool Validate(Duel duel)
         {
@@ -119,7 +120,7 @@ namespace EvtaRel.Duel.Action
                         slots = Targetting.GetMinimumHpTarget(duel, slots, Targetting.RANDOM);
                         break;
                     case TargetFilter.Random:
-                        slots = Targetting.GetRandomTargets(slots, Targetting.RANDOM);
+                        slots = Targetting.GetRandomTargets(slots, Targetting.RANDOM, 1);
                         break;
                 }
 
@@ -136,7 +137,7 @@ namespace EvtaRel.Duel.Action
             //行動ログを貯める
             List<string> cardSource = new List<string>
                                       {
-                                          nameof(CardType.ActionCard),
+                                          "ActionCard",
                                           cardName,
                                       };
             executions.Add(new ActionRecord(playerNo, cardSource, 1));

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] private int sourceId;
         [JsonProperty] private int actionCardId;
+        public ActionCardTauntExecution(int sourceId, int actionCardId) { this.sourceId = sourceId; this.actionCardId = actionCardId; }
 
         public override void Execute(Duel duel)
         {

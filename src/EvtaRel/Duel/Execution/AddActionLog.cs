@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution {
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly ActionLogBase actionLog;
+        public AddActionLog(PlayerNo playerNo, ActionLogBase actionLog) { this.playerNo = playerNo; this.actionLog = actionLog; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel) {
             var player = duel.GetPlayer(playerNo);

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution {
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly int cardId;
+        public AddCardToLibrary(PlayerNo playerNo, int cardId) { this.playerNo = playerNo; this.cardId = cardId; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel) {
             var player = duel.GetPlayer(playerNo);

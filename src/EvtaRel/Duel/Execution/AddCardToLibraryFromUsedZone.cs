@@ -42,7 +42,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Moves the whole discard pile into the library, keeping the discard order as the
             // enqueue order.

@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution {
         private readonly int cardId;
         [JsonProperty]
         private readonly bool isToken;
+        public AddCardToUsedZone(PlayerNo playerNo, int cardId, bool isToken) { this.playerNo = playerNo; this.cardId = cardId; this.isToken = isToken; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel) {
             var player = duel.GetPlayer(playerNo);

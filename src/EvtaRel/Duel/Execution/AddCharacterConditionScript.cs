@@ -20,7 +20,7 @@ namespace EvtaRel.Duel.Execution
         /// コンディション
         /// </summary>
         [JsonProperty]
-        private readonly Data.Condition condition;
+        private readonly Condition condition;
 
         #endregion フィールド
 
@@ -31,7 +31,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // The target is looked up on the battlefield by its character ID, so the character
             // must already be recruited when this step runs.

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution {
         public readonly PlayerNo PlayerNo;
         [JsonProperty]
         public readonly int CardId;
+        public AddHandCard(PlayerNo playerNo, int cardId) { this.PlayerNo = playerNo; this.CardId = cardId; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel) {
             var player = duel.GetPlayer(PlayerNo);

@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
         private readonly int cardId;
         [JsonProperty]
         private readonly int actionCardId;
+        public AddUseEventCardConditionValue(int conditionId, int cardId, int actionCardId) { this.conditionId = conditionId; this.cardId = cardId; this.actionCardId = actionCardId; }
         public override void Execute(Duel duel)
         {
             // No null checks follow: the character must exist and must hold this condition as a

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution {
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly LastUsedAction usedAction;
+        public AddUsedAction(PlayerNo playerNo, LastUsedAction usedAction) { this.playerNo = playerNo; this.usedAction = usedAction; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel) {
             var player = duel.GetPlayer(playerNo);

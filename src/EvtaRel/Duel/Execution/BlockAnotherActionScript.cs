@@ -28,6 +28,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         private readonly string dialogueKey;
+        public BlockAnotherActionScript(string cardName, bool isBlock, string dialogueKey) { this.cardName = cardName; this.isBlock = isBlock; this.dialogueKey = dialogueKey; }
 
         #endregion フィールド
 
@@ -38,7 +39,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // The block flag decides whether this step opens or closes an interrupt; the same step
             // type is used for both.

@@ -53,7 +53,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Replaces the named player's card makeup with the deck carried in the step when the
             // step is applied.

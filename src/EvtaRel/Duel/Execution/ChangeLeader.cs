@@ -39,6 +39,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly string LeaderDescKey;
+        public ChangeLeader(PlayerNo playerNo, string leaderName, Leader leader, bool hasShot, string leaderDescKey) { this.PlayerNo = playerNo; this.LeaderName = leaderName; this.Leader = leader; this.HasShot = hasShot; this.LeaderDescKey = leaderDescKey; }
 
         #endregion フィールド
 
@@ -49,7 +50,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Only the Leader object changes the match state; the name, the defeated flag and the
             // description key are data for presentation.

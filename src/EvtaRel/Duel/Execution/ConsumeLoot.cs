@@ -33,6 +33,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly int ItemCount;
+        public ConsumeLoot(PlayerNo playerNo, SlotEnum slotEnum, string lootId, int itemCount) { this.PlayerNo = playerNo; this.SlotEnum = slotEnum; this.LootId = lootId; this.ItemCount = itemCount; }
 
         #endregion フィールド
 
@@ -43,7 +44,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Using loot counts as progress on the loot-acquire objective; the slot field is not
             // read here.

@@ -45,6 +45,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly string LastAttackerName;
+        public CustomizeBattleLineAttack(bool useLeaderPopup, bool useGroupPanel, bool useSideCutIn, bool useLastCutIn, string lastAttackerName, bool active) { this.UseLeaderPopup = useLeaderPopup; this.UseGroupPanel = useGroupPanel; this.UseSideCutIn = useSideCutIn; this.UseLastCutIn = useLastCutIn; this.LastAttackerName = lastAttackerName; this.Active = active; }
 
         #endregion フィールド
 
@@ -55,7 +56,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // When inactive the forced last attacker is cleared to an empty string; the other
             // flags only steer presentation.

@@ -16,6 +16,7 @@ namespace EvtaRel.Duel.Execution
         private readonly int conditionId;
         [JsonProperty]
         private readonly int sourceId;
+        public DequeueEnhanceMarkConditionValue(int conditionId, int sourceId) { this.conditionId = conditionId; this.sourceId = sourceId; }
         public override void Execute(Duel duel)
         {
             // Same lookup and source check as SetEnhanceMarkAreaConditionValue; a missing

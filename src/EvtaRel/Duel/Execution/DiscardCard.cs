@@ -23,7 +23,7 @@ namespace EvtaRel.Duel.Execution
 		[JsonProperty] public readonly bool Replace;
 
 		[JsonConstructor]
-		public DiscardCard(PlayerNo playerNo, List<int> cardIdList, bool replace)
+		public DiscardCard(PlayerNo playerNo, List<int> cardIdList, bool replace = false)
 		{
 			PlayerNo = playerNo;
 			CardIdList = cardIdList;

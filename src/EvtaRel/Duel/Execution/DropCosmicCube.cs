@@ -15,6 +15,7 @@ namespace EvtaRel.Duel.Execution
 
 		[JsonProperty]
 		public readonly bool CreateImmediately;
+	    public DropCosmicCube(SlotEnum slotEnum, int shardCount, CubeState state, bool createImmediately = false) { this.SlotEnum = slotEnum; this.ShardCount = shardCount; this.State = state; this.CreateImmediately = createImmediately; }
 
 		/// <summary>
 		/// Stored by underlying number, since there is no string converter here; reordering the

@@ -32,6 +32,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly int ItemCount;
+        public DropLoot(PlayerNo playerNo, SlotEnum slotEnum, string lootId, int itemCount) { this.PlayerNo = playerNo; this.SlotEnum = slotEnum; this.LootId = lootId; this.ItemCount = itemCount; }
 
         #endregion フィールド
     }

@@ -25,6 +25,7 @@ namespace EvtaRel.Duel.Execution
 		[JsonProperty] public readonly bool IsConcede;
 
 		[JsonProperty] public readonly bool IsForceLose;
+	    public EndDuel(PlayerNo winner, DateTime duelEndTime, bool hasToQuit, bool endByTimeout = false) { this.Winner = winner; this.DuelEndTime = duelEndTime; this.IsConcede = hasToQuit; this.IsForceLose = endByTimeout; }
 
 		public override void Execute(Duel duel)
 		{

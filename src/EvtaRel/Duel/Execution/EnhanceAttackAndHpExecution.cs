@@ -13,5 +13,6 @@ namespace EvtaRel.Duel.Execution
 		[JsonProperty] public readonly int CardId;
 		[JsonProperty] public readonly int AttackEnhance;
 		[JsonProperty] public readonly int HpEnhance;
+	    public EnhanceAttackAndHpExecution(int cardId, int attackEnhance, int hpEnhance) { this.CardId = cardId; this.AttackEnhance = attackEnhance; this.HpEnhance = hpEnhance; }
 	}
 }

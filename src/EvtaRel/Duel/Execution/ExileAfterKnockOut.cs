@@ -8,5 +8,6 @@ namespace EvtaRel.Duel.Execution
 		public readonly PlayerNo PlayerNo;
 		public readonly int CardId;
 		public readonly bool IsToken;
+		public ExileAfterKnockOut(PlayerNo playerNo, int cardId, bool isToken) : base(playerNo, cardId, isToken) { PlayerNo = playerNo; CardId = cardId; IsToken = isToken; }
 	}
 }

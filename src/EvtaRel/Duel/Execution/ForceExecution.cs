@@ -1,3 +1,4 @@
+using Melvezo;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 
@@ -27,7 +28,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             //特に演出はない
         }
@@ -59,7 +60,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // キャンペーンフラグを立てる　
             var campaignFlag = DuelFlag.CampaignOnlyUsedLivingFlame;
@@ -95,7 +96,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // キャンペーンフラグを立てる　
             var campaignFlag = DuelFlag.CampaignOnlyUsedHeimdallsClairvoyance;
@@ -131,7 +132,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             //特に演出はない
         }

@@ -15,6 +15,8 @@ namespace EvtaRel.Duel.Execution
         public readonly HandCardCostModifyType ModifyType;
         [JsonProperty]
         public readonly int ChangeValue;
+        public HandCardCostUIExecution(int conditionSourceCardId, string conditionSourceCharaName, int changeTargetCardId, HandCardCostModifyType handCardCostModifyType, int value, bool changedCost = true)
+            : base(conditionSourceCardId, conditionSourceCharaName, UITriggerExecutionType.Cost, changeTargetCardId, changedCost) { ModifyType = handCardCostModifyType; ChangeValue = value; }
     }
 
 }

@@ -20,5 +20,6 @@ namespace EvtaRel.Duel.Execution
 		[JsonProperty, JsonConverter(typeof(StringEnumConverter))] public readonly UITriggerExecutionType Type;
 		[JsonProperty] public readonly int TargetCardId;
 		[JsonProperty] public readonly bool IsAdd;
+	    public HandCardUIExecution(int sourceCardId, string sourceCardName, UITriggerExecutionType type, int targetCardId, bool isAdd, TriggerType triggerType = default) { this.SourceCardId = sourceCardId; this.SourceCardName = sourceCardName; this.Type = type; this.TargetCardId = targetCardId; this.IsAdd = isAdd; this.TriggerType = triggerType; }
 	}
 }

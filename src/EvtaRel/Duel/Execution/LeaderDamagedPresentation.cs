@@ -11,5 +11,6 @@ namespace EvtaRel.Duel.Execution
         public readonly PlayerNo TargetPlayerNo;
         [JsonProperty]
         public readonly string PresentationName;
+        public LeaderDamagedPresentation(PlayerNo targetPlayerNo, string presentationName) { this.TargetPlayerNo = targetPlayerNo; this.PresentationName = presentationName; }
     }
 }

@@ -22,6 +22,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly int GetResourceCount;
+        public MoveCharacter(int cardID, SlotEnum startSlotEnum, SlotEnum targetSlotEnum, bool isMessaging = false, int getResourceCount = 0) { CardID = cardID; StartSlotEnum = startSlotEnum; TargetSlotEnum = targetSlotEnum; IsMessaging = isMessaging; GetResourceCount = getResourceCount; }
 
         /// <summary>
         /// StartSlotEnum, IsMessaging and GetResourceCount are not read here, so they reach only

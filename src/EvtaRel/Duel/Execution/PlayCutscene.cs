@@ -16,5 +16,6 @@ namespace EvtaRel.Duel.Execution
         public readonly String JsonString;
         [JsonProperty]
         public readonly String[] Parameters;
+        public PlayCutscene(CutsceneType type, String dialogueKey, String jsonString, String[] parameters) { this.Type = type; this.DialogueKey = dialogueKey; this.JsonString = jsonString; this.Parameters = parameters; }
     }
 }

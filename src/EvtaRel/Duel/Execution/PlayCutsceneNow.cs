@@ -15,5 +15,6 @@ namespace EvtaRel.Duel.Execution
         public readonly String JsonString;
         [JsonProperty]
         public readonly String[] Parameters;
+        public PlayCutsceneNow(CutsceneType type, String jsonString, String[] parameters) { this.Type = type; this.JsonString = jsonString; this.Parameters = parameters; }
     }
 }

@@ -15,5 +15,6 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly TriggerType Trigger;
+        public PresentationTriggerExecution(String sourceCardName, TriggerType trigger) { this.SourceCardName = sourceCardName; this.Trigger = trigger; }
     }
 }

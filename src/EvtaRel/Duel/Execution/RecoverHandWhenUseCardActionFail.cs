@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
         public readonly PlayerNo PlayerNo;
         [JsonProperty]
         public readonly int CardId;
+        public RecoverHandWhenUseCardActionFail(PlayerNo playerNo, int cardId) { this.PlayerNo = playerNo; this.CardId = cardId; }
 
         #region execute
         [MethodImpl(MethodImplOptions.NoInlining)]

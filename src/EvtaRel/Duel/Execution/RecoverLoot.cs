@@ -26,6 +26,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly int ItemCount;
+        public RecoverLoot(SlotEnum slotEnum, string lootId, int itemCount) { this.SlotEnum = slotEnum; this.LootId = lootId; this.ItemCount = itemCount; }
 
         #endregion フィールド
     }

@@ -16,6 +16,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly int GetResourceCount;
+        public RecruitCharacter(SlotEnum slotEnum, int cardId, int getResourceCount) { this.SlotEnum = slotEnum; this.CardId = cardId; this.GetResourceCount = getResourceCount; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

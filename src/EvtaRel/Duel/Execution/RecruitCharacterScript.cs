@@ -40,6 +40,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public bool IsOnHand;
+        public RecruitCharacterScript(SlotEnum slotEnum, int cardId, bool isQuickRecruit = false, WaveOrder waveOrder = default, bool isOnHand = false) { this.SlotEnum = slotEnum; this.CardId = cardId; this.IsQuickRecruit = isQuickRecruit; this.WaveOrder = waveOrder; this.IsOnHand = isOnHand; }
 
         #endregion フィールド
 
@@ -50,7 +51,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // The card description is resolved from the whole match, so the owner comes from the
             // card itself and not from the slot.

@@ -22,6 +22,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         private readonly CardDesc card;
+        public RegisterCardToDeckScript(PlayerNo playerNo, CardDesc card) { this.playerNo = playerNo; this.card = card; }
 
         #endregion フィールド
 
@@ -32,7 +33,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             var player = duel.GetPlayer(playerNo);
 

@@ -41,7 +41,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Registration goes to the match as a whole, not to a player or a character.
             duel.RegisterConditionId(this.conditionId);

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         private readonly CardDesc card;
+        public RegisterTokenCard(PlayerNo playerNo, CardDesc card) { this.playerNo = playerNo; this.card = card; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

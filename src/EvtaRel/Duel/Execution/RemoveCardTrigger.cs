@@ -16,6 +16,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         private readonly HandCardTriggerUIExecution execution;
+        public RemoveCardTrigger(int cardId, HandCardTriggerUIExecution execution) { this.cardId = cardId; this.execution = execution; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

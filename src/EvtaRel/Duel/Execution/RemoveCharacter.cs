@@ -15,6 +15,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly SlotEnum SlotEnum;
+        public RemoveCharacter(int cardId, SlotEnum slotEnum) { this.CardId = cardId; this.SlotEnum = slotEnum; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly int ConditionId;
+        public RemoveCondition(int cardId, int conditionId) { this.CardId = cardId; this.ConditionId = conditionId; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

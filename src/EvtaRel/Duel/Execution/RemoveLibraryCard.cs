@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly bool IsShot;
+        public RemoveLibraryCard(PlayerNo playerNo, int cardId, bool isShot) { this.PlayerNo = playerNo; this.CardId = cardId; this.IsShot = isShot; }
         #region execute
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

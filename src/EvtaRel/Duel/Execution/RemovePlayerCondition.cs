@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
         private PlayerNo playerNo;
         [JsonProperty]
         private int conditionId;
+        public RemovePlayerCondition(PlayerNo playerNo, int conditionId) { this.playerNo = playerNo; this.conditionId = conditionId; }
 
         #region execute
         [MethodImpl(MethodImplOptions.NoInlining)]

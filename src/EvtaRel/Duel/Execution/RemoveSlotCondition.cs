@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public int ConditionId;
+        public RemoveSlotCondition(SlotEnum slotEnum, int conditionId) { this.SlotEnum = slotEnum; this.ConditionId = conditionId; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly int CardId;
+        public RemoveUsedZoneCard(PlayerNo playerNo, int cardId) { this.PlayerNo = playerNo; this.CardId = cardId; }
 
         #region execute
         [MethodImpl(MethodImplOptions.NoInlining)]

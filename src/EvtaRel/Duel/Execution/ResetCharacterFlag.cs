@@ -1,4 +1,3 @@
-using EvtaRel.Duel.Effect;
 using Newtonsoft.Json;
 
 namespace EvtaRel.Duel.Execution
@@ -7,6 +6,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] private readonly int cardId;
         [JsonProperty] private readonly CharacterFlag flag;
+        public ResetCharacterFlag(int cardId, CharacterFlag flag) { this.cardId = cardId; this.flag = flag; }
 
         public override void Execute(Duel duel)
         {

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         private readonly int conditionId;
         [JsonProperty]
         private readonly int cardId;
+        public ResetEventCardConditionValue(int conditionId, int cardId) { this.conditionId = conditionId; this.cardId = cardId; }
         public override void Execute(Duel duel)
         {
            // Same preconditions as adding: the character and a UseEventCardCondition with this ID

@@ -22,6 +22,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         private readonly PlayerFlag playerFlag;
+        public ResetPlayerFlag(PlayerNo playerNo, PlayerFlag playerFlag) { this.playerNo = playerNo; this.playerFlag = playerFlag; }
 
         #endregion フィールド
 
@@ -32,7 +33,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // Resolves the player by the serialized number, so the flag is cleared on whichever
             // side the step names, not the side whose turn it is.

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using CardDesc = EvtaRel.Duel.CardDesc;
+using CardDesc = EvtaRel.CardDesc;
 
 namespace EvtaRel.Duel.Execution
 {

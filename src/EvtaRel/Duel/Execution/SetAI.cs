@@ -18,5 +18,6 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         private readonly AI.AIMode aiMode;
+        public SetAI(PlayerNo aiPlayerNo, AI.AIMode aiMode) { this.aiPlayerNo = aiPlayerNo; this.aiMode = aiMode; }
     }
 }

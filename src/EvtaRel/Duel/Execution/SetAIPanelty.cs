@@ -41,7 +41,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             // This overwrites any earlier penalty rather than adding to it.
             duel.AIPanelty = this.AIPanelty;

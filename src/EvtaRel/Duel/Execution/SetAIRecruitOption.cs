@@ -22,5 +22,6 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         private readonly RecruitOption option;
+        public SetAIRecruitOption(PlayerNo aiPlayerNo, string cardName, RecruitOption option) { this.aiPlayerNo = aiPlayerNo; this.cardName = cardName; this.option = option; }
     }
 }

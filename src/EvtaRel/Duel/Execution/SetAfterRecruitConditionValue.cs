@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly bool isProcessed;
+        public SetAfterRecruitConditionValue(int sourceId, int conditionId, bool isProcessed) { this.sourceId = sourceId; this.conditionId = conditionId; this.isProcessed = isProcessed; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -17,6 +17,7 @@ namespace EvtaRel.Duel.Execution
         /// <summary> 条件を追加するか（FALSEで削除する） </summary>
         [JsonProperty]
         public readonly bool IsAdd;
+        public SetAreaConditionEffectCharacter(int conditionId, int cardId, bool isRegist) { this.ConditionId = conditionId; this.CardId = cardId; this.IsAdd = isRegist; }
 
         /// <summary>
         /// 在席型の効果の追加・削除

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int turn;
+        public SetAreaConditionElapsedTurn(int conditionId, int turn) { this.conditionId = conditionId; this.turn = turn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

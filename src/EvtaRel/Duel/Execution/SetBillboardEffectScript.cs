@@ -21,6 +21,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly string EffectName;
+        public SetBillboardEffectScript(SlotEnum slotEnum, string effectName) { this.SlotEnum = slotEnum; this.EffectName = effectName; }
 
         #endregion フィールド
 
@@ -31,7 +32,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             //特に演出はない
         }

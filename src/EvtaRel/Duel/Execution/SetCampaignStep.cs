@@ -41,7 +41,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         /// <param name="duel">デュエル</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Execute(Data.Duel duel)
+        public override void Execute(Duel duel)
         {
             duel.CampaignStep = step;
             // The start turn is never below 1, for example Turn 0 gives 1 and Turn 4 gives 4.

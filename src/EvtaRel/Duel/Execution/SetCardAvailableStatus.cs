@@ -1,4 +1,4 @@
-using CardDesc = EvtaRel.Duel.CardDesc;
+using CardDesc = EvtaRel.CardDesc;
 
 namespace EvtaRel.Duel.Execution
 {
@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         private readonly HandCardCardAvailableUIExecution handCardAvailableExecution;
+        public SetCardAvailableStatus(int cardId, bool isAvailable, HandCardCardAvailableUIExecution handCardAvailableExecution) { this.cardId = cardId; this.isAvailable = isAvailable; this.handCardAvailableExecution = handCardAvailableExecution; }
 
         /// <summary>
         /// Marking unavailable adds the UI execution each time; marking available removes every

@@ -14,5 +14,6 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         private readonly int count;
+        public SetCardKnockOutCount(int cardId, int count) { this.cardId = cardId; this.count = count; }
     }
 }

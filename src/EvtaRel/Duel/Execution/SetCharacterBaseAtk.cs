@@ -19,5 +19,6 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         public readonly int BaseAtk;
+        public SetCharacterBaseAtk(int cardId, int baseAtk) { this.CardId = cardId; this.BaseAtk = baseAtk; }
     }
 }

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int BaseHp;
         [JsonProperty]
         public bool HasShot;
+        public SetCharacterBaseHp(int cardId, int baseHp, bool hasShot = false, bool overrideCurrentHp = false) { this.CardId = cardId; this.BaseHp = baseHp; this.HasShot = hasShot || overrideCurrentHp; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -17,6 +17,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public readonly bool IsPresentation;
+        public SetCharacterController(int cardId, PlayerNo newController, bool isPresentation) { this.CardId = cardId; this.NewController = newController; this.IsPresentation = isPresentation; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
         readonly int cardId;
         [JsonProperty]
         readonly CombatCharacterResult engageResult;
+        public SetCharacterEngageResult(int cardId, CombatCharacterResult engageResult) { this.cardId = cardId; this.engageResult = engageResult; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly CharacterFlag characterFlag;
         [JsonProperty]
         readonly bool isSet;
+        public SetCharacterFlag(int cardId, CharacterFlag characterFlag, bool isSet) { this.cardId = cardId; this.characterFlag = characterFlag; this.isSet = isSet; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,5 +14,6 @@ namespace EvtaRel.Duel.Execution
         public readonly int CardID;
         [JsonProperty]
         public readonly bool IsTurnOn;
+        public SetCharacterGradientParallel(int gradientType, int cardID, bool isTurnOn) { this.GradientType = gradientType; this.CardID = cardID; this.IsTurnOn = isTurnOn; }
     }
 }

@@ -22,6 +22,7 @@ namespace EvtaRel.Duel.Execution
         public bool HasShot;
         [JsonProperty]
         public bool HasFloatingMessage;
+        public SetCharacterHp(int cardId, int resultHp, int modifiedHp = 0, bool hasShot = false, bool hasFloatingMessage = false) { this.CardId = cardId; this.ResultHp = resultHp; this.ModifiedHp = modifiedHp; this.HasShot = hasShot; this.HasFloatingMessage = hasFloatingMessage; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

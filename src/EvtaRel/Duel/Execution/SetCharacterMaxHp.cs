@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int ResultHp;
         [JsonProperty]
         public readonly bool HasShot;
+        public SetCharacterMaxHp(int cardId, int resultHp, bool hasShot) { this.CardId = cardId; this.ResultHp = resultHp; this.HasShot = hasShot; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int beforeIndex;
         [JsonProperty]
         readonly int afterIndex;
+        public SetCharacterMoveFlag(int cardId, int beforeIndex, int afterIndex) { this.cardId = cardId; this.beforeIndex = beforeIndex; this.afterIndex = afterIndex; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
         readonly int cardId;
         [JsonProperty]
         readonly int resultTurn;
+        public SetCharacterTurn(int cardId, int resultTurn) { this.cardId = cardId; this.resultTurn = resultTurn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int TargetCardId;
         [JsonProperty]
         public readonly Condition Condition;
+        public SetCondition(int targetCardId, Condition condition) { this.TargetCardId = targetCardId; this.Condition = condition; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int turn;
+        public SetConditionElapsedTurn(int cardId, int conditionId, int turn) { this.cardId = cardId; this.conditionId = conditionId; this.turn = turn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int processTurn;
+        public SetConditionProcessTurn(int cardId, int conditionId, int processTurn) { this.cardId = cardId; this.conditionId = conditionId; this.processTurn = processTurn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

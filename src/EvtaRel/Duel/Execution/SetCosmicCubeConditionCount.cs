@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Shared;
 
 
 namespace EvtaRel.Duel.Execution
@@ -21,6 +20,7 @@ namespace EvtaRel.Duel.Execution
         /// <summary> 演出のジェネレートかどうか </summary>
         [JsonProperty]
         public readonly bool IsPresentation;
+        public SetCosmicCubeConditionCount(SlotEnum slotEnum, int conditionId, int count, bool isPresentation) { this.SlotEnum = slotEnum; this.ConditionId = conditionId; this.Count = count; this.IsPresentation = isPresentation; }
 
         /// <summary>
         /// 実行

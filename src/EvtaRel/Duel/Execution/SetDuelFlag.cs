@@ -21,6 +21,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly bool Value;
+        public SetDuelFlag(DuelFlag flag, bool value) { this.Flag = flag; this.Value = value; }
 
         /// <summary>
         /// フラグを設定する

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Shared;
 using Melvezo;
 
 namespace EvtaRel.Duel.Execution
@@ -20,6 +19,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly bool Value;
+        public SetDuelFlagQueue(DuelFlag flag, bool value) { this.Flag = flag; this.Value = value; }
         public override void Execute(Duel duel)
         {
         }

@@ -17,6 +17,7 @@ namespace EvtaRel.Duel.Execution
         private readonly int sourceId;
         [JsonProperty]
         private readonly int targetCardId;
+        public SetEnhanceMarkAreaConditionValue(int conditionId, int sourceId, int targetCardId) { this.conditionId = conditionId; this.sourceId = sourceId; this.targetCardId = targetCardId; }
 
         /// <summary>
         /// 起点のカードが取った行動をした対象をキューに追加する

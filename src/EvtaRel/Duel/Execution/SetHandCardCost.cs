@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Shared;
 
 namespace EvtaRel.Duel.Execution
 {
@@ -16,6 +15,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int Cost;
         [JsonProperty]
         public readonly HandCardUIExecution HandCardUIExecution;
+        public SetHandCardCost(PlayerNo playerNo, int cardId, int cost, HandCardUIExecution exe) { PlayerNo = playerNo; CardId = cardId; Cost = cost; HandCardUIExecution = exe; }
 
         /// <summary>
         /// 実行

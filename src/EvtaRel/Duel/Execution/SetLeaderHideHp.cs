@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         public readonly PlayerNo PlayerNo;
         [JsonProperty]
         public readonly bool Active;
+        public SetLeaderHideHp(PlayerNo playerNo, bool active) { this.PlayerNo = playerNo; this.Active = active; }
 
         public override void Execute(Duel duel)
         {

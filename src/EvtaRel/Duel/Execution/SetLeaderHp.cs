@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int Damage;
         [JsonProperty]
         public readonly bool IsPresentation;
+        public SetLeaderHp(PlayerNo playerNo, int hp, int damage, bool isPresentation = false) { this.PlayerNo = playerNo; this.Hp = hp; this.Damage = damage; this.IsPresentation = isPresentation; }
 
         /// <summary>
         /// リーダーのHPを設定する

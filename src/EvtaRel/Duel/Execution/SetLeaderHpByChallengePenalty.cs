@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         public readonly int Hp;
         [JsonProperty]
         public readonly int Penalty;
+        public SetLeaderHpByChallengePenalty(PlayerNo playerNo, int hp, int penalty) { this.PlayerNo = playerNo; this.Hp = hp; this.Penalty = penalty; }
 
         /// <summary>
         /// リーダーのHPを設定する

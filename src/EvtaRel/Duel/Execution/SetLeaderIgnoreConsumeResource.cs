@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution
         public readonly bool IgnoreConsumeResource;
         [JsonProperty]
         public readonly bool IsPresentation;
+        public SetLeaderIgnoreConsumeResource(PlayerNo playerNo, bool ignoreConsumeResource, bool isPresentation) { this.PlayerNo = playerNo; this.IgnoreConsumeResource = ignoreConsumeResource; this.IsPresentation = isPresentation; }
 
         /// <summary>
         /// リソース消費の無視を設定する

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution
         public readonly bool IgnoreDamage;
         [JsonProperty]
         public readonly bool IsPresentation;
+        public SetLeaderIgnoreDamage(PlayerNo playerNo, bool ignoreDamage, bool isPresentation) { this.PlayerNo = playerNo; this.IgnoreDamage = ignoreDamage; this.IsPresentation = isPresentation; }
 
         /// <summary>
         /// リーダーが受けるダメージの無視を設定する

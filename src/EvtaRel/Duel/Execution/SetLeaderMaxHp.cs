@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Execution
         /// </summary>
         [JsonProperty]
         public readonly int ResultHp;
+        public SetLeaderMaxHp(PlayerNo playerNo, int resultHp) { this.PlayerNo = playerNo; this.ResultHp = resultHp; }
 
         /// <summary>
         /// リーダー上限HP値を上げる設定を実行する

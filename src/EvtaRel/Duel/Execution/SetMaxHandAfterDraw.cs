@@ -7,6 +7,7 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         private readonly int maxHandAfterDrawCount;
+        public SetMaxHandAfterDraw(PlayerNo playerNo, int maxHandAfterDrawCount) { this.playerNo = playerNo; this.maxHandAfterDrawCount = maxHandAfterDrawCount; }
 
         /// <summary>
         /// Overwrites the hand's after-draw limit for the given player; any previous value is

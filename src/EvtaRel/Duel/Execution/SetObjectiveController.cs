@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         public readonly bool isShow;
+        public SetObjectiveController(ObjectiveControllerType type, string textKey, string text, bool isShow) { this.type = type; this.textKey = textKey; this.text = text; this.isShow = isShow; }
         
         /// <summary>
         /// Empty: the objective fields are only carried in the serialized command and change no

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
-using Shared;
 
 namespace EvtaRel.Duel.Execution
 {
@@ -17,6 +16,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty]
         [JsonConverter(typeof(StringEnumConverter))]
         public readonly Phase Phase;
+        public SetPhase(PlayerNo playerNo, Phase phase) { this.PlayerNo = playerNo; this.Phase = phase; }
 
         /// <summary> 実行 </summary>
         public override void Execute(Duel duel)

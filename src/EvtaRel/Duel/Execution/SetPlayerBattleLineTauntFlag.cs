@@ -8,6 +8,7 @@ namespace EvtaRel.Duel.Execution
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly int tauntCardId;
+        public SetPlayerBattleLineTauntFlag(PlayerNo playerNo, int tauntCardId) { this.playerNo = playerNo; this.tauntCardId = tauntCardId; }
 
         /// <summary>
         /// プレイヤーに戦闘ラインの挑発フラグとして

@@ -12,6 +12,7 @@ namespace EvtaRel.Duel.Execution
         public readonly PlayerNo PlayerNo;
         [JsonProperty]
         public readonly PlayerCondition PlayerCondition;
+        public SetPlayerCondition(PlayerNo playerNo, PlayerCondition playerCondition) { this.PlayerNo = playerNo; this.PlayerCondition = playerCondition; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

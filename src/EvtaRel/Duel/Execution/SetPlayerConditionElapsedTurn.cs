@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int turn;
+        public SetPlayerConditionElapsedTurn(PlayerNo playerNo, int conditionId, int turn) { this.playerNo = playerNo; this.conditionId = conditionId; this.turn = turn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

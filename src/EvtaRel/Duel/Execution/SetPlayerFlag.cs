@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Shared;
 
 namespace EvtaRel.Duel.Execution
 {
@@ -11,6 +10,7 @@ namespace EvtaRel.Duel.Execution
         private readonly PlayerFlag Flag;
         [JsonProperty]
         private readonly int Value;
+        public SetPlayerFlag(PlayerNo playerNo, PlayerFlag flag, int value = 0) { this.PlayerNo = playerNo; this.Flag = flag; this.Value = value; }
 
         /// <summary>
         /// プレイヤーに設定する

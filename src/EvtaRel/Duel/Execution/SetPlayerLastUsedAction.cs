@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly LastUsedAction lastUsedAction;
+        public SetPlayerLastUsedAction(PlayerNo playerNo, LastUsedAction lastUsedAction) { this.playerNo = playerNo; this.lastUsedAction = lastUsedAction; }
 
         /// <summary>
         /// プレイヤーに直近で使用した

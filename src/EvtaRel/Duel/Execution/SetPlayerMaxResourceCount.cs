@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] public readonly PlayerNo PlayerNo;
         [JsonProperty] public readonly int ResourceMaxCount;
+        public SetPlayerMaxResourceCount(PlayerNo playerNo, int resourceMaxCount) { this.PlayerNo = playerNo; this.ResourceMaxCount = resourceMaxCount; }
 
         public override void Execute(Duel duel)
         {

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         private readonly PlayerNo playerNo;
         [JsonProperty]
         private readonly int resourceCount;
+        public SetPlayerRecentUsedCardCost(PlayerNo playerNo, int resourceCount) { this.playerNo = playerNo; this.resourceCount = resourceCount; }
 
         /// <summary>
         /// プレイヤーに使い済みカードコストとして

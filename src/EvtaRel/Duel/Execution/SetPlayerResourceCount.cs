@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] public readonly int ChangeResourceCount;
         [JsonProperty] public readonly int FromSlotEnum;
         [JsonProperty] public readonly bool IsMuteGetResourceVoice;
+        public SetPlayerResourceCount(PlayerNo playerNo, int resultResourceCount, int changeResourceCount, int fromSlotEnum = -1, bool isMuteGetResourceVoice = false, bool isTurnOverride = false) { this.PlayerNo = playerNo; this.ResultResourceCount = resultResourceCount; this.ChangeResourceCount = changeResourceCount; this.FromSlotEnum = fromSlotEnum; this.IsMuteGetResourceVoice = isMuteGetResourceVoice; }
 
         /// <summary>
         /// The count is set to the final value sent with the command, not computed from the change.

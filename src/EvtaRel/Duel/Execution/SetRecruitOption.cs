@@ -13,5 +13,6 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         public readonly bool IsCharacter;
+        public SetRecruitOption(SlotEnum slotEnum, RecruitOption option, bool isCharacter = false) { this.SlotEnum = slotEnum; this.Option = option; this.IsCharacter = isCharacter; }
     }
 }

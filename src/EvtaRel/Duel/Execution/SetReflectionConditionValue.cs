@@ -18,7 +18,7 @@ namespace EvtaRel.Duel.Execution
         /// are set on deserialisation.
         /// </summary>
         [JsonConstructor]
-        public SetReflectionConditionValue(int targetCardId, int conditionId, int? attackerId, int damage)
+        public SetReflectionConditionValue(int targetCardId, int conditionId, int? attackerId = null, int damage = 0)
         {
             this.targetCardId = targetCardId;
             this.conditionId = conditionId;

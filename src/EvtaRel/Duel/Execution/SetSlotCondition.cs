@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
 
         [JsonProperty]
         public SlotCondition SlotCondition;
+        public SetSlotCondition(SlotEnum slotEnum, SlotCondition slotCondition) { this.SlotEnum = slotEnum; this.SlotCondition = slotCondition; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

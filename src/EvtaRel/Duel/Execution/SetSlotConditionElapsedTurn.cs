@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         int conditionId;
         [JsonProperty]
         int turn;
+        public SetSlotConditionElapsedTurn(SlotEnum slotEnum, int conditionId, int turn) { this.slotEnum = slotEnum; this.conditionId = conditionId; this.turn = turn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int processTurn;
+        public SetSlotConditionProcessTurn(SlotEnum slotEnum, int conditionId, int processTurn) { this.slotEnum = slotEnum; this.conditionId = conditionId; this.processTurn = processTurn; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] private readonly SlotEnum slotEnum;
         [JsonProperty] private readonly SlotFlag flag;
         [JsonProperty] private readonly bool value;
+        public SetSlotFlag(SlotEnum slotEnum, SlotFlag flag, bool value) { this.slotEnum = slotEnum; this.flag = flag; this.value = value; }
 
         public override void Execute(Duel duel)
         {

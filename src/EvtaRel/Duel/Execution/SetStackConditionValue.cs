@@ -14,6 +14,7 @@ namespace EvtaRel.Duel.Execution
         readonly int conditionId;
         [JsonProperty]
         readonly int value;
+        public SetStackConditionValue(int sourceId, int conditionId, int value) { this.sourceId = sourceId; this.conditionId = conditionId; this.value = value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Execute(Duel duel)

@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] public readonly string CardName;
         [JsonProperty] public readonly int Index;
+        public ShowTriggerBattleLogByIndex(string cardName, int index) { this.CardName = cardName; this.Index = index; }
         
         public override void Execute(Duel duel)
         {

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] private readonly PlayerNo playerNo;
         [JsonProperty] private readonly string cardName;
         [JsonProperty] private readonly int level;
+        public ShowedCardRecord(PlayerNo playerNo, string cardName, int level) { this.playerNo = playerNo; this.cardName = cardName; this.level = level; }
 
         public override void Execute(Duel duel)
         {

@@ -10,6 +10,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] public readonly DateTime ServerTurnTimerEndTime;
         [JsonProperty] public readonly float TurnTime;
+        public StartTurnTimer(DateTime serverTurnTimerEndTime, float turnTime) { this.ServerTurnTimerEndTime = serverTurnTimerEndTime; this.TurnTime = turnTime; }
 
         public override void Execute(Duel duel)
         {

@@ -11,6 +11,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] public readonly int EndCardId;
         [JsonProperty] public readonly SlotEnum StartSlotEnum;
         [JsonProperty] public readonly SlotEnum EndSlotEnum;
+        public SwapCharacter(int startCardId, int endCardId, SlotEnum startSlotEnum, SlotEnum endSlotEnum) { this.StartCardId = startCardId; this.EndCardId = endCardId; this.StartSlotEnum = startSlotEnum; this.EndSlotEnum = endSlotEnum; }
 
         public override void Execute(Duel duel)
         {

@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] public readonly int ModifeidAttack;
         [JsonProperty] public readonly int Hp;
         [JsonProperty] public readonly int ModifeidHp;
+        public TransformCharacter(int targetCharacterId, int transformCardId, int attack, int modifeidAttack, int hp, int modifeidHp) { this.TargetCharacterId = targetCharacterId; this.TransformCardId = transformCardId; this.Attack = attack; this.ModifeidAttack = modifeidAttack; this.Hp = hp; this.ModifeidHp = modifeidHp; }
 
         public override void Execute(Duel duel)
         {

@@ -9,6 +9,7 @@ namespace EvtaRel.Duel.Execution
     {
         [JsonProperty] private readonly int cardId;
         [JsonProperty] private readonly CharacterFlag flag;
+        public UnsetCharacterFlag(int cardId, CharacterFlag flag) { this.cardId = cardId; this.flag = flag; }
 
         public override void Execute(Duel duel)
         {

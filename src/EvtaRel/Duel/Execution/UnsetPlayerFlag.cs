@@ -7,6 +7,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] private readonly PlayerNo playerNo;
         [JsonProperty] private readonly PlayerFlag flag;
         [JsonProperty] private readonly int Value;
+        public UnsetPlayerFlag(PlayerNo playerNo, PlayerFlag flag, int value = 0) { this.playerNo = playerNo; this.flag = flag; this.Value = value; }
 
         public override void Execute(Duel duel)
         {

@@ -1,8 +1,8 @@
 #pragma warning disable 0169
 
 using UnityEngine;
-using Slot = EvtaRel.Duel.Battlefield.Slot;
-using SlotFlag = EvtaRel.Duel.Battlefield.SlotFlag;
+using Slot = EvtaRel.Duel.Slot;
+using SlotFlag = EvtaRel.Duel.SlotFlag;
 using Melvezo;
 
 namespace EvtaRel.Duel.Execution
@@ -74,5 +74,6 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         public readonly RecruitOption Option;
+        public UpdateNoticeCount(PlayerNo playerNo, SlotEnum slotEnum, int conditionID, int noticeCount = 0, CardDesc card = null, RecruitOption option = null) { this.PlayerNo = playerNo; this.SlotEnum = slotEnum; this.ConditionID = conditionID; this.NoticeCount = noticeCount; this.Card = card; this.Option = option; }
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
-using Slot = EvtaRel.Duel.Battlefield.Slot;
-using SlotFlag = EvtaRel.Duel.Battlefield.SlotFlag;
-using SlotCondition = EvtaRel.Duel.Battlefield.SlotCondition;
+using Slot = EvtaRel.Duel.Slot;
+using SlotFlag = EvtaRel.Duel.SlotFlag;
+using SlotCondition = EvtaRel.Duel.SlotCondition;
 
 namespace EvtaRel.Duel.Execution
 {

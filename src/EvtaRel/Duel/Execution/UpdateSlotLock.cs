@@ -14,5 +14,6 @@ namespace EvtaRel.Duel.Execution
         public readonly int ConditionId;
         [JsonProperty]
         public readonly bool IsLocked;
+        public UpdateSlotLock(SlotEnum slotEnum, int conditionId, bool isLocked) { this.SlotEnum = slotEnum; this.ConditionId = conditionId; this.IsLocked = isLocked; }
     }
 }

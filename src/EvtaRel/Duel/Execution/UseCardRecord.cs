@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using EvtaRel.Data;
 using Newtonsoft.Json;
 
@@ -8,6 +9,7 @@ namespace EvtaRel.Duel.Execution
         [JsonProperty] private readonly PlayerNo playerNo;
         [JsonProperty] private readonly string key;
         [JsonProperty] private readonly string cardName;
+        public UseCardRecord(PlayerNo playerNo, string key, string cardName) { this.playerNo = playerNo; this.key = key; this.cardName = cardName; }
 
         /// <summary>
         /// The same card is recorded under two keys, the plain key and key + "_CardId", so both
@@ -18,10 +20,10 @@ namespace EvtaRel.Duel.Execution
             var player = duel.GetPlayer(playerNo);
 
             // 같은 카드 사용 횟수 기록
-            player.UseCardRecords.Record(new() { key }, new() { cardName });
+            player.UseCardRecords.Record(new List<string> { key }, new List<string> { cardName });
 
             // CardId별로 기록
-            player.UseCardRecords.Record(new() { $"{key}_CardId" }, new() { cardName });
+            player.UseCardRecords.Record(new List<string> { $"{key}_CardId" }, new List<string> { cardName });
 
             // 코스트별 기록
             var card = duel.CardFactory.GetCardData(cardName);

@@ -18,6 +18,7 @@ namespace EvtaRel.Duel.Objective
         protected GreaterObjectiveBase() // needed for json serialize
         {
         }
+        protected GreaterObjectiveBase(string progressFormat, int required) { this.progressFormat = progressFormat; Required = required; needToUpdate = true; }
 
         /// <summary>
         /// Returns true only when the shown value changed, so the caller refreshes its display;

@@ -13,6 +13,7 @@ namespace EvtaRel.Duel.Objective
 
         [JsonProperty]
         protected bool FirstTimeReset { get; set; }
+        public LeaderDamaged(PlayerNo playerNo, string progressFormat, int required) : base(progressFormat, required) { PlayerNo = playerNo; FirstTimeReset = true; }
 
         public override string GetProgress()
         {

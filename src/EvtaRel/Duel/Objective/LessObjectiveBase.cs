@@ -19,6 +19,7 @@ namespace EvtaRel.Duel.Objective
         protected LessObjectiveBase() // needed for json serialize
         {
         }
+        protected LessObjectiveBase(string progressFormat, int required, bool needUpdateRequired) { this.progressFormat = progressFormat; Current = required + 1; Required = required; needToUpdate = true; this.needUpdateRequired = needUpdateRequired; }
 
         /// <summary>
         /// Returns true only when Current, or Required when it is recalculated, has changed; after

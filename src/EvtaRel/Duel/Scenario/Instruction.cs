@@ -26,6 +26,8 @@ namespace EvtaRel.Duel.Scenario
         
         [JsonProperty(ItemConverterType = typeof(StringEnumConverter))]
         public Phase Phase { get; set; }
+        public Instruction() { Conditions = new List<ICondition>(); Actions = new List<IDuelAction>(); }
+        public Instruction(PlayerNo playerNo, Phase phase) : this() { PlayerNo = playerNo; Phase = phase; }
 
         /// <summary>
         /// Conditions and Actions are not created in this class, so these calls need the lists set

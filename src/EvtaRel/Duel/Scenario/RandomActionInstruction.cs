@@ -20,6 +20,7 @@ namespace EvtaRel.Duel.Scenario
 
         [JsonProperty]
         private Dictionary<string, string> serializeActionDictionary;
+        public RandomActionInstruction(PlayerNo playerNo, Phase phase) : base(playerNo, phase) { }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Validate(Duel duel)

@@ -9,7 +9,7 @@ using IxmeZa;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.Presentation;
-using ZenviRen.AssetBundle.AssetBundleModule;
+using static ZenviRen.AssetBundle.AssetBundleModule;
 using Sirenix.OdinInspector;
 
 namespace ZenviRen.AssetBundle.DownloadPresentation

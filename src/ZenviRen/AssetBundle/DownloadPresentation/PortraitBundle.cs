@@ -48,6 +48,23 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 
         public bool IsInitialized { get; private set; } = false;
 
+        /// <summary>
+        /// An empty bundle: nothing queued, not initialized.
+        /// </summary>
+        public PortraitBundle()
+        {
+        }
+
+        /// <summary>
+        /// Starts loading the bundle's sprite in the background; IsInitialized turns true when done.
+        /// </summary>
+        public PortraitBundle(string cardAssetBundleName, PortraitBundleType portraitType)
+        {
+            CardAssetBundleName = cardAssetBundleName;
+            PortraitType = portraitType;
+            LoadSpriteAsync();
+        }
+
         public bool IsBroken()
         {
             return Sprite == null;

@@ -13,6 +13,12 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
     {
         Image imageComponent = default;
 
+        public PortraitImage(Image image)
+        {
+            imageComponent = image;
+            alphaTweener = new UpdatingTweenerFloat();
+        }
+
         public string CardAssetBundleName { get; set; } = default;
 
         public Sprite Sprite

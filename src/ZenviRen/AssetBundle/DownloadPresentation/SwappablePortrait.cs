@@ -1,5 +1,6 @@
 using Sirenix.OdinInspector;
 using UnityEngine;
+using Melvezo;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.AssetBundle.DownloadPresentation {

@@ -7,6 +7,14 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 		Melvezo.TimeTracker validCardAssetBundleUpdateTimer;
 		float interval = 1.5f;
 
+		/// <summary>
+		/// The first update comes after the given period; later ones every 1.5 seconds.
+		/// </summary>
+		public ValidAssetBundleRepositoryPeriodicUpdater(float period)
+		{
+			SetPeriod(period);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Poll(ref ValidAssetBundleRepository repository)
 		{

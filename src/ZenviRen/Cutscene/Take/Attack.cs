@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using Melvezo;
 using Newtonsoft.Json;

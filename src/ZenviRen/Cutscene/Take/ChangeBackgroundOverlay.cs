@@ -24,7 +24,7 @@ namespace ZenviRen.Cutscene.Take
                 DuelScene.DuelSceneMainModule duelScene = GameSystem.FindModule<DuelScene.DuelSceneMainModule>();
                 // Without a duel scene module the second action does nothing.
                 if (duelScene != null)
-                    duelScene.Background.ControlOverlay(EndAlpha);
+                    duelScene.Background.ControlOverlay(EndAlpha, 0f, false, 0f, null);
             });
         }
     }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using Newtonsoft.Json;
 using UnityEngine;

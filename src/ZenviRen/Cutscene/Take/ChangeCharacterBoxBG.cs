@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using ZenviRen.Utilities;
 using EvtaRel;
-using ZenviRen.Blueprint;
 using UnityEngine;
 
 namespace ZenviRen.Cutscene.Take

@@ -1,4 +1,3 @@
-using FrameworkUI;
 using Newtonsoft.Json;
 
 namespace ZenviRen.Cutscene.Take

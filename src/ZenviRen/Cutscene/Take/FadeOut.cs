@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using ZenviRen.Cutscene.Action;
 using Melvezo;
 using Newtonsoft.Json;
 using System;
@@ -270,6 +269,12 @@ namespace ZenviRen.Cutscene.Take
         /// </summary>
         [JsonProperty]
         public string EffectPath;
+
+        /// <summary>
+        /// Whether the effect is attached to the figure or to its mask.
+        /// </summary>
+        [JsonProperty]
+        public CharacterBox.EffectParent EffectParent;
 
         /// <summary>
         /// 이펙트 재생 위치

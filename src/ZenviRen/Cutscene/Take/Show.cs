@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Cutscene.Support;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
-using FrameworkUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -3,7 +3,6 @@ using Melvezo;
 using UnityEngine;
 using Newtonsoft.Json;
 using EvtaRel;
-using ZenviRen.Share;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.Cutscene.Take

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using EvtaRel;
-using ZenviRen.Share;
 
 namespace ZenviRen.Cutscene.Take
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using ZenviRen.Share;
 
 namespace ZenviRen.Cutscene.Take
 {

@@ -1,5 +1,4 @@
-using ZenviRen.Data.DB;
-using FrameworkUI.Localization;
+using static ZenviRen.Data.DB;
 using Newtonsoft.Json;
 
 namespace ZenviRen.Cutscene.Take

@@ -1,4 +1,3 @@
-using FrameworkUI;
 
 namespace ZenviRen.Cutscene.Take
 {
@@ -12,6 +11,15 @@ namespace ZenviRen.Cutscene.Take
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Start()
         { }
+
+        /// <summary>
+        /// showDim false leaves the dim as it is (AdjustTakes passes DialogueSetting's flag).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Start(bool showDim)
+        {
+            this.showDim = showDim;
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void CreateShots(CutsceneController controller, DialogueBase dialogue)
@@ -33,6 +41,15 @@ namespace ZenviRen.Cutscene.Take
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public End()
         { }
+
+        /// <summary>
+        /// showDim false leaves the dim as it is (AdjustTakes passes DialogueSetting's flag).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public End(bool showDim)
+        {
+            this.showDim = showDim;
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void CreateShots(CutsceneController controller, DialogueBase dialogue)

@@ -1,10 +1,7 @@
 using System;
-using ZenviRen.Cutscene.Support;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.Scenario;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using Melvezo;
-using FrameworkUI;
 
 namespace ZenviRen.Cutscene.Take
 {
@@ -16,6 +13,12 @@ namespace ZenviRen.Cutscene.Take
     {
         private string dialogueKey;
         private string[] parameters;
+
+        /// <summary>
+        /// Which leader a leader speech take is about; SayLeader and HideLeaderSpeechBubble read it.
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty]
+        public ZenviRen.DuelScene.Leader.SpeechTarget SpeechTarget;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected TakeBase()

@@ -1,11 +1,8 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Language;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using Melvezo;
-using SilvervineGameContents.TimeZone;
 using SilvervineServerEngine;
 using System;
 using UnityEngine;
@@ -13,8 +10,11 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.ArenaPreparation
 {
+    using static ZenviRen.Data.DB;
     public class ArenaPenaltyPopup : BasePopup
     {
+        [SerializeField] private TextTranslator resetTimeText;
+        [SerializeField] private TextTranslator winText;
         #region Classes
 
         public class Show : MessageBase

@@ -2,16 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.ArenaModule;
+using static ZenviRen.ArenaModule;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.ArenaPreparation;
-using ZenviRen.UI.DeckEditor.DeckEditorMessage;
-using ZenviRen.UI.DeckLeader;
-using ZenviRen.UI.DeckToggles;
+using static ZenviRen.UI.DeckEditor.DeckEditorMessage;
+using static ZenviRen.UI.DeckLeader;
+using static ZenviRen.UI.DeckToggles;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.Tab;
 using EvtaRel;
@@ -26,8 +25,16 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.ArenaPreparation
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
+    using LeaderData = ZenviRen.Data.LeaderData;
     public class ArenaPreparationUIController : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject inputBlock;
+        [SerializeField] private GameObject noRecode;
+        [SerializeField] private GameObject ratingScroll;
+        [SerializeField] private TextTranslator todaysRecordText;
+        [SerializeField] private GameObject top10Scroll;
         [Injection]
         private CardModule cardModule;
 

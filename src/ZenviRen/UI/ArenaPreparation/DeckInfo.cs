@@ -8,6 +8,7 @@ namespace ZenviRen.UI.ArenaPreparation
 {
     public partial class DeckInfo : MVUIPartBehaviour
     {
+        [SerializeField] private Color costOverColor;
         /// <summary>
         /// Cost is drawn over its limit, e.g. "32/30" with 32 in the over-limit color.
         /// </summary>

@@ -9,6 +9,10 @@ namespace ZenviRen.UI.ArenaPreparation
 {
     public partial class MyInfo : MVUIPartBehaviour
     {
+        [SerializeField] private TextTranslator loseText;
+        [SerializeField] private TextTranslator rankRateText;
+        [SerializeField] private TextTranslator scoreText;
+        [SerializeField] private TextTranslator winText;
         public class InitMyInfo : MessageBase
         {
             public string TierDisplayName;

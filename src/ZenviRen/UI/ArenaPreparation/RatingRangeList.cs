@@ -5,10 +5,10 @@ using Melvezo;
 
 using ZenviRen.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.ArenaPreparation
 {
+    using static ZenviRen.Data.DB;
     public class RatingRangeList : MVUIPartBehaviour
     {
         public class SetMyTier : MessageBase

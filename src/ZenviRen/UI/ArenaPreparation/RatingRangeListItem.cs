@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 
@@ -12,6 +11,7 @@ using Melvezo;
 
 namespace ZenviRen.UI.ArenaPreparation
 {
+    using static ZenviRen.Data.DB;
     public class RatingRangeListItem : ScrollItem
     {
         [SceneObject("./")]

@@ -13,6 +13,7 @@ namespace ZenviRen.UI.ArenaPreparation
     /// </summary>
     public class ToggleContent : MVUIPartBehaviour
     {
+        [SerializeField] private System.Collections.Generic.List<GameObject> contents = new System.Collections.Generic.List<GameObject>();
         int currentIndex;
         public int CurrentIndex { get { return currentIndex; } }
         

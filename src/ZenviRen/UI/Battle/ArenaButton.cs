@@ -12,6 +12,8 @@ namespace ZenviRen.UI.Battle
 {
     internal partial class ArenaButton : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject endTime;
+        [SerializeField] private GameObject startTime;
         [SceneObject("./ButtonGroup/StartButton")]
         private Button startButton;
 

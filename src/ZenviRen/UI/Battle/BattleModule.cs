@@ -7,7 +7,6 @@ using Melvezo;
 using DG.Tweening;
 using ZenviRen.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.Protocol;
 using ZenviRen.DuelScene;
@@ -17,8 +16,15 @@ using DuelParameter = EvtaRel.Duel.DuelParameter;
 
 namespace ZenviRen.UI.Battle
 {
+	using static ZenviRen.Data.DB;
 	public partial class BattleModule : Melvezo.Module
 	{
+		[SerializeField] private Transform advancedArenaBanner;
+		[SerializeField] private Transform aiBanner;
+		[SerializeField] private GameObject challengeBanner;
+		[SerializeField] private GameObject randomPVPBanner;
+		[SerializeField] private Transform rankPVPBanner;
+		[SerializeField] private GameObject specialMission;
 		#region Module
 
 		[Injection]

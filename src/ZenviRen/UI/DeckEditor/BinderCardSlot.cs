@@ -4,14 +4,14 @@ using DG.Tweening;
 using Melvezo;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using ZenviRen.MoneyModule;
+using static ZenviRen.MoneyModule;
 using EvtaRel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.ReddotIndicator;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
     public class BinderCardSlot : DeckEditorCardSlot
     {
         [Injection]

@@ -9,10 +9,7 @@ namespace ZenviRen.UI.DeckEditor
 	using Melvezo;
 	using ZenviRen.UI;
 	using ZenviRen.DeckEditor;
-	using EvtaRel.Message.BattleInfo;
 	using ZenviRen.Sound;
-	using ZenviRen.Inven;
-	using Client.MarketPlace;
 	using ZenviRen;
 	using ZenviRen.Localization;
 
@@ -21,6 +18,7 @@ namespace ZenviRen.UI.DeckEditor
 	//============================================================================================================================
 	public class BinderContainer : MVUIPartBehaviour
 	{
+		[SerializeField] private GameObject noResult;
 		public class Call_CardFilterPopup : MessageBase { }
 
 		// Private Fields ==============================================
@@ -255,7 +253,7 @@ namespace ZenviRen.UI.DeckEditor
 		private void UpdateSortButton(SortType type)
 		{
 			sortType = type;
-			sortButtonText.CheckDefaultFont().text = type.GetSortText();
+			sortButtonText.CheckDefaultFont().text = CardListHelper.GetSortText(type);
 		}
 
 		private void UpdateFilterButton(bool useFilter){

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.DeckEditor;
 using Melvezo;
-using UI.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Sound;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ZenviRen.DeckEditor;
 using ZenviRen.Sound;
 using Melvezo;
-using UI.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using ZenviRen.Localization;
 using ZenviRen.Sound;
 using Melvezo;
 using Sirenix.OdinInspector;
-using Silvervine.BasePack.Common;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -145,6 +144,7 @@ namespace ZenviRen.UI.DeckEditor
 
     public class CardFilterPopup : BasePopup
     {
+        [SerializeField] private Transform contentGroup;
         public class ApplyFilter : MessageBase
         {
             public FilterData FilterData;

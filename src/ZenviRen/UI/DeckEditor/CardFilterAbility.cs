@@ -10,7 +10,7 @@ using Melvezo;
 using ZenviRen.Data;
 using EvtaRel.Data;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.UI.DeckEditor

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using Melvezo;
@@ -11,6 +10,8 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
+    using CollectionData = ZenviRen.Data.CollectionData;
     /// <summary>
     /// Season filter panel: one toggle per season card set plus a master toggle that stays on only
     /// while every set toggle is on.

@@ -1,6 +1,5 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
-using ZenviRen.Resource;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +11,7 @@ namespace ZenviRen.UI.DeckEditor
     /// </summary>
     public class CardFilterSynergyGroup : CardFilterGroup
     {
+        [SerializeField] private Toggle toggleNone;
         [SceneObject("./ToggleGroup")]
         private Transform              toggleGroup;
 

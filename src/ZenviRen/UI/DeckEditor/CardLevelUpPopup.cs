@@ -1,6 +1,6 @@
 using UIMessage = ZenviRen.UI.DeckEditor.DeckEditorMessage;
 using ZenviRen.DeckEditor;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel;

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using Melvezo;
 using UnityEngine;
+using ZenviRen.DeckEditor;
 
 namespace ZenviRen.UI.DeckEditor
 {

@@ -3,16 +3,15 @@ using System.Linq;
 using System.Collections.Generic;
 using ZenviRen;
 using ZenviRen.DeckEditor;
-using ZenviRen.DeckSelector;
+using static ZenviRen.DeckSelector;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.Tab;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.Sound;
-using ZenviRen.ReddotMessage;
+using static ZenviRen.ReddotMessage;
 using ZenviRen.ReddotIndicator;
-using ZenviRen.DeckModule;
+using static ZenviRen.DeckModule;
 using EvtaRel.Data;
 using IxmeZa;
 using DG.Tweening;
@@ -23,6 +22,7 @@ using ZenviRen.UI;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Panel for the deck being edited: leader, leader HP, card slots, warning text and the deck
     /// tabs. It keeps the deck as loaded, so it can tell whether the deck was changed and revert

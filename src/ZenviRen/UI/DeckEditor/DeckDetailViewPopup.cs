@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
-using ZenviRen.DeckSelector;
+using static ZenviRen.DeckSelector;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -17,8 +16,12 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
+    using ScreenEx = IxmeZa.ScreenEx;
     public class DeckDetailViewPopup : BasePopup
     {
+        private GameObject captureGroup;
+        private ShareButtonHelper shareButtonHelper;
         [SceneObject("./Button_Back")]
         protected Button backButton;
 

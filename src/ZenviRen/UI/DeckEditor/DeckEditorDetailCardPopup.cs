@@ -1,6 +1,5 @@
 using System;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
 using ZenviRen.Localization;
 using ZenviRen.ReddotIndicator;
@@ -14,6 +13,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
     public class DeckEditorDetailCardPopup : BasePopup
     {
         public class Update : MessageBase

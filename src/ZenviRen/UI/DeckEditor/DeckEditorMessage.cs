@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using ZenviRen.DeckEditor;
 using Melvezo;
-using Silvervine.Client.NET;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using Melvezo;
-using ZenviRen.Scenario;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using ZenviRen.DeckEditor;
@@ -14,6 +13,10 @@ namespace ZenviRen.UI.DeckEditor
 {
     public partial class DeckEditorUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject binderDragArea;
+        [SerializeField] private GameObject binderViewport;
+        [SerializeField] private GameObject deckDragArea;
+        private GameObject selectedGroup;
         #region SceneObject
         [SceneObject("./DeckContainer")]
         DeckContainer deckContainer;

@@ -3,10 +3,8 @@ using Melvezo;
 using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
-using Silvervine.DatabaseReplication.NET;
 using ZenviRen.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Sound;
 using MVTCG.Network;
@@ -15,6 +13,7 @@ using ZenviRen.Localization;
 
 namespace ZenviRen.UI.DeckEditor
 {
+    using static ZenviRen.Data.DB;
     public class LeaderScrollItemData : IScrollItemData
     {
         public LeaderData LeaderData;

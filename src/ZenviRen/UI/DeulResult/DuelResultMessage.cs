@@ -1,5 +1,5 @@
 using ZenviRen.DuelScene;
-using ZenviRen.UI.PVP.ResultView;
+using static ZenviRen.UI.PVP.ResultView;
 using EvtaRel.Duel;
 
 namespace ZenviRen.UI.DeulResult

@@ -3,17 +3,19 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.DuelResult;
-using ZenviRen.Data.DB;
 using Melvezo;
 using ZenviRen.DuelScene;
-using EvtaRel.Duel.DuelParameter;
+using static EvtaRel.Duel.DuelParameter;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
 
 namespace ZenviRen.UI.DeulResult
 {
+    using static ZenviRen.Data.DB;
+    using DuelType = EvtaRel.Duel.DuelParameter.DuelType;
     public class DuelResultUI : MVUIPartBehaviour
     {
+        [SerializeField] private BattlefieldBackground battlefieldBackground;
         [SceneObject("./TitleText")]
         private Text titleText;
 

@@ -6,7 +6,7 @@ namespace ZenviRen.UI.DeulResult
     using System.Collections.Generic;
     using EvtaRel;
     using EvtaRel.Data;
-    using MVStateModule;
+    using static MVStateModule;
 
     public class UsedDeckListUI : MVUIPartBehaviour
     {

@@ -1,7 +1,5 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.DeulResult;
-using ZenviRen.UI.State;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using System;
@@ -11,8 +9,10 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.DuelResult
 {
+    using static ZenviRen.Data.DB;
     public partial class ArenaRewardsUI : MVUIPartBehaviour
     {
+        [SerializeField] private TextTranslator todaysRecordNumberText;
         [SceneObject("./RankNumberText")]
         private Text rankNumberText;
 

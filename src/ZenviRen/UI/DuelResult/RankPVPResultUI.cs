@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
@@ -11,6 +11,7 @@ namespace ZenviRen.UI.DuelResult
 {
     public partial class RankPVPResultUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject winningStreak;
         public class Initialize : MessageBase
         {
             public bool IsWinStreak;

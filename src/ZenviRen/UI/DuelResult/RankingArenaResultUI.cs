@@ -1,4 +1,3 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 using UnityEngine;
@@ -6,6 +5,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.DuelResult
 {
+    using static ZenviRen.Data.DB;
     public class RankingArenaResultUI : MVUIPartBehaviour
     {
         public class Initialize : MessageBase

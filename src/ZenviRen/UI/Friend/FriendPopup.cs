@@ -4,17 +4,20 @@ namespace ZenviRen.UI.Friend
     using ZenviRen.Data;
     using ZenviRen.Localization;
     using ZenviRen.ReddotIndicator;
-    using ZenviRen.ReddotMessage;
+    using static ZenviRen.ReddotMessage;
     using ZenviRen.Sound;
-    using ZenviRen.UI.Modal.ModalModule;
+    using static ZenviRen.UI.Modal.ModalModule;
     using DG.Tweening;
     using Melvezo;
-    using Silvervine.Client;
     using UnityEngine;
     using UnityEngine.UI;
 
     public partial class FriendPopup : BasePopup
     {
+        [SerializeField] private TextTranslator countText;
+        [SerializeField] private GameObject noFriends;
+        [SerializeField] private GameObject noReceive;
+        [SerializeField] private GameObject noSend;
         /// <summary>
         /// Tab index maps to list type through this array, so the order must match the toggle order
         /// in TabUI; every FindIndex lookup below depends on it.

@@ -2,12 +2,11 @@ namespace ZenviRen.UI.Friend
 {
     using ZenviRen.Data;
     using ZenviRen.ReddotIndicator;
-    using ZenviRen.ReddotMessage;
+    using static ZenviRen.ReddotMessage;
     using ZenviRen.Sound;
-    using ZenviRen.UI.Modal.ModalModule;
+    using static ZenviRen.UI.Modal.ModalModule;
     using DG.Tweening;
     using Melvezo;
-    using Silvervine.Client;
     using UnityEngine;
     using UnityEngine.UI;
 

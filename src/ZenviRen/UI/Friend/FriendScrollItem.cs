@@ -1,8 +1,7 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
-using ZenviRen.UI.Friend.FriendUIModule;
+using static ZenviRen.UI.Friend.FriendUIModule;
 using EvtaRel.Data;
 using Melvezo;
 using UnityEngine;
@@ -12,6 +11,8 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Friend
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
     /// <summary>
     /// List row for a player, either a real user or the practice AI opponent. SetData must run
     /// before any button is pressed, because the handlers read friendType and userCache.
@@ -62,7 +63,7 @@ namespace ZenviRen.UI.Friend
                                                SoundModule.PlayUISound(UISound.Click, sendButton.gameObject);
                                                // Only rows for real users send requests keyed by
                                                // name; on an Ai row, userCache may not be set.
-                                               if(this.friendType != FriendType.Online)
+                                               if(this.friendType != FriendType.User)
                                                    return;
                                                var protocol = new SendFriendRequest();
                                                protocol.FriendName = this.userCache.userName;
@@ -70,7 +71,7 @@ namespace ZenviRen.UI.Friend
                                            });
             cancelButton.onClick.AddListener(() => {
                                                  SoundModule.PlayUISound(UISound.Cancel, cancelButton.gameObject);
-                                                 if(this.friendType != FriendType.Online)
+                                                 if(this.friendType != FriendType.User)
                                                      return;
                                                  var protocol = new CancelFriendRequest();
                                                  protocol.FriendName = this.userCache.userName;
@@ -78,7 +79,7 @@ namespace ZenviRen.UI.Friend
                                              });
             acceptButton.onClick.AddListener(() => {
                                                  SoundModule.PlayUISound(UISound.Confirm, acceptButton.gameObject);
-                                                 if(this.friendType != FriendType.Online)
+                                                 if(this.friendType != FriendType.User)
                                                      return;
                                                  var protocol = new AcceptFriendRequest();
                                                  protocol.FriendName = this.userCache.userName;
@@ -86,7 +87,7 @@ namespace ZenviRen.UI.Friend
                                              });
             declineButton.onClick.AddListener(() => {
                                                   SoundModule.PlayUISound(UISound.Cancel, declineButton.gameObject);
-                                                  if(this.friendType != FriendType.Online)
+                                                  if(this.friendType != FriendType.User)
                                                       return;
                                                   var protocol = new RejectFriendRequest();
                                                   protocol.FriendName = this.userCache.userName;
@@ -96,7 +97,7 @@ namespace ZenviRen.UI.Friend
             // carries no user, so the server picks the opponent.
             playButton.onClick.AddListener(() => {
                                                SoundModule.PlayUISound(UISound.Click, playButton.gameObject);
-                                               if(this.friendType == FriendType.Online)
+                                               if(this.friendType == FriendType.User)
                                                {
                                                    var protocol = new FriendDuelRequest();
                                                    protocol.UserID = this.userCache.userId;
@@ -110,7 +111,7 @@ namespace ZenviRen.UI.Friend
                                            });
             deleteButton.onClick.AddListener(() => {
                                                  SoundModule.PlayUISound(UISound.Click, deleteButton.gameObject);
-                                                 if(this.friendType != FriendType.Online)
+                                                 if(this.friendType != FriendType.User)
                                                      return;
                                                  var protocol = new DeleteFriendRequest();
                                                  protocol.FriendName = this.userCache.userName;
@@ -131,7 +132,7 @@ namespace ZenviRen.UI.Friend
             // otherwise keep the previous user's values.
             switch(friendScrollData.FriendType)
             {
-                case FriendType.Online:
+                case FriendType.User:
                     userCache = friendScrollData.UserCache;
                     
                     // The selector state name is the FriendListType member name, so renaming an

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
-using ZenviRen.UI.Friend.FriendUIModule;
+using static ZenviRen.UI.Friend.FriendUIModule;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +13,7 @@ namespace ZenviRen.UI.Friend
     
     public partial class FriendSearchPopup : BasePopup
     {
+        [SerializeField] private GameObject emtpySearch;
         [SceneObject("./Button_Back")]
         private Button backButton;
         [SceneObject("./FriendsSearchInputField")]

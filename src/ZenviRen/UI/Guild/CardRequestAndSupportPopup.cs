@@ -4,12 +4,12 @@ using System.Collections.Generic;
 using ZenviRen.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI.Guild
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// One popup serves both flows; the Show_RequestCard or Show_SupportCard handler picks the
     /// layout and fills the fields the matching button later sends.

@@ -1,5 +1,5 @@
 using ZenviRen.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel.Data;
 using Melvezo;

@@ -2,6 +2,7 @@ using ZenviRen.UI;
 using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;
+using Melvezo;
 
 namespace ZenviRen.UI.Guild
 {

@@ -14,6 +14,7 @@ namespace ZenviRen.UI.Guild
     /// </summary>
     public class GuildChatScrollItem_RequestCard : ScrollItem, IHeight
     {
+        [SerializeField] private Color nameColor = Color.white;
         [SceneObject("./")]
         private StatusSelector selector;
         [SceneObject("./CARD_Compact_RT")]

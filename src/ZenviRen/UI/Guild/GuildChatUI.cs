@@ -1,18 +1,18 @@
 using System;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Sound;
-using ZenviRen.UI.Guild.GuildMessage;
+using static ZenviRen.UI.Guild.GuildMessage;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.ResolutionModule;
+using static ZenviRen.ResolutionModule;
 
 namespace ZenviRen.UI.Guild
 {
+	using static ZenviRen.Data.DB;
 	public class GuildChatUI : MVUIPartBehaviour
 	{
 		public class Show : MessageBase

@@ -5,12 +5,11 @@ using UnityEngine.UI;
 
 using ZenviRen.Localization;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Binding;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI.Guild
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Popup that sends a guild creation request and shows the gold cost, coloured red when the
     /// player's gold is short.

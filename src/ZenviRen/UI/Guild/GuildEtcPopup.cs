@@ -1,5 +1,5 @@
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -139,12 +139,12 @@ namespace ZenviRen.UI.Guild
             // Kept for the notice button, which reads the notice text from this data when clicked.
             guildDetailData = msg.DetailData;
             GuildMemberScrollData myMemberData = msg.MyMemberData;
-            // Grades are compared by order: Admin and anything above it get the management
+            // Grades are compared by order: Elder and anything above it get the management
             // buttons.
-            configButton.SetActive(myMemberData.Grade >= Grade.Admin);
-            joinRequestButton.SetActive(myMemberData.Grade >= Grade.Admin);
-            optionButton.SetActive(myMemberData.Grade >= Grade.Admin);
-            noticeButton.SetActive(myMemberData.Grade >= Grade.Admin);
+            configButton.SetActive(myMemberData.Grade >= Grade.Elder);
+            joinRequestButton.SetActive(myMemberData.Grade >= Grade.Elder);
+            optionButton.SetActive(myMemberData.Grade >= Grade.Elder);
+            noticeButton.SetActive(myMemberData.Grade >= Grade.Elder);
             // Only the leader can disband, and the leader is the one grade that cannot leave, so
             // exactly one of these two buttons shows.
             deleteButton.SetActive(myMemberData.Grade == Grade.Leader);

@@ -1,7 +1,7 @@
 using Melvezo;
 using UnityEngine.UI;
 using UnityEngine;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel.Data;
 

@@ -1,10 +1,9 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Sound;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -12,6 +11,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Guild
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Guild panel driven by Show/Hide messages; it starts hidden and only becomes visible once
     /// Show has filled every field.

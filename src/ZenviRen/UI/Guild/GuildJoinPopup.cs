@@ -12,6 +12,7 @@ namespace ZenviRen.UI.Guild
     /// </summary>
     public class GuildJoinPopup : BasePopup
     {
+        [SerializeField] private TextTranslator titleText;
         public class Show : MessageBase
         {
             public GuildBasicData GuildBasicData;

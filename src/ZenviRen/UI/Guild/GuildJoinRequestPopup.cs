@@ -9,6 +9,7 @@ namespace ZenviRen.UI.Guild
 {
 	public partial class GuildJoinRequestPopup : BasePopup
 	{
+		[SerializeField] private GameObject noList;
 		public class Show : MessageBase
 		{
 			public List<GuildJoinRequestScrollData> JoinRequestDataList;

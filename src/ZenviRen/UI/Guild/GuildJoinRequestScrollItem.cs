@@ -1,6 +1,4 @@
-using ZenviRen.Data.DB;
-using ZenviRen.Data.Service.Api;
-using ZenviRen.Data.Service.Api.Handlers;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel.Data;
 using Melvezo;

@@ -9,6 +9,8 @@ namespace ZenviRen.UI.Guild
 {
 	public partial class GuildLevelScrollItem : ScrollItem
 	{
+		[SerializeField] private GameObject cardItem;
+		[SerializeField] private GameObject cardItemLast;
 		[SceneObject("./")]
 		private StateSelector_V3 selector;
 

@@ -7,12 +7,12 @@ using ZenviRen.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using static ZenviRen.UI.Guild.GuildMessage;
-using ZenviRen.Data.DB;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 
 namespace ZenviRen.UI.Guild
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Guild level screen: fills guild info and a list of every guild level from a Show message,
     /// and hides on Hide.

@@ -18,5 +18,19 @@ namespace ZenviRen.UI.Guild
         /// Nullable, but the member row reads Value whenever isOnline is false.
         /// </summary>
         public Timestamp? LastLogoutTime;
+
+        public GuildMemberScrollData() {}
+
+        public GuildMemberScrollData(GuildMemberScrollData other)
+        {
+            UserID = other.UserID;
+            CharacterName = other.CharacterName;
+            CharacterImg = other.CharacterImg;
+            Level = other.Level;
+            Grade = other.Grade;
+            isOnline = other.isOnline;
+            SupportPoint = other.SupportPoint;
+            LastLogoutTime = other.LastLogoutTime;
+        }
     }
 }

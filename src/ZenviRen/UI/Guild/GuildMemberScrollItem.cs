@@ -3,7 +3,7 @@ using EvtaRel.Data;
 using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 

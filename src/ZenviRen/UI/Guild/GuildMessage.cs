@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ZenviRen.Protocol;
 using EvtaRel.Data;
 using Melvezo;
+using CardRarity = EvtaRel.Data.CardRarity;
 
 namespace ZenviRen.UI.Guild
 {
@@ -151,6 +152,8 @@ namespace ZenviRen.UI.Guild
 
         public class ReceiveChatData : MessageBase
         {
+            public List<IChatData> ChatNewDataList;
+            public int UnreadChatCount;
             public IChatData ChatData;
         }
 

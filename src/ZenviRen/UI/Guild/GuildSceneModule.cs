@@ -1,3 +1,5 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.UI.Guild
 {
     using System;
@@ -6,12 +8,10 @@ namespace ZenviRen.UI.Guild
     using EvtaRel;
     using Melvezo;
     using MVTCG.Network;
-    using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.UI.Modal;
     using Silvervine;
-    using Silvervine.ClientMessage;
     using Newtonsoft.Json;
     using SilvervineServerEngine;
     using System.Text.RegularExpressions;
@@ -1186,7 +1186,7 @@ namespace ZenviRen.UI.Guild
             guildData.OptionData.Notice = account.notice;
             guildData.OptionData.Location = account.region;
             guildData.OptionData.LimitType = LimitType.None;
-            guildData.OptionData.OpenType = account.open ? OpenType.Open : OpenType.Request;
+            guildData.OptionData.OpenType = account.open ? OpenType.Public : OpenType.Private;
             // A null min or max level falls back to 0 and 50.
             guildData.OptionData.MinLimitLevel = account.minLevel ?? 0;
             guildData.OptionData.MaxLimitLevel = account.maxLevel ?? 50;

@@ -1,12 +1,12 @@
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild;
 using Melvezo;
-using Melvezo.ToyModule;
+using ZenviRen.Localization;
+using static Melvezo.ToyModule;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using EventManager = Melvezo.EventManager;
 using Sirenix.OdinInspector;
 
 
@@ -18,6 +18,8 @@ namespace ZenviRen.UI.Guild
     /// </summary>
     public class GuildSearchUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject commentGruop;
+        [SerializeField] private GameObject emptySearch;
         [SceneObject("./SearchGroup")]
         RectTransform searchGroup;
         [SceneObject("./GuildSearchInputField")]

@@ -1,12 +1,10 @@
 using ZenviRen.Data;
 using ZenviRen.Localization;
-using ZenviRen.Service;
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using EventManager = Melvezo.EventManager;
 
 
 namespace ZenviRen.UI.Guild

@@ -4,25 +4,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets;
 
-using ZenviRen.Binding;
-using ZenviRen.Data.ClientTable;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.ProtocolData;
 using ZenviRen.Protocol;
 using ZenviRen.Localization;
-using ZenviRen.UI.Popup;
-using AllPassUGS;
 using ZenviRen.AssetBundle;
-using Spine.Unity;
 using DG.Tweening;
-using Spine;
-using SpineEvent = Spine.Event;
-using EventType = Spine.EventType;
 using Event = UnityEngine.Event;
 using SilvervineServerEngine;
 
 namespace ZenviRen.UI.Guild
 {
+    using static ZenviRen.Data.DB;
     public class GuildBasicData
     {
         public string ID;
@@ -53,6 +44,20 @@ namespace ZenviRen.UI.Guild
         public OpenType OpenType;
         public int MinLimitLevel;
         public int MaxLimitLevel;
+
+        public GuildOptionData() {}
+
+        /// <summary>A copy to edit; the notice is copied as stored (uncensored).</summary>
+        public GuildOptionData(GuildOptionData other)
+        {
+            EmblemName = other.EmblemName;
+            notice = other.notice;
+            Location = other.Location;
+            LimitType = other.LimitType;
+            OpenType = other.OpenType;
+            MinLimitLevel = other.MinLimitLevel;
+            MaxLimitLevel = other.MaxLimitLevel;
+        }
     }
 
     public class GuildDetailData
@@ -86,6 +91,23 @@ namespace ZenviRen.UI.Guild
 
             return memberList;
         }
+
+        public GuildDetailData() {}
+
+        /// <summary>A copy handed to the UI: basic and option data and the member rows are copied too.</summary>
+        public GuildDetailData(GuildDetailData other)
+        {
+            BasicData = other.BasicData == null ? null : new GuildBasicData { ID = other.BasicData.ID, GuildName = other.BasicData.GuildName };
+            OptionData = other.OptionData == null ? null : new GuildOptionData(other.OptionData);
+            GuildMasterName = other.GuildMasterName;
+            GuildLevel = other.GuildLevel;
+            GuildExp = other.GuildExp;
+            MaxExp = other.MaxExp;
+            MemberCount = other.MemberCount;
+            MaxMember = other.MaxMember;
+            WeeklySurpport = other.WeeklySurpport;
+            MemberList = other.MemberList == null ? null : other.GetCopiedMemberList();
+        }
     }
 
     public class ChatData_Chat : IChatData, IScrollItemData
@@ -118,6 +140,19 @@ namespace ZenviRen.UI.Guild
 
         long chatIndex;
         public long ChatIndex { get { return chatIndex; } set { chatIndex = value; } }
+
+        public ChatData_Chat() {}
+
+        public ChatData_Chat(ChatData_Chat other)
+        {
+            chatType = other.chatType;
+            CharacterName = other.CharacterName;
+            CharacterIconName = other.CharacterIconName;
+            FlagIconName = other.FlagIconName;
+            chatText = other.chatText;
+            dateTime = other.dateTime;
+            chatIndex = other.chatIndex;
+        }
     }
 
     public class ChatData_Notice : IChatData, IScrollItemData
@@ -209,6 +244,16 @@ namespace ZenviRen.UI.Guild
 
         long chatIndex;
         public long ChatIndex { get { return chatIndex; } set { chatIndex = value; } }
+
+        public ChatData_Notice() {}
+
+        public ChatData_Notice(ChatData_Notice other)
+        {
+            chatType = other.chatType;
+            noitceType = other.noitceType;
+            _params = other._params;
+            chatIndex = other.chatIndex;
+        }
     }
 
     public class ChatData_RequestCard : IChatData, IScrollItemData
@@ -247,6 +292,24 @@ namespace ZenviRen.UI.Guild
         public bool IsMyReqeust;
         /// <summary> 보유 불가 데이터 인지 </summary>
         public bool Dominateable;
+
+        public ChatData_RequestCard() {}
+
+        public ChatData_RequestCard(ChatData_RequestCard other)
+        {
+            chatType = other.chatType;
+            chatText = other.chatText;
+            chatIndex = other.chatIndex;
+            UserId = other.UserId;
+            UserName = other.UserName;
+            CardName = other.CardName;
+            Count = other.Count;
+            MaxCount = other.MaxCount;
+            CardRow = other.CardRow;
+            Expire = other.Expire;
+            IsMyReqeust = other.IsMyReqeust;
+            Dominateable = other.Dominateable;
+        }
     }
 
     public class ChatData_GuildLevelUp : IChatData, IScrollItemData

@@ -8,6 +8,7 @@ namespace ZenviRen.UI.Guild
 {
     public class GuildTabUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject inputBlock;
         [SceneObject("./TabUI")]
         private TabUI tabUI;
         [SceneObject("./TabUI/TabMenu_Skyblue40_#0")]

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
@@ -19,8 +18,13 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Guild
 {
+	using static ZenviRen.Data.DB;
+	using GuildLevelData = ZenviRen.Data.GuildLevelData;
 	public partial class RequestCardListPopup : BasePopup
 	{
+		[SerializeField] private GameObject cardItem;
+		[SerializeField] private GameObject cardItemLast;
+		[SerializeField] private GameObject noResult;
 		public class Show : MessageBase
 		{
 			public int GuildLevel;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI;
@@ -13,6 +12,8 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Guild
 {
+	using static ZenviRen.Data.DB;
+	using CardData = EvtaRel.Data.CardData;
 	public class RequestCardScrollItem : ScrollItem
 	{
 		private List<Button> buttonList;

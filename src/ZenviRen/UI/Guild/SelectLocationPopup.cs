@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
@@ -15,6 +15,7 @@ namespace ZenviRen.UI.Guild
     /// </summary>
     public class SelectLocationPopup : BasePopup
     {
+        [SerializeField] private GameObject buttonSample;
         public class Show : MessageBase
         {
             public string SelectedLocation;

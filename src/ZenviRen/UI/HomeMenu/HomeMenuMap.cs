@@ -5,23 +5,17 @@ using Melvezo;
 using ZenviRen.Protocol;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Config;
 using ZenviRen.Localization;
 using IxmeZa;
-using ModuleExtension;
-using MVCampaignModule;
-using MVRankingModule;
-using MVCharacterSelectionModule;
-using MVStateModule;
-using MVUIInputModule;
+using static MVStateModule;
+using static MVUIInputModule;
 using SilvervineServerEngine;
 using Sirenix.OdinInspector;
 
-using ZenviRen.MainMenuModule;
+using static ZenviRen.MainMenuModule;
 using static EvtaRel.ClientAppDefs;
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using ZenviRen.Sound;
-using ZenviRen.UI.EventMode;
 using EvtaRel;
 using UnityEngine.Events;
 
@@ -29,6 +23,14 @@ namespace ZenviRen.UI.HomeMenu
 {
     public partial class HomeMenuMap : MVUIPartBehaviour
     {
+        [SerializeField] private TextTranslator button_Arena_ProgressState_SeasonInfo_Preparing_DateText;
+        [SerializeField] private TextTranslator button_Arena_ProgressState_SeasonInfo_Progress_DateText;
+        [SerializeField] private TextTranslator button_Arena_ProgressState_SeasonInfo_Progress_StatusText;
+        [SerializeField] private TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Preparing_DateText;
+        [SerializeField] private TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Progress_DateText;
+        [SerializeField] private TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Progress_StatusText;
+        [SerializeField] private GameObject eventBanner;
+        [SerializeField] private GameObject inputBlock;
         #region UIGameObject
 
         [SceneObject("./Scroll View")]

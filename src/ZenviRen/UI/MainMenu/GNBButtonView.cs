@@ -2,9 +2,8 @@ namespace ZenviRen.UI.MainMenu
 {
 	using Melvezo;
 	using ZenviRen.ReddotIndicator;
-	using ZenviRen.ReddotMessage;
+	using static ZenviRen.ReddotMessage;
 	using ZenviRen.Localization;
-	using ZenviRen.Indicator;
 	using ZenviRen.Data;
 	using ZenviRen.Sound;
 
@@ -12,10 +11,8 @@ namespace ZenviRen.UI.MainMenu
 	using UnityEngine.UI;
 
 	using IxmeZa;
-	using IxmeZa.MVObserver;
-	using IxmeZa.Table;
 
-	using MVUIInputModule;
+	using static MVUIInputModule;
 
 	public class GNBButtonView : MVUIPartBehaviour
 	{

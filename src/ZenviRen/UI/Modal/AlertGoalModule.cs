@@ -2,12 +2,10 @@ using EvtaRel.Duel;
 using System.Collections;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DailyMission;
 using ZenviRen.UI.Modal;
 using Melvezo;
-using Melvezo.Extension;
 using UnityEngine;
 
 namespace ZenviRen.UI.Modal

@@ -4,7 +4,7 @@ using EvtaRel;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using MVStateModule;
+using static MVStateModule;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -40,7 +40,7 @@ namespace ZenviRen.UI.Modal
             if (!enabled)
                 return;
             
-            this.SetActive(bgTrigger, false);
+            bgTrigger.SetActive(false);
             
             moveButton.onClick.AddListener(() =>
                                     {

@@ -1,5 +1,5 @@
 using EvtaRel;
-using MVStateModule;
+using static MVStateModule;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.Battle;
 using EvtaRel;
@@ -8,12 +8,14 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
-using TableAccessor;
 
 namespace ZenviRen.UI.Modal
 {
     public class ArenaRewardsPopup : BasePopup
     {
+        [SerializeField] private TextTranslator outcomeText;
+        [SerializeField] private TextTranslator scoreText;
+        [SerializeField] private TextTranslator titleText;
         [SceneObject("./Frame/CharacterMask/CARD_Leader")]
         private CardViewLeaderLayout leaderLayout;
 

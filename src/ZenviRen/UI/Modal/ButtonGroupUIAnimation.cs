@@ -8,6 +8,9 @@ namespace ZenviRen.UI.Modal
 {
     public partial class ButtonGroupUIAnimation : UIBehaviour
     {
+        private Dictionary<GameObject, Vector3> defaultPositionDict;
+        private List<GameObject> showList;
+        [SerializeField] private List<GameObject> targets = new List<GameObject>();
         private float hidePositionY;
 
         public ButtonGroupUIAnimation()

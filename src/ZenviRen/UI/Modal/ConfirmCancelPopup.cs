@@ -15,6 +15,12 @@ namespace ZenviRen.UI.Modal
     /// </summary>
     public class ConfirmCancelPopup : BasePopup
     {
+        [SerializeField] private Color contentColor_FGB;
+        [SerializeField] private Color contentColor_FR;
+        [SerializeField] private Color descriptionColor_FGB;
+        [SerializeField] private Color descriptionColor_FR;
+        [SerializeField] private Color titleColor_FGB;
+        [SerializeField] private Color titleColor_FR;
         // 팝업 프레임
         [SceneObject("./Frame")]
         StatusSelector frameSelector = null;

@@ -3,13 +3,16 @@ using UnityEngine.UI;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using Melvezo;
+using ZenviRen.Localization;
 
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Protocol;
 using ZenviRen.DeckEditor;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.ReddotIndicator;
+using CardData = EvtaRel.Data.CardData;
+using CardType = EvtaRel.Data.CardType;
 
 namespace ZenviRen.UI.Modal
 {
@@ -19,6 +22,8 @@ namespace ZenviRen.UI.Modal
     /// </summary>
     public class DetailCardPopup : BasePopup
     {
+        [SerializeField] private GameObject spaceUnderCard;
+        [SerializeField] private GameObject upgradeGroup;
         /// <summary>
         /// Message that redraws the popup from a fresh card row, for example after the card has
         /// been levelled up.

@@ -25,12 +25,20 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.Modal
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
+    using CardRarity = EvtaRel.Data.CardRarity;
+    using LeaderData = ZenviRen.Data.LeaderData;
+    using ScreenEx = IxmeZa.ScreenEx;
     public partial class ModalModule : Module
     {
+		[SerializeField] private List<GameObject> cachedPopups = new List<GameObject>();
+		private GameObject commonLayer;
+		[SerializeField] private Stack<IxmeZa.WeakReference<GameObject>> modalInstances = new Stack<IxmeZa.WeakReference<GameObject>>();
+		private GameObject topmostLayer;
 		public class EnableInputBlock : MessageBase {}
 
         public class DisableInputBlock : MessageBase {}
@@ -45,7 +53,7 @@ namespace ZenviRen.UI.Modal
             public IPopup Popup;
         }
 
-        public class DestroyModalInstanceMessage : MessageBase { }
+        public class DestroyModalInstanceMessage : MessageBase { public GameObject Target; }
 
         public class CloseAllPopup : MessageBase
         {

@@ -1,17 +1,16 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.Cutscene;
-using ZenviRen.Data.DB;
 using ZenviRen.DebugMenu;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.UI.Shop;
 using EvtaRel.Duel;
 using Melvezo;
-using Melvezo.ToyModule;
-using MVStateModule;
+using static Melvezo.ToyModule;
+using static MVStateModule;
 using MVTCG.Network;
 using NPA;
 using UnityEngine;
@@ -19,12 +18,16 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Modal
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Settings dialog. Awake wires every control once, and Initialize refreshes their state from
     /// the current settings each time the dialog is shown.
     /// </summary>
     public class OptionPopup : BasePopup
     {
+        [SerializeField] private GameObject battleTab;
+        [SerializeField] private GameObject devTab;
+        [SerializeField] private GameObject languageTab;
         #region Member Variables
         [SceneObject("./VoiceToggle")]
         Toggle voiceToggle;

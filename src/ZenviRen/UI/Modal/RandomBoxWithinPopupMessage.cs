@@ -97,6 +97,12 @@ namespace ZenviRen.UI.Modal
 
         private string key;
 
+        public RandomBoxCardPackDataConverter(string key)
+        {
+            this.key = key;
+            Convert();
+        }
+
         private void Convert()
         {
             var randomBoxCardPackData = new RandomBoxCardPackData();

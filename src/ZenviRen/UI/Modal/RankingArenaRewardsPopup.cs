@@ -7,19 +7,20 @@ using Sirenix.OdinInspector;
 using EvtaRel;
 using IxmeZa;
 using ZenviRen;
-using ZenviRen.ApplicationModule;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.Battle.BattleModule;
+using static ZenviRen.UI.Battle.BattleModule;
 
 namespace ZenviRen.UI.Modal
 {
+	using static ZenviRen.Data.DB;
 	public class RankingArenaRewardsPopup : BasePopup
 	{
+		[SerializeField] private TextTranslator scoreText;
+		[SerializeField] private TextTranslator titleText;
 		public class PopupData
 		{
 			public int Season;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;

@@ -1,17 +1,16 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
-using ZenviRen.Data.Provided;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using Melvezo;
-using Melvezo.GameSystem;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace ZenviRen.UI.Modal
 {
+    using static Melvezo.GameSystem;
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Popup for choosing the display language; only languages in the configured list get a
     /// visible, working radio button.

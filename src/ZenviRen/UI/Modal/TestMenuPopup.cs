@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.Modal.TestMenu;
@@ -22,15 +21,28 @@ using EvtaRel.Duel;
 using DG.Tweening;
 using System.Runtime.CompilerServices;
 using IxmeZa;
-using ZenviRen.Protocol.SilvervineRPC;
-using ZenviRen.UnlockMessage;
+using static ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.UnlockMessage;
 using ZenviRen.Data;
 
 namespace ZenviRen.UI.Modal
 {
+  using static ZenviRen.Data.DB;
+  using CardData = EvtaRel.Data.CardData;
   // 테스트용 메뉴....임을 표시하기 위하여 "Test"가 붙어 있습니다.
   public class TestMenuPopup : MVUIPartBehaviour
   {
+    [SerializeField] private GameObject addDeckWindow;
+    [SerializeField] private GameObject attendanceWindow;
+    [SerializeField] private GameObject buttonGroup;
+    [SerializeField] private GameObject cardWindow;
+    [SerializeField] private GameObject dailyMissionWindow;
+    [SerializeField] private GameObject expWindow;
+    [SerializeField] private GameObject guildWindow;
+    [SerializeField] private GameObject moneyWindow;
+    [SerializeField] private GameObject rankWindow;
+    [SerializeField] private GameObject stageWindow;
+    [SerializeField] private GameObject tutorialWindow;
     [Injection]
     DebugInfoCanvasController debugInfoController = default;
     [SceneObject("./ApplyText")]

@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.OperationMessage;
-using ZenviRen.Protocol.SilvervineRPC;
+using static ZenviRen.OperationMessage;
+using static ZenviRen.Protocol.SilvervineRPC;
 using EvtaRel;
 using DG.Tweening;
 using Melvezo;
@@ -16,12 +15,14 @@ using Timezone = SilvervineServerEngine.Timezone;
 
 namespace ZenviRen.UI.Operation
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Screen for the stage ladder: marks each stage icon, shows the reset time and counts down to
     /// it once a second.
     /// </summary>
     class OperationSceneView : MVUIPartBehaviour
     {
+        [SerializeField] private Transform operationGroup;
         [SceneObject("./Text_RemainTime")] Text remainTimeText;
         [SceneObject("./Text_ResetTime")] Text resetTimeText;
 

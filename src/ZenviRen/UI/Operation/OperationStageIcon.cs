@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Map;
 using DG.Tweening;
 using Melvezo;
-using Melvezo.UI.EasyUI;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,7 @@ using IxmeZa;
 using DG.Tweening;
 using Melvezo;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Sirenix.OdinInspector;
 using ZenviRen.AssetBundle;
 using ZenviRen.Localization;
@@ -15,6 +15,14 @@ namespace ZenviRen.UI.Operation
 {
     class OperationStartPopup : MVUIPartBehaviour
     {
+		[SerializeField] private GameObject backGround;
+		[SerializeField] private GameObject csPrefab;
+		[SerializeField] private GameObject deckListGroup;
+		[SerializeField] private GameObject rewardExp;
+		[SerializeField] private GameObject rewardGold;
+		[SerializeField] private GameObject rewardListGroup;
+		[SerializeField] private GameObject rewardPoint;
+		[SerializeField] private GameObject window;
 		[FoldoutGroup("Object Link"), Indent(1), SerializeField, TitleAttribute("Info")]
 		Text numberText;
 		[FoldoutGroup("Object Link"), Indent(1), SerializeField]

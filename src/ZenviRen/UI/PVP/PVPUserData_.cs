@@ -4,6 +4,7 @@ using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
 using Newtonsoft.Json;
+using PVPTierData = ZenviRen.Data.PVPTierData;
 
 namespace ZenviRen.UI.PVP
 {
@@ -14,6 +15,18 @@ namespace ZenviRen.UI.PVP
         public string UserName { get; private set; }
         public int Win { get; private set; }
         public int Lose { get; private set; }
+
+        /// <summary>A blank row that pads the list.</summary>
+        public PVPUserData() {}
+
+        public PVPUserData(PVPRanker ranker)
+        {
+            Rank = ranker.rank;
+            Tier = ranker.tier == null ? null : DB.PVPTierDataRepository.Find(ranker.tier);
+            UserName = ranker.userName;
+            Win = ranker.win;
+            Lose = ranker.lose;
+        }
     }
 
     /// <summary>

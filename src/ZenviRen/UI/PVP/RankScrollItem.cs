@@ -3,8 +3,6 @@ using ZenviRen.UI.PVP;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using GLEnums = Melvezo.GLEnums;
-using RDictionary = Melvezo.RDictionary;
 
 namespace ZenviRen.UI.PVP
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.Duel;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.Rank;
 using ZenviRen.UI.RankingArena;
@@ -17,10 +15,10 @@ using static ZenviRen.UI.ArenaPreparation.DeckCardList;
 using static ZenviRen.UI.ArenaPreparation.DeckInfo;
 using static ZenviRen.UI.Modal.ModalModule;
 using static ZenviRen.UI.Rank.RankStandByUI;
-using Handler = Melvezo.Handler;
 
 namespace ZenviRen.UI.PVP
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Lobby module for ranked play. It shows either the normal tier screen or the top-tier
     /// leaderboard, and it keeps the selected deck in sync with the deck toggles.

@@ -12,6 +12,8 @@ namespace ZenviRen.UI.PVP
 {
 	public partial class ResultView : Module
 	{
+		private GameObject resultView;
+		private GameObject resultViewPrefab;
 		#region Fields
 		[SceneObject("Root/Canvas")]
 		private Transform root;

@@ -1,6 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
-using ZenviRen.UI.Component;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using IxmeZa;
 using Sirenix.OdinInspector;

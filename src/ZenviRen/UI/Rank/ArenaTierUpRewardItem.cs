@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using IxmeZa;
@@ -13,8 +12,8 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Rank
 {
+    using static ZenviRen.Data.DB;
     using System.Linq;
-    using ZenviRen.UI.Component;
 
     public class ArenaTierUpRewardItem : ScrollItem
     {

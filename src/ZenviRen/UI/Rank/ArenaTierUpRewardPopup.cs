@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using Melvezo;
-using Melvezo.Core;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace ZenviRen.UI.Rank
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Lists every tier except the first as a reward entry, marks the entry matching the caller's
     /// tier name, and scrolls so that entry sits in the centre.

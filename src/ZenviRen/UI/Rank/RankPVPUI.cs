@@ -11,6 +11,7 @@ namespace ZenviRen.UI.Rank
 {
     public partial class RankPVPUI : MVUIPartBehaviour
     {
+        [SerializeField] private ZenviRen.Localization.TextTranslator tierTitleText;
         public class ShowRankingArenaInfoUI : MessageBase
         {
         }

@@ -2,21 +2,18 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.DuelScene;
-using ZenviRen.Handler;
 using ZenviRen.Protocol;
-using ZenviRen.State;
 using ZenviRen.UI.DuelResult;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
-using ZenviRen.UI.Navigation;
-using ZenviRen.UI.PVP.ResultView;
+using static ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.PVP.ResultView;
 using EvtaRel;
 using Melvezo;
 using IxmeZa;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using IxmeZa.Extension;
-using PlayRewardPopup = ZenviRen.UI.Modal.ModalModule.PlayRewardPopup;
+using CompetitiveArenaData = ZenviRen.Data.CompetitiveArenaData;
+using PVPTierData = ZenviRen.Data.PVPTierData;
 
 namespace ZenviRen.UI.Rank
 {

@@ -1,11 +1,9 @@
 using System;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
-using Melvezo.Core;
 using DG.Tweening;
 using IxmeZa;
 using UnityEngine;
@@ -13,8 +11,11 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Rank
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
     internal partial class RankResultUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject gradation;
         public class Initialize : MessageBase
         {
             public bool IsRankingArena;

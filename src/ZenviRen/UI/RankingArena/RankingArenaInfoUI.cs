@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel.Data;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using UnityEngine;
@@ -17,8 +16,11 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.RankingArena
 {
+    using static ZenviRen.Data.DB;
+    using CompetitiveArenaData = ZenviRen.Data.CompetitiveArenaData;
     public class RankingArenaInfoUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject bgTimer;
         /// <summary>
         /// 시즌 종료까지 남은 시간
         /// </summary>
@@ -280,11 +282,25 @@ namespace ZenviRen.UI.RankingArena
         /// </summary>
         public readonly int Score;
         public readonly bool IsMyRank;
+
+        public RankingArenaScrollData(ZenviRen.Protocol.PVPRanker ranker, ZenviRen.Protocol.UserCacheItem userCache)
+        {
+            Rank = ranker.rank;
+            TierName = ranker.tier;
+            UserName = userCache?.userName ?? ranker.userName;
+            // The representative card is the profile image the player chose, else the leader of the ranked deck.
+            LeaderCardName = userCache?.profileImage ?? ranker.deck?.LeaderCard;
+            GuildName = userCache?.guildName;
+            GuildLevel = userCache?.guildLevel;
+            Score = ranker.score;
+            IsMyRank = ranker.userId == GameSystem.FindModule<MVTCG.Network.ServerDataModule>()?.UserId;
+        }
     }
 
 
     public class RankingArenaRankScrollItem : ScrollItem
     {
+        [SerializeField] private TextTranslator scoreText;
         [SceneObject("./")]
         private StateSelector_V3 selector;
 
@@ -359,5 +375,11 @@ namespace ZenviRen.UI.RankingArena
         /// 지금 티어에 해당되는지 체크한다.
         /// </summary>
         public bool IsMyTier;
+
+        public RankingArenaRewardData(CompetitiveArenaData competitiveArenaData, bool isMyTier)
+        {
+            CompetitiveArenaData = competitiveArenaData;
+            IsMyTier = isMyTier;
+        }
     }
 }

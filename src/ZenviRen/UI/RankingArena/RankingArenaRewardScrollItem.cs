@@ -1,8 +1,9 @@
+using ZenviRen.Data;
+
 namespace ZenviRen.UI.RankingArena
 {
 	using System;
-	using Data;	
-    using Data.DB;
+    using static ZenviRen.Data.DB;
     using Melvezo;
     using Localization;
     using UI.StateSelector;

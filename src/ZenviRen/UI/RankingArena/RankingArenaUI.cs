@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.UI;
@@ -17,8 +16,11 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.RankingArena
 {
+    using static ZenviRen.Data.DB;
     public class RankingArenaUI : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject noRecord;
+        [SerializeField] private GameObject recordGroup;
         [SceneObject("./TabUI")] TabUI tabUI;
         [SceneObject("./MyRankScrollRect")] MVScrollRect myRankScrollRect;
         [SceneObject("./Top100ScrollRect")] MVScrollRect top100ScrollRect;

@@ -9,7 +9,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using ZenviRen;
 using ZenviRen.UI;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Localization;
 using IxmeZa;
@@ -15,6 +14,7 @@ using ZenviRen.Sound;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Popup listing the cards of a bought or supplied deck; the slots are the CardViewImage
     /// children found under DeckCardList.

@@ -8,9 +8,21 @@ namespace ZenviRen.UI.Shop
 {
     public partial class RandomBoxCardPackImage
     {
+        private GameObject imageGameObject;
         public Image ImageComponent { get; private set; }
 
         private RandomBoxCardPackData randomBoxData;
+
+        /// <summary>
+        /// Makes a UI object of that name with an Image showing the pack's image; SetParent places it.
+        /// </summary>
+        public RandomBoxCardPackImage(string name, RandomBoxCardPackData randomBoxData)
+        {
+            this.randomBoxData = randomBoxData;
+            imageGameObject = new GameObject(name, typeof(RectTransform), typeof(Image));
+            ImageComponent = imageGameObject.GetComponent<Image>();
+            SetCardPackImage();
+        }
 
         private void SetCardPackImage()
         {

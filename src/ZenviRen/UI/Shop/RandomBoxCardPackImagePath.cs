@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 
 namespace ZenviRen.UI.Shop
@@ -10,6 +10,14 @@ namespace ZenviRen.UI.Shop
         private RandomBoxCardPackData randomBoxData;
 
         private readonly string defaultCardPackImagePath;
+
+        public RandomBoxCardPackImagePath(RandomBoxCardPackData randomBoxData)
+        {
+            this.randomBoxData = randomBoxData;
+            // The image shown for a box without its own pack image.
+            defaultCardPackImagePath = "Images/RandomBox/CardPack_Default";
+            LoadImagePath();
+        }
 
         /// <summary>
         /// Falls back to defaultCardPackImagePath when the box is unknown or its image path is null

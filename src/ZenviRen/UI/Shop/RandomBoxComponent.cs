@@ -1,10 +1,6 @@
-using CardMV.Data;
-using ZenviRen.State;
-using ZenviRen.UI.Entity;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using ZenviRen.Asset;
 using ZenviRen.Data;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
@@ -19,6 +15,35 @@ namespace ZenviRen.UI.Shop
 {
     public partial class RandomBoxComponent : MonoBehaviour
     {
+        public Button ExitButton;
+        public Image InterBlack;
+        public Button OpenAllButton;
+        public Image OverlayImage;
+        public GameObject ScreenButtonRaycastTarget;
+        public Canvas UiCanvas;
+        public Transform Contents;
+        public Text GoldCountText;
+        public Text ParticleCountText;
+        public StatusSelector ParticleIconSelector;
+        public MeterBase UpgradeGauge;
+        public Text UpgradeGaugeText;
+        public GameObject CaptureGroup;
+        public Text CardCountText;
+        public ZenviRen.CardLevelUpScene.ExpIndicator ExpIndicator;
+        public Text GoldPriceText;
+        public Vector3 InitialCameraPos;
+        public Vector3 InitialCanvasPos;
+        public Button LeftButton;
+        public Camera MainCamera;
+        public Canvas MainCanvas;
+        public GameObject MoneyProfileGroup;
+        public GameObject NonCaptureGroup;
+        public StatusSelector ParticlePriceIconSelector;
+        public Text ParticlePriceText;
+        public Button RightButton;
+        public Button ShareButton;
+        public Button UpgradeButton;
+        public StatusSelector UpgradeStatus;
         /// <summary>
         /// Hides the optional parts at start; the presentations turn on only those that are needed.
         /// </summary>

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
@@ -18,8 +17,16 @@ using SilvervineServerEngine;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     public partial class RandomBoxDetailPopup : BasePopup
     {
+        [SerializeField] private GameObject buttonGroup;
+        [SerializeField] private GameObject cardLayout;
+        [SerializeField] private GameObject frameGreen;
+        [SerializeField] private GameObject framePurple;
+        [SerializeField] private GameObject moneyIcon;
+        [SerializeField] private GameObject moneyIconBG;
+        [SerializeField] private GameObject probabilityCardList;
         [SceneObject("./")] StatusSelector selector = null;
         [SceneObject("./Background")] BackgroundTrigger bgTrigger = null;
         [SceneObject("./CloseButton")] Button closeButton = null;

@@ -8,11 +8,30 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
+using CardData = EvtaRel.Data.CardData;
+using CardRarity = EvtaRel.Data.CardRarity;
 
 namespace ZenviRen.UI.Shop
 {
     public partial class RandomBoxItemController : MonoBehaviour
     {
+        public Canvas Canvas;
+        [SerializeField] private Image BlackImage;
+        private MeshRenderer[] cachedMeshRenderers;
+        [SerializeField] private GameObject CardContainer;
+        private float currentAngle;
+        [SerializeField] private System.Collections.Generic.List<GameObject> despawnList = new System.Collections.Generic.List<GameObject>();
+        public PlayableDirectorHelper Helper;
+        private HolderableAnimator[] holderableAnimators;
+        private bool isRegistered;
+        [SerializeField] private RandomBoxMainPresentation mainPresentation;
+        private Material meshMaterial;
+        private int position;
+        private RandomBoxPresentationData presData;
+        [SerializeField] private Transform ShardContainer;
+        [SerializeField] private Transform ShardRoot;
+        [SerializeField] private System.Collections.Generic.List<Tween> tweenKeeper = new System.Collections.Generic.List<Tween>();
+        private float unitAngle;
         private void OnDestroy()
         {
             if (isRegistered && GameSystem.IsInitialized) GameSystem.UnregisterObject(this);

@@ -4,10 +4,7 @@ using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Lobby;
-using ZenviRen.Lobby.Data;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.Timeline;
@@ -24,8 +21,25 @@ using Random = UnityEngine.Random;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     public abstract partial class RandomBoxPresentationBase
     {
+        public RandomBoxComponent Root { get; private set; }
+        public RandomBoxPresentationData Data { get; private set; }
+        protected RandomBoxMainPresentation MainPresentation;
+        private UpgradeDifferenceIndicator upgradeTopIndicator;
+
+        protected RandomBoxPresentationBase(RandomBoxComponent root, RandomBoxPresentationData data)
+        {
+            Root = root;
+            Data = data;
+            // The tuning data sits on the object of the main presentation (RandomBoxMainPresentation reads it there).
+            MainPresentation = data.GetComponent<RandomBoxMainPresentation>();
+        }
+
+        /// <summary>The card item now in front, the one the upgrade indicators and bindings refer to.</summary>
+        public abstract RandomBoxItemController GetCurrentItem();
+
         public Action OnComplete { get; set; }
 
         // Input lock 값이 1 이상이면 Input이 중단된다.
@@ -56,6 +70,35 @@ namespace ZenviRen.UI.Shop
             public readonly int RequiredParticleCount;
             public readonly string RequiredParticleName;
             public readonly int CurrentParticleCount;
+
+            /// <summary>
+            /// The upgrade state of a card as the pack reveals it: the copies of this pack not yet shown
+            /// (mainPresentation.CardCounts) are left out of the owned count, so the count grows card by card.
+            /// Particles are needed for the cards still missing, at the rarity's particle ratio.
+            /// </summary>
+            public UpgradeStatus(CardData cardData, RandomBoxMainPresentation mainPresentation)
+            {
+                var card = GameSystem.FindModule<CardModule>()?.GetCard(cardData.name);
+                int level = card == null ? 1 : card.level;
+                RequiredCardCount = CardLevelUpRepository.GetRequiredCount(cardData.rarity, level);
+                RequiredGold = CardLevelUpRepository.GetRequiredGold(cardData.rarity, level);
+
+                int notShown = 0;
+                if (mainPresentation != null && mainPresentation.CardCounts != null)
+                    mainPresentation.CardCounts.TryGetValue(cardData.name, out notShown);
+                CurrentCardCount = Math.Max(0, (card == null ? 0 : card.extra) - notShown);
+
+                var goldQuery = new MoneyModule.GetMoneyQuery(EvtaRel.MoneyType.Gold.RawValue);
+                CurrentGold = goldQuery.Query() ? goldQuery.Money : 0;
+
+                if (CardRarityDataRepository.Data.TryGetValue(cardData.rarity, out var rarityData))
+                {
+                    RequiredParticleName = rarityData.ParticleName;
+                    RequiredParticleCount = Math.Max(0, RequiredCardCount - CurrentCardCount) * rarityData.RatioOfExtraToParticle;
+                    var particleQuery = new MoneyModule.GetMoneyQuery(rarityData.ParticleName);
+                    CurrentParticleCount = particleQuery.Query() ? particleQuery.Money : 0;
+                }
+            }
 
             /// <summary>
             /// 강화 최대 레벨 여부
@@ -669,7 +712,7 @@ namespace ZenviRen.UI.Shop
             Root.ExpIndicator.        SetActive(false);
         }
 
-        protected void SetupUpgradeIndicators(CardData cardData, RandomBoxItemController controller, bool showGaugeAnimation, bool isCardEnter)
+        protected void SetupUpgradeIndicators(CardData cardData, RandomBoxItemController controller, bool showGaugeAnimation = false, bool isCardEnter = false)
         {
             // With no owned card info, nothing is shown and no click handler is bound, so the
             // button keeps any listener left from an earlier card.

@@ -3,7 +3,6 @@ using System.Linq;
 using EvtaRel.Data;
 using DG.Tweening;
 using Melvezo;
-using Melvezo.UI.CanvasComponent;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -16,6 +15,9 @@ namespace ZenviRen.UI.Shop
 {
     public class RandomBoxPresentationTypeA : RandomBoxPresentationBase
     {
+        private PlayableDirectorHelper appearTimeline;
+        private List<RandomBoxItemController> cardAnchorList;
+        private int currentFront;
         public RandomBoxPresentationTypeA(RandomBoxComponent root, RandomBoxPresentationData data) : base(root, data)
         {
             cardAnchorList = new List<RandomBoxItemController>();

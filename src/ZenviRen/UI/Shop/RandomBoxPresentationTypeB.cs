@@ -16,6 +16,11 @@ namespace ZenviRen.UI.Shop
     /// </summary>
     class RandomBoxPresentationTypeB : RandomBoxPresentationBase
     {
+        private RandomBoxItemController currentCard;
+        private int currentCardCount;
+        private RandomBoxItemController nextCard;
+        private List<CardData> notCreatedCardDataList;
+        private int totalCardCount;
         public RandomBoxPresentationTypeB(RandomBoxComponent root, RandomBoxPresentationData data) : base(root, data)
         {
         }

@@ -1,8 +1,6 @@
-using ZenviRen.Data.DB;
-using ZenviRen.Data.DB.Schema;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using ZenviRen.UI.StateSelector;
 using EvtaRel;
 using EvtaRel.Data;
@@ -22,8 +20,15 @@ using ZenviRen.Sound;
 
 namespace ZenviRen.UI.Shop
 {
+	using static ZenviRen.Data.DB;
+	using CardData = EvtaRel.Data.CardData;
+	using CardType = EvtaRel.Data.CardType;
 	public partial class ShopItemDetailPopup : BasePopup
 	{
+		[SerializeField] private GameObject moneyIcon;
+		[SerializeField] private GameObject moneyIcon2;
+		[SerializeField] private GameObject moneyIconBG;
+		[SerializeField] private GameObject payermentServiceAct;
 		public enum Type
 		{
 			Card,
@@ -640,7 +645,7 @@ namespace ZenviRen.UI.Shop
 						checkBillingPolicy.itemLocalPrice = shopItemData.ToyLocalPrice;
 						checkBillingPolicy.Dispatch();
 					}
-					else if (!FeatureMatrix.Get("TestingModule"))
+					else if (FeatureMatrix.Get("TestingModule") == FeatureOption.Enable)
 					{
 						ZenviRen.TestingModule.InAppPurchase inAppPurchase = new ZenviRen.TestingModule.InAppPurchase();
 						inAppPurchase.productId = shopItemData.ToyProductId;
@@ -716,7 +721,7 @@ namespace ZenviRen.UI.Shop
 						checkBillingPolicy.itemLocalPrice = shopItemData.ToyLocalPrice;
 						checkBillingPolicy.Dispatch();
 					}
-					else if (!FeatureMatrix.Get("TestingModule"))
+					else if (FeatureMatrix.Get("TestingModule") == FeatureOption.Enable)
 					{
 						ZenviRen.TestingModule.InAppPurchase inAppPurchase = new ZenviRen.TestingModule.InAppPurchase();
 						inAppPurchase.productId = shopItemData.ToyProductId;
@@ -824,7 +829,7 @@ namespace ZenviRen.UI.Shop
 						checkBillingPolicy.itemLocalPrice = shopItemData.ToyLocalPrice;
 						checkBillingPolicy.Dispatch();
 					}
-					else if (!FeatureMatrix.Get("TestingModule"))
+					else if (FeatureMatrix.Get("TestingModule") == FeatureOption.Enable)
 					{
 						ZenviRen.TestingModule.InAppPurchase inAppPurchase = new ZenviRen.TestingModule.InAppPurchase();
 						inAppPurchase.productId = shopItemData.ToyProductId;
@@ -892,7 +897,7 @@ namespace ZenviRen.UI.Shop
 						checkBillingPolicy.itemLocalPrice = shopItemData.ToyLocalPrice;
 						checkBillingPolicy.Dispatch();
 					}
-					else if (!FeatureMatrix.Get("TestingModule"))
+					else if (FeatureMatrix.Get("TestingModule") == FeatureOption.Enable)
 					{
 						ZenviRen.TestingModule.InAppPurchase inAppPurchase = new ZenviRen.TestingModule.InAppPurchase();
 						inAppPurchase.productId = shopItemData.ToyProductId;

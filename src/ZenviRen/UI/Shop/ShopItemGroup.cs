@@ -7,12 +7,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Sound;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.Shop.ShopSceneModule;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopSceneModule;
+using static ZenviRen.UI.Shop.ShopMessage;
 using ZenviRen.Protocol;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using IxmeZa;
 using MVTCG.Network;
 using EvtaRel;
@@ -22,12 +21,15 @@ using ZenviRen;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// One shop category section: a translated title, an optional countdown comment, an optional
     /// currency display, the item tiles and a paid refresh button.
     /// </summary>
     public class ShopItemGroup : MVUIPartBehaviour
     {
+        [SerializeField] private GameObject costGroup;
+        [SerializeField] private Dictionary<string, GameObject> items = new Dictionary<string, GameObject>();
         public class RefreshData
         {
             public ShopRow Row { get; set; }

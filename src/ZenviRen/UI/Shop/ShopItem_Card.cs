@@ -1,7 +1,6 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using EvtaRel.Data;
 using Melvezo;
 using System.Linq;
@@ -10,6 +9,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     public class ShopItem_Card : BaseShopItem
     {
         [SceneObject("./CARD_Hand_RT")]

@@ -1,8 +1,7 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using EvtaRel.Data;
 using Melvezo;
 using IxmeZa;
@@ -15,8 +14,10 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     public class ShopItem_CosmicCluster : BaseShopItem
     {
+        [SerializeField] private GameObject eventBand;
         public class ProductView
         {
             public GameObject Root;

@@ -6,12 +6,12 @@ using IxmeZa;
 using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.CardModule;
+using static ZenviRen.CardModule;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Shop tile for an event random box: icon, name, free-purchase count or countdown, an optional
     /// featured card and an optional end date.

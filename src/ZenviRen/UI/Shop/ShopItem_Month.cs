@@ -5,8 +5,8 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.Shop
 {

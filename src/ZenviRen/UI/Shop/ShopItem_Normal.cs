@@ -4,7 +4,7 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.Shop
 {

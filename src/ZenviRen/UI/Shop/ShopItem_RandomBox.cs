@@ -6,11 +6,11 @@ using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Random box tile; the free-purchase text is switched on and off through the state selector
     /// instead of the GameObject.

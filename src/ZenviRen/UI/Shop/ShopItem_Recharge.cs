@@ -6,11 +6,11 @@ using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
 
 namespace ZenviRen.UI.Shop
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Currency recharge tile with the amount, an optional bonus line and a free-purchase
 	/// countdown.

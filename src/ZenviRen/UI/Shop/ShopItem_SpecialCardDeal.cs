@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
@@ -18,6 +17,8 @@ using Timestamp = SilvervineServerEngine.Timestamp;
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
+    using CardData = EvtaRel.Data.CardData;
     public class ShopItem_SpecialCardDeal : BaseShopItem
     {
         [SceneObject("./")] private ZenviRen.UI.StateSelector.StateSelector_V3 selector;

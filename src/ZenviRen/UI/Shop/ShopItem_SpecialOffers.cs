@@ -1,4 +1,3 @@
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using EvtaRel;
@@ -13,6 +12,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.Shop
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Shop entry for a limited-time bundle: name, comments, a countdown to the daily reset and up
 	/// to four bundled goods.

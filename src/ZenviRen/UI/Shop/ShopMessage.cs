@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.Cards;
 using Melvezo;
 using System;
 using System.Collections.Generic;
@@ -65,11 +64,17 @@ namespace ZenviRen.UI.Shop
 		{
 			public readonly ShopItemUIData ShopItemUIData;
 			/// <summary>
-			/// Callbacks are readonly fields with no constructor shown, so they keep their default
-			/// null unless set by reflection or a subclass.
+			/// Callbacks run after the purchase succeeded or failed; either may be null.
 			/// </summary>
 			public readonly Action OnSuccessPresentation;
 			public readonly Action OnFailPresentation;
+
+			public BuyShopItem(ShopItemUIData shopItemUIData, Action onSuccessPresentation = null, Action onFailPresentation = null)
+			{
+				ShopItemUIData = shopItemUIData;
+				OnSuccessPresentation = onSuccessPresentation;
+				OnFailPresentation = onFailPresentation;
+			}
 		}
 
 		public class CompleteBuyShopItem : MessageBase

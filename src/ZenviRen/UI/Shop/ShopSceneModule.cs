@@ -6,10 +6,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
-using Melvezo.LifetimeAssistant;
-using Melvezo.FeatureControl;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.Protocol;
 using ZenviRen.ReddotIndicator;
@@ -17,15 +14,13 @@ using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
 using EvtaRel;
-using EvtaRel.Auth;
-using EvtaRel.RandomShop;
 using MVTCG.Network;
-using EvtaRel.Scene;
 using SilvervineServerEngine;
 
 
 namespace ZenviRen.UI.Shop
 {
+    using static ZenviRen.Data.DB;
     public class ShopSceneModule : Module
     {
         public class InitShopScene : MessageBase

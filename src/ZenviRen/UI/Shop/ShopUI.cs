@@ -1,12 +1,12 @@
 using UnityEngine;
 using Melvezo;
-using ZenviRen.Presentation.SceneTransition;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.UI.Modal.ModalModule;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using DG.Tweening;
 using IxmeZa;
 
@@ -14,6 +14,7 @@ namespace ZenviRen.UI.Shop
 {
 	public class ShopUI : MVUIPartBehaviour
 	{
+		[SerializeField] private GameObject inputBlock;
 		#region Messages
 		public class ShopGroupMessage : MessageBase
 		{
@@ -97,6 +98,7 @@ namespace ZenviRen.UI.Shop
 		/// </summary>
 		public class FindShopItemPathByName : QueryBase
 		{
+			[QueryReply] public GameObject Item;
 			public string Name;
 			[QueryReply] public string Path;
 		}

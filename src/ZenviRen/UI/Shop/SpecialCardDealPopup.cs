@@ -1,30 +1,33 @@
+using ZenviRen.Localization;
+
 namespace ZenviRen.UI.Shop
 {
 	using System;
 	using System.Collections.Generic;
-	using CardModule;
+	using static CardModule;
 	using ZenviRen;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using EvtaRel.Data;
 	using DG.Tweening;
 	using Melvezo;
-	using Melvezo.ToyModule;
+	using static Melvezo.ToyModule;
 	using NPA;
-	using Localization;
-	using MoneyModule;
-	using TestingModule;
+	using static MoneyModule;
+	using static TestingModule;
 	using UI;
 	using UI.Modal;
-	using UI.Modal.ModalModule;
+	using static UI.Modal.ModalModule;
 	using UI.StateSelector;
-	using TOYSDK;
-	using UI.Values;
 	using UnityEngine;
 	using UnityEngine.Events;
 	using UnityEngine.UI;
 
 	public class SpecialCardDealPopup : BasePopup
 	{
+		[SerializeField] private GameObject moneyIcon;
+		[SerializeField] private GameObject moneyIcon2;
+		[SerializeField] private GameObject moneyIconBG;
+		[SerializeField] private GameObject payermentServiceAct;
 		protected override void Awake()
 		{
 			base.Awake();

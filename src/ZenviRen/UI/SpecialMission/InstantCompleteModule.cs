@@ -1,10 +1,9 @@
 using ZenviRen.DuelScene;
 using ZenviRen.UI.Modal;
-using EvtaRel.Protocol;
 using Melvezo;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.SpecialMission
 {

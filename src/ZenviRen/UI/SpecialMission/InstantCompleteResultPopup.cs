@@ -1,12 +1,10 @@
-using Anonymous;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.MoneyModule;
+using static ZenviRen.MoneyModule;
 using ZenviRen.Sound;
-using ZenviRen.UI.MenuSceneModule.SpecialMissionModule;
-using ZenviRen.UI.SpecialMission.InstantCompleteModule;
+using static ZenviRen.UI.SpecialMission.InstantCompleteModule;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.UserProfile;
+using static ZenviRen.UI.UserProfile;
 using EvtaRel;
 using DG.Tweening;
 using Melvezo;
@@ -20,6 +18,8 @@ namespace ZenviRen.UI.SpecialMission
 {
     public partial class InstantCompleteResultPopup_new : BasePopup
     {
+        [SerializeField] private TextTranslator button2Text;
+        [SerializeField] private TextTranslator stageText;
         #region Variables
 
         [SerializeField]

@@ -9,18 +9,19 @@ using Melvezo;
 using EvtaRel;
 using IxmeZa;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
 
 namespace ZenviRen.UI.SpecialMission
 {
+    using static ZenviRen.Data.DB;
     /// <summary>
     /// Scroll row listing one instantly completed mission's rewards; reward slots are pooled and
     /// reused across SetData calls.
     /// </summary>
     public class InstantCompleteScrollItem : ScrollItem
     {
+        [SerializeField] private GameObject line;
         List<RewardSlot_V2> rewardSlotList = new List<RewardSlot_V2>();
 
         [SceneObject("./")] StateSelector_V3 selector;

@@ -7,6 +7,7 @@ using ZenviRen.UI;
 using ZenviRen.Sound;
 using ZenviRen.Protocol;
 using ZenviRen.Localization;
+using RewardData = ZenviRen.Data.RewardData;
 
 namespace ZenviRen.UI.SpecialMission
 {

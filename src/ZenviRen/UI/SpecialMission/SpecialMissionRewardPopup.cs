@@ -6,10 +6,10 @@ using ZenviRen.Data;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.SpecialMission
 {
+    using static ZenviRen.Data.DB;
     public class SpecialMissionRewardPopup : BasePopup
     {
         [SceneObject("./Background")] BackgroundTrigger bgTrigger;

@@ -13,6 +13,10 @@ namespace ZenviRen.UI.SpecialMission
 {
     partial class SpecialMissionStageIcon : MonoBehaviour
     {
+        private List<StatusSelector> achieveList;
+        private CanvasGroup current;
+        private CanvasGroup locked;
+        private CanvasGroup unlocked;
         /// <summary>
         /// Resolves the three state groups and hides them all, so Init only has to switch on the
         /// one matching the stage state.

@@ -8,6 +8,8 @@ namespace ZenviRen.UI.SpecialMission
 {
     partial class SpecialMissionStageLine : MonoBehaviour
     {
+        private Transform lineHorizontal_Off;
+        private Transform lineHorizontal_On;
         /// <summary>
         /// Starts every line in its off look until SetToggle or AddLine changes it.
         /// </summary>

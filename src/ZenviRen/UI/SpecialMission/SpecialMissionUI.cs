@@ -4,26 +4,20 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using ZenviRen.Localization;
-using ZenviRen.Config;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.UI.SpecialMission;
 using ZenviRen.Data;
-using ZenviRen.SpecialMissionMessage;
-using ZenviRen.Data.DB;
-using ZenviRen.Battle.Presentation.Spot;
-using ZenviRen.StageMapUI;
+using static ZenviRen.SpecialMissionMessage;
 using ZenviRen.ReddotIndicator;
 using DG.Tweening;
-using ZenviRen.SaveLoadToServer;
-using ZenviRen.SaveLoadToServerMessage;
-using EvtaRel.ListServer;
 using EvtaRel.Duel;
-using ZenviRen.UnlockMessage;
+using static ZenviRen.UnlockMessage;
 
 namespace ZenviRen.UI.SpecialMission
 {
+	using static ZenviRen.Data.DB;
 	public class SpecialMissionUI : MVUIPartBehaviour
 	{
 		public class SpecialMissionUIInitialize : MessageBase

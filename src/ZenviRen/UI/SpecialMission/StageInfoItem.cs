@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using Melvezo;
@@ -9,6 +8,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.SpecialMission
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// One entry in the special-mission stage list. It shows the clear state, the opponent leader
 	/// card, the stage order and sub-quest progress.

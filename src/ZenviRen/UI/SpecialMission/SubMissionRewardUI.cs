@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using Melvezo;
@@ -9,6 +8,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.SpecialMission
 {
+  using static ZenviRen.Data.DB;
   public class SubMissionRewardUI : MVUIPartBehaviour
   {
     public class Initialize : MessageBase

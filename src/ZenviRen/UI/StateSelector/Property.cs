@@ -83,6 +83,7 @@ namespace ZenviRen.UI.StateSelector
     [Serializable]
     partial class GraphicProperty : BaseProperty<Graphic>
     {
+        public Color Color;
         public bool UseColor;
 
         public override void Apply()
@@ -169,6 +170,7 @@ namespace ZenviRen.UI.StateSelector
     [Serializable]
     partial class ShadowProperty : BaseProperty<Shadow>
     {
+        [SerializeField] private Color EffectColor;
         public bool UseEffectColor;
 
         public override void Apply()

@@ -11,6 +11,8 @@ namespace ZenviRen.UI.StateSelector
     [Serializable]
     partial class TweenProperty
     {
+        public GameObject GameObject;
+        public Color ValueColor;
         public SeqType SeqType;
         public TweenType TweenType;
 

@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using EvtaRel;
@@ -9,6 +8,7 @@ using UnityEngine.UI;
 
 namespace ZenviRen.UI.UIPointerHandler
 {
+	using static ZenviRen.Data.DB;
 	/// <summary>
 	/// Opens the leader info popup when a leader card face is tapped.
 	/// </summary>

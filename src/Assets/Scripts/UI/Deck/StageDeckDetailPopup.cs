@@ -35,8 +35,8 @@ namespace Assets.Scripts.UI.Deck
                 default:
                     break;
             }
-            // Tabs are skipped because this view has no match history tabs.
-            this.Initialize(deckDataList, currentIndex, doInitTabMenu: false);
+            // This view has no match history tabs and shows no share button.
+            this.Initialize(deckDataList, currentIndex, false);
 
         }
     }

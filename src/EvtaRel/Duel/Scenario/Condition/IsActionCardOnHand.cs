@@ -11,7 +11,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
         public PlayerNo PlayerNo;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             Hand hand = duel.GetPlayer(PlayerNo).GetHand();
 

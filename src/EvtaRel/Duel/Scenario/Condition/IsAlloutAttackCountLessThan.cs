@@ -16,7 +16,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonProperty]
         public int Count;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             Player player = duel.GetPlayer(PlayerNo);
             List<ActionLogBase> list = player.GetActionLogList(ActionLogType.AlloutAttack);

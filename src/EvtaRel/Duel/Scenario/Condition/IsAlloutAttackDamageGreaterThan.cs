@@ -18,7 +18,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonProperty]
         public int Damage;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             Player player = duel.GetPlayer(PlayerNo);
 

@@ -16,7 +16,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonProperty]
         public PlayerNo PlayerNo;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             Player player = duel.GetPlayer(PlayerNo);
             // 対象がすべて全力アタックか？

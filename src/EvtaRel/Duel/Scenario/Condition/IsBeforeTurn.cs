@@ -10,7 +10,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonProperty]
         public int Turn;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             return (duel.Turn - duel.CampaignStartTurn + 1) <= Turn;
         }

@@ -21,7 +21,7 @@ namespace EvtaRel.Duel.Scenario.Condition
             // slot, the name is looked up anywhere on the battlefield.
             if (SlotEnum is not null)
             {
-                var slot = duel.Battlefield.GetSlot((EvtaRel.Duel.SlotEnum)SlotEnum);
+                var slot = duel.Battlefield.GetSlot((EvtaRel.SlotEnum)SlotEnum);
                 var character = slot.GetCharacter();
 
                 if (CharacterName.IsNullOrEmpty())

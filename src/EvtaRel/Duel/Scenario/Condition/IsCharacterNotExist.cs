@@ -21,7 +21,7 @@ namespace EvtaRel.Duel.Scenario.Condition
             // no character; without a slot, true when the name is found nowhere.
             if (SlotEnum is not null)
             {
-                var slot = duel.Battlefield.GetSlot((EvtaRel.Duel.SlotEnum)SlotEnum);
+                var slot = duel.Battlefield.GetSlot((EvtaRel.SlotEnum)SlotEnum);
                 var character = slot.GetCharacter();
                 
                 if (CharacterName.IsNullOrEmpty())

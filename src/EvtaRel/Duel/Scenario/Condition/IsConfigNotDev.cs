@@ -7,7 +7,7 @@ namespace EvtaRel.Duel.Scenario.Condition
     /// </summary>
     public class IsConfigNotDev : ICondition
     {
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
 			return true;
         }

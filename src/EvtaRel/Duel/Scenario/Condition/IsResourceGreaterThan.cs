@@ -13,7 +13,7 @@ namespace EvtaRel.Duel.Scenario.Condition
         [JsonProperty]
         public int Resource;
 
-        public bool Check(Silvervine.DuelSystem.Duel duel)
+        public bool Check(Duel duel)
         {
             Player player = duel.GetPlayer(PlayerNo);
 

@@ -10,6 +10,8 @@ namespace ZenviRen.UI.Modal.TestMenu
 {
     public partial class TestMenuItem
     {
+        public GameObject GameObject { get; private set; }
+        private Color ButtonColor;
         protected string Name;
         protected Action OnClicked;
         protected Func<IEnumerator> OnClickedAsync;
@@ -20,6 +22,15 @@ namespace ZenviRen.UI.Modal.TestMenu
         /// Creates the button object immediately, so every instance has a GameObject once
         /// construction finishes.
         /// </summary>
+        protected TestMenuItem(string name, Color buttonColor, Action onClicked)
+        {
+            Name = name;
+            ButtonColor = buttonColor;
+            OnClicked = onClicked;
+
+            Initialize();
+        }
+
         protected TestMenuItem(string name, Color buttonColor, Func<IEnumerator> onClickedAsync)
         {
             Name = name;

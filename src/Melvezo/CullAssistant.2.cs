@@ -1,0 +1,7 @@
+namespace Melvezo
+{
+	public partial class CullAssistant
+	{
+		static Culled culledMsg;
+	}
+}

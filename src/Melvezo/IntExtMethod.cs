@@ -1,0 +1,17 @@
+using System.Numerics;
+using System.Runtime.CompilerServices;
+
+namespace Melvezo
+{
+	public static class IntExtMethod
+	{
+		/// <summary>
+		/// Number of zero bits above the highest set bit; 32 for 0.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static int CountLeadingZeroes(this int value)
+		{
+			return BitOperations.LeadingZeroCount((uint)value);
+		}
+	}
+}

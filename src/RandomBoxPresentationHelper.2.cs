@@ -1,0 +1,5 @@
+public partial class RandomBoxPresentationHelper
+{
+    private RandomBoxIntroPresentation introPresentation;
+    private RandomBoxMainPresentation mainPresentation;
+}

@@ -1,0 +1,11 @@
+using Melvezo;
+using UnityEngine;
+
+public partial class SoundSceneController
+{
+    /// <summary>
+    /// The root of the sound scene's objects.
+    /// </summary>
+    [SceneObject("SoundRoot")]
+    private GameObject soundRoot;
+}

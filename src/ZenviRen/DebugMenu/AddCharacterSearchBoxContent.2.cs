@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ZenviRen.DebugMenu
+{
+	partial class AddCharacterSearchBoxContent
+	{
+		// The result row copied for every name.
+		[SerializeField] private GameObject characterNames;
+		[SerializeField] private Transform scrollViewPort;
+	}
+}

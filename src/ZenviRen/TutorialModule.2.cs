@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ZenviRen
+{
+	public partial class TutorialModule
+	{
+		/// <summary>
+		/// The behaviour on the loaded tutorial canvas.
+		/// </summary>
+		private TutorialBehaviour tutorialBehaviour;
+		/// <summary>
+		/// Speech bubbles shown by the tutorial, destroyed when it resets.
+		/// </summary>
+		private readonly List<GameObject> speechBubbleInstances = new List<GameObject>();
+	}
+}

@@ -1,0 +1,67 @@
+// Stand-in for UnityEngine.Sprite: a rectangle of a texture with its pivot; geometry is the rect's quad.
+using System;
+
+namespace UnityEngine
+{
+
+    public sealed class Sprite : Object
+    {
+        private Texture2D m_Texture;
+        private Rect m_Rect;
+        private Vector2 m_Pivot;
+        private float m_PixelsPerUnit = 100f;
+        private Vector4 m_Border;
+
+        private Sprite() { }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+                public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            if (texture == null) return null;
+            return new Sprite
+            {
+                m_Texture = texture, m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
+                m_PixelsPerUnit = pixelsPerUnit, name = texture.name
+            };
+        }
+
+        public Texture2D texture => m_Texture;
+        public Rect rect => m_Rect;
+        public Rect textureRect => m_Rect;
+        public Vector2 pivot => m_Pivot;
+        public float pixelsPerUnit => m_PixelsPerUnit;
+        public Vector4 border => m_Border;
+        public bool packed => false;
+
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2 size = m_Rect.size / m_PixelsPerUnit;
+                Vector2 center = (m_Rect.size * 0.5f - m_Pivot) / m_PixelsPerUnit;
+                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
+            }
+        }
+
+        public Vector2[] vertices
+        {
+            get
+            {
+                Bounds b = bounds;
+                return new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.min.x, b.max.y), new Vector2(b.max.x, b.max.y), new Vector2(b.max.x, b.min.y) };
+            }
+        }
+
+        public Vector2[] uv
+        {
+            get
+            {
+                float tw = m_Texture != null ? m_Texture.width : 1f, th = m_Texture != null ? m_Texture.height : 1f;
+                float x0 = m_Rect.xMin / tw, x1 = m_Rect.xMax / tw, y0 = m_Rect.yMin / th, y1 = m_Rect.yMax / th;
+                return new[] { new Vector2(x0, y0), new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x1, y0) };
+            }
+        }
+
+        public ushort[] triangles => new ushort[] { 0, 1, 2, 2, 3, 0 };
+    }
+}

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using EvtaRel;
+using EvtaRel.Data;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Action;
+using EvtaRel.Duel.AI;
+using Newtonsoft.Json;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>The duel rules engine: a duel from its own decks, played by the AI seat on both sides.</summary>
+    public class DuelTests
+    {
+        class CardFactory : ICardFactory
+        {
+            public Dictionary<string, CardData> Cards;
+            public CardData GetCardData(CardDesc desc) => GetCardData(desc.Name);
+            public CardData GetCardData(string name) => Cards.TryGetValue(name, out var c) ? c : Cards["Dummy"];
+            public List<string> GetAllCardNames() => Cards.Keys.ToList();
+        }
+
+        static Duel NewDuel(out CardFactory factory)
+        {
+            factory = new CardFactory { Cards = JsonConvert.DeserializeObject<Dictionary<string, CardData>>(@"{
+ 'Dummy':  {'name':'Dummy','cardType':'MeleeCharacterCard','rarity':'Common','cost':0,'hp':1,'atk':0,'maxCardLevel':1},
+ 'Knight': {'name':'Knight','cardType':'MeleeCharacterCard','rarity':'Common','cost':1,'hp':300,'atk':100,'maxCardLevel':5},
+ 'Archer': {'name':'Archer','cardType':'RangeCharacterCard','rarity':'Rare','cost':2,'hp':200,'atk':150,'maxCardLevel':5},
+ 'Giant':  {'name':'Giant','cardType':'MeleeCharacterCard','rarity':'Epic','cost':3,'hp':500,'atk':200,'maxCardLevel':5}}") };
+            var triggers = new TriggerTable { TriggerDataTable = JsonSheet<string, List<TriggerData>>.Deserialize("{}") };
+            var enhance = new CardLevelEnhanceTable(new Dictionary<CardRarity, List<int>> { { CardRarity.Common, new List<int> { 100, 110, 120 } } });
+            var fragments = new TurnByCosmicFragmentTable(new Dictionary<string, TurnByCosmicFragmentData>());
+            DeckInfo Deck(string name) => new DeckInfo(name, "Leader",
+                Enumerable.Range(0, 12).Select(i => new CardInfo(new[] { "Knight", "Archer", "Giant" }[i % 3], 1)).ToList());
+            var p = new DuelParameter(DuelParameter.DuelType.PVE, PlayerNo.Player1,
+                new[] { new Leader("LeaderA", 1000, false, null), new Leader("LeaderB", 1000, false, null) },
+                new[] { 1000, 1000 }, new[] { 1000, 1000 }, new[] { Deck("A"), Deck("B") },
+                new[] { AIMode.Default, AIMode.Default }, new[] { new AIScore(), new AIScore() }, 0, new[] { 1, 1 }, 0, new List<int> { 60 }, false);
+            return new Duel(p, factory, triggers, enhance, fragments, new BattleConfigData { EnableTrigger = true });
+        }
+
+        // The AI seat's choice among the actions that validate, as AIBrain asks AICalculator.
+        static IDuelAction Choose(Duel duel, PlayerNo pno)
+        {
+            var player = duel.GetPlayer(pno);
+            var candidates = new List<IDuelAction> { new AllOutAttackAction(pno) };
+            foreach (var card in player.GetHand().GetCardList())
+                foreach (var slot in Battlefield.GetSlotEnumList())
+                    candidates.Add(new DuelActionRecruitCharacter(pno, card.CardId, slot));
+            foreach (var slot in duel.Battlefield.GetCharacterSlots(pno))
+                foreach (var to in Battlefield.GetSlotEnumList())
+                    if (to != slot.SlotEnum) candidates.Add(new DuelActionMoveCharacter(pno, slot.SlotEnum, to));
+            candidates = candidates.Where(c => c.Validate(duel)).ToList();
+            if (candidates.Count == 0) return new DuelActionEndMainPhase(pno);
+            return AICalculator.CalculateAction(duel, pno, duel.GetAIPlayer(pno), ref candidates) ?? new DuelActionEndMainPhase(pno);
+        }
+
+        [Fact]
+        public void DuelIsPlayedTurnByTurnToAWinner()
+        {
+            var duel = NewDuel(out _);
+            duel.ExecuteAction(new DuelActionStartDuel(PlayerNo.Player1));
+            for (int steps = 0; !duel.IsDuelEnd && steps < 2000; steps++)
+            {
+                var action = duel.Phase != Phase.MainPhase ? Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase, false) : Choose(duel, duel.TurnSide);
+                duel.ExecuteAction(action.GetType().Name, JsonConvert.SerializeObject(action));
+            }
+            Assert.True(duel.IsDuelEnd);
+            var loser = duel.Winner == PlayerNo.Player1 ? PlayerNo.Player2 : PlayerNo.Player1;
+            Assert.True(duel.GetPlayer(loser).HP <= 0 || duel.GetPlayer(duel.Winner).HP > duel.GetPlayer(loser).HP);
+        }
+
+        [Fact]
+        public void CrossIsAnyDiagonalWhileCrossNeighborIsTheAdjacentOne()
+        {
+            Assert.True(SlotEnum.Slot1.IsCross(SlotEnum.Slot9));
+            Assert.False(SlotEnum.Slot1.IsCrossNeighbor(SlotEnum.Slot9));
+            Assert.True(SlotEnum.Slot1.IsCross(SlotEnum.Slot5));
+        }
+    }
+}
