@@ -23,6 +23,17 @@ public partial class CardGetPresentationHelper
         private set => _isPlaying = value;
     }
 
+    public CardGetPresentationHelper(string cardName, Action onComplete, Action mustComplete)
+    {
+        this.onComplete = onComplete;
+        this.mustComplete = mustComplete;
+        UnregisterGyroModule();
+        var path = IsActionCard(cardName) ? actionPrefab : characterPrefab;
+        presentation = EffectPrefabPool.Instantiate(path, (Transform)null).GetComponent<ZenviRen.CardGetScene.CardGetPresentation>();
+        presentation.Setup(cardName);
+        GameSystem.RegisterObject(this);
+    }
+
     public void StartPresentation()
     {
         IsPlaying = true;

@@ -1,6 +1,17 @@
 public partial class CardLevelUpPresentationHelper
 {
-    private readonly string prefabPath;
+    private readonly string prefabPath = "Prefab/Presentation/CardLevelUpPresentation/CardLevelUpPresentation";
+
+    public CardLevelUpPresentationHelper(string cardName, System.Action onComplete, System.Action mustComplete,
+        int beforeLevel, int afterLevel, int beforeUserLevel, int beforeUserValue, int rewardExp)
+    {
+        this.onComplete = onComplete;
+        this.mustComplete = mustComplete;
+        presentation = ZenviRen.Presentation.EffectPrefabPool.Instantiate(prefabPath, (UnityEngine.Transform)null)
+            .GetComponent<ZenviRen.CardLevelUpScene.CardLevelUpPresentation>();
+        presentation.Setup(cardName, beforeLevel, afterLevel, beforeUserLevel, beforeUserValue, rewardExp);
+        Melvezo.GameSystem.RegisterObject(this);
+    }
 
     public bool IsPlaying { get; private set; }
 

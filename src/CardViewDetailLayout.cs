@@ -184,7 +184,7 @@ public class CardViewDetailLayout : CardViewLayout
 		}
 		SetTranslate(characterNameText, data.currentAliasKey);
 		descriptionText.enabled = false;
-		if (LocalizationDataRepository.Contains(data.textKey))
+		if (DB.LocalizationDataRepository.Contains(data.textKey))
 		{
 			// Trigger values for this level fill the placeholders of the localized description.
 			List<string> triggerValueByLevel = global::ZenviRen.Data.TriggerDataRepository.GetTriggerValueByLevel(Data, level);
@@ -214,7 +214,7 @@ public class CardViewDetailLayout : CardViewLayout
 		{
 			// The displayed attack and health come from base stats scaled by level, rarity and the
 			// enhance table, plus the penalty ratio that defaults to zero.
-			int i = DuelCalculator.GetCharacterAttackByLevel(data.atk, CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
+			int i = DuelCalculator.GetCharacterAttackByLevel(data.atk, DB.CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
 			text3 = i.ToString();
 		}
 		else
@@ -227,7 +227,7 @@ public class CardViewDetailLayout : CardViewLayout
 		string text5;
 		if (flag)
 		{
-			int i = DuelCalculator.GetCharacterHpByLevel(data.hp, CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
+			int i = DuelCalculator.GetCharacterHpByLevel(data.hp, DB.CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
 			text5 = i.ToString();
 		}
 		else

@@ -74,7 +74,7 @@ public class CardViewEtcLayout : CardViewLayout
 	/// </summary>
 	private void UpdateCharacterBox()
 	{
-		var offsetData = CardDataRepository.FindCharacterBoxOffsetData(Data.name);
+		var offsetData = DB.CardDataRepository.FindCharacterBoxOffsetData(Data.name);
 
 		// A non-empty tempImage replaces the card name as the asset to load.
 		if (!Data.tempImage.IsNullOrEmpty())

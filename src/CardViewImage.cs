@@ -105,25 +105,25 @@ public class CardViewImage : CardView
 
 	public override void Set(CardData data, int level = 1, int aIPenaltyAddStatRatioAIPenalty = 0)
 	{
-		CardViewData viewData = CardDataRepository.FindCardViewData(data.CardAppearance, viewType, attribute: data.Attribute, race: data.Race);
+		CardViewData viewData = CardDataRepository.FindCardViewData(!data.tempImage.IsNullOrEmpty() ? data.tempImage : data.name, viewType);
 		string currentCard = dataTemp != null ? dataTemp.name : string.Empty;
 		string pendingCard = data != null ? data.name : string.Empty;
 		string currentViewData = viewDataTemp?.Key ?? string.Empty;
 		string pendingViewData = viewData != null ? viewData.Key : string.Empty;
-		int dataHash = HashEx.Combine32(data.Card.GetHashCode(), (int)data.Grade);
+		int dataHash = data.Hash;
 		int dataTranslateHash = data.TranslateHash;
 		int viewDataHash = viewData.Hash;
 		bool isHQ = AssetBundleManager.IsHQReady;
 		CardDataImageResolution imageResolutionType = isHQ
-			? CardDataImageResolution.HighQuality
-			: CardDataImageResolution.Default;
+			? CardDataImageResolution.High
+			: CardDataImageResolution.Low;
 
 		if (attackInfoText != null)
 		{
 			if (data.AbilityTag != null && data.AbilityTag != AbilityTag.None)
 			{
 				string localKey = string.Format("AbilityTag/{0}", data.AbilityTag);
-				attackInfoText.CheckDefaultFont().text = CommonLocalization.LocalizationDataRepository.TranslateText(localKey);
+				attackInfoText.CheckDefaultFont().text = ZenviRen.Data.DB.LocalizationDataRepository.TranslateText(localKey);
 			}
 			else
 			{
@@ -182,7 +182,7 @@ public class CardViewImage : CardView
 	{
 		// A reply for a card that has since been replaced by another Set call is ignored, so a
 		// late render never overwrites the current picture.
-		if (req.Data.Card == dataTemp.Card)
+		if (req.Data.name == dataTemp.name)
 		{
 			image.texture = req.Texture;
 			image.uvRect = defaultRect;
@@ -266,8 +266,8 @@ public class CardViewImage : CardView
 		int dataHash = dataTemp.Hash;
 		int dataTranslateHash = dataTemp.TranslateHash;
 		CardDataImageResolution imageResolutionType = AssetBundleManager.IsHQReady
-			? CardDataImageResolution.HighQuality
-			: CardDataImageResolution.Default;
+			? CardDataImageResolution.High
+			: CardDataImageResolution.Low;
 		CardViewImageRenderModule.RenderRequest req = new CardViewImageRenderModule.RenderRequest(
 			this, viewType, dataTemp, viewDataTemp, levelTemp, dataHash, dataTranslateHash, viewDataTemp.Hash, imageResolutionType);
 		req.Request(this);

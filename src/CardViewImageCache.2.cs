@@ -1,4 +1,4 @@
-using System;
+using IxmeZa;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -28,6 +28,25 @@ public partial class CardViewImageRenderModule : Module
 		public readonly int ViewHash;
 		
 		public readonly CardDataImageResolution RenderResolution;
+
+		/// <summary>
+		/// The rendered (or cached) image, set before the reply.
+		/// </summary>
+		public Texture2D Texture;
+
+		public RenderRequest(CardViewImage viewImage, CardViewType viewType, CardData data, CardViewData viewData, int level,
+			int dataHash, int dataTranslateHash, int viewHash, CardDataImageResolution renderResolution)
+		{
+			ViewImage = viewImage;
+			ViewType = viewType;
+			Data = data;
+			ViewData = viewData;
+			Level = level;
+			DataHash = dataHash;
+			DataTranslateHash = dataTranslateHash;
+			ViewHash = viewHash;
+			RenderResolution = renderResolution;
+		}
 	}
 
 	/// <summary>

@@ -596,7 +596,7 @@ public abstract class CardViewLayout : CardView
 		{
 			if (synergyId.IsNullOrEmpty()) continue;
 
-			var synergyIcon = SynergyIconDataRepository.GetSprite(synergyId, SynergyIconDataRepository.Type.DetailCard);
+			var synergyIcon = SynergyIconDataRepository.GetSprite(synergyId, ZenviRen.Data.SynergyIconDataRepository.Type.DetailCard);
 
 			var iconObject = groupTransform.GetChild(activeIndex);
 			iconObject.SetActive(true);

@@ -131,7 +131,7 @@ public static class GraphicRenderTextureHelper
             if (graphic.transform.parent.name == "FxRoot")
             {
                 UIEffect fx = graphic.transform.GetComponent<UIEffect>();
-                if (fx != null && fx.BlendMode != BlendMode.Normal)
+                if (fx != null && fx.BlendMode != EvtaRel.Data.BlendMode.Default)
                 {
                     matRT.SetFloat("_RTMode", 1);
                 }

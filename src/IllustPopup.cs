@@ -175,7 +175,7 @@ public class IllustPopup : MVUIPartBehaviour
             throw new System.ArgumentException();
         }
 
-        this.illustView.Set(cardData, true);
+        this.illustView.Set(cardData);
 
         var parent = (RectTransform)this.transform;
         var transform = (RectTransform)this.illustView.transform;

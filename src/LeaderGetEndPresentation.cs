@@ -13,6 +13,7 @@ using UnityEngine.UI;
 using ZenviRen.CommonTools;
 using ZenviRen.AssetBundle;
 using ZenviRen.Localization;
+using ResolutionModule = ZenviRen.ResolutionModule;
 
 public class LeaderGetEndPresentation : MonoBehaviour
 {
@@ -53,8 +54,8 @@ public class LeaderGetEndPresentation : MonoBehaviour
 		//키값 얻는다
 		var titleKey = title.transform.GetComponent<TextTranslator>().Key;
 
-		var leaderData = LeaderDataRepository.Find(targetLeaderName);
-		var card = CardDataRepository.GetCardData(targetLeaderName);
+		var leaderData = DB.LeaderDataRepository.Find(targetLeaderName);
+		var card = DB.CardDataRepository.GetCardData(targetLeaderName);
 
 		touchToProceedText = (Text)gameObject.FindChildByName(typeof(Text), "TouchToProceedText");
 		touchToProceedText.gameObject.SetActive(false);
@@ -64,12 +65,12 @@ public class LeaderGetEndPresentation : MonoBehaviour
 		title.enabled = false;
 		desc.enabled = false;
 
-		if (LocalizationDataRepository.Contains(leaderData.DescKey))
+		if (DB.LocalizationDataRepository.Contains(leaderData.DescKey))
 		{
-			var trigger = LeaderDataRepository.GetLeaderTriggerValue(targetLeaderName);
+			var trigger = DB.LeaderDataRepository.GetLeaderTriggerValue(targetLeaderName);
 			desc.SetTextTranslator(leaderData.DescKey, trigger.ToArray());
 			// Marks skill text whose trigger is not implemented yet.
-			if (!TriggerDataRepository.IsImplemented(leaderName))
+			if (!DB.TriggerDataRepository.IsImplemented(leaderName))
 				desc.text += " (미구현)";
 		}
 		else
@@ -244,7 +245,7 @@ public class LeaderGetEndPresentation : MonoBehaviour
 
 	void PrepareEffects()
 	{
-		CardPresentationData cardPresentationData = CardDataRepository.GetCardPresentationData(targetLeaderName);
+		CardPresentationData cardPresentationData = DB.CardDataRepository.GetCardPresentationData(targetLeaderName);
 		if (cardPresentationData == null)
 			return;
 
@@ -265,7 +266,7 @@ public class LeaderGetEndPresentation : MonoBehaviour
 
 	void AddEffects()
 	{
-		CardPresentationData cardPresentationData = CardDataRepository.GetCardPresentationData(targetLeaderName);
+		CardPresentationData cardPresentationData = DB.CardDataRepository.GetCardPresentationData(targetLeaderName);
 		if (cardPresentationData == null)
 			return;
 
@@ -365,7 +366,7 @@ public class LeaderGetEndPresentation : MonoBehaviour
 	private Tweener proceedTextTween;
 
 	List<GameObject> tempEffects = new List<GameObject>();
-	private Tweener endCountDown;
+	private Tween endCountDown;
 	#endregion
 
 }

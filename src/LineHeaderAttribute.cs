@@ -11,4 +11,15 @@ public class LineHeaderAttribute : PropertyAttribute
     public readonly bool Upper;
     public readonly string TextColor;
     public readonly string LineColor;
+
+    /// <summary>
+    /// Colors are HTML color strings; null keeps the inspector's default colors.
+    /// </summary>
+    public LineHeaderAttribute(string header, bool upper = true, string textColor = null, string lineColor = null)
+    {
+        Header = header;
+        Upper = upper;
+        TextColor = textColor;
+        LineColor = lineColor;
+    }
 }

@@ -1034,6 +1034,7 @@ public partial class MVStateModule : Module
     }
     #endregion
 
+#if MVSTATEMODULE_OTHER_CARDVIEW_API // Left out: written against another card-view API (CardViewType.Small, CardData.Find/GetView, CardViewImageRenderModule.RenderImage); nothing calls it.
     /// <summary>
     /// Renders each card's small view image, waits for its bundle, then marks every signal done; a
     /// card the manager abandons mid-load is skipped rather than blocking the signals.
@@ -1077,6 +1078,7 @@ public partial class MVStateModule : Module
             signal.SetDone();
         }
     }
+#endif
 
     private IEnumerator PreloadingHandsChore(List<KeyValuePair<string, int>> myCards)
     {
@@ -2098,12 +2100,14 @@ public partial class MVStateModule : Module
 
     #region Private
     /// <summary>
-    /// Renders every deck card image at Mid size, waits one update after the hand preload, then
+    /// Preloads the deck into the hand (the Mid-size image pre-render is left out in this build),
+    /// waits one update after the hand preload, then
     /// calls onWaitFinish before PreloadEnd so the duel start presentation begins first.
     /// </summary>
     IEnumerator PreloadAsync(DuelParameter duelParameter, System.Action onWaitFinish)
     {
         var myDeck = ConvertCards(duelParameter.GetDeckInfo(duelParameter.MyPlayerNo).Cards);
+#if MVSTATEMODULE_OTHER_CARDVIEW_API // Left out: pre-renders the deck through another card-view API (CardViewType.Mid, CardData.Find/GetView, CardViewImageRenderModule.RenderImage); the hand preload below still runs.
         foreach (var cardByCount in myDeck)
         {
             var handType = EvtaRel.Data.CardViewType.Mid;
@@ -2134,6 +2138,7 @@ public partial class MVStateModule : Module
                 yield return null;
             }
         }
+#endif
 
         var playerHand = Melvezo.GameSystem.FindModule<ZenviRen.DuelScene.MyPlayerHandModule>();
         playerHand.Preload(myDeck);

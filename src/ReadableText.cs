@@ -89,7 +89,7 @@ public partial class ReadableText : UIBehaviour, ILayoutSelfController
         else
         {
             IsHyphen = false;
-            switch (LocalizationDataRepository.TargetLanguage)
+            switch (ZenviRen.Data.DB.LocalizationDataRepository.TargetLanguage)
             {
                 case Language.Traditional_Chinese: case Language.Simplified_Chinese: case Language.Japanese:
                     IsSliceWord = true;
@@ -335,6 +335,12 @@ public partial class ReadableText : UIBehaviour, ILayoutSelfController
         List<float> lineWidthList;
         Text text;
         RectTransform rectTransform;
+
+        public TextController(Text text, RectTransform rectTransform)
+        {
+            this.text = text;
+            this.rectTransform = rectTransform;
+        }
 
         /// <summary>
         /// Builds the width of each word and blank per generated line, and the total width of each

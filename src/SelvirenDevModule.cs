@@ -1,6 +1,7 @@
 using System.Reflection;
 
 using Melvezo;
+using Module = Melvezo.Module;
 
 using UnityEngine;
 

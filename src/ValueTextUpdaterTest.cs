@@ -3,6 +3,7 @@ using ZenviRen.UI;
 using ZenviRen.Sound;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UI_Text = UnityEngine.UI.Text;
 
 public class ValueTextUpdaterTest : MonoBehaviour
 {

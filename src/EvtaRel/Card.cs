@@ -39,6 +39,23 @@ namespace EvtaRel
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private BattleLineAttackOffsetData battleLineAttackOffsetData;
 
+        public Card(CardData cardData, CardPresentationData cardPresentationData, CardViewData detailViewData,
+            CardViewData handViewData, CardViewData compactViewData, CardViewData illustViewData,
+            CardViewFaceData viewFaceData, CardViewData leaderViewData, CharacterBoxOffsetData characterBoxOffsetData,
+            BattleLineAttackOffsetData battleLineAttackOffsetData)
+        {
+            CardData = cardData;
+            CardPresentationData = cardPresentationData;
+            CardDetailViewData = detailViewData;
+            CardHandViewData = handViewData;
+            CardCompactViewData = compactViewData;
+            CardIllustViewData = illustViewData;
+            CardViewFaceData = viewFaceData;
+            CardILeaderViewData = leaderViewData;
+            CharacterBoxOffsetData = characterBoxOffsetData;
+            BattleLineAttackOffsetData = battleLineAttackOffsetData;
+        }
+
         public CardData CardData
         {
             // Property accessors are kept out of inlining, so each read and write stays a real

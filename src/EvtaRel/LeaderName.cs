@@ -49,5 +49,10 @@ namespace EvtaRel
 
             return new LeaderName(strValue);
         }
+
+        /// <summary>
+        /// The fallback leader (DeckModule), looked up at run time like every other name, not held in a static field.
+        /// </summary>
+        public static LeaderName SpiderManPeterParker => Get_Internal("SpiderManPeterParker");
     }
 }

@@ -59,5 +59,6 @@ namespace EvtaRel
         CostPerUseCount,
         CardTypePerUseCount,
         CardRarityPerUseCount,
+        UseCardWhoseCostIsN, // 사용한 카드의 코스트별 횟수 (key: cost)
     }
 }

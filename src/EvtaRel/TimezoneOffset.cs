@@ -15,6 +15,11 @@ namespace EvtaRel
 
         public string RawValue => (Offset < TimeSpan.Zero ? "-" : "+") + Offset.Duration().ToString(@"hh\:mm", CultureInfo.InvariantCulture);
 
+        /// <summary>
+        /// The same offset as a server-engine Timezone, for Timestamp.ToDateTime.
+        /// </summary>
+        public Timezone Timezone => Timezone.FromOffset(Offset);
+
         public TimezoneOffset(TimeSpan offset)
         {
             Offset = offset;

@@ -224,7 +224,7 @@ namespace IxmeZa
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Clip(List<List<Vector2>> convexPoints, bool flip)
+        public void Clip(List<List<Vector2>> convexPoints, bool flip = false)
         {
             // Each polygon clips its own copy of the unclipped mesh and the results are merged, so
             // overlapping polygons draw the overlap twice.

@@ -85,6 +85,27 @@ namespace IxmeZa
         }
 
         /// <summary>
+        /// Runs callback once delay has passed, on a sequence of its own that no caller keeps.
+        /// </summary>
+        public static void SequenceLess(float delay, TweenCallback callback)
+        {
+            DOTween.Sequence().AppendDelayedCallback(delay, callback);
+        }
+
+        /// <summary>
+        /// Staggers work over slots: the callback of the slot at slotIndex runs after
+        /// slotIndex * interval. The sequence targets owner (e.g. the message), so it can be killed
+        /// with it, and is returned for more steps.
+        /// </summary>
+        public static Sequence SequenceEachSlot(object owner, TweenCallback callback, float interval, int slotIndex)
+        {
+            Sequence s = DOTween.Sequence();
+            s.SetTarget(owner);
+            s.AppendDelayedCallback(interval * slotIndex, callback);
+            return s;
+        }
+
+        /// <summary>
         /// 시작값 endValue값을 지정한 duration 값 내에서 도달하도록 업데이트하는 Tweening Task
         /// </summary>
         public static Tweener ToFloat(float startValue, float endValue, float duration, Action<float> onUpdate)

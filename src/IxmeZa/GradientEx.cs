@@ -28,10 +28,15 @@ namespace IxmeZa
 
         /// <summary>
         /// Creates and caches a new instance of a texture representing the color gradient.
+        /// With generateAtRuntime the texture is always built anew, with alpha, for a caller that
+        /// keeps it for itself; the cache is neither read nor filled.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Texture2D CreateOrFindTexture(this Gradient gradient, bool useAlpha)
+        public static Texture2D CreateOrFindTexture(this Gradient gradient, bool useAlpha = true, bool generateAtRuntime = false)
         {
+            if (generateAtRuntime)
+                return CreateTexture(gradient, useAlpha);
+
             Dictionary<string, WeakReference<Texture2D>> cache = GetCache(useAlpha);
             string key = GetKey(gradient, useAlpha);
 

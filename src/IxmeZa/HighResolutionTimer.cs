@@ -9,7 +9,7 @@ namespace IxmeZa {
         /// GetTime divides elapsed ticks by this field, so it must hold a ticks-per-second rate
         /// before the first call.
         /// </summary>
-        private long freq;
+        private long freq = Stopwatch.Frequency;
         private Stopwatch stopwatch;
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -12,5 +12,16 @@ namespace IxmeZa {
 			// op is applied to x, then y, then z.
 			return new Vector3(op(lhs.x, rhs.x), op(lhs.y, rhs.y), op(lhs.z, rhs.z));
 		}
+
+		/// <summary>
+		/// A random point between lhs and rhs: with rdm each component is drawn on its own (any
+		/// point of the box the two span), without it one draw places the point on the segment.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Vector3 Lerp(Vector3 lhs, Vector3 rhs, bool rdm = true) {
+			if (!rdm)
+				return Vector3.Lerp(lhs, rhs, UnityEngine.Random.value);
+			return BinOpPerElement(lhs, rhs, (a, b) => Mathf.Lerp(a, b, UnityEngine.Random.value));
+		}
 	}
 }

@@ -94,5 +94,23 @@ namespace Melvezo
             // type T is present.
             return null == result ? me.gameObject.AddComponent<T>() : result;
         }
+
+        /// <summary>
+        /// 로컬 위치를 설정 합니다.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void SetLocalPosition(this Component comp, Vector3 localPosition)
+        {
+            comp.transform.localPosition = localPosition;
+        }
+
+        /// <summary>
+        /// 로컬 스케일을 설정 합니다.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void SetLocalScale(this Component comp, Vector3 localScale)
+        {
+            comp.transform.localScale = localScale;
+        }
     }
 }

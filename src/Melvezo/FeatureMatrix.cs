@@ -56,6 +56,17 @@ namespace Melvezo
             
             return FeatureOption.None;
         }
+
+        /// <summary>
+        /// Get read as T: for bool, true only when the feature is Enable.
+        /// </summary>
+        public static T Get<T>(string featureName)
+        {
+            var option = Get(featureName);
+            if (typeof(T) == typeof(bool))
+                return (T)(object)(option == FeatureOption.Enable);
+            return (T)(object)option;
+        }
         
         public static void SetFeatureButtonState(string featureName, GameObject menu)
         {

@@ -48,6 +48,50 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// 같은 부모 아래에 복제된 게임 오브젝트를 반환 합니다.
+        /// The copy keeps the original's local position, rotation and scale and its name.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public GameObject Duplicate(this GameObject target)
+        {
+            var result = UnityEngine.Object.Instantiate(target, target.transform.parent, false);
+            result.name = target.name;
+            return result;
+        }
+
+        /// <summary>
+        /// 로컬 위치를 설정 합니다.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void SetLocalPosition(this GameObject obj, Vector3 localPosition)
+        {
+            obj.transform.localPosition = localPosition;
+        }
+
+        /// <summary>
+        /// 로컬 스케일을 설정 합니다.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void SetLocalScale(this GameObject obj, Vector3 localScale)
+        {
+            obj.transform.localScale = localScale;
+        }
+
+        /// <summary>
+        /// Puts the object at from and turns its forward axis toward to, so an effect laid along
+        /// its z axis runs from one point to the other. Equal points leave the rotation as it is.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void Follow(this GameObject obj, Vector3 from, Vector3 to)
+        {
+            var trans = obj.transform;
+            trans.position = from;
+            var direction = to - from;
+            if (direction.sqrMagnitude > 0f)
+                trans.rotation = Quaternion.LookRotation(direction);
+        }
+
+        /// <summary>
         /// 원하는 이름의 게임 오브젝트를 생성 하고, 현재 객체의 하위 오브젝트로 추가 합니다.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -13,5 +13,14 @@ namespace Melvezo
 		{
 			return BitOperations.LeadingZeroCount((uint)value);
 		}
+
+		/// <summary>
+		/// The next index of a ring of count slots: 0, 1, ..., count - 1, then 0 again.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static int RotateInc(this int value, int count)
+		{
+			return (value + 1) % count;
+		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Melvezo
 		/// <param name="path">유효한 경로인지 검사할 문자열</param>
 		/// <returns>유효하면 true를 리턴합니다.</returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static bool AssurePath(string path)
+		public static bool AssurePath(this string path)
 		{
 			path = Path.GetDirectoryName(path);
 			if (path.IsNullOrEmpty())

@@ -15,6 +15,15 @@ namespace Melvezo
 		}
 
 		/// <summary>
+		/// StringConv.To in extension form: enums by member name, numbers and bool by their text.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static T Parse<T>(this string str)
+		{
+			return StringConv.To<T>(str);
+		}
+
+		/// <summary>
 		/// Can StringConv convert setting text into this type?
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]

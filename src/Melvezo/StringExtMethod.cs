@@ -163,6 +163,12 @@ namespace Melvezo
             return double.TryParse(text, out double result);
         }
         
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string FormatString(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         // .... ellipsis shortening
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string EllipsisReduce(this string str, int limitLength)

@@ -419,5 +419,16 @@ namespace Melvezo
         public static void SetLocalScaleXY(this Transform tr, Vector2 xy) {
             tr.localScale = new Vector3(xy.x, xy.y, tr.localScale.z);
         }
+
+        /// <summary>
+        /// Turns tr so its forward axis points at target, keeping root's up axis as up; nothing
+        /// changes when the two positions are the same.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void LookAtDirectional(this Transform tr, Transform target, Transform root) {
+            var direction = target.position - tr.position;
+            if (direction.sqrMagnitude > 0f)
+                tr.rotation = Quaternion.LookRotation(direction, root != null ? root.up : Vector3.up);
+        }
     }
 }

@@ -39,6 +39,15 @@ using global::UnityEngine;
 			return new Vector3(vec.x, y, vec.z);
 		}
 
+		/// <summary>
+		/// The same vector with y replaced, like OverrideY.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Vector3 SetY(this Vector3 vec, float y)
+		{
+			return new Vector3(vec.x, y, vec.z);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Vector3 OverrideZ(this Vector3 vec, float z)
 		{

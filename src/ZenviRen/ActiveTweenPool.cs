@@ -20,7 +20,7 @@ namespace ZenviRen
 
         readonly int CLEAN_COUNT;
         int addedCount = 0;
-        Dictionary<int, WeakReference<Tween>> pool;
+        Dictionary<int, WeakReference<Tween>> pool = new Dictionary<int, WeakReference<Tween>>();
 
         public void Add(int hashCode, Tween tween)
         {
@@ -66,6 +66,8 @@ namespace ZenviRen
                     pool.Remove(pair.Key);
             }
         }
+
+        public bool TryGetValue<T>(int hashCode, out T tween) where T : Tween { tween = FindTween(hashCode) as T; return tween != null; }
 
         public Tween FindTween(int hashCode)
         {

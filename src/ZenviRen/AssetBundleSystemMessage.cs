@@ -24,6 +24,13 @@ namespace ZenviRen
 			public long Size;
 			public DownloadTaskPriority Priority;
 
+			public TaskData(string path, long size, DownloadTaskPriority priority)
+			{
+				Path = path;
+				Size = size;
+				Priority = priority;
+			}
+
 			public override int GetHashCode()
 			{
 				// Path must not be null, or hashing throws.

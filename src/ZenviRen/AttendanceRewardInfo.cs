@@ -8,5 +8,12 @@ namespace ZenviRen
         public string RewardNameKey;
         public int CurrentIndex;
         public bool IsReceive;
+
+        public AttendanceRewardInfo(string rewardNameKey, int currentIndex, bool isReceive)
+        {
+            RewardNameKey = rewardNameKey;
+            CurrentIndex = currentIndex;
+            IsReceive = isReceive;
+        }
     }
 }

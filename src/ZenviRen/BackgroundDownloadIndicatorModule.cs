@@ -10,12 +10,12 @@ using ZenviRen.Localization;
 
 namespace ZenviRen
 {
-    [PrefabAttribute(prefabPath: "Prefabs/UI/BackgroundDownloadIndicator", name: "BackgroundDownloadIndicator")]
+    [PrefabAttribute(prefabPath: "Prefabs/UI/BackgroundDownloadIndicator", instanceName: "BackgroundDownloadIndicator")]
     class BackgroundDownloadIndicatorModule : Module
     {
         private InjectionHelper injection = new InjectionHelper();
 
-        [SceneObjectAttribute(nodePath: "BackgroundDownloadIndicator/ProgressText")]
+        [SceneObjectAttribute(path: "BackgroundDownloadIndicator/ProgressText")]
         Text progressText;
 
         [SceneObjectAttribute("BackgroundDownloadIndicator")]

@@ -17,5 +17,16 @@ namespace ZenviRen
     {
         readonly string BattleConfigDataPath;
         public readonly Dictionary<string, BattleConfigData> BattleConfigData;
+
+        /// <summary>
+        /// Reads the config table once; a missing table leaves it empty, so every key falls back
+        /// to the duel's own rules.
+        /// </summary>
+        public BattleConfigDataRepository()
+        {
+            BattleConfigDataPath = "Data/BattleConfigData";
+            BattleConfigData = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, BattleConfigData>>(BattleConfigDataPath)
+                ?? new Dictionary<string, BattleConfigData>();
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace ZenviRen
         /// Open only while the repository flag is set and now, in UTC, is at or before EndTime, so
         /// the end instant itself still counts as open.
         /// </summary>
-        public bool IsValidTime(bool showMessage)
+        public bool IsValidTime(bool showMessage = false)
         {
             var currentTime = Timestamp.FromDateTime(System.DateTime.UtcNow, Timezone.UTC);
             var isOpen = CardRenewalDataRepository.IsOpen && currentTime <= CardRenewalDataRepository.EndTime;

@@ -1,3 +1,4 @@
+using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
 using UnityEngine;

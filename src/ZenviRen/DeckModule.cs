@@ -195,7 +195,7 @@ namespace ZenviRen
 
                 // A leader missing from the card data is replaced with a fixed leader, so the deck
                 // can still be shown.
-                if (!ZenviRen.Data.DB.CardDataRepository.Contains(leaderCardEnum))
+                if (!ZenviRen.Data.DB.CardDataRepository.Contains(leaderCardEnum.ToString()))
                     leaderCardEnum = LeaderName.SpiderManPeterParker;
 
                 var deckInfo = new DeckInfo(deckData.deckName, leaderCardEnum.ToString(), cardInfos);
@@ -330,7 +330,8 @@ namespace ZenviRen
             /// The checks in this class never send CostOver.
             /// </summary>
             CostOver,
-            CharacterCardLack
+            CharacterCardLack,
+            Legend
         }
 
         #endregion

@@ -8,6 +8,8 @@ namespace ZenviRen
 	using MVTCG.Network;
 	using Melvezo;
 	using UnityEngine;
+	using CardData = EvtaRel.Data.CardData;
+	using LeaderData = ZenviRen.Data.LeaderData;
 
 	public class DeckData
 	{

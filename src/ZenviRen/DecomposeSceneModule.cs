@@ -14,6 +14,7 @@ using Melvezo;
 using JetBrains.Annotations;
 using MVTCG.Network;
 using SilvervineServerEngine;
+using CardRarity = EvtaRel.Data.CardRarity;
 
 namespace ZenviRen
 {

@@ -12,5 +12,11 @@ namespace ZenviRen
         /// </summary>
         public readonly PlayerNo PlayerNo;
         public readonly string LogMessage;
+
+        public DuelLogText(PlayerNo playerNo, string logMessage)
+        {
+            PlayerNo = playerNo;
+            LogMessage = logMessage;
+        }
     }
 }

@@ -7,6 +7,8 @@ using EvtaRel.Duel.Action;
 using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
+using Slot = EvtaRel.Duel.Slot;
+using Character = EvtaRel.Duel.Character;
 
 namespace ZenviRen
 {

@@ -32,7 +32,7 @@ namespace ZenviRen
 
                     // Only these two codes get a specific reason; any other failure still shows
                     // the popup without one.
-                    switch (result.code)
+                    switch (result.msg)
                     {
                         // 초대할 수 있는 코인 없음.
                         case "NO_COIN_TO_INVITE": showErrorMsg.FailReason = "NO_COIN_TO_INVITE"; break;

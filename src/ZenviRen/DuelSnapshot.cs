@@ -129,6 +129,9 @@ namespace ZenviRen
         /// True while a saved duel is on disk (DeleteData clears it); unlike CheckLoadDataValid it
         /// does not read the duel.
         /// </summary>
+        /// <summary> True once a saved duel has been loaded or replayed from the snapshot files. </summary>
+        public static bool IsOpened { get; private set; }
+
         public static bool HasData => !string.IsNullOrEmpty(LoadText(binaryJsonDuelPath));
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -226,6 +229,7 @@ namespace ZenviRen
             if (!jsonScenario.IsNullOrEmpty()) 
                 scenario = DeserializeBson<Scenario>(jsonScenario);
 
+            IsOpened = true;
             MVStateModule.SwitchToRecoverDuel action = new MVStateModule.SwitchToRecoverDuel()
             {
                 Duel = duel,
@@ -271,6 +275,7 @@ namespace ZenviRen
                     break;
             }
 
+            IsOpened = true;
             MVStateModule.SwitchToReplayDuel action = new MVStateModule.SwitchToReplayDuel()
             {
                 Actions = observeData.ObserveActions,

@@ -4,6 +4,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
+using EventModeStageData = ZenviRen.Data.EventModeStageData;
 using ZenviRen.DuelScene;
 using System;
 using System.Collections.Generic;

@@ -64,9 +64,9 @@ namespace ZenviRen
                         if (e.ImageUrl.IsNullOrEmpty())
                             e.ImageUrl = stageGroupData.CoverImagePath;
                     }
-                    else if (EventQuestDataRepository.EventQuestGroupDatas.ContainsKey(target))
+                    else if (DB.EventQuestDataRepository.EventQuestGroupDatas.ContainsKey(target))
                     {
-                        EventQuestGroupData eventQuestGroupData = EventQuestDataRepository.EventQuestGroupDatas[target];
+                        EventQuestGroupData eventQuestGroupData = DB.EventQuestDataRepository.EventQuestGroupDatas[target];
                         if (e.Title.IsNullOrEmpty())
                             e.Title = LocalizationDataRepository.TranslateText(eventQuestGroupData.TitleKey);
                         if (e.Content.IsNullOrEmpty())
@@ -163,10 +163,10 @@ namespace ZenviRen
         public EventScrollData GetEventQuestScrollData(EventNewsItem news)
         {
             string link = news.LinkTarget;
-            if (EventQuestDataRepository.EventQuestGroupDatas.ContainsKey(link))
+            if (DB.EventQuestDataRepository.EventQuestGroupDatas.ContainsKey(link))
             {
-                EventQuestGroupData groupData = EventQuestDataRepository.EventQuestGroupDatas[link];
-                var questDataList = EventQuestDataRepository.EventQuestDatas.Values.Where(x => x.Group == link).ToList();
+                EventQuestGroupData groupData = DB.EventQuestDataRepository.EventQuestGroupDatas[link];
+                var questDataList = DB.EventQuestDataRepository.EventQuestDatas.Values.Where(x => x.Group == link).ToList();
                 var questCount = questDataList.Count;
                 QuestKey key = new QuestKey(QuestType.QuestGroup, link, 0);
                 var quest = serverDataModule.User.Quest.ReadByKey(key);

@@ -62,6 +62,29 @@ namespace ZenviRen
         public readonly string DescKey;
         public readonly List<ZenviRen.Protocol.ObjectiveData> ObjectiveDatas;
         public readonly List<ProductData> ProductDatas;
+
+        public EventQuestData(EventQuestRawData raw)
+        {
+            Name = raw.Name;
+            Group = raw.Group;
+            TitleKey = raw.TitleKey;
+            DescKey = raw.DescKey;
+
+            // Slot 1 is always filled; slots 2 to 4 only when their type is set.
+            ObjectiveDatas = new List<ZenviRen.Protocol.ObjectiveData>
+            {
+                new ZenviRen.Protocol.ObjectiveData { Type = raw.ObjectiveType1, Target = raw.ObjectiveTarget1, Condition = raw.ObjectiveCondition1, Count = raw.ObjectiveCount1 }
+            };
+            if (raw.ObjectiveType2.HasValue)
+                ObjectiveDatas.Add(new ZenviRen.Protocol.ObjectiveData { Type = raw.ObjectiveType2.Value, Target = raw.ObjectiveTarget2, Condition = raw.ObjectiveCondition2, Count = raw.ObjectiveCount2 ?? 0 });
+            if (raw.ObjectiveType3.HasValue)
+                ObjectiveDatas.Add(new ZenviRen.Protocol.ObjectiveData { Type = raw.ObjectiveType3.Value, Target = raw.ObjectiveTarget3, Condition = raw.ObjectiveCondition3, Count = raw.ObjectiveCount3 ?? 0 });
+            if (raw.ObjectiveType4.HasValue)
+                ObjectiveDatas.Add(new ZenviRen.Protocol.ObjectiveData { Type = raw.ObjectiveType4.Value, Target = raw.ObjectiveTarget4, Condition = raw.ObjectiveCondition4, Count = raw.ObjectiveCount4 ?? 0 });
+
+            ProductDatas = ProductData.FromSlots(raw.ProductType1, raw.ProductName1, raw.ProductCount1,
+                raw.ProductType2, raw.ProductName2, raw.ProductCount2, raw.RewardExp, raw.RewardGold, raw.RewardGem);
+        }
     }
 
     public class EventQuestDataRepository

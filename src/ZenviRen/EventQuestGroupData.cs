@@ -64,5 +64,19 @@ namespace ZenviRen
 
 
         public readonly List<ProductData> ProductDatas;
+
+        public EventQuestGroupData(EventQuestGroupRawData raw)
+        {
+            Name = raw.Name;
+            TitleKey = raw.TitleKey;
+            Title = raw.Title;
+            DescKey = raw.DescKey;
+            Desc = raw.Desc;
+            CoverImagePath = raw.CoverImagePath;
+            StartDate = raw.StartDate;
+            EndDate = raw.EndDate;
+            ProductDatas = ProductData.FromSlots(raw.ProductType1, raw.ProductName1, raw.ProductCount1,
+                raw.ProductType2, raw.ProductName2, raw.ProductCount2, raw.RewardExp, raw.RewardGold, raw.RewardGem);
+        }
     }
 }

@@ -13,5 +13,11 @@ namespace ZenviRen
         /// </summary>
         public PVPRoomInfo RoomInfo { get; internal set; }
         public string SerializedDuel { get; internal set; }
+
+        public FriendPVPAcceptedMessage(PVPRoomInfo roomInfo, string serializedDuel)
+        {
+            RoomInfo = roomInfo;
+            SerializedDuel = serializedDuel;
+        }
     }
 }

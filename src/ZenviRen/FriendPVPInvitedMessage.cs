@@ -8,6 +8,17 @@ namespace ZenviRen
     internal class FriendPVPInvitedMessage : DuelMessage
     {
         /// <summary>
+        /// From the push ["invited", id, name, portraitId, duelRank].
+        /// </summary>
+        public FriendPVPInvitedMessage(Newtonsoft.Json.Linq.JArray arr)
+        {
+            Id = arr[1].ToObject<long>();
+            Name = arr[2].ToObject<string>();
+            PortraitId = arr[3].ToObject<int>();
+            DuelRank = arr[4].ToObject<int>();
+        }
+
+        /// <summary>
         /// 플레이어 ID
         /// </summary>
         public long Id { get; internal set; }

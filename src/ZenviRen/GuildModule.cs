@@ -391,7 +391,7 @@ namespace ZenviRen
         {
             // Sends the member version of the cached guild info so the server can tell what this
             // client already holds; with no guild info cached the version is 0.
-            byte syncVersion = this.Info == null ? (byte) 0 : this.Info.guildMemberVersion;
+            int syncVersion = this.Info == null ? 0 : (int) this.Info.guildMemberVersion;
             
             RPCModule rpc = Melvezo.GameSystem.FindModule<RPCModule>();
             rpc.Guild.SyncAsync(syncVersion, ret =>

@@ -46,6 +46,9 @@ public class JoinBattleLineModule : Melvezo.Module
 
     public static bool IsTutorial { get; private set; } = false;
 
+    /// <summary> True while the tutorial flow module is registered; IsTutorial can be toggled by the debug menu meanwhile. </summary>
+    public static bool IsTutorialEnabled => Melvezo.GameSystem.FindModule<JoinBattleLineModule>() != null;
+
     private TutorialProgress progress {
         // Progress lives in PlayerPrefs as the enum's integer value, defaulting to 0 (STARTED), so
         // a fresh install starts at the beginning and a relaunch resumes the saved step.

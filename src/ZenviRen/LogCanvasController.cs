@@ -38,9 +38,9 @@ namespace ZenviRen
         private bool alert = false;
 
         // Test
-        private TimeTracker tracker1 = new TimeTracker(1, Environment.TickCount + 5000);
-        private TimeTracker tracker2 = new TimeTracker(1, Environment.TickCount + 5000);
-        private TimeTracker tracker3 = new TimeTracker(1, Environment.TickCount + 10000);
+        private TimeTracker tracker1 = TimeTracker.Create(1f, 5f);
+        private TimeTracker tracker2 = TimeTracker.Create(1f, 5f);
+        private TimeTracker tracker3 = TimeTracker.Create(1f, 10f);
 
         public static void ToggleDisplay()
         {

@@ -60,6 +60,8 @@ namespace ZenviRen
 
         DuelType duelType;
 
+        public ObjectiveController(DuelType duelType) { this.duelType = duelType; }
+
         Dictionary<ObjectiveControllerType, SetObjectiveControllerMessage> lastSetObjectiveMsg = new Dictionary<ObjectiveControllerType, SetObjectiveControllerMessage>();
 
         public override void OnRegistered()
@@ -71,8 +73,7 @@ namespace ZenviRen
             SetTitleText(string.Empty);
             SetDescriptionText(string.Empty);
 
-            // duelType is read here but never assigned in this class, so it keeps its default
-            // unless something else sets it before registration.
+            // duelType comes from the constructor (DuelFactory passes the duel's type).
             switch (duelType)
             {
                 case DuelType.CampaignStage:
@@ -283,7 +284,7 @@ namespace ZenviRen
 
                         case DuelType.SpecialMission:
                             selector.Set("SpecialOps");
-                            var stageDifficulty = SpecialMissionDataManager.GetStageDifficultyByID(duelSceneModule.Duel.StageID);
+                            var stageDifficulty = DB.SpecialMissionDataManager.GetStageDifficultyByID(duelSceneModule.Duel.StageID);
                             difficultySelector.Set(stageDifficulty.ToString());
                             // This cast assumes the scene parameter is a
                             // SpecialMissionDuelSceneParameter; any other type gives null and
@@ -352,22 +353,22 @@ namespace ZenviRen
 
             string challengeStr = "Text/DuelTypeName/Challenge".TranslateText() ?? "Challenge";
             // The first tier in the data is used when the player's tier is empty or not found.
-            var tierData = AdvancedArenaDataRepository.GetAllTierData().First();
+            var tierData = DB.AdvancedArenaDataRepository.GetAllTierData().First();
 
-            if (!arenaModule.MyTier.IsNullOrEmpty() && AdvancedArenaDataRepository.ContainsTierData(arenaModule.MyTier))
+            if (!arenaModule.MyTier.IsNullOrEmpty() && DB.AdvancedArenaDataRepository.ContainsTierData(arenaModule.MyTier))
             {
-                tierData = AdvancedArenaDataRepository.GetTierData(arenaModule.MyTier);
+                tierData = DB.AdvancedArenaDataRepository.GetTierData(arenaModule.MyTier);
             }
 
             SetTitleText(challengeStr + " " + tierData.DisplayName);
             int winCount = arenaModule.GetWinCount();
             // When no penalty entry matches the win count, the last entry is used, so win counts
             // past the table get the final penalty.
-            var penaltyData = AdvancedArenaDataRepository.GetAllPenaltyData().Last();
+            var penaltyData = DB.AdvancedArenaDataRepository.GetAllPenaltyData().Last();
 
-            if (AdvancedArenaDataRepository.ContainsPenaltyData(winCount))
+            if (DB.AdvancedArenaDataRepository.ContainsPenaltyData(winCount))
             {
-                penaltyData = AdvancedArenaDataRepository.GetPenaltyData(winCount);
+                penaltyData = DB.AdvancedArenaDataRepository.GetPenaltyData(winCount);
             }
 
             challengeWinText.CheckDefaultFont().text = challengeWinKey.TranslateText() + " " + "Text/ArenaPreparationScene/Root/Canvas/NotchSupport/ArenaPreparationUI/DeckLayer/DeckContainer/MyRankGroup_V2/Text_MyRank/Text_RankNumber/ObliqueLine/Text_TierTitle/ObliqueLine/Text_RankRate/Text_WinRate/989F0267".TranslateText().FormatString(winCount);
@@ -435,7 +436,7 @@ namespace ZenviRen
 
                 // The objective text comes from the data repository by ID; the result only sets
                 // the mark state.
-                SubObjectiveData data = SubObjectiveDataRepository.Get(subObjectives[i].SubObjectiveID);
+                SubObjectiveData data = DB.SubObjectiveDataRepository.Get(subObjectives[i].SubObjectiveID);
 
                 subObjectiveTextList[i].GetComponent<Text>().CheckDefaultFont().text = data.GetText();
             }

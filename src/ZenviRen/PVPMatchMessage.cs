@@ -51,6 +51,12 @@ namespace ZenviRen
     {
         public Protocol.PVPRoomInfo RoomInfo { get; internal set; }
         public string SerializedDuel { get; internal set; }
+
+        public PVPMatchStartMessage(Protocol.PVPRoomInfo roomInfo, string serializedDuel)
+        {
+            RoomInfo = roomInfo;
+            SerializedDuel = serializedDuel;
+        }
     }
 
     internal class PVPMatchFoundMessage : PVPMatchMessage { }

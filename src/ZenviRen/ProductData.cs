@@ -11,6 +11,31 @@ namespace ZenviRen
         public readonly int         Count;
         public readonly string      Image;
 
+        public ProductData(ProductType type, string name, int count, string image = null)
+        {
+            Type = type;
+            Name = name;
+            Count = count;
+            Image = image;
+        }
+
+        /// <summary>
+        /// The filled product slots and the exp / gold / gem rewards of a data row, in that order;
+        /// empty slots and zero rewards are skipped.
+        /// </summary>
+        internal static System.Collections.Generic.List<ProductData> FromSlots(
+            ProductType? type1, string name1, int? count1, ProductType? type2, string name2, int? count2,
+            int rewardExp, int rewardGold, int rewardGem)
+        {
+            var list = new System.Collections.Generic.List<ProductData>();
+            if (type1.HasValue) list.Add(new ProductData(type1.Value, name1, count1 ?? 1));
+            if (type2.HasValue) list.Add(new ProductData(type2.Value, name2, count2 ?? 1));
+            if (rewardExp > 0) list.Add(new ProductData(ProductType.Exp, "Exp", rewardExp));
+            if (rewardGold > 0) list.Add(new ProductData(ProductType.Cash, "Gold", rewardGold));
+            if (rewardGem > 0) list.Add(new ProductData(ProductType.Cash, "Gem", rewardGem));
+            return list;
+        }
+
         /// <summary>
         /// Falls back to the raw Name for unknown types and for Cash names without Gem or Gold.
         /// </summary>

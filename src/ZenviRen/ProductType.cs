@@ -15,6 +15,7 @@ namespace ZenviRen
 		Exp,
 		CardPack,
 		Subscription,
-		Cash
+		Cash,
+		Achieve
 	}
 }

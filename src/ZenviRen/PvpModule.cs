@@ -97,7 +97,7 @@ namespace ZenviRen
         /// <param name="clientResult">대전 결과</param>
         /// <param name="success">알림 처리 성공 콜백</param>
         /// <param name="failed">알림 처리 실패 콜백</param>
-        public abstract void Finish(PVPResult clientResult, Action success, Action failed);
+        public abstract override void Finish(PVPResult clientResult, Action success, Action failed);
 
         /// <summary>
         ///  PresentationTriggerExecution 단위로 배치를 나눈다.

@@ -45,6 +45,12 @@ namespace ZenviRen
     {
         public PVPRoomInfo RoomInfo { get; internal set; }
         public string SerializedDuel { get; internal set; }
+
+        public RankingPVPMatchStartMessage(PVPRoomInfo roomInfo, string serializedDuel)
+        {
+            RoomInfo = roomInfo;
+            SerializedDuel = serializedDuel;
+        }
     }
 
     class RankingPVPMatchFoundMessage : RankingPVPMatchMessage

@@ -4,6 +4,7 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using Screen = UnityEngine.Screen;
+using ScreenEx = IxmeZa.ScreenEx;
 
 namespace ZenviRen
 {
@@ -114,6 +115,24 @@ namespace ZenviRen
             FullScreen = full;
 
             Melvezo.Chore.Execute(RefreshCanvases());
+        }
+
+        /// <summary>
+        /// Runs the action on the Android activity's UI thread, where window calls must be made;
+        /// other platforms have no such bars, so nothing runs there.
+        /// </summary>
+        private static void RunOnAndroidUiThread(System.Action action)
+        {
+            if (Application.platform != RuntimePlatform.Android)
+            {
+                return;
+            }
+
+            using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                activity.Call("runOnUiThread", new AndroidJavaRunnable(action));
+            }
         }
 
         private static void ApplyNavigationStatusBarColor(Color color)

@@ -79,6 +79,38 @@ namespace ZenviRen
         public readonly string JapanProbability;
 
         /// <summary>
+        /// Built from one table row. A missing start or end date leaves the item on sale from the
+        /// earliest or until the latest time; of the product slots 2 to 4 only the filled ones are
+        /// kept, after the required slot 1.
+        /// </summary>
+        public ShopItemData(ShopItemRawData raw)
+        {
+            Name = raw.Name;
+            DisplayNameKey = raw.DisplayNameKey;
+            DescriptionKey = raw.DescriptionKey;
+            StartDate = raw.StartDate ?? DateTime.MinValue;
+            EndDate = raw.EndDate ?? DateTime.MaxValue;
+            BonusItemCount = raw.BonusItemCount;
+            SubTextKey = raw.SubTextKey;
+            Prerequisite = raw.Prerequisite;
+            DisplayOrder = raw.DisplayOrder;
+            ShopName = raw.ShopName;
+            ShopPriceType = raw.ShopPriceType;
+            ShopPrice = raw.ShopPrice;
+            SellingType = raw.SellingType;
+            Count = raw.Count;
+            ToyProductId = raw.ToyProductId;
+            JapanProbability = raw.JapanProbability;
+            ProductDatas = new List<ProductData> { new ProductData(raw.ProductType1, raw.ProductName1, raw.ProductCount1, raw.ProductImage1) };
+            if (raw.ProductType2.HasValue)
+                ProductDatas.Add(new ProductData(raw.ProductType2.Value, raw.ProductName2, raw.ProductCount2 ?? 1, raw.ProductImage2));
+            if (raw.ProductType3.HasValue)
+                ProductDatas.Add(new ProductData(raw.ProductType3.Value, raw.ProductName3, raw.ProductCount3 ?? 1, raw.ProductImage3));
+            if (raw.ProductType4.HasValue)
+                ProductDatas.Add(new ProductData(raw.ProductType4.Value, raw.ProductName4, raw.ProductCount4 ?? 1, raw.ProductImage4));
+        }
+
+        /// <summary>
         /// Throws if ProductDatas is empty, so only call it on items with at least one product.
         /// </summary>
         public ProductData GetFirst()
@@ -138,6 +170,20 @@ namespace ZenviRen.Data
         {
             get { return data; }
             private set { data = value; }
+        }
+
+        /// <summary>
+        /// Reads the shop item table (rows keyed by item name). A missing table leaves no items.
+        /// </summary>
+        public ShopItemDataRepository()
+        {
+            Data = new Dictionary<string, ShopItemData>();
+            var rows = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, ShopItemRawData>>(@"Data/ShopItemData");
+            if (rows == null)
+                return;
+
+            foreach (var row in rows)
+                Data.Add(row.Key, new ShopItemData(row.Value));
         }
 
         /// <summary>

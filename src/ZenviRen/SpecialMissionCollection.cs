@@ -5,6 +5,7 @@ using ZenviRen.UI.SpecialMission;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
 using System.Linq;
+using SpecialMissionChapterData = ZenviRen.Data.SpecialMissionChapterData;
 
 namespace ZenviRen
 {

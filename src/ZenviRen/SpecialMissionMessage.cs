@@ -46,6 +46,7 @@ namespace ZenviRen
         public class FindStageObjectQuery : QueryBase
         {
             public int StageNumber;
+            [QueryReply] public UnityEngine.GameObject FoundGameObject;
         }
 
         public class ChangeDifficulty : MessageBase

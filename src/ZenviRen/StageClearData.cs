@@ -14,6 +14,11 @@ namespace ZenviRen
         private int _clearCount;
         private StageState _state;
 
+        public StageClearData(int clearCount)
+        {
+            _clearCount = clearCount;
+        }
+
         public int StageID
         {
             get => _stageID;

@@ -271,7 +271,7 @@ namespace ZenviRen
             PlayerPrefsModule playerPrefs = GameSystem.FindModule<PlayerPrefsModule>();
             // Only writes when the stored value differs, so reaching this step again does not save
             // it again.
-            playerPrefs.SaveBoolIfChanged(EvtaRel.Data.TutorialConstants.SHOP_COMPLETE_PREF, true);
+            playerPrefs.SaveBoolIfChanged(TutorialConstants.SHOP_COMPLETE_PREF, true);
             // The flag is saved before progressing, so the next step already sees the shop as
             // complete.
             new TutorialModule.ProgressCall().Dispatch(null);

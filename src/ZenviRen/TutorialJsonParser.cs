@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
+using Melvezo;
 using UnityEngine.Networking;
 
 namespace ZenviRen

@@ -26,7 +26,8 @@ namespace GameServerStandIn
 
     /// <summary>
     /// Answers the calls of the login path and the account calls from the user's rows; every other call gets the host's
-    /// fallback (an empty reply) and is logged, so the log shows which calls a job still needs.
+    /// fallback (its Ret type with the request's own values and otherwise empty ones, see DefaultReply) and is logged, so
+    /// the log shows which calls a job still needs.
     /// </summary>
     public class StandInGameServer : IDisposable
     {
@@ -50,9 +51,10 @@ namespace GameServerStandIn
         {
             this.dataFile = dataFile;
             Load();
-            host.Fallback = (s, name, a) => DefaultReply(s, name);
+            host.Fallback = (s, name, a) => DefaultReply(s, name, a);
 
-            host.Register("Anonymous_IsAvailableVersion", (s, a) => new { isAvailable = true });
+            // No binary is too old for the stand-in: a version that names its major and minor number is available.
+            host.Register("Anonymous_IsAvailableVersion", (s, a) => new { isAvailable = a["version"]?["major"] is JValue { Type: JTokenType.Integer } && a["version"]?["minor"] is JValue { Type: JTokenType.Integer } });
             host.Register("Anonymous_SubmitEntryTicket", (s, a) => new { });
             host.Register("Anonymous_NewEntityId", (s, a) => new { newEntityId = nextEntityId++ });
             host.Register("Anonymous_UserExists", (s, a) => new { exists = users.ContainsKey((string)a["accountId"] ?? string.Empty) });
@@ -159,14 +161,27 @@ namespace GameServerStandIn
         // --- replies to calls without a handler: the call's Ret with every field filled with an empty value ---
 
         /// <summary>
-        /// The JSON of "ZenviRen.Protocol.&lt;name&gt;+Ret" with its fields set to empty values (no rows, empty lists, "" for strings,
-        /// an empty patch of the user's document), so that the client's reply handling finds no nulls where it asserts.
+        /// The JSON of "ZenviRen.Protocol.&lt;name&gt;+Ret": a field that the request carries too (an id, a name, a count the
+        /// client sent) comes back as sent; the others are empty values (no rows, empty lists, "" for strings, the user's
+        /// pending patch), so that the client's reply handling finds no nulls where it asserts.
         /// </summary>
-        public JObject DefaultReply(ServerSession session, string name)
+        public JObject DefaultReply(ServerSession session, string name, JObject arg = null)
         {
             var retType = typeof(UserDocument).Assembly.GetType("ZenviRen.Protocol." + name + "+Ret");
-            long docId = (session?.UserState as StandInUser)?.UserId ?? 0;
-            return retType == null ? new JObject() : (EmptyValue(retType, docId, 0) as JObject ?? new JObject());
+            var user = session?.UserState as StandInUser;
+            var reply = retType == null ? new JObject() : (EmptyValue(retType, user?.UserId ?? 0, 0) as JObject ?? new JObject());
+            foreach (var field in reply.Properties().ToList())
+            {
+                if (arg != null && arg.TryGetValue(field.Name, out var sent) && SameKind(field.Value, sent)) field.Value = sent.DeepClone();
+                else if (user != null && retType.GetField(field.Name)?.FieldType == typeof(DocumentPatch)) field.Value = JObject.FromObject(user.Document.TakePatch());
+            }
+            return reply;
+        }
+
+        private static bool SameKind(JToken empty, JToken sent)
+        {
+            bool number(JToken t) => t.Type == JTokenType.Integer || t.Type == JTokenType.Float;
+            return sent.Type != JTokenType.Null && (empty.Type == sent.Type || number(empty) && number(sent));
         }
 
         private static JToken EmptyValue(Type type, long docId, int depth)

@@ -10,11 +10,43 @@ namespace UnityStandIn
         public static int Main(string[] args)
         {
             int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
+            if (StartScene.Script("SplashLoader") is not Type splash || !typeof(MonoBehaviour).IsAssignableFrom(splash))
+            {
+                Console.WriteLine("[Player] boot: the build has no SplashLoader component (SplashLoader.cs is left out): the start stops before the splash");
+                return 1;
+            }
             StartScene.Build();
             int ran = Engine.RunFrames(frames);
-            Engine.Quit();
             Console.WriteLine($"[Player] stopped after {ran} frames");
+            Console.WriteLine("[Player] boot: " + Boot.Progress());
+            Engine.Quit();
             return 0;
+        }
+    }
+
+    /// <summary>How far the start got: the steps of the start chain that have happened, in order.</summary>
+    public static class Boot
+    {
+        public static string Progress()
+        {
+            var steps = new System.Collections.Generic.List<string> { "SplashLoader" };
+            if (GameObject.Find("FirstAwake") != null || GameObject.Find("Execution") != null) steps.Add("FirstAwake");
+            var execution = GameObject.Find("Execution");
+            var initial = execution != null ? execution.GetComponent(StartScene.Script("Melvezo.InitialExecution")) : null;
+            if (initial == null) return string.Join(" -> ", steps);
+            steps.Add("InitialExecution");
+            var bootstrap = initial.GetType().GetField("bootstrap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(initial);
+            if (bootstrap == null) return string.Join(" -> ", steps) + " (no bootstrap \"" + initial.GetType().GetField("BootstrapName")?.GetValue(initial) + "\")";
+            steps.Add(bootstrap.GetType().Name);
+            // The modules of the chain, as far as they are registered (GameSystem.FindModule by type name).
+            var find = StartScene.Script("Melvezo.GameSystem")?.GetMethod("FindModule", new[] { typeof(string) });
+            foreach (var module in new[] { "MVStateModule", "StartSceneModule", "LoginModule", "JoinBattleLineModule", "RegistrationSceneModule", "MainMenuModule" })
+            {
+                object found = null;
+                try { found = find?.Invoke(null, new object[] { module }); } catch (Exception) { }
+                if (found != null) steps.Add(module);
+            }
+            return string.Join(" -> ", steps) + "; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         }
     }
 

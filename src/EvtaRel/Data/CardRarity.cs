@@ -14,5 +14,9 @@ namespace EvtaRel.Data
         Rare,
         Epic,
         Legendary,
+        /// <summary>
+        /// The same value as Rare ("Rare or higher" checks); declared last, so Rare keeps its name.
+        /// </summary>
+        CardRarity_Rare = Rare,
     }
 }

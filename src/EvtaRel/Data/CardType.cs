@@ -12,5 +12,9 @@ namespace EvtaRel.Data
         RangeCharacterCard,
         EventCard,
         LeaderCard,
+        /// <summary>
+        /// Past the last card type: "any type" in filters.
+        /// </summary>
+        Total,
     }
 }

@@ -31,6 +31,25 @@ namespace EvtaRel.Data
         public bool IsAttached { get; private set; }
         [JsonProperty]
         public string Path { get; private set; }
+
+        /// <summary>
+        /// Parameterless constructor for deserialization.
+        /// </summary>
+        public CardViewFxData()
+        {
+        }
+
+        public CardViewFxData(string path, BlendMode blendMode, PointF offset, PointF scale, float displacement, bool isAttached)
+        {
+            Path = path;
+            BlendMode = blendMode;
+            OffsetX = offset.x;
+            OffsetY = offset.y;
+            ScaleX = scale.x;
+            ScaleY = scale.y;
+            Displacement = displacement;
+            IsAttached = isAttached;
+        }
     }
 
     public class CardViewData
@@ -94,6 +113,38 @@ namespace EvtaRel.Data
         [JsonIgnore]
         public int Hash { get; set; }
 
+        /// <summary>
+        /// Parameterless constructor for deserialization.
+        /// </summary>
+        public CardViewData()
+        {
+        }
+
+        /// <summary>
+        /// The layout of a view that has no data: no offset, scale 1, no effects.
+        /// </summary>
+        public CardViewData(string name, CardViewType type)
+            : this(name, type, PointF.Zero, new PointF(1, 1), PointF.Zero, new PointF(1, 1), null)
+        {
+        }
+
+        public CardViewData(string name, CardViewType type, PointF characterOffset, PointF characterScale,
+            PointF backgroundOffset, PointF backgroundScale, CardViewFxData[] fx)
+        {
+            Key = GetKey(name, type);
+            Name = name;
+            Type = type;
+            CharacterOffsetX = characterOffset.x;
+            CharacterOffsetY = characterOffset.y;
+            CharacterScaleX = characterScale.x;
+            CharacterScaleY = characterScale.y;
+            BackgroundOffsetX = backgroundOffset.x;
+            BackgroundOffsetY = backgroundOffset.y;
+            BackgroundScaleX = backgroundScale.x;
+            BackgroundScaleY = backgroundScale.y;
+            Fx = fx;
+        }
+
         public static string GetKey(string name, CardViewType type)
         {
             // Builds the dictionary-style key from name and enum name; e.g. name "Hero" with type
@@ -113,6 +164,24 @@ namespace EvtaRel.Data
         public float FacePositionY { get; private set; }
         [JsonIgnore]
         public PointF FacePosition => new PointF(FacePositionX, FacePositionY);
+
+        /// <summary>
+        /// Parameterless constructor for deserialization.
+        /// </summary>
+        public CardViewFaceData()
+        {
+        }
+
+        public CardViewFaceData(string name) : this(name, PointF.Zero)
+        {
+        }
+
+        public CardViewFaceData(string name, PointF facePosition)
+        {
+            Name = name;
+            FacePositionX = facePosition.x;
+            FacePositionY = facePosition.y;
+        }
     }
 
     public class CardViewDataContainer

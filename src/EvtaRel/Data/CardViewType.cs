@@ -15,5 +15,7 @@ namespace EvtaRel.Data
         Illust,
         Leader,
         BattleLineAttack,
+        Mid,
+        Small,
     }
 }

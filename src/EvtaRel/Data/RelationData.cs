@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EvtaRel.Data
 {
@@ -26,5 +27,22 @@ namespace EvtaRel.Data
         /// キャラクター
         /// </summary>
         public readonly List<string> Characters;
+
+        /// <summary>
+        /// Each text is a ','-separated list of card names (CardDetailData's Relation fields); null or empty gives an
+        /// empty list.
+        /// </summary>
+        public RelationData(string allies, string foes, string actions, string characters)
+        {
+            Allies = Split(allies);
+            Foes = Split(foes);
+            Actions = Split(actions);
+            Characters = Split(characters);
+        }
+
+        private static List<string> Split(string names)
+        {
+            return (names ?? string.Empty).Split(',').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
+        }
     }
 }

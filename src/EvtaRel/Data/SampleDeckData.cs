@@ -37,8 +37,10 @@ namespace EvtaRel.Data
         /// DeckInfoへ型変換
         /// </summary>
         /// <param name="deck"></param>
-        public static explicit operator DeckInfo(SampleDeckData deck)
+        public static implicit operator DeckInfo(SampleDeckData deck)
         {
+            // A missing sample deck (null) stays null, so callers can test the DeckInfo for null.
+            if (deck == null) return null;
             var cards = new List<CardInfo>();
 
             // Each entry becomes its own CardInfo with count 1, so duplicate names yield separate

@@ -103,7 +103,10 @@ namespace EvtaRel.Duel
         public Duel(DuelParameter p, ICardFactory cardFactory, TriggerTable triggerTable, CardLevelEnhanceTable cardEnhanceTable, TurnByCosmicFragmentTable turnByCosmicFragmentTable, BattleConfigData battleConfig)
         {
             Init();
-            CardFactory = cardFactory; TriggerTable = triggerTable; CardEnhanceTable = cardEnhanceTable; TurnByCosmicFragmentTable = turnByCosmicFragmentTable; BattleConfig = battleConfig;
+            CardFactory = cardFactory; TriggerTable = triggerTable; CardEnhanceTable = cardEnhanceTable; TurnByCosmicFragmentTable = turnByCosmicFragmentTable;
+            // No config (BattleConfigFactory gives null while "UseBattleConfig" is off) plays by the default rules, which
+            // ExhaustCondition reads without a null check.
+            BattleConfig = battleConfig ?? new BattleConfigData();
             DuelType = p.Type; StageID = p.stageID; MyPlayerNo = p.MyPlayerNo; IsDebugUsable = p.UseDevOption; AIPanelty = p.AIPenaltyStat; TurnTimeTable = p.TurnTimeTable;
             InitialPlayerResource = p.InitialPlayerResources; InitialFieldResource = p.InitialFieldResource; DuelVersion = DuelConstant.DuelVersion;
             NotToDrawCardsList = new List<string>(); AIPlayers = new List<AIPlayer>();
@@ -544,6 +547,11 @@ namespace EvtaRel.Duel
 		/// state after processing. TypeNameHandling.Auto adds $type only where the declared type
 		/// differs from the runtime type.
 		/// </summary>
+		/// <summary>
+		/// Applies one execution to this duel without recording it (DuelProcessor.ProcessDuelExecution).
+		/// </summary>
+		public void ProcessDuelExecution(IExecution execution) => DuelProcessor.ProcessDuelExecution(this, execution);
+
 		private DuelExecutionItem ProcessExecution(Duel duel, IExecution execution)
 		{
 			string typeName = string.Empty;

@@ -25,7 +25,7 @@ namespace EvtaRel.Duel
             return ApplyLevel(baseAttack, enhanceTable, level, rarity, penaltyRatio);
         }
 
-        public static int GetCharacterHpByLevel(int baseHp, Dictionary<CardRarity, List<int>> enhanceTable, int level, CardRarity rarity, int penaltyRatio)
+        public static int GetCharacterHpByLevel(int baseHp, Dictionary<CardRarity, List<int>> enhanceTable, int level, CardRarity rarity, int penaltyRatio = 0)
         {
             return ApplyLevel(baseHp, enhanceTable, level, rarity, penaltyRatio);
         }

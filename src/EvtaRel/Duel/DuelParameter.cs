@@ -151,6 +151,11 @@ namespace EvtaRel.Duel
 			/// </summary>
 			Replay = 12,
 			Tutorial_Roguelike = 13,
+			/// <summary>
+			/// The operation stages are played as Trial (DuelFactory.CreateChallengeDuel); the same value under
+			/// its menu name. Declared last, so Trial keeps its name in ToString.
+			/// </summary>
+			Operation = Trial,
 		}
 
 		#endregion

@@ -13,7 +13,7 @@ namespace ZenviRen.AssetBundle
     using UnityEngine;
     using Object = UnityEngine.Object;
 
-    public static class AssetBundleManager
+    public static partial class AssetBundleManager
     {
         public static AssetBundleModule Module { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
@@ -71,8 +71,8 @@ namespace ZenviRen.AssetBundle
                 // and the asset "Hero".
                 appBundleName = assetPath.Substring(0, index).ToLowerInvariant();
 
-                // Root bundles take no suffix; unknown levels add an empty one.
-                if (level != AssetBundleModule.BundleLevel.Root)
+                // Root (None-level) bundles take no suffix; unknown levels add an empty one.
+                if (level != AssetBundleModule.BundleLevel.None)
                 {
                     appBundleName += GetBundleSuffix(level);
                 }
@@ -172,7 +172,7 @@ namespace ZenviRen.AssetBundle
                 }
 
                 AssetBundleManager.Module.UnsettleAssetBundle(BundleNameOfScene(sceneName), false, false); // non-additive라서 새 씬을 로딩했기 때문에, 이전 씬은 unload되었고, 그 이전 씬이 사용하던 래퍼런스를 내려도 된다.
-            }, isAdditive: additive);
+            }, additive: additive);
         }
 
         // NOTE: 일부 씬에서, 씬 번들 로딩 시 의존하고 있는 카드 번들만 unsettle 시키고, 씬 번들은 그대로 둬야 하는 경우가 있어서 추가함.

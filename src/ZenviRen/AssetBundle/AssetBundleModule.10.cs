@@ -12,7 +12,7 @@ namespace ZenviRen.AssetBundle
         /// Yields a single result wrapped in ChoreReturn; callers read the loaded array, or null
         /// when the bundle is absent or not registered in bundles.
         /// </summary>
-        private IEnumerator<ChoreReturn<T[]>> IE_GetAssetsFromAssetBundle<T>(string bundleName) where T : UnityEngine.Object
+        private IEnumerator<ChoreReturn<T[]>> IE_GetAssetsFromAssetBundle<T>(string bundleName, bool showErrorLog = true) where T : UnityEngine.Object
         {
             if(!IsAssetBundleExists(bundleName))
             {
@@ -22,12 +22,12 @@ namespace ZenviRen.AssetBundle
                 }
                 // No yield break follows, so a consumer that keeps iterating after this null
                 // result runs on into the lookup below.
-                yield return ChoreReturn.ReturnNull<T[]>();
+                yield return ChoreReturn.ReturnNull<T[]>(null);
             }
 
             T[] value = null;
 
-            AssetBundleLoadAllAssetsAsyncJob job;
+            Bundle job;
             if(bundles.TryGetValue(bundleName, out job))
             {
                 // The bundle's async load must be settled before its AssetBundle is used, so an

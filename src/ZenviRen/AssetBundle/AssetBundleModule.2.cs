@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using ZenviRen.Presentation;
 using Melvezo;
 using JetBrains.Annotations;
-using Silvervine.Core.NET;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -30,7 +29,7 @@ namespace ZenviRen.AssetBundle
                 BundleFile file = kv.Value;
 
                 if (file.Valid) continue;
-                if (file.Level <= BundleLevel.Application)
+                if (file.Level <= BundleLevel.App)
                 {
                     appFiles?.Add(file);
                     appSize += file.Content.Size;
@@ -102,7 +101,7 @@ namespace ZenviRen.AssetBundle
         {
             return delegate(BundleFile bundleFile)
             {
-                if (bundleFile.Name.StartsWith("carddata/"))
+                if (bundleFile.Content.Path.StartsWith("carddata/"))
                 {
                     return 1;
                 }
@@ -227,7 +226,7 @@ namespace ZenviRen.AssetBundle
                 }
             }
 #endif
-            yield return new ChoreReturn<bool>(true);
+            yield return ChoreReturn.Return(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -248,9 +247,10 @@ namespace ZenviRen.AssetBundle
                     StartCoroutine(ConfirmPlayWithDownloading(totalSize));
             }
 #endif
-            yield return new ChoreReturn<int>(0);
+            yield return ChoreReturn.Return(0);
         }
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator FillBundleDataWithoutDependency()
         {
@@ -340,7 +340,9 @@ namespace ZenviRen.AssetBundle
                 break;
             }
         }
+#endif
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator LoadAssetBundleManifest()
         {
@@ -415,7 +417,9 @@ namespace ZenviRen.AssetBundle
             
             TryHideStatusIndicator(statusIndicator);
         }
+#endif
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator SettleBundles(BundleLevel maxBundleLevel,
             BundleLoadingType loadingType = BundleLoadingType.Static) // level 이하를 Settle
@@ -525,7 +529,9 @@ namespace ZenviRen.AssetBundle
                 break;
             }
         }
+#endif
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator ShowWaitingScreen(bool skipFade = false)
         {
@@ -546,6 +552,7 @@ namespace ZenviRen.AssetBundle
                 break;
             }
         }
+#endif
 
 #if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -558,6 +565,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator HideWaitingScreen()
         {
@@ -573,6 +581,7 @@ namespace ZenviRen.AssetBundle
                 yield return new WaitUntil(() => done);
             }
         }
+#endif
         
         [Handler]
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -601,6 +610,7 @@ namespace ZenviRen.AssetBundle
             yield return new WaitForSeconds(0.1f);//겉으로 보기에 뜨는 것처럼 보이도록 대기
         }
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator HideWaitingIndicator()
         {
@@ -622,6 +632,7 @@ namespace ZenviRen.AssetBundle
             
             yield return new WaitForSeconds(0.1f);
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FunnelDownloadStart()
@@ -723,8 +734,8 @@ namespace ZenviRen.AssetBundle
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator WaitDoneInitialize()
         {
-            while (isInitializeDone == false)
-                yield return YieldCache.WaitForSeconds(0.01f);
+            while (isReady == false)
+                yield return WaitFor.Seconds(0.01f);
         }
 
 #if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
@@ -855,6 +866,7 @@ namespace ZenviRen.AssetBundle
             }
         }
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         IEnumerator DownloadAdditionalInternal(bool backgroundDownload)
         {
@@ -1078,6 +1090,7 @@ namespace ZenviRen.AssetBundle
             ZenviRen.Data.DB.PostAssetBundleInit();
             downloadAdditionalChore = null;
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveAllAdditional_DebugOnly()
@@ -1130,8 +1143,7 @@ namespace ZenviRen.AssetBundle
 
             if (!bundles.TryGetValue(bundleName, out Bundle value)) yield break;
 
-            if (!value.SettleAsyncStart(false))
-                yield return value;
+            yield return value.SettleAsync();
         }
     }
 }

@@ -460,7 +460,7 @@ namespace ZenviRen.AssetBundle
 			return bundle.AssetNames.Contains(assetName_);
 		}
 
-		class BundleFile // downloaded bundles
+		public class BundleFile // downloaded bundles
 		{
 			public bool Valid;
 

@@ -29,7 +29,8 @@ namespace ZenviRen.AssetBundle
 			None,
 			App,
 			Patch,
-			Additional
+			Additional,
+			All
 		}
 		#endregion
 		

@@ -27,7 +27,7 @@ namespace ZenviRen.AssetBundle
 			if (bundleName.EndsWith(APP_BUNDLE_SUFFIX))
 				return BundleLevel.App;
 			if (bundleName.StartsWith("carddata/"))
-				return bundleName.EndsWith(AssetBundleManager.HQCardBundleNameSuffix) ? BundleLevel.HQ : BundleLevel.Normal;
+				return bundleName.EndsWith(AssetBundleManager.HQCardBundleNameSuffix) ? BundleLevel.Additional : BundleLevel.Patch;
 			if (bundleName.EndsWith(PlatformString()))
 				return BundleLevel.Patch;
 			return BundleLevel.Patch;
@@ -328,7 +328,7 @@ namespace ZenviRen.AssetBundle
 			serverBundleFiles.Clear();
 			
 			// serverBundleFiles 가 AppBundle 의 List.txt 와 같도록 꾸민다
-			yield return AssetBundleManager.LoadDLCMetaFile(AppBundleListPath, serverBundleFiles, true);
+			yield return LoadServerStaticBundleList(serverBundleFiles);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -349,7 +349,7 @@ namespace ZenviRen.AssetBundle
 			else
 				yield return LoadServerBundleList(serverBundleFiles);
 			#endregion
-			currentStatus = Status.GatheringFiles;
+			currentStatus = Status.WhilePreparing;
 
 			var needToCopyFiles = new List<KeyValuePair<string, string>>();
 			long needToCopySize = 0;
@@ -452,7 +452,7 @@ namespace ZenviRen.AssetBundle
 					// content record is kept.
 					if(serverContent.Size == appContent.Size && serverContent.Hash == appContent.Hash)
 					{
-						needToCopyFiles.Add(new KeyValuePair<string, string>(appContent.FullPath, serverContent.FullPath));
+						needToCopyFiles.Add(new KeyValuePair<string, string>(path, appContent.Path));
 						needToCopySize += appContent.Size;
 
 						var cloneContent = serverContent;
@@ -525,6 +525,7 @@ namespace ZenviRen.AssetBundle
 			}
 		}
 
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.11.cs holds the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator DownloadFiles_Native(long totalSize, List<BundleFile> files)
 		{
@@ -608,6 +609,7 @@ namespace ZenviRen.AssetBundle
 			
 			indicatorModule.FinishDownload();
 		}
+#endif
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		DownloadTaskPriority CalcPriorityOf(BundleFile bundleFile)
@@ -623,6 +625,7 @@ namespace ZenviRen.AssetBundle
 			return DownloadTaskPriority.Default;
 		}
 		
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.11.cs holds the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator DownloadFiles_Default(long totalSize, List<BundleFile> files)
 		{
@@ -662,6 +665,7 @@ namespace ZenviRen.AssetBundle
 				}
 			}
 		}
+#endif
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator DownloadFiles(long totalSize, List<BundleFile> files)

@@ -106,6 +106,15 @@ namespace ZenviRen.AssetBundle
 			SetDefaultScales();
 		}
 
+		/// <summary>
+		/// The instance that follows the module's HQ readiness and the graphics setting.
+		/// </summary>
+		public CardDataImageInfoInstance(AssetBundleModule module) : this()
+		{
+			assetBundleModule = module;
+			instance = this;
+		}
+
 		private void SetDefaultScales()
 		{
 			CardImageScales = new Dictionary<CardDataImageResolution, float>();

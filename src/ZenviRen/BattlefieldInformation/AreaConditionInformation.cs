@@ -41,5 +41,15 @@ namespace ZenviRen.BattlefieldInformation
         /// 경과 한 턴 수
         /// </summary>
         public readonly int ElapsedTurn;
+
+        public AreaConditionInformation(AreaCondition condition)
+        {
+            Type = condition.GetType().Name;
+            SourceCardId = condition.SourceCardId;
+            ConditionId = condition.ConditionId;
+            Area = new List<SlotEnum>(condition.Area);
+            Duration = condition.Duration;
+            ElapsedTurn = condition.ElapsedTurn;
+        }
     }
 }

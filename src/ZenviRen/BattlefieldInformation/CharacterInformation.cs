@@ -69,5 +69,21 @@ namespace ZenviRen.BattlefieldInformation
         /// 캐릭터 특수 처리 리스트(중독 누적 수치 등)
         /// </summary>
         public readonly List<Condition> Conditions;
+
+        public CharacterInformation(Character character)
+        {
+            Owner = character.Owner;
+            Controller = character.Controller;
+            Hp = character.GetHp();
+            MaxHp = character.MaxHP;
+            Name = character.Name;
+            Id = character.CardId;
+            Atk = character.GetAttack();
+            Turn = character.Turn;
+            IsToken = character.IsToken;
+            IsTriggerUsable = character.IsTriggerUsable();
+            Flags = character.GetFlags();
+            Conditions = new List<Condition>(character.GetConditionList());
+        }
     }
 }

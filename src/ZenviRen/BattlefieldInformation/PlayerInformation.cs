@@ -71,5 +71,22 @@ namespace ZenviRen.BattlefieldInformation
         /// 토큰 카드의 정보
         /// </summary>
         public readonly List<CardDesc> TokenCardList;
+
+        public PlayerInformation(Duel duel, Player player)
+        {
+            PlayerNo = player.PlayerNo;
+            ResourceCount = player.ResourceCount;
+            Hp = player.HP;
+            HpMax = player.MaxHp;
+            // 상대 캐릭터를 쓰러뜨린 횟수 (Knockout 기록 합계)
+            KoCount = player.Records.Get(ObjectiveType.Knockout);
+            PlayerConditions = player.GetConditions();
+            Flags = player.GetFlags();
+            HandCards = player.GetHand().GetCardList();
+            LibraryCards = player.GetLibrary().GetCardList();
+            UsedZoneCards = player.GetUsedZone().GetCardList();
+            DeckCards = player.GetDeck().Cards;
+            TokenCardList = player.GetTokenCardList();
+        }
     }
 }

@@ -30,5 +30,14 @@ namespace ZenviRen.BattlefieldInformation
         /// 슬롯의 조건(캐릭터가 없는 슬롯에 걸린 조건 등)
         /// </summary>
         public readonly List<SlotCondition> SlotConditions;
+
+        public SlotInformation(Slot slot)
+        {
+            Flags = new List<SlotFlag>(slot.Flags);
+            SlotEnum = slot.SlotEnum;
+            var character = slot.GetCharacter();
+            CharacterInformation = character == null ? null : new CharacterInformation(character);
+            SlotConditions = new List<SlotCondition>(slot.SlotConditions);
+        }
     }
 }

@@ -35,5 +35,14 @@ namespace ZenviRen.BattlefieldInformation
         /// 웨이브 덱의 영입 옵션
         /// </summary>
         public readonly RecruitOption RecruitOption;
+
+        public WaveDeckInformation(WaveDeckData waveDeckData)
+        {
+            SlotList = waveDeckData.SlotList;
+            Name = waveDeckData.Name;
+            Level = waveDeckData.Level;
+            Notice = waveDeckData.Notice;
+            RecruitOption = waveDeckData.Option;
+        }
     }
 }

@@ -353,7 +353,7 @@ namespace ZenviRen.Cutscene
                 currentDuelType,
                 StageDifficulty.Normal, 
                 stageID, 
-                ZenviRen.DuelScene.DuelEx.CreateFinishRecord(),
+                ZenviRen.DuelScene.DuelEx.CreateFinishRecord(null),
                 new List<bool>() { false, false, false }, 
                 () => { onEndAction_(); }, 
                 () =>

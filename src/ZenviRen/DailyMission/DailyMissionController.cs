@@ -1,9 +1,10 @@
 using static ZenviRen.UnlockMessage;
 using Melvezo;
-using Message = Melvezo.ToyModule.CreateTapjoyPlacement;
 
 namespace ZenviRen.DailyMission
 {
+    using Message = Melvezo.ToyModule.CreateTapjoyPlacement;
+
     class DailyMissionController : Module
     {
         [Injection] DailyMissionMainModule model;

@@ -112,6 +112,11 @@ namespace ZenviRen.Data
             /// </summary>
             public string RegionName;
             public string LocationName;
+            /// <summary>
+            /// 맵 안 경로에서 지나가는 스테이지 ID. 토큰의 마지막 부분이 숫자일 때만 있고 ("100003",
+            /// "지역/100003"), 아니면 0.
+            /// </summary>
+            public int Number;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public Node()
@@ -127,6 +132,7 @@ namespace ZenviRen.Data
                 var index = token.IndexOf('/');
                 RegionName = index < 0 ? token : token.Substring(0, index);
                 LocationName = index < 0 ? string.Empty : token.Substring(index + 1);
+                int.TryParse(token.Substring(token.LastIndexOf('/') + 1), out Number);
             }
         }
     }

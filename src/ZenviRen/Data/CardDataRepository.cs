@@ -36,6 +36,11 @@ namespace ZenviRen.Data
 
         private Dictionary<string, RelationData> relationDataTable;
 
+        /// <summary>
+        /// 듀얼이 카드를 만들 때 쓰는 카드 표: 이 저장소 자신.
+        /// </summary>
+        public ICardFactory Table => this;
+
         public CardDataRepository()
         {
         }

@@ -4,7 +4,6 @@ namespace ZenviRen.Data
     using IxmeZa;
     using EvtaRel.Data;
     using Newtonsoft.Json.Linq;
-    using Cysharp.Threading.Tasks;
     using System.Linq;
     using Melvezo;
     using System;

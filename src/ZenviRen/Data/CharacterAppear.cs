@@ -3,7 +3,6 @@ namespace ZenviRen.Data
     using DG.Tweening;
     using IxmeZa;
     using UnityEngine;
-    using Cysharp.Threading.Tasks;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using Melvezo;

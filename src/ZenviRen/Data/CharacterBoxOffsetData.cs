@@ -13,6 +13,7 @@ namespace ZenviRen.Data
 		/// <summary>
 		/// 데이터가 없는 카드의 기본값: 크기 1, 나머지는 비어 있다.
 		/// </summary>
+		[JsonConstructor]
 		public CharacterBoxOffsetData(string name)
 		{
 			Name = name;
@@ -20,6 +21,22 @@ namespace ZenviRen.Data
 			CharacterLargeScaleY = 1f;
 			CharacterSmallScaleX = 1f;
 			CharacterSmallScaleY = 1f;
+		}
+
+		/// <summary>
+		/// 화면에 놓인 그대로 저장할 때: 두 위치, 배경색, 두 크기 (z는 버린다).
+		/// </summary>
+		public CharacterBoxOffsetData(string name, UnityEngine.Vector2 figurePositionLarge, UnityEngine.Vector2 figurePositionSmall, UnityEngine.Color backgroundColor,
+			UnityEngine.Vector3 largeScale, UnityEngine.Vector3 smallScale)
+		{
+			Name = name;
+			FigurePositionLarge = new SerializableVector2(figurePositionLarge.x, figurePositionLarge.y);
+			FigurePositionSmall = new SerializableVector2(figurePositionSmall.x, figurePositionSmall.y);
+			BackgroundColor = new SerializableColor { r = backgroundColor.r, g = backgroundColor.g, b = backgroundColor.b, a = backgroundColor.a };
+			CharacterLargeScaleX = largeScale.x;
+			CharacterLargeScaleY = largeScale.y;
+			CharacterSmallScaleX = smallScale.x;
+			CharacterSmallScaleY = smallScale.y;
 		}
 
 		[JsonProperty]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Silvervine.Core;
 using ZenviRen.Protocol;
 using UnityEngine;
 

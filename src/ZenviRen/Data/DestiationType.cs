@@ -6,6 +6,10 @@ namespace ZenviRen.Data
 	public enum DestiationType
 	{
 		ToTarget,
-		ToOutOfScreen
+		ToOutOfScreen,
+		/// <summary>
+		/// 목표 대상 위치로 이동 (근접 전진이 쓰는 값).
+		/// </summary>
+		ToTargetSub
 	}
 }

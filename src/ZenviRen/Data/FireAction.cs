@@ -6,6 +6,10 @@ namespace ZenviRen.Data
 	public enum FireAction
 	{
 		Floating,
-		Rebound
+		Rebound,
+		/// <summary>
+		/// 대상 쪽이 아니라 위로 살짝 띄운다.
+		/// </summary>
+		Default
 	}
 }

@@ -6,6 +6,10 @@ namespace ZenviRen.Data
 	public enum FireTiming
 	{
 		OnStart,
-		OnEnd
+		OnEnd,
+		/// <summary>
+		/// 전진이 끝나는 순간 함께 발사한다.
+		/// </summary>
+		SameTimeOnAdvanceEnd
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.UI.MainMenu;
-using Silvervine.Core.StandardLibrary;
 
 namespace ZenviRen.Data
 {
@@ -128,7 +127,7 @@ namespace ZenviRen.Data
         /// Maps an unlock scene name to an indicator. A null name or an unknown name returns
         /// Mission.
         /// </summary>
-        public static IndicatorData ConvertUnlockFeatureToIndicatorData(string sceneName)
+        public static IndicatorData ConvertUnlockFeatureToIndicatorData(this string sceneName)
         {
             if (sceneName == null)
             {
@@ -180,7 +179,7 @@ namespace ZenviRen.Data
         /// Community maps to Guild. Any button type not handled here throws
         /// ArgumentOutOfRangeException.
         /// </summary>
-        public static IndicatorData ConvertBottomButtonTypeToIndicatorData(ButtonType type)
+        public static IndicatorData ConvertBottomButtonTypeToIndicatorData(this ButtonType type)
         {
             switch (type)
             {

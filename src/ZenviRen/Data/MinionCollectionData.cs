@@ -1,4 +1,3 @@
-using Silvervine.Core;
 using ZenviRen.Protocol;
 using UnityEngine;
 using Newtonsoft.Json;

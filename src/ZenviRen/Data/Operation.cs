@@ -36,6 +36,11 @@ namespace ZenviRen.Data
         /// Key: stageID, Value: OperationData
         /// </summary>
         public readonly Dictionary<int, OperationData> OperationDataTable;
+
+        /// <summary>
+        /// 표에 있는 모든 스테이지 ID (표 순서).
+        /// </summary>
+        public IEnumerable<int> OperationIDs => OperationDataTable.Keys;
         
         public EpochDate<EpochDateBorder.BorderTrial> ResetDate { get; private set; }
         

@@ -5,7 +5,7 @@ namespace ZenviRen.Data
     using UnityEngine;
 
     /// <summary>
-    /// JSON으로 저장되는 2차원 값 (디자인 데이터의 위치, 크기). Vector2/Vector3로 명시 변환한다 (z는 0).
+    /// JSON으로 저장되는 2차원 값 (디자인 데이터의 위치, 크기). Vector2/Vector3로 바로 쓰인다 (z는 0).
     /// </summary>
     [Serializable]
     public class SerializableVector2
@@ -23,12 +23,12 @@ namespace ZenviRen.Data
             this.y = y;
         }
 
-        public static explicit operator Vector2(SerializableVector2 value)
+        public static implicit operator Vector2(SerializableVector2 value)
         {
             return value == null ? Vector2.zero : new Vector2(value.x, value.y);
         }
 
-        public static explicit operator Vector3(SerializableVector2 value)
+        public static implicit operator Vector3(SerializableVector2 value)
         {
             return value == null ? Vector3.zero : new Vector3(value.x, value.y, 0f);
         }
@@ -45,7 +45,7 @@ namespace ZenviRen.Data
         [JsonProperty] public float b = 1f;
         [JsonProperty] public float a = 1f;
 
-        public static explicit operator Color(SerializableColor value)
+        public static implicit operator Color(SerializableColor value)
         {
             return value == null ? Color.white : new Color(value.r, value.g, value.b, value.a);
         }

@@ -12,6 +12,11 @@ namespace ZenviRen.Data
         static readonly string notReadyCardPath;
 
         /// <summary>
+        /// 듀얼이 읽는 트리거 표: 이 저장소 자신.
+        /// </summary>
+        public TriggerTable Table => this;
+
+        /// <summary>
         /// 트리거 표를 읽고, 카드와 리더 표로 레벨별 인자를 채운다. 없는 표는 빈 표가 된다 (미대응 목록만 null).
         /// </summary>
         public TriggerDataRepository()

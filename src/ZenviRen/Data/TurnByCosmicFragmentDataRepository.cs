@@ -1,7 +1,6 @@
 using EvtaRel.Data;
 using IxmeZa;
 using System.Collections.Generic;
-using Silvervine.Core;
 
 namespace ZenviRen.Data
 {

@@ -190,8 +190,8 @@ namespace ZenviRen.DebugMenu
             var opponentAssetKey = $"{CharacterImageCache.GetAssetKey(opponentRetainerImage)}_icon";
             GameSystem.FindModule<CharacterImageCache>().Preload(opponentAssetKey);
 
-            var myDeck = ZenviRen.Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName1);
-            var opponentDeck = ZenviRen.Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName2);
+            DeckInfo myDeck = ZenviRen.Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName1);
+            DeckInfo opponentDeck = ZenviRen.Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName2);
 
             foreach (var deckData in new[] { myDeck, opponentDeck })
             {
@@ -743,7 +743,8 @@ namespace ZenviRen.DebugMenu
                 new DeckInfo[] { Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName1),
                  Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName2) },
                 new AIMode[] { myAIMode, oppoAIMode2 },
-                new AIScore[] { Data.DB.AIDataRepository.GetAIScore(myAIMode), Data.DB.AIDataRepository.GetAIScore(oppoAIMode2) }
+                new AIScore[] { Data.DB.AIDataRepository.GetAIScore(myAIMode), Data.DB.AIDataRepository.GetAIScore(oppoAIMode2) },
+                0, new[] { 1, 1 }, 2 // no AI penalty; 1 resource each and 2 on the field, as DuelFactory starts its PVE duels
             );
             DuelFactory.InitDuel(param, initParameter);
             DuelFactory.StartDuel();

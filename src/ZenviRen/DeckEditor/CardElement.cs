@@ -20,6 +20,19 @@ namespace ZenviRen.DeckEditor
             return;
         }
 
+        /// <summary>
+        /// An owned card (a CardRow of the user document): level, extra copies and the cost of the next level
+        /// come from the row and the level-up table.
+        /// </summary>
+        public CardElement(ZenviRen.Protocol.CardRow cardRow, int index = 0, bool isNewCard = false, bool hasIndicator = false)
+            : this(index, ZenviRen.Data.DB.CardDataRepository.GetCardData(cardRow.cardName.RawValue), cardRow.level, 0, 0, false, cardRow.extra)
+        {
+            NextLevelUpCount = ZenviRen.Data.DB.CardLevelUpRepository.GetRequiredCount(CardData.rarity, Level);
+            NextLevelUpGold = ZenviRen.Data.DB.CardLevelUpRepository.GetRequiredGold(CardData.rarity, Level);
+            IsNewCard = isNewCard;
+            HasIndicator = hasIndicator;
+        }
+
         public readonly int Index;
         public readonly CardData CardData;
         public readonly int Level;

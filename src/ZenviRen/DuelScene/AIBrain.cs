@@ -65,7 +65,7 @@ namespace ZenviRen.DuelScene
             foreach (var cardDesc in hand)
             {
                 var cardType = duel.CardFactory.GetCardData(cardDesc).cardType;
-                foreach (var slotEnum in Battlefield.GetSlotEnumList())
+                foreach (var slotEnum in EvtaRel.Duel.Battlefield.GetSlotEnumList())
                 {
                     if (cardType.IsCharacterCard()) AddCandidate(new DuelActionRecruitCharacter(playerNo, cardDesc.CardId, slotEnum));
                     else if (cardType == CardType.EventCard) AddCandidate(new DuelActionUseActionCard(playerNo, cardDesc.CardId, slotEnum));
@@ -82,7 +82,7 @@ namespace ZenviRen.DuelScene
         {
             foreach (var slot in duel.Battlefield.GetCharacterSlots(playerNo))
             {
-                foreach (var slotEnum in Battlefield.GetSlotEnumList())
+                foreach (var slotEnum in EvtaRel.Duel.Battlefield.GetSlotEnumList())
                     if (slotEnum != slot.SlotEnum) AddCandidate(new DuelActionMoveCharacter(playerNo, slot.SlotEnum, slotEnum));
                 yield return null;
             }

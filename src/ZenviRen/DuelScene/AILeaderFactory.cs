@@ -7,6 +7,7 @@ using ZenviRen.Protocol;
 using EvtaRel.Duel;
 using Melvezo;
 using Random = System.Random;
+using LeaderData = ZenviRen.Data.LeaderData;
 
 namespace ZenviRen.DuelScene
 {
@@ -40,7 +41,7 @@ namespace ZenviRen.DuelScene
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Leader CreateAILeader(string myLeaderName, bool isTutorial)
+        public static EvtaRel.Duel.Leader CreateAILeader(string myLeaderName, bool isTutorial)
         {
             // Tutorial duels always face SHIELDHumanoid; the last argument to CreateLogicLeader is
             // false only then.
@@ -80,7 +81,7 @@ namespace ZenviRen.DuelScene
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsSHIELDHumanoid(Leader leader)
+        public static bool IsSHIELDHumanoid(EvtaRel.Duel.Leader leader)
         {
             return leader.Name == SHIELDHumanoid;
         }

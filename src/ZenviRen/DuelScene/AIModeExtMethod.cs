@@ -10,7 +10,7 @@ namespace ZenviRen.DuelScene
         static Dictionary<string, int> _keys = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static AIMode ConvertConfigModeString(string aiMode)
+        public static AIMode ConvertConfigModeString(this string aiMode)
         {
             // Null or empty config falls back to Default, as does any unknown name.
             if (aiMode.IsNullOrEmpty()) return AIMode.Default;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using Module = Melvezo.Module;
 using System.Threading;
 using EvtaRel;
 using EvtaRel.Duel;

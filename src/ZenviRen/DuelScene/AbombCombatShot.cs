@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class AbombCombatShot : MeleeCombatShotBase
 	{
+		public AbombCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

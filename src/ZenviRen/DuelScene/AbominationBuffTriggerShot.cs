@@ -1,3 +1,4 @@
+using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
@@ -9,5 +10,11 @@ namespace ZenviRen.DuelScene {
     /// </summary>
     public class AbominationBuffTriggerShot:TriggerShotBase {
         
+        public AbominationBuffTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

@@ -4,12 +4,12 @@ using static ZenviRen.Data.DB;
 using EvtaRel;
 using UnityEngine;
 using EvtaRel.Duel.Action;
-using static HistoryModule;
+using static ZenviRen.HistoryModule;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.DuelScene
 {
-    public class ActionRecordShot : ZenviRen.Presentation.PresentationShotBase
+    public class ActionRecordShot : PresentationShotBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ActionRecordShot(PlayerNo playerNo, List<string> key, int value)

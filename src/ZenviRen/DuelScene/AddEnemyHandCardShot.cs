@@ -5,7 +5,6 @@ using EvtaRel.Duel;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
-using Silvervine.Remix.ContestFramework;
 
 namespace ZenviRen.DuelScene
 {
@@ -15,5 +14,13 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class AddEnemyHandCardShot : PresentationShotBase
     {
+        public AddEnemyHandCardShot(int count, bool showAnimation = true)
+        {
+            messages.Add(duration, new AddOpponentHandCardMessage { Count = count });
+            if (showAnimation)
+            {
+                duration += ZenviRen.Data.DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
+            }
+        }
     }
 }

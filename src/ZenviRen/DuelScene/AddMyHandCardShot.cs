@@ -9,10 +9,16 @@ using System.Runtime.CompilerServices;
 namespace ZenviRen.DuelScene
 {
     using static ZenviRen.Data.DB;
-    public class AddMyHandCardShot : ZenviRen.Presentation.PresentationShotBase
+    public class AddMyHandCardShot : PresentationShotBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public AddMyHandCardShot(System.Collections.Generic.List<CardDesc> cards, bool showAnimation)
+        public AddMyHandCardShot(CardDesc card, bool showAnimation = true)
+            : this(new System.Collections.Generic.List<CardDesc> { card }, showAnimation)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AddMyHandCardShot(System.Collections.Generic.List<CardDesc> cards, bool showAnimation = true)
         {
             foreach (var c in cards)
             {

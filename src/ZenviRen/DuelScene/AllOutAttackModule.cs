@@ -11,7 +11,6 @@ using EvtaRel.Data;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using Settings = EvtaRel.Debug.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -26,6 +25,12 @@ namespace ZenviRen.DuelScene
 		private Transform characterLayer;
 		[SceneObject("Root/SlotLayer")]
 		private Transform slotLayer;
+		[SceneObject("Root")]
+		private Transform root;
+		[SceneObject("Root/GameCamera")]
+		private GameObject gameCamera;
+		[SceneObject("Root/Front Layers")]
+		private Canvas frontLayers;
 
 		#endregion
 
@@ -43,6 +48,12 @@ namespace ZenviRen.DuelScene
 		private bool isMyLeader;
 		private bool lastCutIn = false;
 		private bool onPresentation = false;
+		private Leader attackerLeader;
+		private Leader defenderLeader;
+		private PlayableDirectorHelper allCutIn;
+		private GameObject speechBubbleHolder;
+		private SpeechBubble speechBubble;
+		private Transform debugButton;
 
 		private float leaderMoveEffectDuration = 0.375F;
 		private float leaderMoveToCenterDuration = 0.275f;
@@ -347,7 +358,7 @@ namespace ZenviRen.DuelScene
 			// appends the suffix.
 			string presentationPath = this.startSeqPath + this.AddRedIfOpponent();
 			CardViewFaceData facePosition = CardDataRepository.FindCardViewFaceData(msg.LeaderName);
-			var helper = DirectorTool.PlayOnce(presentationPath, this.frontLayers.transform, waitPostLoad: true);
+			var helper = DirectorTool.PlayOnce(presentationPath, this.frontLayers.transform);
 
 			Transform leaderFacePivot = helper.transform.FindChildByName("LeaderFacePivot");
 			Transform leaderImageGameObject = helper.transform.FindChildByName("LeaderImage");
@@ -704,7 +715,7 @@ namespace ZenviRen.DuelScene
 			this.onCameraMove = true;
 			// The camera timeline is bound to the game camera. The binding is cleared on
 			// completion so the pooled timeline does not keep driving it.
-			var helper = DirectorTool.PlayOnce(this.cameraMovePrefabPath, this.frontLayers.transform, waitPostLoad: true);
+			var helper = DirectorTool.PlayOnce(this.cameraMovePrefabPath, this.frontLayers.transform);
 			helper.SetGenericBinding(0, this.gameCamera);
 			helper.ActionPool["ShowHUDs"] = new Action<float>(this.ShowHUDs);
 
@@ -809,7 +820,7 @@ namespace ZenviRen.DuelScene
 			var fadeHelper = DirectorTool.PlayOnce(path, this.root.transform, (obj) =>
 			{
 				obj.transform.SetAsLastSibling();
-			}, waitPostLoad: true);
+			});
 		}
 
 		#endregion
@@ -828,7 +839,7 @@ namespace ZenviRen.DuelScene
 			DirectorTool.PlayOnce(effectPath, origin, (obj) =>
 			{
 				obj.transform.SetAsLastSibling();
-			}, waitPostLoad: true);
+			});
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -847,7 +858,7 @@ namespace ZenviRen.DuelScene
 					continue;
 
 				string effectPath = "Prefabs/CutScene/AllOutAttack/Fx_DuelLeader_Billboard_AttackEnergyDown" + this.AddRedIfOpponent();
-				var helper = DirectorTool.PlayOnce(effectPath, character.transform, waitPostLoad: true);
+				var helper = DirectorTool.PlayOnce(effectPath, character.transform);
 				if (helper == null) continue;
 				// The effect is spawned at the character, then reparented to the character layer
 				// so it follows the layer's slide instead of the character.
@@ -877,7 +888,7 @@ namespace ZenviRen.DuelScene
 			});
 			this.allCutIn.Play();
 
-			SoundModule.PlaySoundGroup("Bf_Stage_AllOutAttack_Transition", delay: 0.2f);
+			SoundModule.PlaySoundGroup("Bf_Stage_AllOutAttack_Transition", delaySoundTime: 0.2f);
 
 			float delay = .3f;
 			float fadeOutTime = 0.2f;
@@ -957,7 +968,7 @@ namespace ZenviRen.DuelScene
 				Image character = obj.FindChildByName<Image>("Character");
 				setImageForAttacker(character);
 				setImageForAttacker(attackerBg);
-			}, waitPostLoad: true);
+			});
 			helper.ActionPool["Shake"] = (duration) =>
 			{
 				// A new "Shake" event completes any running shake on this helper first, so shakes
@@ -985,7 +996,7 @@ namespace ZenviRen.DuelScene
 			{
 				string effect = "Prefabs/CutScene/AllOutAttack/Fx_Duel_AlloutFinish" + this.AddRedIfOpponent();
 
-				EffectTool.PlayOnce(effect, character.BillboardTransform, isLocalPosition: true);
+				EffectTool.PlayOnce(effect, character.BillboardTransform);
 			});
 
 			// The speed line waits until the backstep ends plus 0.08 s. Only character cards get
@@ -994,12 +1005,12 @@ namespace ZenviRen.DuelScene
 
 			seq.AppendCallbackFix(() =>
 			{
-				if (cardData.cardType != CardType.Character)
+				if (!cardData.cardType.IsCharacterCard())
 					return;
 
 				string effect = "Prefabs/CutScene/AllOutAttack/Fx_Duel_AlloutFinish_Speedline" + this.AddRedIfOpponent();
 
-				var fxHelper = DirectorTool.PlayOnce(effect, this.root.transform, waitPostLoad: true);
+				var fxHelper = DirectorTool.PlayOnce(effect, this.root.transform);
 				fxHelper.SetTimeScale(0.3f);
 				fxHelper.transform.position = character.transform.position;
 
@@ -1093,7 +1104,7 @@ namespace ZenviRen.DuelScene
 					image.sprite = characterSprite;
 					image.ResizeImageWithHeight(MagicNumbers.OLD_CARDIMAGE_HEIGHT);
 				}
-			}, waitPostLoad: true);
+			});
 		}
 
 		#endregion

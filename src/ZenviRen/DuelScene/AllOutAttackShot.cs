@@ -4,14 +4,11 @@ using System;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Silvervine.DatabaseReplication.NET;
 using UnityEngine;
 using Melvezo;
 using ZenviRen.Data;
-using Silvervine.Remix.ContestFramework;
 using IxmeZa;
 using System.Runtime.CompilerServices;
-using Silvervine.Remix.ContestFramework.Common;
 
 namespace ZenviRen.DuelScene
 {
@@ -172,10 +169,30 @@ namespace ZenviRen.DuelScene
         #region Shots
         public class LeaderMoveShot : PresentationShotBase
         {
+            public LeaderMoveShot(float moveDuration, int attackCharacterCount)
+            {
+                messages.Add(duration, new AllOutAttackStartLeaderMessage() { AttackCharacterCount = attackCharacterCount });
+                duration += moveDuration;
+            }
         }
 
         public class LeaderSpeechShot : PresentationShotBase
         {
+            /// <summary>
+            /// Only the attacking leader's line in a bubble (the popup is disabled); it takes no time of its own.
+            /// </summary>
+            public LeaderSpeechShot(string leaderName, bool isMyLeader, bool leaderDead, EvtaRel.Duel.DuelParameter.DuelType duelType)
+            {
+                messages.Add(duration, new Leader.LeaderNormalSpeech()
+                {
+                    SpeechType = leaderDead ? Leader.SpeechType.FinishingAttack : Leader.SpeechType.AttackMove,
+                    SpeechTarget = isMyLeader ? Leader.SpeechTarget.My : Leader.SpeechTarget.Opponent,
+                    BubbleType = ZenviRen.Cutscene.SpeechBubbleType.Talk,
+                    Duration = 2.5f,
+                    LeaderName = leaderName,
+                });
+            }
+
             /// <summary>
             /// Thin pass-through to VoiceHelper; soundIndex is passed by ref so the chosen voice
             /// line index comes back to the caller.
@@ -189,10 +206,26 @@ namespace ZenviRen.DuelScene
 
         public class StartShot : PresentationShotBase
         {
+            /// <summary>
+            /// The leader cut-in with the attack line (the finishing line when the attack kills the leader).
+            /// </summary>
+            public StartShot(float startDuration, string leaderName, bool isMyLeader, bool leaderDead, EvtaRel.Duel.DuelParameter.DuelType duelType)
+            {
+                int soundIndex = 0;
+                var voiceType = leaderDead ? IxmeZa.VoiceHelper.VoiceType.FinishingAttack : IxmeZa.VoiceHelper.VoiceType.AttackMove;
+                string speech = LeaderSpeechShot.GetTranslatedAttackDialogue(leaderName, isMyLeader, voiceType, duelType, ref soundIndex);
+                messages.Add(duration, new AllOutAttackStartCutMessage() { LeaderName = leaderName, Speech = speech, Duration = startDuration, IsLeaderDead = leaderDead, SoundIndex = soundIndex });
+                duration += startDuration;
+            }
         }
 
         public class CameraMoveShot : PresentationShotBase
         {
+            public CameraMoveShot(float moveDuration)
+            {
+                messages.Add(duration, new AllOutAttackCameraMoveMessage());
+                duration += moveDuration;
+            }
         }
 
         /// <summary>
@@ -350,6 +383,13 @@ namespace ZenviRen.DuelScene
         }
         private class LeaderDeadShot : PresentationShotBase
         {
+            /// <summary>
+            /// The final blow on the leader opposite the attacking player.
+            /// </summary>
+            public LeaderDeadShot(PlayerNo attackerPlayerNo)
+            {
+                Append(new FinalBlowShot(attackerPlayerNo));
+            }
         }
         #endregion
     }

@@ -4,7 +4,6 @@ using EvtaRel.Duel.Execution;
 using ZenviRen.Animation;
 using DG.Tweening;
 using ZenviRen.Data;
-using Anima2D;
 
 namespace ZenviRen.DuelScene
 {

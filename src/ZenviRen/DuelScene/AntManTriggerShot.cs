@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
-    public class AntManTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class AntManTriggerShot : TriggerShotBase
     {
         public AntManTriggerShot(
             TriggerPresentationData trigger,

@@ -6,6 +6,11 @@ namespace ZenviRen.DuelScene
 {
     public class BaronMordoCombatLeaderShot : SkillCombatShotBase
     {
+        public BaronMordoCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 		/// <summary>
 		/// Reports the hit when the shot starts (ShootStartTime), with no added travel time.
 		/// </summary>

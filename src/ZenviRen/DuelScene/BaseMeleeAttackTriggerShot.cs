@@ -23,7 +23,14 @@ namespace ZenviRen.DuelScene
 		/// <summary>
 		/// Receives the time the start effect was queued at, before AttackStartTime is added.
 		/// </summary>
+		protected readonly Slot from;
+		protected readonly List<Slot> targets;
+
 		protected Action<float> OnStart = null;
+		// 대상별 단계 콜백 (대상 슬롯, 그 시점)
+		protected Action<Slot, float> OnBackstep = null;
+		protected Action<Slot, float> OnHit = null;
+		protected Action<Slot, float> OnReturned = null;
 		/// <summary>
 		/// Added once per target between backstep and advance, so with three targets it delays the
 		/// last hit by three times this value.

@@ -19,6 +19,15 @@ namespace ZenviRen.DuelScene
         protected string PrefabPath;
         protected ProjectileBaseData ProjectileData;
 
+        // 풀에서 한 번 꺼내어 재사용하는 투사체 오브젝트
+        private GameObject gameObject;
+
+        /// <summary>
+        /// Moves obj from fromPosition to toPosition over duration and calls onArrive on arrival;
+        /// each projectile kind draws its own path.
+        /// </summary>
+        protected abstract void MakePath(GameObject obj, Vector3 fromPosition, Vector3 toPosition, Action onArrive, float duration);
+
         protected BaseProjectile(ProjectileType type)
         {
             CurrentType = type;

@@ -17,6 +17,14 @@ namespace ZenviRen.DuelScene
         private readonly InterruptTiming interruptTiming;
         private readonly Action onAttack;
 
+        public BattleLineAttackInterruptHandler(int cardID, Action onAttack, float interruptDuration, InterruptTiming interruptTiming)
+        {
+            CardID = cardID;
+            this.onAttack = onAttack;
+            InterruptDuration = interruptDuration;
+            this.interruptTiming = interruptTiming;
+        }
+
         /// <summary>
         /// Count is 1-based; an unknown timing never matches, so no pause is requested.
         /// </summary>

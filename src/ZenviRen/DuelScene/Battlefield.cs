@@ -7,6 +7,12 @@ namespace ZenviRen.DuelScene
 {
     public partial class Battlefield : MonoBehaviour
     {
+        public float LaneGap = 1f;
+        public float LeaderTargetDistribution = 1f;
+        public float MyLeaderTargetOffset;
+        public float OpponentLeaderTargetOffset;
+        public Vector2 CardstackOffset;
+
         /// <summary>
         /// Places the leader targets and the card stacks. The child names must exist under
         /// "SlotLayer".

@@ -70,6 +70,7 @@ namespace ZenviRen.DuelScene
             [OnInspectorGUI("$OnChangeBackground")]
             [OnInspectorGUI("$OnInspectSpritePath")]
             public string backgroundPath = null;
+            public string defaultCharacterBoxBackgroundPath = null;
             private static string OnInspectSpritePath(string value, GUIContent label)
             {
                 return OnInspectImagePath<Sprite>(value, label);

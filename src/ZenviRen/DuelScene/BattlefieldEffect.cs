@@ -13,6 +13,18 @@ namespace ZenviRen.DuelScene
         // エフェクト再生用レイヤー
         Transform frontLayer;
 
+        // 戦場背景
+        BattlefieldBackground battlefieldBackground;
+        GameObject frontEffectGameObject;
+        GameObject backgroundEffectGameObject;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public BattlefieldEffect(BattlefieldBackground battlefieldBackground, Transform frontLayer)
+        {
+            this.battlefieldBackground = battlefieldBackground;
+            this.frontLayer = frontLayer;
+        }
+
         // 登録済みフラグ
         bool isRegistered;
 

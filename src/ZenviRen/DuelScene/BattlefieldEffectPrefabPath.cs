@@ -6,6 +6,12 @@ namespace ZenviRen.DuelScene
 
 		public string BackgroundEffectPrefabPath { get; private set; }
 
+		public BattlefieldEffectPrefabPath(BattlefieldEffectType effectType)
+		{
+			this.effectType = effectType;
+			Initialize();
+		}
+
 		/// <summary>
 		/// Each effect type sets both paths together.
 		/// </summary>

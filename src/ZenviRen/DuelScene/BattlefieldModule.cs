@@ -91,8 +91,18 @@ namespace ZenviRen.DuelScene
         [SceneObject("Battlefield/CharacterLayer")]
         private Transform characterLayer;
 
+        [SceneObject("Battlefield")]
+        private Battlefield battlefield;
+        private Character characterPrefab;
+        private Notice noticePrefab;
+        private List<Slot> slots;
+        public List<Slot> Slots => slots;
+        private readonly EnumDictionary<PlayerNo, Library> libraries = new EnumDictionary<PlayerNo, Library>();
+        private UnityEngine.GameObject SlotEffect;
+        private UnityEngine.GameObject lokiEffect;
+
         private DuelModule duelModule;
-        private EnumDictionary<PlayerNo, Transform> cardstacks;
+        private EnumDictionary<PlayerNo, Transform> cardstacks = new EnumDictionary<PlayerNo, Transform>();
         private EnumDictionary<PlayerNo, Transform[]> leaderTargets;
 
         [SceneObject("Battlefield/MyLeader")]
@@ -1992,6 +2002,16 @@ namespace ZenviRen.DuelScene
                     slot.SetVisible(true);
                 }
             }
+        }
+
+        /// <summary>
+        /// Turns on the god-ray light over the table (the "TableGodRay" object under the
+        /// Battlefield), when the scene has one.
+        /// </summary>
+        public void EnableTableGodRay()
+        {
+            var godRay = battlefield.transform.FindChildByName("TableGodRay");
+            if (godRay != null) godRay.gameObject.SetActive(true);
         }
 
         /// <summary>

@@ -2,6 +2,9 @@ namespace ZenviRen.DuelScene
 {
     public class BlackBoltCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+
         
     }
 
@@ -10,6 +13,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class BlackBoltCombatLeaderShot : SkillCombatShotBase
     {
+        public BlackBoltCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         public override float GetHitTiming()
         {
             // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.

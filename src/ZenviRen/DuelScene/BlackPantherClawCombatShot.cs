@@ -5,6 +5,8 @@ namespace ZenviRen.DuelScene
 {
     public class BlackPantherClawCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public UnityEngine.Vector3 TargetPosition;
     }
@@ -14,5 +16,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class BlackPantherClawCombatShot: MeleeCombatShotBase
     {
+        public BlackPantherClawCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using DuelDataAccess;
 using Object = UnityEngine.Object;
 
 namespace ZenviRen.DuelScene
 {
     public class BlackPantherLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public Leader Leader;
+        public List<Slot> Targets;
+
         public TriggerPresentationData Trigger;
     }
     class BlackPantherLeaderSkillTriggerShot : TriggerShotBase

@@ -4,13 +4,16 @@ using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
 using DG.Tweening;
-using DuelDataAccess;
 using Object = UnityEngine.Object;
 
 namespace ZenviRen.DuelScene
 {
     public class BlackPantherMWFLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public List<Slot> Targets;
+
         public TriggerPresentationData Trigger;
     }
     public class BlackPantherMWFLeaderSkillTriggerShot : TriggerShotBase

@@ -10,6 +10,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public partial class BlackPantherModernTriggerShot : CombatTriggerShotBase
     {
+        private readonly Slot firstTarget;
+        private readonly List<Slot> targets;
+        private readonly TriggerPresentationData trigger;
+
         /// <summary>
         /// The base only sees firstTarget. The rest of the targets are handled by this shot's own
         /// message at hit time.

@@ -5,7 +5,6 @@ using Melvezo;
 using Sirenix.Utilities;
 using System.Collections.Generic;
 using UnityEngine;
-using static EvtaRel.Duel.Execution.Discard;
 
 namespace ZenviRen.DuelScene
 {

@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
 {
     public class BlackoutTriggerMessage : TriggerPresentationMessageBase
     {
+        public Slot To;
+
         public List<RemoveCharacter> RemoveCharacters;
     }
 

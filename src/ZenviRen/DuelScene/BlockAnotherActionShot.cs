@@ -1,5 +1,4 @@
 using ZenviRen.Presentation;
-using Silvervine.DatabaseReplication.NET;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 

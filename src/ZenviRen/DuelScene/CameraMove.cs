@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
 {
     public partial class CameraMove : MonoBehaviour
     {
+        private ZenviRen.Presentation.PlayableDirectorHelper helper;
+
         /// <summary>
         /// Reuses an existing PlayableDirectorHelper or adds one.
         /// </summary>

@@ -9,6 +9,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CaptainAmericaCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader TargetLeader;
+
         public CombatPresentationData Data;
     }
 }

@@ -7,6 +7,11 @@ namespace ZenviRen.DuelScene
 {
     public class CaptainAmericaCombatLeaderShot : SkillCombatShotBase
     {
+        public CaptainAmericaCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 		/// <summary>
 		/// The hit moment is taken directly from HitStartTime.
 		/// </summary>

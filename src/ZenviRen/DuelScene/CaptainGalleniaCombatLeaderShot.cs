@@ -5,6 +5,11 @@ namespace ZenviRen.DuelScene
 {
     public class CaptainGalleniaCombatLeaderShot : RangeCombatShotBase
     {
+        public CaptainGalleniaCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         /// <summary>
         /// Sends one message at the start time in place of a projectile, aimed at the defender's
         /// center.

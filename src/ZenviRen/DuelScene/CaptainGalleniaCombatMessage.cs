@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class CaptainGalleniaCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
 		public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CaptainGalleniaCombatShot : MeleeCombatShotBase
     {
+        public CaptainGalleniaCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

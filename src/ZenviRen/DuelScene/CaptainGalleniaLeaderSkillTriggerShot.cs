@@ -4,13 +4,15 @@ using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using DuelDataAccess;
 using Object = UnityEngine.Object;
 
 namespace ZenviRen.DuelScene
 {
     public class LeaderCommonEffectTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+
         public TriggerPresentationData Trigger;
     }
     

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using Constants;
 
 namespace ZenviRen.DuelScene
 {
@@ -10,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CarnageCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
     }
 }

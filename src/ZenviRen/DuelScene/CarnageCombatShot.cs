@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class CarnageCombatShot : MeleeCombatShotBase
 	{
+		public CarnageCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

@@ -5,7 +5,6 @@ using EvtaRel;
 using EvtaRel.Duel;
 
 using ZenviRen.DuelScene;
-using Silvervine.DatabaseReplication.NET;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.DuelScene

@@ -20,6 +20,24 @@ namespace ZenviRen.DuelScene
 {
     public partial class Character : MonoBehaviour
     {
+        public enum GradientType { None, Enemy, Attackable, Unreachable, Exhausted, InMoveable, Matching }
+
+        [SerializeField] private CharacterGradient gradient;
+        [SerializeField] private CharacterFigure figure;
+        [SerializeField] private RectTransform billboardTransform;
+        [SerializeField] private CharacterTextPopup textPopup;
+        [SerializeField] private Transform characterGaugePivot;
+        [SerializeField] private Canvas canvas;
+        private CharacterGaugeV4 gauge;
+        private CardDesc card;
+        private bool isAppear;
+        private bool useMaskForCampaign;
+        private bool dangeEffectActivate;
+        private GameObject dangerParticle;
+        private GameObject dangerParticleFront;
+        private readonly System.Collections.Generic.List<GameObject> ToDestroyObjects = new System.Collections.Generic.List<GameObject>();
+        private readonly System.Collections.Generic.List<GameObject> ToDespawnObjects = new System.Collections.Generic.List<GameObject>();
+
         public CharacterGradient Gradient { get { return gradient; } }
         public CharacterFigure Figure { get { return figure; } }
         public RectTransform BillboardTransform { get { return billboardTransform; } }
@@ -71,7 +89,7 @@ namespace ZenviRen.DuelScene
         /// Must run before any gauge, HP or attack call, because those methods use the gauge
         /// created here without a null check.
         /// </summary>
-        public void Initialize(CardDesc card, bool useMask, bool disableUI)
+        public void Initialize(CardDesc card, bool useMask, bool disableUI = false)
         {
             Card = card;
             Figure.Initialize(card.Name);

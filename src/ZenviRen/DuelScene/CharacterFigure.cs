@@ -15,6 +15,19 @@ namespace ZenviRen.DuelScene
 {
     public partial class CharacterFigure : MonoBehaviour
     {
+        // 캐릭터 빌보드 구성: Billboard/Figure/Image, Glow
+        [SerializeField] public Transform Billboard;
+        [SerializeField] public Transform Transform;
+        [SerializeField] public Image Image;
+        [SerializeField] public Image Glow;
+        public Character Character => GetComponentInParent<Character>();
+        [SceneObject("Root/GameCamera")] private Camera gameCamera;
+        private Vector3 initialScale;
+        private float quadLength;
+        private Tween glowTween;
+        private Tween idleTween;
+        private bool onShakePlaying;
+
         public Material DefaultImageMaterial { get; private set; }
         public Material DefaultGlowMaterial { get; private set; }
 

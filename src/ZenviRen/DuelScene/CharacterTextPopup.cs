@@ -11,6 +11,13 @@ namespace ZenviRen.DuelScene
 {
 	internal partial class CharacterTextPopup: MonoBehaviour
 	{
+		[SerializeField] Text floatingText;
+		[SerializeField] Transform uiTransform;
+		[SerializeField] Transform powerBonusTransform;
+		[SerializeField] Transform lifeBonusTransform;
+		Text lastFloatingText;
+		float floatingTextHeight;
+
 		#region sensitive logics
 		[UnityHandler]
 		private void Awake ()

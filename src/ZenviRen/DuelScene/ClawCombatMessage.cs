@@ -4,7 +4,6 @@ using ZenviRen.Data;
 
 using ZenviRen.UI;
 
-using Constants;
 
 namespace ZenviRen.DuelScene
 {
@@ -13,6 +12,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ClawCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public CombatTargetData Defender;
     }

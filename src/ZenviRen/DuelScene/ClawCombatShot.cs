@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class ClawCombatShot : DefaultMeleeCombat
 	{
+		public ClawCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

@@ -12,5 +12,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CoinTossShot : PresentationShotBase
     {
+        public CoinTossShot(PlayerNo firstPlayerNo)
+        {
+            messages.Add(duration, new ShowCoinTossMessage { FirstPlayerNo = firstPlayerNo });
+        }
     }
 }

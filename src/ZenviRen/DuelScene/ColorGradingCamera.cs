@@ -8,6 +8,12 @@ namespace ZenviRen.DuelScene
     [RequireComponent(typeof(Camera))]
     public partial class ColorGradingCamera : MonoBehaviour
     {
+        private Material material;
+        private Texture3D colorMap;
+        private Texture2D gradientMap;
+        private float currentGradientStrength;
+        private float targetGradientStrength;
+
         private void OnDestroy()
         {
             Destroy(material);
@@ -52,6 +58,17 @@ namespace ZenviRen.DuelScene
             texture3D.SetPixels(colors);
             texture3D.Apply();
             return texture3D;
+        }
+
+        /// <summary>
+        /// A single blend colour is a gradient of that colour from end to end.
+        /// </summary>
+        public void SetColorMap(Texture2D colorMap2D, Color blendColor, float targetGradientStrength_)
+        {
+            var gradient = new Gradient();
+            gradient.SetKeys(new[] { new GradientColorKey(blendColor, 0f), new GradientColorKey(blendColor, 1f) },
+                new[] { new GradientAlphaKey(blendColor.a, 0f), new GradientAlphaKey(blendColor.a, 1f) });
+            SetColorMap(colorMap2D, gradient, targetGradientStrength_);
         }
 
         /// <summary>

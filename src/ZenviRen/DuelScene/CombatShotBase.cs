@@ -24,6 +24,15 @@ namespace ZenviRen.DuelScene
 
         protected bool UseStartBlink { get; set; }
 
+        protected CombatShotBase(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+        {
+            Data = data;
+            Attacker = attacker;
+            Defender = defender;
+            // 전투 연출은 기본적으로 공격자 점멸로 시작한다
+            UseStartBlink = true;
+        }
+
         protected virtual void CreateMeleeAttackMessage(float duration)
         {
             messages.Add(duration, new CharacterMeleeAttackMessage

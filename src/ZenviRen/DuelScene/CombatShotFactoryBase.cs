@@ -2,6 +2,7 @@ using ZenviRen.Data;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Module = Melvezo.Module;
 using System.Runtime.CompilerServices;
 using EvtaRel;
 using EvtaRel.Duel;

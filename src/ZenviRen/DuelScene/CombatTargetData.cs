@@ -17,6 +17,73 @@ namespace ZenviRen.DuelScene
         public bool PlayRedBlink;
         public Transform LeaderTargetTransform;
 
+        private readonly Slot slot;
+        private readonly Leader leader;
+
+        /// <summary>
+        /// A character in a slot, with the combat result for it.
+        /// </summary>
+        public CombatTargetData(Slot slot, CombatCharacterResult result)
+        {
+            this.slot = slot;
+            CardID = result.CardID;
+            Name = result.CardName;
+            SlotEnum = (int)result.SlotEnum;
+            Damage = result.Damage;
+            Hp = result.Hp;
+            PlayerNo = slot != null && slot.Character != null ? slot.Character.Card.Owner : PlayerNo.Neutral;
+            IsLeader = false;
+            PlayEffect = true;
+            PlayRedBlink = true;
+        }
+
+        /// <summary>
+        /// A leader, with the combat result for it.
+        /// </summary>
+        public CombatTargetData(Leader leader, CombatLeaderResult result)
+        {
+            this.leader = leader;
+            CardID = -1;
+            Name = leader.Name;
+            SlotEnum = -1;
+            Damage = result.Damage;
+            Hp = result.HpRemains;
+            PlayerNo = leader.PlayerNo;
+            IsLeader = true;
+            PlayEffect = true;
+        }
+
+        /// <summary>
+        /// A leader with no combat result.
+        /// </summary>
+        public CombatTargetData(Leader leader)
+        {
+            this.leader = leader;
+            CardID = -1;
+            Name = leader.Name;
+            SlotEnum = -1;
+            Hp = leader.CurrentHp;
+            PlayerNo = leader.PlayerNo;
+            IsLeader = true;
+            PlayEffect = true;
+        }
+
+        /// <summary>
+        /// The character now in the slot, with no combat result.
+        /// </summary>
+        public CombatTargetData(Slot slot)
+        {
+            this.slot = slot;
+            var character = slot.Character;
+            CardID = character != null ? character.Card.CardId : -1;
+            Name = character != null ? character.Card.Name : string.Empty;
+            SlotEnum = (int)slot.SlotEnum;
+            Hp = character != null ? character.GetHp() : 0;
+            PlayerNo = slot.PlayerNo;
+            IsLeader = false;
+            PlayEffect = true;
+        }
+
         public Slot GetSlot()
         {
             return slot;

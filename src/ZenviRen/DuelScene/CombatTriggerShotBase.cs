@@ -14,6 +14,8 @@ namespace ZenviRen.DuelScene
 
         private CombatTargetData attacker;
 
+        protected Slot from;
+
         private CombatShotFactory module;
 
         protected abstract CombatPresentationData GetCombatPresentationData();
@@ -22,7 +24,7 @@ namespace ZenviRen.DuelScene
         protected CombatTriggerShotBase( 
             Slot from, 
             List<Slot> targets,
-            bool playRedBlink = true)
+            bool hitBlink = true)
         {
             Defenders = new List<CombatTargetData>();
             this.from = from;
@@ -30,7 +32,7 @@ namespace ZenviRen.DuelScene
             {
                 // Red blink is set only for character targets; the leader constructor leaves it at
                 // its default.
-                Defenders.Add(new CombatTargetData(target).PlayRedBlinkFlag(playRedBlink));
+                Defenders.Add(new CombatTargetData(target).PlayRedBlinkFlag(hitBlink));
             }
         }
 

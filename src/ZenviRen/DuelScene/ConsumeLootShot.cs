@@ -6,9 +6,13 @@ using EvtaRel.Duel.Execution;
 namespace ZenviRen.DuelScene
 {
     /// <summary>
-    /// Shot for consumed loot; holds no messages of its own.
+    /// Shot for consumed loot; adds no duration.
     /// </summary>
     public class ConsumeLootShot : PresentationShotBase
     {
+        public ConsumeLootShot(PlayerNo playerNo, SlotEnum slotEnum, string lootId, int itemCount)
+        {
+            messages.Add(duration, new ConsumeLootMessage() { SlotEnum = slotEnum, LootId = lootId, ItemCount = itemCount });
+        }
     }
 }

@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CorvusCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
     }
 }

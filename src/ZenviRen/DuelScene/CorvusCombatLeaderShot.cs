@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class CorvusCombatLeaderShot : MeleeCombatShotBase
 	{
+		public CorvusCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

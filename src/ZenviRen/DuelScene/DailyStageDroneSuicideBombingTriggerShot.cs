@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
 {
     public class DailyStageDroneSuicideBombingTriggerMessage : TriggerPresentationMessageBase
     {
+        public List<Leader> LeaderTargets;
+
     }
 
     public class DailyStageDroneSuicideBombingShot : TriggerShotBase

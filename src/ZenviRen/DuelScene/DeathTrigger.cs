@@ -8,6 +8,7 @@ using UnityEngine;
 
 namespace ZenviRen.DuelScene {
     public partial class DeathTriggerTargetInfo {
+        public Slot Slot;
         public List<IExecution> Executions;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DeathTriggerTargetInfo(Slot slot ,List<IExecution> execs) {
@@ -69,17 +70,34 @@ namespace ZenviRen.DuelScene {
         }
     }
     public class DeathShootProjectileTriggerMessage:PresentationMessageBase {
+        public Slot From;
+        public Slot Target;
+
         public TriggerPresentationData Trigger;
     }
     public class DeathShootProjectileTriggerShot:TriggerShotBase {
-        
+        /// <summary>
+        /// One projectile from the source to the target's slot; the shot lasts until the
+        /// projectile's effect has started.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DeathShootProjectileTriggerShot(TriggerPresentationData trigger , Slot from , DeathTriggerTargetInfo info) {
+            this.messages.Add(this.duration , new DeathShootProjectileTriggerMessage() {From = from , Target = info.Slot , Trigger = trigger});
+            this.duration += Melvezo.DictionaryExtMethod.GetOrDefault(trigger.TriggerTiming, "EffectStartTime", 0f);
+        }
     }
     
     
     public class DeathRemoveCharacterTriggerMessage:PresentationMessageBase {
+        public Slot Target;
+
         public TriggerPresentationData Trigger;
     }
     public class DeathRemoveCharacterTriggerShot:TriggerShotBase {
-        
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DeathRemoveCharacterTriggerShot(TriggerPresentationData trigger , DeathTriggerTargetInfo info) {
+            this.messages.Add(this.duration , new DeathRemoveCharacterTriggerMessage() {Target = info.Slot , Trigger = trigger});
+            this.duration += Melvezo.DictionaryExtMethod.GetOrDefault(trigger.TriggerTiming, "DisappearDelay", 0f);
+        }
     }
 }

@@ -5,6 +5,10 @@ namespace ZenviRen.DuelScene
 {
     public class DeathlokCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public System.Collections.Generic.List<Slot> Targets;
+
 
     }
 

@@ -8,5 +8,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class DebugOutShot : PresentationShotBase
     {
+        public DebugOutShot(string debugString)
+        {
+            messages.Add(duration, new DebugOutMessage { DebugString = debugString });
+        }
     }
 }

@@ -7,6 +7,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class DefaultLeaderHitCombatShot : PresentationShotBase
     {
+        public DefaultLeaderHitCombatShot(CombatTargetData defender, bool isFinalAttack)
+        {
+            messages.Add(duration, new HitLeaderMessage { Player = defender.PlayerNo, FinalAttack = isFinalAttack });
+        }
 
     }
 }

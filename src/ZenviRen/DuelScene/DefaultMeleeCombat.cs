@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZenviRen.Data;
-using Silvervine.DatabaseReplication.NET;
 using ZenviRen.DuelScene;
 using System.Runtime.CompilerServices;
 
@@ -11,5 +10,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class DefaultMeleeCombat : MeleeCombatShotBase
     {
+        public DefaultMeleeCombat(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Silvervine.DatabaseReplication.NET;
 using ZenviRen.DuelScene;
 using System.Runtime.CompilerServices;
 
@@ -11,5 +10,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class DefaultRangeCombat : RangeCombatShotBase
     {
+        public DefaultRangeCombat(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

@@ -6,6 +6,11 @@ namespace ZenviRen.DuelScene
     //通常リーダースキル演出
     public class DefaultSkillCombatLeader : SkillCombatShotBase
     {
+        public DefaultSkillCombatLeader(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override float GetHitTiming()
         {

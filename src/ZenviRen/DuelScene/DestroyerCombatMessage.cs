@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class DestroyerCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -10,5 +10,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class DoctorStrangeTriggerMessage : TriggerPresentationMessageBase
     {
+        public System.Collections.Generic.HashSet<Slot> InTargets;
+        public System.Collections.Generic.Dictionary<Slot, int> OutTargets;
     }
 }

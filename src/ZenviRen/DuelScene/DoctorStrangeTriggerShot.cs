@@ -13,7 +13,7 @@ namespace ZenviRen.DuelScene
     /// Plays the Doctor Strange swap: the start effect, the disappear executions, then the appear
     /// executions.
     /// </summary>
-    public class DoctorStrangeTriggerShot : ZenviRen.Presentation.UnrolledShotBase
+    public class DoctorStrangeTriggerShot : UnrolledShotBase
     {
         public DoctorStrangeTriggerShot(
             TriggerPresentationData trigger,

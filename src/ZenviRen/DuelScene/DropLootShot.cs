@@ -6,6 +6,10 @@ namespace ZenviRen.DuelScene
 {
     public class DropLootShot : PresentationShotBase
     {
+        public DropLootShot(PlayerNo playerNo, SlotEnum slotEnum, string lootId, int itemCount)
+        {
+            messages.Add(duration, new DropLootMessage() { SlotEnum = slotEnum, LootId = lootId, ItemCount = itemCount });
+        }
     }
 
     /// <summary>

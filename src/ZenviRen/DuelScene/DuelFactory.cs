@@ -12,7 +12,7 @@ using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Scenario;
 using Melvezo;
 using static Melvezo.ToyModule;
-using DuelScene;
+
 using static MVStateModule;
 using MVTCG.Network;
 using Sirenix.Utilities;
@@ -177,8 +177,8 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void CreateScriptedDuel(DuelParameter.DuelType duelType, StageDataBase stageData)
         {
-            Leader player0 = null;
-            Leader player1 = null;
+            EvtaRel.Duel.Leader player0 = null;
+            EvtaRel.Duel.Leader player1 = null;
             string playerAName = null;
             DeckInfo playerADeck = null;
             DeckInfo playerBDeck = null;
@@ -352,7 +352,7 @@ namespace ZenviRen.DuelScene
             }
 
             PlayerNo myPlayerNo;
-            Leader[] leaders;
+            EvtaRel.Duel.Leader[] leaders;
             int[] hps;
             DeckInfo[] playerDeckInfo;
             AIMode[] modes;
@@ -671,7 +671,7 @@ namespace ZenviRen.DuelScene
             var playerALeaderData = LeaderDataRepository.Find(deckInfo.LeaderCard);
             var playerALeaderInfo = LeaderDataRepository.CreateLogicLeader(deckInfo.LeaderCard, playerALeaderData.DefaultHp, playerALeaderData.LeaderSkillUsable);
             var playerALife = DuelParameterFactory.GetPlayerHp(defaultHp, userLevelModule.Level, playerALeaderInfo.DefaultLeaderHp);
-            Leader leaderInfo = null;
+            EvtaRel.Duel.Leader leaderInfo = null;
             DeckInfo opponentDeckInfo = null;
             int hp;
             if (isAtAIPractice)

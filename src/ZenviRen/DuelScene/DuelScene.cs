@@ -7,6 +7,7 @@ using System.Linq;
 using Melvezo;
 using static Melvezo.ToyModule;
 using Protocol = ZenviRen.Protocol;
+using AI = EvtaRel.Duel.AI;
 using ZenviRen.Data;
 using UnityEngine;
 
@@ -18,7 +19,7 @@ namespace ZenviRen.DuelScene
 		/// DuelParameter를 생성
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public static DuelParameter Create(DuelParameter.DuelType type, PlayerNo myPlayerNo, Leader[] leaders, int[] hps, DeckInfo[] deckInfos, AI.AIMode[] aiModes, AI.AIScore[] aiScores, int aiPenaltyStat, int[] initialPlayerResources, int initialFieldResource)
+		public static DuelParameter Create(DuelParameter.DuelType type, PlayerNo myPlayerNo, EvtaRel.Duel.Leader[] leaders, int[] hps, DeckInfo[] deckInfos, AI.AIMode[] aiModes, AI.AIScore[] aiScores, int aiPenaltyStat, int[] initialPlayerResources, int initialFieldResource)
 		{
 			// Every card in every deck on both sides is marked as seen, including the opponent's
 			// cards. Duplicates are passed through unchanged.

@@ -5,6 +5,22 @@ namespace ZenviRen.DuelScene
 	[ExecuteInEditMode]
 	public partial class DuelSceneMainCamera : MonoBehaviour
 	{
+		private Camera cameraComponent;
+		private Camera[] childrenCameras;
+		[SerializeField] private bool syncFovInChildrenCamera = true;
+		[SerializeField] private float _distance = 15f;
+		[SerializeField] private float _azimuth;
+		[SerializeField] private float _elevation = 45f;
+		[SerializeField] private float _tilt;
+		[SerializeField] private float _fov = 30f;
+		[SerializeField] private Vector3 _target;
+		[SerializeField] private float initDistance = 15f;
+		[SerializeField] private float initAzimuth;
+		[SerializeField] private float initElevation = 45f;
+		[SerializeField] private float initTilt;
+		[SerializeField] private float initFOV = 30f;
+		[SerializeField] private Vector3 initTarget;
+
 		//카메라 컴포넌트
 		private Camera CameraComponent
 		{

@@ -12,9 +12,7 @@ using ZenviRen.UI;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using IxmeZa;
-using ToyBox;
 using Sirenix.OdinInspector;
-using TOYSDK;
 using UnityEngine.Serialization;
 
 namespace ZenviRen.DuelScene
@@ -22,6 +20,12 @@ namespace ZenviRen.DuelScene
 	using static ZenviRen.Data.DB;
 	public partial class DuelSceneMainModule : Module
 	{
+		[SceneObject("Front UI Layer/HUD_MyPlayer/ShowLeaderInfoButton")]
+		GameObject ShowMyLeaderInfoButton;
+		[SceneObject("Back UI Layer/HUD_OpponentPlayer/ShowLeaderInfoButton")]
+		GameObject ShowOppoLeaderInfoButton;
+		Slot selectedSlot;
+
 		public void HideDirectHUD(bool isOpponent)
 		{
 			

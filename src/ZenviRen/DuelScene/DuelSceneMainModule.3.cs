@@ -21,6 +21,13 @@ namespace ZenviRen.DuelScene
 	//----------------------------------------------------------------
 	public partial class DuelSceneMainModule : Module
 	{
+		[SceneObject("Front UI Layer/EndTurnButton")]
+		EndTurnButton endTurnBtn;
+		MousePointer mousePointer;
+		Slot charMoveStartSlot;
+		Slot charMoveEndSlot;
+		readonly Dictionary<Slot, int> recommendMatching = new Dictionary<Slot, int>();
+
 		/// <summary>
 		/// Runs every frame while no slot press is active. It keeps the glow in step with the
 		/// detail panel's mode and fires use, move or discard actions for modes that need no slot
@@ -485,7 +492,7 @@ namespace ZenviRen.DuelScene
 						ResourceCount =	resource
 					};
 
-					if (player == PlayerNo.Mine)
+					if (player == PlayerNo.Player1)
 					{
 						// Own sweep runs from row 0 outward, each row one interval later than the
 						// previous; with interval 0.2, row 2 fires at 0.4s.

@@ -181,9 +181,7 @@ namespace ZenviRen.DuelScene
         [Handler]
         private IEnumerator OnHandle(ShowDuelResultMessage msg)
         {
-            DuelDataRepository.SetResultOverrideData(msg.DuelResult);
-
-            yield break;
+            return _RunDuelResone(msg);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -74,7 +74,7 @@ namespace ZenviRen.DuelScene
 
             // Character cards are placed rather than aimed, so slots they cannot use get the
             // recruit-specific marking instead of the plain CanNotTarget glow.
-            bool isCardRecruitable = card.CardType == EvtaRel.Data.CardType.CharacterCard ||
+            bool isCardRecruitable = card.CardType == EvtaRel.Data.CardType.MeleeCharacterCard ||
                                      card.CardType == EvtaRel.Data.CardType.RangeCharacterCard;
 
             // When a valid slot is already selected, the board shows that card's area of effect
@@ -148,12 +148,12 @@ namespace ZenviRen.DuelScene
 
         public void ResetCharacterGlow()
         {
-            this.Battlefield.ForEachCharacter((_, c) => c.TurnOffGlow());
+            this.Battlefield.ForEachCharacter((_, c) => c.TurnOffSelectedGlow());
         }
 
         public void DisableSlotGlow()
         {
-            this.Battlefield.ForEachSlot(s => s.ClearAllGlowStates());
+            this.Battlefield.ForEachSlot(s => s.SetGlowState(Slot.GlowState.NoGlow));
         }
 
         #endregion
@@ -298,7 +298,7 @@ namespace ZenviRen.DuelScene
                             if (duelModule.Duel.TurnSide == MyPlayerNo)
                                 myPlayerHand.IsMyTurnAndPhase = true;
 
-                            duelModule.Duel.HandleTurnAnnouncement();
+                            PlayTurnSideEffect(duelModule.Duel.TurnSide);
                         }, false));
                     }
 

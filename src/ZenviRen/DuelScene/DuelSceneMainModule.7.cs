@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using UnityEngine.EventSystems;
 using Melvezo;
-using Fireblue.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Action;
 using ZenviRen.Data;
@@ -17,10 +16,6 @@ using DG.Tweening;
 using IxmeZa;
 using System.Runtime.CompilerServices;
 using ZenviRen.UI;
-using DuelEntranceScene = ZenviRen.DuelEntranceScene;
-using Logger = DevLog.Logger;
-using DuelMessage = ZenviRen.Duel.View.DuelMessage;
-using StateMachine = ZenviRen.StateMachine.StateMachine;
 using ZenviRen.PVPEntranceScene;
 
 namespace ZenviRen.DuelScene
@@ -29,6 +24,12 @@ namespace ZenviRen.DuelScene
     public partial class DuelSceneMainModule: Module
     {
         #region vs entrance
+        [SceneObject("Battlefield/SlotLayer")]
+        Transform slotLayer;
+        GameObject overlayGo;
+        PlayableDirectorHelper vsEntranceDirectorHelper;
+        PlayableDirectorHelper slotEffectDirectorHelper;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         void InitVSEntrance()
         {
@@ -140,13 +141,11 @@ namespace ZenviRen.DuelScene
             vsEntranceDirectorHelper.Pause();
             vsEntranceDirectorHelper.gameObject.SetActive(false);
 
-            VoiceTracker voiceTracker = null;
-            // The timeline calls this action by name. The tracker it returns is captured so that
-            // the later "Pause" action can act on the same voice.
-            vsEntranceDirectorHelper.ActionPool["StartLeaderVoice"] = time => voiceTracker = StartLeaderVoice(time);
-            // This runs on whatever voiceTracker holds when the timeline fires it. That is null if
-            // "StartLeaderVoice" has not fired yet.
-            vsEntranceDirectorHelper.ActionPool["Pause"] = time => PauseLeaderVoice(voiceTracker, time);
+            // The timeline calls this action by name. The voice's delayed resume is kept in
+            // voiceTracker so that the later "Pause" action can act on the same voice.
+            vsEntranceDirectorHelper.ActionPool["StartLeaderVoice"] = time => PlayEntranceVoice(time);
+            // This does nothing if "StartLeaderVoice" has not fired yet (voiceTracker is null).
+            vsEntranceDirectorHelper.ActionPool["Pause"] = time => PauseEntranceVoice(time);
 
             var todayWin =
                 (Text) vsEntranceDirectorObject.FindChildByName(typeof(Text), "TodayWin");
@@ -292,7 +291,7 @@ namespace ZenviRen.DuelScene
 
         [Melvezo.Handler]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void OnHandle(EvtaRel.Duel.ExlieAfterKnockOutMessage msg)
+        void OnHandle(ExlieAfterKnockOutMessage msg)
         {
             //effect start
             {
@@ -387,11 +386,15 @@ namespace ZenviRen.DuelScene
         {
             public EvtaRel.SlotEnum MainTarget;
             public EvtaRel.CardDesc CardDesc;
+            [Melvezo.QueryReply] public System.Collections.Generic.List<Slot> EffectRange;
+            [Melvezo.QueryReply] public System.Collections.Generic.List<Slot> NoEffectRange;
         }
 
         public class GetValidSlotQuery : Melvezo.QueryBase
         {
             public int CardID;
+            [Melvezo.QueryReply] public System.Collections.Generic.List<Slot> ValidSlots;
+            [Melvezo.QueryReply] public System.Collections.Generic.List<Slot> InvalidSlots;
         }
 
         public class SweepDoneMessage : ZenviRen.Presentation.PresentationMessageBase

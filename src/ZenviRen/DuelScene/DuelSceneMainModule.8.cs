@@ -157,5 +157,6 @@ namespace ZenviRen.DuelScene
 			}
 		}
 		private Tween voiceTracker;
+		private readonly HashSet<Slot> noEffect = new HashSet<Slot>(), selected = new HashSet<Slot>(), notSelected = new HashSet<Slot>();
 	}
 }

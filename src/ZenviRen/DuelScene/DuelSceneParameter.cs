@@ -70,6 +70,20 @@ namespace ZenviRen.DuelScene
         [JsonProperty]
         public string BattlefieldImage;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DuelSceneParameter()
+        {
+            SetObjectiveControllerMessages = new List<SetObjectiveControllerMessage>();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DuelSceneParameter(string myName, string opponentName, int stageId) : this()
+        {
+            MyName = myName;
+            OpponentName = opponentName;
+            StageId = stageId;
+        }
+
         /// <summary>
         /// メッセージなどを再送信する
         /// </summary>
@@ -313,5 +327,13 @@ namespace ZenviRen.DuelScene
 
         public TierInfo MyTierInfo;
         public TierInfo OppTierInfo;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ChallengeDuelSceneParameter(string myName, string opponentName, TierInfo myTierInfo, TierInfo oppTierInfo)
+            : base(myName, opponentName, 0)
+        {
+            MyTierInfo = myTierInfo;
+            OppTierInfo = oppTierInfo;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using EvtaRel;
-using CommonTactics.CommonCase.PlaceResource.Art;
 using Melvezo;
 using DG.Tweening;
 using Newtonsoft.Json;

@@ -9,6 +9,24 @@ namespace ZenviRen.DuelScene
     [DisallowMultipleComponent]
     public partial class EffectPolisherProcessor : MonoBehaviour
     {
+        private struct OriginalProperty
+        {
+            public bool ActiveState;
+            public int MaxParticles;
+            public float EmissionRate;
+            public ParticleSystem.Burst[] Bursts;
+        }
+
+        /// <summary>
+        /// Floors for the emission and burst multipliers when particle minimum is on.
+        /// </summary>
+        public float MinimumEmissionRateMultiplier = 0.5f;
+        public float MinimumBurstMultiplier = 0.5f;
+        private ParticleSystem[] particleSystems;
+        private OriginalProperty[] prevEffectProperties;
+        private float emissionRateMultiplier = 1f;
+        private float burstMultiplier = 1f;
+
         #region unity-callback
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,10 +79,10 @@ namespace ZenviRen.DuelScene
                 emissionRateMultiplier = GraphicsConfigValueExtMethod.GetValueFloat(GraphicsConfig.GetConfigValue(GraphicsConfigModule.ConfigType.EmissionRate));
                 // The floor applies only when particle minimum is on or forced; otherwise a zero
                 // multiplier can switch effects off entirely.
-                emissionRateMultiplier = (useParticleMinimum) ? Mathf.Max(emissionRateMultiplier, EffectPolisherProcessor.MinimumEmissionRateMultiplier) : emissionRateMultiplier;
+                emissionRateMultiplier = (useParticleMinimum) ? Mathf.Max(emissionRateMultiplier, MinimumEmissionRateMultiplier) : emissionRateMultiplier;
 
                 burstMultiplier = GraphicsConfigValueExtMethod.GetValueFloat(GraphicsConfig.GetConfigValue(GraphicsConfigModule.ConfigType.BurstRate));
-                burstMultiplier = (useParticleMinimum) ? Mathf.Max(burstMultiplier, EffectPolisherProcessor.MinimumBurstMultiplier) : burstMultiplier;
+                burstMultiplier = (useParticleMinimum) ? Mathf.Max(burstMultiplier, MinimumBurstMultiplier) : burstMultiplier;
 
                 PolishShaders();
                 PolishEmissions(emissionRateMultiplier, burstMultiplier);

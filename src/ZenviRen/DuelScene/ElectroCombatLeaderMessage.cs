@@ -9,6 +9,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ElectroCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public Slot To;
+
         public CombatPresentationData Data;
     }
 }

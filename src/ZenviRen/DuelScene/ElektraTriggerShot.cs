@@ -8,7 +8,7 @@ using UnityEngine;
 namespace ZenviRen.DuelScene
 {
     using static ZenviRen.Data.DB;
-    public class ElektraTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class ElektraTriggerShot : TriggerShotBase
     {
         public ElektraTriggerShot(
             TriggerPresentationData trigger,

@@ -11,7 +11,7 @@ namespace ZenviRen.DuelScene
     /// Queues the Amora start effect and discard message, timed up to the point where the discard
     /// starts.
     /// </summary>
-    public class EnchantressAmoraTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class EnchantressAmoraTriggerShot : TriggerShotBase
     {
         public EnchantressAmoraTriggerShot(
             TriggerPresentationData trigger,

@@ -12,5 +12,7 @@ namespace ZenviRen.DuelScene
 	/// creating shot.
 	/// </summary>
 	public class EnchantressLeaderHealTriggerMessage : TriggerPresentationMessageBase
-	{ }
+	{
+        public System.Collections.Generic.List<Leader> LeaderTargets;
+ }
 }

@@ -1,6 +1,7 @@
 using EvtaRel;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;
+using EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {
@@ -9,5 +10,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class EndWaveShot : PresentationShotBase
     {
+        public EndWaveShot(Wave.Number waveNumber, bool isWinner)
+        {
+        }
     }
 }

@@ -8,5 +8,8 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class EnhanceAttackAndHpShot : PresentationShotBase
 	{
+		public EnhanceAttackAndHpShot(int cardId, int hpEnhance, int attackEnhance)
+		{
+		}
     }
 }

@@ -10,6 +10,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class EricBrooksCombatLeaderMessage : PresentationMessageBase
     {
+        public Leader Defender;
+        public Slot From;
+        public Leader TargetLeader;
+        public Vector3 TargetPosition;
+
         public CombatPresentationData Data;
     }
 }

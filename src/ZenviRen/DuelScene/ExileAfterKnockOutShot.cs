@@ -20,5 +20,13 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class ExileAfterKnockOutShot : PresentationShotBase
     {
+        private const float CardAppearDuration = 0.3f;
+        private const float CardHoldDuration = 1f;
+
+        public ExileAfterKnockOutShot(CardDesc cardDesc)
+        {
+            messages.Add(duration, new ExlieAfterKnockOutMessage { CardDesc = cardDesc, CardAppearDuration = CardAppearDuration, CardHoldDuration = CardHoldDuration });
+            duration += CardAppearDuration + CardHoldDuration;
+        }
     }
 }

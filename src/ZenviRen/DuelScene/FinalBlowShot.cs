@@ -9,5 +9,18 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FinalBlowShot : PresentationShotBase
     {
+        /// <summary>
+        /// The final blow on the leader opposite playerNo; it lasts as long as the presentation
+        /// side answers, and is skipped when it cannot be shown.
+        /// </summary>
+        public FinalBlowShot(PlayerNo playerNo)
+        {
+            var query = new FinalBlowQuery { Player = playerNo };
+            if (query.Query(null))
+            {
+                messages.Add(duration, new ShowFinalBlowMessage { Player = playerNo, IsSpeech = true });
+                duration += query.Duration;
+            }
+        }
     }
 }

@@ -2,8 +2,6 @@ using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using ZenviRen.UI;
-using DataEntity;
-using MessagePack;
 
 namespace ZenviRen.DuelScene
 {
@@ -12,6 +10,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FireSingleBeamCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -10,7 +10,7 @@ namespace ZenviRen.DuelScene
     /// Has no source slot, so From stays unset on both messages; the execution and duel arguments
     /// are not read here.
     /// </summary>
-    public class FlamesOfTheFaltineTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class FlamesOfTheFaltineTriggerShot : TriggerShotBase
     {
         public FlamesOfTheFaltineTriggerShot(
                 TriggerPresentationData trigger,

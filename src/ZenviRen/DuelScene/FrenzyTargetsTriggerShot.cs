@@ -13,6 +13,12 @@ namespace ZenviRen.DuelScene
 
 	public class DraxArtherTriggerShot : TriggerShotBase
 	{
+	    public DraxArtherTriggerShot(TriggerPresentationData trigger, Slot from)
+	    {
+	        messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+	        duration += trigger.Duration;
+	    }
+
 	}
 
 	/// <summary>

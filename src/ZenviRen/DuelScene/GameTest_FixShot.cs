@@ -3,8 +3,6 @@ using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
-using Silvervine.DatabaseReplication.NET;
-using Silvervine.Network;
 using UnityEngine;
 using System.Runtime.CompilerServices;
 

@@ -10,5 +10,6 @@ namespace ZenviRen.DuelScene
 	public class GhostRiderTriggerMessage : TriggerPresentationMessageBase
 	{
         public bool Reverse;
+        public Slot OriginSlot;
 	}
 }

@@ -8,7 +8,7 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// Queues the Ghost Rider hit from the origin slot.
     /// </summary>
-    public class GhostRiderTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class GhostRiderTriggerShot : TriggerShotBase
     {
         public GhostRiderTriggerShot(
             TriggerPresentationData trigger,

@@ -1,4 +1,3 @@
-using Melvezo.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

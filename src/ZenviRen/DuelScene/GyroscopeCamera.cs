@@ -6,9 +6,14 @@ namespace ZenviRen.DuelScene
     using System.Runtime.CompilerServices;
     using Presentation;
     using UnityEngine;
+    using DampFunction = System.Func<float, UnityEngine.Quaternion, UnityEngine.Quaternion>;
 
     internal partial class GyroscopeCamera : MonoBehaviour
     {
+        [SceneObject("Root/Battlefield/OpponentLeader")] private Transform opponentLeaderTransform;
+        [SceneObject("Root/Back Layers/BFBackground")] private Transform bgTransform;
+        [SceneObject("Root/Back Layers/BFBackground/LayerContainer")] private Transform layeredBgTransform;
+        private Transform tr;
         /// <summary>
         /// The damp function is built from the max, hard max and return speeds; it stays null until
         /// DampFunctionQuery succeeds, and Update retries the build each frame.

@@ -6,9 +6,20 @@ namespace ZenviRen.DuelScene
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using UnityEngine;
+    using DampFunction = System.Func<float, UnityEngine.Quaternion, UnityEngine.Quaternion>;
 
     internal partial class GyroscopeDetailCard : MonoBehaviour
     {
+        private bool isOpen;
+        private Quaternion rotation;
+        private GameObject cardSprite;
+        private RemapImage background;
+        private MaskedImage character;
+        private List<MaskedImage> fxList;
+        private List<CardViewFx> fxDataList;
+        private List<Vector2> fxOffsets;
+        private Vector2 backgroundOffset;
+        private Vector2 characterOffset;
         private DampFunction dampFunc;
         private float        speed;
         private float        max;
@@ -188,6 +199,8 @@ namespace ZenviRen.DuelScene
 
         public partial class Open : MessageBase
         {
+            public readonly GameObject CardSprite;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public Open( GameObject cardSprite )
             {

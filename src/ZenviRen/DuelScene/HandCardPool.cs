@@ -23,6 +23,17 @@ namespace ZenviRen.DuelScene
 		Transform originalHand;
 		Transform originalDetail;
 		bool isMemorySave;
+		GameObject poolRoot;
+
+		/// <summary>
+		/// useRT: hand cards are the render-texture variant.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public HandCardPool(bool useRT)
+		{
+			this.useRT = useRT;
+			Initialize();
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void EmptyPool()

@@ -2,8 +2,6 @@ using UnityEngine;
 using EvtaRel;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using DataEntity;
-using Sound;
 
 namespace ZenviRen.DuelScene
 {

@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class HelaTriggerMessage : TriggerPresentationMessageBase
     {
+        public System.Collections.Generic.List<Leader> LeaderTargets;
+
         
     }
 }

@@ -8,7 +8,7 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// Queues the Hela effect aimed at leaders.
     /// </summary>
-    public class HelaTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class HelaTriggerShot : TriggerShotBase
     {
         public HelaTriggerShot(
             TriggerPresentationData trigger,

@@ -9,6 +9,7 @@ namespace ZenviRen.DuelScene
 {
 	public class HeliCarrierStrikeTriggerMessage : TriggerPresentationMessageBase
 	{
+		public Slot CenterTarget;
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ using EvtaRel;
 
 namespace ZenviRen.DuelScene
 {
-    public class HellstormTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class HellstormTriggerShot : TriggerShotBase
     {
         public HellstormTriggerShot(
             TriggerPresentationData trigger,

@@ -7,5 +7,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     internal class HideEffectShot : PresentationShotBase
     {
+        public HideEffectShot(string effectName)
+        {
+        }
     }
 }

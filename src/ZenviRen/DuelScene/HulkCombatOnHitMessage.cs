@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using DataEntity;
 
 namespace ZenviRen.DuelScene
 {
@@ -10,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class HulkCombatOnHitMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public Vector3 TargetPosition;
         public CombatPresentationData Data;
     }

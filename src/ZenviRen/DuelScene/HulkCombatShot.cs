@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using DataEntity;
 
 namespace ZenviRen.DuelScene
 {
@@ -10,5 +9,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class HulkCombatShot : MeleeCombatShotBase
     {
+        public HulkCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Sound;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using DataEntity;
 
 namespace ZenviRen.DuelScene
 {
@@ -11,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class HulkCombatStartShakeMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
     }
 }

@@ -12,9 +12,22 @@ namespace ZenviRen.DuelScene {
         public string TargetName;
     }
     
-    public class InfinityGauntletTransformTriggerShot:TriggerShotBase {
-
-        
+    public class InfinityGauntletTransformTriggerShot:TriggerShotBase
+    {
+        /// <summary>
+        /// The gauntlet transform of the card in from (names before and after the transform).
+        /// </summary>
+        public InfinityGauntletTransformTriggerShot(ZenviRen.Data.TriggerPresentationData trigger, Slot from, EvtaRel.Duel.Duel duel, EvtaRel.Duel.Execution.TransformCharacter transformExecution) : base(trigger)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new InfinityThanosTransformTriggerMessage
+            {
+                Trigger = trigger, From = from,
+                OriginName = duel.FindCardDesc(transformExecution.TargetCharacterId).Name,
+                TargetName = duel.FindCardDesc(transformExecution.TransformCardId).Name,
+            });
+            duration += trigger.Duration;
+        }
     }
     
     public class ThanosWithInfinityGauntletTriggerMessage : TriggerPresentationMessageBase {

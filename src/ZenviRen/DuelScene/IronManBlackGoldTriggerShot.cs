@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Client.EntitySpace.Slot;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;

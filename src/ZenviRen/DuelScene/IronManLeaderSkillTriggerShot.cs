@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using DuelDataAccess;
 using UnityEngine;
 using static Melvezo.GameSystem;
 
@@ -9,6 +8,8 @@ namespace ZenviRen.DuelScene
 {
     public class IronManLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public List<Slot> Targets;
+
         public TriggerPresentationData Trigger;
     }
     

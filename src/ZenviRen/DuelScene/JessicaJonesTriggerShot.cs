@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Client.Data.ActionComposite;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.UI;

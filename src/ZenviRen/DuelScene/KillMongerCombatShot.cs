@@ -5,6 +5,8 @@ namespace ZenviRen.DuelScene
 {
     public class KillMongerCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public UnityEngine.Vector3 TargetPosition;
     }
@@ -14,6 +16,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class KillMongerCombatShot: MeleeCombatShotBase
     {
+        public KillMongerCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
    
     }
 }

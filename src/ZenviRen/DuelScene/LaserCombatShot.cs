@@ -7,6 +7,8 @@ namespace ZenviRen.DuelScene
 {
     public class LaserCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
         public float LaserStartTime;
@@ -14,6 +16,11 @@ namespace ZenviRen.DuelScene
     
     public class LaserCombatShot: RangeCombatShotBase
     {
+        public LaserCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         /// <summary>
         /// Empty on purpose, so no projectile message is queued and the shot adds no projectile.
         /// </summary>

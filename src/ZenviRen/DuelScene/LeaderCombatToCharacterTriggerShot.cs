@@ -12,6 +12,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public partial class LeaderCombatToCharacterTriggerShot : CombatTriggerShotBase
     {
+        private readonly System.Collections.Generic.Dictionary<string, TriggerPrefab> Prefabs;
+
         /// <summary>
         /// Leader attack whose trigger art plays on each defender at hit time.
         /// </summary>

@@ -7,6 +7,9 @@ namespace ZenviRen.DuelScene
 {
     public class LeaderDamageWhenCharacterLeaveMessage_OnDamage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+
         public TriggerPresentationData Trigger;
     }
 }

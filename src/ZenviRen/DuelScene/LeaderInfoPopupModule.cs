@@ -17,6 +17,9 @@ namespace ZenviRen.DuelScene
     using static ZenviRen.Data.DB;
     internal class LeaderInfoPopupModule : Module, IPopup
     {
+        [SceneObject("LeaderInfoPopup")]
+        private GameObject contentRoot;
+
         [SceneObject("LeaderInfoPopup/LeaderInfo")]
         private ZenviRen.UI.StateSelector.StateSelector_V3 contentStatus;
 

@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
 {
     public partial class LeaderMove : MonoBehaviour
     {
+        private ZenviRen.Presentation.PlayableDirectorHelper helper;
+
         void Awake()
         {
             helper = this.GetOrAddComponent<PlayableDirectorHelper>();

@@ -11,6 +11,14 @@ namespace ZenviRen.DuelScene
 {
     public partial class Library : MonoBehaviour
     {
+        [SerializeField] private UnityEngine.UI.Image cardBackImage;
+        [SerializeField] private int maxCard = 30;
+        [SerializeField] private float offset = 0.01f;
+        [SerializeField] private float startHeight = 1f;
+        [SerializeField] private float dropTweenDuration = 0.3f;
+        private List<GameObject> libraryCards;
+        private PlayerNo player;
+
         /// <summary>
         /// Clears any card backs left under this object, then rebuilds a full stack of maxCard
         /// backs, each raised by offset along local Z from the one below.

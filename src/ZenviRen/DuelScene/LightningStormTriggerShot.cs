@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
 {
     public class LightningStormTriggerMessage : TriggerPresentationMessageBase
     {
+        public Dictionary<int, List<Slot>> SortedTargets;
     }
 
     public class LightningStormTriggerShot : TriggerShotBase

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EvtaRel;
 using System.Runtime.CompilerServices;
 using EvtaRel.Duel.Execution;
-using Client.EntitySpace.Slot;
 
 namespace ZenviRen.DuelScene {
     public class LostPowerSourceTriggerMessage_Start:TriggerPresentationMessageBase {

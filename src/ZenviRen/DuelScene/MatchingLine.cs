@@ -11,6 +11,10 @@ namespace ZenviRen.DuelScene
 {
     public partial class MatchingLine : MonoBehaviour
     {
+        private List<SlotEnum> slots;
+        private RectTransform actualLine;
+        private StatusSelector statusSelector;
+
         public bool ReservedDespawn { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

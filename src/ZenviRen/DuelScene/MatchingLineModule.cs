@@ -16,6 +16,11 @@ namespace ZenviRen.DuelScene
 
         [SceneObject("Battlefield/MatchingLineLayer")] private Transform layer = null;
 
+        private GameObject prefab;
+        public Stack<MatchingLine> Pool { get; private set; }
+        private List<MatchingLine> myActiveLines;
+        private List<MatchingLine> oppActiveLines;
+
         public enum LineState
         {
             My_Match,

@@ -41,6 +41,19 @@ namespace ZenviRen.DuelScene
 			get => onAdvanceStart;
 			private set => onAdvanceStart = value;
 		}
+
+		/// <summary>
+		/// Timings from the melee data: the advance follows the backstep, the hit lands when the
+		/// advance ends and the return (movement plus wait) follows it.
+		/// </summary>
+		public MeleeCombatShotBase(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+			Melee = data.MeleeAttackData;
+			OnAdvanceStart = Melee.Backstep.BackstepDuration;
+			OnHitStart = OnAdvanceStart + Melee.Advance.AdvanceDuration;
+			OnReturnEnd = OnHitStart + Melee.Return.ReturnDuration + Melee.Return.ReturnWaitDuration;
+		}
 		
 		public override float Build()
 		{

@@ -5,8 +5,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
-using Silvervine.DatabaseReplication.NET;
-using Silvervine.Network;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Runtime.CompilerServices;
@@ -34,7 +32,7 @@ namespace ZenviRen.DuelScene
     {
     }
 
-    public class FearOfDeathMessage : TriggerPresentationMessageBase { }
+    public class FearOfDeathMessage : TriggerPresentationMessageBase { public Slot Area; }
 
     /// <summary>
     /// Groups targets into four board areas and plays one message per area, each followed by the HP

@@ -1,9 +1,13 @@
 namespace ZenviRen.DuelScene
 {
 	/// <summary>
-	/// Move step that adds nothing to the base class.
+	/// The plain move step.
 	/// </summary>
 	public class MoveCharacterShot : MoveCharacterShotBase
 	{
+		public MoveCharacterShot(EvtaRel.Duel.Duel duel, int cardID, EvtaRel.SlotEnum startSlotEnum, EvtaRel.SlotEnum targetSlotEnum, bool isMessaging, int getResourceCount)
+		{
+			AddMove(duel, cardID, startSlotEnum, targetSlotEnum, isMessaging, getResourceCount);
+		}
 	}
 }

@@ -12,5 +12,6 @@ namespace ZenviRen.DuelScene
 		public PlayerNo PlayerNo;
 		public int TargetIndex;
 		public int CardID;
+		public UnityEngine.GameObject CardObject;
 	}
 }

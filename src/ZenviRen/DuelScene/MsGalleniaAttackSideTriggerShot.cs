@@ -14,6 +14,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class MsGalleniaAttackSideTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public Dictionary<string, TriggerPrefab> Prefab;
         public Dictionary<string, float> Timing;
         public Vector3 TargetPosition;

@@ -8,5 +8,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class MsGalleniaCombat : MeleeCombatShotBase
 	{
+		public MsGalleniaCombat(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

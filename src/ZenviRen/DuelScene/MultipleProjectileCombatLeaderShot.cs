@@ -9,9 +9,17 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FireMultipleProjectileCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+
     }
     public class MultipleProjectileCombatLeaderShot : RangeCombatShotBase
     {
+        public MultipleProjectileCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         /// <summary>
         /// One message stands for all the projectiles; it carries the source slot and the
         /// defender's leader.

@@ -41,6 +41,8 @@ namespace ZenviRen.DuelScene
 
         private Hand hand;
         private HandCardPool pool;
+        [SceneObject("Root/MyPlayerHandLayer/MyPlayerHand")]
+        private MyPlayerHandBehaviour handBehaviour;
 
         private bool inputLock = false;
 

@@ -88,6 +88,6 @@ namespace ZenviRen.DuelScene
 
 	public class DragByDetail : MessageBase
 	{
-
+		public UnityEngine.GameObject GameObject;
 	}
 }

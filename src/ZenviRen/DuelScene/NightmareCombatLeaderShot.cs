@@ -5,6 +5,11 @@ namespace ZenviRen.DuelScene
 {
     public class NightmareCombatLeaderShot : RangeCombatShotBase
     {
+        public NightmareCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 	    /// <summary>
 	    /// Left empty so no projectile is scheduled; the hit is reported from timing data alone.
 	    /// </summary>

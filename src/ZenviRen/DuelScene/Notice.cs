@@ -13,6 +13,18 @@ namespace ZenviRen.DuelScene
 {
     public partial class Notice : MonoBehaviour
     {
+        [SerializeField] private Image figureImage;
+        [SerializeField] private RectTransform figureTransform;
+        [SerializeField] private RectTransform billboardTransform;
+        [SerializeField] private Text NoticeCount;
+        [SerializeField] private Color playerColor = Color.cyan;
+        [SerializeField] private Color etbColor = Color.green;
+        [SerializeField] private Color enemyColor = Color.red;
+        private Transform figureBottomTransform;
+        private GameObject slotObject;
+        private Camera gameCamera;
+        private PlayerNo playerNo;
+
         public Slot Slot { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
         public CardDesc Card { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }

@@ -5,6 +5,11 @@ namespace ZenviRen.DuelScene
 {
     public class NovaCombatLeaderShot : RangeCombatShotBase
     {
+        public NovaCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         /// <summary>
         /// Reuses the Captain Gallenia leader message, so Nova plays through the same handling.
         /// </summary>

@@ -10,7 +10,7 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// Unrolled shot that merges the per-slot execution shots after the Odin effect.
     /// </summary>
-    public class OdinTriggerShot : ZenviRen.Presentation.UnrolledShotBase
+    public class OdinTriggerShot : UnrolledShotBase
     {
         public OdinTriggerShot(
             TriggerPresentationData trigger,

@@ -5,7 +5,6 @@ using ZenviRen.Presentation;
 using UnityEngine;
 using UnityEngine.Rendering;
 using IxmeZa;
-using UnityEngine.Assertions.Comparers;
 using Random = UnityEngine.Random;
 using Debug = UnityEngine.Debug;
 using Melvezo;

@@ -33,6 +33,9 @@ namespace ZenviRen.DuelScene
         [SceneObject("Root/Front Layers")]
         private Transform frontLayers;
 
+        private Dictionary<string, GameObject> cardDictionary;
+        private GameObject cardSpritePrefab;
+
         [SceneObject("Root/Front Layers/OpponentDetailCardShow")]
         private RectTransform opponentDetailCardShow;
 
@@ -136,7 +139,7 @@ namespace ZenviRen.DuelScene
 
             Transform cardSpriteTransform = msg.GameObject.transform.parent;
             CardDesc cardDesc = cardSpriteTransform.GetComponent<HandCardElement>().CardDesc;
-            this.detailCardModule_.Open(cardDesc);
+            this.detailCardModule_.Open(cardDesc, false, false, false, false);
         }
 
         [Handler]
@@ -152,7 +155,7 @@ namespace ZenviRen.DuelScene
                 return;
             }
 
-            float gap = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
+            float gap = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
             int drawCount = msg.CardsToDiscard.Count;
             DrawSound sound = drawCount > 3 ? DrawSound.Single : DrawSound.None;
 
@@ -310,8 +313,8 @@ namespace ZenviRen.DuelScene
                         }
                     }));
 
-            float duration = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
-            Ease ease = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardEase;
+            float duration = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
+            Ease ease = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardEase;
 
             Sequence cardPositionSequence = DOTween.Sequence();
 
@@ -341,7 +344,7 @@ namespace ZenviRen.DuelScene
                 });
 
             Holder.Add(cardPositionSequence);
-            if (presentationModule.Duel.HasFlag(Duel.DuelFlag.DisableDrawSound) == false)
+            if (presentationModule.Duel.HasFlag(EvtaRel.Duel.DuelFlag.DisableDrawSound) == false)
             {
                 if (this.isVisualized_ == true)
                 {
@@ -352,8 +355,8 @@ namespace ZenviRen.DuelScene
 
         private Sequence MakePositionTween()
         {
-            float duration = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
-            Ease ease = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardEase;
+            float duration = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardDuration;
+            Ease ease = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardEase;
 
             Sequence sequence = DOTween.Sequence();
 
@@ -513,7 +516,7 @@ namespace ZenviRen.DuelScene
         {
             int cardDrawnAmount = cards.Count;
 
-            float gap = PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardGap;
+            float gap = DB.PresentationDataRepository.Data.PlayerHand.AddOpponentHandCardGap;
             int defaultLibraryCount = libraryCount + cardDrawnAmount;
             for (int i = 0; i < cardDrawnAmount; ++i)
             {
@@ -552,7 +555,7 @@ namespace ZenviRen.DuelScene
 
             cardView.SetActive(true);
             cardView.transform.localPosition = Vector3.zero;
-            CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
+            CardData cardData = DB.CardDataRepository.GetCardData(cardDesc.Name);
 
             cardView.gameObject.GetOrAddComponent<CanvasGroup>();
             GameObject hitboxGameObj = cardView.transform.FindChildByName("HitBox").gameObject;
@@ -589,7 +592,7 @@ namespace ZenviRen.DuelScene
             RectTransform handCardTransform = this.CardSpritePrefab_.GetComponent<RectTransform>();
             float handCardHeight = this.OpponentPlayerHand_.CardScale * handCardTransform.sizeDelta.y;
 
-            CardData cardData = CardDataRepository.GetCardData(cardDesc);
+            CardData cardData = DB.CardDataRepository.GetCardData(cardDesc);
             CardView cardView = UnityEngine.Object.Instantiate(this.DetailcardPrefab_, this.transform_);
             cardView.gameObject.layer = 0;
             cardView.Set(cardData, cardDesc.Level, aIPenaltyAddStatRatioAIPenalty);
@@ -649,9 +652,9 @@ namespace ZenviRen.DuelScene
                                                                         + term3 * initialControlPoints[3];
                                        },
                                        1f,
-                                       PresentationDataRepository.Data.PlayerHand.CenterPositionDuration).SetEase(PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
+                                       DB.PresentationDataRepository.Data.PlayerHand.CenterPositionDuration).SetEase(DB.PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
 
-            Tweener rotation = cardViewTransform.DOLocalRotate(new Vector3(180f, 0, 0), PresentationDataRepository.Data.PlayerHand.CenterPositionDuration, RotateMode.LocalAxisAdd)
+            Tweener rotation = cardViewTransform.DOLocalRotate(new Vector3(180f, 0, 0), DB.PresentationDataRepository.Data.PlayerHand.CenterPositionDuration, RotateMode.LocalAxisAdd)
                                                 .SetEase(Ease.InExpo);
 
             Canvas hudCanvas = presentationDuelScene.OpponentPlayerHUD.GetComponentInParent<Canvas>();
@@ -680,7 +683,7 @@ namespace ZenviRen.DuelScene
             sequence.Join(rotation);
 
             CanvasGroup cardCanvasGroup = cardView.GetOrAddComponent<CanvasGroup>();
-            DOTweenEx.AppendIntervalFix(sequence, PresentationDataRepository.Data.Common.ShowCenterCardWaitDuration);
+            DOTweenEx.AppendIntervalFix(sequence, DB.PresentationDataRepository.Data.Common.ShowCenterCardWaitDuration);
 
             DOTweenEx.AppendCallbackFix(
                 sequence,
@@ -698,7 +701,7 @@ namespace ZenviRen.DuelScene
                         }
                     }
                 });
-            sequence.Append(cardCanvasGroup.DOFade(0f, PresentationDataRepository.Data.Common.ShowCenterCardFadeOutDuration));
+            sequence.Append(cardCanvasGroup.DOFade(0f, DB.PresentationDataRepository.Data.Common.ShowCenterCardFadeOutDuration));
 
             sequence.OnComplete(() =>
                                 {
@@ -757,7 +760,7 @@ namespace ZenviRen.DuelScene
             bool isRemove = false,
             float? removeDelay = null)
         {
-            CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
+            CardData cardData = DB.CardDataRepository.GetCardData(cardDesc.Name);
             GameObject holder = new GameObject($"CardSprite: {cardDesc.Name}", typeof(RectTransform));
 
             holder.transform.SetParent(this.transform_);
@@ -864,16 +867,16 @@ namespace ZenviRen.DuelScene
             childCardTransform.gameObject.SetActive(false);
 
             sequence.Join(MakeShowCenterPathTween(holderTransform));
-            Tweener rotateHolder = holderTransform.transform.DOLocalRotate(Vector3.zero, PresentationDataRepository.Data.PlayerHand.CenterPositionDuration)
-                                                  .SetEase(PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
+            Tweener rotateHolder = holderTransform.transform.DOLocalRotate(Vector3.zero, DB.PresentationDataRepository.Data.PlayerHand.CenterPositionDuration)
+                                                  .SetEase(DB.PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
             sequence.Join(rotateHolder);
-            Tweener childRotate = childCardTransform.DOLocalRotate(new Vector3(0, -180, 0), PresentationDataRepository.Data.PlayerHand.CenterRotationDuration, RotateMode.LocalAxisAdd)
-                                                    .SetDelay(PresentationDataRepository.Data.PlayerHand.CenterRotationStartDelay)
-                                                    .SetEase(PresentationDataRepository.Data.PlayerHand.CenterRotationEase);
+            Tweener childRotate = childCardTransform.DOLocalRotate(new Vector3(0, -180, 0), DB.PresentationDataRepository.Data.PlayerHand.CenterRotationDuration, RotateMode.LocalAxisAdd)
+                                                    .SetDelay(DB.PresentationDataRepository.Data.PlayerHand.CenterRotationStartDelay)
+                                                    .SetEase(DB.PresentationDataRepository.Data.PlayerHand.CenterRotationEase);
             sequence.Join(childRotate);
-            sequence.Join(detailCardTransform.DOLocalRotate(new Vector3(0, -180, 0), PresentationDataRepository.Data.PlayerHand.CenterRotationDuration, RotateMode.LocalAxisAdd)
-                                             .SetDelay(PresentationDataRepository.Data.PlayerHand.CenterRotationStartDelay)
-                                             .SetEase(PresentationDataRepository.Data.PlayerHand.CenterRotationEase));
+            sequence.Join(detailCardTransform.DOLocalRotate(new Vector3(0, -180, 0), DB.PresentationDataRepository.Data.PlayerHand.CenterRotationDuration, RotateMode.LocalAxisAdd)
+                                             .SetDelay(DB.PresentationDataRepository.Data.PlayerHand.CenterRotationStartDelay)
+                                             .SetEase(DB.PresentationDataRepository.Data.PlayerHand.CenterRotationEase));
             sequence.OnUpdate(
                 () =>
                 {
@@ -941,7 +944,7 @@ namespace ZenviRen.DuelScene
                                                                     + term3 * initialControlPoints[3];
                                      },
                                      1f,
-                                     PresentationDataRepository.Data.PlayerHand.CenterPositionDuration).SetEase(PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
+                                     DB.PresentationDataRepository.Data.PlayerHand.CenterPositionDuration).SetEase(DB.PresentationDataRepository.Data.PlayerHand.CenterPositionEase);
 
             return tween;
         }

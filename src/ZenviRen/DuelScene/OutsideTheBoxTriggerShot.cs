@@ -21,6 +21,14 @@ namespace ZenviRen.DuelScene
 
     public class OutsideTheBoxTriggerShot : TriggerShotBase
     {
+        /// <summary>
+        /// The trigger's text (the card name) on the side of the player who used it.
+        /// </summary>
+        public OutsideTheBoxTriggerShot(ZenviRen.Data.TriggerPresentationData trigger, string triggerName, bool isOpponent) : base(trigger)
+        {
+            messages.Add(duration, new OutsideTheBoxTriggerMessage { Trigger = trigger, IsOpponent = isOpponent, MsgText = triggerName });
+            duration += trigger.Duration;
+        }
     }
 
     /// <summary>
@@ -33,5 +41,13 @@ namespace ZenviRen.DuelScene
 
     public class OutsideTheBoxTriggerCardShot : TriggerShotBase
     {
+        /// <summary>
+        /// The card variant on the local hand card; handCard and the executions are not read.
+        /// </summary>
+        public OutsideTheBoxTriggerCardShot(ZenviRen.Data.TriggerPresentationData trigger, GameObject handCard, EvtaRel.Duel.Execution.TriggerExecution execution, EvtaRel.Duel.Duel duel) : base(trigger)
+        {
+            messages.Add(duration, new OutsideTheBoxTriggerCardMessage { Trigger = trigger });
+            duration += trigger.Duration;
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace ZenviRen.DuelScene
 			endDuration = 0;
 			damageDelay = 0;
 
-			var factory = Config.FindModule<CombatShotFactory>();
+			var factory = Melvezo.GameSystem.FindModule<CombatShotFactory>();
 			
 			foreach (var e in attackResults)
 			{

@@ -16,6 +16,18 @@ namespace ZenviRen.DuelScene
         /// </summary>
         private Func<float> buildFunc;
 
+        /// <summary>
+        /// The cutscene is sent as soon as the shot is built, not when the timeline reaches it.
+        /// </summary>
+        public PlayCutsceneNowShot(CutsceneType type, string jsonString, string[] parameters)
+        {
+            buildFunc = () =>
+            {
+                new PlayCutsceneMessage { Type = type, JsonString = jsonString, Parameters = parameters }.Dispatch();
+                return GetCutDuration();
+            };
+        }
+
         // 戦闘用に既存のDurationを使用する
         private float GetCutDuration()
         {

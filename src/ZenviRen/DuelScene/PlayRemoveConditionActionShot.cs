@@ -7,5 +7,14 @@ namespace ZenviRen.DuelScene
 {
 	public class PlayRemoveConditionActionShot : TriggerShotBase
 	{
+		/// <summary>
+		/// Runs the removal callbacks of the condition's targets; removeDuration is how long the
+		/// removal effect takes.
+		/// </summary>
+		public PlayRemoveConditionActionShot(ConditionTriggerExecution execution, float removeDuration = 0f)
+		{
+			messages.Add(duration, new RemoveConditionPresentationMessage { ConditionTriggerExecution = execution });
+			duration += removeDuration;
+		}
 	}
 }

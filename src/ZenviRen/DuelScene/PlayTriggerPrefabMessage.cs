@@ -1,11 +1,8 @@
 using UnityEngine;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using Silvervine.DatabaseReplication.NET;
 using Melvezo;
-using Silvervine.Client.NET;
 using EvtaRel.Duel;
-using Silvervine.DatabaseReplication;
 using System.Runtime.CompilerServices;
 
 namespace ZenviRen.DuelScene

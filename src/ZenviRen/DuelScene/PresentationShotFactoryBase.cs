@@ -2,6 +2,7 @@ using Melvezo;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Module = Melvezo.Module;
 using System.Runtime.CompilerServices;
 using ZenviRen.Presentation;
 using EvtaRel.Duel;
@@ -17,6 +18,12 @@ namespace ZenviRen.DuelScene
             public readonly IExecution Execution;
             public readonly EvtaRel.Duel.Duel Duel;
             [QueryReply] public PresentationShotBase Shot;
+
+            public QueryShot(IExecution execution, EvtaRel.Duel.Duel duel)
+            {
+                Execution = execution;
+                Duel = duel;
+            }
         }
 
         [Injection] protected BattlefieldModule BattlefieldModule;
@@ -75,6 +82,11 @@ namespace ZenviRen.DuelScene
         /// What the routine's shot presents itself (TriggerShotFactory).
         /// </summary>
         public RequiredExecutionType[] RequiredExecutionTypes = new RequiredExecutionType[0];
+
+        /// <summary>
+        /// Orders routines that share an execution; lower runs first.
+        /// </summary>
+        public int Order;
 
         public ShotAttribute(params RequiredExecutionType[] requiredExecutionTypes)
         {

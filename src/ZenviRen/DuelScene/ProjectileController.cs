@@ -9,6 +9,10 @@ namespace ZenviRen.DuelScene
     [DisallowMultipleComponent]
     public partial class ProjectileController : MonoBehaviour
     {
+        public float DespawnDelay = 1f;
+        public GameObject[] OnArriveOff = new GameObject[0];
+        public GameObject[] Trail = new GameObject[0];
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CompleteAction()
         {

@@ -6,6 +6,9 @@ namespace ZenviRen.DuelScene
 {
     public class QuakeCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+
         public CombatPresentationData Data;
     }
 }

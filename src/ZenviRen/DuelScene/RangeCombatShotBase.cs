@@ -44,6 +44,20 @@ namespace ZenviRen.DuelScene
 			}
 		}
 
+		/// <summary>
+		/// Timings from the range data: the projectile leaves after the backstep and the fire
+		/// delay, and hits when it has flown its duration.
+		/// </summary>
+		public RangeCombatShotBase(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+			Range = data.RangeAttackData;
+			projectileDuration = GetProjectileDuration();
+			OnFireStart = Range.Backstep.BackstepDuration + GetBeforeFireProjectileDelay();
+			OnHitStart = OnFireStart + GetAfterFireProjectileDelay() + projectileDuration;
+			OnReturnEnd = Mathf.Max(OnHitStart, OnFireStart + GetAfterFireProjectileDelay() + Range.Return.ReturnDuration + Range.Return.ReturnWaitDuration);
+		}
+
 		public override float Build()
 		{
 			if (UseStartBlink)

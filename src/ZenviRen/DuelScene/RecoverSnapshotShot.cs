@@ -11,6 +11,20 @@ namespace ZenviRen.DuelScene
     public class RecoverSnapshotShot : PresentationShotBase
     {
         /// <summary>
+        /// Brings both leaders, the board, the cosmic cubes and the phase back to the snapshot.
+        /// </summary>
+        public RecoverSnapshotShot(Duel duel, PlayerSnapshotResult myPlayer, PlayerSnapshotResult opponentPlayer,
+            BattlefieldSnapshotResult battlefield, DuelValueSnapshotResult duelValue)
+        {
+            AddPlayerHPMessage(myPlayer);
+            AddPlayerHPMessage(opponentPlayer);
+            AddBattlefieldMessage(duel, battlefield.mySide);
+            AddBattlefieldMessage(duel, battlefield.opponentSide);
+            AddCosmicCubeConditionMessage(battlefield.cosmicCubeSlots);
+            this.Append(CreatePhaseShot(duel, duelValue.turnPlayer, duelValue.phase));
+        }
+
+        /// <summary>
         /// Copies the leader's HP and pending damage straight from the snapshot result, without
         /// recomputing either.
         /// </summary>

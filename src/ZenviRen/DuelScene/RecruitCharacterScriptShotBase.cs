@@ -19,6 +19,33 @@ namespace ZenviRen.DuelScene
        private SlotEnum slotEnum;
 
         /// <summary>
+        /// Base HP and attack are those of the card as it enters (its level, no conditions).
+        /// </summary>
+        protected RecruitCharacterScriptShotBase(EvtaRel.Duel.Duel duel, SlotEnum slotEnum, CardDesc cardDesc)
+        {
+            this.slotEnum = slotEnum;
+            this.cardDesc = cardDesc;
+            var character = new EvtaRel.Duel.Character(cardDesc, duel.CardFactory.GetCardData(cardDesc), duel.CardEnhanceTable.EnhanceTable);
+            this.baseHp = character.GetHp();
+            this.baseAttack = character.GetAttack();
+        }
+
+        /// <summary>
+        /// The card's appear, its HP and its attack, all at the current time.
+        /// </summary>
+        protected void AddRecruitMessages(CharacterAppear presData, bool playSound)
+        {
+            messages.Add(duration, CreateRecruitCharacterMessage(presData, playSound));
+            messages.Add(duration, CreateSetCharacterAttackMessage());
+            messages.Add(duration, CreateSetCharacterHpMessage());
+        }
+
+        protected static CharacterAppear GetAppear(CardDesc cardDesc)
+        {
+            return DB.CardDataRepository.GetCardPresentationData(cardDesc.Name).Common.Appear;
+        }
+
+        /// <summary>
         /// The message carries base HP only; attack goes out in a separate message.
         /// </summary>
         protected RecruitCharacterMessage CreateRecruitCharacterMessage(

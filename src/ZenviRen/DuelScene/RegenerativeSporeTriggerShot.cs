@@ -5,7 +5,7 @@ using EvtaRel;
 
 namespace ZenviRen.DuelScene
 {
-    public class RegenerativeSporeTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class RegenerativeSporeTriggerShot : TriggerShotBase
     {
         public RegenerativeSporeTriggerShot(
             TriggerPresentationData trigger,

@@ -34,6 +34,18 @@ namespace ZenviRen.DuelScene
     public class RemoveAreaConditionShot : PresentationShotBase
     {
         /// <summary>
+        /// Removes the area condition, then shows every character's attack as it is without it.
+        /// </summary>
+        public RemoveAreaConditionShot(EvtaRel.Duel.Duel duel, int conditionId) : base()
+        {
+            this.messages.Add(this.duration, new RemoveArenaConditionMessage { ConditionID = conditionId });
+            foreach (var slot in duel.Battlefield.GetCharacterSlots())
+            {
+                AddCharacterAttackMessage(slot, slot.GetCharacter());
+            }
+        }
+
+        /// <summary>
         /// The attack comes from the character's current GetAttack value. The slot argument is not
         /// read.
         /// </summary>
@@ -65,9 +77,18 @@ namespace ZenviRen.DuelScene
     }
 
     /// <summary>
-    /// No members are declared here, and the class is internal to the assembly.
+    /// The card leaves the library: the shown library of its player gets one card fewer than it
+    /// has when the shot is built.
     /// </summary>
-    class RemoveLibraryCardShot : PresentationShotBase { }
+    class RemoveLibraryCardShot : PresentationShotBase
+    {
+        public RemoveLibraryCardShot(EvtaRel.PlayerNo playerNo, CardDesc cardDesc) : base()
+        {
+            var battlefield = Melvezo.GameSystem.FindModule<BattlefieldModule>();
+            var library = playerNo == battlefield.MyPlayerNo ? battlefield.MyLibrary : battlefield.OpponentLibrary;
+            this.messages.Add(this.duration, new UpdateLibraryMessage { Player = playerNo, Count = library.GetLibraryCount() - 1 });
+        }
+    }
 
     public class RemoveUsedZoneCardShot : PresentationShotBase
     {

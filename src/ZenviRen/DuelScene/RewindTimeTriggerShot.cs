@@ -3,7 +3,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using PresentationShotFactory = ZenviRen.Presentation.PresentationShotFactoryBase;
+using PresentationShotFactory = ZenviRen.DuelScene.PresentationShotFactoryBase;
 using EvtaRel.Duel.Scenario;
 
 namespace ZenviRen.DuelScene

@@ -6,6 +6,8 @@ namespace ZenviRen.DuelScene
 {
     public class SandManCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public Vector3 TargetPosition;
         public CombatPresentationData Data;        
     }
@@ -14,6 +16,11 @@ namespace ZenviRen.DuelScene
     /// Uses melee behaviour unchanged from its base class.
     /// </summary>
     public class SandManCombatLeaderShot : MeleeCombatShotBase
-    {  
+    {
+        public SandManCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+  
     }
 }

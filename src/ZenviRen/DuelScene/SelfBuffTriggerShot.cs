@@ -1,3 +1,4 @@
+using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
 using Melvezo;
@@ -11,5 +12,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SelfBuffTriggerShot : TriggerShotBase
     {
+        public SelfBuffTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

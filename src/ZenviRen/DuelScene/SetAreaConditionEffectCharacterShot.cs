@@ -4,8 +4,11 @@ using EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {
-    /// <summary>
-    /// No members are declared here, so it adds nothing to PresentationShotBase.
-    /// </summary>
-    public class SetAreaConditionEffectCharacterShot : PresentationShotBase {}
+    public class SetAreaConditionEffectCharacterShot : PresentationShotBase
+    {
+        public SetAreaConditionEffectCharacterShot(int conditionId, int cardId, bool isAdd)
+        {
+            messages.Add(duration, new SetAreaConditionEffectCharacterMessage { CardID = cardId, ConditionID = conditionId, IsAdd = isAdd });
+        }
+    }
 }

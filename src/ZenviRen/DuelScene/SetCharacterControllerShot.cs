@@ -4,7 +4,13 @@ using EvtaRel;
 namespace ZenviRen.DuelScene
 {
     /// <summary>
-    /// No members are declared here, so it adds nothing to PresentationShotBase.
+    /// Hands the character to its new controller; isPresentation is not read.
     /// </summary>
-    public class SetCharacterControllerShot : PresentationShotBase {}
+    public class SetCharacterControllerShot : PresentationShotBase
+    {
+        public SetCharacterControllerShot(CardDesc cardDesc, PlayerNo newController, bool isPresentation)
+        {
+            messages.Add(duration, new SetCharacterControllerMessage { CardID = cardDesc.CardId, Card = cardDesc, NewController = newController });
+        }
+    }
 }

@@ -20,6 +20,18 @@ namespace ZenviRen.DuelScene
         private Func<float> buildFunc;
 
         /// <summary>
+        /// The flag is set when the shot is built, in queue order; duel is not read.
+        /// </summary>
+        public SetDuelFlagQueueShot(Duel duel, DuelFlag flag, bool value)
+        {
+            buildFunc = () =>
+            {
+                messages.Add(duration, new SetDuelFlagMessage(flag, value));
+                return duration;
+            };
+        }
+
+        /// <summary>
         /// Build delegates entirely to buildFunc, so buildFunc must be set before Build runs.
         /// </summary>
         public override float Build()

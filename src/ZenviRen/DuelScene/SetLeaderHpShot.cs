@@ -15,5 +15,13 @@ namespace ZenviRen.DuelScene
                 new SetLeaderHpMessage() {Player = playerNo, Hp = hp, Damage = damage});
         }
     }
-    public partial class SetLeaderHpByChallengePenaltyShot : SetLeaderHpShot {}
+    public partial class SetLeaderHpByChallengePenaltyShot : SetLeaderHpShot
+    {
+        /// <summary>
+        /// The challenge penalty is the damage dealt to reach hp.
+        /// </summary>
+        public SetLeaderHpByChallengePenaltyShot(PlayerNo playerNo, int hp, int penalty) : base(playerNo, hp, penalty)
+        {
+        }
+    }
 }

@@ -12,7 +12,13 @@ namespace ZenviRen.DuelScene
         }
     }
     /// <summary>
-    /// No members are declared here, so it adds nothing to PresentationShotBase.
+    /// The leader's max HP grows by the ability, with the gauge animated; the leader is not read.
     /// </summary>
-    public class SetLeaderMaxHpByLeaderAblityShot : PresentationShotBase { }
+    public class SetLeaderMaxHpByLeaderAblityShot : PresentationShotBase
+    {
+        public SetLeaderMaxHpByLeaderAblityShot(PlayerNo playerNo, int resultHp, int additionalHp, Leader targetLeader) : base()
+        {
+            this.messages.Add(this.duration, new SetLeaderMaxHpMessage() { Player = playerNo, MaxHp = resultHp, AdditionalHp = additionalHp, PlayPresentation = true });
+        }
+    }
 }

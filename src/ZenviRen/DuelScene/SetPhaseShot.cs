@@ -13,5 +13,10 @@ namespace ZenviRen.DuelScene
         }
     }
 
-    public partial class SetDrawPhaseShot : SetPhaseShot {}
+    public partial class SetDrawPhaseShot : SetPhaseShot
+    {
+        public SetDrawPhaseShot(PlayerNo playerNo, bool isMine) : base(playerNo, Phase.DrawPhase)
+        {
+        }
+    }
 }

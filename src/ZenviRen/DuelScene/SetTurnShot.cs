@@ -10,5 +10,12 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SetTurnShot : PresentationShotBase
     {
+        /// <summary>
+        /// skipPopup: the turn announcement is not shown, only the turn number is set.
+        /// </summary>
+        public SetTurnShot(int turn, bool skipPopup)
+        {
+            messages.Add(duration, new SetTurnMessage { Turn = turn });
+        }
     }
 }

@@ -10,5 +10,12 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SetTurnSideShot : PresentationShotBase
     {
+        /// <summary>
+        /// skipPopup: the turn side changes without the turn announcement.
+        /// </summary>
+        public SetTurnSideShot(PlayerNo playerNo, bool isMyTurn, bool skipPopup)
+        {
+            messages.Add(duration, new SetTurnSideMessage { Player = playerNo, IsMyTurn = isMyTurn });
+        }
     }
 }

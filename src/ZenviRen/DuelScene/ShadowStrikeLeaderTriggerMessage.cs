@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class ShadowStrikeLeaderTriggerMessage : PresentationMessageBase
 	{
+        public System.Collections.Generic.List<Leader> LeaderTargets;
+
 		public TriggerPresentationData Trigger;
 		public bool IsFromMyPlayer;
 	}

@@ -5,6 +5,9 @@ namespace ZenviRen.DuelScene
 {
 	public class ShadowStrikeTriggerMessage : PresentationMessageBase
 	{
+        public Slot From;
+        public UnityEngine.GameObject CardHolder;
+
 		public TriggerPresentationData Trigger;
 	}
 }

@@ -2,6 +2,11 @@ namespace ZenviRen.DuelScene
 {
     public class ShockerCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public UnityEngine.Vector3 TargetPosition;
+        public Slot To;
+
         
     }
     
@@ -10,6 +15,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ShockerCombatLeaderShot : SkillCombatShotBase
     {
+        public ShockerCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         public override float GetHitTiming()
         {
             // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.

@@ -9,7 +9,9 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// This message carries no fields beyond those of the base message.
     /// </summary>
-    public class ShockerTriggerMessage : TriggerPresentationMessageBase { }
+    public class ShockerTriggerMessage : TriggerPresentationMessageBase {
+        public Slot To;
+ }
     
     /// <summary>
     /// Schedules the highlight and the shock effect at the same time, then waits until the hit

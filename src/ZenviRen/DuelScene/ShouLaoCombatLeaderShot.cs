@@ -8,5 +8,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class ShouLaoCombatLeaderShot : RangeCombatShotBase
     {
+		public ShouLaoCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
     }
 }

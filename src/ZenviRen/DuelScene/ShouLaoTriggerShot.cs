@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using PresentationShotFactory = ZenviRen.Presentation.PresentationShotFactoryBase;
+using PresentationShotFactory = ZenviRen.DuelScene.PresentationShotFactoryBase;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;

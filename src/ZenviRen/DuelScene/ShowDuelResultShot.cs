@@ -32,7 +32,7 @@ namespace ZenviRen.DuelScene
 
             messages.Add(duration, new ShowDuelResultMessage()
             {
-                Result = isWin ? PVPResult.WIN : isConcede ? PVPResult.LOSEBYCONCEDE : PVPResult.LOSEBYDAMAGED,
+                Result = isWin ? PVPResult.Win : isConcede ? PVPResult.Concede : PVPResult.Lose,
             });
 
             return duration;
@@ -41,5 +41,15 @@ namespace ZenviRen.DuelScene
         private PlayerNo playerNo;
         private bool isWin;
         private bool isConcede;
+
+        /// <summary>
+        /// playerNo is the winner; the result is shown from the local player's side.
+        /// </summary>
+        public ShowDuelResultShot(PlayerNo playerNo, bool isWin, bool isConcede)
+        {
+            this.playerNo = playerNo;
+            this.isWin = isWin;
+            this.isConcede = isConcede;
+        }
     }
 }

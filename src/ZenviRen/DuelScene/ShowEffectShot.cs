@@ -11,5 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class ShowEffectShot : PresentationShotBase
     {
+        public ShowEffectShot(string effectName)
+        {
+        }
     }
 }

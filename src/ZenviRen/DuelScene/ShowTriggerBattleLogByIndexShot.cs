@@ -11,5 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class ShowTriggerBattleLogByIndexShot : PresentationShotBase
     {
+        public ShowTriggerBattleLogByIndexShot(string cardName, int index)
+        {
+        }
     }
 }

@@ -1,7 +1,7 @@
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using System.Collections.Generic;
-using PresentationShotFactory =  ZenviRen.Presentation.PresentationShotFactoryBase;
+using PresentationShotFactory = ZenviRen.DuelScene.PresentationShotFactoryBase;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;

@@ -6,7 +6,7 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// Queues the Sif start effect and hit message and adds up their duration.
     /// </summary>
-    public class SifTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class SifTriggerShot : TriggerShotBase
     {
         public SifTriggerShot(
             Data.TriggerPresentationData trigger,

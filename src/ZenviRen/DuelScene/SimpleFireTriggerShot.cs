@@ -10,6 +10,8 @@ namespace ZenviRen.DuelScene
 {
     public partial class SimpleFireTriggerShot : CombatTriggerShotBase
     {
+        private readonly TriggerPresentationData trigger;
+
         /// <summary>
         /// Fixed 0.6 second lead before the firearm combat, whatever the trigger timing says.
         /// </summary>

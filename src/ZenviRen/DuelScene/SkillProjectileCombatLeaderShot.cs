@@ -9,6 +9,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SkillProjectileCombatLeaderShot : SkillCombatShotBase
     {
+        public SkillProjectileCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 		public override float GetHitTiming()
 		{
 			// FireStartTime 0.5 plus a flight duration of 0.3 gives a hit at 0.8.

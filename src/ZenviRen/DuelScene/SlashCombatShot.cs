@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class SlashCombatShot : MeleeCombatShotBase
 	{
+		public SlashCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
 	}
 }

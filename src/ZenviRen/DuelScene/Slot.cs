@@ -443,6 +443,18 @@ namespace ZenviRen.DuelScene
             SetGlowState(isMyTeam ? GlowState.CannotTargetWhenRecruit_My : GlowState.CannotTargetWhenRecruit_Opponent, force);
         }
 
+        // 강제 배치/강제 제거가 가능한 칸인지 (DuelSceneMainModule.UpdateSlotGlowForForce*)
+        public bool CanBattleForceCharacter { get; set; }
+        public bool CanRemovedByForce { get; set; }
+
+        /// <summary>
+        /// Marks the slot as a usable target (focused glow) or clears the mark.
+        /// </summary>
+        public void MarkForUpdate_Enable(bool enable)
+        {
+            SetGlowState(enable ? GlowState.FocusedTarget : GlowState.NoGlow);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetGlowState(GlowState gState, bool force = false)
         {
@@ -738,7 +750,7 @@ namespace ZenviRen.DuelScene
 
             speechBubble.gameObject.SetActive(true);
             speechBubble.Initialize(speechBubbleType, characterName, word, speechBubbleHolder, 0.02f);
-            speechBubble.PlayAppearanceWithOutCutsceneCount(skippable: true);
+            speechBubble.PlayAppearanceWithOutCutsceneCount();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -784,6 +796,11 @@ namespace ZenviRen.DuelScene
 
         public class SlotCutsceneSpeech : PresentationMessageBase
         {
+            public string Speech;
+            public float Duration;
+            public SpeechBubbleType BubbleType;
+            public SlotEnum SlotEnum;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public SlotCutsceneSpeech()
             {
@@ -791,6 +808,9 @@ namespace ZenviRen.DuelScene
         }
         public class HideSlotCutsceneSpeech : PresentationMessageBase
         {
+            public SlotEnum SlotEnum;
+            public bool IsHideAll;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public HideSlotCutsceneSpeech()
             {

@@ -18,6 +18,9 @@ namespace ZenviRen.DuelScene
         /// </summary>
         private readonly List<int> indexList = new List<int>() { -1, 0, 1 };
         private int targetCardID;
+        private EnumDictionary<SlotEnum, GameObject> currentAroundSlots;
+        private readonly Func<Slot, GameObject> onEffectPlay;
+        private readonly Action<GameObject> onEffectRemove;
 
         public SlotPresentationAroundCharacterHandler(int targetCardID, Func<Slot, GameObject> onEffectPlay,
             Action<GameObject> onEffectRemove)

@@ -11,5 +11,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     class SpawnLeaderShot : PresentationShotBase
     {
+        public SpawnLeaderShot(PlayerNo playerNo)
+        {
+            messages.Add(duration, new SpawnLeaderMessage { PlayerNo = playerNo });
+        }
     }
 }

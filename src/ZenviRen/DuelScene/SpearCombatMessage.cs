@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using ZenviRen.UI;
-using Constants;
 
 namespace ZenviRen.DuelScene
 {
@@ -11,6 +10,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SpearCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

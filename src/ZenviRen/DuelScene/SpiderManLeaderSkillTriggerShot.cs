@@ -1,7 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;
-using DuelDataAccess;
 
 
 namespace ZenviRen.DuelScene
@@ -17,5 +16,17 @@ namespace ZenviRen.DuelScene
     }
     class SpiderManLeaderSkillTriggerShot : UnrolledShotBase
     {
+        /// <summary>
+        /// The leader skill with the caster's resource change, then both players' resource changes.
+        /// </summary>
+        public SpiderManLeaderSkillTriggerShot(ZenviRen.Data.TriggerPresentationData trigger, Leader targetLeader, EvtaRel.Duel.Execution.SetPlayerResourceCount myResourceExecution, EvtaRel.Duel.Execution.SetPlayerResourceCount oppositeResourceExecution, EvtaRel.Duel.Duel duel) : base(trigger)
+        {
+            messages.Add(duration, new SpiderManLeaderSkillTriggerMessage { Trigger = trigger, SetResource = myResourceExecution });
+            duration += trigger.Duration;
+            if (myResourceExecution != null)
+                MakeShotAndMerge(myResourceExecution, duel, ref duration);
+            if (oppositeResourceExecution != null)
+                MakeShotAndMerge(oppositeResourceExecution, duel, ref duration);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
@@ -12,5 +13,12 @@ namespace ZenviRen.DuelScene {
     /// </summary>
     public class SpiderManPunkBlockAttackTriggerShot:TriggerShotBase {
         
+        public SpiderManPunkBlockAttackTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new SpiderManPunkBlockAttackTriggerMessage { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

@@ -2,13 +2,14 @@ using ZenviRen.Presentation;
 using ZenviRen.Data;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Client.EntitySpace.Slot;
 using EvtaRel.Duel.Execution;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
 {
     public class SpiderWomanTriggerMessage:TriggerPresentationMessageBase {
+        public Slot To;
+
     }
     /// <summary>
     /// Start effect and trigger message fire together; the shot then lasts the trigger duration.

@@ -2,8 +2,6 @@ using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using ZenviRen.UI;
-using Constants;
-using Sound;
 
 namespace ZenviRen.DuelScene
 {
@@ -12,6 +10,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SpotCombatCharacterMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot Target;
+
 	    public CombatPresentationData Data;
     }
 }

@@ -1,12 +1,16 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using Sound;
 
 namespace ZenviRen.DuelScene
 {
     public class SpotCombatCharacterShot : MeleeCombatShotBase
     {
+        public SpotCombatCharacterShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 		/// <summary>
 		/// Overrides the melee hit timing with HitStartTime.
 		/// </summary>

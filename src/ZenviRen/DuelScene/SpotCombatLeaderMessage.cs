@@ -1,8 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using Constants;
-using Sound;
 
 namespace ZenviRen.DuelScene
 {
@@ -11,6 +9,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SpotCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public Slot Target;
+
 	    public CombatPresentationData Data;
     }
 }

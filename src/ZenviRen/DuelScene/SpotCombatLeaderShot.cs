@@ -6,6 +6,11 @@ namespace ZenviRen.DuelScene
 {
     public class SpotCombatLeaderShot : SkillCombatShotBase
     {
+        public SpotCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
 		/// <summary>
 		/// The hit moment is taken directly from HitStartTime.
 		/// </summary>

@@ -12,5 +12,12 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SquirrelGirlTriggerShot : TriggerShotBase
     {
+        public SquirrelGirlTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new SquirrelGirlTriggerMessage { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

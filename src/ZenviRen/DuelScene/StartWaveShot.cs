@@ -6,9 +6,14 @@ using EvtaRel.Duel.Execution;
 namespace ZenviRen.DuelScene
 {
     /// <summary>
-    /// Carries no messages of its own, so it takes only the base duration.
+    /// Shows the wave's mission text (with the stage number when there is one); it takes no time
+    /// of its own.
     /// </summary>
     class StartWaveShot : PresentationShotBase
     {
+        public StartWaveShot(string missionText, string stageNumberText, Wave.Number waveNumber)
+        {
+            messages.Add(duration, new ShowMissionMessage { MissionText = missionText, StageNumberText = stageNumberText });
+        }
     }
 }

@@ -8,7 +8,7 @@ using UnityEngine;
 namespace ZenviRen.DuelScene
 {
     using static ZenviRen.Data.DB;
-    public class StickTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class StickTriggerShot : TriggerShotBase
     {
         public StickTriggerShot(
             TriggerPresentationData trigger,

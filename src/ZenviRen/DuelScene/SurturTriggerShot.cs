@@ -1,3 +1,4 @@
+using ZenviRen.Data;
 using EvtaRel;
 
 namespace ZenviRen.DuelScene
@@ -5,7 +6,14 @@ namespace ZenviRen.DuelScene
     /// <summary>
     /// Shot type for the Surtur trigger; its body declares no members.
     /// </summary>
-    public class SurturTriggerShot : ZenviRen.Presentation.TriggerShotBase
+    public class SurturTriggerShot : TriggerShotBase
     {
+        public SurturTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new SurturTriggerMessage { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

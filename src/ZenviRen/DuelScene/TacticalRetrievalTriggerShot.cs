@@ -16,9 +16,22 @@ namespace ZenviRen.DuelScene
     }
 
     /// <summary>
-    /// No messages are added, so this shot has zero length.
+    /// The tactical retrieval resource trigger.
     /// </summary>
     public class TacticalRetrievalTriggerShot : TriggerShotBase
     {
+        /// <summary>
+        /// The trigger start, then the shard change on the board; the shot lasts the trigger's time.
+        /// </summary>
+        public TacticalRetrievalTriggerShot(ZenviRen.Data.TriggerPresentationData trigger, Slot from, int shardCount, int changeShardCount, bool isBattleLineAttack, ZenviRen.UI.BattlefieldBoard battlefieldBoard) : base(trigger)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new TacticalRetrievalTriggerMessage
+            {
+                Trigger = trigger, From = from, BattlefieldBoard = battlefieldBoard,
+                ShardCount = shardCount, ChangeShardCount = changeShardCount, IsBattleLineAttack = isBattleLineAttack,
+            });
+            duration += trigger.Duration;
+        }
     }
 }

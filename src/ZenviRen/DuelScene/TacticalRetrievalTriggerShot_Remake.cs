@@ -6,7 +6,6 @@ using EvtaRel.Duel.Execution;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using static EvtaRel.Duel.Execution.SetPlayerResourceCount;
-using static ZenviRen.DuelScene.TonyStarkIronManStartTriggerMessage;
 namespace ZenviRen.DuelScene
 {
 	public class TacticalRetrievalTriggerMessage_Remake : TriggerPresentationMessageBase

@@ -2,6 +2,10 @@ namespace ZenviRen.DuelScene
 {
     public class ThanosCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public Slot To;
+
         
     }
 
@@ -10,6 +14,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThanosCombatLeaderShot : SkillCombatShotBase
     {
+        public ThanosCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         public override float GetHitTiming()
         {
             // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.

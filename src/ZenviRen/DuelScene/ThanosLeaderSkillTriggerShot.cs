@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using DuelDataAccess;
 
 namespace ZenviRen.DuelScene
 {
     public class ThanosLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public Leader Leader;
+        public List<Slot> Targets;
+
         public TriggerPresentationData Trigger;
     }
     

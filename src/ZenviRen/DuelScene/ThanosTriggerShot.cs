@@ -50,7 +50,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class AgamottoTriggerShot : TriggerShotBase
     {
-        public AgamottoTriggerShot(TriggerPresentationData trigger, Slot from, List<Slot> targets, SetPlayerResourceCount resourceExecution, Duel duel)
+        public AgamottoTriggerShot(TriggerPresentationData trigger, Slot from, List<Slot> targets, EvtaRel.Duel.Execution.SetPlayerResourceCount resourceExecution, Duel duel)
         {
             messages.Add(
                 duration,

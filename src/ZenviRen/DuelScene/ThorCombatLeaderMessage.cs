@@ -9,6 +9,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThorCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot To;
+
 		public CombatPresentationData Data;
 		public CombatTargetData Defender;
     }

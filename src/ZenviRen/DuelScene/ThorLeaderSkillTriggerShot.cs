@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using DuelDataAccess;
 
 namespace ZenviRen.DuelScene
 {
     public class ThorLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public List<Slot> Targets;
+
         public TriggerPresentationData Trigger;
     }
 

@@ -2,6 +2,11 @@ namespace ZenviRen.DuelScene
 {
     public class ThrowMultipleKnifeCombatLeaderShot: RangeCombatShotBase
     {
+        public ThrowMultipleKnifeCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         /// <summary>
         /// Returns the base hit start, which differs from the skill shots that read a fixed timing
         /// key.

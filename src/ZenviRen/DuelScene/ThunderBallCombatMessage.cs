@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThunderBallCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatTargetData Defender;
         public CombatPresentationData Data;
     }

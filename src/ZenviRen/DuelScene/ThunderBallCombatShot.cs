@@ -9,5 +9,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThunderBallCombatShot : MeleeCombatShotBase
     {
+        public ThunderBallCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

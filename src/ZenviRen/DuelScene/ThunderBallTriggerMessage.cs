@@ -1,4 +1,4 @@
-using PresentationShotFactory =  ZenviRen.Presentation.PresentationShotFactoryBase;
+using PresentationShotFactory = ZenviRen.DuelScene.PresentationShotFactoryBase;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using ZenviRen.Data;

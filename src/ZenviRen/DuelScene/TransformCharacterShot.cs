@@ -6,9 +6,14 @@ using EvtaRel.Duel.Execution;
 namespace ZenviRen.DuelScene
 {
     /// <summary>
-    /// Carries no messages of its own, so it takes only the base duration.
+    /// The transform of the character in slotEnum, as the trigger transform does it.
     /// </summary>
     public class TransformCharacterShot : PresentationShotBase
     {
+        public TransformCharacterShot(int targetCharacterId, CardDesc transformCard, int attack, int modifiedAttack, int hp, int modifiedHp, SlotEnum slotEnum)
+        {
+            var slot = Melvezo.GameSystem.FindModule<BattlefieldModule>().GetSlot(slotEnum);
+            Append(new TransformCharacterTriggerShot(slot, transformCard, attack, modifiedAttack, hp, modifiedHp));
+        }
     }
 }

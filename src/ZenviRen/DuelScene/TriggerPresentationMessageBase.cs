@@ -22,7 +22,7 @@ namespace ZenviRen.DuelScene
         public List<Slot> Targets;
         public Slot Target;
         public Slot FirstTarget;
-        public BattlefieldBoard BattlefieldBoard;
+        public ZenviRen.UI.BattlefieldBoard BattlefieldBoard;
 
         public TriggerPresentationMessageBase()
         {

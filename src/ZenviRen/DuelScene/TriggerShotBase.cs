@@ -6,6 +6,20 @@ namespace ZenviRen.DuelScene
 {
     public abstract class TriggerShotBase : PresentationShotBase
     {
+        /// <summary>
+        /// The trigger's presentation data, kept when the shot is built from it.
+        /// </summary>
+        protected readonly ZenviRen.Data.TriggerPresentationData triggerPresentationData;
+
+        protected TriggerShotBase()
+        {
+        }
+
+        protected TriggerShotBase(ZenviRen.Data.TriggerPresentationData trigger)
+        {
+            triggerPresentationData = trigger;
+        }
+
         protected void MakeShotAndMerge(
             IExecution execution, Duel duel, ref float refDuration)
         {

@@ -939,9 +939,9 @@ namespace ZenviRen.DuelScene
 			List<Transform> targetTransform = new List<Transform>();
 			BattlefieldBoard powerBoard = isMyPlayer ? DuelSceneMainModule.MyPlayerHUD : DuelSceneMainModule.OpponentPlayerHUD;
 
-			// Card transforms are gathered only when the discarding player is PlayerNo.First.
+			// Card transforms are gathered only when the discarding player is PlayerNo.Player1.
 			// Otherwise the shot gets an empty list.
-			if(playerNo == PlayerNo.First)
+			if(playerNo == PlayerNo.Player1)
 			{
 				targetTransform = FindCardTransform(discardExecution.CardIdList);
 			}
@@ -1088,7 +1088,7 @@ namespace ZenviRen.DuelScene
 		[ShotAttribute(RequiredExecutionType.PlayResourceIconChangeTransform, RequiredExecutionType.Multiple)]
 		private TriggerShotBase YmirLeaderSkill(TriggerExecution execution)
 		{
-			TriggerPresentationData triggerData = GetTriggerData(TriggerType.LeaderSkill, execution.SourceCardName);
+			var triggerData = GetTriggerData(TriggerType.LeaderSkill, execution.SourceCardName);
 			return new YmirLeaderSkillShot(execution.PlayerNo, triggerData, Trigger, Targets);
 		}
 

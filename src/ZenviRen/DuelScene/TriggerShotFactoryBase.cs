@@ -6,8 +6,6 @@ using UnityEngine;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using Melvezo;
-using Framework;
-using Framework.Logger;
 using ZenviRen.Cutscene;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
@@ -17,18 +15,11 @@ using IxmeZa;
 using UnityEngine.UI;
 using TargetType = EvtaRel.Duel.TargetInfo.Type;
 using static EvtaRel.Data.TriggerType;
-using static Melvezo.CoroutineUtil;
-using static Framework.Libraries.JsonUtility;
-using static EvtaRel.Constants;
-using static ZenviRen.Constants;
-using static ZenviRen.Config;
-using Faction = EvtaRel.Data.FactionType;
 using Random = UnityEngine.Random;
-using Log = Framework.Logger.Log;
+
 using System.Reflection;
 using EvtaRel;
 using System.Linq.Expressions;
-using static ZenviRen.Common.TroopCollectionManager;
 
 
 namespace ZenviRen.DuelScene
@@ -514,8 +505,8 @@ namespace ZenviRen.DuelScene
             var valueOfColumn = slot.SlotEnum.GetLine();
             // Middle column index, rounded up: 5 columns gives CeilToInt(2.5) - 1 = 2, 4 columns
             // gives 2 - 1 = 1.
-            var column = Mathf.CeilToInt(Battlefield.Column / 2f) - 1;
-            var lineSlotEnumList = Battlefield.GetLineSlotEnumList(valueOfColumn);
+            var column = Mathf.CeilToInt(EvtaRel.Duel.Battlefield.Column / 2f) - 1;
+            var lineSlotEnumList = EvtaRel.Duel.Battlefield.GetLineSlotEnumList(valueOfColumn);
             return BattlefieldModule.GetSlot(lineSlotEnumList[column]);
         }
 

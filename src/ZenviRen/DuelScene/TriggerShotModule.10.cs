@@ -7,7 +7,6 @@ using ZenviRen.Sound;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using Silvervine.Client.NET.Public.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

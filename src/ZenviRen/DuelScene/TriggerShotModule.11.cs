@@ -3,7 +3,6 @@ using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
 using Melvezo;
 using IxmeZa;
-using SuperScrollView;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,11 +10,7 @@ using UnityEngine.UI;
 namespace ZenviRen.DuelScene
 {
     using Sound;
-    using Analytics;
-    using SocialMV;
-    using Zenject;
     using Data;
-using ZenviRen.Lobby;
 using DG.Tweening;
 
     internal partial class TriggerShotModule : TriggerShotModuleBase

@@ -6,7 +6,6 @@ namespace ZenviRen.DuelScene
     using EvtaRel;
     using EvtaRel.Data;
     using EvtaRel.Duel;
-    using EvtaRel.Duel.Skill;
     using Melvezo;
     using DG.Tweening;
     using IxmeZa;

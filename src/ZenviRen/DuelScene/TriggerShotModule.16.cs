@@ -14,6 +14,7 @@ namespace ZenviRen.DuelScene
 {
     internal partial class TriggerShotModule : TriggerShotModuleBase
     {
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: written against another presentation object model (SlotComponent, SpecialSprite, DOSequenceEx, isDestroyed, ...).
         [Handler]
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnHandle(TheCollectorTriggerMessage msg)
@@ -126,6 +127,7 @@ namespace ZenviRen.DuelScene
         }
 
 
+#endif
         [Handler]
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnHandle(StickTriggerMessage msg)

@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Client.Base;
-using ClientDuel.DuelExtension;
 using ZenviRen;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using DG.Tweening;
-using Framework;
-using Framework.Logger;
-using Framework.ResourcesManagement;
 using IxmeZa;
-using PRD.Data.Global;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

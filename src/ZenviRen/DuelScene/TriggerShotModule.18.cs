@@ -3,11 +3,9 @@ using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using DG.Tweening;
-using DL.TacticalCombatStrategy;
 using UiParticles;
 using UnityEngine;
 using UnityEngine.UI;
-using Sirenix.Serialization;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -15,7 +13,6 @@ using Melvezo;
 using Sirenix.OdinInspector;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using DL.TacticalCombatStrategy.Enums;
 namespace ZenviRen.DuelScene
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using Toast;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;

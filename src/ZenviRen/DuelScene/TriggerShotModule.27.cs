@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ClientFoundation;
-using ClientFoundation.Presentation;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
@@ -13,7 +11,6 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.UI;
-using Silvervine.Client.NET.Common;
 
 namespace ZenviRen.DuelScene
 {

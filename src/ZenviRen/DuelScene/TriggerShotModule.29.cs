@@ -227,47 +227,5 @@ namespace ZenviRen.DuelScene
             #endregion Shield
         }
         #endregion IronManBlackGoldTrigger
-
-
-        /// <summary>
-        /// Fires on the first TriggerShotEndMessage only. A null action is allowed and just ends
-        /// the wait.
-        /// </summary>
-        IEnumerator OnTriggerShotEndMessage(Action onAction)
-        {
-            while (true)
-            {
-                yield return Melvezo.WaitFor.Message<TriggerShotEndMessage>(null);
-                if(onAction != null)
-                {
-                    onAction();
-                }
-                yield break;
-
-            }
-        }
-
-        /// <summary>
-        /// Waits through OnTriggerHit messages and ignores any whose CardID differs. The action
-        /// runs at most once, on the first hit for this card, and then the routine ends.
-        /// </summary>
-        IEnumerator OnTriggerHitMessage(Action onAction, int cardID)
-        {
-            while (true)
-            {
-                var msg = Melvezo.WaitFor.Message<OnTriggerHit>(null);
-                yield return msg;
-
-
-                if (cardID == msg.Message.CardID)
-                {
-                    onAction();
-                }
-                else continue;
-
-                yield break;
-
-            }
-        }
     }
 }

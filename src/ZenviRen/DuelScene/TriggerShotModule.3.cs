@@ -7,7 +7,6 @@ using DG.Tweening;
 using System;
 using UnityEngine;
 using IxmeZa;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 
 namespace ZenviRen.DuelScene

@@ -14,7 +14,6 @@ using Melvezo;
 using DG;
 using DG.Tweening;
 
-using Silvervine.DatabaseReplication.NET;
 
 using IxmeZa;
 

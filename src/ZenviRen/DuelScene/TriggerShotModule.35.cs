@@ -6,8 +6,6 @@ using ZenviRen.Presentation;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using Silvervine.CoreLibrary;
-using TinyMessenger;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using UnityEngine;
 using IxmeZa;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
-using Core;
 using Melvezo;
 
 namespace ZenviRen.DuelScene

@@ -2,7 +2,6 @@ using ZenviRen.Data;
 using ZenviRen.Sound;
 using DG.Tweening;
 using Silvervine;
-using Silvervine.Data.DTO;
 using System;
 using System.Collections.Generic;
 using System.Linq;

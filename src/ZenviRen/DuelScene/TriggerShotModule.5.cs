@@ -173,7 +173,7 @@ namespace ZenviRen.DuelScene
             var rotationHelper = go.GetComponent<EffectRotationHelper>();
             if (rotationHelper != null)
             {
-                rotationHelper.Process(sourcePosition, targetPosition, RotationProgressCurve);
+                rotationHelper.Process(sourcePosition, targetPosition);
             }
 
             // The hit effect and the damage display both play at once on the target, with no delay

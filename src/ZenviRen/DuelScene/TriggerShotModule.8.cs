@@ -11,7 +11,6 @@ using EvtaRel.Duel.Execution;
 using DG.Tweening;
 using Constants = EvtaRel.Constants.Constants;
 using Melvezo;
-using Melvezo.Core;
 using IxmeZa;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -663,7 +662,49 @@ namespace ZenviRen.DuelScene {
         }
         #endregion
         
-        // OnTriggerShotEndMessage / OnTriggerHitMessage: TriggerShotModule.29.cs
+        #region OnTriggerHitMessage
+
+        /// <summary>
+        /// Fires on the first TriggerShotEndMessage only. A null action is allowed and just ends
+        /// the wait.
+        /// </summary>
+        IEnumerator OnTriggerShotEndMessage(Action onAction)
+        {
+            while (true)
+            {
+                yield return Melvezo.WaitFor.Message<TriggerShotEndMessage>(null);
+                if(onAction != null)
+                {
+                    onAction();
+                }
+                yield break;
+
+            }
+        }
+
+        /// <summary>
+        /// Waits through OnTriggerHit messages and ignores any whose CardID differs. The action
+        /// runs at most once, on the first hit for this card, and then the routine ends.
+        /// </summary>
+        IEnumerator OnTriggerHitMessage(Action onAction, int cardID)
+        {
+            while (true)
+            {
+                var msg = Melvezo.WaitFor.Message<OnTriggerHit>(null);
+                yield return msg;
+
+
+                if (cardID == msg.Message.CardID)
+                {
+                    onAction();
+                }
+                else continue;
+
+                yield break;
+
+            }
+        }
+        #endregion
 
         #region SpiderMan_PunkBlockAttack
 

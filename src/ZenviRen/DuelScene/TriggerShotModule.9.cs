@@ -4,7 +4,6 @@ namespace ZenviRen.DuelScene
     using System.Collections.Generic;
     using CommonTools;
     using Data;
-    using Data.Client;
     using static ZenviRen.Data.DB;
     using Melvezo;
     using DG.Tweening;
@@ -19,9 +18,9 @@ namespace ZenviRen.DuelScene
         /// lookup uses an empty key, so Grade and HitDelay read from it are the same for every
         /// card.
         /// </summary>
-        private CardPresentationData DefaultData => defaultData_ ?? (defaultData_ = CardDataRepository.GetCardPresentationData(string.Empty));
+        private CardPresentationData DefaultData => defaultData_ ?? (defaultData_ = DB.CardDataRepository.GetCardPresentationData(string.Empty));
         
-        private ProjectileData DefaultProjectileData => PresentationDataRepository.Data.ProjectileData;
+        private ProjectileData DefaultProjectileData => DB.PresentationDataRepository.Data.ProjectileData;
 
         [Melvezo.Handler]
         private void OnHandle(HulkMaestroAttackAroundTriggerMessage msg)

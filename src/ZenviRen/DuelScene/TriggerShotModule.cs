@@ -131,7 +131,7 @@ namespace ZenviRen.DuelScene {
 
       // The fire effect follows LaserStartTime from the message, not a value from the effect
       // data's timing table.
-      DOVirtualEx.DelayedCallFix( msg.LaserStartTime, () => SpawnOnlyFire( character, prefab["FireEffect"] ) );
+      DOVirtualEx.DelayedCallFix( msg.LaserStartTime, () => PlayTriggerPrefab( character, prefab["FireEffect"] ) );
     }
 
     [Handler]
@@ -229,7 +229,7 @@ namespace ZenviRen.DuelScene {
 
       var startPos = GetPivotPositionAt( billboardTransform, prefab["Pivot"] );
 
-      DOVirtualEx.DelayedCallFix( temp["EffectStartTime"], () => SpawnOnlyFire( character, prefab["FireEffect"] ) );
+      DOVirtualEx.DelayedCallFix( temp["EffectStartTime"], () => PlayTriggerPrefab( character, prefab["FireEffect"] ) );
 
       DOVirtualEx.DelayedCallFix( temp["ShootStartTime"], () => PlayTriggerPrefab( msg.To, prefab["ShootEffect"] ) );
     }

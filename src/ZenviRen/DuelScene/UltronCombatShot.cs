@@ -7,6 +7,8 @@ namespace ZenviRen.DuelScene
 {
     public class UltronCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }
@@ -16,6 +18,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class UltronCombatShot : SkillCombatShotBase
     {
+        public UltronCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         public override float GetHitTiming()
         {
             // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.

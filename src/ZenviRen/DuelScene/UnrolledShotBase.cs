@@ -8,6 +8,14 @@ namespace ZenviRen.DuelScene
 {
     public abstract class UnrolledShotBase : TriggerShotBase
     {
+        protected UnrolledShotBase()
+        {
+        }
+
+        protected UnrolledShotBase(ZenviRen.Data.TriggerPresentationData trigger) : base(trigger)
+        {
+        }
+
         #region SetCharacterHPShot
         protected void MakeSetCharacterHPShotAt(float time, List<IExecution> executions, Duel duel)
         {

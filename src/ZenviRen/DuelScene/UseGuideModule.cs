@@ -31,6 +31,15 @@ namespace ZenviRen.DuelScene
 		[SceneObject("UseGuideRoot/Slots")]
 		private Transform slotRoot;
 
+		[SceneObject("UseGuideRoot/UseGuideCamera")]
+		private GameObject useGuideCameraObj;
+
+		[SceneObject("UseGuideRoot")]
+		private GameObject useGuideBattlefieldObj;
+
+		private List<Slot> slots;
+		private Character characterPrefab;
+
 		[SceneObject("UseGuideRoot/CharacterLayer")]
 		private Transform characterLayer;
 

@@ -87,5 +87,11 @@ namespace ZenviRen.DuelScene
 
 		private List<IPresentationShot> shots; 
 		private Duel duel;
+
+		public UseGuidePresentationInterpreter(Duel duel)
+		{
+			this.duel = duel;
+			shots = new List<IPresentationShot>();
+		}
 	}
 }

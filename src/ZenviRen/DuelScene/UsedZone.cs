@@ -14,6 +14,32 @@ namespace ZenviRen.DuelScene
 {
     public partial class UsedZone : MonoBehaviour
     {
+        [SerializeField] private GameObject cardSprite;
+        [SerializeField] private float scale = 1f;
+        [SerializeField] private float offset = 0.01f;
+        [SerializeField] private float startHeight = 1f;
+        [SerializeField] private float dropTweenDuration = 0.2f;
+        [SerializeField] private Ease dropEase = Ease.OutQuad;
+        [SerializeField] private float removeTweenDuration = 0.3f;
+        [SerializeField] private Ease removeEase = Ease.OutQuad;
+        [SerializeField] private Vector3 moveTweenDuration = new Vector3(0.3f, 0.3f, 0.3f);
+        [SerializeField] private Vector3 moveTweenDelay;
+        [SerializeField] private Ease moveEaseX = Ease.OutQuad;
+        [SerializeField] private Ease moveEaseY = Ease.OutQuad;
+        [SerializeField] private Ease moveEaseZ = Ease.OutQuad;
+        [SerializeField] private float scaleDuration = 0.3f;
+        [SerializeField] private float scaleDelay;
+        [SerializeField] private Ease scaleEase = Ease.OutQuad;
+        [SerializeField] private float rotationTweenDuration = 0.3f;
+        [SerializeField] private float rotationDelay;
+        [SerializeField] private Ease rotationEase = Ease.OutQuad;
+        [SerializeField] private float flipDuration = 0.3f;
+        [SerializeField] private float flipDelay;
+        [SerializeField] private Ease flipEase = Ease.OutQuad;
+        private PlayerNo player;
+        private DuelModule duelModule;
+        private List<UsedZoneHolder> cardGOList;
+
         private class UsedZoneHolder
         {
             public GameObject Object;

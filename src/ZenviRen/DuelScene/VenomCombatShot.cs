@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VenomCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+
         public CombatPresentationData Data;
     }
     
@@ -16,5 +18,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VenomCombatShot : MeleeCombatShotBase
     {
+        public VenomCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
     }
 }

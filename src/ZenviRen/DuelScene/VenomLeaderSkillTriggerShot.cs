@@ -4,13 +4,14 @@ using System.Linq;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
-using DuelDataAccess;
 using Object = UnityEngine.Object;
 
 namespace ZenviRen.DuelScene
 {
     public class VenomLeaderSkillTriggerMessage : PresentationMessageBase
     {
+        public Leader Leader;
+
         public TriggerPresentationData Trigger;
     }
     

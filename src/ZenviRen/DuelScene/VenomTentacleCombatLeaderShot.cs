@@ -6,6 +6,9 @@ namespace ZenviRen.DuelScene
 {
     public class VenomTentacleCombatLeaderMessage : PresentationMessageBase
     {
+        public Leader Defender;
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }
@@ -15,6 +18,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VenomTentacleCombatLeaderShot : SkillCombatShotBase
     {
+        public VenomTentacleCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
         public override float GetHitTiming()
         {
             // Throws KeyNotFoundException if the data has no "HitStartTime" timing entry.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using DuelDataAccess;
 using IxmeZa;
 using UnityEngine;
 
@@ -10,6 +9,26 @@ namespace ZenviRen.DuelScene
 	{
 		private Dictionary<string, float> timing;
 		private Dictionary<string, Ease> easing;
+
+		/// <summary>
+		/// With Vision's trigger data ("Vision") the move floats over the middle slot and the move
+		/// lasts its timing; without it the plain move is played.
+		/// </summary>
+		public VisionMoveCharacterShot(EvtaRel.Duel.Execution.MoveCharacter exec, EvtaRel.Duel.Duel duel, Slot startSlot, Slot targetSlot, Slot middleSlot)
+		{
+			var trigger = ZenviRen.Data.DB.CardDataRepository.GetTriggerPresentationData("Vision");
+			if (trigger == null)
+			{
+				AddMove(duel, exec.CardID, exec.StartSlotEnum, exec.TargetSlotEnum, exec.IsMessaging, exec.GetResourceCount);
+				return;
+			}
+
+			timing = trigger.TriggerTiming;
+			easing = trigger.TriggerEasing;
+			messages.Add(duration, new VisionMoveTriggerMessage { Trigger = trigger, From = startSlot, To = targetSlot, InterSlot = middleSlot });
+			AddMove(duel, exec.CardID, exec.StartSlotEnum, exec.TargetSlotEnum, exec.IsMessaging, exec.GetResourceCount, VisionMoveAction);
+			duration += timing["MoveDuration"] + timing["FloatingDuration"] + timing["FloatingHoldDelay"] + timing["ReturnDuration"];
+		}
 		
 		/// <summary>
 		/// Moves on the XZ plane, then floats up and comes back by the same distance, so the height

@@ -12,5 +12,8 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class VisionMoveTriggerMessage : TriggerPresentationMessageBase
 	{
+        public Slot To;
+        public Slot InterSlot;
+
 	}
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using ZenviRen.UI;
-using Constants;
 
 namespace ZenviRen.DuelScene
 {
@@ -11,6 +10,10 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class WarMachineCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
+        public Leader Target;
+
         public CombatPresentationData Data;
     }
 }

@@ -2,6 +2,8 @@ namespace ZenviRen.DuelScene
 {
     public class WaspCombatLeaderMessage : CombatLeaderMessageBase
     {
+        public Slot From;
+
         /// <summary>
         /// Moment the attacker starts returning after the hit.
         /// </summary>
@@ -13,6 +15,11 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class WaspCombatLeaderShot : MeleeCombatShotBase
     {
+        public WaspCombatLeaderShot(ZenviRen.Data.CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+            : base(data, attacker, defender)
+        {
+        }
+
       
     }
 }

@@ -1,9 +1,7 @@
 using System;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using DefaultNamespace;
 using DG.Tweening;
-using DuelDataAccess;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -19,5 +17,11 @@ namespace ZenviRen.DuelScene
 
     public class WaspLeaderSkillTriggerShot : TriggerShotBase
     {
+        public WaspLeaderSkillTriggerShot(TriggerPresentationData trigger, Leader targetLeader)
+        {
+            messages.Add(duration, new TriggerStartLeaderEffect { Trigger = trigger, HitBlinkList = new System.Collections.Generic.List<Leader> { targetLeader } });
+            messages.Add(duration, new WaspLeaderSkillTriggerMessage { Trigger = trigger });
+            duration += trigger.Duration;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using DataEntity;
 using ZenviRen.UI;
 
 namespace ZenviRen.DuelScene
@@ -11,6 +10,9 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class WebShootCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot To;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -4,12 +4,14 @@ using ZenviRen.Data;
 
 using ZenviRen.UI;
 
-using Constants;
 
 namespace ZenviRen.DuelScene
 {
     public class WhiplashCombatMessage : PresentationMessageBase
     {
+        public Leader Defender;
+        public Slot From;
+
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
         /// <summary>

@@ -1,3 +1,4 @@
+using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel;
 using Melvezo;
@@ -10,6 +11,13 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class WhiteTigerAttackTwiceTriggerShot : TriggerShotBase
 	{
+
+	    public WhiteTigerAttackTwiceTriggerShot(TriggerPresentationData trigger, Slot from)
+	    {
+	        messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+	        messages.Add(duration, new WhiteTigerAttackTwiceTriggerMessage { From = from, Trigger = trigger });
+	        duration += trigger.Duration;
+	    }
 
 	}
 }

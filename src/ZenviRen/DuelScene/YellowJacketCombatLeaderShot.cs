@@ -6,6 +6,11 @@ namespace ZenviRen.DuelScene
 {
 	public class YellowJacketCombatLeaderShot : RangeCombatShotBase
     {
+		public YellowJacketCombatLeaderShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender)
+			: base(data, attacker, defender)
+		{
+		}
+
         /// <summary>
         /// Fires two projectiles, one from each pivot, with the second delayed by SecondShootDelay.
         /// </summary>

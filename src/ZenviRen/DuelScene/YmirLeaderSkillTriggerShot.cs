@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using DG.Tweening;
-using DuelDataAccess;
-using Silvervine.PhantomStruct;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -13,6 +13,9 @@ namespace ZenviRen.DuelScene {
     /// Plain message that names one target slot with the trigger.
     /// </summary>
     public class YourFriendlyNeighborTriggerMessage : PresentationMessageBase {
+        public Slot From;
+        public Slot Target;
+
         public TriggerPresentationData Trigger;
     }
     

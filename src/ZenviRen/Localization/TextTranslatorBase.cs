@@ -14,7 +14,7 @@ namespace ZenviRen.Localization
 
         /// <summary>true면 언어별 TextData(크기, 간격, 폰트)를 적용하고, false면 폰트만 바꾼다.</summary>
         [SerializeField]
-        protected bool localizationFontSetting;
+        protected internal bool localizationFontSetting;
 
         protected string[] stringFormatArgs;
 

@@ -14,6 +14,16 @@ namespace ZenviRen.Presentation
 		readonly List<string> called;
 		Action<float> defaultAction;
 
+		/// <summary>
+		/// Keys with no entry give defaultAction, which does nothing when none is given.
+		/// </summary>
+		public ActionTrackDictionary(Action<float> defaultAction = null)
+		{
+			dict = new Dictionary<string, Action<float>>();
+			called = new List<string>();
+			this.defaultAction = defaultAction ?? (f => { });
+		}
+
 		public Action<float> this[string key]
 		{
 			get

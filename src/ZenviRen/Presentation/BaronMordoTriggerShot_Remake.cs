@@ -6,6 +6,8 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using Melvezo;
 using System.Collections.Generic;
+using Leader = ZenviRen.DuelScene.Leader;
+using Slot = ZenviRen.DuelScene.Slot;
 
 namespace ZenviRen.Presentation
 {

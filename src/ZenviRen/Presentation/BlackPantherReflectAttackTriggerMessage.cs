@@ -6,6 +6,8 @@ namespace ZenviRen.Presentation
 {
     public class BlackPantherReflectAttackTriggerMessage : TriggerPresentationMessageBase
     {
+        public System.Collections.Generic.List<Leader> LeaderTargets;
+
         /// <summary>
         /// The cloned attack data whose hit triggers this message.
         /// </summary>

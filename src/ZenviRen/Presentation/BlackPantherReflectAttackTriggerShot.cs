@@ -7,6 +7,8 @@ using EvtaRel.Duel.Execution;
 using Melvezo;
 using System.Collections.Generic;
 using UnityEngine;
+using Leader = ZenviRen.DuelScene.Leader;
+using Slot = ZenviRen.DuelScene.Slot;
 
 namespace ZenviRen.Presentation
 {

@@ -27,6 +27,25 @@ namespace ZenviRen.Presentation
 
         private ValidAssetBundleRepository validCardAssetBundleRepository;
 
+        private readonly GameObject presentationGameObject;
+        private GameObject[] children;
+        private List<SwappablePortrait> swappableIllustPortraits;
+        private List<SwappablePortrait> swappableBackgroundPortrait;
+
+        public CharacterPortraitPresentation(GameObject presentationGameObject,
+            DownloadPresentationLayerParameter illustParameter,
+            DownloadPresentationLayerParameter backgroundParameter,
+            float effectImageFadeInDuration,
+            ValidAssetBundleRepository validCardAssetBundleRepository)
+        {
+            this.presentationGameObject = presentationGameObject;
+            this.illustParameter = illustParameter;
+            this.backgroundParameter = backgroundParameter;
+            this.effectImageFadeInDuration = effectImageFadeInDuration;
+            this.validCardAssetBundleRepository = validCardAssetBundleRepository;
+            Initialize();
+        }
+
         public void Reset()
         {
             InitializeLogics();

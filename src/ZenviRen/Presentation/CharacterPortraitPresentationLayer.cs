@@ -7,6 +7,16 @@ namespace ZenviRen.Presentation
 {
     public partial class CharacterPortraitPresentationLayer : MonoBehaviour
     {
+        public DownloadPresentationLayerParameter IllustPortraitPresentationParameter;
+        public DownloadPresentationLayerParameter BackgroundPortraitPresentationParameter;
+        public float EffectImageFadeInDuration = 0.5f;
+        public float ShowCharactersWaitingDuration;
+        public float ShowBackgroundWaitingDuration;
+
+        private CharacterPortraitPresentation portraitPresentation;
+        private ValidCardAssetBundleRepository validAssetBundleRepository;
+        private System.Action updateAction;
+
         /// <summary>
         /// Awake runs before the first OnEnable, so the presentation is initialized, started, then
         /// reset and started again.

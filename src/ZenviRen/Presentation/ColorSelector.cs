@@ -10,6 +10,9 @@ namespace ZenviRen.Presentation
 {
 	public partial class ColorSelector : MonoBehaviour
 	{
+		[SerializeField] private List<Target> targetList = new List<Target>();
+		[SerializeField] private List<Status> statusList = new List<Status>();
+
 		#region Utilization
 
 		/// <summary>

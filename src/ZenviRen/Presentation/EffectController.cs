@@ -14,6 +14,15 @@ namespace ZenviRen.Presentation
 	[DisallowMultipleComponent]
 	public partial class EffectController : MonoBehaviour, IHolderable
 	{
+		[SerializeField] private float speed = 1f;
+		[SerializeField] private bool selfDestroyAfterComplete;
+		private float timeScale = 1f;
+		private float duration;
+		private float elapsedTime;
+		private bool completed;
+		private Action onComplete;
+		private ParticlesSubController subController;
+
 		#region Properties
 
 		public float Speed
@@ -177,6 +186,7 @@ namespace ZenviRen.Presentation
 
 		private partial class ParticlesSubController
 		{
+			private readonly ParticleSystem[] particles;
 			public float Duration { get; private set; }
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -237,6 +247,8 @@ namespace ZenviRen.Presentation
 		}
 		private partial class TimelineSubController
 		{
+			private PlayableDirector director;
+			private float timeScale = 1f;
 			public float Duration { get; private set; }
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

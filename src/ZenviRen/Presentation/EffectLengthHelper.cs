@@ -9,6 +9,11 @@ namespace ZenviRen.Presentation
 	[Serializable]
 	public partial class EffectLengthHelper:MonoBehaviour
 	{
+		public enum ScaleTargetEnum { X, Y, Z }
+
+		public float UnitLength = 1f;
+		public ScaleTargetEnum ScaleTarget = ScaleTargetEnum.Z;
+
 		#region About Unity Editor
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -25,6 +25,8 @@ namespace ZenviRen.Presentation
             public bool InitActive;
             public Vector3 InitPosition;
             public Quaternion InitOrientation;
+            public GameObject Prefab;
+            public List<GameObject> Instances;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public Pool()
@@ -36,6 +38,8 @@ namespace ZenviRen.Presentation
         static Dictionary<string, Pool> pools = new Dictionary<string, Pool>();
         static Dictionary<string, Chore> loadings = new Dictionary<string, Chore>();
         static Dictionary<string, int> refCounts = new Dictionary<string, int>();
+        static GameObject poolObj;
+        static GameObject dummy;
 
         public static GameObject PoolObject
         {
@@ -75,7 +79,7 @@ namespace ZenviRen.Presentation
         [MethodImpl(MethodImplOptions.NoInlining)]
         static IEnumerator PrepareAsyncFunc(string prefabName)
         {
-            var loaded = IxmeZa.BundleResources.LoadAsync<GameObject>(prefabName);
+            var loaded = WaitFor.Return<GameObject>(IxmeZa.BundleResources.LoadAsync<GameObject>(prefabName));
             yield return loaded;
 
             // The pool may have been built synchronously while this load was pending. In that case

@@ -36,6 +36,14 @@ namespace ZenviRen.Presentation
 
             #region 초기화
 
+            /// <summary>
+            /// Nothing registered: one empty scope table per Source.
+            /// </summary>
+            public PreloadData()
+                : this(Enum.GetValues(typeof(Source)).Cast<Source>().Select(_ => new Dictionary<string, Dictionary<string, int>>()).ToList())
+            {
+            }
+
             [JsonConstructor]
             public PreloadData(List<Dictionary<string, Dictionary<string, int>>> registeredPreloads)
             {

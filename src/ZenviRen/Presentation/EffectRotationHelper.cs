@@ -6,6 +6,14 @@ namespace ZenviRen.Presentation
     [System.Serializable]
     public partial class EffectRotationHelper : MonoBehaviour
     {
+        public enum TargetFieldEnum { XZ, XY, YZ }
+        public enum RotationEnum { Clockwise, Anticlockwise }
+        public enum ApplyTargetEnum { LocalAngleX, LocalAngleY, LocalAngleZ }
+
+        public TargetFieldEnum TargetField;
+        public RotationEnum RotationType;
+        public ApplyTargetEnum ApplyTarget = ApplyTargetEnum.LocalAngleY;
+
         /// <summary>
         /// Turns this object so its chosen local Euler angle points from startPos toward endPos
         /// within the plane picked by TargetField.

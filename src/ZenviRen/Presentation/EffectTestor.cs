@@ -2,7 +2,6 @@ using ZenviRen.CommonTools;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using Generated;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Profiling;
@@ -16,6 +15,8 @@ namespace ZenviRen.Presentation
         public bool started;
         public bool cleanMode;
         public string effectPrefabPath;
+        private Tween tw;
+        private readonly HighResolutionTimer hrTimer = new HighResolutionTimer();
 
         private void Start()
         {
@@ -23,6 +24,7 @@ namespace ZenviRen.Presentation
             // below.
             QualitySettings.vSyncCount = 0;
             Application.targetFrameRate = -1;
+            hrTimer.Reset();
             started = true;
         }
 

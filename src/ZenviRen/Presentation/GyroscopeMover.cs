@@ -5,6 +5,14 @@ namespace ZenviRen.Presentation
 {
     public partial class GyroscopeMover : MonoBehaviour
     {
+        public float MaxDegree = 60f;
+        public System.Collections.Generic.List<CutboxDepth> CutboxDepthList = new System.Collections.Generic.List<CutboxDepth>();
+        private readonly MoveAverage xValue = new MoveAverage();
+        private readonly MoveAverage yValue = new MoveAverage();
+        private float maxRadian;
+        private float setaX;
+        private float setaY;
+
         [System.Serializable]
         public class VanishingPoint
         {
@@ -13,6 +21,13 @@ namespace ZenviRen.Presentation
         [System.Serializable]
         public partial class CutboxDepth
         {
+            public GameObject Object;
+            public float Depth;
+            public bool DistortionByAngle;
+            private RectTransform transform;
+            private float initX;
+            private float initY;
+
             public CutboxDepth()
             {
                 DistortionByAngle = true;
@@ -55,6 +70,9 @@ namespace ZenviRen.Presentation
 
         public partial class MoveAverage
         {
+            // 이동 평균 창: 크기가 고정되어 있으므로 0으로 채워 시작한다
+            private readonly System.Collections.Generic.List<float> moveList = new System.Collections.Generic.List<float>(new float[10]);
+
             public float GetCurrentMoveAverage(float newValue)
             {
                 // Input is clamped to [-1, 1] before it joins the window.

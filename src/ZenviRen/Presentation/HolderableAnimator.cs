@@ -3,6 +3,12 @@ using UnityEngine;
 namespace ZenviRen.Presentation {
   [RequireComponent(typeof(Animator))]
   public partial class HolderableAnimator : MonoBehaviour, IHolderable {
+    Animator animator;
+    float totalLength;
+    float passedTime;
+    bool isComplete;
+    bool isInitialized;
+
     /// <summary>
     /// Sum of every clip length on the controller, so with clips of 1.5s and 2s the animator counts
     /// as complete after 3.5s of scaled time.

@@ -28,6 +28,21 @@ namespace ZenviRen.Presentation
         /// </summary>
         private int imageContainerCanvasSortingOrder = 200;
 
+        public ImageContainerOnCamera(string nameOfGameObjectToBeContained, Camera camera, int sortingOrder, Vector2 resolution)
+        {
+            bindedCamera = camera;
+            imageContainerCanvasSortingOrder = sortingOrder;
+            screenResolution = resolution;
+
+            CreateImageContainerGameObjectOf (nameOfGameObjectToBeContained);
+            AttachContainerGameObjectTo (camera);
+
+            imageContainerCanvas = ImageContainerGameObject.GetComponent<Canvas> ();
+            imageContainerCanvasScaler = ImageContainerGameObject.GetComponent<CanvasScaler> ();
+            ResetImageContainerCanvas ();
+            ResetImageContainerCanvasScaler ();
+        }
+
 
         /// <summary>
         /// Destroy is deferred to the end of the frame, so the object still exists until then.

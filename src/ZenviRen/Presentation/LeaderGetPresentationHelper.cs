@@ -19,6 +19,25 @@ namespace ZenviRen.Presentation
         private Camera gameCamera;
         private Action onComplete;
         private Action mustComplete;
+        private LeaderGetStartPresentation startPresentation;
+        private LeaderGetEndPresentation endPresentation;
+
+        /// <summary>
+        /// Builds both halves (the start cut and the end cut for leaderName), registers for the
+        /// presentation messages and starts at once.
+        /// </summary>
+        public LeaderGetPresentationHelper(string leaderName, Action onComplete, Action mustComplete)
+        {
+            this.onComplete = onComplete;
+            this.mustComplete = mustComplete;
+            gameCamera = Camera.main;
+            startPresentation = EffectPrefabPool.Instantiate(startPrefabPath, (Transform)null).GetComponent<LeaderGetStartPresentation>();
+            endPresentation = EffectPrefabPool.Instantiate(endPrefabPath, (Transform)null).GetComponent<LeaderGetEndPresentation>();
+            startPresentation.Setup();
+            endPresentation.Setup(leaderName);
+            GameSystem.RegisterObject(this);
+            StartPresentation();
+        }
 
         public bool IsPlaying
         {

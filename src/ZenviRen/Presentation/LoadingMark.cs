@@ -2,6 +2,10 @@ using UnityEngine;
 
 namespace ZenviRen.Presentation {
   public partial class LoadingMark : MonoBehaviour {
+    [SerializeField] float duration = 1f;
+    float angle;
+    Transform tm;
+
     [Melvezo.UnityHandler]
     void Start() {
       tm = transform;

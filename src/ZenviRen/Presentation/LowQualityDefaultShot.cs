@@ -6,6 +6,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using Melvezo;
 using System.Collections.Generic;
+using Slot = ZenviRen.DuelScene.Slot;
 
 namespace ZenviRen.Presentation
 {

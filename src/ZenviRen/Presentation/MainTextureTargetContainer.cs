@@ -6,6 +6,10 @@ using AB = ZenviRen.AssetBundle.AssetBundleManager;
 
 namespace ZenviRen.Presentation {
   internal partial class MainTextureTargetContainer : MonoBehaviour {
+    public Image[] ImageTargets = new Image[0];
+    public UiParticles.UiParticles[] UiParticleTargets = new UiParticles.UiParticles[0];
+    public Renderer[] Renderers = new Renderer[0];
+
     public void Apply(Sprite sprite) {
       foreach (var image in ImageTargets) {
         if (image != null)

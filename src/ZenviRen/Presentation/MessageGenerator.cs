@@ -8,7 +8,6 @@ using UnityEngine;
 using ZenviRen.Protocol;
 using System.Collections.Generic;
 
-using PVP = ZenviRen.PVP;
 using Duel = EvtaRel.Duel;
 
 namespace ZenviRen.Presentation
@@ -29,6 +28,10 @@ namespace ZenviRen.Presentation
 	public class ShowCenterCardFromLibraryMessage : PlayerMessageBase
 	{
 		public CardDesc CardToShow;
+		/// <summary>
+		/// Called with the shown card object once it is created.
+		/// </summary>
+		public System.Action<GameObject> OnInitialize;
 		/// <summary>
 		/// This callback runs on the presentation side, so anything that waits on it stalls if it
 		/// never fires.
@@ -154,10 +157,8 @@ namespace ZenviRen.Presentation
 
 	public class ShowRibbonMessage : PresentationMessageBase
 	{
-		/// <summary>
-		/// This field is readonly with no initializer or constructor, so it always stays null.
-		/// </summary>
-		public readonly string Message;
+		public string Message;
+		public ZenviRen.UI.RibbonMessage.Type Type;
 	}
 
 	public class SetWaveProgressMessage : PresentationMessageBase
@@ -185,11 +186,16 @@ namespace ZenviRen.Presentation
 	public class SetDuelFlagMessage : SlotMessageBase
 	{
 		/// <summary>
-		/// The private setters are never assigned in this class, so both properties keep their
-		/// defaults: the zero value of the enum, and false.
+		/// Both are set only by the constructor.
 		/// </summary>
 		public Duel.DuelFlag DuelFlag { get; private set; }
 		public bool Value { get; private set; }
+
+		public SetDuelFlagMessage(Duel.DuelFlag duelFlag, bool value)
+		{
+			DuelFlag = duelFlag;
+			Value = value;
+		}
 	}
 
 	public class ShowDuelResultMessage : PresentationMessageBase

@@ -6,6 +6,15 @@ using UnityEngine.UI;
 
 namespace ZenviRen.Presentation {
   public partial class ParticleManager : MonoBehaviour {
+    enum State { Appear, Disappear }
+
+    public float FadeDuration = 0.5f;
+    State currentState;
+    float passedTime;
+    Color tintColor;
+    readonly System.Collections.Generic.List<Material> materialList = new System.Collections.Generic.List<Material>();
+    readonly System.Collections.Generic.List<SetPropertyGraphic> graphicList = new System.Collections.Generic.List<SetPropertyGraphic>();
+
     void Awake() {
       UiParticles.UiParticles[] uiParticles = GetComponentsInChildren<UiParticles.UiParticles>();
 

@@ -20,6 +20,31 @@ namespace ZenviRen.Presentation
     [DisallowMultipleComponent]
     public partial class PlayableDirectorHelper : MonoBehaviour, IHolderable
     {
+        private enum DirectorHelperState { Paused, Playing }
+
+        /// <summary>
+        /// Actions that ActionBehaviour clips call by name while the timeline plays.
+        /// </summary>
+        public readonly ActionTrackDictionary ActionPool = new ActionTrackDictionary();
+
+        private PlayableDirector director_;
+        private DirectorHelperState helperState;
+        private bool isInitialized;
+        private bool isComplete;
+        private bool isWaiting;
+        private bool updateRefProcess;
+        private float timeScale = 1f;
+        private float duration;
+        private float passedTime;
+        private float delay;
+        private Action onComplete;
+        private Tween tween;
+        private List<PlayableBinding> cachedOutputs;
+        private readonly List<GameObject> cachedGameObjects = new List<GameObject>();
+        private readonly List<ParticleSystem> cachedParticles = new List<ParticleSystem>();
+        private readonly List<TimelineScriptObject> timelineScriptObjects = new List<TimelineScriptObject>();
+        private readonly Dictionary<string, KeyValuePair<float, float>> sections = new Dictionary<string, KeyValuePair<float, float>>();
+
         public float Duration
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -330,6 +355,17 @@ namespace ZenviRen.Presentation
             director.time = 0;
         }
         
+        /// <summary>
+        /// Stops the timeline: a pending delayed play is dropped and the time goes back to 0,
+        /// paused.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Stop()
+        {
+            isWaiting = false;
+            Reset();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Evaluate()
         {

@@ -12,6 +12,13 @@ namespace ZenviRen.Presentation
     [System.Serializable]
     internal class Target
     {
+        [SerializeField] public GameObject TargetObject;
+
+        public Target(GameObject targetObject, TargetType targetType)
+        {
+            TargetObject = targetObject;
+            TargetType = targetType;
+        }
         [SerializeField, Sirenix.OdinInspector.HorizontalGroup, Sirenix.OdinInspector.HideLabel, Sirenix.OdinInspector.ReadOnly]
         public TargetType TargetType;
     }
@@ -118,6 +125,33 @@ namespace ZenviRen.Presentation
 
         [UnityEngine.HideInInspector, SerializeField] bool useMinColor;
         [UnityEngine.HideInInspector, SerializeField] bool isSubSelector;
+        [SerializeField] GameObject target;
+        [SerializeField] Color color;
+        [SerializeField] Color colorMin;
+
+        public Property(GameObject obj, TargetType type, Color colorMax, Color colorMin)
+        {
+            target = obj;
+            propertyType = type;
+            color = colorMax;
+            this.colorMin = colorMin;
+            useMinColor = true;
+        }
+
+        public Property(GameObject obj, TargetType type, Color color)
+        {
+            target = obj;
+            propertyType = type;
+            this.color = color;
+        }
+
+        public Property(GameObject obj, TargetType type, string statusName)
+        {
+            target = obj;
+            propertyType = type;
+            this.statusName = statusName;
+            isSubSelector = true;
+        }
 
         /// <summary>
         /// A target that has been destroyed or was never set is skipped without error. A property

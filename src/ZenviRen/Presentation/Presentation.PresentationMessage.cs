@@ -130,6 +130,10 @@ namespace ZenviRen.Presentation
     {
         public SlotEnum StartSlotEnum;
         public SlotEnum TargetSlotEnum;
+        /// <summary>
+        /// Null uses the default swap move.
+        /// </summary>
+        public Func<ZenviRen.DuelScene.Character, Vector3, DG.Tweening.Tween> MoveAction;
     }
 
     public class MoveCharacterTriggerMessage : CardIdMessageBase
@@ -183,6 +187,7 @@ namespace ZenviRen.Presentation
     public class SetCharacterGradientMessage : CardIdMessageBase
     {
         public bool IsTurnOn;
+        public ZenviRen.DuelScene.Character.GradientType GradientType;
     }
 
     public class PlayExhaustedPresentationMessage : CardIdMessageBase
@@ -325,6 +330,8 @@ namespace ZenviRen.Presentation
         public float CharacterCutInDuration;
         [Melvezo.QueryReply]
         public float AllCutInDuration;
+        [Melvezo.QueryReply]
+        public ZenviRen.DuelScene.Leader AttackerLeader;
     }
 
     /// <summary>

@@ -2,16 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using Module = Melvezo.Module;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using MultiplayScene;
-using TicketSale;
-using UISystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-using NetLoading = UISystem.NetLoading;
 
 namespace ZenviRen.Presentation
 {
@@ -25,6 +22,7 @@ namespace ZenviRen.Presentation
 		#region PresentationHandling
 		private Queue<ShowPresentation> presentationQueue;
 		private bool isPresentationPlaying;
+		private GameObject overlayCanvas;
 
         [Handler]
         private void OnHandle(SceneTransition.TransitSceneMessage msg)
@@ -73,7 +71,7 @@ namespace ZenviRen.Presentation
 
 			var loadedObject = PresentationUtility.GetOrCreateGameObjectOnRoot(loadedPrefab, msg.Name);
             if (msg.PresentationType != null )
-                loadedObject.GetOrAddComponent(msg.PresentationType);
+                Melvezo.GameObjectExtMethod.GetOrAddComponent(loadedObject, msg.PresentationType);
 			loadedObject.SetActive(false);
         }
         #endregion

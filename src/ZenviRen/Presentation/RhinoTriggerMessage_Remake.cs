@@ -1,5 +1,6 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
+using ZenviRen.DuelScene;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,6 +11,8 @@ namespace ZenviRen.Presentation
     /// </summary>
     public class RhinoTriggerMessage_Remake : PresentationMessageBase
     {
+        public Slot From;
+
         public Vector3 MoveTargetPosition;
         public Dictionary<string, float> Timing;
         public Dictionary<string, TriggerPrefab> Prefab;

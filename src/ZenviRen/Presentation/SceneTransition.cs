@@ -33,6 +33,12 @@ namespace ZenviRen.Presentation
         
         [InjectionHelper.SceneObject("SceneTransition")]
         Canvas canvas;
+
+        [InjectionHelper.SceneObject("SceneTransition")]
+        GameObject sceneTransition;
+
+        [InjectionHelper.SceneObject("SceneTransition/InputBlock")]
+        GameObject inputBlock;
         
         [InjectionHelper.SceneObject("SceneTransition/Background")]
         RawImage backgroundImage;

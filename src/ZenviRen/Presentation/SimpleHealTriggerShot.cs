@@ -5,6 +5,7 @@ using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using Melvezo;
+using Slot = ZenviRen.DuelScene.Slot;
 
 namespace ZenviRen.Presentation
 {
@@ -13,5 +14,12 @@ namespace ZenviRen.Presentation
     /// </summary>
     public class SimpleHealTriggerShot : TriggerShotBase
     {
+        public SimpleHealTriggerShot(TriggerPresentationData trigger, Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = trigger });
+            messages.Add(duration, new SimpleHealTriggerMessage { From = from, Trigger = trigger });
+            duration += trigger.Duration;
+        }
+
     }
 }

@@ -13,6 +13,13 @@ namespace ZenviRen.Presentation
     /// </summary>
     public class SimpleWhiteBlinkTriggerShot : TriggerShotBase
     {
+        /// <summary>
+        /// Blinks only the source slot white, with no trigger timing.
+        /// </summary>
+        public SimpleWhiteBlinkTriggerShot(ZenviRen.DuelScene.Slot from)
+        {
+            messages.Add(duration, new TriggerStartEffect { From = from, Trigger = null });
+        }
 
     }
 }

@@ -13,6 +13,16 @@ namespace ZenviRen.Presentation
     [AddComponentMenu("Presentation/UI Card BG Specular Reflection Supports")]
     public partial class UICardBGSpecularReflectionSupports : MonoBehaviour
     {
+        [SerializeField] private float lightDistance = 1f;
+        [SerializeField] private float eyeDistance = 1f;
+        private Image target;
+        private Transform myTransform;
+        private Transform lightTransform;
+        private Transform camTransform;
+        private Quaternion rotation = Quaternion.identity;
+        private float speed;
+        private System.Func<float, Quaternion, Quaternion> dampFunc;
+
         /// <summary>
         /// Called when enabled.
         /// </summary>

@@ -12,6 +12,12 @@ namespace ZenviRen.Presentation
     [ExecuteInEditMode]
     public partial class UIImageWithNormalMap : MonoBehaviour, IMaterialModifier
     {
+        [SerializeField] private Sprite normalMapSprite;
+        private Material replacingMaterial;
+        private int spMainTex;
+        private int spNormalTex;
+        private int spLightDirection;
+
         /// <summary>
         /// Set material dirty.
         /// </summary>

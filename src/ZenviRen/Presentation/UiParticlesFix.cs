@@ -13,6 +13,26 @@ namespace ZenviRen.Presentation
     [DisallowMultipleComponent]
     public partial class UiParticlesFix : MonoBehaviour
     {
+        private UiParticles.UiParticles uip;
+        private ParticleSystem ps;
+        private float distanceBasis = 1.0f;
+        [SerializeField] private bool dynamicDistanceChanging;
+        private Vector3 oldShapeScale;
+        private float oldNoiseFrequency;
+        private ParticleSystem.MinMaxCurve oldStartSpeed;
+        private ParticleSystem.MinMaxCurve oldVelocityOverLifetimeX;
+        private ParticleSystem.MinMaxCurve oldVelocityOverLifetimeY;
+        private ParticleSystem.MinMaxCurve oldVelocityOverLifetimeZ;
+        private ParticleSystem.MinMaxCurve oldLimitVelocityOverLifetime;
+        private ParticleSystem.MinMaxCurve oldLimitVelocityOverLifetimeX;
+        private ParticleSystem.MinMaxCurve oldLimitVelocityOverLifetimeY;
+        private ParticleSystem.MinMaxCurve oldLimitVelocityOverLifetimeZ;
+        private ParticleSystem.MinMaxCurve oldNoiseStrength;
+        private ParticleSystem.MinMaxCurve oldNoiseStrengthX;
+        private ParticleSystem.MinMaxCurve oldNoiseStrengthY;
+        private ParticleSystem.MinMaxCurve oldNoiseStrengthZ;
+        private ParticleSystem.MinMaxCurve oldNoiseScrollSpeed;
+
         /// <summary>
         /// Get the distance from it to camera.
         /// </summary>

@@ -10,6 +10,18 @@ namespace ZenviRen.Presentation
     [AddComponentMenu("Presentation/Wiggle Position")]
     public partial class WigglePosition : MonoBehaviour
     {
+        [SerializeField] private float frequency = 1f;
+        [SerializeField] private float strenthX = 1f;
+        [SerializeField] private float strenthY = 1f;
+        [SerializeField] private float strenthZ;
+        [SerializeField] private bool useInterpolation = true;
+        private readonly System.Collections.Generic.List<Vector3> nextDests = new System.Collections.Generic.List<Vector3>();
+        private Func<float, Vector3> interpolation;
+        private float remainSeconds;
+        private System.Random random;
+        private Vector3 org;
+        private Transform cachedTransform;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Refresh()
         {

@@ -328,6 +328,12 @@ namespace ZenviRen.Protocol {
 	public class VersionInfo {
 		public int major;
 		public int minor;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public VersionInfo(int major, int minor) {
+			this.major = major;
+			this.minor = minor;
+		}
 	}
 }
 namespace ZenviRen.Protocol {

@@ -79,7 +79,7 @@ namespace ZenviRen.Protocol
     /// Shaped mission: MaxLevel is no longer nullable, the dates become Timestamps, and the day
     /// flags become one set.
     /// </summary>
-    public class DailyMissionData
+    public partial class DailyMissionData
     {
         public string Name;
         public int MaxLevel;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using UnityEngine;
-using TOYSDK;
 
 
 namespace ZenviRen.Protocol

@@ -123,7 +123,7 @@ namespace ZenviRen.ReddotIndicator
         /// </summary>
         public void UpdateDailyMissionIndicator()
         {
-            UnlockMessage.IsAvailableProgressQuery isAvailableProgressQuery = new UnlockMessage.IsAvailableProgressQuery(MVStateModule.State.DailyMission.ToString(), false);
+            UnlockMessage.IsAvailableProgressQuery isAvailableProgressQuery = new UnlockMessage.IsAvailableProgressQuery("DailyMission", false);
             // The return happens only when the query answers and reports the content locked; if
             // the query fails, the check goes ahead.
             if (isAvailableProgressQuery.Query() && !isAvailableProgressQuery.IsAvailable)
@@ -475,7 +475,7 @@ namespace ZenviRen.ReddotIndicator
             string key = CreateIndicatorKey(NoticeIndicatorKey, endTime.ToString());
             bool isContains = playerPrefsModule.HasKey(key);
 
-            if (cardRenewal.IsValidTime() && !isContains)
+            if (cardRenewal.IsValidTime(false) && !isContains)
             {
                 hasStatus = true;
             }

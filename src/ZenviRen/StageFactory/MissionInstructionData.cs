@@ -5,7 +5,6 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Objective;
 using EvtaRel.Duel.Scenario;
 using EvtaRel.Duel.Scenario.Condition;
-using Melvezo.Core.Text;
 using EvtaRel.Duel.Execution;
 using EvtaRel.Duel.Action;
 using UnityEngine;

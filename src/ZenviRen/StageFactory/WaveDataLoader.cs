@@ -10,6 +10,12 @@ namespace ZenviRen.StageFactory
 		WaveFactory factory;
 		MissionInstructionData data;
 
+		public WaveDataLoader(WaveFactory factory, MissionInstructionData data)
+		{
+			this.factory = factory;
+			this.data = data;
+		}
+
 		/// <summary>
 		/// Falls back to the dummy mission text when the encoded file cannot be loaded.
 		/// </summary>

@@ -1,9 +1,7 @@
-using CommonAppMV;
 using Melvezo;
 using EvtaRel;
 using EvtaRel.Duel.Scenario;
 using static EvtaRel.Duel.Wave;
-using Stageset;
 using Newtonsoft.Json;
 
 namespace ZenviRen.StageFactory
@@ -16,6 +14,17 @@ namespace ZenviRen.StageFactory
         int stageNum;
         MissionInstructionData data;
 		WavePlanner wavePlanner;
+
+		public WaveFactory(EvtaRel.Duel.Scenario.Scenario scenario, PlayerNo player, PlayerNo enemy, int stageNum, MissionInstructionData data)
+		{
+			this.scenario = scenario;
+			Player = player;
+			Enemy = enemy;
+			this.stageNum = stageNum;
+			this.data = data;
+			// The planner writes into the same scenario the waves are added to.
+			this.wavePlanner = new WavePlanner(scenario);
+		}
 
 		/// <summary>
 		/// Order matters: the wave instruction is added to the scenario before the per-turn plan

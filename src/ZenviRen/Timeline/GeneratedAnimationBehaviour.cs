@@ -5,6 +5,7 @@ namespace ZenviRen.Timeline
 {
     public partial class GeneratedAnimationBehaviour : PlayableBehaviour
     {
+        protected GameObject Target;
         protected GeneratedAnimationPlayable PlayableData;
         protected bool IsEntered;
 

@@ -14,6 +14,8 @@ namespace ZenviRen.Timeline
         public float EndValue;
         public Melvezo.Easing.Equation EasingEquation;
 
+        private SetPropertyGraphic modifier;
+
 		/// <summary>
 		/// Eases a float property on the bound Graphic from StartValue to EndValue across the clip.
 		/// </summary>

@@ -519,13 +519,13 @@ namespace ZenviRen.UI
 		public void FireOnScreenProjectile(string prefabPath, Vector3 fromPosition, Vector3 toPosition, bool? isLeft, float? magniture = null)
 		{
 			var projectile = (OnScreenProjectile) ProjectileFactory.CreateProjectile(ProjectileType.OnScreen, prefabPath);
-			projectile.Fire(frontLayerCanvas, fromPosition, toPosition, isLeft: isLeft, magnitude: magniture);
+			projectile.Fire(frontLayerCanvas, fromPosition, toPosition, onArrive: null, isLeftSide: isLeft, magnitude: magniture);
 		}
 		
 		public void FireOnScreenProjectile(BaseProjectile projectile, Vector3 fromPosition, Vector3 toPosition, bool? isLeft, float? magniture = null)
 		{
 			var onScreenPjt = projectile as OnScreenProjectile;
-			onScreenPjt?.Fire(frontLayerCanvas, fromPosition, toPosition, isMuted: null, isLeft: isLeft, magnitude: magniture);
+			onScreenPjt?.Fire(frontLayerCanvas, fromPosition, toPosition, onArrive: null, isLeftSide: isLeft, magnitude: magniture);
 		}
 
 		public Sequence SetResource(int newResourcesCount, int changeResourceCount)

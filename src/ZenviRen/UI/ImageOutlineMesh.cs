@@ -6,6 +6,11 @@ namespace ZenviRen.UI
     [DisallowMultipleComponent]
     public class ImageOutlineMesh : BaseMeshEffect
     {
+        /// <summary>
+        /// The Image whose mesh this effect rebuilds; null when the graphic is not an Image.
+        /// </summary>
+        public Image Image => graphic as Image;
+
         public virtual void Refresh()
         {
             graphic.SetVerticesDirty();

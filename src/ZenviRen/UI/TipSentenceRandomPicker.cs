@@ -13,6 +13,11 @@ namespace ZenviRen.UI
 
 		private Stack<string> keyStackToShow = new Stack<string>();
 
+		public TipSentenceRandomPicker(TipSentenceKeys tipSentenceKeys)
+		{
+			this.tipSentenceKeys = tipSentenceKeys;
+		}
+
 		public string GetRandomTipSentence()
 		{
 			return DB.LocalizationDataRepository.TranslateText(Pop()) ?? string.Empty;

@@ -52,6 +52,7 @@ namespace Sirenix.OdinInspector
     public class PropertyOrderAttribute : Attribute { public float Order; public PropertyOrderAttribute(float order) { Order = order; } }
     public class ValueDropdownAttribute : Attribute { public string ValuesGetter; public ValueDropdownAttribute(string valuesGetter) { ValuesGetter = valuesGetter; } }
     public class CustomValueDrawerAttribute : Attribute { public string Action; public CustomValueDrawerAttribute(string action) { Action = action; } }
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class OnInspectorGUIAttribute : Attribute { public string Action; public OnInspectorGUIAttribute(string action) { Action = action; } }
     public class InlineButtonAttribute : Attribute
     {

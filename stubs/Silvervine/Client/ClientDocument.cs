@@ -172,7 +172,7 @@ namespace SilvervineServerEngine.Client
         }
 
         /// <summary>The rows in arrival order, the same row id ordered by id.</summary>
-        public IEnumerable<RowT> ReadAll()
+        public List<RowT> ReadAll()
         {
             return Entries.OrderBy(e => e.RowId).Select(e => e.Row).ToList();
         }

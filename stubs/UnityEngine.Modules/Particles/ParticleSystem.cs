@@ -17,7 +17,7 @@ namespace UnityEngine
     {
         public struct MinMaxCurve
         {
-            public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; constantMax = constant; curveMultiplier = 1f; }
+            public MinMaxCurve(float value) : this() { mode = ParticleSystemCurveMode.Constant; constantMax = value; curveMultiplier = 1f; }
             public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; curveMultiplier = 1f; }
             public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { mode = ParticleSystemCurveMode.Curve; curveMultiplier = multiplier; curveMax = curve; }
             public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this()

@@ -49,6 +49,22 @@ namespace UnityEngine.UI
 
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
+        Scrollbar m_VerticalScrollbar;
+
+        /// <summary>The scrollbar that moves the content vertically: its value (0 bottom, 1 top) sets verticalNormalizedPosition.</summary>
+        public Scrollbar verticalScrollbar
+        {
+            get => m_VerticalScrollbar;
+            set
+            {
+                if (m_VerticalScrollbar != null) m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
+                m_VerticalScrollbar = value;
+                if (m_VerticalScrollbar != null) m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
+            }
+        }
+
+        void SetVerticalNormalizedPosition(float value) => SetNormalizedPosition(value, 1);
+
         protected RectTransform viewRect
         {
             get
@@ -212,6 +228,7 @@ namespace UnityEngine.UI
             if (m_ViewBounds != m_PrevViewBounds || m_ContentBounds != m_PrevContentBounds || m_Content.anchoredPosition != m_PrevPosition)
             {
                 m_OnValueChanged.Invoke(normalizedPosition);
+                if (m_VerticalScrollbar != null) m_VerticalScrollbar.SetValueWithoutNotify(verticalNormalizedPosition);
                 UpdatePrevData();
             }
         }

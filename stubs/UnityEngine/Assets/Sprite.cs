@@ -65,3 +65,21 @@ namespace UnityEngine
         public ushort[] triangles => new ushort[] { 0, 1, 2, 2, 3, 0 };
     }
 }
+
+namespace UnityEngine.Sprites
+{
+    /// <summary>Sprite geometry helpers for UI meshes.</summary>
+    public static class DataUtility
+    {
+        /// <summary>The UV rectangle (xMin, yMin, xMax, yMax) of the sprite's area inside its borders.</summary>
+        public static Vector4 GetInnerUV(Sprite sprite)
+        {
+            if (sprite == null) return Vector4.zero;
+            Texture2D tex = sprite.texture;
+            float tw = tex != null ? tex.width : 1f, th = tex != null ? tex.height : 1f;
+            Rect r = sprite.textureRect;
+            Vector4 b = sprite.border;
+            return new Vector4((r.xMin + b.x) / tw, (r.yMin + b.y) / th, (r.xMax - b.z) / tw, (r.yMax - b.w) / th);
+        }
+    }
+}

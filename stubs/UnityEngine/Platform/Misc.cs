@@ -110,6 +110,20 @@ namespace UnityEngine
         public AndroidJavaClass(string className) { throw new UnityException("AndroidJavaClass: no Java VM on this platform (" + className + ")"); }
     }
 
+    /// <summary>Work handed to the Java side to run (e.g. on the Android UI thread).</summary>
+    public delegate void AndroidJavaRunnable();
+
+
+    /// <summary>The legacy networking API: only the local player's address, which is this machine's loopback.</summary>
+    public static class Network
+    {
+        public static NetworkPlayer player => new NetworkPlayer { ipAddress = "127.0.0.1" };
+    }
+
+    public struct NetworkPlayer
+    {
+        public string ipAddress;
+    }
 }
 
 namespace UnityEngine.iOS

@@ -25,5 +25,7 @@ namespace EvtaRel.Duel.AI
         Always,
         Normal,
         Merge,
+        // 디버그 메뉴에서 내 자리를 AI가 대신 두는 경우
+        GamerCheckingBithmush,
     }
 }

@@ -8,6 +8,7 @@ namespace EvtaRel.Duel.Execution
 		public readonly Wave.Number WaveNumber;
 		[JsonProperty]
 		public readonly bool IsWinner;
+		public EndWave(Wave.Number waveNumber, bool isWinner) { this.WaveNumber = waveNumber; this.IsWinner = isWinner; }
 
 		public override void Execute(Duel duel)
 		{

@@ -13,5 +13,7 @@ namespace EvtaRel.Duel.Execution
 
         [Newtonsoft.Json.JsonProperty]
         public readonly string FailedProgress;
+
+        public UpdateWaveProgress(string turnProgress, string clearProgress, string failedProgress) { this.TurnProgress = turnProgress; this.ClearProgress = clearProgress; this.FailedProgress = failedProgress; }
     }
 }

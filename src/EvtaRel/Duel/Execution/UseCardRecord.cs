@@ -32,6 +32,7 @@ namespace EvtaRel.Duel.Execution
             if (card is not null)
             {
                 player.Records.Increase(ObjectiveType.CostPerUseCount, card.cost.ToString(), 1);
+                player.Records.Increase(ObjectiveType.UseCardWhoseCostIsN, card.cost.ToString(), 1);
                 player.Records.Increase(ObjectiveType.CardTypePerUseCount, card.cardType.ToString(), 1);
                 player.Records.Increase(ObjectiveType.CardRarityPerUseCount, card.rarity.ToString(), 1);
             }

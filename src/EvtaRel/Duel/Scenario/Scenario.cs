@@ -20,6 +20,15 @@ namespace EvtaRel.Duel.Scenario
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<Instruction> beforeStartDuelInstructions;
 
+        /// <summary>
+        /// Empty scenario for factories to fill through Add and AddBeforeStartDuel.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Scenario() : this(new List<Instruction>())
+        {
+            beforeStartDuelInstructions = new List<Instruction>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Scenario(List<Instruction> instructions)
         {

@@ -318,7 +318,7 @@ namespace ZenviRen.UI.DeulResult
                     break;
             }
 
-            this.cardView.Set(CardDataRepository.GetCardData(myLeader), CardBoxState.Origin, CardClass.NONE);
+            this.cardView.Set(CardDataRepository.GetCardData(myLeader));
 
             this.InitializeCardView(this.cardView.gameObject);
 

@@ -62,7 +62,7 @@ namespace ZenviRen.UI.Guild
             GuildGradeScrollItem.MasterItem   = null;
             scrollRect.Init();
             // Gets a copy of the member list, so leader demotion in the items changes the copy.
-            scrollRect.SetData<GuildMemberScrollData>(msg.DetailData.GetCopiedMemberList(), smoothMoveWhenComplete: false);
+            scrollRect.SetData<GuildMemberScrollData>(msg.DetailData.GetCopiedMemberList());
             canvasGroup.alpha = 1f;
             Open();
         }
@@ -75,7 +75,7 @@ namespace ZenviRen.UI.Guild
             GuildGradeScrollItem.MasterData   = null;
             GuildGradeScrollItem.MasterItem   = null;
             scrollRect.Init();
-            scrollRect.SetData<GuildMemberScrollData>(msg.DetailData.GetCopiedMemberList(), smoothMoveWhenComplete: false);
+            scrollRect.SetData<GuildMemberScrollData>(msg.DetailData.GetCopiedMemberList());
         }
     }
 }

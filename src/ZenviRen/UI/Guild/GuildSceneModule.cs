@@ -1,4 +1,5 @@
 using ZenviRen.Data;
+using ZenviRen.Localization;
 
 namespace ZenviRen.UI.Guild
 {
@@ -9,7 +10,6 @@ namespace ZenviRen.UI.Guild
     using Melvezo;
     using MVTCG.Network;
     using static ZenviRen.Data.DB;
-    using ZenviRen.Localization;
     using ZenviRen.UI.Modal;
     using Silvervine;
     using Newtonsoft.Json;
@@ -350,14 +350,14 @@ namespace ZenviRen.UI.Guild
                     return;
 
                 guildModule.Create(serverData.UserId.ToString(), msg.GuildName, msg.CreateData,
-                    OnSuccessCreate: userCaches =>
+                    success: userCaches =>
                     {
                         // MyGuildData has to be built before the member loop below reads its
                         // MemberList.
                         CreateMyGuildData(userCaches);
                         InitializeJoinRequestList(userCaches);
                         guildModule.GetMemberStatusListAsync(
-                            OnSearchFriendSuccessHandler: memberStatusList =>
+                            success: memberStatusList =>
                             {
                                 foreach (var memberData in MyGuildData.MemberList)
                                 {
@@ -381,7 +381,7 @@ namespace ZenviRen.UI.Guild
                                 msg.IsSuccess = true;
                                 msg.Reply();
                             },
-                            OnFailed: failReason =>
+                            fail: failReason =>
                             {
                                 ShowErrorPopup(failReason);
                                 // Creation has already succeeded by this point; only the member
@@ -390,7 +390,7 @@ namespace ZenviRen.UI.Guild
                                 msg.Reply();
                             });
                     },
-                    OnFailed: failReason =>
+                    fail: failReason =>
                     {
                         ShowErrorPopup(failReason);
                         msg.IsSuccess = false;
@@ -409,8 +409,8 @@ namespace ZenviRen.UI.Guild
                     CancelText = LocalizationDataRepository.TranslateText("Text/Button/Pass"),
 
                     OnConfirmAction = () => { guildModule.CancelRequestJoin(
-                    OnSuccess: () => createGuild(),
-                    OnFailed: failReason => ShowErrorPopup(failReason)); }
+                    success: () => createGuild(),
+                    fail: failReason => ShowErrorPopup(failReason)); }
                 }.Dispatch();
 
                 return;
@@ -457,8 +457,8 @@ namespace ZenviRen.UI.Guild
                     newRequestModal.CancelText = LocalizationDataRepository.TranslateText("Text/Button/Pass");
 
                     newRequestModal.OnConfirmAction = () => guildModule.CancelRequestJoin(
-                        OnSuccess: () => RequestJoin(msg.GuildBasicData.ID, msg.IntroduceText),
-                        OnFailed: failReason => ShowErrorPopup(failReason));
+                        success: () => RequestJoin(msg.GuildBasicData.ID, msg.IntroduceText),
+                        fail: failReason => ShowErrorPopup(failReason));
 
                     newRequestModal.Dispatch();
                     return;
@@ -489,7 +489,7 @@ namespace ZenviRen.UI.Guild
             if (guildModule.IsInGuild)
             {
                 guildModule.Quit(
-                    OnSuccess: () =>
+                    success: () =>
                     {
 
                         new ModalModule.OpenDialogueMessage()
@@ -507,7 +507,7 @@ namespace ZenviRen.UI.Guild
                             }
                         }.Dispatch();
                     },
-                    OnFailed: failReason => ShowErrorPopup(failReason));
+                    fail: failReason => ShowErrorPopup(failReason));
             }
             //안한 때
             else
@@ -532,7 +532,7 @@ namespace ZenviRen.UI.Guild
             if (guildModule.IsInGuild)
             {
                 guildModule.Disband(
-                    OnSuccess: () => {
+                    success: () => {
                         new ModalModule.OpenDialogueMessage()
                         {
                             Color = FrameColor.GrayBlue,
@@ -545,7 +545,7 @@ namespace ZenviRen.UI.Guild
                             }
                         }.Dispatch();
                     },
-                    OnFailed: failReason =>
+                    fail: failReason =>
                     {
                         ShowErrorPopup(failReason);
                         UnityEngine.Debug.Log($"Disband 실패, reason : {failReason}");
@@ -572,7 +572,7 @@ namespace ZenviRen.UI.Guild
                 this.CreateMyGuildData(userCaches);
                 this.InitializeJoinRequestList(userCaches);
                 this.guildModule.GetMemberStatusListAsync(
-                    OnSearchFriendSuccessHandler: memberStatusList =>
+                    success: memberStatusList =>
                     {
                         foreach (var memberData in MyGuildData.MemberList)
                         {
@@ -591,7 +591,7 @@ namespace ZenviRen.UI.Guild
                             JoinRequestDataList = JoinRequestDataList,
                         }.Dispatch();
                     },
-                    OnFailed: failReason => ShowErrorPopup(failReason));
+                    fail: failReason => ShowErrorPopup(failReason));
 
                 // The accept notice opens as soon as AcceptJoin succeeds, without waiting for the
                 // member status fetch that refreshes the list.
@@ -636,7 +636,7 @@ namespace ZenviRen.UI.Guild
         private void OnHander(GuildMessage.RejectJoin msg)
         {
             guildModule.RejectJoin(msg.UserName,
-                OnSuccess: () =>
+                success: () =>
                 {
                     string description = LocalizationDataRepository.TranslateText("Text/Guild/Popup/Comment/RejectJoin");
                     new ModalModule.OpenDialogueMessage
@@ -656,7 +656,7 @@ namespace ZenviRen.UI.Guild
 
                     });
                 },
-                OnFailed: failReason =>
+                fail: failReason =>
                 {
                     if (failReason == "NO_SUCH_JOIN_REQUEST") // 존재하지 않는 가입 요청
                     {
@@ -686,8 +686,8 @@ namespace ZenviRen.UI.Guild
         private void OnHandler(GuildMessage.ChangeGuildOptionData msg)
         {
             guildModule.SetGuildOption(msg.OptionData,
-                OnSuccess: () => SyncGuildData(() => UpdateUI()),
-                OnFailed: failReason => ShowErrorPopup(failReason));
+                success: () => SyncGuildData(() => UpdateUI()),
+                fail: failReason => ShowErrorPopup(failReason));
         }
 
         /// <summary>
@@ -705,8 +705,8 @@ namespace ZenviRen.UI.Guild
             var optionData = setData;
 
             guildModule.SetGuildOption(optionData,
-                OnSuccess: () => SyncGuildData(() => UpdateUI()),
-                OnFailed: failReason => ShowErrorPopup(failReason));
+                success: () => SyncGuildData(() => UpdateUI()),
+                fail: failReason => ShowErrorPopup(failReason));
         }
 
         /// <summary>
@@ -747,7 +747,7 @@ namespace ZenviRen.UI.Guild
             {
                 guildModule.SetNewLearder(
                     msg.MemberData.CharacterName,
-                    OnSuccess: () =>
+                    success: () =>
                     {
                         myData.Grade = Grade.CoLeader;
 
@@ -773,7 +773,7 @@ namespace ZenviRen.UI.Guild
                             UpdateUI();
                         });
                     },
-                    OnFailed: failReason => ShowErrorPopup(failReason));
+                    fail: failReason => ShowErrorPopup(failReason));
 
             }
             else
@@ -781,7 +781,7 @@ namespace ZenviRen.UI.Guild
                 // Grades other than Leader go through SetRank, after converting the client Grade
                 // to a server GuildRank.
                 guildModule.SetRank(msg.MemberData.CharacterName, ConvertGradeToRank(msg.MemberData.Grade),
-                    OnSuccess: () =>
+                    success: () =>
                     {
                         GuildMemberScrollData memberData = MyGuildData.MemberList.Find(item => item.CharacterName == msg.MemberData.CharacterName);
                         if (memberData != null)
@@ -803,7 +803,7 @@ namespace ZenviRen.UI.Guild
                             UpdateUI();
                         });
                     },
-                    OnFailed: failReason => ShowErrorPopup(failReason));
+                    fail: failReason => ShowErrorPopup(failReason));
             }
         }
 
@@ -815,12 +815,12 @@ namespace ZenviRen.UI.Guild
         private void OnHandler(GuildMessage.KickMember msg)
         {
             guildModule.Kick(msg.MemberName,
-                OnSuccess: userCaches =>
+                success: userCaches =>
                 {
                     CreateMyGuildData(userCaches);
                     InitializeJoinRequestList(userCaches);
                     guildModule.GetMemberStatusListAsync(
-                        OnSearchFriendSuccessHandler: memberStatusList =>
+                        success: memberStatusList =>
                         {
                             if (serverData == null)
                                 return;
@@ -846,9 +846,9 @@ namespace ZenviRen.UI.Guild
 
                             UpdateUI();
                         },
-                        OnFailed: failReason => ShowErrorPopup(failReason));
+                        fail: failReason => ShowErrorPopup(failReason));
                 },
-                OnFailed: failReason => ShowErrorPopup(failReason));
+                fail: failReason => ShowErrorPopup(failReason));
         }
 
         /// <summary>
@@ -879,7 +879,7 @@ namespace ZenviRen.UI.Guild
 
                     msg.Reply();
                 },
-                OnFailed: failReason =>
+                fail: failReason =>
                 {
                     ShowErrorPopup(failReason);
                     msg.Reply();
@@ -912,7 +912,7 @@ namespace ZenviRen.UI.Guild
 
                     msg.Reply();
                 },
-                OnFailed: failReason => 
+                fail: failReason => 
                 { 
                     ShowErrorPopup(failReason);
                     msg.Reply();
@@ -1054,7 +1054,7 @@ namespace ZenviRen.UI.Guild
                 return;
 
             guildModule.Sync(
-                OnSuccess: userCaches =>
+                success: userCaches =>
                 {
                     CreateMyGuildData(userCaches);
                     InitializeJoinRequestList(userCaches);
@@ -1065,7 +1065,7 @@ namespace ZenviRen.UI.Guild
                         return;
 
                     guildModule.GetMemberStatusListAsync(
-                        OnSearchFriendSuccessHandler: memberStatusList =>
+                        success: memberStatusList =>
                         {
                             // Member rows with no matching status keep their old online state.
                             // This is logged but not treated as an error.
@@ -1085,9 +1085,9 @@ namespace ZenviRen.UI.Guild
                             // callback never runs.
                             callback.Invoke();
                         },
-                        OnFailed: failReason => ShowErrorPopup(failReason));
+                        fail: failReason => ShowErrorPopup(failReason));
                 },
-                OnFailed: failReason => ShowErrorPopup(failReason)
+                fail: failReason => ShowErrorPopup(failReason)
             );
         }
         /// <summary>
@@ -1354,7 +1354,7 @@ namespace ZenviRen.UI.Guild
             guildModule.RequestJoin(
                 id,
                 introduce,
-                OnSuccess: () =>
+                success: () =>
                 {
                     new ModalModule.OpenDialogueMessage
                     {
@@ -1367,7 +1367,7 @@ namespace ZenviRen.UI.Guild
                         eventName = "Join guild"
                     }.Dispatch();
                 },
-                OnFailed: failReason => ShowErrorPopup(failReason));
+                fail: failReason => ShowErrorPopup(failReason));
         }
 
         private Grade ConvertRankToGrade(GuildRank rank)

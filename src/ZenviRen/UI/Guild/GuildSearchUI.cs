@@ -128,7 +128,7 @@ namespace ZenviRen.UI.Guild
                 searchGroup.sizeDelta = searchGroup.sizeDelta.OverrideY(joinSearchGroupHeight);
                 commentGruop.SetActive(false);
 
-                scrollRect.SetData(new List<IScrollItemData>(), scrollInsideLimit: 0);
+                scrollRect.SetData(new List<IScrollItemData>());
             }
             else
             {
@@ -177,14 +177,14 @@ namespace ZenviRen.UI.Guild
                     });
                 }
 
-                scrollRect.SetData(datas, scrollInsideLimit: 0);
+                scrollRect.SetData(datas);
             }
             else
             {
                 emptySearch.SetActive(true);
                 emptySearchText.CheckDefaultFont().text = searchInputField.text;
 
-                scrollRect.SetData(new List<IScrollItemData>(), scrollInsideLimit: 0);
+                scrollRect.SetData(new List<IScrollItemData>());
             }
 
             // Only players without a guild swap to the cancel button, which is their way back to
@@ -218,7 +218,7 @@ namespace ZenviRen.UI.Guild
                     });
                 }
 
-                scrollRect.SetData(datas, scrollInsideLimit: 0);
+                scrollRect.SetData(datas);
             }
             else
             {
@@ -229,7 +229,7 @@ namespace ZenviRen.UI.Guild
                     datas.Add(new GuildSearchScrollData() { });
                 }
 
-                scrollRect.SetData(new List<IScrollItemData>(), scrollInsideLimit: 0);
+                scrollRect.SetData(new List<IScrollItemData>());
             }
         }
 

@@ -30,7 +30,7 @@ namespace ZenviRen.UI.Modal
 		{
 			// Kills any running show or hide for this component without its callbacks, so a
 			// cancelled hide cannot deactivate a card being shown.
-			ActiveTweenPool.Instance.Kill(this.GetHashCode(), triggerCallback: false);
+			ActiveTweenPool.Instance.Kill(this.GetHashCode());
 
 			// The point is converted into the card's parent space; z is zeroed so only the flat
 			// offset drives rotation and distance.
@@ -81,7 +81,7 @@ namespace ZenviRen.UI.Modal
 
 		public Tween Hide()
 		{
-			ActiveTweenPool.Instance.Kill(this.GetHashCode(), triggerCallback: false);
+			ActiveTweenPool.Instance.Kill(this.GetHashCode());
 
 			float x = 0.09f;
 			float y = 0.05f;

@@ -61,7 +61,7 @@ namespace ZenviRen.UI.Rank
 		{
 			// In the last tier, once the season is over (including the period before it finishes),
 			// the result screen ignores leaving to the menu.
-			if(rankingArenaModule.IsLastTier() == true && rankingArenaModule.IsRunningSeason(isConsiderSeasonBeforeFinish: true) == false)
+			if(rankingArenaModule.IsLastTier() == true && rankingArenaModule.IsRunningSeason(false) == false)
 				return;
 
 			new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch();
@@ -72,7 +72,7 @@ namespace ZenviRen.UI.Rank
 		{
 			// The same season guard as GoToMenu applies. No new match starts after the last-tier
 			// season has ended.
-			if(rankingArenaModule.IsLastTier() == true && rankingArenaModule.IsRunningSeason(isConsiderSeasonBeforeFinish: true) == false)
+			if(rankingArenaModule.IsLastTier() == true && rankingArenaModule.IsRunningSeason(false) == false)
 				return;
 
 			// This blocks repeated Initiate calls until the callback clears the flag. Without the

@@ -19,6 +19,7 @@ namespace ZenviRen.UI.Shop
         public Image InterBlack;
         public Button OpenAllButton;
         public Image OverlayImage;
+        public GameObject SpeechBubbleHolder;
         public GameObject ScreenButtonRaycastTarget;
         public Canvas UiCanvas;
         public Transform Contents;

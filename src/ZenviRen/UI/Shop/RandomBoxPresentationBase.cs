@@ -460,7 +460,7 @@ namespace ZenviRen.UI.Shop
             var speechBubbleLocalPosition = new UnityEngine.Vector2(-170f, 60f);
             cutIn.ActionPool["PlaySpeechBubble"] = (float duration) =>
             {
-                CardViewIllustData cardIllustData = CardDataRepository.FindCardIllustViewData(cardName);
+                CardViewData cardIllustData = CardDataRepository.FindCardIllustViewData(cardName);
                 Vector2 characterPosition = cardIllustData.CharacterOffset.ToVector2();
 
                 CardViewFaceData cardFaceData = CardDataRepository.FindCardViewFaceData(cardName);

@@ -438,5 +438,21 @@ namespace ZenviRen.UI.Shop
         public readonly bool Available;
         public readonly bool TimeBonus;
         public bool ShowIndicator { get; set; }
+
+        /// <summary>
+        /// TimeBonus: a free claim is ready now (claims left and nextAvailableTime reached); it also
+        /// raises the new-item dot. A TimeBonus item stays buyable for its price when no claim is ready.
+        /// </summary>
+        public ShopItemUIData(ShopItemData shopItemData, ShopItemRow shopItem)
+        {
+            ShopItemData = shopItemData;
+            ShopItem = shopItem;
+
+            bool timeBonusItem = shopItemData.SellingType == SellingType.TimeBonus;
+            Available = timeBonusItem || 0 < shopItem.availableCount;
+            TimeBonus = timeBonusItem && 0 < shopItem.availableCount
+                        && shopItem.nextAvailableTime <= Timestamp.FromDateTime(DateTime.UtcNow, Timezone.UTC);
+            ShowIndicator = TimeBonus;
+        }
     }
 }

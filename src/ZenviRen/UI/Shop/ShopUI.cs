@@ -123,7 +123,7 @@ namespace ZenviRen.UI.Shop
 
 
 		[SceneObject("./ScrollRect")]
-        MVScrollRect_V2 scrollRect;
+        MVScrollRect scrollRect;
 		[SceneObject("./ScrollRect/Viewport/Content")]
 		ContentSizeFitter scrollRectSizeFitter;
 

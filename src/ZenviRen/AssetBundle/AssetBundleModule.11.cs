@@ -1,0 +1,146 @@
+using System.Collections;
+using System.Collections.Generic;
+using Melvezo;
+using UnityEngine;
+
+namespace ZenviRen.AssetBundle
+{
+    /// <summary>
+    /// The members the other pieces call whose first-commit copies (AssetBundleModule.2.cs and .cs)
+    /// are written against another engine and are left out; built here on this module's own
+    /// pieces (.4 bundle lists, .5 downloads, .7 waiting screen, .9 additional download).
+    /// </summary>
+    public partial class AssetBundleModule : Module
+    {
+        /// <summary>
+        /// Sorting orders of the waiting screen: below the modal dialogs (998) while the loading
+        /// steps show their dialogs, above them otherwise.
+        /// </summary>
+        const int WaitingSortingOrder = 997;
+        const int DialogSortingOrder = 999;
+
+        /// <summary>
+        /// Seconds the background download indicator stays up before it is closed.
+        /// </summary>
+        const float DownloadSize_LatencyTime = 0.5f;
+
+        /// <summary>
+        /// Progress of settling the static bundles, sent to the loading bar.
+        /// </summary>
+        LoadingProgress loadingProgress;
+
+        /// <summary>
+        /// Folder of the bundles shipped with the app (the list's paths are relative to it).
+        /// </summary>
+        string StreamingAssetsPath => AppBundlePath;
+
+        /// <summary>
+        /// One Bundle entry per bundle file, without dependencies yet (LoadAssetBundleManifest
+        /// fills them). Does all its work at once and never yields.
+        /// </summary>
+        IEnumerator FillBundleDataWithoutDependency()
+        {
+            foreach (KeyValuePair<string, BundleFile> current in bundleFiles)
+            {
+                Bundle bundle = new Bundle();
+                bundle.Name = current.Key;
+                bundle.File = current.Value;
+                bundle.FullPath = current.Value.Content.FullPath;
+                bundle.AllDependencyList = new List<string>();
+                bundle.DirectDependencyList = new List<string>();
+                bundle.AssetNames = new HashSet<string>(System.StringComparer.InvariantCultureIgnoreCase);
+                bundles[current.Key] = bundle;
+            }
+            yield break;
+        }
+
+        /// <summary>
+        /// Reads the platform's manifest bundle (named like the platform folder) and fills every
+        /// known bundle's dependency lists from it; the manifest bundle is unloaded afterwards.
+        /// Without a manifest the bundles keep empty dependency lists.
+        /// </summary>
+        IEnumerator LoadAssetBundleManifest()
+        {
+            if (bundles.Count == 0)
+                yield return FillBundleDataWithoutDependency();
+
+            string manifestName = PlatformString();
+            if (!bundles.TryGetValue(manifestName, out Bundle manifestBundle) || !manifestBundle.File.Valid)
+            {
+                Debug.LogWarningFormat("AssetBundleManifest {0} is not found.", manifestName);
+                yield break;
+            }
+
+            AssetBundleCreateRequest createRequest = UnityEngine.AssetBundle.LoadFromFileAsync(manifestBundle.FullPath);
+            yield return WaitFor.Async(createRequest);
+            UnityEngine.AssetBundle manifestAssetBundle = createRequest.assetBundle;
+            if (manifestAssetBundle == null)
+            {
+                Debug.LogErrorFormat("Fail to load AssetBundleManifest {0}.", manifestName);
+                yield break;
+            }
+
+            AssetBundleRequest assetRequest = manifestAssetBundle.LoadAssetAsync<AssetBundleManifest>("AssetBundleManifest");
+            yield return WaitFor.Async(assetRequest);
+            AssetBundleManifest manifest = assetRequest.asset as AssetBundleManifest;
+
+            if (manifest != null)
+            {
+                string[] bundleNames = manifest.GetAllAssetBundles();
+                for (int i = 0; i < bundleNames.Length; ++i)
+                {
+                    if (!bundles.TryGetValue(bundleNames[i], out Bundle bundle))
+                        continue;
+
+                    bundle.AllDependencyList = new List<string>(manifest.GetAllDependencies(bundleNames[i]));
+                    bundle.DirectDependencyList = new List<string>(manifest.GetDirectDependencies(bundleNames[i]));
+                }
+            }
+
+            manifestAssetBundle.Unload(true);
+        }
+
+        IEnumerator ShowWaitingScreen(bool skipFade = false)
+        {
+            yield return OpenWaitingScreen(skipFade);
+        }
+
+        IEnumerator HideWaitingScreen()
+        {
+            yield return CloseWaitingScreen();
+        }
+
+        /// <summary>
+        /// The same short pause as ShowWaitingIndicator, so the indicator is seen to go.
+        /// </summary>
+        IEnumerator HideWaitingIndicator()
+        {
+            yield return WaitFor.Seconds(0.1f);
+        }
+
+        /// <summary>
+        /// The additional (high-quality) level download; DownloadAdditional (.9) marks the HQ images
+        /// and sounds ready and reports completion.
+        /// </summary>
+        IEnumerator DownloadAdditionalInternal(bool backgroundDownload)
+        {
+            yield return DownloadAdditional(backgroundDownload);
+        }
+
+        /// <summary>
+        /// Download through the native plug-in downloader (AddAssetDownloadTask).
+        /// </summary>
+        IEnumerator DownloadFiles_Native(long totalSize, List<BundleFile> files)
+        {
+            yield return DownloadAssetBundleFilesReborn(files, totalSize);
+        }
+
+        /// <summary>
+        /// Download through the engine (HttpModule), one file after another.
+        /// </summary>
+        IEnumerator DownloadFiles_Default(long totalSize, List<BundleFile> files)
+        {
+            yield return DownloadAssetBundleFiles(files, totalSize);
+        }
+    }
+}

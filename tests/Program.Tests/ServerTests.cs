@@ -1,0 +1,88 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using EvtaRel;
+using GameServerStandIn;
+using Melvezo;
+using UnityStandIn;
+using Xunit;
+using ZenviRen.Protocol;
+
+namespace Program.Tests
+{
+    /// <summary>The calls of the start, from the client's own RPCModule and SilvervineConnection to the stand-in game server.</summary>
+    public class ServerTests
+    {
+        static readonly Assembly Game = typeof(SilvervineRPC).Assembly;
+
+        [Fact]
+        public void LoginCallsOfTheStartReachTheStandInServer()
+        {
+            using var server = new StandInGameServer();
+            server.Start();
+            Engine.Reset();
+            GameSystem.Initialize();
+            try
+            {
+                GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
+                // ConnectRPC of StartSceneModule: the endpoint, a new RPCModule, frames until the handshake is done.
+                var rpcType = Game.GetType("MVTCG.Network.RPCModule");
+                rpcType.GetMethod("SetServerEndpoint").Invoke(null, new object[] { "127.0.0.1:" + server.Port });
+                var rpc = (SilvervineRPC)Activator.CreateInstance(rpcType);
+                var serverData = (IModule)Activator.CreateInstance(Game.GetType("MVTCG.Network.ServerDataModule"), true);
+                GameSystem.RegisterModule((IModule)rpc);
+                GameSystem.RegisterModule(serverData);
+                Pump(rpc, () => Equals(rpcType.GetProperty("State").GetValue(rpc), SilvervineServerEngine.Connection.State.Idle));
+
+                var version = new VersionInfo(2, 7);
+                Assert.True(Call<Anonymous_IsAvailableVersion.Ret>(rpc, (ok, err) => rpc.Anonymous.IsAvailableVersionAsync(version, ok, err)).isAvailable);
+
+                var account = Guid.NewGuid().ToString();
+                var offset = new TimezoneOffset(TimeSpan.FromHours(9));
+                Action<Action<Anonymous_LoginSession.Ret>, Action<LogicError>> login = (ok, err) => rpc.Anonymous.LoginSessionAsync(LoginType.Local, account,
+                    string.Empty, "ko", "KR", "Android", "14", "GooglePlay", version, "device", offset, string.Empty, ok, err);
+                var error = Assert.Throws<InvalidOperationException>(() => Call(rpc, login));
+                Assert.Equal("NO_SUCH_USER", error.Message);
+
+                var created = Call<Anonymous_NewUser.Ret>(rpc, (ok, err) => rpc.Anonymous.NewUserAsync(LoginType.Local, account, string.Empty, "Tester", "profile_01",
+                    string.Empty, "ko", "2.7", "KR", "Android", "14", "GooglePlay", "device", offset, string.Empty, ok, err));
+                Assert.Equal("Tester", created.userName);
+
+                var loggedIn = Call(rpc, login);
+                Assert.Equal(created.userId, loggedIn.userId);
+                Assert.NotEmpty(loggedIn.resyncList);
+                // FinishLogin of LoginModule: the user's document from the resync list.
+                serverData.GetType().GetMethod("Initialize").Invoke(serverData, new object[] { loggedIn.userId.Value, loggedIn.resyncList });
+                var user = (UserDocument)serverData.GetType().GetProperty("User").GetValue(serverData);
+                var row = user.Account.TryRead();
+                Assert.Equal(("Tester", "profile_01", "+09:00"), (row.userName, row.profileImage, row.timezoneOffset.RawValue));
+                Assert.NotNull(user.Money.ReadByKey(MoneyType.Gold));
+            }
+            finally
+            {
+                GameSystem.Cleanup();
+            }
+        }
+
+        static void Pump(SilvervineRPC rpc, Func<bool> done)
+        {
+            for (int frame = 0; !done(); frame++)
+            {
+                Assert.True(frame < 500, "no answer from the stand-in server");
+                Engine.Frame();
+                ((IModule)rpc).Update();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>An async call as the modules make it, answered within the frames; a LogicError throws with its msg.</summary>
+        static T Call<T>(SilvervineRPC rpc, Action<Action<T>, Action<LogicError>> send) where T : class
+        {
+            T reply = null;
+            LogicError error = null;
+            send(r => reply = r, e => error = e);
+            Pump(rpc, () => reply != null || error != null);
+            return error == null ? reply : throw new InvalidOperationException(error.msg);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+
+namespace Program.Tests
+{
+    /// <summary>The start as the Player runs it: the first scene, then frames.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void BootGoesFromSplashToTheBootstrapLookup()
+        {
+            var errors = new List<string>();
+            Engine.Reset();
+            System.Action<string, string, LogType> onLog = (msg, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(msg); };
+            Engine.LogReceived += onLog;
+            try
+            {
+                StartScene.Build();
+                // SplashLoader hands over to FirstAwake on its 15th frame.
+                Engine.RunFrames(20);
+            }
+            finally { Engine.LogReceived -= onLog; }
+
+            var execution = GameObject.Find("Execution");
+            Assert.NotNull(execution);
+            var initial = execution.GetComponent(StartScene.Script("Melvezo.InitialExecution"));
+            Assert.NotNull(initial);
+            Assert.Equal("MVEditorBootstrap", initial.GetType().GetField("BootstrapName").GetValue(initial));
+            Assert.DoesNotContain(errors, e => e.Contains("There is No LastExecution"));
+
+            // InitializeBootstrap looked the class up: it either made the bootstrap or said that it found no such class.
+            var bootstrap = initial.GetType().GetField("bootstrap", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(initial);
+            bool lookedUp = bootstrap != null || errors.Exists(e => e.Contains("InitializeBootstrap(): No such Bootstrap class: MVEditorBootstrap"));
+            Assert.True(lookedUp, "the boot stopped before InitialExecution looked up its bootstrap: " + string.Join(" | ", errors));
+            if (bootstrap != null) Assert.Equal("MVEditorBootstrap", bootstrap.GetType().Name);
+        }
+    }
+}
