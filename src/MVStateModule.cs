@@ -222,8 +222,8 @@ public partial class MVStateModule : Module
     }
     #endregion Message
 
-    Melvezo.FSM<State> fsm;
-    ModuleSet moduleSet;
+    Melvezo.FSM<State> fsm = new Melvezo.FSM<State>();
+    ModuleSet moduleSet = new ModuleSet();
     /// <summary>
     /// Two-way map between scene names and states; SpecialMissionIntro is absent because its scenes
     /// are matched by a name fragment instead.

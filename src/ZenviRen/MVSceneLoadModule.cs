@@ -70,14 +70,14 @@ namespace ZenviRen
 			public AsyncOperation		Op;
 		}
 		
-		private List<Job>				jobs;
+		private List<Job>				jobs = new List<Job>();
 
 
 		private Chore					loadingChore;
-		private LoadStarted				startedMsg;
-		private LoadProgress			progressMsg;
-		private LoadCompleted			completedMsg;
-		private LoadStandBy				standByMsg;
+		private LoadStarted				startedMsg = new LoadStarted();
+		private LoadProgress			progressMsg = new LoadProgress();
+		private LoadCompleted			completedMsg = new LoadCompleted();
+		private LoadStandBy				standByMsg = new LoadStandBy();
 
 		private bool					progressiveDownloadSafeCheck = false; 
 

@@ -88,6 +88,7 @@ namespace GameServerStandIn
         private void Answer(HttpListenerContext context)
         {
             var path = context.Request.Url.AbsolutePath.TrimStart('/');
+            Console.WriteLine("GameServer: HTTP " + context.Request.HttpMethod + " /" + path);
             byte[] body = null;
             if (path.StartsWith("serverlist", StringComparison.OrdinalIgnoreCase))
             {

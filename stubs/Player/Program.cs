@@ -16,11 +16,30 @@ namespace UnityStandIn
                 return 1;
             }
             StartScene.Build();
-            int ran = Engine.RunFrames(frames);
+            int ran = RunPaced(frames);
             Console.WriteLine($"[Player] stopped after {ran} frames");
             Console.WriteLine("[Player] boot: " + Boot.Progress());
             Engine.Quit();
             return 0;
+        }
+
+        /// <summary>Runs frames as the Unity player does: held to Application.targetFrameRate when one is set, so wall-clock waits and
+        /// network replies (BestHTTP, the game connection) keep pace with the frames; unset, frames run back to back.</summary>
+        static int RunPaced(int max)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            double due = 0;
+            int n = 0;
+            while (n < max && !Engine.QuitRequested)
+            {
+                Engine.Frame();
+                n++;
+                int rate = Application.targetFrameRate;
+                double now = clock.Elapsed.TotalSeconds;
+                due = rate > 0 ? Math.Max(due + 1.0 / rate, now - 1.0 / rate) : now;
+                if (due > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(due - now));
+            }
+            return n;
         }
     }
 
@@ -40,11 +59,11 @@ namespace UnityStandIn
             steps.Add(bootstrap.GetType().Name);
             // The modules of the chain, as far as they are registered (GameSystem.FindModule by type name).
             var find = StartScene.Script("Melvezo.GameSystem")?.GetMethod("FindModule", new[] { typeof(string) });
-            foreach (var module in new[] { "MVStateModule", "StartSceneModule", "LoginModule", "JoinBattleLineModule", "RegistrationSceneModule", "MainMenuModule" })
+            foreach (var module in new[] { "MVStateModule", "StartSceneModule", "SoundModule", "SceneTransition", "DebugInfoCanvasController", "LoginModule", "NoticeBoardModule", "RPCModule", "MainUIModule", "JoinBattleLineModule", "RegistrationSceneModule", "MainMenuModule" })
             {
                 object found = null;
                 try { found = find?.Invoke(null, new object[] { module }); } catch (Exception) { }
-                if (found != null) steps.Add(module);
+                if (found != null) steps.Add(module == "MVStateModule" ? module + "(" + found.GetType().GetProperty("CurrentState")?.GetValue(found) + ")" : module);
             }
             return string.Join(" -> ", steps) + "; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         }
@@ -59,6 +78,15 @@ namespace UnityStandIn
             Engine.SetExecutionOrder(Script("Melvezo.InitialExecution"), -1000);
             Engine.SetExecutionOrder(Script("Melvezo.LastExecution"), 1000);
 
+            // The vendor plug-ins' prefabs under Resources (the Tapjoy SDK's object) are not scene objects: made here, empty.
+            if (!providing)
+            {
+                providing = true;
+                ResourceProviders.Add((path, type) => path == "Prefabs/TapjoyUnity" && (type == typeof(GameObject) || type == typeof(UnityEngine.Object)) ? VendorPrefab("TapjoyUnity") : null);
+                // The additive scene "DebugInfo" (the debug overlay the start loads): the objects its controllers look up.
+                Engine.SceneBuilding += scene => { if (scene.name == "DebugInfo") DebugInfoScene(); };
+            }
+
             var eventSystem = new GameObject("EventSystem");
             eventSystem.AddComponent<UnityEngine.EventSystems.EventSystem>();
             eventSystem.AddComponent(Script("ZenviRen.MVStandaloneInputModule") ?? typeof(UnityEngine.EventSystems.StandaloneInputModule));
@@ -71,6 +99,28 @@ namespace UnityStandIn
             // The scene's script is attached by its class name, as the scene file names it.
             Child(root, "SplashLoader").AddComponent(Script("SplashLoader") ?? throw new InvalidOperationException("No script class SplashLoader"));
             return root;
+        }
+
+        static void DebugInfoScene()
+        {
+            var canvas = new GameObject("DebugInfoCanvas");
+            canvas.AddComponent<Canvas>();
+            foreach (var text in new[] { "ConstText", "FPSText", "IPText", "BuildTimeText" }) Child(canvas, text).AddComponent<UnityEngine.UI.Text>();
+            Child(Child(Child(canvas, "LogScrollView"), "Content"), "LogText").AddComponent<UnityEngine.UI.Text>();
+        }
+
+        static bool providing;
+        static readonly System.Collections.Generic.Dictionary<string, GameObject> vendorPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+        static GameObject VendorPrefab(string name)
+        {
+            if (!vendorPrefabs.TryGetValue(name, out var prefab) || prefab == null)
+            {
+                prefab = new GameObject(name);
+                UnityEngine.Object.DontDestroyOnLoad(prefab);
+                vendorPrefabs[name] = prefab;
+            }
+            return prefab;
         }
 
         public static Type Script(string name) => Type.GetType(name + ", Assembly-CSharp");

@@ -15,7 +15,7 @@ namespace Program.Tests
     /// <summary>The duel rules engine: a duel from its own decks, played by the AI seat on both sides.</summary>
     public class DuelTests
     {
-        class CardFactory : ICardFactory
+        internal class CardFactory : ICardFactory
         {
             public Dictionary<string, CardData> Cards;
             public CardData GetCardData(CardDesc desc) => GetCardData(desc.Name);
@@ -23,7 +23,7 @@ namespace Program.Tests
             public List<string> GetAllCardNames() => Cards.Keys.ToList();
         }
 
-        static Duel NewDuel(out CardFactory factory)
+        internal static Duel NewDuel(out CardFactory factory)
         {
             factory = new CardFactory { Cards = JsonConvert.DeserializeObject<Dictionary<string, CardData>>(@"{
  'Dummy':  {'name':'Dummy','cardType':'MeleeCharacterCard','rarity':'Common','cost':0,'hp':1,'atk':0,'maxCardLevel':1},
@@ -43,7 +43,7 @@ namespace Program.Tests
         }
 
         // The AI seat's choice among the actions that validate, as AIBrain asks AICalculator.
-        static IDuelAction Choose(Duel duel, PlayerNo pno)
+        internal static IDuelAction Choose(Duel duel, PlayerNo pno)
         {
             var player = duel.GetPlayer(pno);
             var candidates = new List<IDuelAction> { new AllOutAttackAction(pno) };

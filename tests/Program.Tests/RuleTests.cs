@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.Linq;
+using EvtaRel;
+using EvtaRel.Duel;
+using EvtaRel.Duel.Action;
+using EvtaRel.Duel.Execution;
+using Melvezo;
+using Xunit;
+using static EvtaRel.SlotEnum;
+
+namespace Program.Tests
+{
+    /// <summary>The rules the duel rests on (DuelCalculator through the actions), on a duel from DuelTests' decks.</summary>
+    public class RuleTests
+    {
+        const PlayerNo P1 = PlayerNo.Player1, P2 = PlayerNo.Player2;
+
+        static Duel Started()
+        {
+            RandomEx.Random = new System.Random(1);
+            var duel = DuelTests.NewDuel(out _);
+            duel.ExecuteAction(new DuelActionStartDuel(P1));
+            return duel;
+        }
+
+        // Ends phases (the other side passes its main phase) until it is pno's main phase.
+        static void ToMain(Duel duel, PlayerNo pno)
+        {
+            for (int i = 0; i < 20 && !(duel.TurnSide == pno && duel.Phase == Phase.MainPhase); i++)
+                duel.ExecuteAction(Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase));
+            Assert.True(duel.TurnSide == pno && duel.Phase == Phase.MainPhase);
+        }
+
+        static Character Recruit(Duel duel, PlayerNo pno, SlotEnum slot)
+        {
+            ToMain(duel, pno);
+            duel.ProcessDuelExecution(new SetPlayerResourceCount(pno, 3, 0));
+            var action = new DuelActionRecruitCharacter(pno, duel.GetPlayer(pno).GetHand().GetCardList()[0].CardId, slot);
+            Assert.True(action.Validate(duel));
+            duel.ExecuteAction(action);
+            return At(duel, slot);
+        }
+
+        static void Apply(Duel duel, List<IExecution> executions) => executions.ForEach(duel.ProcessDuelExecution);
+
+        static Character At(Duel duel, SlotEnum slot) => duel.Battlefield.GetSlot(slot).GetCharacter();
+
+        [Fact]
+        public void DamageLowersHpAndAMoveOntoAnEnemyTradesBlowsAndRemovesTheBeatenOne()
+        {
+            var duel = Started();
+            var attacker = Recruit(duel, P1, Slot1);
+            var defender = Recruit(duel, P2, Slot2);
+            ToMain(duel, P1);
+            Apply(duel, DuelCalculator.CreateHpEnhanceExecutions(duel, attacker.CardId, 1000));
+            Apply(duel, DuelCalculator.CreateDamageExecutions(duel, null, defender.CardId, defender.GetHp() - 1, false, AttackedType.Trigger));
+            Assert.Equal(1, At(duel, Slot2).GetHp());
+            var (attackerHp, counter) = (At(duel, Slot1).GetHp(), At(duel, Slot2).GetAttack());
+
+            duel.ExecuteAction(new DuelActionMoveCharacter(P1, Slot1, Slot2));
+            Assert.Null(duel.Battlefield.FindCharacter(defender.CardId));
+            Assert.Contains(defender.CardId, duel.GetPlayer(P2).GetUsedZone().GetCardList().Select(c => c.CardId));
+            Assert.Null(At(duel, Slot1));
+            Assert.Equal((attacker.CardId, attackerHp - counter), (At(duel, Slot2).CardId, At(duel, Slot2).GetHp()));
+        }
+
+        [Fact]
+        public void ACharacterMovesToANeighbouringEmptySlotAndASwapExchangesTwo()
+        {
+            var duel = Started();
+            var a = Recruit(duel, P1, Slot1);
+            var b = Recruit(duel, P1, Slot2);
+            ToMain(duel, P1);
+            Assert.False(new DuelActionMoveCharacter(P1, Slot1, Slot3).Validate(duel)); // two away, no move trigger
+            Assert.False(new DuelActionMoveCharacter(P1, Slot1, Slot2).Validate(duel)); // onto its own side
+            duel.ExecuteAction(new DuelActionMoveCharacter(P1, Slot1, Slot5));
+            Assert.Null(At(duel, Slot1));
+            Assert.Equal((a.CardId, Phase.DrawPhase), (At(duel, Slot5).CardId, duel.Phase));
+
+            Apply(duel, DuelCalculator.CreateSwapExecutions(duel, Slot5, Slot2));
+            Assert.Equal((b.CardId, a.CardId), (At(duel, Slot5).CardId, At(duel, Slot2).CardId));
+            Apply(duel, DuelCalculator.CreateSwapExecutions(duel, Slot1, Slot2)); // with an empty slot: a move
+            Assert.Equal(a.CardId, At(duel, Slot1).CardId);
+            Assert.Null(At(duel, Slot2));
+        }
+
+        [Fact]
+        public void ALineFullOfOnePlayersCharactersAttacksTheOpposingLeaderOnceItIsMade()
+        {
+            var duel = Started();
+            foreach (var slot in new[] { Slot1, Slot4, Slot7, Slot11 })
+                Recruit(duel, P1, slot);
+            Recruit(duel, P2, Slot10);
+            ToMain(duel, P1);
+            // Lane 1-4-7-10 is full but mixed; diagonal 7-11 has only two slots.
+            Assert.Empty(DuelCalculator.GetMatchedSlots(duel, P1, true, true, true));
+            Assert.False(new AllOutAttackAction(P1).Validate(duel));
+
+            Recruit(duel, P1, Slot8);
+            Assert.Equal(1000, duel.GetPlayer(P2).HP);
+            Recruit(duel, P1, Slot9); // completes row 7-8-9: the recruit is followed by the line's attack
+            var row = new[] { Slot7, Slot8, Slot9 };
+            Assert.Equal(row, DuelCalculator.GetMatchedSlots(duel, P1, true, true, true).Select(s => s.SlotEnum).OrderBy(s => s));
+            Assert.Empty(DuelCalculator.GetMatchedSlots(duel, P1, false, true, true));
+            var damage = row.Sum(slot => At(duel, slot).GetAttack());
+            Assert.Equal((1000 - damage, 1000), (duel.GetPlayer(P2).HP, duel.GetPlayer(P1).HP));
+
+            ToMain(duel, P1); // the line stands: the all-out attack action strikes again
+            Assert.True(new AllOutAttackAction(P1).Validate(duel));
+            duel.ExecuteAction(new AllOutAttackAction(P1));
+            Assert.Equal((1000 - 2 * damage, Phase.DrawPhase), (duel.GetPlayer(P2).HP, duel.Phase));
+        }
+
+        [Fact]
+        public void TheDrawPhaseFillsTheHandBackToFourFromTheTopOfTheLibraryAndTheTurnPasses()
+        {
+            var duel = Started();
+            Assert.Equal((4, 8), (duel.GetPlayer(P1).GetHand().Count, duel.GetPlayer(P1).GetLibrary().Count));
+            Recruit(duel, P1, Slot1);
+            var top = duel.GetPlayer(P1).GetLibrary().GetCardList()[0].CardId;
+            duel.ExecuteAction(new DuelActionEndDrawPhase(P1));
+            Assert.Equal((4, 7), (duel.GetPlayer(P1).GetHand().Count, duel.GetPlayer(P1).GetLibrary().Count));
+            Assert.NotNull(duel.GetPlayer(P1).GetHand().FindCardById(top));
+
+            duel.ExecuteAction(Duel.CreateEndPhaseAction(P1, duel.Phase));
+            Assert.Equal((P2, Phase.TurnBeginPhase, 1), (duel.TurnSide, duel.Phase, duel.Turn));
+            ToMain(duel, P2);
+            duel.ExecuteAction(new DuelActionEndMainPhase(P2));
+            duel.ExecuteAction(new DuelActionEndDrawPhase(P2)); // a full hand draws nothing
+            Assert.Equal(8, duel.GetPlayer(P2).GetLibrary().Count);
+            duel.ExecuteAction(Duel.CreateEndPhaseAction(P2, duel.Phase));
+            Assert.Equal((P1, 2), (duel.TurnSide, duel.Turn));
+        }
+
+        [Fact]
+        public void TheDuelEndsWhenALeaderHasNoHpLeftAndTheOtherSideWins()
+        {
+            var duel = Started();
+            Recruit(duel, P1, Slot1);
+            Recruit(duel, P1, Slot2);
+            Apply(duel, DuelCalculator.CreateDamageExecutions(duel, null, Duel.GetLeaderId(P2), 999, false, AttackedType.Trigger));
+            Assert.Equal((1, false), (duel.GetPlayer(P2).HP, duel.IsDuelEnd));
+            Recruit(duel, P1, Slot3);
+            Assert.Equal((true, P1), (duel.IsDuelEnd, duel.Winner));
+            var (hp, hand, phase) = (duel.GetPlayer(P2).HP, duel.GetPlayer(P1).GetHand().Count, duel.Phase);
+            duel.ExecuteAction(new DuelActionEndDrawPhase(P1)); // nothing changes after the end
+            Assert.Equal((hp, hand, phase, P1), (duel.GetPlayer(P2).HP, duel.GetPlayer(P1).GetHand().Count, duel.Phase, duel.Winner));
+
+            duel = Started();
+            ToMain(duel, P1);
+            Apply(duel, DuelCalculator.CreateDamageExecutions(duel, null, Duel.GetLeaderId(P1), 1000, false, AttackedType.Trigger));
+            Assert.False(duel.IsDuelEnd);
+            duel.ExecuteAction(new DuelActionEndMainPhase(P1));
+            Assert.Equal((true, P2), (duel.IsDuelEnd, duel.Winner)); // the side with HP left, not the turn side
+        }
+    }
+}
