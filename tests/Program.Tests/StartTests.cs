@@ -38,5 +38,25 @@ namespace Program.Tests
             Assert.True(lookedUp, "the boot stopped before InitialExecution looked up its bootstrap: " + string.Join(" | ", errors));
             if (bootstrap != null) Assert.Equal("MVEditorBootstrap", bootstrap.GetType().Name);
         }
+
+        [Fact]
+        public void BootstrapModulesRunTheStateMachineMessagesAndChores()
+        {
+            Engine.Reset();
+            try
+            {
+                StartScene.Build();
+                Engine.RunFrames(90);
+
+                // MVBootstrap registered MVStateModule, whose FSM entered the first scene's state; its BeginState registered
+                // StartSceneModule, whose loading chore waited across frames for MVSceneLoadModule's LoadCompleted message
+                // for SoundScene and then registered the sound and transition modules.
+                var states = Melvezo.GameSystem.FindModule<MVStateModule>();
+                Assert.NotNull(states);
+                Assert.Equal(MVStateModule.State.Start, states.CurrentState);
+                Assert.NotNull(Melvezo.GameSystem.FindModule<ZenviRen.Presentation.SceneTransition>());
+            }
+            finally { Engine.Quit(); }
+        }
     }
 }
