@@ -49,8 +49,8 @@ namespace UnityStandIn
         public static string Progress()
         {
             var steps = new System.Collections.Generic.List<string> { "SplashLoader" };
-            if (GameObject.Find("FirstAwake") != null || GameObject.Find("Execution") != null) steps.Add("FirstAwake");
             var execution = GameObject.Find("Execution");
+            if (GameObject.Find("FirstAwake") != null || execution != null) steps.Add("FirstAwake");
             var initial = execution != null ? execution.GetComponent(StartScene.Script("Melvezo.InitialExecution")) : null;
             if (initial == null) return string.Join(" -> ", steps);
             steps.Add("InitialExecution");
@@ -82,7 +82,7 @@ namespace UnityStandIn
             if (!providing)
             {
                 providing = true;
-                ResourceProviders.Add((path, type) => path == "Prefabs/TapjoyUnity" && (type == typeof(GameObject) || type == typeof(UnityEngine.Object)) ? VendorPrefab("TapjoyUnity") : null);
+                ResourceProviders.Add((path, type) => path == "Prefabs/TapjoyUnity" && (type == typeof(GameObject) || type == typeof(UnityEngine.Object)) ? TapjoyPrefab() : null);
                 // The additive scene "DebugInfo" (the debug overlay the start loads): the objects its controllers look up.
                 Engine.SceneBuilding += scene => { if (scene.name == "DebugInfo") DebugInfoScene(); };
             }
@@ -110,17 +110,16 @@ namespace UnityStandIn
         }
 
         static bool providing;
-        static readonly System.Collections.Generic.Dictionary<string, GameObject> vendorPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
+        static GameObject tapjoyPrefab;
 
-        static GameObject VendorPrefab(string name)
+        static GameObject TapjoyPrefab()
         {
-            if (!vendorPrefabs.TryGetValue(name, out var prefab) || prefab == null)
+            if (tapjoyPrefab == null)
             {
-                prefab = new GameObject(name);
-                UnityEngine.Object.DontDestroyOnLoad(prefab);
-                vendorPrefabs[name] = prefab;
+                tapjoyPrefab = new GameObject("TapjoyUnity");
+                UnityEngine.Object.DontDestroyOnLoad(tapjoyPrefab);
             }
-            return prefab;
+            return tapjoyPrefab;
         }
 
         public static Type Script(string name) => Type.GetType(name + ", Assembly-CSharp");
