@@ -1,4 +1,4 @@
-// The stand-in game server's HTTP side on loopback: the server list the title screen fetches (config ServerListAddress), and static files.
+// The stand-in game server's HTTP side on loopback: the server list the title screen fetches (config ServerListAddress), the asset-bundle server, and static files.
 using System;
 using System.IO;
 using System.Net;
@@ -10,14 +10,15 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// GET /serverlist or /ServerList/<version>.json (the config's ServerListAddress) answers {"Ios":[server],"Android":[server]} with one open server whose GameServer is
-    /// this game server's endpoint and whose asset/comics/DLC servers are under this HTTP side (/files/...). Any other
-    /// path is a file under the static folder, if one was given.
+    /// this game server's endpoint and whose asset server is /AssetBundles/ (the config's OverrideAssetBundleServer too) and
+    /// comics/DLC servers are under /files/ of this HTTP side. Any other path is a file under the static folder, if one was given.
     /// </summary>
     public class HttpSide : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string gameServerEndpoint;
         private readonly string staticFolder;
+        private readonly AssetServer assets = new AssetServer();
 
         public int Port { get; }
         public string BaseUrl => "http://127.0.0.1:" + Port + "/";
@@ -47,7 +48,7 @@ namespace GameServerStandIn
                 ClosedStartTime = 0,
                 ClosedEndTime = 0,
                 ServerName = "Local",
-                AssetServer = files + "bundles/",
+                AssetServer = BaseUrl + "AssetBundles/",
                 ComicsServer = files + "comics/",
                 TitleImageUrl = files + "title.png",
                 LocalizationDLCServer = files + "dlc/",
@@ -94,6 +95,10 @@ namespace GameServerStandIn
             {
                 body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(ServerList()));
                 context.Response.ContentType = "application/json";
+            }
+            else if (path.StartsWith("AssetBundles/", StringComparison.Ordinal))
+            {
+                body = assets.Get(Uri.UnescapeDataString(path.Substring("AssetBundles/".Length)));
             }
             else if (staticFolder != null && path.StartsWith("files/", StringComparison.Ordinal))
             {

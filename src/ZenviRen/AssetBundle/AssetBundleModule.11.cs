@@ -1,14 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 using Melvezo;
-using UnityEngine;
 
 namespace ZenviRen.AssetBundle
 {
     /// <summary>
     /// The members the other pieces call whose first-commit copies (AssetBundleModule.2.cs and .cs)
     /// are written against another engine and are left out; built here on this module's own
-    /// pieces (.4 bundle lists, .5 downloads, .7 waiting screen, .9 additional download).
+    /// pieces (.4 bundle lists, .5 downloads, .7 manifest and waiting screen, .9 additional download).
     /// </summary>
     public partial class AssetBundleModule : Module
     {
@@ -36,7 +35,8 @@ namespace ZenviRen.AssetBundle
 
         /// <summary>
         /// One Bundle entry per bundle file, without dependencies yet (LoadAssetBundleManifest
-        /// fills them). Does all its work at once and never yields.
+        /// fills them). Does all its work at once and never yields (the compiled original is
+        /// class bh of the left-out .6).
         /// </summary>
         IEnumerator FillBundleDataWithoutDependency()
         {
@@ -55,49 +55,13 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// Reads the platform's manifest bundle (named like the platform folder) and fills every
-        /// known bundle's dependency lists from it; the manifest bundle is unloaded afterwards.
-        /// Without a manifest the bundles keep empty dependency lists.
+        /// The bundle entries, then their dependencies from the platform's manifest bundle (LoadBundleFromLocal, .7).
         /// </summary>
         IEnumerator LoadAssetBundleManifest()
         {
             if (bundles.Count == 0)
                 yield return FillBundleDataWithoutDependency();
-
-            string manifestName = PlatformString();
-            if (!bundles.TryGetValue(manifestName, out Bundle manifestBundle) || !manifestBundle.File.Valid)
-            {
-                Debug.LogWarningFormat("AssetBundleManifest {0} is not found.", manifestName);
-                yield break;
-            }
-
-            AssetBundleCreateRequest createRequest = UnityEngine.AssetBundle.LoadFromFileAsync(manifestBundle.FullPath);
-            yield return WaitFor.Async(createRequest);
-            UnityEngine.AssetBundle manifestAssetBundle = createRequest.assetBundle;
-            if (manifestAssetBundle == null)
-            {
-                Debug.LogErrorFormat("Fail to load AssetBundleManifest {0}.", manifestName);
-                yield break;
-            }
-
-            AssetBundleRequest assetRequest = manifestAssetBundle.LoadAssetAsync<AssetBundleManifest>("AssetBundleManifest");
-            yield return WaitFor.Async(assetRequest);
-            AssetBundleManifest manifest = assetRequest.asset as AssetBundleManifest;
-
-            if (manifest != null)
-            {
-                string[] bundleNames = manifest.GetAllAssetBundles();
-                for (int i = 0; i < bundleNames.Length; ++i)
-                {
-                    if (!bundles.TryGetValue(bundleNames[i], out Bundle bundle))
-                        continue;
-
-                    bundle.AllDependencyList = new List<string>(manifest.GetAllDependencies(bundleNames[i]));
-                    bundle.DirectDependencyList = new List<string>(manifest.GetDirectDependencies(bundleNames[i]));
-                }
-            }
-
-            manifestAssetBundle.Unload(true);
+            yield return LoadBundleFromLocal();
         }
 
         IEnumerator ShowWaitingScreen(bool skipFade = false)

@@ -230,7 +230,7 @@ namespace ZenviRen.AssetBundle
 
         private class LocalBundleListWriter : IDisposable
         {
-            StreamWriter writer;
+            StreamWriter writer = new StreamWriter(LocalBundleListPath, true);
             public void Dispose()
             {
                 // Close and Dispose are both called; the writer must be set before disposal or

@@ -83,10 +83,11 @@ namespace ZenviRen.AssetBundle
         private IEnumerator MoveIncludedAssetBundleFiles(List<KeyValuePair<string, string>> files)
         {
             // buildGenInfo.txt 등 어떤 파일이 지워져야 할 경우 오류가 나게 되므로 추가 파일을 미리 지움.
-            if (Directory.Exists(LocalBundleFullPath))
+            if (files.Count > 0 && Directory.Exists(LocalBundleFullPath))
             {
                 // The whole local folder is removed before copying, so files left over from an
-                // earlier install cannot remain beside the new copies.
+                // earlier install cannot remain beside the new copies. With nothing to copy it
+                // holds only the stored bundles the lists have just marked valid: it is kept.
                 Directory.Delete(LocalBundleFullPath, true);
             }
 

@@ -231,7 +231,7 @@ namespace ZenviRen.AssetBundle
 		bool downloadTotalSizeConfirmed = false;
 		long downloadTotalSize = 0;
 
-		Dictionary<string, BundleFile> bundleFiles = null;
+		Dictionary<string, BundleFile> bundleFiles = new Dictionary<string, BundleFile>();
 		Dictionary<string, Bundle> bundles = new Dictionary<string, Bundle>();
 
 		long alreadyDownloadedSize = 0;

@@ -68,7 +68,7 @@ namespace ZenviRen.Sound
         public float PlayingTime;
         public float SilentTime;
 
-        private Dictionary<string, HashSet<string>> dynamicCache;
+        private Dictionary<string, HashSet<string>> dynamicCache = new Dictionary<string, HashSet<string>>();
         
         private string currentPlaylist;
 
@@ -76,9 +76,9 @@ namespace ZenviRen.Sound
 
         private bool isIncludedBundleLoaded = false;
 
-        private List<DynamicSoundGroupCreator> loadedVoiceCreators;
-        private HashSet<string> voiceUnloadReservedLower;
-        private HashSet<string> leadersWithVoiceNames;
+        private List<DynamicSoundGroupCreator> loadedVoiceCreators = new List<DynamicSoundGroupCreator>();
+        private HashSet<string> voiceUnloadReservedLower = new HashSet<string>();
+        private HashSet<string> leadersWithVoiceNames = new HashSet<string>();
 
         private PlaySoundResult lastSpokenVoice;
 
@@ -101,7 +101,7 @@ namespace ZenviRen.Sound
 
         #endregion
         
-        private Dictionary<string, PlaylistRecord> recordForEachPlaylist;
+        private Dictionary<string, PlaylistRecord> recordForEachPlaylist = new Dictionary<string, PlaylistRecord>();
 
         private string currentAmbience;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads files under UnityStandIn.Engine.ResourcesRoot (text/bytes, images, ScriptableObjects as JSON) and registered providers.
+// Stand-in for UnityEngine.Resources: loads files under UnityStandIn.Engine.ResourcesRoot (text/bytes, images, ScriptableObjects as JSON, prefabs) and registered providers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +66,11 @@ namespace UnityEngine
                 tex.LoadImage(data);
                 if (type == typeof(Sprite)) { var s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)); s.name = name; return s; }
                 return any || type.IsAssignableFrom(typeof(Texture2D)) ? tex : null;
+            }
+            if (ext == ".prefab")
+            {
+                var prefab = Prefab.Read(new TextAsset(data).text, name);
+                return any || type == typeof(GameObject) ? prefab : (typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
