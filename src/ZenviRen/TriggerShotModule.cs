@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using LightningPresentation;
 using UnityEngine;
 using Melvezo;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using DG.Tweening;
-using Character = ZenviRen.Character;
 using DG.Tweening;
 using IxmeZa;
-using LightningPresentation;
 using ZenviRen.Data;
 using ZenviRen;
 using TMPro;
@@ -55,6 +52,7 @@ namespace ZenviRen
                 );
             }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls Slot.Owner/CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(BuffTriggerMessage msg)
             {
@@ -80,6 +78,7 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
             [Handler]
             void OnHandle(WhiteTigerAttackTwiceTriggerMessage msg)
@@ -95,6 +94,7 @@ namespace ZenviRen
                     InterruptTiming.LastAttack, () => PlayTriggerPrefab(prefab["SecondAttack"]));
             }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(NightmareDebuffTriggerMessage msg)
             {
@@ -125,7 +125,9 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(EnchantressLeaderHealTriggerMessage msg)
             {
@@ -147,7 +149,9 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(RadioactiveWarningStartTriggerMessage msg)
             {
@@ -161,7 +165,9 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(RadioactiveWarningEachTurnTriggerMessage msg)
             {
@@ -181,7 +187,9 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CheStyleEffectCamera, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(SandManDebuffTriggerMessage msg)
             {
@@ -214,7 +222,9 @@ namespace ZenviRen
                     () => GameObjectEx.Destroy(prefab["Debuff"])
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls Melvezo.LButton/Character.CachedTransform/Character.Size/ParticleSystem.StopAndClear, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(SmartMissileTriggerMessage_Remake msg)
             {
@@ -388,7 +398,9 @@ namespace ZenviRen
                     }
                 }
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls DirectReceiveAttack/CharacterHitData.Damage/Slot.CachedTransform, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(SupressiveFireTriggerMessage msg)
             {
@@ -452,6 +464,7 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
             [Handler]
             void OnHandle(SupressiveFireConditionHandlerMessage msg)
@@ -474,7 +487,7 @@ namespace ZenviRen
                             // When the condition is removed, only the first child under the
                             // billboard's "Debuff" node is destroyed. If there is no such node,
                             // nothing happens.
-                            character.BillboardTransform.Find("Debuff")?.GetChild(0).Destroy();
+                            character.BillboardTransform.Find("Debuff")?.GetChild(0).gameObject.Destroy();
                         });
                 }
             }
@@ -510,6 +523,7 @@ namespace ZenviRen
                 );
             }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls MeteorStrikeTriggerMessage_Remake.Sections/getPresentationResource, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(MeteorStrikeTriggerMessage_Remake msg)
             {
@@ -576,7 +590,9 @@ namespace ZenviRen
                     }
                 );
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls BlackWidowDiscardTriggerMessage.Value/BlackWidowDiscardTriggerMessage.IsOpponent, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(BlackWidowDiscardTriggerMessage msg)
             {
@@ -620,6 +636,7 @@ namespace ZenviRen
                 
     
             }
+#endif
 
             [Handler]
             void OnHandle(SilenceCharacterTriggerMessage msg)
@@ -658,6 +675,7 @@ namespace ZenviRen
                 }
             }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls SquirrelGirlSummonSquirrelsTriggerMessage.TargetLeader/int.To/Dictionary<string, Ease>.ToEaseEnum, names of another presentation model (CheStyleEffectCamera shakes, message fields, step functions) that this code does not hold.
             [Handler]
             void OnHandle(SquirrelGirlSummonSquirrelsTriggerMessage msg)
             {
@@ -722,6 +740,27 @@ namespace ZenviRen
                     // together.
                     seq.SetDelay(timing["EachSquirrelDelay"] * refDirectionLines[index]);
                 }
+            }
+#endif
+
+            /// <summary>
+            /// Plays a trigger prefab that names no slot: it is spawned under Root, where the
+            /// prefab's own offset places it.
+            /// </summary>
+            GameObject PlayTriggerPrefab(TriggerPrefab prefab) => PlayTriggerPrefab(prefab, Root);
+
+            /// <summary>
+            /// Plays a trigger prefab under the given transform, as PlayTriggerPrefab does for a slot.
+            /// </summary>
+            GameObject PlayTriggerPrefab(TriggerPrefab prefab, Transform parent)
+            {
+                if (prefab.EffectType == EffectType.None || prefab.Prefab.IsNullOrEmpty())
+                {
+                    return null;
+                }
+
+                var obj = PlayOnceInternal(prefab.Prefab, parent, null, prefab.EffectType, prefab.EffectLocation);
+                return obj == null ? null : ProcessColorVariation(obj, prefab);
             }
         }
     }

@@ -69,6 +69,10 @@ namespace ZenviRen.Data
         [DataDescription("BundleResources폴더 밑에 있는 Prefab 리소스만 설정해주세요.", "#aaaaaa66")]
         public Dictionary<string, TriggerPrefab> Prefab { get; private set; }
 
+        // The prefab played when the data names no keyed one (e.g. a debuff).
+        [JsonProperty]
+        public TriggerPrefab DefaultPrefab { get; private set; }
+
         /// <summary>
         /// Only debug mode exposes it, and unlike the rest it has a public setter.
         /// </summary>

@@ -30,7 +30,7 @@ namespace ZenviRen.DuelScene
             
             // Hit waits for HitDelay, which falls back to its default when unset. A "Hit" prefab
             // must exist, while "Self" is optional.
-            DOVirtualEx.DelayedCallFix(timing.GetOrDefault("HitDelay"), () =>HitCharacterToCharacter(msg.From, character, hitData, prefab["Hit"]), false);
+            DOVirtualEx.DelayedCallFix(timing.GetOrDefault("HitDelay"), () =>CharacterPlayDamaged(character, hitData, prefab["Hit"]), false);
         }
         #endregion SimpleMeleeAttackTrigger
         
@@ -40,7 +40,7 @@ namespace ZenviRen.DuelScene
         {
             Dictionary<string,TriggerPrefab> prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string,float> timing = msg.Trigger.TriggerTiming;
-            PresentationData presData = msg.Trigger.ProjectileData.GetData(ProjectileType.Firearm);
+            ProjectileBaseData presData = msg.Trigger.ProjectileData.GetData(ProjectileType.Firearm);
             Character fromCharacter = msg.From.Character;
             Transform fromBillboard = msg.From.Character.BillboardTransform;
             Sequence seq = DOTween.Sequence();
@@ -57,15 +57,15 @@ namespace ZenviRen.DuelScene
                     // Aims at the slot transform unless the character is a BaseCharacter, which
                     // has its own billboard.
                     Transform toBillboard = ( (MonoBehaviour)slot ).transform;
-                    if ( ch is BaseCharacter )
-                        toBillboard = ( (BaseCharacter)ch ).BillboardTransform;
+                    if ( ch is Character )
+                        toBillboard = ( (Character)ch ).BillboardTransform;
 
                     if ( prefab.ContainsKey("Shot") )
-                        EffectUtility.PlayShot(prefab["Shot"], fromCharacter, fromBillboard, ch, toBillboard);
+                        PlayTriggerPrefab(fromCharacter, prefab["Shot"]).Follow(fromBillboard.position, toBillboard.position);
 
                     // The hit and damage wait on the projectile's HitDelay from the Firearm data,
                     // not on the trigger timing.
-                    slot.DelayedCall( presData.FloatData.GetOrDefault("HitDelay"), () =>
+                    DOVirtualEx.DelayedCallFix( presData.FloatData.GetOrDefault("HitDelay"), () =>
                                                                                    {
                                                                                        PlayTriggerPrefab( slot, prefab["Hit"] );
                                                                                        CharacterPlayDamaged(ch, msg.Trigger.HitData, prefab["Damage"]);
@@ -83,6 +83,7 @@ namespace ZenviRen.DuelScene
         #endregion SimpleFireTrigger
         
         #region DarkElfSorcererTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: floats its shot through ProjectileObject (LookAtTarget/FloatProjectile) and float.DelayedCall, a projectile-object model this code does not hold.
         [Handler]
         void OnHandle(DarkElfSorcererTriggerMessage msg)
         {
@@ -130,6 +131,7 @@ namespace ZenviRen.DuelScene
                     
             Holder.Add(seq);
         }
+#endif
         #endregion DarkElfSorcererTrigger
         
         #region BreatheFireTrigger
@@ -236,10 +238,10 @@ namespace ZenviRen.DuelScene
 
             Transform fromTransform = msg.From.Character.BillboardTransform;
             
-            TriggerData trigger = msg.Trigger;
+            TriggerPresentationData trigger = msg.Trigger;
             Dictionary<string, TriggerPrefab> prefab = trigger.TriggerPrefab;
 
-            PresentationData presData = msg.Trigger.ProjectileData.GetData(ProjectileType.Beam);
+            ProjectileBaseData presData = msg.Trigger.ProjectileData.GetData(ProjectileType.Beam);
 
             // Every target gets its own BeamStart from the caster after BeamStartTime.
             DOVirtualEx.DelayedCallFix(timing["BeamStartTime"], () => 
@@ -247,14 +249,14 @@ namespace ZenviRen.DuelScene
                                                    foreach ( Slot to in msg.Targets )
                                                    {
                                                        GameObject beamStart = PlayTriggerPrefab(msg.From, prefab["BeamStart"]) as GameObject;
-                                                       to.DelayedCall( timing["HitDelay"], () =>
+                                                       DOVirtualEx.DelayedCallFix( timing["HitDelay"], () =>
                                                                                              {
                                                                                                  PlayTriggerPrefab(to, prefab["Hit"]);
 
                                                                                                  // Once the hit lands, that target's beam particles
                                                                                                  // are removed.
                                                                                                  ParticleSystem[] ps = beamStart.GetComponentsInChildren<ParticleSystem>();
-                                                                                                 foreach (ParticleSystem p in ps) { p.RemoveSelf(); }
+                                                                                                 foreach (ParticleSystem p in ps) { UnityEngine.Object.Destroy(p.gameObject); }
                                                                                              } );
                                                    }
                                                }, false );
@@ -262,6 +264,7 @@ namespace ZenviRen.DuelScene
         #endregion BeamToCharacterTrigger
 
         #region MissileToCharacterTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fires through EffectUtility.PlayMissile (eased, vibrating, counted missiles), a missile model this code does not hold.
         [Handler]
         void OnHandle(MissileToCharacterMessage msg)
         {
@@ -344,6 +347,7 @@ namespace ZenviRen.DuelScene
                 Holder.Add(seq2);
             }
         }
+#endif
         #endregion MissileToCharacterTrigger
 
         #region HeliCarrierStrikeTrigger
@@ -411,6 +415,13 @@ namespace ZenviRen.DuelScene
             Holder.Add(seq);
         }
         
+        // The car blows up on the slot it reached: the hit plays there and the car goes back to
+        // the pool.
+        void CarExplode(Slot target, TriggerPrefab hitPrefab, GameObject carObject)
+        {
+            PlayTriggerPrefab(target, hitPrefab);
+            EffectPrefabPool.Despawn(carObject);
+        }
         #endregion CarImpact Trigger
 
         #region BaronsStrikeTrigger
@@ -428,6 +439,13 @@ namespace ZenviRen.DuelScene
             DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () => PlayTriggerPrefab( targets, prefab["Effect"]), false);
         }
         #endregion BaronsStrikeTrigger
+
+        // Plays the prefab on every slot of the list.
+        void PlayTriggerPrefab(List<Slot> slots, TriggerPrefab prefab)
+        {
+            foreach (var slot in slots)
+                PlayTriggerPrefab(slot, prefab);
+        }
         
         #region HulkFrenzy
         [Handler]
@@ -446,6 +464,7 @@ namespace ZenviRen.DuelScene
         #endregion HulkFrenzy
 
         #region AbsorbingManTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: ends through RunUiCoroutines on the character's HealthText, a UI-coroutine step whose body the code does not hold.
         [Handler]
         void OnHandle(AbsorbingManTriggerMessage msg)
         {
@@ -512,6 +531,7 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["UiDelay"], ()=>RunUiCoroutines(myUi, hpUiPosition), false);            
         }
+#endif
         #endregion AbsorbingManTrigger
         
     }

@@ -181,6 +181,7 @@ using DG.Tweening;
             DOVirtualEx.DelayedCallFix(timing["HitEffectStartTime"], () => PlayTriggerPrefab(toSlot, prefab["ShoutSlot"], null));
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: ends the turn's action through NowTurn.EndAction, a turn object this presentation model does not hold (shots here end by duration).
         [Melvezo.Handler]
         void GravityMine(GravityMineMessage msg)
         {
@@ -217,6 +218,7 @@ using DG.Tweening;
             // finished.
             DOVirtualEx.DelayedCallFix(msg.StartDelay, NowTurn.EndAction);
         }
+#endif
 
         [Melvezo.Handler]
         void SwapCharacterCoulson(CoulsonSwapMessage msg)
@@ -232,7 +234,7 @@ using DG.Tweening;
         [Melvezo.Handler]
         void CaptinAmericaThrowShield(CaptainAmericaTriggerMessage msg)
         {
-            Characters.Character character = msg.From.Character;
+            Character character = msg.From.Character;
             var timing = msg.Trigger.TriggerTiming;
             var easing = msg.Trigger.TriggerEasing;
             var prefab = msg.Trigger.TriggerPrefab;
@@ -349,8 +351,8 @@ using DG.Tweening;
             var target = msg.Targets[0];
             // Both bolts use the ShootPivot position: A plays there under the shooter, B is
             // stretched from there to the target.
-            DOVirtualEx.DelayedCallFix(timing["ShootStartTime"], () => CreateAtPivot("ShootPivot", prefab["ShootBoltA"].PrefabName, from));
-            DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => ShootAtPivot("ShootPivot", prefab["ShootBoltB"].PrefabName, from, target));
+            DOVirtualEx.DelayedCallFix(timing["ShootStartTime"], () => CreateAtPivot("ShootPivot", prefab["ShootBoltA"].Prefab, from));
+            DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => ShootAtPivot("ShootPivot", prefab["ShootBoltB"].Prefab, from, target));
         }
 
         [Melvezo.Handler]
@@ -361,7 +363,7 @@ using DG.Tweening;
 
             DOVirtualEx.DelayedCallFix(timing["ShockerEffectStartTime"], () => PlayTriggerPrefab(msg.From, prefab["LightningStorm"], null));
             var target = msg.Targets[0];
-            DOVirtualEx.DelayedCallFix(timing["ShootStartTime"], () => ShootAtPivot("LightningPivot", prefab["LightningStrike"].PrefabName, msg.From, target));
+            DOVirtualEx.DelayedCallFix(timing["ShootStartTime"], () => ShootAtPivot("LightningPivot", prefab["LightningStrike"].Prefab, msg.From, target));
             DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => PlayTriggerPrefab(target, prefab["LightningHit"], null));
         }
         

@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
 {
         internal partial class TriggerShotModule : TriggerShotModuleBase
         {
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/FindRootEffect/BattlefieldBoard.ShowLinkOf/TriggerPresentationData.RootTargetPivot, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             /// <summary>
             /// Handlers are found through the Handler attribute; NoInlining keeps each one a
             /// separate method that the JIT will not inline into a caller.
@@ -39,7 +40,9 @@ namespace ZenviRen.DuelScene
                         msg.BattlefieldBoard.ShowLinkOf(msg.Trigger.RootTargetPivot), timing["end"] - 0.2f);
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CharacterEffect/SpeedLine, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void RhinoPreHandle(RhinoPrePresentationTriggerMessage msg)
@@ -62,6 +65,7 @@ namespace ZenviRen.DuelScene
                     SpeedLine(prefab["Speedline"]);    
                 });
             }
+#endif
             
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -89,6 +93,7 @@ namespace ZenviRen.DuelScene
                 });
             }
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/BattlefieldBoard.GetEnemyCharacterBoards/BattlefieldBoard.Transform/MakePositions/BattlefieldBoard.CellDistance/CalamitousPortalEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(CalamitousPortalTriggerMessage msg)
@@ -141,7 +146,9 @@ namespace ZenviRen.DuelScene
                     }
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/BladeEffect/AbsorbEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void BladeEricHandle(BladeEricBrooksTriggerMessage msg)
@@ -190,7 +197,9 @@ namespace ZenviRen.DuelScene
                     AbsorbEffect(fromCharacter, num:5);
                 });
             }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/EnemyTraceMainCharacter/TargetCameraShake, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
              [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void ExecutionerHandle(SkurgeExecutionerTriggerMessage msg)
@@ -217,7 +226,9 @@ namespace ZenviRen.DuelScene
                     CharacterPlayDamaged(msg.FirstTarget.Character, msg.Trigger.HitData, prefab["Hit"]);    
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/TargetCameraShake, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(SifTriggerMessage msg)
@@ -242,7 +253,9 @@ namespace ZenviRen.DuelScene
                     CharacterPlayDamaged(msg.FirstTarget.Character, msg.Trigger.HitData, prefabs["Cut"]);    
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/EnemyTraceMainCharacter/SoulManaChange/Team, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void LokiHandle(LokiTriggerMessage msg)
@@ -265,7 +278,9 @@ namespace ZenviRen.DuelScene
                     }
                 );
             }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/TargetCameraShake/CardDesc.Team, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void SquirrelGirlHandle(SquirrelGirlTriggerMessage msg)
@@ -286,6 +301,7 @@ namespace ZenviRen.DuelScene
                     TargetCameraShake(msg.FirstTarget, character.Card.Team);
                 });
             }
+#endif
             
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -294,7 +310,7 @@ namespace ZenviRen.DuelScene
                 // No timing data is used: the centre target blinks red and every target in the
                 // list blinks white immediately. The centre target is not excluded from the list,
                 // so if it is also listed it receives both blinks.
-                var character = msg.CenterTarget.Character;
+                var character = msg.Target.Character;
                 EffectFactory.RedBlink(character);
                 
                 foreach (var slot in msg.Targets)
@@ -305,6 +321,7 @@ namespace ZenviRen.DuelScene
                 }
             }
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/ProjectileEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(TyphoidMaryTriggerMessage msg)
@@ -335,7 +352,9 @@ namespace ZenviRen.DuelScene
                     }
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/SpiralClockEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(PurpleManTriggerMessage msg)
@@ -368,7 +387,9 @@ namespace ZenviRen.DuelScene
                     }
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/CardDesc.OwnerCharacter, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(SandmanTriggerMessage msg)
@@ -393,7 +414,9 @@ namespace ZenviRen.DuelScene
                 });
                 
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/ProjectileEffect/BattlefieldBoard.StealEnemySlot, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(BlackWidowTriggerMessage msg)
@@ -420,7 +443,9 @@ namespace ZenviRen.DuelScene
                 
                 DOVirtualEx.DelayedCallFix(timing["EndTime"], () => { });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/ProjectileEffect/BattlefieldBoard.StealEnemySlot/SpiralClockEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(JessicaJonesTriggerMessage msg)
@@ -459,7 +484,9 @@ namespace ZenviRen.DuelScene
                     
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/DissolveEffect/SlotWavyEffect/Slot.AppliedCard/EachWavyEffect/Thugs4Lyfe, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void ThanosHandle(ThanosTriggerMessage msg)
@@ -510,7 +537,9 @@ namespace ZenviRen.DuelScene
                     }
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/EnemyTraceMainCharacter/BattlefieldBoard.GetCenterPosition/DoctorOctoupsTentacles, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void DoctorOctoupsHandle(DoctorOctopusTriggerMessage msg)
@@ -536,7 +565,9 @@ namespace ZenviRen.DuelScene
                     DoctorOctoupsTentacles(center, msg.Trigger.TriggerPrefab["Ground"], msg.Trigger.TriggerPrefab["Tentacle"]);
                 });
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/CarnageEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void CarnageHandle(VenomEdwardBrockTriggerMessage msg)
@@ -604,7 +635,9 @@ namespace ZenviRen.DuelScene
                     }
                 }); 
             }
+#endif
             
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerActivate/CharacterEffect/DormammuPreEffect/Slot.Team/DormammuEffect, helpers of another presentation model (TriggerActivate/CharacterEffect family) that this code does not hold.
             [Handler]
             [MethodImpl(MethodImplOptions.NoInlining)]
             void OnHandle(DormammuTriggerMessage msg)
@@ -633,5 +666,6 @@ namespace ZenviRen.DuelScene
                     
                 });
             }
+#endif
         }
 }   

@@ -17,6 +17,7 @@ namespace ZenviRen.DuelScene
 
         #region MessageHandle
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnHitPunisher, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void PunisherHandle(PunisherTriggerMessage msg)
         {
@@ -30,7 +31,9 @@ namespace ZenviRen.DuelScene
                 OnHitPunisher(msg, fromCharacter);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnHitKickedOut/OnSlotBreakKickedOut/OnSlotBreakKickedOut2, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void KickedOutHandle(KickedOutTriggeMessage msg)
         {
@@ -55,7 +58,9 @@ namespace ZenviRen.DuelScene
             });
 
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectRaid/OnEffectRaidRightLeft, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void RaidandCaptureHandle(RaidandCaptureTriggerMessage msg)
         {
@@ -71,7 +76,9 @@ namespace ZenviRen.DuelScene
                 OnEffectRaidRightLeft(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnDelayedArrow2, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void ShapShootersArrowHandle(SharpshootersArrowTriggerMessage msg)
         {
@@ -103,7 +110,9 @@ namespace ZenviRen.DuelScene
             }
 
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnDelayedArrow2/OnEffectOn, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void OnHandle(TargetLockedTriggerMessage msg)
         {
@@ -130,7 +139,9 @@ namespace ZenviRen.DuelScene
                 seq.AppendIntervalFix(timing.GetOrDefault("ArrowDelay", 0f));
             }
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls AddCharacterEffect/RotateCharacter and Character.ModeMachine, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void OnHandle(DoctorStrangeTriggerMessage msg)
         {
@@ -157,6 +168,8 @@ namespace ZenviRen.DuelScene
                 msg.From.Character.ModeMachine.PlayMode("ident_01");
             });
         }
+#endif
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls PlaceItem, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void AsgardianHerbsHandle(AsgardianHerbsTriggerMessage msg)
         {
@@ -167,7 +180,9 @@ namespace ZenviRen.DuelScene
             });
 
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls AddCardEffect, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(AncientOneTriggerMessage msg)
         {
@@ -179,7 +194,9 @@ namespace ZenviRen.DuelScene
                 AddCardEffect(msg.From, prefab["EffectPrefabName"], timing["Duration"]);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectFlameOfTheFaltine, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(FlamesOfTheFaltineTriggerMessage msg)
         {
@@ -191,7 +208,9 @@ namespace ZenviRen.DuelScene
                 OnEffectFlameOfTheFaltine(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls PlayHeal, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(RegenerativeSporeTriggerMessage msg)
         {
@@ -201,7 +220,9 @@ namespace ZenviRen.DuelScene
                 PlayHeal(msg.From.Character);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls RandomHealIntervalM/IntervalRandomDamageM, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void SimpleRandomAttackWithIntervalMHandle(SimpleRandomAttackWithIntervalMessage msg)
         {
@@ -226,7 +247,9 @@ namespace ZenviRen.DuelScene
                 IntervalRandomDamageM(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls PlayHealRandomColor, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void GuideToTheAfterlifeHandle(GuideToTheAfterlifeTriggerMessage msg)
         {
@@ -236,6 +259,7 @@ namespace ZenviRen.DuelScene
                 PlayHealRandomColor(msg.From.Character);
             });
         }
+#endif
 
         [Melvezo.Handler]
         void PhalanxVirusHadle(PhalanxVirusTriggerMessage msg)
@@ -249,6 +273,7 @@ namespace ZenviRen.DuelScene
             }
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectSworm/OnHitSworm, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void OnHandle(HydrasElectromagneticExplosiveTriggerMessage msg)
         {
@@ -263,7 +288,9 @@ namespace ZenviRen.DuelScene
                 OnHitSworm(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectBomb, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(PumpkinBombDeliveryTriggerMessage msg)
         {
@@ -311,7 +338,9 @@ namespace ZenviRen.DuelScene
                 }
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectChainLightning, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(ChainLightningTriggerMessage msg)
         {
@@ -325,7 +354,9 @@ namespace ZenviRen.DuelScene
                 OnEffectChainLightning(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls OnEffectLightningFirst/OnEffectLightningSecond, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void OnHandle(LightningStormTriggerMessage msg)
         {
@@ -348,7 +379,9 @@ namespace ZenviRen.DuelScene
                 OnEffectLightningSecond(msg);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls ProcessEffect/HitEffect/OnEffectCardTarget, step methods whose bodies the code does not hold.
         [Melvezo.Handler]
         void OnHandle(EnchantressAmoraTriggerMessage msg)
         {
@@ -379,7 +412,9 @@ namespace ZenviRen.DuelScene
                 OnEffectCardTarget(msg, timing);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls HitDestroyer, a step method whose body the code does not hold.
         [Melvezo.Handler]
         void OnHandle(DestroyerTriggerMessage msg)
         {
@@ -393,6 +428,7 @@ namespace ZenviRen.DuelScene
                 HitDestroyer(prefab, fromCharacter, fromBillboard);
             });
         }
+#endif
         #endregion
 
     }

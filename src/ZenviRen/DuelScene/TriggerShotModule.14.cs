@@ -17,6 +17,7 @@ namespace ZenviRen.DuelScene
     internal partial class TriggerShotModule : TriggerShotModuleBase
     {
         #region TriggerCallback
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls HitData/SlotCharacter/播放加护符特效/播放附加属性贴图/播放本体特效/震动格子/播放击中, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(DevilDinosaurTriggerMessage msg)
         {
@@ -51,7 +52,9 @@ namespace ZenviRen.DuelScene
                  播放击中(easing, msg.Targets);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerPrefabs/白色防护罩/展示护盾/播放护盾展示特效, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(OdinTriggerMessage msg)
         {
@@ -75,6 +78,7 @@ namespace ZenviRen.DuelScene
                 播放护盾展示特效(prefabs["Show"].Prefab, msg.Targets);
             });
         }
+#endif
 
         [Handler]
         private void LivingFlame(LivingFlameMessage msg)
@@ -94,6 +98,7 @@ namespace ZenviRen.DuelScene
             DirectorTool.PlayOnce("Prefabs/FX/Fx_SimpleFadeOutLong", UiLayers);
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls HitData/shotHelaEyeWarning/shotHelaEye/playBeAttackedEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(FearOfDeathMessage msg)
         {
@@ -121,7 +126,9 @@ namespace ZenviRen.DuelScene
 
             Holder.Add(seq);
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playUnityEvent, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(FirstAidTriggerMessage msg)
         {
@@ -133,7 +140,9 @@ namespace ZenviRen.DuelScene
             seq.AppendIntervalFix(timing["HealStart"]);
             seq.AppendCallbackFix(() => { playUnityEvent(prefab); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playPartnerEffect/Note/shardSharingHeal, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(CleaTriggerMessage msg)
         {
@@ -152,7 +161,9 @@ namespace ZenviRen.DuelScene
                 shardSharingHeal(healInfo.HealAmount, healInfo.HealType, healInfo.healEffectTiming);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls SlotCharacter/CombinedWillpower/TriggerPresentationData.TriggerPower, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(CombinedWillpowerTriggerMessage msg)
         {
@@ -174,7 +185,9 @@ namespace ZenviRen.DuelScene
                 });
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls Battlefield.Row/Battlefield.Column/shotMeteorStrikeOnOneSection/skillName/TriggerPresentationData.TriggerPower/DriftStarStrikeMeteorStrikeInfo/EnemySlotEnum/Slot.CharacterBelongPlayerEnum, ..., step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void Onhandle(MeteorStrikeTriggerMessage msg)
         {
@@ -271,7 +284,9 @@ namespace ZenviRen.DuelScene
                 playMeteorHitEffect(dicDriftStarStrikeAttackslots);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playCharacterEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(StormSummoningTriggerMessage msg)
         {
@@ -301,7 +316,9 @@ namespace ZenviRen.DuelScene
                 playCharacterEffect(sparkEffectPath,()=>msg.From.Character.CharacterCenterTransform, 0);
             }));
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playFeedbackEffect/playCharacterShakeEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(SonicScreamMessage msg)
         {
@@ -337,7 +354,9 @@ namespace ZenviRen.DuelScene
             // independent of the "ScreamStart" interval appended before it.
             seq.InsertCallback(timing["CharacterShake"], () => { playCharacterShakeEffect(); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls visionEffect/iconEffectFly, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(MedusaTriggerMessage msg)
         {
@@ -353,7 +372,9 @@ namespace ZenviRen.DuelScene
                 iconEffectFly(msg.Trigger.TriggerPrefab, false, msg.Targets);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerPrefabs/FlyEffectCoro/TargetSelection/targetSelectionFinish, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(KingpinTriggerMessage msg)
         {
@@ -375,7 +396,9 @@ namespace ZenviRen.DuelScene
                 targetSelectionFinish(msg.Targets);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TriggerPrefabs/BattlefieldBoardModule/playLifeView/playGemEffect/playHpBarEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(GwenPoolTriggerMessage msg)
         {
@@ -402,7 +425,9 @@ namespace ZenviRen.DuelScene
                 playHpBarEffect();
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls sliderShakeEffect/freezeEffect/frontBoomEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(YmirTriggerMessage msg)
         {
@@ -415,7 +440,9 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["FrontBoomStartTime"], () => { frontBoomEffect(); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playEnterEffect/playHitEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(HellstormTriggerMessage msg)
         {
@@ -426,7 +453,9 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => { playHitEffect(prefab); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playBeamEffect/playCurtainHitEffect/playWholeShakingEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(DoctorVoodooJerichoDrummTriggerMessage msg)
         {
@@ -438,7 +467,9 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["ShakeStartTime"], () => { playWholeShakingEffect(); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls playBombHitEffect/playPkIconEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(GreenGoblinNormanOsbornTriggerMessage msg)
         {
@@ -456,7 +487,9 @@ namespace ZenviRen.DuelScene
             // centre target.
             DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () => { playPkIconEffect(from, centerTarget, onArriveBomb); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls spaceCutEffect/playCutEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(BlackBoltTriggerMessage msg)
         {
@@ -467,7 +500,9 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => { playCutEffect(); });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls SlotCharacter/playUmarEffect/playHitIconEffect/playHitEffect, step functions of another presentation model whose bodies this code does not hold.
         [Handler]
         private void OnHandle(UmarTriggerMessage msg)
         {
@@ -484,6 +519,7 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => { playHitEffect(); });
         }
+#endif
         #endregion
     }
 }

@@ -12,6 +12,7 @@ namespace ZenviRen.DuelScene
 
 	internal partial class TriggerShotModule : TriggerShotModuleBase
 	{
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/PlayShotResource, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		/// <summary>
 		/// Handlers take their delays from the trigger's TriggerTiming table, keyed by name; a
 		/// missing key throws KeyNotFoundException when the handler runs, before anything is
@@ -28,7 +29,9 @@ namespace ZenviRen.DuelScene
 				PlayShotResource(prefab.TriggerResource);
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/PlayShotResourceFadeOut/Character.CharacterSpineAVGComponent, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHadle(HelaTriggerMessage msg)
 		{
@@ -47,7 +50,9 @@ namespace ZenviRen.DuelScene
 				PlayShotResourceFadeOut(prefab.TriggerResource);
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/HitData/PlayShotResource/MonoDOAppender, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(GhostRiderTriggerMessage msg)
 		{
@@ -72,7 +77,9 @@ namespace ZenviRen.DuelScene
 				});
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls BattlefieldBoard.GetCharacterGetter/Slot.Type/MonoDOAppender/Melvezo.Audio/TemporaryCharacter/HitData, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(AntManTriggerMessage msg)
 		{
@@ -167,7 +174,9 @@ namespace ZenviRen.DuelScene
 				mainSeq.AppendCallbackFix(() => { });
 			}
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/ITarget/PlayShotResource/Melvezo.Audio/MonoDOAppender, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(WaspTriggerMessage msg)
 		{
@@ -242,7 +251,9 @@ namespace ZenviRen.DuelScene
 				});
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/ITarget/ghm/Character.Position/PlayShotResource/Melvezo.Audio/TriggerShotModule.SetPosition/Character.ResetCharacterParent, ..., names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(ShroudTriggerMessage msg)
 		{
@@ -332,7 +343,9 @@ namespace ZenviRen.DuelScene
 				createMaterialControlTween(false, myImage, timing["ShotOutDuration"]);
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/ITarget/ghn/Character.Position/PlayShotResource/Melvezo.Audio/Character.ResetCharacterParent/Character.SetIsVisible, ..., names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(CloakTriggerMessage msg)
 		{
@@ -407,7 +420,9 @@ namespace ZenviRen.DuelScene
 				createMaterialControlTween(false, myImage, timing["ShotOutDuration"]);
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/BillboardObject/PlayShotResource/FigureType, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(HeimdallTriggerMessage msg)
 		{
@@ -433,7 +448,9 @@ namespace ZenviRen.DuelScene
 				hud.OnResourceDelta(prefab["Resource"], resourcePos, "UI_Attacker_Resource_decrease", FigureType.Player);
 			}, false);
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls BillboardObject/FigureType/PerformanceData, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(TacticalRetrievalTriggerMessage msg)
 		{
@@ -454,6 +471,7 @@ namespace ZenviRen.DuelScene
 				hud.OnResourceDelta(PerformanceData.TriggerResourceCount, resourcePos, "UI_Attacker_Resource_decrease", FigureType.Player);
 			});
 		}
+#endif
 
 		[Handler]
 		private void OnHandle(ElecktraPreTriggerMessage msg)
@@ -512,6 +530,7 @@ namespace ZenviRen.DuelScene
 			});
 		}
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/ITarget/PlayShotResource/PlayShotResourceFadeOut/Melvezo.Audio, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(FalconTriggerMessage msg)
 		{
@@ -558,7 +577,9 @@ namespace ZenviRen.DuelScene
 				});
 			}
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls TemporaryCharacter/PlayShotResourceFadeOut/Melvezo.Audio/MonoDOAppender/PlayShotResource, names of another presentation model (temporary characters, shot resources, Melvezo.Audio) that this code does not hold.
 		[Handler]
 		private void OnHandle(MoonDragonTriggerMessage msg)
 		{
@@ -587,5 +608,6 @@ namespace ZenviRen.DuelScene
 				}
 			}, false);
 		}
+#endif
 	}
 }

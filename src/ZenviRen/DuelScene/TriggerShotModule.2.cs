@@ -7,7 +7,7 @@ using DG.Tweening;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using IxmeZa;
-using PoolSpawnExtensions = IxmeZa.PoolSpawnExtensions;
+using Melvezo;
 
 namespace ZenviRen.DuelScene
 {
@@ -15,6 +15,7 @@ namespace ZenviRen.DuelScene
     {
         #region 輿懍匼胯
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fires through TriggerProjectile/RotationType and offsets by GyroManager and CurrentBattleClient, a projectile/gyro/battle-client model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle( WarMachineCombatMessage msg )
         {
@@ -79,6 +80,7 @@ namespace ZenviRen.DuelScene
                 triggerBlinkSequence.AppendIntervalFix( timing["MissileDelay"] * UnityEngine.Random.Range( 0.9f, 1.1f ) );
             }
         }
+#endif
 
 
         [Melvezo.Handler]
@@ -159,13 +161,14 @@ namespace ZenviRen.DuelScene
 
             var slotWorld = PlayTriggerPrefab( msg.From, msg.Data.Prefab["Slot"] );
             IxmeZa.DOTweenEx.ToFloat(
-                from: 0.0f,
-                to: 1.0f,
-                dura: 3.0f,
-                act: ( f ) => {
+                startValue: 0.0f,
+                endValue: 1.0f,
+                duration: 3.0f,
+                onUpdate: ( f ) => {
                 } );
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: moves blades through BladeProjData/GetProjData/MoveBlade, a blade projectile model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle( EricBrooksCombatLeaderMessage msg )
         {
@@ -206,6 +209,7 @@ namespace ZenviRen.DuelScene
                 PlayTriggerPrefabAt( msg.From, prefab["Absorb"], headPosition );
             } );
         }
+#endif
 
         [Melvezo.Handler]
         private void OnHandle( CaptainAmericaCombatLeaderMessage msg )
@@ -241,7 +245,7 @@ namespace ZenviRen.DuelScene
             var sequence = DOTween.Sequence();
             sequence.Append( shield.transform.DOMove( firstPos, timing["ToLeaderDuration"] ).SetEase( easing["ToLeaderEasing"] ) );
             sequence.AppendCallbackFix( () => {
-                PlayTriggerPrefab( msg.From, prefab["Attack"], firstPos );
+                PlayTriggerPrefab( msg.From, prefab["Attack"] ).transform.position = firstPos;
             } );
 
             //방패 Hit이펙트
@@ -251,7 +255,7 @@ namespace ZenviRen.DuelScene
                 sequence.Append( shield.transform.DOMove( targetPos, timing["EachBounceDuration"] ).SetEase( easing["EachBounceEasing"] ) );
 
                 sequence.AppendCallbackFix( () => {
-                    PlayTriggerPrefab( msg.From, msg.Data.Prefab["Attack"], targetPos );
+                    PlayTriggerPrefab( msg.From, msg.Data.Prefab["Attack"] ).transform.position = targetPos;
                 } );
             }
 
@@ -261,9 +265,10 @@ namespace ZenviRen.DuelScene
             //쉴드 프리팹 반환
             var projController = shield.GetComponent<ProjectileController>();
             // The shield is released only after the return leg finishes.
-            sequence.AppendCallbackFix( () => projController.OnKill() );
+            sequence.AppendCallbackFix( () => projController.CompleteAction() );
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fires through ProjectileShot.CreateMulti/ProjectileControllerUtils/PlayerReturn, a multi-projectile model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle( FireMultipleProjectileCombatLeaderMessage msg )
         {
@@ -324,6 +329,7 @@ namespace ZenviRen.DuelScene
                 sequence.AppendIntervalFix(timing["EachFireDelay"]);
             }
         }
+#endif
 
         [Melvezo.Handler]
         private void OnHandle( SwingCombatMessage msg )
@@ -455,10 +461,10 @@ namespace ZenviRen.DuelScene
             var offsetObj = PlayTriggerPrefab( msg.From, prefabs["Swing"] );
 
             IxmeZa.DOTweenEx.ToFloat(
-                from: 0.0f,
-                to: 0.0f,
-                dura: 3.0f,
-                act: ( f ) => {
+                startValue: 0.0f,
+                endValue: 0.0f,
+                duration: 3.0f,
+                onUpdate: ( f ) => {
                 } );
         }
 

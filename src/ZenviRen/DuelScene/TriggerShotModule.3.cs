@@ -55,6 +55,7 @@ namespace ZenviRen.DuelScene
             Handgo.transform.localEulerAngles = Handgo.transform.localEulerAngles.OverrideY(xAngle);
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: scans through GameEntityType/BattleComponent.OverlaySpot/Slot.Team, a battle-entity model this code does not hold.
         [Handler]
         void OnHandle(SpotCombatLeaderMessage msg)
         {
@@ -99,6 +100,7 @@ namespace ZenviRen.DuelScene
             {
             });
         }
+#endif
 
         [Handler]
         void OnHandle(ThunderBallCombatMessage msg)
@@ -133,7 +135,7 @@ namespace ZenviRen.DuelScene
             DOVirtualEx.DelayedCallFix(timingPresData["BallStartTime"], delegate
             {
                 TriggerPrefab attackPresData = prefab["Attack"];
-                GameObject ballGo = GameObject.Instantiate(attackPresData.Prefab, Root.transform);
+                GameObject ballGo = GameObject.Instantiate(BundleResources.Load<GameObject>(attackPresData.Prefab), Root.transform);
 
                 // These sectors must match the ones that pick directionStr, so the ball's Z
                 // rotation agrees with the loaded animation. Top maps to 0, Right to 90, Bottom to
@@ -282,10 +284,11 @@ namespace ZenviRen.DuelScene
                 go.transform.position = new Vector3(0, 0, 0);
                 // An attacker that is not an Ally has the sorting order raised by 4, which draws
                 // its distortion above one from an Ally.
-                go.GetComponent<SpriteRenderer>().sortingOrder += msg.From.Team.IsSameType(TeamType.Ally) ? 0 : 4;
+                go.GetComponent<SpriteRenderer>().sortingOrder += msg.From.PlayerNo == DuelSceneMainModule.MyPlayerNo ? 0 : 4;
             });
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: sorts the return effect through EffectSortingLayering.FindFWDFigureImageTransform, a sorting-layer model this code does not hold.
         [Handler]
         void OnHandle(WaspCombatLeaderMessage msg)
         {
@@ -332,6 +335,7 @@ namespace ZenviRen.DuelScene
                 character.FigureImageTransform.gameObject.SetActive(true);
             });
         }
+#endif
 
         [Handler]
         void OnHandle(VenomCombatMessage msg)
@@ -349,7 +353,7 @@ namespace ZenviRen.DuelScene
         {
             Dictionary<string, TriggerPrefab> prefab = msg.Data.Prefab;
 
-            ProjectilePrefabData missilePresData = msg.Data.ProjectileData.GetData(ProjectileType.Missile);
+            ProjectileBaseData missilePresData = msg.Data.ProjectileData.GetData(ProjectileType.Missile);
             float missileCount = missilePresData.FloatData["Count"];
 
             float delay = missilePresData.FloatData["Delay"];
@@ -418,7 +422,7 @@ namespace ZenviRen.DuelScene
 
             // Each rotation axis reads its own table through GetEuler with the same attack angle,
             // so all three components follow one direction.
-            Func<float, Dictionary<int, float>, float> getEuler = GetEuler;
+            Func<float, Dictionary<int, float>, float> getEuler = ShiftDegreeByOrigin;
 
             Vector3 attackerPos = msg.From.transform.position;
             Vector3 targetPos = msg.TargetPosition;
@@ -446,6 +450,15 @@ namespace ZenviRen.DuelScene
             slashGo.transform.localEulerAngles = effectRotation;
         }
 
+        // Reads a table keyed by 45-degree steps, blending linearly between the two steps around
+        // the angle (the 360 key closes the circle).
+        float ShiftDegreeByOrigin(float angle, Dictionary<int, float> table)
+        {
+            int lower = Mathf.Clamp((int)(angle / 45f) * 45, 0, 315);
+            return Mathf.Lerp(table[lower], table[lower + 45], (angle - lower) / 45f);
+        }
+
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: shakes through CameraEffectComponent and reads PresentationBundle/BundleData and tween Id, a camera/bundle model this code does not hold.
         [Handler]
         void OnHandle(VenomTentacleCombatLeaderMessage msg)
         {
@@ -554,6 +567,7 @@ namespace ZenviRen.DuelScene
                 onReturnAction(rightTentacle, rightTentacle.transform.position + new Vector3(0f, 10f, 0f));
             });
         }
+#endif
 
     }
 }

@@ -112,7 +112,7 @@ namespace ZenviRen.DuelScene
 			seq.AppendCallbackFix(() =>
 			{
 				if (isMuted == false)
-					Sound.ResourceEarned.OneShot();
+					hud.PlayResourcesVoice(execution.ResultResourceCount, execution.ChangeResourceCount);
 			});
 			seq.AppendIntervalFix(projData.Duration);
 			// Both the final count and the change are passed, so the board can show the result and
@@ -132,7 +132,7 @@ namespace ZenviRen.DuelScene
 			{
 				ProcessColorVariation(resourcePiece.GameObject, projectilePrefab);
 			}
-			resourcePiece.Fire(FrontLayerCanvas, startPosition, endPosition);
+			resourcePiece.Fire(FrontLayerCanvas, startPosition, endPosition, null);
 		}
 
 		/// <summary>
@@ -146,9 +146,9 @@ namespace ZenviRen.DuelScene
 			var timing = msg.Timing;
 			var prefab = msg.Prefab;
 
-			IxmeZa.DOVirtualEx.DelayedCallFix(timing["RhinoEffectStartTime"], () => character.ShowTriggerPrefab(prefab["Shoot"]));
+			IxmeZa.DOVirtualEx.DelayedCallFix(timing["RhinoEffectStartTime"], () => PlayTriggerPrefab(character, prefab["Shoot"]));
 
-			IxmeZa.DOVirtualEx.DelayedCallFix(timing["SpeedlineStartTime"], () => character.ShowTriggerPrefab(prefab["Speedline"]));
+			IxmeZa.DOVirtualEx.DelayedCallFix(timing["SpeedlineStartTime"], () => PlayTriggerPrefab(character, prefab["Speedline"]));
 		}
 
 		/// <summary>
@@ -321,10 +321,11 @@ namespace ZenviRen.DuelScene
 				// Only the first target's position is passed, so msg.Targets must hold at least
 				// one entry when the delay ends. FireResourceToBoard does not use this start
 				// position.
-				FireResourceToBoard(msg.Execution, msg.From.PlayerNo, msg.Targets[0].transform.position);
+				FireResourceToBoard(msg.SetPlayerResourceCount, msg.From.PlayerNo, msg.Targets[0].transform.position);
 			});
 		}
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: moves the card through execution positions (PositionSlotBefore/PositionHandAfter/PositionDiscardAfter) and Slot.IsHand that this model's SetPlayerResourceCount and Slot do not hold.
 		/// <summary>
 		/// Handles the trigger effect of War Machine.
 		/// </summary>
@@ -348,7 +349,7 @@ namespace ZenviRen.DuelScene
 			// Shoot!!!
 			IxmeZa.DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () =>
 			{
-				character.ShowTriggerPrefab(prefab["Shoot"]);
+				PlayTriggerPrefab(character, prefab["Shoot"]);
 			});
 
 			IxmeZa.DOVirtualEx.DelayedCallFix(timing["ToHandStartTime"], () =>
@@ -361,7 +362,7 @@ namespace ZenviRen.DuelScene
 			//다음 화이트
 			IxmeZa.DOVirtualEx.DelayedCallFix(
 				timing["SecondWhiteStartTime"],
-				() => character.ShowTriggerPrefab(prefab["Shoot"])
+				() => PlayTriggerPrefab(character, prefab["Shoot"])
 				);
 
 
@@ -376,6 +377,7 @@ namespace ZenviRen.DuelScene
 			);
 
 		}
+#endif
 
 		/// <summary>
 		/// Handles the trigger effect of Baron Zemo.
@@ -435,6 +437,14 @@ namespace ZenviRen.DuelScene
 
 			// 종료 시키다
 			Chore.Execute<PlayableDirectorHelper>(BlackPantherEndPresentation, reflectionHelper);
+		}
+
+		// The reflection stays until the reflected attack lands, then its director is destroyed.
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		System.Collections.IEnumerator BlackPantherEndPresentation(PlayableDirectorHelper helper)
+		{
+			yield return WaitFor.Message<BlackPantherReflectAttackTriggerMessage>(null);
+			ZenviRen.CommonTools.DirectorTool.Destroy(helper.gameObject);
 		}
 	}
 }

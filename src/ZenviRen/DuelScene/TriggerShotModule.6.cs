@@ -98,7 +98,7 @@ namespace ZenviRen.DuelScene
         {
             var prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            HitData hitData = msg.Trigger.HitData;
+            CharacterHitData hitData = msg.Trigger.HitData;
             Vector3 fromPos = msg.From.transform.position;
             Vector3 targetPos = msg.Target.transform.position;
             Vector3 direction = targetPos - fromPos;
@@ -117,8 +117,8 @@ namespace ZenviRen.DuelScene
             // The hit and damage particles share one delay, so they land together on the target.
             DOVirtualEx.DelayedCallFix(timing["HitDelay"], () =>
             {
-                StartParticleHitShot(msg.Target, hitData, prefab["Hit"]);
-                StartParticleHitShot(msg.Target, hitData, prefab["Damage"]);
+                CharacterPlayDamaged(msg.Target.Character, hitData, prefab["Hit"]);
+                CharacterPlayDamaged(msg.Target.Character, hitData, prefab["Damage"]);
             }, false);
         }
 
@@ -159,12 +159,12 @@ namespace ZenviRen.DuelScene
             // only from the timing data.
             DOVirtualEx.DelayedCallFix(timing["CopyFromStartTime"], () =>
             {
-                StartParticleHitShot(msg.From, msg.Trigger.HitData, prefab["CopyFrom"]);
+                CharacterPlayDamaged(msg.From.Character, msg.Trigger.HitData, prefab["CopyFrom"]);
             }, false);
 
             DOVirtualEx.DelayedCallFix(timing["CopyToStartTime"], () =>
             {
-                StartParticleHitShot(msg.Target, msg.Trigger.HitData, prefab["CopyTo"]);
+                CharacterPlayDamaged(msg.Target.Character, msg.Trigger.HitData, prefab["CopyTo"]);
             }, false);
 
             DOVirtualEx.DelayedCallFix(timing["BuffStartTime"], () =>
@@ -173,12 +173,13 @@ namespace ZenviRen.DuelScene
             }, false);
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: drives another game's battle model (MonoSingleton<PlayerManager>, PokeMonBattleManager, BattleSceneDirector, Character.Leader.CardLeaderParameter, ActionTriggerPresenterTransform).
         [Handler]
         void OnHandle(OdinBattleLineTauntTriggerMessage msg)
         {
             var prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            string easing = msg.Trigger.TriggerEasing;
+            var easing = msg.Trigger.TriggerEasing;
 
             Character character = msg.From.Character;
 
@@ -259,13 +260,15 @@ namespace ZenviRen.DuelScene
                 PlayTriggerPrefab(msg.From, prefab["Noise03"], null);
             }, false);
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays on Character.ActionTriggerPresenterTransform and by Transform, a leader-presenter model this code does not hold (pair of the taunt handler).
         [Handler]
         void OnHandle(OdinBattleLineTauntResolveTriggerMessage msg)
         {
             var prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            string easing = msg.Trigger.TriggerEasing;
+            var easing = msg.Trigger.TriggerEasing;
 
             Character character = msg.From.Character;
 
@@ -327,13 +330,14 @@ namespace ZenviRen.DuelScene
                 msg.From.Character.FigureImageTransform.DOShakePosition(timing["ShakeDuration"], timing["ShakeStrength"], (int)timing["ShakeVibrato"]);
             }, false);
         }
+#endif
 
         [Handler]
         void OnHandle(AgamottoSummonTokenTriggerMessage msg)
         {
             Dictionary<string, TriggerPrefab> prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            string easing = msg.Trigger.TriggerEasing;
+            var easing = msg.Trigger.TriggerEasing;
 
             foreach (var item in msg.Targets)
             {
@@ -372,7 +376,7 @@ namespace ZenviRen.DuelScene
         {
             Dictionary<string, TriggerPrefab> prefab = msg.Trigger.TriggerPrefab;
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            string easing = msg.Trigger.TriggerEasing;
+            var easing = msg.Trigger.TriggerEasing;
 
             DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () =>
             {
@@ -576,8 +580,8 @@ namespace ZenviRen.DuelScene
 
             DOVirtualEx.DelayedCallFix(timing["HitTiming"], () =>
             {
-                StartParticleHitShot(msg.Target, msg.Trigger.HitData, prefab["Hit"]);
-                StartParticleHitShot(msg.Target, msg.Trigger.HitData, prefab["Damage"]);
+                CharacterPlayDamaged(msg.Target.Character, msg.Trigger.HitData, prefab["Hit"]);
+                CharacterPlayDamaged(msg.Target.Character, msg.Trigger.HitData, prefab["Damage"]);
             }, false);
 
 

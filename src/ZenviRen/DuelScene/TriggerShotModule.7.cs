@@ -13,7 +13,6 @@ using UiParticles;
 using UnityEngine;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;
-using static ZenviRen.Helper.TweenerEngineHelper;
 using static EvtaRel.PlayerNoExtMethod;
 
 namespace ZenviRen.DuelScene
@@ -21,6 +20,7 @@ namespace ZenviRen.DuelScene
 	using static ZenviRen.Data.DB;
 	internal partial class TriggerShotModule : TriggerShotModuleBase
 	{
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls HandlePresentation/Effect/GetThanosImages and msg.MyLeader, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(ThanosLeaderSkillTriggerMessage msg)
 		{
@@ -34,7 +34,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["ShakeStartTime"], () => {	HandlePresentation(GetThanosImages()); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls WebShotStart/HitEffect/WebReturnStart/WebShotEnd and msg.MyLeader, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(SpiderManLeaderSkillTriggerMessage msg)
 		{
@@ -119,7 +121,9 @@ namespace ZenviRen.DuelScene
 			// shorter than WebReturnStartTime.
 			DOVirtualEx.DelayedCallFix(msg.Trigger.Duration, () => { WebShotEnd(); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls BlackPantherSkillCast/BlackPantherSkillFire, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(BlackPantherLeaderSkillTriggerMessage msg)
 		{
@@ -131,6 +135,7 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => { BlackPantherSkillFire(); });
 		}
+#endif
 
 		[Handler]
 		void OnHandle(VenomLeaderSkillTriggerMessage msg)
@@ -165,6 +170,7 @@ namespace ZenviRen.DuelScene
 			}
 		}
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls IronManStart, a local step whose body the code does not hold.
 		[Handler]
 		void OnHandle(IronManLeaderSkillTriggerMessage msg)
 		{
@@ -174,6 +180,7 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["ResourceEffectStartTime"], () => { IronManStart(); });
 		}
+#endif
 
 		[Handler]
 		void OnHandle(WaspLeaderSkillTriggerMessage msg)
@@ -188,6 +195,7 @@ namespace ZenviRen.DuelScene
 			yield return null;
 		}
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls LeaderShot/Silence, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(EbonyMawSlienceTriggerMessage msg)
 		{
@@ -199,7 +207,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["TargetDebuffStartTime"], () => { Silence(msg.Targets); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls CorvusFire/Shake/Swipe/CorvusHit, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(CorvusTriggerMessage msg)
 		{
@@ -217,7 +227,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["HitStartTime"], () => { CorvusHit(); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls LeiKungChargeStart/LeiKungFire, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHadle(LeiKungTriggerMessage msg)
 		{
@@ -231,7 +243,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["FireStartTime"], () => { LeiKungFire(); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls BlackDwarf, a local step whose body the code does not hold.
 		[Handler]
 		void OnHandle(BlackDwarfTriggerMessage msg)
 		{
@@ -241,7 +255,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () => { BlackDwarf(); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls ThornPlant/MultiHitTask/OnHit/Disable/Enable, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(BlackMambaTriggerMessage msg)
 		{
@@ -263,7 +279,9 @@ namespace ZenviRen.DuelScene
 			// disabled for the time between those two points.
 			DOVirtualEx.DelayedCallFix(msg.Trigger.Duration, () => { Enable(msg.Targets); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls ShlouHit/Damage, local steps whose bodies the code does not hold.
 		[Handler]
 		void OnHandle(ShouLaoTriggerMessage msg)
 		{
@@ -277,7 +295,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["FireStartTime"],()=>{ Damage(hitData,msg); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls ThunderBallFire, a local step whose body the code does not hold.
 		[Handler]
 		void OnHandle(ThunderBallTriggerMessage msg)
 		{
@@ -287,7 +307,9 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["HitStartTime"],()=>{ ThunderBallFire(); });
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls LeaderShot and CardImage.Instance/ShaderPropertyID, a local step and a card-image model the code does not hold.
 		[Handler]
 		void OnHandle(BlackoutTriggerMessage msg)
 		{
@@ -367,7 +389,9 @@ namespace ZenviRen.DuelScene
 				myImage.material = null;
 			});
 		}
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: calls ProximaScanStart, a local step whose body the code does not hold.
 		[Handler]
 		void OnHandle(ProximaTriggerMessage msg)
 		{
@@ -377,6 +401,7 @@ namespace ZenviRen.DuelScene
 
 			DOVirtualEx.DelayedCallFix(timing["ScanStartTime"], () => { ProximaScanStart(); });
 		}
+#endif
 
 		void InitializeCutIn(GameObject obj, string cardName)
 		{

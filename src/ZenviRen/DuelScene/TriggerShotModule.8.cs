@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Character;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
@@ -9,17 +8,16 @@ using ZenviRen.Presentation;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using DG.Tweening;
-using Constants = EvtaRel.Constants.Constants;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Type = EvtaRel.Data.Type;
 namespace ZenviRen.DuelScene {
     partial class TriggerShotModule : TriggerShotModuleBase {
 
         #region OutsideTheBox
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: sets dialogs by id through SpeechBubble.SetDialog, a dialog-table model this code does not hold.
         [Handler]
         void OnHandle(OutsideTheBoxTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -67,9 +65,11 @@ namespace ZenviRen.DuelScene {
                 speechBubble.SetActive(false);
             });
         }
+#endif
         #endregion
 
         #region CardParenting
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: rotates msg.CardObject by CommonConstant through DOPKLocalRotate, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(OutsideTheBoxTriggerCardMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -86,9 +86,11 @@ namespace ZenviRen.DuelScene {
                 cardObj.transform.DOPKLocalRotate(CommonConstant.OutsideTheBoxCardRotationEnd, CommonConstant.OutsideTheBox, easing);
             });
         }
+#endif
         #endregion 
 
         #region UltronStyleDistributedProcessing
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: tints by PlayerRelative/Slot.IsMine through ParticleSpriteRenderer, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(UltronStyleDistributedProcessingTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -136,9 +138,11 @@ namespace ZenviRen.DuelScene {
                 });
             });
         }
+#endif
         #endregion
 
         #region ThunderGodsDescentTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: paints Device.SlotBg, moves editor-spawned objects by CommonConstant, waits through ConditionPresentation.DoWait/EffectPrefabPool.Recycle, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(ThunderGodsDescentTriggerMessage msg) {
               var timing = msg.Trigger.TriggerTiming;
@@ -192,10 +196,13 @@ namespace ZenviRen.DuelScene {
               // one second.
               Chore.Execute<Action>(ThunderGodsDescentWaitRecruitThor,wait);
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: helper of the ThunderGodsDescent handler above (ConditionPresentation.DoWait, Condition.Type).
         IEnumerator ThunderGodsDescentWaitRecruitThor(Action onRecruit) {
             yield return ConditionPresentation.DoWait(EvtaRel.Duel.Condition.Type.AethericBarrier.Id,onRecruit);
         }
+#endif
         #endregion
 
         #region MentalSubjugationChangeAttackHP
@@ -219,6 +226,7 @@ namespace ZenviRen.DuelScene {
         #endregion
 
         #region MentalSubjugationDamageTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays through TriggerUtility.PlayAnimation and msg.Duration, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(MentalSubjugationDamageTriggerMsg msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -248,9 +256,11 @@ namespace ZenviRen.DuelScene {
                 }
             });
         }
+#endif
         #endregion
 
         #region RewindTime
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: paints Device.SlotBg, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(RewindTimeTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -270,6 +280,7 @@ namespace ZenviRen.DuelScene {
                 }
             });
         }
+#endif
         #endregion
 
         #region BackInCryostasis
@@ -278,6 +289,7 @@ namespace ZenviRen.DuelScene {
         /// overwrite each other's saved position.
         /// </summary>
         Vector3 backInCryostasisEndPos;
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: moves Device/SlotBg pieces by CommonConstant through DoWhere/FrontLayerRoot/ColorVariation/ShortcutCommand, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(BackInCryostasisTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -378,9 +390,11 @@ namespace ZenviRen.DuelScene {
                 });
             });
         }
+#endif
         #endregion
 
         #region StunningVisualEffects
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: places effects through FindOrCreateEffectRoot and CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(StunningVisualEffectsTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -399,6 +413,7 @@ namespace ZenviRen.DuelScene {
                 }
             });
         }
+#endif
         #endregion    
 
         #region StunningVisualEffectsSlotBomb
@@ -452,12 +467,13 @@ namespace ZenviRen.DuelScene {
                     particle.Simulate(particle.time, true, true);
                 }
 
-                EffectPrefabPool.Recycle(clone);
+                EffectPrefabPool.Despawn(clone);
             });
         }
         #endregion
 
         #region LostPowerSource Start
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: places effects through FindOrCreateEffectRoot and CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(LostPowerSourceTriggerMessage_Start msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -477,6 +493,7 @@ namespace ZenviRen.DuelScene {
                 }
             });
         }
+#endif
 
         IEnumerator RemoveSlotChore(Action removeSlotEffects) {
             // Waiting one frame lets this frame's slot changes settle before the effects are
@@ -487,6 +504,7 @@ namespace ZenviRen.DuelScene {
         #endregion
 
         #region LostPowerSource_RemoveTrigger
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: places effects through FindOrCreateEffectRoot/AlarmTool/FrontLayerOverlayUnder and CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(LostPowerSourceTriggerMessage_RemoveTrigger msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -520,9 +538,11 @@ namespace ZenviRen.DuelScene {
                 }
             });
         }
+#endif
         #endregion
 
         #region LostPowerSource_Buff
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays through EffectPresentation/FrontLayerMain/SlotMono and CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(LostPowerSourceTriggerMessage_Buff msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -550,9 +570,11 @@ namespace ZenviRen.DuelScene {
                 });
             });
         }
+#endif
         #endregion
 
         #region Quake
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: spawns under FrontLayerOverlayOver scaled by CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(QuakeTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -570,9 +592,11 @@ namespace ZenviRen.DuelScene {
                 EffectPrefabPool.Spawn(prefab["Distortion"].Prefab, FrontLayerOverlayOver.transform, false);
             });
         }
+#endif
         #endregion
 
         #region SpiderWoman
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays through AnimationInfo/Pivot/PKAnimation/TriggerUtility/TimeScalerTool and CommonConstant, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(SpiderWomanTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -616,9 +640,11 @@ namespace ZenviRen.DuelScene {
                 TimeScalerTool.SlowDownCancel();
             });
         }
+#endif
         #endregion
 
         #region IronManBlackGold
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: spawns under FrontLayerRoot placed by CommonConstant with ColorVariation/ShortcutCommand, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(IronManBlackGoldTriggerMessage msg) {
             var timing = msg.Trigger.TriggerTiming;
@@ -660,6 +686,7 @@ namespace ZenviRen.DuelScene {
                     });
             });
         }
+#endif
         #endregion
         
         #region OnTriggerHitMessage
@@ -708,6 +735,7 @@ namespace ZenviRen.DuelScene {
 
         #region SpiderMan_PunkBlockAttack
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays through EffectPresentation and Layer.Instance, another game's presentation model this code does not hold.
         [Handler]
         void OnHandle(SpiderManPunkBlockAttackTriggerMessage msg) {
             var prefab = msg.Trigger.TriggerPrefab;
@@ -737,6 +765,7 @@ namespace ZenviRen.DuelScene {
             // once.
             Chore.Execute<Action, int>(OnTriggerHitMessage, effect, cardID);
         }
+#endif
 
         #endregion
     }

@@ -22,6 +22,7 @@ namespace ZenviRen.DuelScene
         
         private ProjectileData DefaultProjectileData => DB.PresentationDataRepository.Data.ProjectileData;
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays PlaySound(HitSE), shakes through DuelSceneManager.UIManager and applies damage through Hit with ProjectileData/CardPresentationData.HitDelay and TriggerForceHpModGroup, a damage-group model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(HulkMaestroAttackAroundTriggerMessage msg)
         {
@@ -69,7 +70,9 @@ namespace ZenviRen.DuelScene
                 Hit(msg.Trigger.HitData, msg.Targets, false, DefaultProjectileData.HitDelay, msg.Trigger.TriggerForceHpModGroup);
             });
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: builds TransformCharacterTriggerMessage from msg.Msg.P1/P2 with a constructor and Dispatch this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(CallHulkbusterArmorTriggerMessage msg)
         {
@@ -96,7 +99,9 @@ namespace ZenviRen.DuelScene
                 });
             });
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fires through ProjectileDataInfo/PlaySound/PlayProjectile and applies damage through Hit with ProjectileData/CardPresentationData.HitDelay and TriggerForceHpModGroup, a damage-group model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(DeathShootProjectileTriggerMessage msg)
         {
@@ -126,6 +131,7 @@ namespace ZenviRen.DuelScene
                 });
             });
         }
+#endif
         
         [Melvezo.Handler]
         private void OnHandle(DeathRemoveCharacterTriggerMessage msg)
@@ -144,10 +150,11 @@ namespace ZenviRen.DuelScene
             // is shorter, the particles spawn on a character already despawned.
             DOVirtualEx.DelayedCallFix(timing["DisappearDelay"], () =>
             {
-                msg.Target.Character.Despawn();
+                msg.Target.Character.PlayDisappearance(false);
             });
         }
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: moves pivots through Duel3DManager/DuelManager camera offsets, Slot.UiPosition/UiCenterTransform and EffectTool.PlayMagic, a 3D-duel/camera model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(YourFriendlyNeighborTriggerMessage msg)
         {
@@ -225,7 +232,9 @@ namespace ZenviRen.DuelScene
                 }
             });
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: plays and shakes through DuelSceneManager.UIManager, a UI-manager model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(InfinityThanosTransformTriggerMessage msg)
         {
@@ -248,7 +257,9 @@ namespace ZenviRen.DuelScene
               DuelSceneManager.UIManager.ShakeCamera();
           });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fades Character.SpriteRenderer and sends through Character.DisappearMessenger/EffectTool.PlayMagic, a sprite-character model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(ThanosWithInfinityGauntletTriggerMessage msg)
         {
@@ -284,7 +295,9 @@ namespace ZenviRen.DuelScene
                 }
             });
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: fires through PlayProjectile/EffectTool.PlayOnce(Vector3) and sets Leader.TrySetLeaderHalfHp, a projectile/leader-HP model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(NightmareSetLeaderHpHalfTriggerMessage msg)
         {
@@ -314,6 +327,7 @@ namespace ZenviRen.DuelScene
                 msg.Target.TrySetLeaderHalfHp();
             });
         }
+#endif
         
         [Melvezo.Handler]
         private void OnHandle(TransformCharacterTriggerMessage msg)
@@ -378,6 +392,7 @@ namespace ZenviRen.DuelScene
             }
         }
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: hooks PlayableDirectorHelper.OnSignalEmitted/helper.Character.SpriteRenderer, a signal/sprite-character model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(BlackPantherModernStartTriggerMessage msg)
         {
@@ -408,7 +423,9 @@ namespace ZenviRen.DuelScene
                 };
             }, 5.0f);
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: applies damage through Hit with ProjectileData/CardPresentationData.HitDelay and TriggerForceHpModGroup, a damage-group model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(BlackPantherModernTriggerMessage msg)
         {
@@ -423,7 +440,9 @@ namespace ZenviRen.DuelScene
                 Hit(msg.Trigger.HitData, msg.Targets, true, DefaultProjectileData.HitDelay, msg.Trigger.TriggerForceHpModGroup);
             });
         }
+#endif
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: applies damage through Hit with ProjectileData/CardPresentationData.HitDelay and TriggerForceHpModGroup, a damage-group model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(KineticEnergyTriggerMessage msg)
         {
@@ -438,7 +457,9 @@ namespace ZenviRen.DuelScene
                 Hit(msg.Trigger.HitData, msg.Targets, true, DefaultProjectileData.HitDelay, msg.Trigger.TriggerForceHpModGroup);
             });
         }
+#endif
         
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: applies damage through Hit with ProjectileData/CardPresentationData.HitDelay and TriggerForceHpModGroup, a damage-group model this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(BlackPantherMWFLeaderSkillTriggerMessage msg)
         {
@@ -463,6 +484,7 @@ namespace ZenviRen.DuelScene
                 Hit(characterHitData, msg.Targets, false, DefaultData.HitDelay, msg.Trigger.TriggerForceHpModGroup);
             });
         }
+#endif
         
         [Melvezo.Handler] 
         private void OnHandle(SimpleHitMessage msg)
@@ -485,6 +507,7 @@ namespace ZenviRen.DuelScene
             }
         }
 
+#if TRIGGERSHOTMODULE_OTHER_MODEL // Left out: clears shots through DestroyProjectiles, a projectile registry this code does not hold.
         [Melvezo.Handler]
         private void OnHandle(SimpleMagicMessage msg)
         {
@@ -510,6 +533,7 @@ namespace ZenviRen.DuelScene
                 EffectTool.PlayOnce("Prefabs/FX/Fx_Duel_Thanos_Attack", t.transform, true);
             }
         }
+#endif
 
         [Melvezo.Handler]
         private void OnHandle(SimpleSlashTriggerMessage msg)
