@@ -54,8 +54,12 @@ namespace Program.Tests
                 foreach (var to in Battlefield.GetSlotEnumList())
                     if (to != slot.SlotEnum) candidates.Add(new DuelActionMoveCharacter(pno, slot.SlotEnum, to));
             candidates = candidates.Where(c => c.Validate(duel)).ToList();
-            if (candidates.Count == 0) return new DuelActionEndMainPhase(pno);
-            return AICalculator.CalculateAction(duel, pno, duel.GetAIPlayer(pno), ref candidates) ?? new DuelActionEndMainPhase(pno);
+            var chosen = candidates.Count == 0 ? null : AICalculator.CalculateAction(duel, pno, duel.GetAIPlayer(pno), ref candidates);
+            if (chosen != null) return chosen;
+            // Before ending the phase the AI replaces the cards it can't afford (AIBrain.ChangeUnusableCards), so a full hand doesn't stall.
+            var ids = player.GetHand().GetCardList().Where(c => c.IsAbleToReplace() && player.GetCardCost(c.CardCost) > player.ResourceCount).Select(c => c.CardId).ToList();
+            var replace = new ReplaceCard(pno, ids);
+            return ids.Count > 0 && replace.Validate(duel) ? replace : new DuelActionEndMainPhase(pno);
         }
 
         [Fact]
