@@ -13,7 +13,7 @@ using ZenviRen.DuelScene;
 
 namespace Program.Tests
 {
-    /// <summary>The duel as the program joins it: the shipped tables through DB, DuelParameterFactory, DuelModule.CreateDuel.</summary>
+    /// <summary>The duel as the program joins it: the shipped tables through DB, DuelParameterFactory, DuelModule.CreateDuel, the seats played by AIBrain.</summary>
     public class DataDuelTests
     {
         /// <summary>Only to call DuelModule.CreateDuel; the seats are played here.</summary>
@@ -22,6 +22,20 @@ namespace Program.Tests
             public override void GiveUpDuel() { }
             public override void Finish(ZenviRen.Protocol.PVPResult result, Action success, Action failed) { }
             public override void AddDuelAction(IDuelAction action) { }
+        }
+
+        /// <summary>The seat's action as AIModule gets it: AIBrain.Think run to its end (its nested routines stepped innermost first).</summary>
+        static IDuelAction Think(Duel duel, PlayerNo pno)
+        {
+            var brain = new AIBrain(duel, pno, duel.GetAIPlayer(pno));
+            var routines = new System.Collections.Generic.Stack<System.Collections.IEnumerator>();
+            routines.Push(brain.Think());
+            while (routines.Count > 0)
+            {
+                if (!routines.Peek().MoveNext()) routines.Pop();
+                else if (routines.Peek().Current is System.Collections.IEnumerator inner) routines.Push(inner);
+            }
+            return brain.SelectedAction;
         }
 
         [Fact]
@@ -60,7 +74,7 @@ namespace Program.Tests
                 duel.ExecuteAction(new DuelActionStartDuel(PlayerNo.Player1));
                 for (int steps = 0; !duel.IsDuelEnd && steps < 3000; steps++)
                 {
-                    var action = duel.Phase != Phase.MainPhase ? Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase, false) : DuelTests.Choose(duel, duel.TurnSide);
+                    var action = duel.Phase != Phase.MainPhase ? Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase, false) : Think(duel, duel.TurnSide);
                     duel.ExecuteAction(action.GetType().Name, JsonConvert.SerializeObject(action));
                 }
                 Assert.True(duel.IsDuelEnd);
