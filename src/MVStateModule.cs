@@ -945,6 +945,7 @@ public partial class MVStateModule : Module
         moduleSet.Register(new ReconnectSceneMainModule());
     }
 
+    [FSM]
     void Reconnect(Melvezo.EndState e)
     {
         moduleSet.UnregisterAll();

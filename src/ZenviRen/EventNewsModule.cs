@@ -23,8 +23,8 @@ namespace ZenviRen
         [Injection]
         ServerDataModule serverDataModule;
         
-        List<EventNewsItem> eventNews;
-        HashSet<string> reddotEvent;
+        List<EventNewsItem> eventNews = new List<EventNewsItem>();
+        HashSet<string> reddotEvent = new HashSet<string>();
         bool isLoading;
         
         [Handler]

@@ -129,6 +129,14 @@ namespace GameServerStandIn
 
         private object NewUser(ServerSession session, string accountId, string name, string profileImage, string npa, string timezoneOffset)
         {
+            var user = CreateUser(accountId, name, profileImage, npa, timezoneOffset);
+            session.UserState = user;
+            return new { resyncList = user.Document.Resync(), userId = user.UserId, userName = name };
+        }
+
+        /// <summary>A new account with its first rows, as Anonymous.NewUser makes it (the server's own side of registration).</summary>
+        public StandInUser CreateUser(string accountId, string name, string profileImage = null, string npa = null, string timezoneOffset = null)
+        {
             if (string.IsNullOrEmpty(accountId)) throw new LogicErrorException("INVALID_ACCOUNT");
             if (users.ContainsKey(accountId)) throw new LogicErrorException("ALREADY_EXIST_USER");
             if (!IsAvailableName(name)) throw new LogicErrorException("DUPLICATED_NAME");
@@ -143,9 +151,8 @@ namespace GameServerStandIn
             doc.Add(new MoneyRow { type = MoneyType.Gem });
             doc.TakePatch();
             users[accountId] = user;
-            session.UserState = user;
             Save();
-            return new { resyncList = doc.Resync(), userId = user.UserId, userName = name };
+            return user;
         }
 
         private object ChangeAccount(ServerSession session, string reason, Action<AccountRow> change)
@@ -238,6 +245,9 @@ namespace GameServerStandIn
         {
             if (string.IsNullOrEmpty(dataFile) || !File.Exists(dataFile)) return;
             var saved = JsonConvert.DeserializeObject<List<SavedUser>>(File.ReadAllText(dataFile)) ?? new List<SavedUser>();
+            // Enum-like key and field values (MoneyType, LeaderName, ...) are known once their class has made its values.
+            foreach (var type in typeof(UserDocument).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(EnumImpl<>)))
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var s in saved)
             {
                 var doc = new ServerDocument(s.UserId, Metadata);

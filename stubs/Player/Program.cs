@@ -59,7 +59,7 @@ namespace UnityStandIn
             steps.Add(bootstrap.GetType().Name);
             // The modules of the chain, as far as they are registered (GameSystem.FindModule by type name).
             var find = StartScene.Script("Melvezo.GameSystem")?.GetMethod("FindModule", new[] { typeof(string) });
-            foreach (var module in new[] { "MVStateModule", "StartSceneModule", "SoundModule", "SceneTransition", "DebugInfoCanvasController", "LoginModule", "NoticeBoardModule", "RPCModule", "MainUIModule", "JoinBattleLineModule", "RegistrationSceneModule", "MainMenuModule" })
+            foreach (var module in new[] { "MVStateModule", "StartSceneModule", "SoundModule", "SceneTransition", "DebugInfoCanvasController", "LoginModule", "NoticeBoardModule", "RPCModule", "MainUIModule", "JoinBattleLineModule", "ComicsBookModule", "RegistrationSceneModule", "MainMenuModule" })
             {
                 object found = null;
                 try { found = find?.Invoke(null, new object[] { module }); } catch (Exception) { }
@@ -83,8 +83,9 @@ namespace UnityStandIn
             {
                 providing = true;
                 ResourceProviders.Add((path, type) => path == "Prefabs/TapjoyUnity" && (type == typeof(GameObject) || type == typeof(UnityEngine.Object)) ? TapjoyPrefab() : null);
-                // The additive scene "DebugInfo" (the debug overlay the start loads): the objects its controllers look up.
-                Engine.SceneBuilding += scene => { if (scene.name == "DebugInfo") DebugInfoScene(); };
+                // The additive scenes "DebugInfo" (the debug overlay the start loads) and "MainUI" (the bottom menu and the tutorial
+                // canvas, loaded once the bundles are ready): the objects their controllers look up.
+                Engine.SceneBuilding += scene => { if (scene.name == "DebugInfo") DebugInfoScene(); else if (scene.name == "MainUI") MainUIScene(); };
             }
 
             var eventSystem = new GameObject("EventSystem");
@@ -107,6 +108,16 @@ namespace UnityStandIn
             canvas.AddComponent<Canvas>();
             foreach (var text in new[] { "ConstText", "FPSText", "IPText", "BuildTimeText" }) Child(canvas, text).AddComponent<UnityEngine.UI.Text>();
             Child(Child(Child(canvas, "LogScrollView"), "Content"), "LogText").AddComponent<UnityEngine.UI.Text>();
+        }
+
+        static void MainUIScene()
+        {
+            var menu = Child(new GameObject("MainUILayoutCanvas", typeof(Canvas)), "BottomMainMenu");
+            Child(menu, "Normal");
+            menu.AddComponent<Animator>();
+            menu.AddComponent(Script("ZenviRen.UI.StatusSelector"));
+            menu.AddComponent(Script("ZenviRen.UI.MainMenu.BottomMainMenu"));
+            new GameObject("UITutorialCanvas", typeof(Canvas));
         }
 
         static bool providing;

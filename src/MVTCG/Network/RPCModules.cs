@@ -145,6 +145,8 @@ namespace MVTCG.Network
 
 		public UserDocument User { get; private set; }
 
+		static ServerDataModule() { InitStatic(); }
+
 		/// <summary>
 		/// Yields 0, and the name properties yield an empty string, until Initialize has run or
 		/// after Reset.

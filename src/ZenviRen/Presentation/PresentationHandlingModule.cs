@@ -20,7 +20,7 @@ namespace ZenviRen.Presentation
 		private readonly string OverlayPrefabPath = "Presentation/PresentationOverlay";
 
 		#region PresentationHandling
-		private Queue<ShowPresentation> presentationQueue;
+		private Queue<ShowPresentation> presentationQueue = new Queue<ShowPresentation>();
 		private bool isPresentationPlaying;
 		private GameObject overlayCanvas;
 

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GameServerStandIn;
+using Melvezo;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The start after LoginSession, with the stand-in game server: a known account to the main menu, a new one into the tutorial.</summary>
+    public class LoginFlowTests
+    {
+        [Fact]
+        public void KnownAccountGoesFromLoginToTheMainMenu()
+        {
+            using var server = new StandInGameServer();
+            var token = Guid.NewGuid().ToString();
+            server.CreateUser(token, "Tester", "profile_01");
+            RunStart(server, token, () => GameSystem.FindModule("MainMenuModule") != null, () =>
+            {
+                // TryLogin_other: SwitchToState(MainMenu) -> SceneTransition -> MainMenuScene -> MainMenu's BeginState modules.
+                Assert.Equal(MVStateModule.State.MainMenu, GameSystem.FindModule<MVStateModule>().CurrentState);
+                Assert.Equal("MainMenuScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.NotNull(GameSystem.FindModule("DeckSelector"));
+                Assert.Null(GameSystem.FindModule("JoinBattleLineModule"));
+            });
+        }
+
+        [Fact]
+        public void NewAccountGoesFromLoginIntoTheTutorialComics()
+        {
+            using var server = new StandInGameServer();
+            RunStart(server, null, () => GameSystem.FindModule("ComicsBookModule") != null, () =>
+            {
+                // LoginSession answered NO_SUCH_USER for the device's new token: no account yet; JoinBattleLineModule took over the
+                // start and played the first comics (STARTED, no skip offered) in the CampaignComics state. With the comics scene
+                // empty, ComicsBookModule finds no pages or buttons: the first run ends there (see the log).
+                Assert.Empty(server.Users);
+                Assert.NotEmpty(PlayerPrefs.GetString("token"));
+                Assert.True(ZenviRen.JoinBattleLineModule.IsTutorial);
+                Assert.Equal(MVStateModule.State.CampaignComics, GameSystem.FindModule<MVStateModule>().CurrentState);
+                Assert.Equal("StoryCH1Comics_P1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            });
+        }
+
+        /// <summary>The Player's start (first scene, frames) with the shipped config's addresses pointed at an in-process server.</summary>
+        static void RunStart(StandInGameServer server, string token, Func<bool> reached, Action check)
+        {
+            server.Start();
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using var http = new HttpSide(httpPort, "127.0.0.1:" + server.Port);
+            http.Start();
+            string dataRoot = Engine.DataRoot;
+            Engine.Reset();
+            Engine.DataRoot = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LoginFlowTests-" + Guid.NewGuid().ToString("N"));
+            if (token != null) PlayerPrefs.SetString("token", token);
+            try
+            {
+                StartScene.Build();
+                bool pointed = false;
+                for (int frame = 0; !reached(); frame++)
+                {
+                    Assert.True(frame < 3000, "not reached: " + Boot.Progress());
+                    Engine.Frame();
+                    if (!pointed && GameSystem.IsInitialized && GameSystem.Config.Contain("ServerListAddress"))
+                    {
+                        pointed = true;
+                        foreach (var key in GameSystem.Config.KeyValues.Keys.ToList())
+                            GameSystem.Config.Set(key, GameSystem.Config.Get(key).Replace("127.0.0.1:18080", "127.0.0.1:" + httpPort).Replace("127.0.0.1:18090", "127.0.0.1:" + server.Port));
+                    }
+                    Thread.Sleep(5);
+                }
+                check();
+            }
+            finally
+            {
+                Engine.Quit();
+                Engine.DataRoot = dataRoot;
+            }
+        }
+    }
+}
