@@ -17,7 +17,7 @@ public class GameDevAssistsModule : Module
     /// <summary>
     /// Maps each key to one callback; Register refuses a second callback for the same key.
     /// </summary>
-    private Dictionary<KeyCode, Callback> service;
+    private Dictionary<KeyCode, Callback> service = new Dictionary<KeyCode, Callback>();
 
     private MVStateModule.State lastState;
 

@@ -331,8 +331,8 @@ public partial class ReadableText : UIBehaviour, ILayoutSelfController
 
     partial class TextController
     {
-        List<List<float>> wordsWidthListList;
-        List<float> lineWidthList;
+        List<List<float>> wordsWidthListList = new List<List<float>>();
+        List<float> lineWidthList = new List<float>();
         Text text;
         RectTransform rectTransform;
 

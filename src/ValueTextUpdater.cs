@@ -40,8 +40,8 @@ public partial class ValueTextUpdater : MVUIPartBehaviour
 
     private class Pool
     {
-        private List<Text> list;
-        private List<Text> usedList;
+        private List<Text> list = new List<Text>();
+        private List<Text> usedList = new List<Text>();
         public Text Origianl;
 
         public Text Spawn()
@@ -76,13 +76,13 @@ public partial class ValueTextUpdater : MVUIPartBehaviour
         }
     }
 
-    private Pool pool;
+    private Pool pool = new Pool();
     private int currentValue;
     public int CurrentValue { get { return currentValue; } }
 
     private Text beforeText;
     private bool diffIsMoving;
-    private Queue<int> diffQueue;
+    private Queue<int> diffQueue = new Queue<int>();
 
     private bool isInit;
 

@@ -13,7 +13,7 @@ namespace Melvezo
         /// throw.
         /// </summary>
         private object lockObj = new object();
-        private ConsoleTracer tracer;
+        private ConsoleTracer tracer = new ConsoleTracer();
 
         public void Info(string str)
         {

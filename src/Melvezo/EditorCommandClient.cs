@@ -16,9 +16,9 @@ namespace Melvezo
 	{
         public bool IsConnected { get { return gate.IsActivated; } }
 
-        TcpChannelConnector connector;
+        TcpChannelConnector connector = new TcpChannelConnector();
         TcpChannel channel;
-        ChannelGate gate;
+        ChannelGate gate = new ChannelGate();
         
         public override void OnRegistered()
         {   

@@ -22,12 +22,12 @@ namespace ZenviRen
 		/// <summary>
 		/// The candidatedlist.
 		/// </summary>
-		List<CardElement> candidatedList;
+		List<CardElement> candidatedList = new List<CardElement>();
 
 		/// <summary>
 		/// The recommendedqueue.
 		/// </summary>
-		Queue<int> recommendedQueue;
+		Queue<int> recommendedQueue = new Queue<int>();
 
 		/// <summary>
 		/// Choices the card list.

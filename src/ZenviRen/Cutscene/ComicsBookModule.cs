@@ -38,7 +38,7 @@ namespace ZenviRen.Cutscene
         
         // comics book
         int currentPageIndex = 0;
-        ComicsTouchJudge touchJudge;
+        ComicsTouchJudge touchJudge = new ComicsTouchJudge();
         
         // comics camera
         Vector2 cameraDefaultSize;
@@ -62,7 +62,7 @@ namespace ZenviRen.Cutscene
         
         bool isSkipped = false;
 
-        FSM<ComicsPageState> fsm;
+        FSM<ComicsPageState> fsm = new FSM<ComicsPageState>();
         
         public override void OnRegistered()
         {

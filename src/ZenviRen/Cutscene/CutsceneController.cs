@@ -36,7 +36,7 @@ namespace ZenviRen.Cutscene
         private Button skipButton;
         
         private Queue<CutsceneShot> queue;
-        private Queue<CutsceneShot> currentShots;
+        private Queue<CutsceneShot> currentShots = new Queue<CutsceneShot>();
         
         private System.Action onEndCutscene;
 
@@ -53,13 +53,13 @@ namespace ZenviRen.Cutscene
 
         private Chore checkPointerChore;
 
-        private List<Tween> TweenKeeper;
+        private List<Tween> TweenKeeper = new List<Tween>();
 
         private bool isAutoSkip;
 
-        private Dictionary<string, int> locks;
+        private Dictionary<string, int> locks = new Dictionary<string, int>();
 
-        private Queue<PlayCutsceneMessage> nextPlayCutsceneMessage;
+        private Queue<PlayCutsceneMessage> nextPlayCutsceneMessage = new Queue<PlayCutsceneMessage>();
 
         private string userName;
         

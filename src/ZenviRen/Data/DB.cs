@@ -116,8 +116,8 @@ namespace ZenviRen.Data
             BattleConfigDataRepository = Create(() => new BattleConfigDataRepository());
             DuelSceneParameterDataRepository = Create(() => new DuelSceneParameterDataRepository());
 
-            CampaignStageDataManager = Create(() => { var r = new CampaignStageDataManager(); r.LoadStageData(); r.LoadStageGroupData(); return r; });
-            SpecialMissionDataManager = Create(() => { var r = new SpecialMissionDataManager(); r.LoadMissionData(); r.LoadChapterData(); return r; });
+            CampaignStageDataManager = Join(CampaignStageDataManager, Create(() => { var r = new CampaignStageDataManager(); r.LoadStageData(); r.LoadStageGroupData(); return r; }));
+            SpecialMissionDataManager = Join(SpecialMissionDataManager, Create(() => { var r = new SpecialMissionDataManager(); r.LoadMissionData(); r.LoadChapterData(); return r; }));
             EventModeDataRepository = Create(() => { var r = new EventModeDataRepository(); r.LoadStageData(); r.LoadStageGroupData(); r.LoadDecorationData(); return r; });
             RoguelikeDataRepository = Create(() => { var r = new RoguelikeDataRepository(); r.LoadStageData(); r.LoadPowerUpData(); return r; });
             OperationDataManager = Create(() => new OperationDataManager());
@@ -162,6 +162,16 @@ namespace ZenviRen.Data
                 Debug.LogError($"DB: {typeof(T).Name} 초기화 실패: {e.Message}");
                 return null;
             }
+        }
+
+        /// <summary>
+        /// 서버 테이블 갱신("update_story")을 자기 [Handler]로 받는 저장소를 디스패처에 붙인다. 갈아 끼운 이전 것은 뗀다.
+        /// </summary>
+        static T Join<T>(T previous, T next) where T : class
+        {
+            if (previous != null) Melvezo.GameSystem.UnregisterObject(previous);
+            if (next != null) Melvezo.GameSystem.RegisterObject(next);
+            return next;
         }
 
         /// <summary>

@@ -8,5 +8,7 @@ namespace ZenviRen.Data
     public class SpecialMissionData : StageDataBase
     {
         public int? NextStageID { get; set; }
+
+        public SpecialMissionData() { ClearData = new StageClearData(0); } // LoadProgress and the stage icons set/read ClearData.State; as CampaignStageData, every stage starts with one
     }
 }

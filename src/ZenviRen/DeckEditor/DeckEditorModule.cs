@@ -38,7 +38,7 @@ namespace ZenviRen.DeckEditor
         private bool isNewDeck;
         private string leaderName;
 
-        private DeckAutoCompleteHelper autoDeckHelper;
+        private DeckAutoCompleteHelper autoDeckHelper = new DeckAutoCompleteHelper();
 
         private DeckModule.DeckValidType deckValidType;
 

@@ -96,7 +96,7 @@ namespace ZenviRen.DuelScene
 
         BattlefieldEffect battlefieldEffect;
 
-        readonly FSM<SlotEventState> slotEventFSM;
+        readonly FSM<SlotEventState> slotEventFSM = new FSM<SlotEventState>();
 
         public override void OnRegistered()
         {

@@ -56,7 +56,7 @@ namespace ZenviRen.Roguelike
         /// <summary>
         /// List of power up that added to the player.
         /// </summary>
-        List<PowerUpBase> powerUpList;
+        List<PowerUpBase> powerUpList = new List<PowerUpBase>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ReplaceCard(CardInfo from, CardInfo to)

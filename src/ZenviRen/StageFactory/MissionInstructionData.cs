@@ -20,10 +20,10 @@ namespace ZenviRen.StageFactory
     {
         public EvtaRel.Duel.Wave.Number WaveNumber { get; set; }
         /// <summary>
-        /// This is a field, not a property, like WaveDeck. Both are null until assigned.
+        /// This is a field, not a property, like WaveDeck.
         /// </summary>
-        public List<KeyValuePair<int, WavePlanList>> WavePlanList;
-        public List<WaveDeckData> WaveDeck;
+        public List<KeyValuePair<int, WavePlanList>> WavePlanList = new List<KeyValuePair<int, WavePlanList>>();
+        public List<WaveDeckData> WaveDeck = new List<WaveDeckData>();
     }
 
 }

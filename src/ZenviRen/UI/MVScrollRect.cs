@@ -59,7 +59,7 @@ namespace ZenviRen.UI
         private float dragStartTime;
         private Vector3 beforeContentPos;
         private Tweener contentTween;
-        private ScrollUpdateData scrollUpdateData;
+        private ScrollUpdateData scrollUpdateData = new ScrollUpdateData();
 
         public ScrollRectIntEvent onIndexChanged { get { return _onIndexChanged; } set { _onIndexChanged = value; } }
         private ScrollRectIntEvent _onIndexChanged;
@@ -67,8 +67,8 @@ namespace ZenviRen.UI
         public Action onEndDrag { get; set; }
 
         private Queue<ScrollItem> ItemPool;
-        private List<ScrollItem> itemList;
-        private List<IScrollItemData> dataList;
+        private List<ScrollItem> itemList = new List<ScrollItem>();
+        private List<IScrollItemData> dataList = new List<IScrollItemData>();
 
         protected override void Awake()
         {

@@ -662,6 +662,7 @@ namespace ZenviRen.UI
             // Hides the overlay once every scene has been dispatched, which may be before fades
             // that are still running have completed.
             overlayImage.SetActive(false);
+            new ExitPlayReward().Dispatch(); // the end of the presentation, which the result screens and AlertGoalModule wait for
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace ZenviRen.UI
 		[SerializeField]
 		private List<Status> statusList;
 
-		private Dictionary<string, List<Tween>> tweenListDic;
+		private Dictionary<string, List<Tween>> tweenListDic = new Dictionary<string, List<Tween>>();
 
 		public string DefaultName
 		{

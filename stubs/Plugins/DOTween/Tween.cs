@@ -90,7 +90,10 @@ namespace DG.Tweening
             if (!startupDone)
             {
                 startupDone = true;
-                if (!Startup()) { DOTween.Warn("a tween could not start and was killed"); DoKill(); return; }
+                bool started;
+                try { started = Startup(); }
+                catch (Exception) when (DOTween.useSafeMode) { started = false; } // a target that is gone (safe mode)
+                if (!started) { DOTween.Warn("a tween could not start and was killed"); DoKill(); return; }
             }
             bool wasComplete = isComplete;
             int prevDone = completedLoops;

@@ -16,7 +16,7 @@ namespace EvtaRel.Duel.Scenario
         /// Working copy rebuilt from the JSON strings on every Process; only the string dictionary
         /// is persisted.
         /// </summary>
-        private Dictionary<string, List<IDuelAction>> actionDictionary;
+        private Dictionary<string, List<IDuelAction>> actionDictionary = new Dictionary<string, List<IDuelAction>>();
 
         [JsonProperty]
         private Dictionary<string, string> serializeActionDictionary;

@@ -19,8 +19,8 @@ namespace ZenviRen.UI.Guild
         private float overScroll;
         private Vector3 beforeContentPos;
         
-        private Queue<ScrollItemCreateData> slotCreateQueue;
-        private List<IChatData> dataList;
+        private Queue<ScrollItemCreateData> slotCreateQueue = new Queue<ScrollItemCreateData>();
+        private List<IChatData> dataList = new List<IChatData>();
         private Chore slotCreateChore;
 
         protected override void Awake()

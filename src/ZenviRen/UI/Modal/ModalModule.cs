@@ -362,9 +362,9 @@ namespace ZenviRen.UI.Modal
         private RaycastTarget      inputBlockRaycast;
         private bool        blockQualityOptionControl;
         
-        private Stack<bool>  instances;
-        private Stack<IPopup> popups;
-        private Queue<OpenMailRewardCall> rewardQueue;
+        private Stack<bool>  instances = new Stack<bool>();
+        private Stack<IPopup> popups = new Stack<IPopup>();
+        private Queue<OpenMailRewardCall> rewardQueue = new Queue<OpenMailRewardCall>();
 
         private bool isPlayingPresentation;
         

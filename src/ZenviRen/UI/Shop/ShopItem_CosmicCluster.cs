@@ -42,7 +42,7 @@ namespace ZenviRen.UI.Shop
         /// this many children.
         /// </summary>
         readonly int ITEM_MAX_COUNT;
-        List<ProductView> productViewList;
+        List<ProductView> productViewList = new List<ProductView>();
         DateTime? nextDay;
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -64,7 +64,7 @@ namespace ZenviRen.UI.Shop
 
         #region Simple Refresh Datas
 
-        private HashSet<string> specialOfferItems;
+        private HashSet<string> specialOfferItems = new HashSet<string>();
 
         private List<ShopItemUIData> cardPack10Shop_ItemList;
 

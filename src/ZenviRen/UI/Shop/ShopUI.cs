@@ -134,7 +134,7 @@ namespace ZenviRen.UI.Shop
 		[SceneObject("./BlackCover")]
 		Image blackCover;
 
-		Dictionary<string, ShopItemGroup> shopItemGroups;
+		Dictionary<string, ShopItemGroup> shopItemGroups = new Dictionary<string, ShopItemGroup>();
 		readonly float MOVE_TO_DURATION;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
