@@ -48,7 +48,7 @@ namespace Program.Tests
         }
 
         /// <summary>The Player's start (first scene, frames) with the shipped config's addresses pointed at an in-process server.</summary>
-        static void RunStart(StandInGameServer server, string token, Func<bool> reached, Action check)
+        internal static void RunStart(StandInGameServer server, string token, Func<bool> reached, Action check)
         {
             server.Start();
             var free = new TcpListener(IPAddress.Loopback, 0);
