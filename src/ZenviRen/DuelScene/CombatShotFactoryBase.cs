@@ -21,8 +21,16 @@ namespace ZenviRen.DuelScene
         [Injection] protected DuelSceneMainModule DuelSceneMainModule;
         [Injection] protected MyPlayerHandModule MyPlayerHandModule;
 
-        private readonly Dictionary<string, Func<CombatShotBase>> combatMethodPool;
-        private readonly GraphicsConfigModule.GraphicsConfigQuery graphicsConfigQuery;
+        private readonly Dictionary<string, Func<CombatShotBase>> combatMethodPool = new Dictionary<string, Func<CombatShotBase>>();
+        private readonly GraphicsConfigModule.GraphicsConfigQuery graphicsConfigQuery = new GraphicsConfigModule.GraphicsConfigQuery { ConfigType = GraphicsConfigModule.ConfigType.NoFX };
+
+        public CombatShotFactoryBase()
+        {
+            // The factory's own [Shot] methods are registered under their names (see CombatShotFactoryInformation).
+            foreach (var method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (method.GetAttribute<ShotAttribute>(false) != null)
+                    combatMethodPool[method.Name] = (Func<CombatShotBase>)Delegate.CreateDelegate(typeof(Func<CombatShotBase>), this, method);
+        }
         
         protected CombatPresentationData Data;
         protected CombatTargetData Attacker;

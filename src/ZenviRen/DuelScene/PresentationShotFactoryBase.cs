@@ -29,10 +29,17 @@ namespace ZenviRen.DuelScene
         [Injection] protected BattlefieldModule BattlefieldModule;
         [Injection] protected CombatShotFactory CombatShotFactory;
         /// <summary>
-        /// Maps an execution type to its builder method; nothing here fills it, so an empty pool
-        /// always yields no shot.
+        /// Maps an execution type to its builder method: the factory's [Shot] methods, by their
+        /// first parameter's type.
         /// </summary>
         private readonly Dictionary<Type, MethodInfo> methodPool = new Dictionary<Type, MethodInfo>();
+
+        public PresentationShotFactoryBase()
+        {
+            foreach (var method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (method.GetAttribute<ShotAttribute>(false) != null)
+                    methodPool[method.GetParameters()[0].ParameterType] = method;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [Handler]

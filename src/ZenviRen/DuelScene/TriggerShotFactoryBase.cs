@@ -73,7 +73,20 @@ namespace ZenviRen.DuelScene
         private readonly MethodInfo lowQualityDefault = null;
         private readonly MethodInfo systemConditionPresentation = null;
 
-        private readonly GraphicsConfigModule.GraphicsConfigQuery graphicsConfigQuery = default;
+        private readonly GraphicsConfigModule.GraphicsConfigQuery graphicsConfigQuery = new GraphicsConfigModule.GraphicsConfigQuery { ConfigType = GraphicsConfigModule.ConfigType.NoFX };
+
+        public TriggerShotFactoryBase()
+        {
+            // The factory's own [Shot] routines go by name into the pool of the execution type they take.
+            foreach (var method in GetType().GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (method.GetAttribute<ShotAttribute>(false) == null) continue;
+                var type = method.GetParameters()[0].ParameterType;
+                (type == typeof(ConditionTriggerExecution) ? conditionMethodPool : type == typeof(HandCardUIExecution) ? uiPresMethodPool : triggerMethodPool)[method.Name] = method;
+            }
+            lowQualityDefault = triggerMethodPool["LowQualityDefault"];
+            systemConditionPresentation = conditionMethodPool["SystemConditionPresentation"];
+        }
         
         public enum SlotSortType
         {

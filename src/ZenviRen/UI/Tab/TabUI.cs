@@ -27,7 +27,7 @@ namespace ZenviRen.UI.Tab
         }
 
         [NonSerialized]
-        public TabUIEvent onValueChange = default;
+        public TabUIEvent onValueChange = new TabUIEvent();
         
         [FoldoutGroup("버튼 생성기"), SerializeField]
         private Type type = default;
