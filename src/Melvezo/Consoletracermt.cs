@@ -9,8 +9,7 @@ namespace Melvezo
     public class ConsoleTracerMT : Trace.ITracer
     {
         /// <summary>
-        /// Both lockObj and tracer must be set before the first call; a null lockObj makes lock
-        /// throw.
+        /// lockObj must be set before the first call; a null lockObj makes lock throw.
         /// </summary>
         private object lockObj = new object();
         private ConsoleTracer tracer = new ConsoleTracer();

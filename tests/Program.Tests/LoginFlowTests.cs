@@ -8,10 +8,11 @@ using Melvezo;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
+using ZenviRen.AssetBundle;
 
 namespace Program.Tests
 {
-    /// <summary>The start after LoginSession, with the stand-in game server: a known account to the main menu, a new one into the tutorial.</summary>
+    /// <summary>The start with the stand-in game server (and its HTTP side as the asset server): a known account to the main menu, a new one into the tutorial.</summary>
     public class LoginFlowTests
     {
         [Fact]
@@ -39,6 +40,14 @@ namespace Program.Tests
                 // LoginSession answered NO_SUCH_USER for the device's new token: no account yet; JoinBattleLineModule took over the
                 // start and played the first comics (STARTED, no skip offered) in the CampaignComics state. With the comics scene
                 // empty, ComicsBookModule finds no pages or buttons: the first run ends there (see the log).
+                // On the way: AssetBundleModule read the server's bundle list, downloaded the bundles and sent StartPlayMessage once the
+                // tables were read (PostAssetBundleInit); StartSceneModule loaded MainUI from its bundle and registered its modules.
+                Assert.Equal(AssetBundleModule.Status.ReadyFully, GameSystem.FindModule<AssetBundleModule>().CurrentStatus);
+                Assert.True(ZenviRen.Data.DB.IsInitialized);
+                var mainUIBundle = new AssetBundleModule.ValidBundleQuery { BundleNameToCheckValidation = AssetBundleManager.BundleNameOfScene("MainUI") };
+                Assert.True(mainUIBundle.Query() && mainUIBundle.IsValid);
+                Assert.NotNull(GameSystem.FindModule("MainUIModule"));
+                Assert.NotNull(GameSystem.FindModule("AttendanceCheckModule"));
                 Assert.Empty(server.Users);
                 Assert.NotEmpty(PlayerPrefs.GetString("token"));
                 Assert.True(ZenviRen.JoinBattleLineModule.IsTutorial);

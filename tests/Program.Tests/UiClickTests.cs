@@ -26,7 +26,7 @@ namespace Program.Tests
             {
                 StartScene.Build();
                 Engine.RunFrames(90);
-                // As StartSceneModule registers it once the MainUI scene is in (not written: its canvases are logged as missing).
+                // As StartSceneModule registers it once the MainUI sub-scene is in (not loaded here: its canvases are logged as missing).
                 GameSystem.RegisterModule(new ZenviRen.MainUIModule(), ModulePriority.Default);
                 MVStateModule.State? asked = null;
                 GameSystem.Dispatcher.RegisterHandler<MVStateModule.SwitchToState>(msg => asked = msg.State);

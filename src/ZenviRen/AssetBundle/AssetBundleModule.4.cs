@@ -233,8 +233,7 @@ namespace ZenviRen.AssetBundle
             StreamWriter writer = new StreamWriter(LocalBundleListPath, true);
             public void Dispose()
             {
-                // Close and Dispose are both called; the writer must be set before disposal or
-                // this throws.
+                // Close and Dispose are both called.
                 writer.Close();
                 writer.Dispose();
             }

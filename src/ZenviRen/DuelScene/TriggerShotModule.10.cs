@@ -54,8 +54,7 @@ namespace ZenviRen.DuelScene
                 {
 
                     Slot slot = ch.Slot;
-                    // Aims at the slot transform unless the character is a BaseCharacter, which
-                    // has its own billboard.
+                    // Aims at the character's own billboard; the slot transform is the fallback.
                     Transform toBillboard = ( (MonoBehaviour)slot ).transform;
                     if ( ch is Character )
                         toBillboard = ( (Character)ch ).BillboardTransform;

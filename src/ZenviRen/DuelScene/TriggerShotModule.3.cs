@@ -420,7 +420,7 @@ namespace ZenviRen.DuelScene
                 {360, 6.128f}
             };
 
-            // Each rotation axis reads its own table through GetEuler with the same attack angle,
+            // Each rotation axis reads its own table through ShiftDegreeByOrigin with the same attack angle,
             // so all three components follow one direction.
             Func<float, Dictionary<int, float>, float> getEuler = ShiftDegreeByOrigin;
 

@@ -90,10 +90,10 @@ namespace DG.Tweening
             if (!startupDone)
             {
                 startupDone = true;
-                bool started;
-                try { started = Startup(); }
-                catch (Exception) when (DOTween.useSafeMode) { started = false; } // a target that is gone (safe mode)
-                if (!started) { DOTween.Warn("a tween could not start and was killed"); DoKill(); return; }
+                string why = null;
+                try { if (!Startup()) why = "a tween could not start and was killed"; }
+                catch (Exception e) when (DOTween.useSafeMode) { why = "a tween's target failed at start and the tween was killed: " + e.Message; }
+                if (why != null) { DOTween.Warn(why); DoKill(); return; }
             }
             bool wasComplete = isComplete;
             int prevDone = completedLoops;
