@@ -50,6 +50,9 @@ namespace GameServerStandIn
         public StandInGameServer(string dataFile = null)
         {
             this.dataFile = dataFile;
+            // Enum-like key and field values (MoneyType, LeaderName, ...) are known once their class has made its values.
+            foreach (var type in typeof(UserDocument).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(EnumImpl<>)))
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             Load();
             host.Fallback = (s, name, a) => DefaultReply(s, name, a);
 
@@ -149,6 +152,11 @@ namespace GameServerStandIn
             doc.Add(new LevelAndExpRow(1, 0, null));
             doc.Add(new MoneyRow { type = MoneyType.Gold });
             doc.Add(new MoneyRow { type = MoneyType.Gem });
+            // The decks handed to new players: those the game's own table marks InitialDeck, the first of them the default.
+            var decks = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EvtaRel.Data.SampleDeckData>>("Data/InitialDeckData") ?? new Dictionary<string, EvtaRel.Data.SampleDeckData>();
+            var deckIds = decks.Values.Where(d => d.InitialDeck)
+                .Select(d => doc.Add(new DeckRow { deckName = d.Name, leaderCard = LeaderName.Get_Internal(d.LeaderCard), cards = JsonConvert.SerializeObject(d.Cards) })).ToList();
+            if (deckIds.Count > 0) doc.Add(new DeckStructureRow { deckIds = JsonConvert.SerializeObject(deckIds), defaultDeckId = deckIds[0] });
             doc.TakePatch();
             users[accountId] = user;
             Save();
@@ -245,9 +253,6 @@ namespace GameServerStandIn
         {
             if (string.IsNullOrEmpty(dataFile) || !File.Exists(dataFile)) return;
             var saved = JsonConvert.DeserializeObject<List<SavedUser>>(File.ReadAllText(dataFile)) ?? new List<SavedUser>();
-            // Enum-like key and field values (MoneyType, LeaderName, ...) are known once their class has made its values.
-            foreach (var type in typeof(UserDocument).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(EnumImpl<>)))
-                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var s in saved)
             {
                 var doc = new ServerDocument(s.UserId, Metadata);
