@@ -232,7 +232,7 @@ namespace ZenviRen.Data
     {
         private readonly Dictionary<string, CardRenewalData> rawData;
 
-        public Dictionary<CardName, CardRenewalData> RenewalCardData { get; private set; }
+        public Dictionary<CardName, CardRenewalData> RenewalCardData { get; private set; } = new Dictionary<CardName, CardRenewalData>();
         public Timestamp DisplayStartTime { get; private set; }
         public Timestamp StartTime { get; private set; }
         public Timestamp EndTime { get; private set; }

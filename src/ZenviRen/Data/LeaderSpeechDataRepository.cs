@@ -7,8 +7,8 @@ namespace ZenviRen.Data
 {
     public class LeaderSpeechDataRepository
     {
-        public Dictionary<string, StageOptionData> StageOptionData { get; private set; }
-        public Dictionary<string, SpeechAvailabilityData> SpeechAvailabilityTemplates { get; private set; }
+        public Dictionary<string, StageOptionData> StageOptionData { get; private set; } = new Dictionary<string, StageOptionData>();
+        public Dictionary<string, SpeechAvailabilityData> SpeechAvailabilityTemplates { get; private set; } = new Dictionary<string, SpeechAvailabilityData>();
 
         private Dictionary<string, LeaderSpeechData> leaderSpeechData;
 
