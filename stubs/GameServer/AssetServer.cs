@@ -39,8 +39,7 @@ namespace GameServerStandIn
             var dependencies = new SortedDictionary<string, string[]>(StringComparer.Ordinal);
             foreach (var scene in Scenes)
             {
-                // The client's scene bundle name: "scenes/" + the lower-case scene name without "scene", dots as underscores.
-                var name = "scenes/" + scene.ToLower().Replace("scene", string.Empty).Replace('.', '_');
+                var name = ZenviRen.AssetBundle.AssetBundleManager.BundleNameOfScene(scene);
                 bundles[name] = Zip(("assets/scenes/" + scene.ToLower() + ".unity", new byte[0]));
                 dependencies[name] = new string[0];
             }

@@ -54,10 +54,8 @@ namespace ZenviRen.DuelScene
                 {
 
                     Slot slot = ch.Slot;
-                    // Aims at the character's own billboard; the slot transform is the fallback.
-                    Transform toBillboard = ( (MonoBehaviour)slot ).transform;
-                    if ( ch is Character )
-                        toBillboard = ( (Character)ch ).BillboardTransform;
+                    // Aims at the character's own billboard.
+                    Transform toBillboard = ch.BillboardTransform;
 
                     if ( prefab.ContainsKey("Shot") )
                         PlayTriggerPrefab(fromCharacter, prefab["Shot"]).Follow(fromBillboard.position, toBillboard.position);
