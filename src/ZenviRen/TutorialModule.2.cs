@@ -8,6 +8,7 @@ namespace ZenviRen
 		/// <summary>
 		/// The behaviour on the loaded tutorial canvas.
 		/// </summary>
+		[Melvezo.SceneObject("UITutorialCanvas")]
 		private TutorialBehaviour tutorialBehaviour;
 		/// <summary>
 		/// Speech bubbles shown by the tutorial, destroyed when it resets.

@@ -1,6 +1,9 @@
 // Stand-in for the Unity player: builds the first scene ("StartScene") with the objects that the scripts look up by name,
 // then runs frames as Unity does until the frame count is reached or Application.Quit is called.
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace UnityStandIn
@@ -117,7 +120,20 @@ namespace UnityStandIn
             menu.AddComponent<Animator>();
             menu.AddComponent(Script("ZenviRen.UI.StatusSelector"));
             menu.AddComponent(Script("ZenviRen.UI.MainMenu.BottomMainMenu"));
-            new GameObject("UITutorialCanvas", typeof(Canvas));
+            // The tutorial canvas holds the TutorialBehaviour; its parts go into the behaviour's serialized fields before it wakes, as
+            // the scene file sets them: a part per field, named by it ("xObj", "xRoot" and "x" are one part).
+            var tutorialCanvas = new GameObject("UITutorialCanvas", typeof(Canvas));
+            tutorialCanvas.SetActive(false);
+            var tutorial = tutorialCanvas.AddComponent(Script("ZenviRen.TutorialBehaviour"));
+            foreach (var field in tutorial.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField), false)))
+            {
+                var name = Regex.Replace(field.Name, "(Obj|Root)$", "");
+                var part = tutorialCanvas.transform.Find(name)?.gameObject ?? Child(tutorialCanvas, name);
+                field.SetValue(tutorial, field.FieldType == typeof(GameObject) ? part : part.GetComponent(field.FieldType) ?? part.AddComponent(field.FieldType));
+            }
+            // The spot and the dims around it, which Spotlight.Initialize finds by name.
+            foreach (var dim in new[] { "Target", "Bottom-Left Dim", "Left-Top Dim", "Top-Right Dim", "Right-Bottom Dim" }) Child(tutorialCanvas.transform.Find("spotlight").gameObject, dim).AddComponent<RectTransform>();
+            tutorialCanvas.SetActive(true);
         }
 
         static bool providing;

@@ -103,6 +103,8 @@ namespace ZenviRen.Data
 
             // 문제가 생겼을 때만 에러 메세지를 출력하기 위함.
             this.entranceData = this.entranceData == null ? new Dictionary<string, EntranceData>() : this.entranceData;
+
+            this.playerCharacterNameList = new HashSet<string>(Enum.GetNames(typeof(RegistrationSceneModule.PlayerAvatar)));
         }
 
         /// <summary>
@@ -331,8 +333,6 @@ namespace ZenviRen.Data
                 return false;
             }
 
-            // playerCharacterNameList is never assigned in this class, so this call depends on it
-            // being set elsewhere.
             return playerCharacterNameList.Contains(leaderName);
         }
 
