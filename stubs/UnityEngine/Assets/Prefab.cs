@@ -9,7 +9,9 @@ namespace UnityStandIn
     /// <summary>
     /// Format: {"name": "Root", "active": true, "components": ["Canvas", "UnityEngine.UI.RawImage", "ZenviRen.SomeView"],
     /// "children": [ {...}, ... ]}. A component is named by its full type name or by its class name in UnityEngine /
-    /// UnityEngine.UI. The tree is an asset: it is in no scene and its scripts don't come alive until it is instantiated.
+    /// UnityEngine.UI, or given as {"type": name, "fields": {...}}: its serialized fields, read as JsonUtility reads them.
+    /// A Text has the built-in font, as the editor gives every Text it makes (Text.Reset). The tree is an asset: it is in
+    /// no scene and its scripts don't come alive until it is instantiated.
     /// </summary>
     public static class Prefab
     {
@@ -22,7 +24,8 @@ namespace UnityStandIn
 
         private static GameObject Build(JObject node, Transform parent, string fallbackName)
         {
-            var components = (node["components"] as JArray)?.Select(c => (string)c).ToArray() ?? Array.Empty<string>();
+            var entries = (node["components"] as JArray)?.ToArray() ?? Array.Empty<JToken>();
+            var components = entries.Select(c => c is JObject o ? (string)o["type"] : (string)c).ToArray();
             var types = components.Select(FindType).ToArray();
             bool rect = types.Any(t => t != null && (typeof(RectTransform).IsAssignableFrom(t) || t.Namespace == "UnityEngine.UI" || t.Name == "Canvas"));
             var go = new GameObject((string)node["name"] ?? fallbackName, rect ? new RectTransform() : new Transform(), false);
@@ -35,7 +38,13 @@ namespace UnityStandIn
             for (int i = 0; i < types.Length; i++)
             {
                 if (types[i] == null) Debug.LogError($"Prefab {fallbackName}: no component type '{components[i]}'");
-                else go.AddComponent(types[i]);
+                else
+                {
+                    var component = go.AddComponent(types[i]);
+                    var font = types[i].GetProperty("font");
+                    if (font?.PropertyType == typeof(Font)) font.SetValue(component, Resources.GetBuiltinResource<Font>("Arial.ttf"));
+                    if (entries[i] is JObject entry && entry["fields"] is JObject fields) JsonUtility.FromJsonOverwrite(fields.ToString(), component);
+                }
             }
             foreach (JObject child in (node["children"] as JArray ?? new JArray()).OfType<JObject>()) Build(child, go.m_Transform, "GameObject");
             return go;
