@@ -14,8 +14,7 @@ namespace ZenviRen
 
         /// <summary>
         /// Name parts the auto-generate button draws from (the keys; a random suffix follows).
-        /// Read once from Data/NameCandidateData; a few plain words stand in when that table is
-        /// absent, so the list is never empty.
+        /// Read once from Data/NameCandidateData.
         /// </summary>
         private Dictionary<string, string> NameCandidates
         {
@@ -23,8 +22,7 @@ namespace ZenviRen
             {
                 if (nameCandidates == null || nameCandidates.Count == 0)
                 {
-                    nameCandidates = BundleResources.LoadEncodedJson<Dictionary<string, string>>("Data/NameCandidateData")
-                        ?? new Dictionary<string, string> { { "Brave", "" }, { "Swift", "" }, { "Mighty", "" }, { "Lucky", "" } };
+                    nameCandidates = BundleResources.LoadEncodedJson<Dictionary<string, string>>("Data/NameCandidateData");
                 }
                 return nameCandidates;
             }
