@@ -67,7 +67,10 @@ namespace Program.Tests
             using var http = new HttpSide(httpPort, "127.0.0.1:" + server.Port);
             http.Start();
             string dataRoot = Engine.DataRoot;
+            var thrown = new System.Collections.Generic.List<string>();
+            Action<string, string, LogType> onLog = (msg, stack, type) => { if (type == LogType.Exception) thrown.Add(msg + "\n" + stack); };
             Engine.Reset();
+            Engine.LogReceived += onLog;
             Engine.DataRoot = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LoginFlowTests-" + Guid.NewGuid().ToString("N"));
             if (token != null) PlayerPrefs.SetString("token", token);
             try
@@ -87,9 +90,13 @@ namespace Program.Tests
                     Thread.Sleep(5);
                 }
                 check();
+                // The start's own views, tables and tutorial behaviour are all there: none of these throws on the way.
+                foreach (var site in new[] { "TutorialModule.ResetObjects", "WaitingIndicatorModule.OnRegistered", "DownloadConfirmWindowController", "CollectionModule", "DB." })
+                    Assert.DoesNotContain(thrown, e => e.Contains(site));
             }
             finally
             {
+                Engine.LogReceived -= onLog;
                 Engine.Quit();
                 Engine.DataRoot = dataRoot;
             }
