@@ -57,7 +57,7 @@ public class CardViewDetailLayout : CardViewLayout
 
 	private RectTransform rectTransform;
 
-	private Vector3[] corners;
+	private Vector3[] corners = new Vector3[4];
 
 	private Tweener glowTween;
 
