@@ -112,7 +112,7 @@ public class CardViewImage : CardView
 		string pendingViewData = viewData != null ? viewData.Key : string.Empty;
 		int dataHash = data.Hash;
 		int dataTranslateHash = data.TranslateHash;
-		int viewDataHash = viewData.Hash;
+		int viewDataHash = viewData != null ? viewData.Hash : 0;
 		bool isHQ = AssetBundleManager.IsHQReady;
 		CardDataImageResolution imageResolutionType = isHQ
 			? CardDataImageResolution.High
@@ -130,8 +130,7 @@ public class CardViewImage : CardView
 				attackInfoText.CheckDefaultFont().text = string.Empty;
 			}
 
-			if (attackInfoText.text.IsNullOrEmpty())
-				attackInfoText.gameObject.SetActive(false);
+			attackInfoText.gameObject.SetActive(!attackInfoText.text.IsNullOrEmpty());
 		}
 
 		// Re-rendering is skipped only when card name, view key and level all match; the ability
