@@ -198,7 +198,7 @@ public partial class CardViewImageCache
 
 		var bytes = File.ReadAllBytes(path);
 		var texture = new Texture2D(ImageSize.X, ImageSize.Y, TextureFormat.RGB24, false, false);
-		texture.hideFlags = HideFlags.HideAndDontSave;
+		texture.hideFlags = HideFlags.HideAndDontSave & ~HideFlags.DontUnloadUnusedAsset;
 		texture.LoadImage(bytes, true);
 
 		slot.Texture = new WeakReference<Texture2D>(texture);
@@ -208,7 +208,7 @@ public partial class CardViewImageCache
 	private void DrawTexture(Slot slot, RenderTexture renderTexture)
 	{
 		var texture2D = new Texture2D(ImageSize.X, ImageSize.Y, TextureFormat.RGB24, false, false);
-		texture2D.hideFlags = HideFlags.HideAndDontSave;
+		texture2D.hideFlags = HideFlags.HideAndDontSave & ~HideFlags.DontUnloadUnusedAsset;
 		slot.Texture = new WeakReference<Texture2D>(texture2D);
 
 		// ReadPixels copies from the active render target, so the source must be set active first.
