@@ -170,7 +170,7 @@ public partial class CardViewImageRenderModule : Module
 		// Serve from the cache only when name, level, all three hashes and size match and the
 		// stored image's resolution is at least the requested one. Otherwise the request is queued
 		// for rendering.
-		if(cache.ExistImage(
+		if(null != cache && cache.ExistImage(
 			dataName, dataLevel, dataHash, dataTranslateHash, viewHash, size) &&
 			cache.IsHigherOrEqualResolutionTo(dataName, resolution))
 		{
