@@ -111,10 +111,10 @@ public class ContentSizeAdjuster :
 
     private float GetAdjustedSize(int axis, float min, float max)
     {
-        // Negative limits count as zero, and max is raised to at least min. Example: min 50, max
+        // Negative limits count as zero, and a non-zero max is raised to at least min. Example: min 50, max
         // 30 gives max 50, so the size is fixed at 50.
         min = Mathf.Max(0, min);
-        max = Mathf.Max(min, max);
+        max = Mathf.Approximately(Mathf.Max(0, max), 0) ? 0 : Mathf.Max(min, max);
 
         float ret = LayoutUtility.GetPreferredSize(rectTransform, axis);
         if (!Mathf.Approximately(min, 0))
