@@ -42,7 +42,9 @@ public static class DeckCodeHelper
     {
         if (CheckEncodedRules(encoded) == false) return null;
 
-        var bytes = Convert.FromBase64String(encoded);
+        byte[] bytes;
+        try { bytes = Convert.FromBase64String(encoded); }
+        catch (FormatException) { return null; }
         var array = System.Text.Encoding.UTF8.GetChars(bytes);
         var decoded = new List<int>();
         for (var i = 0; i < array.Length; i++)
