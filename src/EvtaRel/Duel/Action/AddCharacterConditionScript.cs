@@ -20,9 +20,13 @@ namespace EvtaRel.Duel.Action
         {
             var executions = new System.Collections.Generic.List<Execution.IExecution>();
             Slot slot = duel.Battlefield.GetSlot(slotEnum);
-            // Validate does not check that the slot is occupied. An empty slot makes the CardId
-            // access fail.
+            // Validate does not check that the slot is occupied. An empty slot yields no
+            // executions.
             Character character = slot.GetCharacter();
+            if (character == null)
+            {
+                return executions;
+            }
             executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, character.CardId, condition));
             return executions;
         }
