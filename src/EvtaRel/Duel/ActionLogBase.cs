@@ -20,11 +20,11 @@ namespace EvtaRel.Duel
         public ActionLogBase(ActionLogType type, int turn) { this.Type = type; this.Turn = turn; }
 
         /// <summary>
-        /// Only Type and Turn are copied, so a clone of a subclass loses its extra fields.
+        /// The whole object is copied, so a clone of a subclass keeps its type and extra fields.
         /// </summary>
         public object Clone()
         {
-            return new ActionLogBase(Type, Turn);
+            return MemberwiseClone();
         }
     }
 }
