@@ -56,8 +56,8 @@ namespace EvtaRel.Duel
 
         public override object Clone()
         {
-            // ElapsedTurn is not copied, so the clone starts again at 0.
-            return new AttackEnhanceCondition(SourceCardId, ConditionId, Duration, AttackEnhance, ShowPresentation);
+            // ElapsedTurn is copied, so the clone keeps the turns already run.
+            return new AttackEnhanceCondition(SourceCardId, ConditionId, Duration, AttackEnhance, ShowPresentation) { ElapsedTurn = ElapsedTurn };
         }
     }
 }
