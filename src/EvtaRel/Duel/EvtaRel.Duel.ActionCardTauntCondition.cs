@@ -24,9 +24,13 @@ namespace EvtaRel.Duel
 		public override object Clone()
 		{
 			// The base constructor starts a clone with an empty ProcessedIdList. The ids already
-			// processed by the original are not copied here.
+			// processed by the original are copied here.
 			ActionCardTauntCondition c = new ActionCardTauntCondition(this.SourceCardId, this.ConditionId, this.PlayerList);
 			c.TauntAtionCardId = this.TauntAtionCardId;
+			foreach (var id in this.ProcessedIdList)
+			{
+				c.ProcessedIdList.Add(id);
+			}
 			return c;
 		}
 	}
