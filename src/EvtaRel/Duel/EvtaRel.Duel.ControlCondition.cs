@@ -39,13 +39,16 @@ namespace EvtaRel.Duel
 		{
 			List<IExecution> executions = new List<IExecution>();
 			
-			// FindCharacter must return a character here, because character.Owner is read with no
-			// null check.
+			// FindCharacter returns null if the character has left the battlefield; control is then
+			// not changed.
 			Character character = duel.Battlefield.FindCharacter(id);
 			executions.Add(ConditionFactory.CreateConditionTriggerExecution(duel, this.SourceCardId, this.ConditionId, id, ConditionStatus.Remove));
 			// Control always goes back to the owner. If the character was under someone else's
 			// control before this condition, that control is not restored.
-			executions.Add(new SetCharacterController(id, character.Owner, true));
+			if (character != null)
+			{
+				executions.Add(new SetCharacterController(id, character.Owner, true));
+			}
 			return executions;
 		}
 
