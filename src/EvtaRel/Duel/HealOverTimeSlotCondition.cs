@@ -43,8 +43,8 @@ namespace EvtaRel.Duel
                 executions.Add(new SetSlotConditionProcessTurn(slotEnum, this.ConditionId, this.ElapsedTurn));
                 var slot = duel.Battlefield.GetSlot(slotEnum);
                 var character = slot.GetCharacter();
-                // An empty slot gets no heal. An occupant whose HP is at or above zero is healed.
-                if (character != null && character.GetHp() >= 0)
+                // An empty slot gets no heal. An occupant whose HP is above zero is healed.
+                if (character != null && character.GetHp() > 0)
                 {
                     int cardId = slot.GetCharacter().CardId;
                     executions.Add(ConditionFactory.CreateConditionTriggerExecution(duel, this.SourceId, this.ConditionId, cardId, ConditionStatus.Add));

@@ -23,9 +23,8 @@ namespace EvtaRel.Duel
                 foreach (var targetInfo in restTargets)
                 {
                     var character = duel.Battlefield.FindCharacter(targetInfo.CharacterId.Value);
-                    // A character with 0 HP still passes this check. Targets no longer on the
-                    // field are skipped.
-                    if (character != null && character.GetHp() >= 0)
+                    // Targets no longer on the field, or with no HP left, are skipped.
+                    if (character != null && character.GetHp() > 0)
                     {
                         var targetId = character.CardId;
                         executions.AddRange(DuelCalculator.CreateHpEnhanceExecutions(duel, targetId, hpEnhance, true));
