@@ -158,9 +158,9 @@ namespace EvtaRel.Duel
             foreach (var cardId in EffectCardList)
             {
                 var targetCard = duel.Battlefield.FindCharacter(cardId);
-                // Cards that are already dead are skipped, so no removal step is produced for
-                // them. FindCharacter must still find them, or targetCard would be null.
-                if (targetCard.GetHp() <= 0)
+                // Cards that are already dead or no longer on the field are skipped, so no
+                // removal step is produced for them.
+                if (targetCard == null || targetCard.GetHp() <= 0)
                 {
                     continue;
                 }

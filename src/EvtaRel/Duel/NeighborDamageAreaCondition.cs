@@ -57,7 +57,7 @@ namespace EvtaRel.Duel {
 
 				// Cards already at zero HP or below are skipped, so a card that was defeated gets
 				// no remove trigger and stays in EffectCardList.
-				if(character.GetHp() <= 0){
+				if(character == null || character.GetHp() <= 0){
 					continue;
 				}
 				executions.Add(ConditionFactory.CreateConditionTriggerExecution(duel, SourceCardId, ConditionId, cardId, ConditionStatus.Remove));
