@@ -168,7 +168,7 @@ namespace EvtaRel.Duel.Scenario
                                 {
                                     // 이동했을 때 battleLine이 한 줄인지 검사
                                     if (DuelCalculator.CanMakeBattleLineAfterMove(duel, out int regionCount, characterSlot.SlotEnum, slotEnum) == false)
-                                        return false;
+                                        continue;
 
                                     // 이어주는 중간 캐릭터로, 전투지로 이동했는데 전력차에 의해 패배하는 경우 매치
                                     if (isCombatSimulate && targetPlayerNo != null)
