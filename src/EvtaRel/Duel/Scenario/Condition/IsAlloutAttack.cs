@@ -25,10 +25,15 @@ public class IsAlloutAttack : ICondition
 		var cardNames = new List<string>();
 		foreach(var useInt in player.UseCardRecords.GetList(new List<string>{"AllOutAttack"}))
 		{
-			// Records that do not parse as integers are ignored.
+			// Records that parse as integers are resolved to a card name; other records are
+			// kept as they are.
 			if(int.TryParse(useInt, out var useCardId))
 			{
 				cardNames.Add(duel.GetCardName(useCardId));
+			}
+			else
+			{
+				cardNames.Add(useInt);
 			}
 		}
 		foreach (var cardName in CardNames ?? new List<string>())

@@ -34,11 +34,15 @@ namespace EvtaRel.Duel.Scenario.Condition
                     foreach (string item in list)
                     {
                         int key;
-                        // Records that do not parse as an int are dropped, so only numeric entries
-                        // are resolved to a card name and checked.
+                        // Records that parse as an int are resolved to a card name;
+                        // other records are kept as they are and checked.
                         if (int.TryParse(item, out key))
                         {
                             convertedList.Add(duel.GetCardName(key));
+                        }
+                        else
+                        {
+                            convertedList.Add(item);
                         }
                     }
                 }
