@@ -33,6 +33,7 @@ namespace EvtaRel.Duel.Scenario
         public Scenario(List<Instruction> instructions)
         {
             Instructions = instructions;
+            beforeStartDuelInstructions = new List<Instruction>();
         }
 
         [JsonProperty(ItemConverterType = typeof(TypeHandlingConverter<Instruction>))]
