@@ -15,7 +15,10 @@ namespace EvtaRel.Duel
 
     public override object Clone()
     {
-      return new SlotShieldCondition(SourceId, ConditionId, Duration);
+      var clone = new SlotShieldCondition(SourceId, ConditionId, Duration);
+      clone.ElapsedTurn = ElapsedTurn;
+      clone.ProcessTurn = ProcessTurn;
+      return clone;
     }
   }
 }
