@@ -16,8 +16,8 @@ namespace EvtaRel.Duel
       Attack
     }
 
-    private readonly int enhanceValue;
-    private readonly BoxType type;
+    [JsonProperty] private readonly int enhanceValue;
+    [JsonProperty] private readonly BoxType type;
 
 
     /// <summary>
