@@ -101,7 +101,7 @@ namespace EvtaRel.Duel
         {
             List<TargetInfo> targetInfos = new List<TargetInfo>();
             
-            HashSet<SlotEnum> finalCandidates = new HashSet<SlotEnum>();
+            List<SlotEnum> finalCandidates = new List<SlotEnum>();
             
             foreach (var targettingInfo in targettingData.TargettingInfos)
             {
@@ -224,8 +224,7 @@ namespace EvtaRel.Duel
                 {
                     if (finalCandidates.Count > 0)
                     {
-                        // Relies on the HashSet listing the slot added last at the end, which
-                        // holds only while nothing has been removed from the set.
+                        // The list keeps insertion order, so the slot added last is at the end.
                         SlotEnum latestSlotEnum = finalCandidates.ToList()[finalCandidates.Count - 1];
                         Character character = duel.Battlefield.GetSlot(latestSlotEnum).GetCharacter();
                         PlayerNo pno = (info != null) ? info.playerNo : duel.Battlefield.GetSlot(latestSlotEnum).PlayerNo;
@@ -256,7 +255,7 @@ namespace EvtaRel.Duel
                     candidates = GetOrderSlot(candidates, targetChoiceType, duel, source, parameters);
                 }
                 
-                finalCandidates.UnionWith(candidates);
+                finalCandidates.AddRange(candidates);
 
             }
             
