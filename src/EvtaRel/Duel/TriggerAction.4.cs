@@ -61,14 +61,18 @@ namespace EvtaRel.Duel
                 while (randomSlot.IsLocked())
                 {
                     randomSlots.Remove(slot);
+                    if (randomSlots.Count == 0)
+                        break;
                     slot = randomSlots[RANDOM.Next(0, randomSlots.Count)];
                     randomSlot = mockDuel.Battlefield.GetSlot(slot);
                 }
+                if (randomSlot.IsLocked())
+                    continue;
 
                 // An empty slot gets a plain move. An occupied slot gets a swap, so both
                 // characters trade places.
                 if(randomSlot.GetCharacter() == null)
-                    processExecutions.Add(new MoveCharacter(targetId, targetInfo.SlotEnum.Value, slot));
+                    processExecutions.Add(new MoveCharacter(targetId, originSlot.SlotEnum, slot));
                 else
                 {
                     processExecutions.AddRange(DuelCalculator.CreateSwapExecutions(mockDuel, originSlot.SlotEnum, slot));
@@ -281,7 +285,7 @@ namespace EvtaRel.Duel
                 // The bonus equals the target's HP minus this character's max HP. For example, a
                 // target at 7 against a max HP of 4 grants +4. A separate condition is registered
                 // for each qualifying target.
-                if (targetCharacter.GetHp() > character.GetHp())
+                if (targetCharacter.GetHp() > character.MaxHP)
                 {
                     int conditionId = duel.GetNextConditionId();
                     executions.Add(new RegisterConditionId(conditionId));
