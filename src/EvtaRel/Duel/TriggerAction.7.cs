@@ -399,9 +399,9 @@ namespace EvtaRel.Duel
                     healPoint = Math.Min(healPoint, player.MaxHp - player.HP);
                     int hp = player.HP + healPoint;
 
-                    // The HP is read from targetInfo.PlayerNo, but the result is written to the
-                    // leader of playerNo.
-                    executions.Add(new SetLeaderHp(playerNo, hp, healPoint, true));
+                    // The HP is read from targetInfo.PlayerNo, and the result is written to the
+                    // leader of that same player.
+                    executions.Add(new SetLeaderHp(targetInfo.PlayerNo, hp, healPoint, true));
                 }
             }
             
