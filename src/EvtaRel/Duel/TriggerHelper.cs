@@ -338,7 +338,7 @@ namespace EvtaRel.Duel {
 			var distanceInCheck = charSlotList[0].Distance;
 			while (charDistanceStartRange < range) {
 				// 異なる距離のスロットが出てくるか終端地点に来るまで終端地点を探す
-				if (charSlotList[charDistanceEndRange].IsSameDistance(distanceInCheck) && charDistanceEndRange + 1 < range) {
+				if (charDistanceEndRange < range && charSlotList[charDistanceEndRange].IsSameDistance(distanceInCheck)) {
 					charDistanceEndRange++;
 				} else {
 					// 配列を並び替え
@@ -356,8 +356,11 @@ namespace EvtaRel.Duel {
 					}
 
 					// 次が最終地点の場合繰り返しを終わる
-					charDistanceStartRange = charDistanceEndRange + 1;
-					charDistanceEndRange = charDistanceStartRange;
+					charDistanceStartRange = charDistanceEndRange;
+					charDistanceEndRange = charDistanceStartRange + 1;
+					if (charDistanceStartRange < range) {
+						distanceInCheck = charSlotList[charDistanceStartRange].Distance;
+					}
 				}
 			}
 		}
