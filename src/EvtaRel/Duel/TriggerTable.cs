@@ -25,9 +25,8 @@ namespace EvtaRel.Duel
         // 各能力値の取得値を毎レベルごとにキャッシュして保持します
         public void InitializeTriggerValue(JsonSheet<string, CardData> cardDataSheet, JsonSheet<string, LogicLeaderData> leaderDataDictionary)
         {
-            // Each card key is looked up in the card sheet, so a key with no card data reaches the
-            // per-level loop with a null card unless its trigger list is null or every entry has
-            // null parameters.
+            // Each card key is looked up in the card sheet; non-leader entries of a key with no
+            // card data are left as they are.
             foreach (var key in TriggerDataTable.Keys)
             {
                 var card = cardDataSheet.Get(key);
@@ -77,6 +76,11 @@ namespace EvtaRel.Duel
                     }
                     else
                     {
+                        if (card == null)
+                        {
+                            continue;
+                        }
+
                         var param0 = CopyCollection.Clone(triggerData.Parameters[0]);
 
                         parameters.Clear();
