@@ -25,8 +25,12 @@ namespace EvtaRel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
-            // A JSON null gives a null item, and Cast on it fails when it reads Type.
+            // A JSON null gives a null item, which is returned as null without calling Cast.
             var item = serializer.Deserialize<ChatItem>(reader);
+            if (item == null)
+            {
+                return null;
+            }
             return GuildChatItem.Cast(item);
         }
 
