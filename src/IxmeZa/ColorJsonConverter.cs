@@ -43,21 +43,21 @@ namespace IxmeZa
             // on its value, so the fields must come in r, g, b, a order.
             reader.Read();
             reader.Read();
-            // The double cast holds only for values the reader returns as floating point; an
-            // integer literal such as 1 is returned as a long, and the cast throws.
-            color.r = (float)(double)reader.Value;
+            // Converts whether the reader returns the value as floating point or, for an
+            // integer literal such as 1, as a long.
+            color.r = System.Convert.ToSingle(reader.Value);
 
             reader.Read();
             reader.Read();
-            color.g = (float)(double)reader.Value;
+            color.g = System.Convert.ToSingle(reader.Value);
 
             reader.Read();
             reader.Read();
-            color.b = (float)(double)reader.Value;
+            color.b = System.Convert.ToSingle(reader.Value);
 
             reader.Read();
             reader.Read();
-            color.a = (float)(double)reader.Value;
+            color.a = System.Convert.ToSingle(reader.Value);
             // Moves onto the end of the object so the serializer resumes after this colour.
             reader.Read();
 
