@@ -27,10 +27,9 @@ namespace IxmeZa
                 return (t) => points[0];
             }
 
-            // x positions are evenly spaced as idx / Count, so the input's own x values are
-            // ignored; with 4 points, xs gives 0, 0.25, 0.5, 0.75 and the last point sits at 0.75,
-            // not 1.
-            Func<int, float> xs = idx => (float)idx / points.Count;
+            // x positions are evenly spaced as idx / (Count - 1), so the input's own x values are
+            // ignored; with 4 points, xs gives 0, 1/3, 2/3, 1 and the last point sits at 1.
+            Func<int, float> xs = idx => (float)idx / (points.Count - 1);
             List<Vector3> ys = points;
 
             int count = points.Count;
