@@ -17,6 +17,7 @@ namespace IxmeZa
                 gobj = gobj.transform.parent.gameObject;
                 name = $"{gobj.name}/{name}";
             }
+            if (includeSceneName) name = $"{gobj.scene.name}/{name}";
             return name;
         }
 
