@@ -58,7 +58,7 @@ namespace IxmeZa
                 case ParticleSystemCurveMode.Curve:
 
 
-                    // The maximum is taken over key values only.
+                    // The maximum is taken over key values scaled by the curve multiplier.
                     var curveKeyframes = ps.main.startDelay.curve.keys;
 
                     for (var i = 0; i < curveKeyframes.Length; i++)
@@ -67,7 +67,7 @@ namespace IxmeZa
 
                         var kerframe = curveKeyframes[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
 
@@ -88,7 +88,7 @@ namespace IxmeZa
 
                         var kerframe = keyframesMin[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
                     var keyframesMax = ps.main.startDelay.curveMax.keys;
@@ -98,7 +98,7 @@ namespace IxmeZa
 
                         var kerframe = keyframesMax[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
 
@@ -157,7 +157,7 @@ namespace IxmeZa
 
                         var kerframe = curveKeyframes[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
 
@@ -174,7 +174,7 @@ namespace IxmeZa
 
                         var kerframe = keyframesMin[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
                     var keyframesMax = ps.main.startLifetime.curveMax.keys;
@@ -184,7 +184,7 @@ namespace IxmeZa
 
                         var kerframe = keyframesMax[i];
 
-                        max = Mathf.Max(max, kerframe.value);
+                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
 
