@@ -1436,15 +1436,15 @@ public partial class MVStateModule : Module
         moduleSet.UnregisterAll();
         GameSystem.UnregisterModule<NewEntranceModule>();
 
-        // Kills only tweens that were also in the set pushed at duel start; tweens created during
-        // the duel are not in that set and are left running.
+        // Kills only tweens that were not in the set pushed at duel start; tweens alive before
+        // the duel are in that set and are left running.
         var leftTweenSet = DOTweenEx.PopTweenSet();
 
         foreach (var tween in DOTweenEx.GetAllTweens())
         {
             do
             {
-                if (leftTweenSet.Contains(tween) == false) break;
+                if (leftTweenSet.Contains(tween)) break;
 
                 tween.Kill();
             } while (false);
