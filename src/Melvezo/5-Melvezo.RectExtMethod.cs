@@ -10,7 +10,7 @@ namespace Melvezo
         {
             // For a positive amount, each side grows by amount: (10,10,100,50) with 5 gives
             // (5,5,110,60).
-            int magnifier = amount > 0 ? 2 : 1;
+            int magnifier = 2;
 
             return new Rect(rect.xMin - amount, rect.yMin - amount,
                 rect.width + amount * magnifier, rect.height + amount * magnifier);
