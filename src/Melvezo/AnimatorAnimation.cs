@@ -628,7 +628,7 @@ namespace Melvezo
 			var clipInfo = QueueClip(clip, delay, isLoop, speed, weight);
 			clipInfo.SetFadeParam(fadeInRange, fadeOutRange, 0.0f);
 
-			// The graph stays stopped during Delaying, so only this state is set here; the clip
+			// The graph keeps running during Delaying, so only this state is set here; the clip
 			// starts playing on a later frame.
 			if (IsStopped)
 				TransitToDelaying();
@@ -692,7 +692,7 @@ namespace Melvezo
 		/// -----------------------------------------------------------------------
 		void TransitToDelaying()
 		{
-			StopGraph();
+			StartGraph();
 			State = PlayState.Delaying;
 		}
 
