@@ -16,9 +16,9 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T SafeAccess<T>(this T[] array, int index)
 		{
-			// Only the lower bound is checked; an index at or past Length still throws, and a null
+			// Both bounds are checked; an index outside the array yields the default value, and a null
 			// array throws.
-			return index >= 0 ? array[index] : default(T);
+			return index >= 0 && index < array.Length ? array[index] : default(T);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -26,9 +26,9 @@ namespace Melvezo
 		{
 			for (var i = 0; i < array.Length; ++i)
 			{
-				// Calls Equals on the element, so a null element in a reference-type array throws
-				// before the match is found.
-				if (array[i].Equals(value))
+				// Uses the default equality comparer, so a null element is compared rather than
+				// dereferenced.
+				if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(array[i], value))
 					return i;
 			}
 

@@ -195,7 +195,7 @@ namespace Melvezo
 		{
 			for (int i = 0; i < list.Count; ++i)
 			{
-				if (list[i].Equals(value))
+				if (EqualityComparer<T>.Default.Equals(list[i], value))
 				{
 					return i;
 				}
