@@ -276,7 +276,7 @@ namespace Melvezo
                 return null;
             // The lookup key is the prefix joined to name, for example "Ui" + "Main" gives
             // "UiMain".
-            return dic.GetOrDefault(prefix + name);
+            return dic.Values.FirstOrDefault(t => t.Name == prefix + name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -303,7 +303,7 @@ namespace Melvezo
                 return null;
             // The lookup key is name joined to the postfix, for example "Main" + "View" gives
             // "MainView".
-            return dic.GetOrDefault(name + postfix);
+            return dic.Values.FirstOrDefault(t => t.Name == name + postfix);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
