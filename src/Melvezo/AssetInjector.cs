@@ -543,7 +543,9 @@ namespace Melvezo
     /// </summary>
     private static void InjectAsset(object obj, AssetInfo info)
     {
-      var asset = Resources.Load(info.Attr.Path);
+      var asset = (info.TargetType.IsSubclassOf(typeof( UnityEngine.Object )) && !info.TargetType.IsSubclassOf(typeof( Component )))
+        ? Resources.Load(info.Attr.Path, info.TargetType)
+        : Resources.Load(info.Attr.Path);
 
       if (asset == null)
       {
@@ -619,7 +621,12 @@ namespace Melvezo
       if (info.Attr.Instancing)
       {
         var asset = GetValue(info, obj);
-        UnityEngine.Object.Destroy(asset as UnityEngine.Object);
+        var com   = asset as Component;
+
+        if (com != null)
+          UnityEngine.Object.Destroy(com.gameObject);
+        else
+          UnityEngine.Object.Destroy(asset as UnityEngine.Object);
       }
 
       SetValue(info, obj, null);
