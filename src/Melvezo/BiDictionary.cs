@@ -17,10 +17,20 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Add(TFirst first, TSecond second)
 		{
-			// The result reflects only the first-to-second side. When a key is re-paired, the old
-			// second value stays in SecondToFirst and still maps back to this first key.
+			// The result reflects only the first-to-second side. When a key or value is re-paired,
+			// its old partner is dropped from both sides first.
+			TSecond oldSecond;
+			if (FirstToSecond.TryGetValue(first, out oldSecond) && !SecondToFirst.Comparer.Equals(oldSecond, second))
+			{
+				SecondToFirst.Remove(oldSecond);
+			}
+			TFirst oldFirst;
+			if (SecondToFirst.TryGetValue(second, out oldFirst) && !FirstToSecond.Comparer.Equals(oldFirst, first))
+			{
+				FirstToSecond.Remove(oldFirst);
+			}
 			bool result = FirstToSecond.AddOrUpdate(first, second);
-			// Adding (1,"a") and then (2,"a") leaves "a" pointing to 2 while 1 still maps to "a".
+			// Adding (1,"a") and then (2,"a") leaves "a" pointing to 2 and drops the pair for 1.
 			SecondToFirst.AddOrUpdate(second, first);
 			return result;
 		}
@@ -127,8 +137,7 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			// Enumeration walks only the first-to-second side, so pairs orphaned by re-pairing
-			// never appear.
+			// Enumeration walks only the first-to-second side.
 			return FirstToSecond.GetEnumerator();
 		}
 
