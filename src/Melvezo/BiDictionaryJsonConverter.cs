@@ -37,6 +37,11 @@ namespace Melvezo
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
                                         JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             // The target type needs a public parameterless constructor.
             var result = Activator.CreateInstance(objectType);
 

@@ -33,6 +33,9 @@ namespace Melvezo {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
             // The instance is made with its parameterless constructor, and its members are filled
             // in afterwards.
             object returnValue = Activator.CreateInstance(objectType);
