@@ -133,9 +133,22 @@ namespace Melvezo
 		/// </summary>
 		System.Collections.IEnumerator InitializeChore()
 		{
-			string path = UnityPath.PlatformCombine(BaseFullPath, PlatformString());
+			string platform = PlatformString();
+			if (platform == null)
+			{
+				IsInitialized = false;
+				new Initialized { Success=false }.Dispatch();
+				yield break;
+			}
+			string path = UnityPath.PlatformCombine(BaseFullPath, platform);
 			var bundleRequest = AssetBundle.LoadFromFileAsync(path);
 			yield return WaitFor.Async(bundleRequest);
+			if (bundleRequest.assetBundle == null)
+			{
+				IsInitialized = false;
+				new Initialized { Success=false }.Dispatch();
+				yield break;
+			}
 			var request = bundleRequest.assetBundle.LoadAssetAsync<AssetBundleManifest>("AssetBundleManifest");
 			yield return WaitFor.Async(request);
 			manifest = request.asset as AssetBundleManifest;
@@ -235,9 +248,17 @@ namespace Melvezo
 			var bundleRequest = AssetBundle.LoadFromFileAsync(info.Path);
 			yield return WaitFor.Async(bundleRequest);
 			info.Bundle = bundleRequest.assetBundle;
+			if (info.Bundle == null)
+			{
+				// Gives back the references taken on all dependencies.
+				for (int j = 0; j < info.Dependencies.Count; j++)
+				{
+					UnsettleBundle(bundleInfoes.GetOrDefault(info.Dependencies[j]));
+				}
+			}
 			// The asset and scene lists are cached on the first load and kept after unloading, so
 			// list requests need no reload later.
-			if (!info.LoadedOnce)
+			else if (!info.LoadedOnce)
 			{
 				info.Assets = info.Bundle.GetAllAssetNames().ToList();
 				info.ScenePaths = info.Bundle.GetAllScenePaths().ToList();
@@ -311,9 +332,10 @@ namespace Melvezo
 				yield return WaitFor.Reply(settleReq);
 				settled = settleReq.Success;
 			}
+			AsyncOperation sceneOp = null;
 			if (info.Bundle != null)
 			{
-				SceneManager.LoadScene(
+				sceneOp = SceneManager.LoadSceneAsync(
 					req.SceneName,
 					req.Additive ? LoadSceneMode.Additive : LoadSceneMode.Single);
 			}
@@ -321,6 +343,10 @@ namespace Melvezo
 			req.Reply();
 			if (settled)
 			{
+				if (sceneOp != null)
+				{
+					yield return WaitFor.Async(sceneOp);
+				}
 				UnsettleBundle(info);
 			}
 		}
@@ -345,7 +371,10 @@ namespace Melvezo
 			if (info.Bundle != null)
 			{
 				var prefab = info.Bundle.LoadAsset<GameObject>(req.PrefabName);
-				req.GameObject = UnityEngine.Object.Instantiate(prefab);
+				if (prefab != null)
+				{
+					req.GameObject = UnityEngine.Object.Instantiate(prefab);
+				}
 			}
 			req.Reply();
 			if (settled)
@@ -551,8 +580,8 @@ namespace Melvezo
 			return true;
 		}
 		/// <summary>
-		/// This synchronous load walks direct dependencies recursively. It adds one reference to
-		/// each dependency already loaded, and one to this bundle on every call.
+		/// This synchronous load walks all dependencies, settling unloaded ones recursively. It adds
+		/// one reference to each dependency already loaded, and one to this bundle on every call.
 		/// </summary>
 		public bool SettleBundle(string bundleName)
 		{
@@ -562,7 +591,7 @@ namespace Melvezo
 				Debug.LogError($"BundleModule.SettleBundle(): No such bundle: { bundleName }");
 				return false;
 			}
-			foreach (var depName in info.DirectDependencies)
+			foreach (var depName in info.Dependencies)
 			{
 				var dep = bundleInfoes.GetOrDefault(depName);
 				if (dep != null)
