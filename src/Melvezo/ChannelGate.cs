@@ -18,8 +18,8 @@ namespace Melvezo
 		TokenFilterBag tokenBag = new TokenFilterBag();
 		/// <summary>
 		/// Set only while this gate itself hands a received message to the dispatcher. The outgoing
-		/// handlers see it and return, so a message that came off the channel is not sent straight
-		/// back out on it.
+		/// handlers see it and return, unless it is the reply to a pending peer request, so a
+		/// message that came off the channel is not sent straight back out on it.
 		/// </summary>
 		bool isDispatching;
 	
@@ -224,7 +224,7 @@ namespace Melvezo
 
 		void ReplyHandler(MessageCore msg)
 		{
-			if (isDispatching)
+			if (isDispatching && ((msg as RequestBase) == null || reqToEntry.ContainsKey(msg as RequestBase) == false))
 				return;
 
 			if (IsActivated == false)
