@@ -285,17 +285,15 @@ namespace Melvezo
         {
             foreach (var channel in channelsToRemoveBuffer)
             {
-                // Removal goes by name, so a different channel instance sharing the registered
-                // name would remove the registered one from the name map.
-                if (nameToChannel.Remove(channel.Name) == false)
+                // Removal goes by name only when the name maps to this same instance; a different
+                // channel sharing the registered name is rejected.
+                if (nameToChannel.TryGetValue(channel.Name, out var registered) == false || registered != channel || nameToChannel.Remove(channel.Name) == false)
                 {
                     Debug.LogError("ChannelMaster.RemoveUnregistered(): No such id: " + channel.Name);
                     
                     continue;
                 }
 
-                // The removal key is the instance; if only the name matched, the list keeps the
-                // registered channel.
                 AllChannels.Remove(channel);
                 if (channel.UpdateRequired)
                 {
