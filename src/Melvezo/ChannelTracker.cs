@@ -102,7 +102,8 @@ namespace Melvezo
                 outReqToInfo.Clear();
 
                 ReleaseTrackerId(Id);
-                // Incoming requests in idToInReq are left in place here.
+                // Incoming requests in idToInReq are dropped here as well.
+                idToInReq.Clear();
                 Id = 0;
             }
 
