@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
@@ -106,9 +107,9 @@ namespace Melvezo
             // Clearing the shared builder is required, or the text from the previous call would be
             // prepended.
             sb.Length = 0;
-            // Appends use the current culture, so (1.5, 2) becomes "1.5, 2", or "1,5, 2" where
-            // comma is the decimal mark. That second form does not read back as two parts.
-            sb.Append(value.x).Append(", ").Append(value.y);
+            // Appends use the invariant culture, so (1.5, 2) becomes "1.5, 2" whatever the
+            // current decimal mark is, and reads back as two parts.
+            sb.Append(value.x.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.y.ToString(CultureInfo.InvariantCulture));
             return sb.ToString();
         }
 
@@ -129,8 +130,8 @@ namespace Melvezo
             Vector2 result;
             // Convert.ToSingle throws FormatException on non-numeric parts such as "a, 1". The
             // count check above does not catch that.
-            result.x = Convert.ToSingle(splited[0]);
-            result.y = Convert.ToSingle(splited[1]);
+            result.x = Convert.ToSingle(splited[0], CultureInfo.InvariantCulture);
+            result.y = Convert.ToSingle(splited[1], CultureInfo.InvariantCulture);
             return result;
         }
 
@@ -138,7 +139,7 @@ namespace Melvezo
         public static string ToString(Vector3 value)
         {
             sb.Length = 0;
-            sb.Append(value.x).Append(", ").Append(value.y).Append(", ").Append(value.z);
+            sb.Append(value.x.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.y.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.z.ToString(CultureInfo.InvariantCulture));
             return sb.ToString();
         }
 
@@ -155,9 +156,9 @@ namespace Melvezo
             }
 
             Vector3 result;
-            result.x = Convert.ToSingle(splited[0]);
-            result.y = Convert.ToSingle(splited[1]);
-            result.z = Convert.ToSingle(splited[2]);
+            result.x = Convert.ToSingle(splited[0], CultureInfo.InvariantCulture);
+            result.y = Convert.ToSingle(splited[1], CultureInfo.InvariantCulture);
+            result.z = Convert.ToSingle(splited[2], CultureInfo.InvariantCulture);
             return result;
         }
 
@@ -165,7 +166,7 @@ namespace Melvezo
         public static string ToString(Vector4 value)
         {
             sb.Length = 0;
-            sb.Append(value.x).Append(", ").Append(value.y).Append(", ").Append(value.z).Append(", ").Append(value.w);
+            sb.Append(value.x.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.y.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.z.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.w.ToString(CultureInfo.InvariantCulture));
             return sb.ToString();
         }
 
@@ -180,10 +181,10 @@ namespace Melvezo
             }
 
             Vector4 result;
-            result.x = Convert.ToSingle(splited[0]);
-            result.y = Convert.ToSingle(splited[1]);
-            result.z = Convert.ToSingle(splited[2]);
-            result.w = Convert.ToSingle(splited[3]);
+            result.x = Convert.ToSingle(splited[0], CultureInfo.InvariantCulture);
+            result.y = Convert.ToSingle(splited[1], CultureInfo.InvariantCulture);
+            result.z = Convert.ToSingle(splited[2], CultureInfo.InvariantCulture);
+            result.w = Convert.ToSingle(splited[3], CultureInfo.InvariantCulture);
             return result;
         }
 
@@ -192,7 +193,7 @@ namespace Melvezo
         {
             // Order is x, y, z, w, with w last; ToQuaternion reads it back in the same order.
             sb.Length = 0;
-            sb.Append(value.x).Append(", ").Append(value.y).Append(", ").Append(value.z).Append(", ").Append(value.w);
+            sb.Append(value.x.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.y.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.z.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(value.w.ToString(CultureInfo.InvariantCulture));
             return sb.ToString();
         }
 
@@ -210,10 +211,10 @@ namespace Melvezo
 
             // Components are stored as given and are not normalised.
             Quaternion result;
-            result.x = Convert.ToSingle(splited[0]);
-            result.y = Convert.ToSingle(splited[1]);
-            result.z = Convert.ToSingle(splited[2]);
-            result.w = Convert.ToSingle(splited[3]);
+            result.x = Convert.ToSingle(splited[0], CultureInfo.InvariantCulture);
+            result.y = Convert.ToSingle(splited[1], CultureInfo.InvariantCulture);
+            result.z = Convert.ToSingle(splited[2], CultureInfo.InvariantCulture);
+            result.w = Convert.ToSingle(splited[3], CultureInfo.InvariantCulture);
             return result;
         }
     }
