@@ -142,7 +142,7 @@ namespace Melvezo
 
                 // Static methods are bound without a target. Passing false means a signature that
                 // cannot bind yields null instead of throwing, and that command is skipped.
-                command.Method = info.MethodInfo.IsStatic
+                command.Method = info.MethodType == null ? null : info.MethodInfo.IsStatic
                     ? Delegate.CreateDelegate(info.MethodType, info.MethodInfo, false)
                     : Delegate.CreateDelegate(info.MethodType, obj, info.MethodInfo, false);
                 if (command.Method == null)
