@@ -43,7 +43,7 @@ namespace Melvezo
 
             // When no general handler exists, the message counts as handleable only if a handler
             // is registered under this exact filter value.
-            return group.FilteredHandler.GetOrDefault(filter) != null;
+            return filter != null && group.FilteredHandler.GetOrDefault(filter) != null;
         }
 
         public bool Dispatch(MessageBase msg, object filter)
