@@ -96,7 +96,7 @@ namespace Melvezo
             {
                 if (replyHandler != null)
                 {
-                    UnregisterHandler(replyHandler, req, HandlerPriority.Default, DispatchKind.Dispatch);
+                    UnregisterHandler(replyHandler, req, HandlerPriority.Default, DispatchKind.Reply);
                 }
             }
 
@@ -148,7 +148,7 @@ namespace Melvezo
         public bool CancelReplyHandler<T>(T req, Action<T> replyHandler) where T : RequestBase
         {
             var replyFilter = req.ReplyAs ?? req;
-            return UnregisterHandler(replyHandler, replyFilter, HandlerPriority.Default, DispatchKind.Dispatch);
+            return UnregisterHandler(replyHandler, replyFilter, HandlerPriority.Default, DispatchKind.Reply);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
