@@ -59,7 +59,7 @@ namespace Melvezo
 
             if (cnt > 0 || wCnt > 0)
             {
-                Thread.Sleep(CLEANUP_WAIT_MS);
+                Thread.Sleep(waitTime);
             }
 
             lock (lockObj)
