@@ -247,6 +247,7 @@ public static void Update<T> () where T : EntityBase {
   list.IsIterating = true;
 
   var li = list.List as List<T>;
+  try {
   for ( int i=0; i<li.Count; ++i ) {
     var e = li[i];
     // An entity unregistered earlier in this loop may still be in the list. The check skips it,
@@ -255,6 +256,7 @@ public static void Update<T> () where T : EntityBase {
       e.Update();
     }
   }
+  } finally {
   // Deferred sweep for removals flagged during the loop. It runs backwards so removing at index i
   // leaves the indices still to be visited unchanged. It depends on unregistered entities
   // reporting IsInitialized as false.
@@ -268,6 +270,7 @@ public static void Update<T> () where T : EntityBase {
   }
 
   list.IsIterating = false;
+  }
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]
@@ -408,11 +411,19 @@ public static void CleanupExcept (EntityBase exceptedEntity) {
     Debug.LogError("EntitySystem.CleanupExcept(): No such Type: " + exceptedEntity.GetType());
     return;
   }
-  // The kept entity is taken out of its own concrete list so that Cleanup(false) does not reach
-  // it, and it is put back afterwards. It stays in the lists for its other types.
-  pair.List.SwitchingRemove(exceptedEntity);
+  // The kept entity is taken out of every non-interface list holding it so that Cleanup(false)
+  // does not reach it, and it is put back afterwards. It stays in its interface lists.
+  var removedFrom = new List<IList>();
+  foreach ( var p in typeToList ) {
+    if ( !p.Key.IsInterface && p.Value.List.Contains(exceptedEntity) ) {
+      p.Value.List.SwitchingRemove(exceptedEntity);
+      removedFrom.Add(p.Value.List);
+    }
+  }
   Cleanup(false);
-  pair.List.Add(exceptedEntity);
+  for ( int i=0; i<removedFrom.Count; ++i ) {
+    removedFrom[i].Add(exceptedEntity);
+  }
 }
 
 
