@@ -28,7 +28,16 @@ namespace Melvezo
 		/// on.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		void OnEnable() => Print(nameof(OnEnable) + "()");
+		void OnEnable()
+		{
+			cachedName = name;
+			Print(nameof(OnEnable) + "()");
+		}
+
+		/// <summary>
+		/// Copy of the object name, for callbacks that run off the main thread.
+		/// </summary>
+		string cachedName;
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void OnDisable() => Print(nameof(OnDisable) + "(): ");
@@ -137,7 +146,7 @@ namespace Melvezo
 		/// filter on the audio source.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		void OnAudioFilterRead(float[] data, int channels) => Print(nameof(OnAudioFilterRead) + "()");
+		void OnAudioFilterRead(float[] data, int channels) => Debug.Log(cachedName + "." + nameof(OnAudioFilterRead) + "()");
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void OnAnimatorMove() => Print(nameof(OnAnimatorMove) + "()");
