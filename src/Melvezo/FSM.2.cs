@@ -51,10 +51,10 @@ namespace Melvezo
 		#region Internal
 
 		/// <summary>
-		/// Static per closed generic type, so every FSM of the same TState shares these.
-		/// contextInfo is overwritten by each Parse, and the name tables are built once.
+		/// The name tables are static per closed generic type, so every FSM of the same TState
+		/// shares them, and they are built once. contextInfo belongs to each FSM and is set by its Parse.
 		/// </summary>
-		private static ClassInfo contextInfo = null;
+		private ClassInfo contextInfo = null;
 		private static Dictionary<string, TState> stringToState = null;
 		private static Dictionary<int, string> stateIntToString = null;
 
@@ -65,6 +65,7 @@ namespace Melvezo
 		private int reservedStateInt;
 		private object context = null;
 		private bool routing;
+		private bool pendingRecurrent;
 		private bool isSwitching;
 		/// <summary>
 		/// True only while EndState is being routed during a switch. It lets Cleanup skip sending a
@@ -93,6 +94,7 @@ namespace Melvezo
 			currentStateInt = BitConvert.Enum32ToInt(startState);
 			reservedStateInt = nextStateInt = currentStateInt;
 			isSwitching = false;
+			pendingRecurrent = false;
 
 			IsInitialized = true;
 			// Message handlers for the start state are registered before Initializing and
@@ -194,7 +196,10 @@ namespace Melvezo
 			// While a handler is being routed, the request is only recorded. The Input or Update
 			// that started the routing applies it via CheckNextState afterwards.
 			if (routing)
+			{
+				pendingRecurrent = recurrentable;
 				return false;
+			}
 
 			return CheckNextState(recurrentable);
 		}
@@ -214,6 +219,8 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool CheckNextState(bool recurrentable = false)
 		{
+			recurrentable |= pendingRecurrent;
+			pendingRecurrent = false;
 			// A request for the current state is ignored unless recurrentable is set. With it set,
 			// the same state is re-entered through EndState and BeginState without unregistering.
 			if (this.nextStateInt == this.currentStateInt && recurrentable == false)
@@ -304,6 +311,9 @@ namespace Melvezo
 			}
 
 			context = obj;
+			eventToStateHandler.Clear();
+			stateIntToFactory.Clear();
+			stateIntToHandlers.Clear();
 			ParseStateType();
 			ParseHandlers();
 		}
@@ -419,8 +429,7 @@ namespace Melvezo
 			{
 				var part = contextInfo.Parts[i];
 				var partObj = part.Field.GetValue(context);
-				// A null part is skipped here, but Assemble and CleanupParts dereference every
-				// part.
+				// A null part is skipped here, and likewise in Assemble and CleanupParts.
 				if (partObj == null)
 				{
 					Debug.LogError("FSM.ParseFSMEventHandlers(): " +
@@ -531,8 +540,10 @@ namespace Melvezo
 			{
 				var part = contextInfo.Parts[i];
 				var obj = part.Field.GetValue(context) as FSMPartBase;
+				if (obj == null)
+					continue;
 
-				// Every part gets the FSM reference. Only formal parts also receive the context
+				// Every non-null part gets the FSM reference. Only formal parts also receive the context
 				// and Setup.
 				obj.Fsm = this;
 
@@ -552,7 +563,8 @@ namespace Melvezo
 			{
 				var part = contextInfo.Parts[i];
 				var obj = part.Field.GetValue(context) as FSMPartBase;
-				obj.Cleanup();
+				if (obj != null)
+					obj.Cleanup();
 			}
 		}
 
