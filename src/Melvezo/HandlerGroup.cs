@@ -374,7 +374,7 @@ namespace Melvezo
                         // Flag and queue removal before calling, so a once-handler that sends the
                         // same message again is not re-entered.
                         if (handler.Desc.Once)
-                            MarkUnregistered(handler, msg.Filter);
+                            MarkUnregistered(handler, (0 < idxOfG && handler == generalHandlers[idxOfG - 1]) ? null : msg.Filter);
 
                         bool isChainBreak = false;
 
@@ -406,7 +406,7 @@ namespace Melvezo
                     ret.IsHandled = true;
 
                     if (handler.Desc.Once)
-                        MarkUnregistered(handler, msg.Filter);
+                        MarkUnregistered(handler, (remainedHandlers == generalHandlers) ? null : msg.Filter);
 
                     bool isChainBreak = false;
 
