@@ -170,7 +170,7 @@ namespace Melvezo
                     onlineRequest.SetHeader(header.Key, header.Value);
                 }
             }
-            onlineRequest.RawData = Encoding.UTF8.GetBytes(req.Data);
+            onlineRequest.RawData = Encoding.UTF8.GetBytes(req.Data ?? string.Empty);
             var onlineResponse = WaitFor.Http(onlineRequest);
             yield return onlineResponse;
 
@@ -340,8 +340,14 @@ namespace Melvezo
                     existCache = true;
                     localTime = File.GetLastWriteTimeUtc(req.LocalCachePath);
                 }
-                // WebPath is not checked here, unlike the other handlers, so a null or empty value
-                // reaches new Uri directly.
+                // WebPath is checked here as in the other handlers. A null or empty value ends
+                // the request as None, where FallbackToCache can still serve the cache.
+                if (req.WebPath.IsNullOrEmpty())
+                {
+                    Debug.LogError("HttpModule.Handler(LoadRequest): Path Invalid! WebPath is Null or Empty");
+                    FinishLoadRequest(LoadSource.None);
+                    yield break;
+                }
                 Uri webUri = new Uri(req.WebPath);
 
                 if (existCache)
