@@ -45,6 +45,8 @@ namespace Melvezo {
             // The depth and position are taken before skipping, so the error names the place where
             // the scan started, not where the input ran out.
             int d = r.Depth; int ln = r.LineNumber, lp = r.LinePosition;
+            // Inside an object, the enclosing EndObject sits one level above the start token.
+            if(r.TokenType != JsonToken.StartObject && r.TokenType != JsonToken.EndObject) d--;
             while (true) {
                 // Nested objects close at a greater depth than d and are passed over. Only the
                 // object enclosing the start point (depth <= d) ends the scan, and its EndObject
@@ -123,7 +125,7 @@ namespace Melvezo {
                         return;
                     }
                     // Newtonsoft reports JSON integers as long and JSON reals as double, so T must
-                    // match those boxed types. The int and float overloads below rely on this.
+                    // match those boxed types. The int overloads below rely on this.
                     if(r.Value is T) {
                         value = (T)r.Value;
                         r.Read();
@@ -146,7 +148,8 @@ namespace Melvezo {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReadProperty(this JsonTextReader r, string key, out float value) {
             Double temp;
-            r.ReadProperty<Double>(key, out temp);
+            if(!ReadNumberProperty(r, key, out temp, 0.0))
+                throw new Exception("JsonTextReaderExtMethod.ReadProperty(): No such property: " + key + " / " + r.LineNumber + " / " + r.LinePosition);
             value = (float)temp;
         }
 
@@ -185,20 +188,37 @@ namespace Melvezo {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReadProperty(this JsonTextReader r, string key, out float value, float defaultValue) {
             Double temp;
-            r.ReadProperty<Double>(key, out temp, defaultValue);
+            ReadNumberProperty(r, key, out temp, defaultValue);
             value = (float)temp;
+        }
+
+        private static bool ReadNumberProperty(JsonTextReader r, string key, out double value, double defaultValue) {
+            value = defaultValue;
+            if(r.TokenType == JsonToken.PropertyName && r.Value.Equals(key) && r.Read()) {
+                if(r.Value == null && r.TokenType == JsonToken.Null) {
+                    r.Read();
+                    return true;
+                }
+                if(r.Value is double || r.Value is long) {
+                    value = Convert.ToDouble(r.Value);
+                    r.Read();
+                    return true;
+                }
+            }
+            return false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool FindProperty(this JsonTextReader r, string key) {
             int d = r.Depth; int ln = r.LineNumber, lp = r.LinePosition;
+            if(r.TokenType == JsonToken.EndObject) return false;
             while(true) {
                 // Stops on the name itself without consuming it, so ReadProperty or BeginProperty
                 // can still check the key.
                 if(r.TokenType == JsonToken.PropertyName && r.Depth == d && r.Value.Equals(key)) {
                     break;
                 }
-                else if(r.TokenType == JsonToken.EndObject && r.Depth <= d) {
+                else if(r.TokenType == JsonToken.EndObject && r.Depth < d) {
                     return false;
                 }
                 else if(r.TokenType == JsonToken.None || r.TokenType == JsonToken.EndConstructor) {
@@ -235,12 +255,9 @@ namespace Melvezo {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ScanProperty(this JsonTextReader r, string key, out float value) {
             value = 0f;
-            Double temp;
-            if(r.ScanProperty<Double>(key, out temp)) {
-                value = (float)temp;
-                return true;
-            }
-            return false;
+            if(!r.FindProperty(key)) return false;
+            r.ReadProperty(key, out value);
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
