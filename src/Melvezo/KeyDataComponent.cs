@@ -228,7 +228,7 @@ namespace Melvezo
 				var newGameObj = UnityEditor.PrefabUtility.InstantiatePrefab(srcGameObj) as GameObject;
 				newGameObj.transform.position = gameObj.transform.position;
 				newGameObj.transform.rotation = gameObj.transform.rotation;
-				Destroy(gameObj);
+				DestroyImmediate(gameObj);
 				gameObj = newGameObj;
 				gameObj.name = gameObj.name.Slice(0, -" (Clone)".Length);
 			}
