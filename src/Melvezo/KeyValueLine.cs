@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 
@@ -100,16 +101,16 @@ namespace Melvezo
         public void Set(string key, long value) => this[key] = value.ToString();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public float GetFloat(string key, float defValue) => KeyValues[key].ToFloat(defValue);
+        public float GetFloat(string key, float defValue) => float.TryParse(KeyValues[key], NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defValue;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Set(string key, float value) => this[key] = value.ToString();
+        public void Set(string key, float value) => this[key] = value.ToString(CultureInfo.InvariantCulture);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public double GetDouble(string key, double defValue) => KeyValues[key].ToDouble(defValue);
+        public double GetDouble(string key, double defValue) => double.TryParse(KeyValues[key], NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defValue;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Set(string key, double value) => this[key] = value.ToString();
+        public void Set(string key, double value) => this[key] = value.ToString(CultureInfo.InvariantCulture);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public T GetEnum<T>(string key, T defValue) => KeyValues[key].ToEnum(defValue);
@@ -179,7 +180,7 @@ namespace Melvezo
                         throw new Exception("Invalid string value: " + fi.DumpString());
                 }
                 else
-                    value = rawValue.ToString();
+                    value = rawValue is float f ? f.ToString(CultureInfo.InvariantCulture) : rawValue is double d ? d.ToString(CultureInfo.InvariantCulture) : rawValue.ToString();
 
                 // Keys are the raw field names, including private ones and compiler-generated
                 // backing fields.
@@ -200,6 +201,7 @@ namespace Melvezo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static T Deserialize<T>(KeyValueLine kvLine, T obj)
         {
+            object boxed = obj;
             var type = typeof(T);
             var classInfo = KeyValueLineParser.GetClassInfo(type);
             if (!classInfo.IsSerializable)
@@ -217,15 +219,17 @@ namespace Melvezo
                 // text form.
                 if (fi.FieldType == typeof(string))
                 {
-                    fi.SetValue(obj, value);
+                    fi.SetValue(boxed, value);
                     continue;
                 }
 
-                object typedValue = StringConv.To(fi.FieldType, value);
-                fi.SetValue(obj, typedValue);
+                object typedValue = fi.FieldType == typeof(float) ? float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : 0f
+                    : fi.FieldType == typeof(double) ? double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0d
+                    : StringConv.To(fi.FieldType, value);
+                fi.SetValue(boxed, typedValue);
             }
 
-            return obj;
+            return (T)boxed;
         }
     }
 }
