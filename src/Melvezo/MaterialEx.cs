@@ -305,6 +305,10 @@ namespace Melvezo
             {
                 return;
             }
+            if (pathToMaterial.Values.Any(s => s.StateToMaterials.ContainsValue(mat)))
+            {
+                return;
+            }
             // Only a material unknown to every table reaches this line, and it is destroyed
             // outright.
             UnityEngine.Object.Destroy(mat);
