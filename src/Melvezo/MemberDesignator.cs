@@ -101,7 +101,7 @@ namespace Melvezo {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private object Evaluate(Expression e) {
       if (e is MemberExpression memberExpression) {
-        object target = this.Evaluate(memberExpression.Expression);
+        object target = memberExpression.Expression == null ? (object) null : this.Evaluate(memberExpression.Expression);
         return memberExpression.Member.GetValue(target);
       }
 
