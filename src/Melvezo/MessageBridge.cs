@@ -83,6 +83,7 @@ namespace Melvezo
       Queue.Clear();
       // curCord can be null, when initializing first cord.
       curCord = cord;
+      stopCommanded = false;
       dispatcher = curCord.GetDispatcher();
       dispatcher.RegisterMethods(this);
     }
