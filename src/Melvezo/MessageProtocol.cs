@@ -169,14 +169,14 @@ namespace Melvezo
 			foreach (KeyValuePair<Type, Entry> iter in typeToEntry)
 			{
 				Entry entry = iter.Value;
-				// With Hash at 1, an Id of 1 and a Direction value of 0, this gives 1 % 2 = 1.
-				// Multiplying by character codes can overflow and wrap, which is allowed in an
+				// With Hash at 1, an Id of 1 and a Direction value of 0, this gives 1 * 31 + 2 = 33.
+				// Multiplying by 31 can overflow and wrap, which is allowed in an
 				// unchecked context.
-				Hash %= (entry.Id * ((int) entry.Direction + 2));
+				Hash = Hash * 31 + entry.Id * ((int) entry.Direction + 2);
                 string fullName = entry.Type.FullName;
                 for (int i = 0; i < fullName.Length; i++)
                 {
-                    Hash *= fullName[i];
+                    Hash = Hash * 31 + fullName[i];
                 }
 			}
             // Equals checks this string, so it must be set after Hash is final.
