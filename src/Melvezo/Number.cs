@@ -89,7 +89,10 @@ namespace Melvezo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static long Combination(long n, long r)
         {
-            return Permutation(n, r) / Factorial(r);
+            long result = 1;
+            for (long i = 0; i < r; ++i)
+                result = result * (n - i) / (i + 1);
+            return result;
         }
 
     }
