@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Melvezo
@@ -28,9 +29,9 @@ namespace Melvezo
             }
             set
             {
-                // Assigning an equal value raises no event. If the incoming value is a null
-                // reference, this throws.
-                if (!value.Equals(rawValue))
+                // Assigning an equal value raises no event. A null reference may be assigned
+                // to clear the value.
+                if (!EqualityComparer<T>.Default.Equals(value, rawValue))
                 {
                     T oldValue = rawValue;
                     rawValue = value;
