@@ -44,8 +44,8 @@ namespace Melvezo
             // count = 10
             0b_0000_0011_1111_1111,
 
-            8, 9, 14, 15, 12, 13, 18, 19, 16, 17, 22, 23,
-            20, 21, 26, 27, 24, 25, 30, 31, 28, 29,
+            0x7FF, 0xFFF, 0x1FFF, 0x3FFF, 0x7FFF, 0xFFFF, 0x1FFFF, 0x3FFFF, 0x7FFFF, 0xFFFFF, 0x1FFFFF,
+            0x3FFFFF, 0x7FFFFF, 0xFFFFFF, 0x1FFFFFF, 0x3FFFFFF, 0x7FFFFFF, 0xFFFFFFF, 0x1FFFFFFF, 0x3FFFFFFF, 0x7FFFFFFF, -1,
         };
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -58,9 +58,9 @@ namespace Melvezo
         public int Get(int index, int count)
         {
             int mask = MASKS[count];
-            // The result is not shifted down. For Field 0b1011_0000, index 4 and count 3, the mask
-            // is 0b111_0000 and the result is 0b011_0000, which is 48, not 3.
-            return Field & (mask << index);
+            // The result is shifted down. For Field 0b1011_0000, index 4 and count 3, the mask
+            // is 0b111 and the result is 0b011, which is 3.
+            return (Field >> index) & mask;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
