@@ -79,7 +79,7 @@ namespace Melvezo
 		public Packet Spawn(int capacity = 128)
 		{
 			// Packets over 8192 bytes are never tracked, so Despawn must apply the same limit to
-			// close them rather than look for them in the used list.
+			// close them, dropping any that grew past it from the used list.
 			if (capacity > 8192)
 			{
 				return new Packet(capacity);
@@ -103,6 +103,11 @@ namespace Melvezo
 		{
 			if (packet.Capacity > 8192)
 			{
+				lock (this.lockObj)
+				{
+					this.usedPackets.Remove(packet);
+				}
+
 				packet.Close();
 				return;
 			}
@@ -132,6 +137,7 @@ namespace Melvezo
 					Packet packet = packets[i];
 					if (packet.Capacity > 8192)
 					{
+						this.usedPackets.Remove(packet);
 						packet.Close();
 					}
 					else if (!this.usedPackets.Remove(packet))
