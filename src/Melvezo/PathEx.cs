@@ -92,7 +92,7 @@ namespace Melvezo
 					File.Delete(filePath);
 				}
 
-				Directory.Delete(path);
+				Directory.Delete(path, true);
 			}
 			catch (Exception ex)
 			{
