@@ -50,7 +50,8 @@ namespace Melvezo
             TargetPort = port;
             TargetId = id;
 
-            connectChore = Chore.Execute(ConnectChore);
+            connectChore = Chore.Create(ConnectChore);
+            connectChore.Execute();
 
             return true;
         }
@@ -83,16 +84,25 @@ namespace Melvezo
 
         IEnumerator ConnectChore()
         {
+            Channel = null;
             tcpClient = new TcpClient();
             var connect = WaitFor.AsyncCallback();
 
             try {
-                // A failure here only logs and ends the chore, so no Connected message is sent and
-                // connectChore stays set, which makes IsConnecting stay true.
+                // A failure here is logged and reported as an unsuccessful Connected message, and
+                // connectChore is cleared so a later attempt can start.
                 tcpClient.BeginConnect(ServerName, TargetPort, connect, null);
             }
             catch (Exception e) {
                 Debug.LogException(e);
+                tcpClient.Close();
+                tcpClient = null;
+                var failed = new Connected();
+                failed.Success = false;
+                failed.ErrorMessage = e.Message;
+                failed.Channel = null;
+                Cord.Dispatch(failed, TargetId);
+                connectChore = null;
                 yield break;
             }
 
