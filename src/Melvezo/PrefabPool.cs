@@ -53,10 +53,10 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// Created lazily on first use; Cleanup destroys it but keeps the reference, so later
-        /// access returns the destroyed object rather than creating a new one.
+        /// Created lazily on first use; after Cleanup destroys it, the next access creates a
+        /// new one.
         /// </summary>
-        public static GameObject PoolObject => poolObj ?? (poolObj = CreatePoolObject());
+        public static GameObject PoolObject => poolObj != null ? poolObj : (poolObj = CreatePoolObject());
 
         static public void Cleanup()
         {
@@ -93,6 +93,7 @@ namespace Melvezo
             var obj = pool.Instances.Count > 0 ? pool.Instances.RemoveLast() : CreateInstance(pool, true);
 
             Arrange(obj, parentTr, instanceName, leavePosRotAsIs);
+            obj.SetActive(pool.Prefab.activeSelf);
 
             // OnSpawn is sent after Arrange, so receivers already see the final parent, name and
             // local transform.
