@@ -37,12 +37,12 @@ namespace Melvezo
             PointF returnValue = PointF.Zero;
             reader.Read();
             reader.Read();
-            // Json.NET hands floating numbers back as double, so unbox as double before narrowing
-            // to float.
-            returnValue.x = (System.Single)(double)reader.Value;
+            // Json.NET hands floating numbers back as double and integers as long, so convert
+            // rather than unbox.
+            returnValue.x = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.y = (System.Single)(double)reader.Value;
+            returnValue.y = Convert.ToSingle(reader.Value);
             // Steps onto the end object so the caller resumes after this object.
             reader.Read();
             return returnValue;

@@ -34,24 +34,24 @@ namespace Melvezo
 
         /// <summary>
         /// Each pair of Read calls skips one property name and lands on its value, so fields are
-        /// taken strictly as x, y, z, w. A JSON integer such as 1 arrives as long, not double, and
-        /// the cast throws.
+        /// taken strictly as x, y, z, w. A JSON integer such as 1 arrives as long, not double, so
+        /// each value is converted rather than cast.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             Quaternion returnValue = new Quaternion();
             reader.Read();
             reader.Read();
-            returnValue.x = (System.Single)(double)reader.Value;
+            returnValue.x = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.y = (System.Single)(double)reader.Value;
+            returnValue.y = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.z = (System.Single)(double)reader.Value;
+            returnValue.z = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.w = (System.Single)(double)reader.Value;
+            returnValue.w = Convert.ToSingle(reader.Value);
             // Moves onto the end object so the outer reader is positioned correctly.
             reader.Read();
             return returnValue;

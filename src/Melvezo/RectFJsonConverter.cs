@@ -34,24 +34,24 @@ namespace Melvezo
 
         /// <summary>
         /// Positional read: each pair of Read calls moves from the previous value past a property
-        /// name to the next value. A value written as a JSON integer arrives as long and fails the
-        /// double unbox, so float data must keep a decimal form.
+        /// name to the next value. A value written as a JSON integer arrives as long, so each value
+        /// is converted rather than unboxed as double.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             RectF returnValue = RectF.ZeroRect;
             reader.Read();
             reader.Read();
-            returnValue.left = (System.Single)(double)reader.Value;
+            returnValue.left = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.top = (System.Single)(double)reader.Value;
+            returnValue.top = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.right = (System.Single)(double)reader.Value;
+            returnValue.right = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.bottom = (System.Single)(double)reader.Value;
+            returnValue.bottom = Convert.ToSingle(reader.Value);
             // Consumes the end object so the caller's reader is left after this object.
             reader.Read();
             return returnValue;

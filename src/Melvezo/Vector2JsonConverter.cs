@@ -29,17 +29,17 @@ namespace Melvezo
 
         /// <summary>
         /// Each pair of Read calls skips a name and stops on the value. Json.NET reports floats as
-        /// double, and an integer literal comes as long, which the double unbox rejects.
+        /// double, and an integer literal comes as long, so each value is converted.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             Vector2 returnValue = new Vector2();
             reader.Read();
             reader.Read();
-            returnValue.x = (System.Single)(double)reader.Value;
+            returnValue.x = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.y = (System.Single)(double)reader.Value;
+            returnValue.y = Convert.ToSingle(reader.Value);
             // Stops on the end object so the caller's next Read moves past it.
             reader.Read();
             return returnValue;

@@ -38,13 +38,13 @@ namespace Melvezo
             Vector3 returnValue = new Vector3();
             reader.Read();
             reader.Read();
-            returnValue.x = (System.Single)(double)reader.Value;
+            returnValue.x = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.y = (System.Single)(double)reader.Value;
+            returnValue.y = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.z = (System.Single)(double)reader.Value;
+            returnValue.z = Convert.ToSingle(reader.Value);
             // Consumes the end object, leaving the caller's reader past this object.
             reader.Read();
             return returnValue;

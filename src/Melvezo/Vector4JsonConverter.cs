@@ -32,25 +32,24 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// Each pair of Read calls skips a name to reach its value. Values must be JSON floats:
-        /// Json.NET boxes them as double, while an integer literal comes as long and the cast
-        /// throws.
+        /// Each pair of Read calls skips a name to reach its value. Json.NET boxes floats as
+        /// double, while an integer literal comes as long, so each value is converted.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             Vector4 returnValue = new Vector4();
             reader.Read();
             reader.Read();
-            returnValue.x = (System.Single)(double)reader.Value;
+            returnValue.x = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.y = (System.Single)(double)reader.Value;
+            returnValue.y = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.z = (System.Single)(double)reader.Value;
+            returnValue.z = Convert.ToSingle(reader.Value);
             reader.Read();
             reader.Read();
-            returnValue.w = (System.Single)(double)reader.Value;
+            returnValue.w = Convert.ToSingle(reader.Value);
             // Ends on the end object so the surrounding read can continue.
             reader.Read();
             return returnValue;
