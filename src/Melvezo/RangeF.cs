@@ -302,8 +302,8 @@ namespace Melvezo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(System.Object rhs)
         {
-            // The cast throws for null or a non-RangeF argument instead of returning false.
-            return this == (RangeF)rhs;
+            // Returns false when rhs is null or not a RangeF.
+            return rhs is RangeF && this == (RangeF)rhs;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

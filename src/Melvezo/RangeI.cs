@@ -283,8 +283,8 @@ namespace Melvezo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(System.Object rhs)
         {
-            // Throws when rhs is null or not a RangeI.
-            return this == (RangeI)rhs;
+            // Returns false when rhs is null or not a RangeI.
+            return rhs is RangeI && this == (RangeI)rhs;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
