@@ -27,9 +27,9 @@ namespace Melvezo
             get { return RawValue; }
             set
             {
-                // Assigning an equal value leaves Dirty as it was. With T as string, a null
-                // RawValue throws here.
-                if (RawValue.Equals(value))
+                // Assigning an equal value leaves Dirty as it was. A null RawValue is compared
+                // without being dereferenced.
+                if (Equals(RawValue, value))
                     return;
 
                 Dirty = true;
