@@ -105,8 +105,9 @@ namespace Melvezo
         {
             string typeName = reader.ReadString();
             // The name is not assembly-qualified, so Type.GetType only finds types in the calling
-            // assembly or mscorlib; otherwise target is null.
-            target = Type.GetType(typeName);
+            // assembly or mscorlib; otherwise the loaded assemblies are searched, and target is null if none has it.
+            target = Type.GetType(typeName)
+                ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
         }
 
         public static void Serialize(BinaryWriter writer, Vector2 target)
