@@ -43,9 +43,9 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Initialize()
 		{
-			// Returns early when IsThreadSupported is true. The Register error text treats that
+			// Returns early when IsThreadSupported is false. The Register error text treats that
 			// case as a platform without threads.
-			if (UnityPlatform.IsThreadSupported)
+			if (UnityPlatform.IsThreadSupported == false)
 				return false;
 			
 			lock (newRoutineLock)
@@ -73,7 +73,7 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Cleanup(float waitTime = 0.2f)
 		{
-			if (UnityPlatform.IsThreadSupported)
+			if (UnityPlatform.IsThreadSupported == false)
 				return;
 			
 			lock (newRoutineLock)
@@ -109,7 +109,7 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Register(WaitHandle handle, Action action)
 		{
-			if (UnityPlatform.IsThreadSupported)
+			if (UnityPlatform.IsThreadSupported == false)
 			{
 				Debug.LogError("SharedExecution.Register(): WebGL doesn't support Thread");
 				return;
@@ -141,7 +141,7 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Unregister(WaitHandle handle, Action action)
 		{
-			if (UnityPlatform.IsThreadSupported)
+			if (UnityPlatform.IsThreadSupported == false)
 			{
 				Debug.LogError("SharedExecution.Unregister(): WebGL doesn't support Thread");
 				return false;
