@@ -130,9 +130,7 @@ namespace Melvezo
             // The branch is picked once from the declared element type, so the runtime type of
             // each item is never consulted.
             var t = typeof(T);
-            // IsSubclassOf excludes Component itself, so a List<Component> falls through every
-            // branch and is only cleared.
-            if (t.IsSubclassOf(typeof(UnityEngine.Component)))
+            if (t == typeof(UnityEngine.Component) || t.IsSubclassOf(typeof(UnityEngine.Component)))
             {
                 for (var i = 0; i < list.Count; i++)
                 {
@@ -143,7 +141,7 @@ namespace Melvezo
                     else comp.gameObject.Destroy();
                 }
             }
-            else if (t.IsSubclassOf(typeof(EntityBase)))
+            else if (t == typeof(EntityBase) || t.IsSubclassOf(typeof(EntityBase)))
             {
                 for (var i = 0; i < list.Count; i++)
                 {
