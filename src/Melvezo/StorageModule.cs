@@ -49,6 +49,7 @@ namespace Melvezo {
 		private float saveRequestTime;
 
 		public override void OnRegistered() {
+			Storage = new T();
 			if (!Storage.Load()) {
 				Storage.MakeDefault();
 			}
