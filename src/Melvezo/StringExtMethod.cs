@@ -336,7 +336,7 @@ namespace Melvezo
             // With a single occurrence the end equals the start and the result is empty. Example:
             // "a[b]c" with '[' gives empty, and "x|y|z" with '|' gives "y".
             int endPos = str.LastIndexOf(c);
-            if(endPos == -1)
+            if(endPos <= beginPos)
                 return string.Empty;
 
             return str.Mid(beginPos + 1, endPos);
