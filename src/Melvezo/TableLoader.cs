@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using JetBrains.Annotations;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -57,7 +58,10 @@ namespace Melvezo
 
                 if (resultChar.Length > 0 && resultChar[0] == '"')
                 {
-                    resultIndex = idx;
+                    if (resultChar.Length > 1 && resultChar[resultChar.Length - 1] == '"')
+                        resultChars[idx] = resultChar.Substring(1, resultChar.Length - 2);
+                    else
+                        resultIndex = idx;
                 }
             }
 
@@ -95,17 +99,17 @@ namespace Melvezo
         protected Vector2 ReadVector2(string value)
         {
             var vectors = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
-            var x = float.Parse(vectors[0]);
-            var y = float.Parse(vectors[1]);
+            var x = float.Parse(vectors[0], CultureInfo.InvariantCulture);
+            var y = float.Parse(vectors[1], CultureInfo.InvariantCulture);
             return new Vector2(x, y);
         }
 
         protected Vector3 ReadVector3(string value)
         {
             var vectors = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
-            var x = float.Parse(vectors[0]);
-            var y = float.Parse(vectors[1]);
-            var z = float.Parse(vectors[2]);
+            var x = float.Parse(vectors[0], CultureInfo.InvariantCulture);
+            var y = float.Parse(vectors[1], CultureInfo.InvariantCulture);
+            var z = float.Parse(vectors[2], CultureInfo.InvariantCulture);
             return new Vector3(x, y, z);
         }
 
