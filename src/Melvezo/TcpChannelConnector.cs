@@ -39,7 +39,8 @@ namespace Melvezo
             TargetPort = port;
             TargetId = id;
             UseHeartBeat = useHeartBeat;
-            connectChore = Chore.Execute(ConnectChore);
+            connectChore = Chore.Create(ConnectChore);
+            connectChore.Execute();
             return true;
         }
 
@@ -79,6 +80,13 @@ namespace Melvezo
             catch (Exception e)
             {
                 Debug.LogException(e);
+                tcpClient.Close();
+                tcpClient = null;
+                var failedResult = new Connected();
+                failedResult.Success = false;
+                failedResult.ErrorMessage = e.Message;
+                Cord.Dispatch(failedResult, TargetId);
+                connectChore = null;
                 yield break;
             }
 
@@ -103,6 +111,10 @@ namespace Melvezo
                 Channel = new TcpChannel();
                 Channel.Initialize(TargetId, tcpClient, UseHeartBeat);
                 tcpClient = null;
+            }
+            else
+            {
+                Channel = null;
             }
 
             var connectResult = new Connected();
