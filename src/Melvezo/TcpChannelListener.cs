@@ -306,13 +306,16 @@ namespace Melvezo
                     if (tcpListener == null)
                         return;
 
-                    // Throws once the listener is stopped; the catch below logs it and the accept
-                    // chain ends.
+                    // Throws on a transient accept error; the catch below logs it and arms the next
+                    // accept.
                     TcpClient tcp = tcpListener.EndAcceptTcpClient(ar);
                     
                     if (tcp == null || !tcp.Connected)
                     {
                         Debug.LogError("TcpChannelListener.Handler_Accepted(): FAIL: ");
+                        if (tcp != null)
+                            tcp.Close();
+                        tcpListener.BeginAcceptTcpClient(Handler_Accepted, null);
                         return;
                     }
 
@@ -326,6 +329,11 @@ namespace Melvezo
                 catch (Exception exc)
                 {
                     Debug.LogException(exc);
+                    if (tcpListener != null)
+                    {
+                        try { tcpListener.BeginAcceptTcpClient(Handler_Accepted, null); }
+                        catch (Exception exc2) { Debug.LogException(exc2); }
+                    }
                 }
             }
         }
