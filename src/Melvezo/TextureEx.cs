@@ -7,9 +7,9 @@ namespace Melvezo
         //----------------------------------------------------------------------------
         public static Texture2D Resize(Texture2D tex, int width, int height)
         {
-            // Keeps the source format, and creates mipmaps only when the source has more than one
+            // Uses an uncompressed RGBA32 format, and creates mipmaps only when the source has more than one
             // level.
-            Texture2D dstTex = new Texture2D(width, height, tex.format, 1 < tex.mipmapCount);
+            Texture2D dstTex = new Texture2D(width, height, TextureFormat.RGBA32, 1 < tex.mipmapCount);
 
             // Only mip level 0 is written. Other levels come from Apply recalculating mipmaps.
             Color[] pixels = dstTex.GetPixels(0);
