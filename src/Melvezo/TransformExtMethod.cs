@@ -124,7 +124,7 @@ namespace Melvezo
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Transform FindChildByExactPath(this Transform parent, string path) {
             if (path.IndexOf('/') == -1)
-                return FindChildByName(parent, path);
+                return parent.Find(path);
 
             string[] pathes = path.Split(Separator.SLASH_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
             if (pathes.Length == 0)
