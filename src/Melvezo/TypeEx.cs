@@ -66,6 +66,13 @@ namespace Melvezo
 					// No Dot
 					continue;
 				}
+				// The using must be the type's own namespace, not only a parent of it.
+				int nameEnd = typeFullName.IndexOfAny(new[] { '<', '`', '[', '+' });
+				if (typeFullName.LastIndexOf('.', nameEnd < 0 ? typeFullName.Length - 1 : nameEnd) != use.Length)
+				{
+					// Parent namespace only
+					continue;
+				}
 
 				// 해당됨.
 				if ((fillerNamespace == null || fillerNamespace.Length < use.Length))

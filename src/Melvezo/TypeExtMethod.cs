@@ -243,9 +243,6 @@ namespace Melvezo
 				sb.Append(type.FullName);
 			}
 
-			// Nested types appear as Outer+Inner in FullName; C# source writes Outer.Inner.
-			sb.Replace("+", ".");
-
 			var initialNamespace = sb.ToString();
 
 			// using 정보가 주어지면, Namespace를 치환합니다.
@@ -257,11 +254,13 @@ namespace Melvezo
 				if (fillerNamespace != null)
 				{
 					// Namespace 이후 문자열만 추출. <some.test.hello.GUsing> --> <GUsing>
-					return initialNamespace.Substring(fillerNamespace.Length + 1);
+					return initialNamespace.Substring(fillerNamespace.Length + 1).Replace('+', '.');
 				}
 			}
 
-			return initialNamespace;
+			// Nested types appear as Outer+Inner in FullName; C# source writes Outer.Inner. The '+' is
+			// kept until the namespace is chosen, so an outer type is not taken for a namespace.
+			return initialNamespace.Replace('+', '.');
 		}
 		#endregion
 
