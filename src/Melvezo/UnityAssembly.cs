@@ -43,8 +43,8 @@ public class UnityAssembly {
   }
 
   /// <summary>
-  /// True whenever the assembly holding GameSystem differs from Assembly-CSharp-Editor.
+  /// True whenever the assembly holding GameSystem differs from Assembly-CSharp.
   /// </summary>
-  public static bool IsFrameworkInPlugin { get => Framework != EditorScript; }
+  public static bool IsFrameworkInPlugin { get => Framework != Script; }
 }
 } // namespace Melvezo
