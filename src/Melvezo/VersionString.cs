@@ -190,7 +190,7 @@ namespace Melvezo
 		}
 		public override int GetHashCode()
 		{
-			return Parts.Aggregate(0, (current, part) => current ^ part.GetHashCode());
+			return Numbers.Aggregate(0, (current, number) => current ^ number.GetHashCode());
 		}
 
 		/// <summary>
