@@ -189,7 +189,7 @@ namespace Melvezo
 		
 		
 		private int initialCapacity;
-		private LocalDataStoreSlot slot;
+		private LocalDataStoreSlot slot = Thread.AllocateDataSlot();
 		
 		
 		
