@@ -116,6 +116,9 @@ public partial class RandomBoxIntroPresentation : MonoBehaviour
             }
         }
 
+        // The 2.7s cleanup callback no longer runs, so the separately created dim is removed here.
+        this.screenDimImage.DestroySelf();
+
         // The input block was raised in StartPresentation, so it is lifted here too. Otherwise the
         // 2.6s callback that lifts it never runs and touch stays blocked.
         new ZenviRen.UI.Modal.ModalModule.DisableInputBlock().Dispatch();
