@@ -45,7 +45,7 @@ public class RaycastObjectList : UIBehaviour
             {
                 sb.AppendFormat("{0}/", transformStack.Pop());
             }
-            sb.AppendLine(transformStack.Pop());
+            sb.AppendLine(transformStack.Count > 0 ? transformStack.Pop() : string.Empty);
         });
         text.text = sb.ToString();
     }
