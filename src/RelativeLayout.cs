@@ -205,6 +205,7 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		Vector3 rightPoint = this.CalculateLocalPoint(this.RightAnchorTarget, this.RightAnchorPoint);
 		Vector3 topPoint = this.CalculateLocalPoint(this.TopAnchorTarget, this.TopAnchorPoint);
 		Vector3 bottomPoint = this.CalculateLocalPoint(this.BottomAnchorTarget, this.BottomAnchorPoint);
+		Vector3 centerPoint = this.CalculateLocalPoint(this.CenterAnchorTarget, this.CenterAnchorPoint);
 		if (this.LeftAnchorTarget)
 		{
 			// Offsets are given in parent units; dividing by local scale turns them into this
@@ -223,6 +224,11 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		if (this.BottomAnchorTarget)
 		{
 			bottomPoint.y += this.BottomAnchorOffset / localScale.y;
+		}
+		if (this.CenterAnchorTarget)
+		{
+			centerPoint.x += this.CenterAnchorOffset.x / localScale.x;
+			centerPoint.y += this.CenterAnchorOffset.y / localScale.y;
 		}
 		Rect rect = this.rectTransform.rect;
 		Vector2 size = rect.size;
@@ -260,6 +266,10 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		{
 			lhs.x = rightPoint.x - vector2.x;
 		}
+		else if (this.CenterAnchorTarget)
+		{
+			lhs.x = centerPoint.x - (vector.x + vector2.x) * 0.5f;
+		}
 		if (this.BottomAnchorTarget)
 		{
 			lhs.y = bottomPoint.y - vector.y;
@@ -267,6 +277,10 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		else if (this.TopAnchorTarget)
 		{
 			lhs.y = topPoint.y - vector2.y;
+		}
+		else if (this.CenterAnchorTarget)
+		{
+			lhs.y = centerPoint.y - (vector.y + vector2.y) * 0.5f;
 		}
 		bool moved = !Vector3ExtMethod.Approximately(lhs, Vector3.zero);
 		if (moved)
