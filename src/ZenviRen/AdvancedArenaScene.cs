@@ -64,7 +64,7 @@ namespace ZenviRen
 						Lose = row.lose,
 						Concede = row.concede,
 						Score = ((this.arenaModule.MyScore != null) ? this.arenaModule.MyScore.Value : row.tierScore),
-						PenaltyResetTime = ((this.arenaModule.LastSeason.endTime != null) ? this.arenaModule.LastSeason.endTime.Value : Timestamp.LongTimeAgo)
+						PenaltyResetTime = ((this.arenaModule.LastSeason != null && this.arenaModule.LastSeason.endTime != null) ? this.arenaModule.LastSeason.endTime.Value : Timestamp.LongTimeAgo)
 					}.Dispatch(null);
 				}
 				else

@@ -81,8 +81,8 @@ public class ArenaModule : Module
 		rpcModule.Challenge.StartDuelAsync(EvtaRel.ChallengeType.Advanced, deckModule.CurrentDeckIndex, 
 		result=>{
 			new UI.WaitingIndicatorModule.Hide().Dispatch();
-			// ReadMyInfo runs before the flag is cleared and reads LastSeason, so it throws if the
-			// season info was never loaded.
+			// ReadMyInfo runs before the flag is cleared and reads LastSeason, so it returns null if
+			// the season info was never loaded.
 			DuelFactory.CreateDuel(result.opponent, ReadMyInfo());
 			isStartingDuel = false;
 		}, result=>{
@@ -203,7 +203,7 @@ public class ArenaModule : Module
 		var row = sortedRows.LastOrDefault();
 		// Only the newest record by RowId counts, and only when it belongs to the current season;
 		// an older season's record yields null.
-		if (row != null && row.rankingName == LastSeason.seasonKey)
+		if (row != null && LastSeason != null && row.rankingName == LastSeason.seasonKey)
 		{
 			var seasonKey = row.rankingName;
 			var result = serverData.User.ChallengeSeasonRecord.ReadByKey(seasonKey);
