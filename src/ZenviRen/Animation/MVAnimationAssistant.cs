@@ -78,10 +78,29 @@ public partial class MVAnimationAssistant : MonoBehaviour
 					messageOptions = SendMessageOptions.DontRequireReceiver
 				};
 				AnimationEvent item2 = animationEvent2;
-				animationClip.AddEvent(item);
-				animationClip.AddEvent(item2);
+				if (!HasEvent(animationClip, "OnBegin"))
+				{
+					animationClip.AddEvent(item);
+				}
+				if (!HasEvent(animationClip, "OnEnd"))
+				{
+					animationClip.AddEvent(item2);
+				}
 			}
 		}
+	}
+
+	private static bool HasEvent(AnimationClip clip, string functionName)
+	{
+		AnimationEvent[] events = clip.events;
+		for (int i = 0; i < events.Length; i++)
+		{
+			if (events[i].functionName == functionName)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
