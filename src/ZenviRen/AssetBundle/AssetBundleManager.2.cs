@@ -35,16 +35,18 @@ public static partial class AssetBundleManager
 				wait = WaitFor.Return<T>(LoadHQCardAssetAsync<T>(cardName, assetName, showErrorLog));
 			}
 		}
+		yield return (ChoreReturn<T>)ChoreReturn.Control(wait);
 		if (wait.Value == null)
 		{
 			wait = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(cardName, assetName, showErrorLog));
+			yield return (ChoreReturn<T>)ChoreReturn.Control(wait);
 		}
 		if (wait.Value == null)
 		{
 			string cardName2 = ((ZenviRen.Data.DB.CardDataRepository.GetCardData(cardName).cardType == CardType.EventCard) ? "ActionTbdDummy" : "Dummy");
 			wait = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(cardName2, assetName, showErrorLog));
+			yield return (ChoreReturn<T>)ChoreReturn.Control(wait);
 		}
-		yield return (ChoreReturn<T>)ChoreReturn.Control(wait);
 		yield return ChoreReturn.Return<T>(wait.Value);
 	}
 
