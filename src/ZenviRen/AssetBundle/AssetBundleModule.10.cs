@@ -43,7 +43,7 @@ namespace ZenviRen.AssetBundle
 
                 // An empty array means the bundle holds no asset of type T; this is only reported
                 // when showErrorLog is set.
-                value = (T[])request.allAssets;
+                value = request.allAssets == null ? null : Array.ConvertAll(request.allAssets, a => (T)a);
 
                 if(showErrorLog)
                 {
