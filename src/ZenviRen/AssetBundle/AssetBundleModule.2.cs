@@ -144,18 +144,15 @@ namespace ZenviRen.AssetBundle
 
             if (totalSize > availableBytes)
             {
-                yield return new WaitUntil(() =>
-                {
-                    SimplePopupUI.Instance.SetAssetBundle();
-                    SimplePopupUI.Instance.Open(new GameString("Size2$",
-                            String.Format(GameString.Get(new GameString("PopTxt01_05")), totalSize / (1024.0f * 1024.0f))),
-                        new GameString("OK"),
-                        null, null, null, null);
-                    SimplePopupUI.Instance.OnConfirm = () =>
-                        SimplePopupUI.Instance.OnConfirm = null;
-                    GameSystem.DispatchMessage(new CloseAssetBundleWaitingMessage());
-                    return SimplePopupUI.Instance.PopUp.activeSelf == false;
-                });
+                SimplePopupUI.Instance.SetAssetBundle();
+                SimplePopupUI.Instance.Open(new GameString("Size2$",
+                        String.Format(GameString.Get(new GameString("PopTxt01_05")), totalSize / (1024.0f * 1024.0f))),
+                    new GameString("OK"),
+                    null, null, null, null);
+                SimplePopupUI.Instance.OnConfirm = () =>
+                    SimplePopupUI.Instance.OnConfirm = null;
+                GameSystem.DispatchMessage(new CloseAssetBundleWaitingMessage());
+                yield return new WaitUntil(() => SimplePopupUI.Instance.PopUp.activeSelf == false);
                 PatchChecker.IsGameQuit = true;
                 yield break;
             }
@@ -578,7 +575,7 @@ namespace ZenviRen.AssetBundle
                     sender.Destroy();
                 };
                 
-                yield return new WaitUntil(() => done);
+                yield return new WaitUntil(() => !waitingIndicator || waitingIndicator.IsDone());
             }
         }
 #endif
@@ -626,7 +623,7 @@ namespace ZenviRen.AssetBundle
                     sender.Destroy();
                 };
 
-                yield return new WaitUntil(() => done);
+                yield return new WaitUntil(() => !waitingIndicator || waitingIndicator.IsDone());
                 break;
             }
             
@@ -858,10 +855,11 @@ namespace ZenviRen.AssetBundle
                 if (this.IsAdditionalDownload)
                     break;
                 
-                yield return DownloadAdditionalInternal(false);
-                
                 onStart?.Invoke();
                 FunnelDownloadStart();
+                
+                yield return DownloadAdditionalInternal(false);
+                onComplete?.Invoke();
                 break;
             }
         }
@@ -951,6 +949,7 @@ namespace ZenviRen.AssetBundle
                     }
 #endif
 
+                    downloadTotalSizeConfirmed = downloadSize <= 0;
                     while (!downloadTotalSizeConfirmed)
                     {
                         yield return YieldCache.WaitForSeconds(0.1f);
