@@ -70,9 +70,7 @@ namespace ZenviRen.AssetBundle
 			if (bundles.TryGetValue(bundleName, out Bundle bundle))
 			{
 				// Dependencies are settled before the bundle itself, so their AssetBundles are
-				// already loaded when the bundle's own load resolves references to them. Note that
-				// the async loaders call bundle.SettleAsync directly and skip this dependency
-				// step.
+				// already loaded when the bundle's own load resolves references to them.
 				foreach (var uDependent in bundle.AllDependencyList)
 				{
 					this.bundles[uDependent].Settle();
@@ -154,12 +152,11 @@ namespace ZenviRen.AssetBundle
 			Func<string, string, bool> isAssetExisting = this.IsAssetInBundle;
             string patchedBundleName;
 
-            // Each prefix test is joined by ||, so the condition is true unless the name starts
-            // with all three prefixes at once; in practice the suffix branch is taken for every
-            // name.
+            // Each prefix test is joined by &&, so the suffix branch is taken only for names
+            // that start with none of the three prefixes.
             bool useSuffix = !bundleNameWithoutSuffix.StartsWith("carddata")
-                || !bundleNameWithoutSuffix.StartsWith("spine")
-                || !bundleNameWithoutSuffix.StartsWith("scenes");
+                && !bundleNameWithoutSuffix.StartsWith("spine")
+                && !bundleNameWithoutSuffix.StartsWith("scenes");
 
             if (useSuffix)
             {
@@ -245,7 +242,11 @@ namespace ZenviRen.AssetBundle
 			if (this.bundles.TryGetValue(bundleName, out Bundle bundle) && bundle.File.Valid)
 			{
                 if(!bundle.IsSettled)
+                {
+                    foreach (var uDependent in bundle.AllDependencyList)
+                        yield return ChoreReturn.Wait(this.bundles[uDependent].SettleAsync());
 				    yield return ChoreReturn.Wait(bundle.SettleAsync());
+                }
 
 				if (bundle.AssetBundle != null && !assetName.IsNullOrEmpty())
 				{
@@ -326,17 +327,23 @@ namespace ZenviRen.AssetBundle
 			if (this.bundles.TryGetValue(bundleName, out Bundle bundle))
 			{
                 if (!bundle.IsSettled)
+                {
+                    foreach (var uDependent in bundle.AllDependencyList)
+                        yield return ChoreReturn.Wait(this.bundles[uDependent].SettleAsync());
 					yield return ChoreReturn.Wait(bundle.SettleAsync());
+                }
 
-                // This call has no null check on AssetBundle, unlike LoadAssetAsync, and it runs
-                // even when the file is not valid.
-                var request = bundle.AssetBundle.LoadAllAssetsAsync<T>();
-				while (!request.isDone)
-				{
-					yield return ChoreReturn.Wait(request.isDone);
-				}
+                // The load runs only when an AssetBundle is held, as in LoadAssetAsync.
+                if (bundle.AssetBundle != null)
+                {
+                    var request = bundle.AssetBundle.LoadAllAssetsAsync<T>();
+				    while (!request.isDone)
+				    {
+					    yield return ChoreReturn.Wait(request.isDone);
+				    }
 
-				result = request.allAssets as T[];
+				    result = request.allAssets.Cast<T>().ToArray();
+                }
 
 				if (showErrorLog)
 				{
