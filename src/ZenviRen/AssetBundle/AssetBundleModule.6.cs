@@ -452,7 +452,7 @@ namespace ZenviRen.AssetBundle
                         this.btt = Melvezo.ChoreReturn.Return<int>((!this.btp.PlayWithDownloading) ? -1 : 1);
                         if (!this.btu)
                         {
-                            this.btv = 4;
+                            this.btv = 7;
                         }
                         return true;
                     // The iOS download dialog, the Android dialog and the generic dialog all
