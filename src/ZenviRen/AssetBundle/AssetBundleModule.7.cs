@@ -75,15 +75,19 @@ namespace ZenviRen.AssetBundle
                 else
                 {
                     var file = bundleFiles[bundleName];
-                    // A bundle not yet in bundles starts with empty dependency lists; its manifest
-                    // dependencies are not filled in on this pass.
+                    // A bundle not yet in bundles gets the same filtered dependency lists from the
+                    // manifest.
                     bundle = new Bundle()
                     {
                         Name = bundleName,
                         File = file,
                         FullPath = file.Content.FullPath,
-                        AllDependencyList = new List<string>(),
-                        DirectDependencyList = new List<string>(),
+                        AllDependencyList = manifest.GetAllDependencies(bundleName)
+                            .Where(bn => bundleFiles.ContainsKey(bn))
+                            .ToList(),
+                        DirectDependencyList = manifest.GetDirectDependencies(bundleName)
+                            .Where(bn => bundleFiles.ContainsKey(bn))
+                            .ToList(),
                         AssetNames = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase),
                     };
 
