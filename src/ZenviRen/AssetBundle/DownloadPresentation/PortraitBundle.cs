@@ -48,6 +48,10 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 
         public bool IsInitialized { get; private set; } = false;
 
+        private static int asyncLoadsInFlight = 0;
+
+        private static bool savedCheckAssetValid;
+
         /// <summary>
         /// An empty bundle: nothing queued, not initialized.
         /// </summary>
@@ -104,6 +108,7 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
         private IEnumerator LoadSpriteAsyncChore()
         {
             var checkAssetValidDefaultValue = AssetBundleManager.CheckAppAssetValid;
+            if (asyncLoadsInFlight++ == 0) savedCheckAssetValid = checkAssetValidDefaultValue;
             // The global flag stays off across the yield, so other loads running during this frame
             // also skip the validity check until it is restored.
             AssetBundleManager.CheckAppAssetValid = false;
@@ -111,7 +116,7 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 
             yield return spriteRequest;
 
-            AssetBundleManager.CheckAppAssetValid = checkAssetValidDefaultValue;
+            if (--asyncLoadsInFlight == 0) AssetBundleManager.CheckAppAssetValid = savedCheckAssetValid;
             this.Sprite = spriteRequest.Value;
             // As with the synchronous load, this is set even if the request returned no sprite.
             this.IsInitialized = true;
