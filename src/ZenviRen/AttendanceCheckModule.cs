@@ -283,6 +283,7 @@ namespace ZenviRen
             var rpcModule = GameSystem.FindModule<RPCModule>();
             rpcModule.Account.AttendAsync(result =>
             {
+                InitAttendanceData();
                 // Rewards from check-in are gathered by mail under this key and shown after a 1.45
                 // second delay.
                 var popupId = "CUMULATIVE_REWARD";
