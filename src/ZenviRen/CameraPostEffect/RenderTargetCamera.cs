@@ -36,6 +36,12 @@ namespace ZenviRen.CameraPostEffect
                 // height.
                 float aspectRatio = target.rectTransform.rect.x / target.rectTransform.rect.y;
 
+                if (renderTexture != null)
+                {
+                    cam.targetTexture = null;
+                    RenderTexture.ReleaseTemporary(renderTexture);
+                }
+
                 renderTexture = RenderTexture.GetTemporary((int)(cam.pixelWidth * aspectRatio), cam.pixelHeight);
 
                 cam.targetTexture = renderTexture;
