@@ -275,6 +275,10 @@ namespace ZenviRen.CardLevelUpScene
             
             // Captures the card back into a 500x800 texture that then feeds the UiParticles
             // material on the background.
+            if (backgroundRT != null)
+            {
+                RenderTexture.ReleaseTemporary(backgroundRT);
+            }
             backgroundRT = RenderTexture.GetTemporary(500, 800);
             GraphicRenderTextureHelper.RenderGraphicNow(backgroundRT, (RectTransform)backgroundRoot);
 
