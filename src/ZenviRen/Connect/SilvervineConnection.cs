@@ -29,6 +29,8 @@ namespace ZenviRen.Connect
 
         public bool IsValid { get; private set; }
 
+        int errorCount;
+
         public void TrySessonRepair()
         {
             // Retry is only requested while the raw connection is in the repair state; otherwise
@@ -40,17 +42,22 @@ namespace ZenviRen.Connect
         }
 
         /// <summary>
-        /// Blocks the calling thread, pumping IO every 10 ms until a response arrives; a null
-        /// response keeps it looping, and there is no timeout.
+        /// Blocks the calling thread, pumping IO every 10 ms until a response arrives or a connection
+        /// error is reported; a null response keeps it looping, and there is no timeout.
         /// </summary>
         public ResType Send<ReqType, ResType>(string category, string method, ReqType arg) where ResType : class
         {
             ResType response = null;
             // The error callback throws from inside whatever invokes it, rather than ending the
             // wait loop here.
+            int errorsBefore = errorCount;
             this.SendAsync<ReqType, ResType>(category, method, arg, res => { response = res; }, err => throw new Exception(err.msg));
             while(response == null)
             {
+                if (errorCount != errorsBefore)
+                {
+                    throw new Exception("Connection error while waiting for " + category + "." + method);
+                }
                 this.rawConnection.PerformIO();
                 Thread.Sleep(10);
             }
@@ -81,6 +88,7 @@ namespace ZenviRen.Connect
 
             // Any reported error marks the connection invalid until LoginCompleted runs again.
             IsValid = false;
+            errorCount++;
 
             if (errorNotifier != null) {
                 errorNotifier(error, code);
