@@ -373,6 +373,7 @@ namespace ZenviRen.Cutscene
 		public void ChangeBattlefieldLeader(bool isOpponent, string leaderName, string leaderDesc)
 		{
 			float duration = 0.3f;
+			CutsceneController.IncreasePlayingShotCount();
 			battlefield.ChangeBattlefieldLeader(isOpponent, leaderName, leaderDesc);
 			duelScene.ShowLeaderInfoButton(isOpponent);
 			BattlefieldBoard board = isOpponent ? duelScene.OpponentPlayerHUD : duelScene.MyPlayerHUD;
