@@ -199,7 +199,7 @@ namespace ZenviRen.Cutscene
             // The box is moved temporarily for the search and restored afterwards, so calling this
             // does not change where the box currently is.
             Vector3 originalPosition = this.transform.localPosition;
-            this.transform.localPosition = this.template.transform.position;
+            this.transform.localPosition = this.template.transform.localPosition;
             // Step size, a quarter of the box size projected onto the direction. A 400-wide box
             // moving along (1,0) advances 100 units per iteration, so the found position
             // overshoots the edge by less than one step.
