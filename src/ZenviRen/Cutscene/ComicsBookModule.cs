@@ -715,6 +715,13 @@ namespace ZenviRen.Cutscene
                 if (GameSystem.FindModule<ComicsBookModule>() != this)
                     return;
 
+                // The comics have not started yet, so the skip request is dropped and may be made again.
+                if (onEndComics == null)
+                {
+                    isSkipped = false;
+                    return;
+                }
+
                 // Skipping stops at the first later page flagged IsStopSkip, or at the last page.
                 // currentPageIndex is set one below it so the normal next-page move lands on that
                 // page. Example: 10 pages, on page 2, page 6 flagged: index becomes 5 and the move
@@ -725,13 +732,9 @@ namespace ZenviRen.Cutscene
                     {
                         currentPageIndex = i - 1;
 
-                        // During a transition a new move is not started; the comics end at once
-                        // instead.
-                        if (fsm.CurrentState == ComicsPageState.Transiting)
-                        {
-                            onEndComics();
-                        }
-                        else
+                        // During a transition a new move is not started; the pending completion
+                        // moves on from the index set above.
+                        if (fsm.CurrentState != ComicsPageState.Transiting)
                         {
                             fsm.SwitchTo(ComicsPageState.MoveToNextPage);
                         }
