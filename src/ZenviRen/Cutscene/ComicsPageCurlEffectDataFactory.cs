@@ -37,7 +37,7 @@ namespace ZenviRen.Cutscene
 					var tween =	DOTween.To(() => easedProgress, (v) => easedProgress = v, 1, data.Duration).SetEase(easeType);
 					// Jumps the tween to the current touch progress so an automatic turn continues
 					// from where the drag left off.
-					tween.Goto(data.CurrentProgress, true);
+					tween.Goto(data.CurrentProgress * data.Duration, true);
 
 					// NOTE: issue에 작성된 것처럼 항상 카메라의 값을 바인딩 해줘야 한다
 					EnsureEnoughCameraFrustumDistance();
