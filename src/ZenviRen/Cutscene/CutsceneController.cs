@@ -293,6 +293,7 @@ namespace ZenviRen.Cutscene
             this.cutsceneLayer.SetActive(true);
 
             this.cutsceneLayer.transform.localScale = Vector3.one;
+            this.SetInputBlock(true);
             SetCutsceneNotchCoverActive(true);
             this.dialogue = this.CreateDialogue(type);
             var takes = DialougeFactory.AdjustTakes(DialougeFactory.CreateTakesWithJsonString(jsonString));
@@ -791,6 +792,7 @@ namespace ZenviRen.Cutscene
                 // SkipAll does nothing when no end callback is set.
                 this.onEndCutscene();
                 this.CleanUp();
+                this.PlayNextCutsceneMessage();
             }
         }
 
