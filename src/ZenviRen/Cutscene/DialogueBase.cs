@@ -310,6 +310,9 @@ namespace ZenviRen.Cutscene
 
                     var cameraPostEffect = effectCamera.GetOrAddComponent<CameraPostEffect.RenderTargetCamera>();
                     cameraPostEffect.SetTarget(screenRawImage);
+
+                    // 화면 이미지를 이펙트의 재생 시간이 끝나면 제거 되게한다.
+                    Destroy(screenRawImage.gameObject, EffectTool.GetDuration(effectPath));
                 }
             );
 
