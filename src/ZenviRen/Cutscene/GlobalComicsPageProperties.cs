@@ -200,8 +200,9 @@ namespace ZenviRen.Cutscene
             cloned.ScrollBias = ScrollBias;
             cloned.ScrollBurst = ScrollBurst;
 
-            // This writes into the gradient the new instance already holds, so that gradient must
-            // not be null; the key arrays are copied so the clone does not share them.
+            // This writes into a new gradient given to the new instance; the key arrays are copied
+            // so the clone does not share them.
+            cloned.PageCurlShadowGradient = new Gradient();
             cloned.PageCurlShadowGradient.alphaKeys = PageCurlShadowGradient.alphaKeys.Clone() as GradientAlphaKey[];
             cloned.PageCurlShadowGradient.colorKeys = PageCurlShadowGradient.colorKeys.Clone() as GradientColorKey[];
             cloned.PageCurlShadowGradient.mode = PageCurlShadowGradient.mode;
