@@ -512,6 +512,7 @@ namespace ZenviRen.Cutscene
             var tweenDuration = DB.CutsceneDataRepository.PresentationData.CharacterBoxDisappearDuration;
             
             CutsceneController.IncreasePlayingShotCount();
+            this.transform.DOComplete();
             (this.aboutCharacterButton as Behaviour).enabled = false;
             // Snaps to the template position before sliding out. The object is destroyed when the
             // slide finishes, so the box cannot be reused after this.

@@ -177,6 +177,7 @@ namespace ZenviRen.Cutscene
             {
                 // Snaps to the resting position first, so a box cut off mid-appearance still
                 // slides out from the same point.
+                base.transform.DOComplete();
                 base.transform.localPosition = templatePosition;
 
                 base.transform

@@ -308,6 +308,7 @@ namespace DG.Tweening
         }
 
         public static int Kill(object targetOrId, bool complete = false) => ForEach(targetOrId, t => t.Kill(complete));
+        public static int Complete(object targetOrId, bool withCallbacks = false) => ForEach(targetOrId, t => t.Complete(withCallbacks));
         public static int TogglePause(object targetOrId) => ForEach(targetOrId, t => t.TogglePause());
 
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)

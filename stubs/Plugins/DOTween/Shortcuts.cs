@@ -131,6 +131,7 @@ namespace DG.Tweening
 
         // ---------------------------------------------------------------- control by target (Component and Material)
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOComplete(this Component target, bool withCallbacks = false) => DOTween.Complete(target, withCallbacks);
         public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
         public static int DOTogglePause(this Component target) => DOTween.TogglePause(target);
         /// <summary>Whether any tween has this component as its target.</summary>
