@@ -752,13 +752,15 @@ namespace ZenviRen.Cutscene
             if (num < num2 && num > 0)
             {
                 var text = speech.Substring(num, num2 - num);
-                var array = text.Split(PUNCTUATION_MARKS, StringSplitOptions.RemoveEmptyEntries);
+                var array = Array.FindAll(Regex.Split(text, "[，？！、。・,?!]|(?<!\\d)[．.]|[．.](?!\\d)"), s => s.Length > 0);
                 for (var i = 0; i < array.Length; i++)
                 {
                     var text2 = array[i];
-                    if (!float.TryParse(text2, out holdDuration))
+                    float parsedDuration;
+                    if (float.TryParse(text2, out parsedDuration))
+                        holdDuration = parsedDuration;
+                    else
                     {
-                        holdDuration = 2f;
                         type = EnumEx.Parse<SpeechBubbleType>(text2, false);
                     }
                 }
