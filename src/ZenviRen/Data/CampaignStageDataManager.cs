@@ -223,20 +223,20 @@ namespace ZenviRen.Data
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetSucceedingStageID()
 		{
-			// Keeps the last NotCleared ID seen, returned only when every stage is NotCleared; 0
+			// Keeps the last Cleared ID seen, returned only when every stage is Cleared; 0
 			// if the table is empty.
 			int notClearStageID = 0;
 
 			foreach (KeyValuePair<int, CampaignStageData> pair in this.stageDataTable)
 			{
 				CampaignStageData stageData = pair.Value;
-				if (stageData.ClearData.State == StageState.NotCleared)
+				if (stageData.ClearData.State == StageState.Cleared)
 				{
 					notClearStageID = stageData.ID;
 					continue;
 				}
 
-				// The first stage in enumeration order that is Cleared or ToClear is returned, so
+				// The first stage in enumeration order that is not Cleared is returned, so
 				// this relies on states set by LoadProgress.
 				return stageData.ID;
 			}
