@@ -158,9 +158,9 @@ namespace ZenviRen.Data
 			{
 				if (upperText.Contains(word))
 				{
-					// The word is used as a regex pattern, so any regex metacharacters in it act
-					// as pattern syntax.
-					resultString = System.Text.RegularExpressions.Regex.Replace(resultString, word, new string('*', word.Length),
+					// The word is escaped before use as a regex pattern, so any regex
+					// metacharacters in it match literally.
+					resultString = System.Text.RegularExpressions.Regex.Replace(resultString, System.Text.RegularExpressions.Regex.Escape(word), new string('*', word.Length),
 						System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 				}
 			}
