@@ -138,6 +138,7 @@ namespace ZenviRen.Data
 
 	public class GuildDonationRewardData
 	{
+		[JsonProperty]
 		[JsonConverter(typeof(StringEnumConverter))]
 		public ZenviRen.Protocol.CardRarity	CardRarity			{ get; private set; }
 		[JsonProperty]
