@@ -10,22 +10,22 @@ namespace ZenviRen.Data
 		/// <summary>
 		/// These keys are looked up in the localization table. They are not the displayed text.
 		/// </summary>
-		public readonly string SelectionVoiceTypes;
-		public readonly string OptionKey;
-		public readonly string MatchingSceneKey;
-		public readonly string StartOfTurnKey;
-		public readonly string AttackMoveKey;
-		public readonly string FinishingAttackKey;
-		public readonly string MatchLossKey;
-		public readonly string MatchWinKey;
-		public readonly string UsingActionCardKey;
-		public readonly string FirstShardKey;
-		public readonly string ShardObtainAKey;
-		public readonly string ShardObtainBKey;
-		public readonly string ShardObtainCKey;
-		public readonly string MaximumShardsKey;
-		public readonly string InsufficientShardsKey;
-		public readonly string CardSwitchKey;
+		[JsonProperty] public readonly string SelectionVoiceTypes;
+		[JsonProperty] public readonly string OptionKey;
+		[JsonProperty] public readonly string MatchingSceneKey;
+		[JsonProperty] public readonly string StartOfTurnKey;
+		[JsonProperty] public readonly string AttackMoveKey;
+		[JsonProperty] public readonly string FinishingAttackKey;
+		[JsonProperty] public readonly string MatchLossKey;
+		[JsonProperty] public readonly string MatchWinKey;
+		[JsonProperty] public readonly string UsingActionCardKey;
+		[JsonProperty] public readonly string FirstShardKey;
+		[JsonProperty] public readonly string ShardObtainAKey;
+		[JsonProperty] public readonly string ShardObtainBKey;
+		[JsonProperty] public readonly string ShardObtainCKey;
+		[JsonProperty] public readonly string MaximumShardsKey;
+		[JsonProperty] public readonly string InsufficientShardsKey;
+		[JsonProperty] public readonly string CardSwitchKey;
 
 		/// <summary>
 		/// The array properties below are derived, not read from JSON. They stay null until
