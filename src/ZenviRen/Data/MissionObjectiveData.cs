@@ -8,6 +8,7 @@ namespace ZenviRen.Data
     [JsonObject(MemberSerialization.OptIn)]
     public class MissionObjectiveData
     {
+        [JsonProperty]
         public string DescKey;
     }
 }
