@@ -40,6 +40,7 @@ namespace ZenviRen.Data
             if(dataTable == null || force)
             {
                 dataTable = BundleResources.LoadEncodedJson<Dictionary<string, SubObjectiveData>>("Data/SubQuestData");
+                stageIdMap = null;
                 PostProcess();
             }
         }
@@ -52,8 +53,8 @@ namespace ZenviRen.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void PostProcess()
         {
-            // The map is built only once, so a forced reload replaces dataTable but leaves
-            // stageIdMap holding rows from the first load.
+            // Load clears the map before each call, so the map is rebuilt from the current
+            // dataTable.
             if (stageIdMap == null)
             {
                 stageIdMap = new Dictionary<int, List<SubObjectiveData>>();
