@@ -79,9 +79,8 @@ namespace ZenviRen.Data
             PropertyInfo info = typeof(CardData).GetProperty(name);
             if (info != null)
             {
-                // A property that exists but holds null throws here, because ToString is called on
-                // the returned value.
-                value = info.GetValue(cardData, null).ToString();
+                // A property that exists but holds null yields null, like an unset base field.
+                value = info.GetValue(cardData, null)?.ToString();
             }
             else
             {
