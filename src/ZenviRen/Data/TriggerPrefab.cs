@@ -20,7 +20,7 @@ namespace ZenviRen.Data
             Prefab = prefab;
             // A location string that is not an EffectPosition member falls back to WorldPosition
             // instead of throwing.
-            EffectLocation = !Enum.IsDefined(typeof(EffectPosition), effectLocation)
+            EffectLocation = effectLocation == null || !Enum.IsDefined(typeof(EffectPosition), effectLocation)
                 ? EffectPosition.WorldPosition
                 : (EffectPosition)Enum.Parse(typeof(EffectPosition), effectLocation);
 
