@@ -37,8 +37,8 @@ namespace ZenviRen.DebugMenu
         {
             ClearChild();
             // The four placeholder names sort ahead of all other names, which are in
-            // ordinal-culture order; two placeholders compared with each other return -1 both
-            // ways, so their order among themselves is not fixed.
+            // ordinal-culture order; two placeholders compared with each other are treated as
+            // equal, so their order among themselves is not fixed.
             names.Sort(delegate(string lv, string rv)
             {
                 switch (lv)
@@ -47,6 +47,13 @@ namespace ZenviRen.DebugMenu
                     case "SandbagM":
                     case "SandbagR":
                     case "Dummy":
+                        if (rv == "Me" ||
+                            rv == "Dummy" ||
+                            rv == "SandbagM" ||
+                            rv == "SandbagR")
+                        {
+                            return 0;
+                        }
                         return -1;
                 }
 
