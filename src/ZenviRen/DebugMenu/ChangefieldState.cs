@@ -134,7 +134,7 @@ namespace ZenviRen.DebugMenu
 			for (int i = 0; i < Battlefield.Size; i++)
 			{
 				// Only slots whose selection differs from the loaded baseline produce an action.
-				if (originCounts[i] != dropdowns[i].value)
+				if (dropdowns[i].interactable && originCounts[i] != dropdowns[i].value)
 				{
 					int count = dropdowns[i].value;
 					duelModule.AddDuelAction(new ChangeCosmicCubeScript(duel.MyPlayerNo, (SlotEnum)i, count));
