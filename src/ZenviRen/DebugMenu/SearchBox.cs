@@ -106,15 +106,15 @@ namespace ZenviRen.DebugMenu
 				return;
 			}
 
-			// The query is upper-cased and stripped of spaces, while candidates are only
-			// upper-cased, so a query like "A B" matches "XAB" but not "A B".
+			// The query and candidates are both upper-cased and stripped of spaces, so a
+			// query like "A B" matches both "XAB" and "A B".
 			var target = inputText.ToUpper();
 			target = target.Replace(" ", string.Empty);
 			// Results are rebuilt from scratch on every change, keeping cardNames order.
 			searchResult.Clear();
 			foreach(var name in cardNames)
 			{
-				var compareTarget = name.ToUpper();
+				var compareTarget = name.ToUpper().Replace(" ", string.Empty);
 
 				if(compareTarget.Contains(target))
 				{
