@@ -183,7 +183,8 @@ namespace ZenviRen.DeckEditor
             }
             foreach (var elem in msg.DeckCardList)
             {
-                elem.IsInDeck = true;
+                if (elem != null)
+                    elem.IsInDeck = true;
             }
 
             deckCardList = msg.DeckCardList;
