@@ -253,10 +253,13 @@ namespace ZenviRen
             else
             {
                 var characterCount = 0;
-                // This loop goes over every slot, so a null slot that made it past the count check
-                // will fail on card.CardData.
+                // This loop goes over every slot; null slots that made it past the count check
+                // are skipped.
                 foreach (var card in deckList)
                 {
+                    if (card == null)
+                        continue;
+
                     var data = card.CardData;
 
                     // Only character cards with cost 0 count toward the 3 required.
