@@ -67,8 +67,10 @@ namespace ZenviRen
 					foreach(var cardInfo in deck.GetDeckInfoByIndex(i).Cards)
 					{
 						// Find returns null when the player no longer owns a card named in the
-						// deck, and the next line then throws on card.cardName.
+						// deck, and that card is then skipped.
 						var card = playerCards.Find(_card => _card.cardName.RawValue == cardInfo.CardName);
+						if (card == null)
+							continue;
 						var cardData = ZenviRen.Data.DB.CardDataRepository.GetCardData(card.cardName.RawValue);
 						cardList.Add(cardData);
 						// The level comes from the player's owned card, not from the deck entry,

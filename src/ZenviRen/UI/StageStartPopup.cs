@@ -875,6 +875,8 @@ namespace ZenviRen.UI
 					foreach(CardInfo cardInfo in this.deckModule.GetDeckInfoByIndex(i).Cards)
 					{
 						var card = this.cardModule.GetCard(cardInfo.CardName);
+						if (card == null)
+							continue;
 						CardData cardData = DB.CardDataRepository.GetCardData(card.cardName.RawValue);
 						cardDataList.Add(cardData);
 						cardLevelList.Add(card.level);
@@ -907,6 +909,8 @@ namespace ZenviRen.UI
 				foreach(CardInfo cardInfo in modeDeckInfo.Cards)
 				{
 					var card = this.cardModule.GetCard(cardInfo.CardName);
+					if (card == null)
+						continue;
 					CardData cardData = DB.CardDataRepository.GetCardData(card.cardName.RawValue);
 					cardDataListModeDeckData.Add(cardData);
 					cardLevelListModeDeckData.Add(card.level);
@@ -937,6 +941,8 @@ namespace ZenviRen.UI
 				foreach(CardInfo cardInfo in recentlyDeckInfo.Cards)
 				{
 					var card = this.cardModule.GetCard(cardInfo.CardName);
+					if (card == null)
+						continue;
 					CardData cardData = DB.CardDataRepository.GetCardData(card.cardName.RawValue);
 					cardDataListRecently.Add(cardData);
 					cardLevelListRecently.Add(card.level);

@@ -390,6 +390,8 @@ namespace ZenviRen.UI.ArenaPreparation
                     foreach (var cardInfo in deckModule.GetDeckInfoByIndex(i).Cards)
                     {
                         var card = cardModule.GetCard(cardInfo.CardName);
+                        if (card == null)
+                            continue;
                         var cardData = CardDataRepository.GetCardData(card.cardName.RawValue);
                         cards.Add(cardData);
                         levels.Add(card.level);
@@ -425,6 +427,8 @@ namespace ZenviRen.UI.ArenaPreparation
                     foreach (var cardInfo in deckInfo.Cards)
                     {
                         var card = cardModule.GetCard(cardInfo.CardName);
+                        if (card == null)
+                            continue;
                         var cardData = CardDataRepository.GetCardData(card.cardName.RawValue);
                         cards.Add(cardData);
                         levels.Add(card.level);
@@ -460,6 +464,8 @@ namespace ZenviRen.UI.ArenaPreparation
                     foreach (var cardInfo in deckInfo.Cards)
                     {
                         var card = cardModule.GetCard(cardInfo.CardName);
+                        if (card == null)
+                            continue;
                         var cardData = CardDataRepository.GetCardData(card.cardName.RawValue);
                         cards.Add(cardData);
                         levels.Add(card.level);
