@@ -90,7 +90,7 @@ namespace ZenviRen
             int particleExchange = rarityData.ParticleExchange;
             // Powder equals the spare copy count times the rarity's exchange rate. For example, 4
             // copies at a rate of 5 gives 20.
-            int particleCount = row.count * particleExchange;
+            int particleCount = (row != null ? row.count : 0) * particleExchange;
 
             int decomposeableLevel = cardModule.GetCard(cardName).level;
             int decomposeableGold = GetSumGoldCost(cardData.rarity, decomposeableLevel);
@@ -99,7 +99,7 @@ namespace ZenviRen
             {
                 CardName = cardName,
                 Level = decomposeableLevel,
-                GrindCount = row.count,
+                GrindCount = row != null ? row.count : 0,
                 PowderType = rarityData.ParticleName,
                 PowderCount = particleCount,
                 Gold = decomposeableGold
