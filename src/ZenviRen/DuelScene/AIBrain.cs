@@ -309,6 +309,7 @@ namespace ZenviRen.DuelScene
 
             // Only resources that are not Destroyed, Field or Merged can be move targets.
             var arithmeticMainPoints = duel.GetPlayer(playerNo).resource.FindAll(resource => resource.status != Status.Destroyed && resource.status != Status.Field && resource.status != Status.Merged);
+            if (arithmeticMainPoints.Count == 0) yield break;
 
             foreach (var character in duel.GetPlayer(playerNo).character)
             {
@@ -365,7 +366,7 @@ namespace ZenviRen.DuelScene
 
 
                             // The modulo wraps the target index around the eligible resources.
-                            // With no eligible resources, Count is 0 and this divides by zero.
+                            // Count is never 0 here, since the method ends early without eligible resources.
                             moveTargetIndex = (moveTargetIndex + 1) % arithmeticMainPoints.Count;
                         }
                     }
@@ -481,14 +482,14 @@ namespace ZenviRen.DuelScene
                 }
 
             }
-            for (int i = (int)SlotEnum.제1존; i < (int)SlotEnum.제6존 + 1; i++)
+            for (int i = (int)SlotEnum.제1존; i < (int)SlotEnum.제6존 + 1 && i < actionList.Count; i++)
             {
                 for (int unusedBattleSlotCount = unusedBattleSlotList[i].Count; unusedBattleSlotCount > 0; unusedBattleSlotCount--)
                 {
                     if (slots.Contains(unusedBattleSlotList[i][unusedBattleSlotCount - 1].slotEnum))
                     {
-                        // actionList is indexed by zone number here, so it needs at least six
-                        // entries or this throws.
+                        // actionList is indexed by zone number here, so the loop stops at its
+                        // last entry.
                         firstAction.Add(actionList.IndexOf(actionList[i]));
                         break;
                     }
@@ -615,6 +616,10 @@ namespace ZenviRen.DuelScene
                             }
                         }
                     }
+                    else
+                    {
+                        continue;
+                    }
                 }
                 else
                 {
@@ -724,7 +729,7 @@ namespace ZenviRen.DuelScene
             actionScorePairs.Reverse();
 
             // If nothing was scored and ending the phase is the only legal action, that action is
-            // kept with score 0. Note that the filter below drops every score that is not above 0.
+            // kept with score 0. The filter below keeps it despite the zero score.
             if (actionScorePairs.Count == 0 && availableActions.Count == 1 && availableActions[0] as DuelActionEndPhase != null)
             {
                 actionScorePairs.Add(new AIActionScorePair
@@ -747,9 +752,9 @@ namespace ZenviRen.DuelScene
                 duplicate = CalaculateDuplicateAction(actionListBefore[i], actionListBefore);
 
                 // An entry survives only when it has no duplicate and its score is strictly
-                // positive. Zeroed moves (see BuildMoveMoveActionList) and penalised recruits that
+                // positive, or it is the lone end-phase fallback. Zeroed moves (see BuildMoveMoveActionList) and penalised recruits that
                 // went to 0 or below are removed here.
-                if (duplicate == 0 && action.score > 0)
+                if (duplicate == 0 && (action.score > 0 || (availableActions.Count == 1 && action.action == availableActions[0] && action.action as DuelActionEndPhase != null)))
                 {
                     actionScorePairs.Add(action);
                 }
@@ -786,7 +791,7 @@ namespace ZenviRen.DuelScene
                 // Within the band the key is score times duplicateCount plus
                 // deprionSlotEnum.value, with 10000 added when the score exceeds
                 // MAX_AI_BLOCK_SCORE. This makes block-level scores outrank the rest of the band.
-                Array.Sort(_temp, 0, amount, Comparer<AIActionScorePair>.Create((a, b) => ((a.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((a.score * a.action.duplicateCount) + a.action.deprionSlotEnum.value).CompareTo(((b.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((b.score * b.action.duplicateCount) + b.action.deprionSlotEnum.value))));
+                Array.Sort(_temp, 0, amount, Comparer<AIActionScorePair>.Create((a, b) => (((a.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((a.score * a.action.duplicateCount) + a.action.deprionSlotEnum.value)).CompareTo(((b.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((b.score * b.action.duplicateCount) + b.action.deprionSlotEnum.value))));
                 // The last band position is overwritten with a random entry from the post-filter
                 // list, taken from index 0 to amount-2. That index comes from actionScorePairs,
                 // which was not re-sorted, not from _temp.
@@ -829,7 +834,7 @@ namespace ZenviRen.DuelScene
                 {
                     // The sort length is clamped to _temp.Length. The survivors are a subset of
                     // _temp, so the count cannot exceed it, and the clamp only guards the bound.
-                    Array.Sort(_temp, 0, actionScorePairs.Count > _temp.Length ? _temp.Length : actionScorePairs.Count, Comparer<AIActionScorePair>.Create((a, b) => ((a.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((a.score * a.action.duplicateCount) + a.action.deprionSlotEnum.value).CompareTo(((b.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((b.score * b.action.duplicateCount) + b.action.deprionSlotEnum.value))));
+                    Array.Sort(_temp, 0, actionScorePairs.Count > _temp.Length ? _temp.Length : actionScorePairs.Count, Comparer<AIActionScorePair>.Create((a, b) => (((a.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((a.score * a.action.duplicateCount) + a.action.deprionSlotEnum.value)).CompareTo(((b.score > EvtaRel.Const.MAX_AI_BLOCK_SCORE) ? 10000 : 0) + ((b.score * b.action.duplicateCount) + b.action.deprionSlotEnum.value))));
 
                     var numRandom = (int)(actionScorePairs.Count * randomValue);
                     // numRandom - 1 is clamped to [0, Count-1]. With randomValue below 1/Count,
@@ -875,7 +880,7 @@ namespace ZenviRen.DuelScene
                 }
             }
 
-            for (int i = 0; i < (int)SlotEnum.제6존 + 1; i++)
+            for (int i = 0; i < (int)SlotEnum.제6존 + 1 && i < actionList.Count; i++)
             {
                 for (int unusedBattleSlotCount = unusedBattleSlotList[i].Count; unusedBattleSlotCount > 0; unusedBattleSlotCount--)
                 {
