@@ -539,6 +539,7 @@ namespace ZenviRen.DuelScene
                 layerContainerObj.SetActive(true);
                 layerBackContainerObj.SetActive(true);
 
+                KillTweenOfBGImages();
                 this.layerContainer.ClearChildren();
                 this.layerBackContainer.ClearChildren();
 
@@ -634,10 +635,12 @@ namespace ZenviRen.DuelScene
                     // A loop is set only when motion is on. Otherwise the empty sequence finishes
                     // straight away.
                     seq.SetLoops(-1);
+                    ActiveTweenPool.Instance.Add(this.layerContainer.GetHashCode(), seq);
                 }
             }
             else
             {
+                KillTweenOfBGImages();
                 layerContainerObj.SetActive(false);
                 layerBackContainerObj.SetActive(false);
                 containerObj.SetActive(true);
