@@ -74,7 +74,7 @@ namespace ZenviRen.DuelScene
             {
                 // The last overlay fades out via ClearGradient instead of PopGradient, because
                 // PopGradient needs an entry left underneath to blend to.
-                if (gradientList.Count == 1)
+                if (gradientList.Count == 1 && (CurrentGradientType == gradientType || gradientType == null))
                 {
                     ClearGradient();
                 }
