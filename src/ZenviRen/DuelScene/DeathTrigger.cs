@@ -46,9 +46,9 @@ namespace ZenviRen.DuelScene {
                 ami = Mathf.Max(ami, cur);
                 this.duration += trigger.TriggerTiming["EachTargetDelay"];
             }
-            // Adds the latest end to the accumulated stagger, so the shot covers the last target's
+            // Extends the shot to the latest absolute end, so it covers the last target's
             // effects.
-            this.duration += ami;
+            this.duration = Mathf.Max(this.duration, ami);
         }
     }
 
