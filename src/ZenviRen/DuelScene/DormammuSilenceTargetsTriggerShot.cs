@@ -23,6 +23,7 @@ namespace ZenviRen.DuelScene
             });
 
             var timing = trigger.TriggerTiming;
+            float conditionDuration = 0f;
             for (int i = execution.Executions.Count - 1; i >= 0; --i)
             {
                 // Reset on each pass, so all conditions start together instead of chaining.
@@ -31,16 +32,17 @@ namespace ZenviRen.DuelScene
                 if (exec is ConditionTriggerExecution conditionTriggerExecution)
                 {
                     MakeShotAndMerge(conditionTriggerExecution, duel, ref silenceStartTime);
+                    conditionDuration = System.Math.Max(conditionDuration, silenceStartTime - timing["SilenceStartTime"]);
                     execution.Executions.RemoveAt(i);
                 }                
             }
-            // Placed at an absolute time. It receives duration, which is still the value from
-            // before the silence message.
+            // Placed at an absolute time. It receives the length of the longest merged condition
+            // shot.
             messages.Add(timing["PortalAppearStartTime"], new ShowPortalTriggerMessage
             {
                 Targets = targets,
                 Trigger = trigger,
-                ConditionPresentationDuration = duration,
+                ConditionPresentationDuration = conditionDuration,
             });
             
             messages.Add(duration, new DormammuSilenceTargetsTriggerMessage
