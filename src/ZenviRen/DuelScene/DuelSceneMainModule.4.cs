@@ -191,7 +191,7 @@ namespace ZenviRen.DuelScene
             RemoveCard removeCardmessage = new RemoveCard()
             {
                 CardID = msg.CardIdToDiscard,
-                IsDiscard = false
+                IsDiscard = true
             };
 
             removeCardmessage.Dispatch();
