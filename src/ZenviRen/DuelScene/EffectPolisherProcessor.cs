@@ -56,6 +56,7 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         void OnEnable()
         {
+            RollBackEmissions();
             Process();
         }
 
