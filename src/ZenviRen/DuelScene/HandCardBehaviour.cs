@@ -503,7 +503,7 @@ namespace ZenviRen.DuelScene
 
             // An open detail view of this card keeps the Detail state; every other case goes back
             // to Neutral.
-            if (!(detailCard.IsOpen() && detailCard.GetCardId() == CardId && state == State.Detail))
+            if (!(detailCard != null && detailCard.IsOpen() && detailCard.GetCardId() == CardId && state == State.Detail))
             {
                 state = State.Neutral;
             }
