@@ -100,7 +100,7 @@ namespace ZenviRen.DuelScene
             {
                 if (target > current)
                 {
-                    AddLibraryCards(target - current);
+                    AddLibraryCards(target);
                 }
                 return;
             }
