@@ -350,7 +350,7 @@ namespace ZenviRen.DuelScene
         {
             // The local player's lines are toggled only when the message's player number differs
             // from the opponent's.
-            SetActiveLines(msg.PlayerNo == duelScene.OpponentPlayerNo, msg.Active);
+            SetActiveLines(msg.PlayerNo != duelScene.OpponentPlayerNo, msg.Active);
         }
     }
 }
