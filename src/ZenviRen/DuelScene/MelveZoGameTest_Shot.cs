@@ -110,9 +110,9 @@ namespace ZenviRen.DuelScene
                         PresentationShotBase shot;
                         if (shots.TryGetValue(target.SlotEnum, out shot))
                         {
-                            // All HP shots of an area start together; duration ends at whichever
-                            // merge came last, not necessarily the longest.
-                            duration = Merge(shot, startTime);
+                            // All HP shots of an area start together; duration ends at the
+                            // longest of them.
+                            duration = Mathf.Max(duration, Merge(shot, startTime));
                         }
                     }
                 }
