@@ -392,7 +392,7 @@ namespace ZenviRen.DuelScene
                 false, // isContradiction
                 !IsObserveMode, // isSocimeoterionMode
                 card.IsAbleToReplace && !HasFlag(EvtaRel.Duel.DuelFlag.DisableCardReplace) && !IsObserveMode, // isReplaceMode
-                msg.GameObject.transform.TransformPoint(msg.GameObject.transform.position) // inputPosition
+                msg.GameObject.transform.position // inputPosition
                 );
 
             // 상세보기 카드 바뀌었을 때 카드 배경 클릭할 때 사이드 팔레트 뜨는 문제 해결

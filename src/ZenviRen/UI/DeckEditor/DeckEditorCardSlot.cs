@@ -169,7 +169,7 @@ namespace ZenviRen.UI.DeckEditor
 			
 			var openCardDetailPopup = new ModalModule.OpenDeckEditorDetailCardPopup();
 			openCardDetailPopup.CardElement = cardElement;
-			openCardDetailPopup.StartPosition = transform.TransformPoint(transform.position);
+			openCardDetailPopup.StartPosition = transform.position;
 			openCardDetailPopup.Dispatch(null);
 
 			SoundModule.PlayUISound(UISound.Click, cardButton.gameObject);
