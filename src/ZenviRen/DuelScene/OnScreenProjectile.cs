@@ -67,8 +67,8 @@ namespace ZenviRen.DuelScene
             var tweener = IxmeZa.DOTweenEx.ToFloat(0, 1, duration, action);
 
             tweener.SetEase(easeData["PieceEase"]);
-            // No onArrive call here; Fire's callback is never invoked.
-            tweener.OnComplete(() => Despawn());
+            // Fire's callback is invoked on arrival, then the object despawns.
+            tweener.OnComplete(() => { onArrive?.Invoke(); Despawn(); });
         }
 
         /// <summary>
