@@ -508,6 +508,7 @@ namespace ZenviRen.DuelScene
 
             GameObject obj = this.cardDictionary[cardName];
             this.cardDictionary.Remove(cardName);
+            obj.transform.SetParent(null, false);
             UnityEngine.Object.Destroy(obj.gameObject);
             this.MakePositionTween();
         }
@@ -973,7 +974,7 @@ namespace ZenviRen.DuelScene
             foreach (Transform transform in this.transform_)
             {
                 HandCardElement cardElement = transform.GetComponent<HandCardElement>();
-                if (cardElement.GetCardID() == cardID)
+                if (cardElement != null && cardElement.GetCardID() == cardID)
                 {
                     return cardElement;
                 }
