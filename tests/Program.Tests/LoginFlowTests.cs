@@ -56,6 +56,22 @@ namespace Program.Tests
             });
         }
 
+        [Fact]
+        public void TheCampaignGoesOnFromTheFirstStageNotCleared()
+        {
+            // The stage the main menu offers next (MainMenuModule, MoveToHelper) and the one the tutorial's LoadProgress opens.
+            var manager = new ZenviRen.Data.CampaignStageDataManager { stageDataTable = new() };
+            foreach (var (id, state) in new[] { (1, ZenviRen.StageState.Cleared), (2, ZenviRen.StageState.ToClear), (3, ZenviRen.StageState.NotCleared) })
+            {
+                manager.stageDataTable[id] = new ZenviRen.Data.CampaignStageData { ID = id };
+                manager.stageDataTable[id].ClearData.State = state;
+            }
+            Assert.Equal(2, manager.GetSucceedingStageID());
+            foreach (var stage in manager.stageDataTable.Values)
+                stage.ClearData.State = ZenviRen.StageState.Cleared;
+            Assert.Equal(3, manager.GetSucceedingStageID()); // all cleared: the last
+        }
+
         /// <summary>The Player's start (first scene, frames) with the shipped config's addresses pointed at an in-process server.</summary>
         internal static void RunStart(StandInGameServer server, string token, Func<bool> reached, Action check)
         {

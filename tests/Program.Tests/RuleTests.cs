@@ -133,6 +133,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AMoveToARandomSlotWithEveryOtherSlotLockedLeavesTheCharacterWhereItIs()
+        {
+            var duel = Started();
+            var character = Recruit(duel, P1, Slot1);
+            foreach (var slot in Battlefield.GetSlotEnumList().Where(s => s != Slot1))
+                duel.Battlefield.GetSlot(slot).SetSlotCondition(new LockSlotCondition(0, duel.GetNextConditionId(), 99));
+            var executions = TriggerAction.MoveToRandomSlot(duel, new List<TargetInfo> { new TargetInfo(P1, Slot1, character.CardId, "") });
+            Assert.Empty(executions);
+            Assert.Equal(character.CardId, At(duel, Slot1).CardId);
+        }
+
+        [Fact]
         public void TheDuelEndsWhenALeaderHasNoHpLeftAndTheOtherSideWins()
         {
             var duel = Started();
