@@ -41,26 +41,20 @@ namespace ZenviRen.DebugMenu
             // equal, so their order among themselves is not fixed.
             names.Sort(delegate(string lv, string rv)
             {
+                bool rvIsPlaceholder = rv == "Me" ||
+                    rv == "Dummy" ||
+                    rv == "SandbagM" ||
+                    rv == "SandbagR";
                 switch (lv)
                 {
                     case "Me":
                     case "SandbagM":
                     case "SandbagR":
                     case "Dummy":
-                        if (rv == "Me" ||
-                            rv == "Dummy" ||
-                            rv == "SandbagM" ||
-                            rv == "SandbagR")
-                        {
-                            return 0;
-                        }
-                        return -1;
+                        return rvIsPlaceholder ? 0 : -1;
                 }
 
-                if (rv == "Me" ||
-                    rv == "Dummy" ||
-                    rv == "SandbagM" ||
-                    rv == "SandbagR")
+                if (rvIsPlaceholder)
                 {
                     return 1;
                 }
