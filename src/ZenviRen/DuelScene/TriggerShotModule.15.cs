@@ -191,6 +191,7 @@ namespace ZenviRen.DuelScene
 			// end put back the pre-trigger values.
 			Vector3 originalPosition = character.FigureTransform.position;
 			Vector3 originalScale = character.FigureImageTransform.localScale;
+			Vector3 originalFigureScale = character.FigureTransform.localScale;
 
 			IxmeZa.DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () => {
 				PlayShotResource(prefab.TriggerResource);
@@ -213,7 +214,7 @@ namespace ZenviRen.DuelScene
 							// The figure is shrunk to 0.4 of its original scale at the target and
 							// later set to 1.8; both factors multiply the captured scale and do
 							// not compound.
-							character.FigureTransform.localScale = originalScale * 0.4f;
+							character.FigureTransform.localScale = originalFigureScale * 0.4f;
 							// The target gets a zero hit marked invincible while the figure is on
 							// it.
 							target.HitData = new HitData(0, 0, 0) { Invincible = true };
@@ -246,6 +247,7 @@ namespace ZenviRen.DuelScene
 			IxmeZa.DOVirtualEx.DelayedCallFix(t, () => {
 				MonoDOAppender.Do(() => {
 					character.FigureImageTransform.localScale = originalScale;
+					character.FigureTransform.localScale = originalFigureScale;
 					character.ResetCharacterParent();
 					ResetResourceParent(prefab);
 				});
@@ -360,6 +362,7 @@ namespace ZenviRen.DuelScene
 			Material material = BundleResources.Load<Material>("Materials/Ch_slot_Invert");
 
 			Func<bool, Image, float, Tween> createMaterialControlTween = ghn;
+			Vector3 originalTargetPosition = target.TargetTransform.position;
 
 			Action<GameObject> setToRootPosition = (obj) => {
 				obj.transform.position = character.Position - obj.transform.parent.position;
@@ -414,6 +417,7 @@ namespace ZenviRen.DuelScene
 			// timing in the table.
 			DOVirtualEx.DelayedCallFix(timing["TotalDuration"], () => {
 				character.FigureTransform.position = character.Position;
+				target.TargetTransform.position = originalTargetPosition;
 				character.RevertFigureParent();
 				target.TargetTransform.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
 				target.OverlayransparentImage = new Color(0, 0, 0, 0f);
