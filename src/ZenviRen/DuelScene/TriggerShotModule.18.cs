@@ -224,13 +224,21 @@ namespace ZenviRen.DuelScene
                 // 이동, 공격 (생성 후 이동, 이동 완료 후 소멸)     
                 Tweener tw = movePivot.transform.DOMove(msg.TargetPosition, timing["ShootDuration"]);
                 tw.SetEase(easing["ShootEasing"]);
+                if (msg.To == null || msg.To.Character == null)
+                {
+                    tw.OnComplete(() =>
+                    {
+                        setActiveChilds.Invoke(movePivot, true);
+                        EffectPrefabPool.Despawn(web);
+                    });
+                }
 
             }, 10);
 
             {
                 // When the message carries a target character, the tail pivot tweens to the target
                 // and the web is returned to the pool only when that tween completes. Otherwise
-                // the children are restored and the web is returned at once.
+                // the children are restored and the web is returned when the shot tween completes.
                 if (msg.To != null && msg.To.Character != null)
                 {
                     // 끊어지는 Web
@@ -247,11 +255,6 @@ namespace ZenviRen.DuelScene
                                 EffectPrefabPool.Despawn(web);
                             });
                     }
-                }
-                else
-                {
-                    setActiveChilds.Invoke(movePivot, true);
-                    EffectPrefabPool.Despawn(web);
                 }
             }
         }
