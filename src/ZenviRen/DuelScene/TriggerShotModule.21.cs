@@ -176,8 +176,8 @@ namespace ZenviRen.DuelScene
 			{
 				var handPos = GetPlayerHandCenterPosition(msg.From) + new Vector3(0, 0, -1.3f);
 				// Takes the first slot in the player's hand that has no character; Find returns
-				// null when no slot is empty, and .transform would then fail.
-				var oppHand = GetPlayerHand().AsReadOnlyList().Find(slot => slot.Character.IsNull()).transform;
+				// null when no slot is empty, and oppHand is then null.
+				var oppHand = GetPlayerHand().AsReadOnlyList().Find(slot => slot.Character.IsNull())?.transform;
 
                 var effect = PlayTriggerPrefab(msg.From, prefab["Start"], null);
                 effect.transform.position = handPos;
@@ -185,8 +185,8 @@ namespace ZenviRen.DuelScene
                 yield return new WaitForSeconds(delaySec);
 
 				// The extra projectile toward the empty hand slot fires only when the trigger
-				// comes from this client's own player.
-				if (msg.IsFromMyPlayer) {
+				// comes from this client's own player and an empty slot exists.
+				if (msg.IsFromMyPlayer && oppHand != null) {
 					FireScreenProjectile(handPos, oppHand.position, prefab["Projectile"]);
                 }
 				foreach (var card in msg.TargetCards) {
