@@ -135,7 +135,7 @@ namespace ZenviRen.DuelScene
             {
                 // The web is despawned only when this tween completes, so TailShootDuration sets
                 // how long the web stays visible.
-                var tweener = pivot.transform.DOMove(msg.TargetTransform.position, timing["TailShootDuration"]);
+                var tweener = head.transform.DOMove(msg.TargetTransform.position, timing["TailShootDuration"]);
                 tweener.SetEase(easing["TailShootEasing"]);
                 tweener.OnComplete(() =>
                 {
