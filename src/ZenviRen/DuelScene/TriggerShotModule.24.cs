@@ -112,6 +112,7 @@ namespace ZenviRen.DuelScene
 			internal sealed partial class SlotBackScope
 			{
 				internal DormammuSilenceTargetsScope parent;
+				internal GameObject eff;
 
 				internal void PlaySlotBackDirector()
 				{
