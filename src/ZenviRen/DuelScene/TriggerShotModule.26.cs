@@ -35,10 +35,9 @@ namespace ZenviRen.DuelScene
             if (PreOrPostActivePlayer(msg.MyLeader))
             {
                 Transform   movePivot   = GamePlayData.MyPlayer == msg.MyLeader.Owner ? m_MyMoveObject : m_EnemyMoveObject;
-                // For the local player the world position is used, but for the enemy the local
-                // position is used, and DOMove below treats it as a world position, so the two
-                // targets are read in different spaces.
-                Vector3     targetPos   = GamePlayData.MyPlayer == msg.MyLeader.Owner ? m_WebTarget.position : m_WebEnemyTarget.localPosition;
+                // For both the local player and the enemy the world position is used, which is
+                // what DOMove below expects.
+                Vector3     targetPos   = GamePlayData.MyPlayer == msg.MyLeader.Owner ? m_WebTarget.position : m_WebEnemyTarget.position;
                 Transform   dust        = GamePlayData.MyPlayer == msg.MyLeader.Owner ? m_WebDust : m_WebEnemyDust;
                 Transform   webHit      = GamePlayData.MyPlayer == msg.MyLeader.Owner ? m_WebHit : m_WebEnemyHit;
 
