@@ -199,9 +199,8 @@ namespace ZenviRen.DuelScene
 			{
 				// 마지막으로 Resource 획득
 				LostPowerSource_Recovery recoveryTrigger = default;
-				// Calling the iterator only creates it; the body runs only if something iterates
-				// it.
-				seq(15);
+				// The iterator is started as a coroutine so its body runs over the next frames.
+				Melvezo.Chore.Execute(seq(15));
 
 				// The loop body runs once: the inner while leaves cycle at -1, so "--cycle > 0" is
 				// false. Each player's total cost rises by 3 + 4 = 7, matching 7 frames of
@@ -238,11 +237,10 @@ namespace ZenviRen.DuelScene
 						recoveryTrigger.Player1TotalCost += 4;
 					}
 					while (--cycle > 0);	
-				}
 
-				// This dispatches right after seq is created, so recoveryTrigger may still be the
-				// default value here rather than the instance made inside seq.
-				recoveryTrigger.Dispatch();
+					// Dispatched once all resource shots have fired and the cost totals are set.
+					recoveryTrigger.Dispatch();
+				}
 			};
 
 			// 생성된 이펙트 없어 질때 실행
