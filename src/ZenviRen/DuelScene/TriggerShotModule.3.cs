@@ -541,8 +541,8 @@ namespace ZenviRen.DuelScene
                 
             });
 
-            // Both tentacles must exist at this time: the left one from TentacleStartTime and the
-            // right one from ShakeStartTime plus RightDuration. Otherwise the DOMove calls throw.
+            // The left tentacle must exist at this time, from TentacleStartTime. The right one,
+            // from ShakeStartTime plus RightDuration, is skipped when it has not been created.
             DOVirtualEx.DelayedCallFix(timingPresData["ShootStartTime"], delegate
             {
                 leftTentacle.transform.DOMove(msg.Defender.GetCenterPosition(), timingPresData["ShootDuration"], false).SetEase(easing["ShootEasing"])
@@ -551,6 +551,7 @@ namespace ZenviRen.DuelScene
                     onShootAction(leftTentacle);
                 });
 
+                if (rightTentacle != null)
                 rightTentacle.transform.DOMove(msg.Defender.GetCenterPosition(), timingPresData["ShootDuration"], false).SetEase(easing["ShootEasing"])
                 .OnComplete((TweenCallback)delegate
                 {
@@ -564,7 +565,8 @@ namespace ZenviRen.DuelScene
                 // The return goal is 10 units above where each tentacle stands at ReturnStartTime,
                 // not its starting pivot.
                 onReturnAction(leftTentacle, leftTentacle.transform.position + new Vector3(0f, 10f, 0f));
-                onReturnAction(rightTentacle, rightTentacle.transform.position + new Vector3(0f, 10f, 0f));
+                if (rightTentacle != null)
+                    onReturnAction(rightTentacle, rightTentacle.transform.position + new Vector3(0f, 10f, 0f));
             });
         }
 #endif
