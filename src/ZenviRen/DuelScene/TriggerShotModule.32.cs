@@ -160,7 +160,7 @@ namespace ZenviRen.DuelScene
                 Slot to = msg.Targets[l];
                 Sequence sequence = null;
                 // The inner loop runs 9 times but reassigns sequence on each pass. Only the last
-                // sequence created for this target gets the return bounce below.
+                // sequence created for the last target gets the return bounce below.
                 for (int k = 0; k < 9; k++)
                 {
                     // This is the target index modulo 3, so it picks the pivot per target, not per
@@ -210,6 +210,7 @@ namespace ZenviRen.DuelScene
                         }
                     }, timing["FloatingDuration"] + timing["IdleTime"], l);
                 }
+                if (l == msg.Targets.Count - 1)
                 IxmeZa.DOTweenEx.AppendCallbackFix(sequence, delegate
                 {
                     // Moves back down by the same FloatingDistance the start bounce moved up, so
