@@ -260,7 +260,7 @@ namespace ZenviRen.DuelScene
             // These toggles act on the WebHit prefab asset root itself, not on a spawned instance,
             // and are revealed in stages by the delays below.
             webHit.SetActive(false);
-            lensGlow.GetComponent<ParticleSystem>().Play();
+            lensGlow.gameObject.SetActive(false);
             resource.gameObject.SetActive(false);
 
             DOVirtualEx.DelayedCallFix(timing["OnHitBaseEffectDelay"], () =>
