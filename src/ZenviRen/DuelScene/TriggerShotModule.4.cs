@@ -336,15 +336,15 @@ namespace ZenviRen.DuelScene
 			var timing = msg.Trigger.TriggerTiming;
 			var prefab = msg.Trigger.TriggerPrefab;
 
-			// The pivot is read from msg.From.Character before the null check below. This read
-			// already needs a character to exist.
-			var pivotPos = GetPivotPositionAt(msg.From.Character.BillboardTransform, prefab["Pivot"]);
 			CharacterPresentation character = msg.From.Character;
 
 			// The handler returns here before any delayed call is scheduled, so nothing is shown
 			// for a source with no character.
 			if (character == null)
 				return;
+
+			// The pivot is read from the character after the null check above.
+			var pivotPos = GetPivotPositionAt(character.BillboardTransform, prefab["Pivot"]);
 
 			// Shoot!!!
 			IxmeZa.DOVirtualEx.DelayedCallFix(timing["EffectStartTime"], () =>
