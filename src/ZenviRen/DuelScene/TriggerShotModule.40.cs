@@ -254,16 +254,15 @@ namespace ZenviRen.DuelScene
 
 						effect.transform.SetParent(Root);
 
-						// This inner loop runs once for each entry in msg.Targets, so every
-						// character gets an explosion and damage once per target slot.
-						foreach (var character in GetCharacterFromTargetSlots(msg.Targets))
+						// This inner loop covers only the character in this target slot, so each
+						// character gets one explosion and one damage.
+						foreach (var character in new[] { target.Character }.Where(c => c != null))
 						{
 							EffectTool.PlayOnce(explosionAsset, character.transform);
 
 							DOVirtualEx.DelayedCallFix(1.5f, delegate
 							{
-								// Each delayed call despawns the same gathering effect, so with
-								// several characters it is despawned more than once.
+								// The delayed call despawns this slot's gathering effect.
 								EffectPrefabPool.Despawn(effect);
 
 								CharacterPlayDamaged(character, msg.Trigger.HitData);
