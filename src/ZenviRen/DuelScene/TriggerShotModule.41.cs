@@ -235,10 +235,12 @@ namespace ZenviRen.DuelScene
                 //設置遮罩
                 billboardImage.material.SetTexture("_MaskTex", null);
 
-                // The shrink loop is despawned in the same callback that spawns it, so it only
-                // starts and is removed right away.
-                if (scaleDown != null)
-                    EffectPrefabPool.Despawn(scaleDown);
+                // The shrink loop is despawned once the second shake has had time to finish.
+                IxmeZa.DOVirtualEx.DelayedCallFix(duration, () =>
+                {
+                    if (scaleDown != null)
+                        EffectPrefabPool.Despawn(scaleDown);
+                });
             };
         }
 
