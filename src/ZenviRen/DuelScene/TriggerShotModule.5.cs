@@ -41,7 +41,7 @@ namespace ZenviRen.DuelScene
             }
             var web = EffectPrefabPool.Spawn(prefabs["WebLine"].Prefab, Root, null);
             web.transform.localPosition = Vector3.zero;
-            // The web stays inactive after spawning and is placed at Root's origin before its
+            // The web stays inactive until ShootStartTime and is placed at Root's origin before its
             // pivots are set.
             web.SetActive(false);
             var pivot = web.transform.FindChildByName("Pivot");
@@ -62,6 +62,7 @@ namespace ZenviRen.DuelScene
             setActiveChilds(movePivot, false);
             DOVirtualEx.DelayedCallFix(timing["ShootStartTime"], () =>
             {
+                web.SetActive(true);
                 foreach (Transform child in movePivot)
                 {
                     child.gameObject.SetActive(true);
