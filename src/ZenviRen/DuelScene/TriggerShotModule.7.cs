@@ -328,17 +328,19 @@ namespace ZenviRen.DuelScene
 			var targetImage = targetCharacter.FigureImageTransform.GetComponent<Image>();
 
 			var material = BundleResources.Load<Material>("Materials/Ch_slot_Invert");
-			// Builds a tween that animates only the local lerp variable, from 0 to 1 when enabled
-			// is true and from 1 to 0 otherwise. Neither materialTarget nor the material is
-			// written by the tween itself.
+			// Builds a tween that animates the lerp value, from 0 to 1 when enabled is true and
+			// from 1 to 0 otherwise. materialTarget is given the material, and each step writes
+			// the value to its lerp property.
 			Func<bool, Image, float, Tween> createMaterialControlTween = delegate(bool enabled, Image materialTarget, float duration)
 			{
 				var lerp = enabled ? 0f : 1f;
 				var lerpTO = enabled ? 1f : 0f;
+				materialTarget.material = material;
 
 				return DOTween.To(delegate{ return lerp; }, delegate (float x)
 				{
 					lerp = x;
+					materialTarget.material.SetFloat(ShaderPropertyID._Lerp, x);
 				}, lerpTO, duration)
 				.SetEase(Ease.OutSine)
 				;
