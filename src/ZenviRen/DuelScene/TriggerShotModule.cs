@@ -334,7 +334,7 @@ namespace ZenviRen.DuelScene {
 
       var angle = effectHelper.CalculateAngle( from, to, effectHelper.GetAxis() );
 
-      var isEffectReverse = 230 < angle && 80 < angle ? 0 : 180;
+      var isEffectReverse = angle < 230 && 80 < angle ? 0 : 180;
       var quaternaionZ = angle < 170 ? 180 : 0;
 
       effectHelper.transform.localEulerAngles = new Vector3( isEffectReverse, quaternaionZ, 0 );
