@@ -232,7 +232,10 @@ namespace ZenviRen.DuelScene
             var needsCharacter = position == EffectPosition.Billboard
                             || position == EffectPosition.CharacterCenter
                             || position == EffectPosition.Figure 
-                            || position == EffectPosition.FigureImage;
+                            || position == EffectPosition.FigureImage
+                            || position == EffectPosition.LeaderBillboard
+                            || position == EffectPosition.LeaderFigure
+                            || position == EffectPosition.LeaderFigureImage;
             // Positions that need a character fall back to defaultTransform when the slot is
             // empty. Callers that pass null for it get null back and cancel playback.
             if (character == null && needsCharacter)
@@ -569,14 +572,17 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator DestroyGroggyEffectChore(int cardID, PlayableDirectorHelper helper)
         {
-            // This waits for exactly one RemoveCharacterMessage and then ends. If that message is
-            // for a different card, the groggy effect is not destroyed, and nothing waits for a
-            // later removal.
-            var message = WaitFor.Message<RemoveCharacterMessage>(null);
-            yield return message;
-            if (message.Message.CardID == cardID)
+            // This waits for RemoveCharacterMessage until one arrives for this card, then destroys
+            // the groggy effect and ends. Removals of other cards are skipped.
+            while (true)
             {
-                DirectorTool.Destroy(helper.gameObject);
+                var message = WaitFor.Message<RemoveCharacterMessage>(null);
+                yield return message;
+                if (message.Message.CardID == cardID)
+                {
+                    DirectorTool.Destroy(helper.gameObject);
+                    yield break;
+                }
             }
         }
 
