@@ -20,15 +20,15 @@ namespace ZenviRen.DuelScene
         protected void MakeSetCharacterHPShotAt(float time, List<IExecution> executions, Duel duel)
         {
 			float setCharacterHpTime = time;
-            // Walks backwards so RemoveAt does not shift the items still to be visited.
-            for (int i = executions.Count - 1; i >= 0; i--)
+            // Walks forwards and steps the index back after RemoveAt so no item is skipped.
+            for (int i = 0; i < executions.Count; i++)
             {
                 var setCharacterHp = executions[i] as SetCharacterHp;
 				if (setCharacterHp == null) continue;
 				// Each HP shot starts where the previous merged one ended, laying them out in
 				// sequence from time.
 				MakeShotAndMerge(setCharacterHp, duel, ref setCharacterHpTime);
-				executions.RemoveAt(i);
+				executions.RemoveAt(i--);
             }
         }
         #endregion
