@@ -243,6 +243,11 @@ namespace ZenviRen
         public static void ReplayJsonDuel(PlayerNo playerNo = PlayerNo.Player1, bool isShowHandCard = false)
         {
             var jsonObserveData = LoadText(binaryObserveDataPath);
+            if (jsonObserveData.IsNullOrEmpty())
+            {
+                Debug.Log("저장된 듀얼이 없습니다.");
+                return;
+            }
             ObserveData observeData = DeserializeBson<ObserveData>(jsonObserveData);
             observeData.DuelParameter.MyPlayerNo = playerNo;
 
