@@ -1,6 +1,7 @@
 using Melvezo;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using ZenviRen.Presentation;
 
@@ -428,7 +429,8 @@ namespace ZenviRen
             if (configValue is null)
                 return 1.0f;
 
-            if (!float.TryParse(configValue.Value, out float value))
+            if (!float.TryParse(configValue.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float value)
+                && !float.TryParse(configValue.Value, out value))
                 return 1.0f;
 
             return value;
