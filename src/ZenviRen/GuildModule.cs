@@ -470,8 +470,9 @@ namespace ZenviRen
             },
             (err) => 
             { 
-                // A failure here is only logged, and neither callback is called.
+                // A failure here is logged and reported through the fail callback.
                 Melvezo.Trace.Error($"SyncAccountAsync is Failed:{err.msg}");
+                fail(err.msg);
             });
         }
         #endregion
@@ -656,6 +657,7 @@ namespace ZenviRen
                 
             }, err =>
             {
+                msg.ReplyResult(false);
             });
         }
     }
