@@ -77,8 +77,8 @@ namespace ZenviRen
 			}
 
 			FeatureOption isFeatureOn = FeatureMatrix.Get(FeatureKey.LevelupPopup);
-			// The popup call and log go out only when this feature option is Off.
-			if (isFeatureOn == FeatureOption.Off)
+			// The popup call and log go out only when this feature option is not Off.
+			if (isFeatureOn != FeatureOption.Off)
 			{
 				var message = new ModalModule.OpenLevelUpPopupCall();
 				message.Level = Level;
