@@ -300,14 +300,15 @@ namespace ZenviRen.Localization
 
             List<Language>               languageKeys = new List<Language>();
             List<LocalizeMataType> memtaKeys = new List<LocalizeMataType>();
+            List<int>                    languageCols = new List<int>();
+            List<int>                    memtaCols = new List<int>();
 
             // 헤더 파싱 : 맨 윗줄에 속한 Column별 키를 리스트에 담아서 데이터를 담을 때 이 리스트를 참조한다.
             if (0 < lines.Length)
             {
-                // Column 0 is the key column, so the loop starts at 1. Removing empty entries
-                // shifts later header names left, so an empty header cell misaligns the columns
-                // that follow it.
-                var headers = lines[0].Split(SEPERATOR.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                // Column 0 is the key column, so the loop starts at 1. Empty entries are kept so
+                // each header position matches its cell position.
+                var headers = lines[0].Split(SEPERATOR.ToCharArray(), StringSplitOptions.None);
                 for( int i = 1; i < headers.Length; ++i)
                 {
                     try
@@ -317,12 +318,14 @@ namespace ZenviRen.Localization
                         {
                             var tempParseLanguage = (Language)Enum.Parse(typeof(Language), headers[i], true);
                             languageKeys.Add(tempParseLanguage);
+                            languageCols.Add(i);
                         }
                         //- Metat 일 경우
                         else if(Enum.IsDefined(typeof(LocalizeMataType), headers[i]))
                         {
                             var tempParse = (LocalizeMataType)Enum.Parse(typeof(LocalizeMataType), headers[i], true);
                             memtaKeys.Add(tempParse);
+                            memtaCols.Add(i);
                         }
                         else continue;
 
@@ -345,21 +348,20 @@ namespace ZenviRen.Localization
                 for(int col = 0; col < languageKeys.Count; ++col)
                 {
                     // Short rows leave the missing languages unchanged instead of clearing them.
-                    if (cells.Length <= col + 1)
+                    if (cells.Length <= languageCols[col])
                         continue;
 
-                    // All language columns are assumed to come before all meta columns. For
-                    // example, with 3 languages the first meta value is read from cell 4.
-                    SetToDB(languageKeys[col], DecodeText(key), DecodeText(cells[col + 1]));
+                    // Each value is read from the cell at its header's position.
+                    SetToDB(languageKeys[col], DecodeText(key), DecodeText(cells[languageCols[col]]));
                 }
 
                 //- Meta 정보도 저장한다.
                 for(int col = 0; col < memtaKeys.Count; ++col)
                 {
-                    if (cells.Length <= col + languageKeys.Count + 1)
+                    if (cells.Length <= memtaCols[col])
                         continue;
 
-                    SetToMetaDB(DecodeText(key), memtaKeys[col], DecodeText(cells[col + languageKeys.Count + 1]));
+                    SetToMetaDB(DecodeText(key), memtaKeys[col], DecodeText(cells[memtaCols[col]]));
                 }
             }
         }
