@@ -475,12 +475,19 @@ namespace ZenviRen
                 int responseCode = 0;
                 if (Melvezo.StringExtMethod.IsNullOrEmpty(request.Output) == false && request.StatusCode != 0)
                 {
-                    // Unlike the issue loop, this parse is not inside try/catch, so malformed JSON
-                    // or a missing "code" field throws out of the coroutine.
-                    jResponse = JObject.Parse(request.Output);
-                    if (!int.TryParse(jResponse["code"].ToString(), out responseCode))
+                    // As in the issue loop, malformed JSON or a missing "code" field is logged and
+                    // handled as an error code.
+                    try
                     {
-                        UnityEngine.Debug.LogError("티켓 요청에 대한 응답 코드를 확인할 수 없습니다.");
+                        jResponse = JObject.Parse(request.Output);
+                        if (!int.TryParse(jResponse["code"].ToString(), out responseCode))
+                        {
+                            UnityEngine.Debug.LogError("티켓 요청에 대한 응답 코드를 확인할 수 없습니다.");
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
                     }
                 }
                 else
