@@ -103,7 +103,9 @@ namespace ZenviRen
 
 				SetCanvasCamera(camera);
 			}
-			SetCanvasCamera(Camera.main);
+			var mainCamera = Camera.main;
+			if (mainCamera != null)
+				SetCanvasCamera(mainCamera);
 		}
 
 		private void SetCanvasCamera(Camera camera)
