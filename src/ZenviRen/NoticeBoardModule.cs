@@ -35,6 +35,7 @@ namespace ZenviRen
             {
                 waitSessionRepair.Cancel();
                 waitSessionRepair = null;
+                new ModalModule.DisableInputBlock().Dispatch();
             }
 
             // 모달 창도 전부 닫기
