@@ -147,8 +147,8 @@ namespace ZenviRen.Presentation
 		{
 			if (subController != null)
 			{
-				// JumpTime advances the counter by the scaled amount while the particles are
-				// simulated by the raw seconds.
+				// JumpTime advances the counter by the scaled amount, and the particles are
+				// simulated by the same scaled amount.
 				elapsedTime += seconds * (speed * timeScale);
 				subController.OnJumpTime(seconds);
 			}
@@ -206,9 +206,9 @@ namespace ZenviRen.Presentation
 			{
 				foreach (ParticleSystem particle in particles)
 				{
-					// Simulate advances by seconds times simulationSpeed, so dividing by it makes
-					// each system move exactly the given seconds.
-					particle.Simulate(seconds / particle.main.simulationSpeed, false, false, true);
+					// Simulate advances by seconds times simulationSpeed, so each system moves
+					// by the scaled amount, matching the elapsed counter.
+					particle.Simulate(seconds, false, false, true);
 				}
 			}
 
