@@ -292,7 +292,7 @@ namespace ZenviRen.Presentation
         {
             if (obj != null)
             {
-                Despawn(obj.GetComponent<PrefabTag>(), wash);
+                Despawn(obj.transform, wash);
             }
         }
 
