@@ -201,11 +201,9 @@ namespace ZenviRen.Presentation
                     {
                         foreach (var clip in sTrack.GetClips())
                         {
-                            // Dictionary.Add throws if two section clips share a displayName, and
-                            // this stops track caching partway through.
-                            sections.Add(
-                                clip.displayName,
-                                new KeyValuePair<float, float>((float)clip.start, (float)clip.end));
+                            // A later section clip with the same displayName replaces the earlier one.
+                            sections[clip.displayName] =
+                                new KeyValuePair<float, float>((float)clip.start, (float)clip.end);
                         }
                     }
                     else
@@ -434,12 +432,11 @@ namespace ZenviRen.Presentation
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetTimeScale(float scale)
         {
-            // These divisions assume they start from unscaled values. Calling this twice without
-            // returning to 1 divides again, so 10 s at scale 2 and then 4 gives 1.25, not 2.5. A
-            // scale of 0 gives infinities.
+            // duration is rebuilt from the asset and passedTime is converted from the previous
+            // scale, so repeated calls do not compound. Delay stays in timeline time. A scale of 0
+            // gives infinities.
             duration = (float)director.duration / scale;
-            Delay /= scale;
-            passedTime /= scale;
+            passedTime = passedTime * timeScale / scale;
 
             // Time.timeScale = scale를 설정하면 타임라인이 느려지는 문제
             timeScale = scale;
@@ -487,7 +484,7 @@ namespace ZenviRen.Presentation
                 return;
             }
 
-            if (Delay > 0f && isWaiting)
+            if (isWaiting)
             {
                 // 딜레이 있는 경우 기다려줌
                 Delay -= Time.deltaTime * timeScale;
@@ -600,15 +597,15 @@ namespace ZenviRen.Presentation
             int length = tracks.Count;
             for (int i = 0; i < length; ++i)
             {
-                // This assumes objects[i] lines up with tracks[i]. That only holds when every
-                // non-section track has a GameObject binding; otherwise the index can go out of
-                // range or refer to the wrong track.
-                if (objects[i].name == oldName)
+                // The binding is read from each track itself, so tracks without a GameObject
+                // binding are skipped.
+                var bound = director.GetGenericBinding(tracks[i].sourceObject) as GameObject;
+                if (bound != null && bound.name == oldName)
                 {
                     director.SetGenericBinding(tracks[i].sourceObject, newTarget);
                     // The old object is destroyed at the end of the frame. It is still in
                     // cachedGameObjects until the deferred refresh rebuilds the list.
-                    Destroy(objects[i]);
+                    Destroy(bound);
                 }
             }
             RefreshCachedObjectsLater = true;
