@@ -49,10 +49,9 @@ namespace ZenviRen.Presentation
                         var particleSystem = t.TargetObject.GetComponent<ParticleSystem>();
                         var particleSystemMainModule = particleSystem.main;
 
-                        // A clear minimum colour is taken to mean a single-colour start, so only
-                        // the maximum is stored. Any other minimum keeps both ends of the random
-                        // range.
-                        if (particleSystemMainModule.startColor.colorMin != Color.clear)
+                        // A two-colour start keeps both ends of the random range; any other mode
+                        // stores only the maximum.
+                        if (particleSystemMainModule.startColor.mode == ParticleSystemGradientMode.TwoColors)
                         {
                             AddProperty(t.TargetObject, TargetType.ParticleSystem, particleSystemMainModule.startColor.colorMax,
                                 particleSystemMainModule.startColor.colorMin);
