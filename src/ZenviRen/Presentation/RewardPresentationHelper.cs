@@ -23,15 +23,20 @@ namespace ZenviRen.Presentation
 				//리더 얻음을 보여줌
 				ShowLeaderGet leaderGet = new ShowLeaderGet();
 				leaderGet.LeaderName = leader.ProductName;
-				leaderGet.OnComplete = onComplete;
+				leaderGet.OnComplete = () =>
+				{
+					if (!randomBoxPopup.TryToOpenRandomBoxAndPopup(onComplete) && (onComplete != null))
+					{
+						onComplete();
+					}
+				};
 				leaderGet.Dispatch(null);
 				played = true;
 			}
 
 
-			// Also runs when a leader was shown, so onComplete can be handed to both
-			// presentations.
-			if (randomBoxPopup.TryToOpenRandomBoxAndPopup(onComplete))
+			// When a leader was shown, the popup opens after it and takes onComplete there.
+			if (leader == null && randomBoxPopup.TryToOpenRandomBoxAndPopup(onComplete))
 			{
 				played = true;
 			}
