@@ -99,6 +99,11 @@ namespace ZenviRen.Presentation
                     break;
                 }
 
+                // No shot waits and the pending messages are not yet due, so nothing more to do this frame.
+                if (shotQueue.Count == 0 && messageQueue.Count > 0) {
+                    break;
+                }
+
                 //무한루프 방지
                 float gap = Time.realtimeSinceStartup - before;
                 // If one frame's catch-up takes more than 0.1 real seconds, the game timescale is
