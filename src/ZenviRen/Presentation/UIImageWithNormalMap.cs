@@ -23,9 +23,11 @@ namespace ZenviRen.Presentation
         /// </summary>
         private void SetMaterialDirty()
         {
-            // Loaded again on every call, so this field is replaced with whatever the bundle
-            // returns each time the material is dirtied.
-            this.replacingMaterial = BundleResources.Load<Material>("Materials/UI_Default_Normal");
+            // Each component keeps its own copy of the bundle material, created only when unset.
+            if (this.replacingMaterial == null)
+            {
+                this.replacingMaterial = new Material(BundleResources.Load<Material>("Materials/UI_Default_Normal"));
+            }
             this.GetComponent<Image>().SetMaterialDirty();
         }
 
@@ -42,7 +44,7 @@ namespace ZenviRen.Presentation
             if (this.replacingMaterial == null)
             {
                 // Loaded only when unset; SyncMaterial below needs it to be non-null.
-                this.replacingMaterial = BundleResources.Load<Material>("Materials/UI_Default_Normal");
+                this.replacingMaterial = new Material(BundleResources.Load<Material>("Materials/UI_Default_Normal"));
             }
             this.SyncMaterial();
             // SyncMaterial is registered only after the first sync, so the dirty call here does
