@@ -64,7 +64,10 @@ namespace ZenviRen
 					break;
 				}
 				List<IExecution> presented = executions.GetRange(0, splitIndex.Value);
-				interpreter.AddPresentation(presented);
+				if (interpreter != null)
+				{
+					interpreter.AddPresentation(presented);
+				}
 				executions.RemoveRange(0, splitIndex.Value);
 			}
 			List<IExecution> triggered;
