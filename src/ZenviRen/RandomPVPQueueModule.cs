@@ -105,6 +105,10 @@ namespace ZenviRen
         private void OnCancel(ZenviRen.PVPMatchOpponentCancelMessage message)
         {
             UnityEngine.Debug.Log("InstantPVP OpponentCancel(" + matchState + ")");
+            new UIHistoryModule.SetBackButton
+            {
+                LockSceneTranslate = false
+            }.Dispatch();
             matchState = MatchState.None;
             new MVStateModule.SwitchToState(MVStateModule.State.MainMenu).Dispatch();
         }
@@ -130,6 +134,10 @@ namespace ZenviRen
         private void OnOpponentRejectMessage(ZenviRen.PVPMatchOpponentRejectMessage msg)
         {
             UnityEngine.Debug.Log("InstantPVP OpponentReject(" + matchState + ")");
+            new UIHistoryModule.SetBackButton
+            {
+                LockSceneTranslate = false
+            }.Dispatch();
             matchState = MatchState.None;
             new MVStateModule.SwitchToState(MVStateModule.State.MainMenu).Dispatch();
         }

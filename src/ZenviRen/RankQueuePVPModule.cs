@@ -281,6 +281,8 @@ namespace ZenviRen
         void OnOpponentCancel(RankingPVPMatchOpponentCancelMessage msg)
         {
             UnityEngine.Debug.Log("RankingPVP OpponentCancel");
+            UIHistoryModule.SetBackButton setBackData = new UIHistoryModule.SetBackButton { LockSceneTranslate = false };
+            setBackData.Dispatch();
             System.Action temp = this.cancelCallback;
             foundCallback = null;
             cancelCallback = null;
@@ -307,8 +309,10 @@ namespace ZenviRen
         [Handler]
         void OnOpponentRejectMessage(RankingPVPMatchOpponentRejectMessage msg)
         {
-            // None of the queue flags or callbacks are reset here; this handler only returns to
-            // the lobby.
+            // Only the scene lock and isConfirmed are reset here before returning to the lobby.
+            UIHistoryModule.SetBackButton setBackData = new UIHistoryModule.SetBackButton { LockSceneTranslate = false };
+            setBackData.Dispatch();
+            isConfirmed = false;
             new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch();
         }
     }
