@@ -80,7 +80,10 @@ namespace ZenviRen
         {
             // The device size has to be refreshed first: with the system bars shown the usable
             // height is smaller, and the ratio below depends on it.
-            RefreshDeviceResolution(full);
+            if (UnityPlatform.IsAndroid)
+            {
+                RefreshDeviceResolution(full);
+            }
 
             var sw = (float)w;
             var sh = (float)h;
