@@ -116,7 +116,7 @@ namespace ZenviRen
             }, result =>
             {
                 Trace.Error("ResumeDuelAsync is Failed:" + result.msg);
-                OnCancelServerDuel();
+                SwitchToMainMenu();
             });
 
         }
