@@ -109,10 +109,10 @@ namespace ZenviRen.Roguelike
             selectionIndicatorTransform.SetActive(false);
             // -1 means no candidate is selected.
             selectedCandidateIndex = -1;
-            foreach (Transform candidateTransform in candidateTransforms)
+            for (int i = 0; i < candidateTransforms.Length; i++)
             {
-                Button candidateButton = candidateTransform.GetComponent<Button>();
-                candidateButton.interactable = true;
+                Button candidateButton = candidateTransforms[i].GetComponent<Button>();
+                candidateButton.interactable = i < candidateCardNames.Length;
             }
                 
             for (int i = 0; i < Deck.MaxCardCount; i++)
