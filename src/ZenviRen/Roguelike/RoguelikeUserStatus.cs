@@ -167,9 +167,8 @@ namespace ZenviRen.Roguelike
                 builder.Append(", ");
             }
 
-            // Drops the trailing ", "; with no power-ups the length is 0 and ToString(0, -2)
-            // throws.
-            return builder.ToString(0, builder.Length - 2);
+            // Drops the trailing ", "; with no power-ups the result is an empty string.
+            return builder.Length == 0 ? string.Empty : builder.ToString(0, builder.Length - 2);
         }
     }
 }
