@@ -113,9 +113,8 @@ namespace ZenviRen
                 return true;
             }
 
-            // Same rule as Get: a missing key with a value-type T throws here instead of returning
-            // false.
-            value = (T) System.Convert.ChangeType(null, typeof(T));
+            // A missing key gives the default for T and returns false.
+            value = default(T);
             if(debug) UnityEngine.Debug.LogError(key + "does not exist");
             return false;
         }
