@@ -146,9 +146,10 @@ namespace ZenviRen.Sound
                 return;
             }
             
-            // Dictionary.Add throws when the key is already present, so a retry after a partial
-            // run would fail here.
-            dynamicCache.Add(FOR_ESSENTIAL, new HashSet<string>());
+            // The essential entry is added only when missing, so a retry after a partial run
+            // keeps the entry that is already there.
+            if (!dynamicCache.ContainsKey(FOR_ESSENTIAL))
+                dynamicCache.Add(FOR_ESSENTIAL, new HashSet<string>());
             var assetBundleModule = GameSystem.FindModule<AssetBundleModule>();
 
             var allAssetNames = assetBundleModule.GetAllAssetNames(
