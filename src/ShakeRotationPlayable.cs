@@ -5,7 +5,7 @@ using ZenviRen.Timeline;
 
 public class ShakeRotationPlayable : GeneratedAnimationPlayable
 {
-    public ShakeRotationBehaviour   Behaviour;
+    public ShakeRotationBehaviour   Behaviour = new ShakeRotationBehaviour();
     public Vector3                  Strength;
     public int                      Vibrato;
     public float                    Randomness;        

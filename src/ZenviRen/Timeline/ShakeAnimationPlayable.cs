@@ -6,7 +6,7 @@ namespace ZenviRen.Timeline
 {
     public class ShakeAnimationPlayable : GeneratedAnimationPlayable
     {
-        public ShakeAnimationBehaviour  Behaviour;
+        public ShakeAnimationBehaviour  Behaviour = new ShakeAnimationBehaviour();
         public Vector3                  Strength;
         public int                      Vibrato;
         public float                    Randomness;
