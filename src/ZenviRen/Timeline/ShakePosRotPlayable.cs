@@ -6,7 +6,7 @@ namespace ZenviRen.Timeline
 {
     public class ShakePosRotPlayable : GeneratedAnimationPlayable
     {
-        public ShakePosRotBehaviour     Behaviour;
+        public ShakePosRotBehaviour     Behaviour = new ShakePosRotBehaviour();
         /// <summary>
         /// The Pos fields drive position shake and the Rot fields drive rotation shake, each with
         /// its own strength, vibrato and flags.
