@@ -316,18 +316,22 @@ namespace ZenviRen
                                     }
                                 }
                                 
+                                var pivotInstances = new List<Transform>();
                                 void SetEffect(bool activate)
                                 {
-                                    foreach (var pivotPosition in pivotList)
+                                    for (int p = 0; p < pivotList.Count; p++)
                                     {
-                                        // Each call to SetEffect duplicates the emitter pivot once
-                                        // per grid cell. The start call and the end call each make
-                                        // their own copies.
-                                        var pivotInstance = emitterPivot.Duplicate();
-                                        pivotInstance.transform.localPosition = pivotPosition;
+                                        // The first call to SetEffect duplicates the emitter pivot once
+                                        // per grid cell. Later calls reuse those copies.
+                                        if (pivotInstances.Count <= p)
+                                        {
+                                            var pivotInstance = emitterPivot.Duplicate();
+                                            pivotInstance.transform.localPosition = pivotList[p];
+                                            pivotInstances.Add(pivotInstance.transform);
+                                        }
                                         
                                         // Expects the emitter to be the first child of the pivot.
-                                        var emitter = pivotInstance.transform.GetChild(0);
+                                        var emitter = pivotInstances[p].GetChild(0);
                                         var particles = emitter.GetComponentsInChildren<ParticleSystem>(true);
 
                                         foreach (var particle in particles)
@@ -535,6 +539,7 @@ namespace ZenviRen
                 Action<Slot> makeMeteorStrikeOnSection = (section) =>
                 {
                     var meteor = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                    meteor.transform.SetParent(section.transform, false);
                     // Each meteor starts at Height above the section and tweens down to the local
                     // origin over MeteorDuration.
                     meteor.SetLocalPosition(Vector3.zero.SetY(timing["Height"]));
@@ -543,6 +548,7 @@ namespace ZenviRen
                     var duration = timing["MeteorDuration"];
 
                     var tween = DOVirtualEx.TweenLocalPosition(meteor.transform, Vector3.zero, duration);
+                    DOVirtualEx.DelayedCallFix(duration, () => GameObjectEx.Destroy(meteor));
                     DOVirtualEx.TweenLocalRotation(meteor.transform, Vector3.zero,duration);
                     DOVirtualEx.TweenLocalScale(meteor.transform,
                         new Vector3(slotSize, timing["MeteorVerticalSize"], slotSize),
