@@ -15,6 +15,8 @@ namespace ZenviRen
 {
     internal partial class TutorialBehaviour : MonoBehaviour
     {
+        private UnityAction<bool> toggleWaitClick;
+
         private void Awake()
         {
             GameSystem.RegisterObject(this);
@@ -215,6 +217,7 @@ namespace ZenviRen
                 {
                     if (isOn) waitClick();
                 });
+                toggleWaitClick = onValueChanged;
                 foreach (var originalToggle in originalToggles)
                 {
                     originalToggle.onValueChanged.AddListener(onValueChanged);
@@ -286,6 +289,16 @@ namespace ZenviRen
                 foreach (var button in buttons)
                 {
                     button.onClick.RemoveListener(waitClick);
+                }
+
+                if (toggleWaitClick != null)
+                {
+                    foreach (var toggle in originalObject.GetComponentsInChildren<Toggle>())
+                    {
+                        toggle.onValueChanged.RemoveListener(toggleWaitClick);
+                    }
+
+                    toggleWaitClick = null;
                 }
 
                 if (copiedObject != null)
