@@ -36,7 +36,7 @@ namespace ZenviRen.UI.ArenaPreparation
                     // Sibling index, not array position, picks the panel, so toggles must be
                     // direct siblings in panel order.
                     int sibilingIndex = toggle.transform.GetSiblingIndex();
-                    if (currentIndex != sibilingIndex)
+                    if (isOn && currentIndex != sibilingIndex)
                         ChangeContent(sibilingIndex);
 
                     // Clicks play only for a toggle turning on and only when not muted.
