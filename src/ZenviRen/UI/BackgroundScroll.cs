@@ -18,7 +18,7 @@ namespace ZenviRen.UI
         [SerializeField]
         private bool isClamped = false;
 
-        private float normalizedPosition = 0f;
+        private float normalizedPosition = float.NaN;
         private RectTransform canvasRectTransform;
         private RectTransform rectTransform;
 
@@ -30,7 +30,7 @@ namespace ZenviRen.UI
             canvasRectTransform = transform.root.GetComponentInChildren<Canvas>().GetComponent<RectTransform>();
             rectTransform = GetComponent<RectTransform>();
             // Runs once at startup so the layer is placed before the first frame. The stored
-            // position starts at 0, so a scroll already at 0 leaves the layer where it is.
+            // position starts unset, so the first run always places the layer.
             LateUpdate();
         }
 
