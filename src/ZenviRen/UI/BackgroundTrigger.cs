@@ -50,6 +50,9 @@ namespace ZenviRen.UI
 
         public void SetTriggerActive(bool active)
         {
+            if (eventTrigger == null)
+                eventTrigger = GetComponent<EventTrigger>();
+
             // Turns off click handling but keeps the registered entries.
             eventTrigger.enabled = active;
         }
