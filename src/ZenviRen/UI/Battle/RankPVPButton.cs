@@ -67,10 +67,8 @@ namespace ZenviRen.UI.Battle
                 return;
             }
 
-            // Only a last season with both start and end times gives something to show, and a
-            // button already in LowLevel stays there: once set, this handler never leaves
-            // LowLevel.
-            if (msg.LastSeason != null && msg.LastSeason.startTime.HasValue && msg.LastSeason.endTime.HasValue && this.State != RankPVPState.LowLevel)
+            // Only a last season with both start and end times gives something to show.
+            if (msg.LastSeason != null && msg.LastSeason.startTime.HasValue && msg.LastSeason.endTime.HasValue)
             {
                 // Before the scheduled start the upcoming start time is shown; otherwise the last
                 // season's end time is shown as running.
