@@ -372,6 +372,7 @@ namespace ZenviRen.UI
 			isBattleLineAttack = msg.IsBattleLineAttack;
 			slotCharacter = battlefield.GetSlot((SlotEnum) msg.FromSlotEnum);
 			gatherResourceSeq = DOTween.Sequence();
+			Tween ownEntry = gatherResourceSeq;
 
 			// A FromSlotEnum of -1 means no source slot, so only the counter changes, with no
 			// particles or speech.
@@ -386,11 +387,12 @@ namespace ZenviRen.UI
 				gatherResourceSeq.Append(SetResource(msg.ResultResourceCount, msg.ChangeResourceCount));
 			}
 
-			// This clears the pool entry once the sequence ends, so the next message starts
-			// straight away instead of chaining.
+			// This clears the pool entry once the sequence ends, if no later message has chained
+			// onto it, so the next message starts straight away instead of chaining.
 			gatherResourceSeq.AppendCallbackFix(() =>
 			{
-				ActiveTweenPool.Instance.Kill(GetHashCode());
+				if (ActiveTweenPool.Instance.FindTween(GetHashCode()) == ownEntry)
+					ActiveTweenPool.Instance.Kill(GetHashCode());
 			});
 
 			// A resource sequence already running for this board is keyed by this component's hash
@@ -402,9 +404,9 @@ namespace ZenviRen.UI
 				var wrapperSeq = DOTween.Sequence();
 				wrapperSeq.Append(originSeq);
 				wrapperSeq.Append(gatherResourceSeq);
-				// The wrapper is registered only once the earlier sequence has finished. From then
-				// on, later messages queue behind the wrapper instead.
-				wrapperSeq.AppendCallbackFix(() => ActiveTweenPool.Instance.Add(this.GetHashCode(), wrapperSeq));
+				// The wrapper is registered at once, so later messages queue behind the wrapper.
+				ownEntry = wrapperSeq;
+				ActiveTweenPool.Instance.Add(this.GetHashCode(), wrapperSeq);
 				return;
 			}
 			
