@@ -139,13 +139,13 @@ namespace ZenviRen.UI
             if (value == max) return;
 
             int count = 0;
-            // Icons below the new max that were Empty become Unlocked; icons at or beyond it are
+            // Icons below the new max that were Empty or Locked become Unlocked; icons at or beyond it are
             // Locked unless they are Empty, which stay as they are.
             for(; count < icons.Count; count++)
             {
                 if (count < value)
                 {
-                    if (icons[count].State == IconState.Empty)
+                    if (icons[count].State == IconState.Empty || icons[count].State == IconState.Locked)
                     {
                         icons[count].SetState(IconState.Unlocked);
                     }
