@@ -224,7 +224,7 @@ namespace ZenviRen.UI
             gaugeGroup.SetActive(true);
             // The reward items are gathered again on each call, and their order in the hierarchy
             // is the slot order.
-            rewardList = new List<CollectionRewardItem>(gaugeGroup.GetComponentsInChildren<CollectionRewardItem>());
+            rewardList = new List<CollectionRewardItem>(gaugeGroup.GetComponentsInChildren<CollectionRewardItem>(true));
 
             int maxCardCount = minionRewardData.Rewards.max;
 
@@ -236,7 +236,7 @@ namespace ZenviRen.UI
 
             // The cap keeps the completion slot, at index completeRewardCount, inside rewardList.
             // The modulo step below can lower the count by one more.
-            if (completeRewardCount > rewardList.Count)
+            if (completeRewardCount > rewardList.Count || (completeRewardCount == rewardList.Count && maxCardCount % repeatRewardDataCount != 0))
                 completeRewardCount = rewardList.Count - 1;
 
             // An exact multiple would put the last repeat threshold on max itself, so that step is
