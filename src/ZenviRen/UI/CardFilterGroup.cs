@@ -149,16 +149,16 @@ namespace ZenviRen.UI
 
             // ON 된 토글이 1개 -> 해당 토글을 interactable 제어
             int onCount = 0;
-            // Every on toggle is first made interactable again, so a toggle that was locked
-            // earlier is freed once a second one turns on.
+            // Every toggle is first made interactable again, so a toggle that was locked
+            // earlier is freed once a second one turns on or it is turned off.
             Toggle onToggle = null;
             toggleList.ForEach(toggle =>
             {
+                toggle.interactable = true;
                 if (toggle.isOn)
                 {
                     onCount++;
                     onToggle = toggle;
-                    onToggle.interactable = true;
                 }
             });
 
@@ -177,6 +177,9 @@ namespace ZenviRen.UI
         private IEnumerator ToggleAllOn()
         {
             yield return null;
+
+            if (toggleList.Exists(toggle => toggle.isOn))
+                yield break;
 
             // Muted while every toggle turns back on, so one toggle sound does not play per
             // toggle.
