@@ -187,9 +187,9 @@ public class CardListHelper
                     var aname = LocalizationDataRepository.TranslateText(a.currentAliasKey);
                     var bname = LocalizationDataRepository.TranslateText(b.currentAliasKey);
                     if (aname.IsNullOrEmpty()) 
-                        return 1;
+                        return bname.IsNullOrEmpty() ? 0 : 1;
                     if (bname.IsNullOrEmpty()) 
-                        return 0;
+                        return -1;
                     res = aname.CompareTo(bname);
                     break;
                 case SortType.Level:
