@@ -55,9 +55,9 @@ namespace ZenviRen.UI
         void Handler(Update msg)
         {
             // Reuses the views created by Initilaize instead of instantiating.
-            // GetComponentsInChildren also returns inactive children only if asked, so views
-            // hidden earlier are not in this list.
-            var allcards = new List<CardView>(cardListGroup.GetComponentsInChildren<CardView>());
+            // GetComponentsInChildren also returns inactive children only if asked, so it is
+            // asked here and views hidden earlier stay in this list.
+            var allcards = new List<CardView>(cardListGroup.GetComponentsInChildren<CardView>(true));
             for (int i = 0; i < allcards.Count; i++)
             {
                 // With more views than cards, the surplus views are hidden. Otherwise every view
@@ -71,9 +71,9 @@ namespace ZenviRen.UI
                         var cardData = CardDataRepository.GetCardData(card.CardName);
                         var level = Mathf.Max(card.Level, 1);
                         allcards[i].SetActive(true);
-                        // Unlike Initilaize, this path does not reset IsGrayscale, so each view
-                        // keeps the ownership shading it was given at creation.
+                        // As in Initilaize, IsGrayscale is reset from the raw level of the new card.
                         allcards[i].Set(cardData, level);
+                        allcards[i].IsGrayscale = (card.Level == 0 ? true : false);
                     }
                     else
                     {
@@ -87,6 +87,7 @@ namespace ZenviRen.UI
                     var level = Mathf.Max(card.Level, 1);
                     allcards[i].SetActive(true);
                     allcards[i].Set(cardData, level);
+                    allcards[i].IsGrayscale = (card.Level == 0 ? true : false);
                 }
             }
         }
