@@ -302,6 +302,8 @@ namespace ZenviRen.UI
                 else if (completeProgress >= 1.0f && !isCurrent)
                     completeState = CollectionRewardItem.RewardState.Current;
             }
+            else if (completeProgress >= 1.0f && !isCurrent)
+                completeState = CollectionRewardItem.RewardState.Current;
 
             // This index is the slot after the repeat slots. It stays valid because of the cap
             // above.

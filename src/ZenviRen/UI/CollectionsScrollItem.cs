@@ -244,7 +244,7 @@ namespace ZenviRen.UI
                     RemoveSlot(i);
                 }
 
-                int j = (startRow - 3) * 5;
+                int j = Mathf.Max(0, (startRow - 3) * 5);
                 for (; j < (startRow + 1) * 5; ++j) {
                     if (j < 0 || j >= content.childCount) break;
                     if (content.GetChild(j).childCount > 0)
@@ -306,7 +306,7 @@ namespace ZenviRen.UI
             int gaugeCount = max / period;
             int currentCompleteCount = data.HaveCardNameList.Count;
 
-            if (gaugeCount > rewardList.Count) {
+            if (gaugeCount > rewardList.Count || (gaugeCount == rewardList.Count && max % period != 0)) {
                 // The cap leaves the final entry of rewardList free for the complete gauge.
                 gaugeCount = rewardList.Count - 1;
             }
@@ -374,7 +374,10 @@ namespace ZenviRen.UI
                         currentReward = true;
                     }
                 }
-            } 
+            } else if (calculPercentProgressGauge >= 1f && !currentReward) {
+                completeRewardState = CollectionRewardItem.RewardState.Current;
+                currentReward = true;
+            }
             
             rewardList[i].SetActive(true);
             rewardList[i].SetData(data.Name, rewardDataMax, rewardId, calculPercentProgressGauge, completeRewardState, data.RewardImage);
