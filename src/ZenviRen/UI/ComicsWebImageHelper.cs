@@ -193,7 +193,11 @@ namespace ZenviRen.UI
             // The request can outlive the component; stop before touching it after it is
             // destroyed.
             if (this.IsDestroyed())
+            {
+                if (loadSuccess)
+                    texture.DestroySelf();
                 yield break;
+            }
 
             if (loadSuccess)
             {
@@ -204,7 +208,10 @@ namespace ZenviRen.UI
                     // Only sprites created here carry the "<web>" prefix; sprites assigned any
                     // other way are left alone.
                     if (image.sprite.name.StartsWith("<web>"))
+                    {
+                        image.sprite.texture.DestroySelf();
                         image.sprite.DestroySelf();
+                    }
                 }
 
                 image.DOColor(Color.white, 0.1f);
@@ -238,7 +245,10 @@ namespace ZenviRen.UI
 
             var image = GetComponent<Image>();
             if (image.sprite != null && image.sprite.name.StartsWith("<web>"))
+            {
+                image.sprite.texture.DestroySelf();
                 image.sprite.DestroySelf();
+            }
 
             image.DOColor(Color.white, 0.1f);
             var sprite = Sprite.Create(texture, Rect.MinMaxRect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
