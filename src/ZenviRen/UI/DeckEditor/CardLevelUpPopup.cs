@@ -145,7 +145,7 @@ namespace ZenviRen.UI.DeckEditor
                 upgradeGaugeStatus.Set("UnUpgradeable");
                 FontManager.CheckDefaultFont(upgradeCountText).text = "+" + haveExtra;
                 progressBar.Value = 1.0f;
-                priceParticleText.SetActive(true);
+                priceParticleText.SetActive(false);
             }
 
             // card money
@@ -165,7 +165,7 @@ namespace ZenviRen.UI.DeckEditor
             FontManager.CheckDefaultFont(haveParticleCountText).text = ValueTextUpdater.GetLocaleValue(haveParticle);
             haveParticleSelector.Set(cardRarityData.ParticleName);
 
-            if (upgradable == false)
+            if (upgradable == false && upgradeCount > 1)
             {
                 // The shortfall uses the raw values without the level-1 adjustment, so it matches
                 // the particle cost in CardLevelUpModule.IsUpgradable.
