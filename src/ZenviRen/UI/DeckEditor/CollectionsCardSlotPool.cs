@@ -128,7 +128,7 @@ namespace ZenviRen.UI.DeckEditor
                     dic[slot.CardName] = slot;
                 }
                 else
-                    Destroy(slot);
+                    Destroy(slot.gameObject);
             }
             else
             {
