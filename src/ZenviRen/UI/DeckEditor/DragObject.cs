@@ -121,7 +121,7 @@ namespace ZenviRen.UI.DeckEditor
 
                 selectedCard.Set(cardData, level);
 
-                transform.localPosition = startPos;
+                transform.position = startPos;
                 transform.localScale = Vector3.one * enter_scale;
 
                 canvasGroup.alpha = enter_alpha;
