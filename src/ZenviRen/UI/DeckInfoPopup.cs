@@ -64,10 +64,14 @@ namespace ZenviRen.UI
 			{
 				var card = deckInfo.Cards[i];
 				var cardTable = ZenviRen.Data.DB.CardDataRepository.GetCardData(card.CardName);
-				// Only the first Cards.Count slots are set; any remaining slots keep whatever the
-				// previous deck put there.
+				// Only the first Cards.Count slots are set; any remaining slots are hidden below.
+				this.cardList[i].gameObject.SetActive(true);
 				this.cardList[i].Set(cardTable, card.Level);
             }
+			for (int i = deckInfo.Cards.Count; i < this.cardList.Count; i++)
+			{
+				this.cardList[i].gameObject.SetActive(false);
+			}
 
 			Open();
 		}
