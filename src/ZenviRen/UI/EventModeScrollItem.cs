@@ -132,6 +132,9 @@ namespace ZenviRen.UI
         private void SetData(EventModeScrollData eventModeScrollData)
         {
             this.eventModeScrollData = eventModeScrollData;
+            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            startButton.interactable = true;
+            remainTimeText.SetActive(true);
 
             EventModeStageGroupData stageGroupData = eventModeScrollData.StageGroupData;
 
@@ -191,6 +194,9 @@ namespace ZenviRen.UI
         private void SetData(EventNewsScrollData eventNewsScrollData)
         {
             this.eventNewsScrollData = eventNewsScrollData;
+            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            startButton.interactable = true;
+            remainTimeText.SetActive(true);
 
             EventNewsItem item = eventNewsScrollData.EventNewsItem;
             DateTime startTime = item.StartTime.ToDateTime(Timezone.UTC);
