@@ -74,6 +74,7 @@ namespace ZenviRen.UI
         private EventNewsItem eventNewsData;
         private List<EventQuestScrollData> scrollDataList;
         private List<EventQuestScrollItem> scrollItemList = new List<EventQuestScrollItem>();
+        private bool isRewardReceived;
 
 
         protected override void Awake()
@@ -163,6 +164,7 @@ namespace ZenviRen.UI
             // The claim button is enabled only when every quest is marked received and the
             // completion reward has not been taken yet. With an empty quest list, 0 >= 0 counts as
             // all received.
+            isRewardReceived = msg.IsReceive;
             bool canReceive = !msg.IsReceive && receivedCount >= count;
             if (canReceive)
             {
@@ -202,8 +204,8 @@ namespace ZenviRen.UI
             int receivedCount = scrollDataList.FindAll(data => data.IsReceive).Count;
             totalRewardSelector.Set((receivedCount >= count) ? "AllEventQuestCompleted" : "AllEventQuestProgress");
             progressSelector.Set((receivedCount >= count) ? "Upgradeable" : "Unupgradeable");
-            // An update re-evaluates only the all-received condition.
-            receiveButton.interactable = (receivedCount >= count);
+            // An update re-evaluates the all-received condition and keeps a taken reward disabled.
+            receiveButton.interactable = (!isRewardReceived && receivedCount >= count);
             SetScrollItem();
         }
 
@@ -212,6 +214,7 @@ namespace ZenviRen.UI
         {
             if (msg.Success)
             {
+                isRewardReceived = true;
                 receiveButton.interactable = (false);
             }
         }
