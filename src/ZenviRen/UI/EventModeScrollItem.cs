@@ -413,6 +413,8 @@ namespace ZenviRen.UI
         {
             // The same action both opens the popup now and is stored in history under "Popup", so
             // the history can replay it later.
+            var eventModeScrollData = this.eventModeScrollData;
+            var eventNewsScrollData = this.eventNewsScrollData;
             Action addAction = () =>
             {
                 if (eventModeScrollData != null)

@@ -154,11 +154,12 @@ namespace ZenviRen.UI
 
 			// The same action is run now and stored in history, so returning through "Popup2"
 			// dispatches the same stage selection again.
+			var stageDataID = this.stageData.ID;
 			var goAction = new Action(() =>
 			{
 				new SelectEventStage
 				{
-					StageDataID = this.stageData.ID
+					StageDataID = stageDataID
 				}.Dispatch();
 			});
 			goAction();
