@@ -128,11 +128,13 @@ namespace ZenviRen.UI
 			for (int i = 0; i < textList.Length; i++)
 			{
 				var target = textList[i];
-				ActiveTweenPool.Instance.Kill(target.GetHashCode());
+				ActiveTweenPool.Instance.Kill(target.rectTransform.GetHashCode());
 				// Returning every text to the pool lets the next Play rebuild the chain through
 				// Spawn.
 				Despawn(target.rectTransform);
 			}
+
+			text = null;
 		}
 
 		private IEnumerator IFlowText()
