@@ -192,6 +192,7 @@ namespace ZenviRen.UI.Friend
                     // The level shown comes from UserCache, so AI row data must still carry a
                     // UserCache.
                     FontManager.CheckDefaultFont(levelText).text = string.Format("LV.{0}", friendScrollData.UserCache.level);
+                    playButton.interactable = true;
                     connectSelector.Set("Online");
                     FontManager.CheckDefaultFont(guildNameText).text = string.Empty;
                     guildEmblem.SetActive(false);
