@@ -84,9 +84,9 @@ namespace ZenviRen.UI.Guild
         {
             if (grade == Grade.Leader)
             {
-                if ((MasterItem != null) && (MasterItem != this))
+                if ((MasterItem != null) && (MasterItem != this) && (MasterData != memberData))
                 {
-                    MasterItem.SwitchGrade(Grade.Member);
+                    if (MasterItem.memberData == MasterData) MasterItem.SwitchGrade(Grade.Member);
                     MasterData.Grade = Grade.Member;
                 }
                 MasterItem      = this;
