@@ -50,6 +50,7 @@ namespace ZenviRen.UI.Guild
 
         private bool            initialize = false;
         private bool            muteSound  = false;
+        private bool            levelLimitSliderListening = false;
 
         protected override void Awake()
         {
@@ -296,9 +297,8 @@ namespace ZenviRen.UI.Guild
 
                     if (limitType == LimitType.Level)
                     {
-                        // Each call to InitLevelLimitSlider adds another pair of slider listeners.
-                        // Every switch to Level therefore stacks one more drag sound and text
-                        // update per value change.
+                        // InitLevelLimitSlider refreshes the range label. The slider listeners are
+                        // added only on its first call.
                         InitLevelLimitSlider();
                     }
 
@@ -343,6 +343,11 @@ namespace ZenviRen.UI.Guild
         {
             // The label reads "min~max". For example, 1 and 20 shows as "1~20".
             FontManager.CheckDefaultFont(levelLimitText).text = string.Format("{0}~{1}", levelLimitSlider.LeftValue, levelLimitSlider.RightValue);
+            if (levelLimitSliderListening)
+            {
+                return;
+            }
+            levelLimitSliderListening = true;
             levelLimitSlider.leftSlider .onValueChanged.AddListener(value =>
             {
                 // When the two handles are within 3 levels, both handle labels are hidden,
