@@ -57,6 +57,10 @@ namespace ZenviRen.UI
         public override void ModifyMesh(VertexHelper vh)
         {
             #region 클리핑 영역 계산
+            // When disabled, the graphic's own mesh is left untouched.
+            if (!enabled)
+                return;
+
             float minU = 0f;
             float minV = 0f;
             float maxU = 1f;
@@ -67,8 +71,8 @@ namespace ZenviRen.UI
             float maxX = RectTm.rect.xMax;
             float maxY = RectTm.rect.yMax;
 
-            // When disabled, the mesh is cleared down to a single vertex with no triangles, so
-            // nothing is drawn.
+            // This clears the mesh down to a single vertex with no triangles, so nothing is
+            // drawn; it is not reached while disabled.
             if (!enabled)
             {
                 Color32 color32 = GetComponent<Image>().color;
@@ -117,6 +121,16 @@ namespace ZenviRen.UI
                 maxY = softMaskMax.y;
             }
             #endregion
+
+            Image image = GetComponent<Image>();
+            if (image != null && image.sprite != null)
+            {
+                Vector4 outerUV = UnityEngine.Sprites.DataUtility.GetOuterUV(image.sprite);
+                minU = Mathf.Lerp(outerUV.x, outerUV.z, minU);
+                maxU = Mathf.Lerp(outerUV.x, outerUV.z, maxU);
+                minV = Mathf.Lerp(outerUV.y, outerUV.w, minV);
+                maxV = Mathf.Lerp(outerUV.y, outerUV.w, maxV);
+            }
 
             Color32 color32According = GetComponent<Image>().color;
 

@@ -81,5 +81,15 @@ namespace UnityEngine.Sprites
             Vector4 b = sprite.border;
             return new Vector4((r.xMin + b.x) / tw, (r.yMin + b.y) / th, (r.xMax - b.z) / tw, (r.yMax - b.w) / th);
         }
+
+        /// <summary>The UV rectangle (xMin, yMin, xMax, yMax) of the sprite's whole area in its texture.</summary>
+        public static Vector4 GetOuterUV(Sprite sprite)
+        {
+            if (sprite == null) return Vector4.zero;
+            Texture2D tex = sprite.texture;
+            float tw = tex != null ? tex.width : 1f, th = tex != null ? tex.height : 1f;
+            Rect r = sprite.textureRect;
+            return new Vector4(r.xMin / tw, r.yMin / th, r.xMax / tw, r.yMax / th);
+        }
     }
 }
