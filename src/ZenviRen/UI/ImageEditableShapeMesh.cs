@@ -53,7 +53,7 @@ namespace ZenviRen.UI
 
         /// <summary>
         /// Tests every pair of edges; a bounding-box reject comes first, then orientation signs.
-        /// Adjacent edges share an endpoint, so their products are zero and they do not count.
+        /// Adjacent edges share an endpoint and are skipped.
         /// </summary>
         private bool IsSelfIntersection(List<Vector2> testPoints)
         {
@@ -63,7 +63,7 @@ namespace ZenviRen.UI
                 Vector2 b = testPoints[(i + 1) % testPoints.Count];
                 for (int j = 0; j < testPoints.Count; j++)
                 {
-                    if (i == j)
+                    if (i == j || (i + 1) % testPoints.Count == j || (j + 1) % testPoints.Count == i)
                         continue;
                     Vector2 c = testPoints[j];
                     Vector2 d = testPoints[(j + 1) % testPoints.Count];
@@ -154,7 +154,7 @@ namespace ZenviRen.UI
         
         public override void ModifyMesh(VertexHelper vh)
         {
-            if (Image == null)
+            if (Image == null || !isActiveAndEnabled)
                 return;
 
             Mesh mesh = new Mesh();
@@ -177,6 +177,7 @@ namespace ZenviRen.UI
 
             vh.Clear();
             clippableMesh.FillTo(vh);
+            DestroyImmediate(mesh);
         }
 
     }
