@@ -47,10 +47,11 @@ namespace ZenviRen.UI
 
                 RectTransform rt = GetComponent<RectTransform>();
 
-                var pivotPos = (Vector2.one * 0.5f - rt.pivot) * rt.sizeDelta;
+                var rectSize = rt.rect.size;
+                var pivotPos = (Vector2.one * 0.5f - rt.pivot) * rectSize;
                 // Maps sprite units to rect units per axis. For example, a width of 200 over a
                 // bounds width of 2 gives a scale of 100.
-                var scale = new Vector2(rt.sizeDelta.x / sprite.bounds.size.x, rt.sizeDelta.y / sprite.bounds.size.y);
+                var scale = new Vector2(rectSize.x / sprite.bounds.size.x, rectSize.y / sprite.bounds.size.y);
 
                 var color = image.color;
 
