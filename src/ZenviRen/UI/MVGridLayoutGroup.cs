@@ -80,9 +80,10 @@ namespace ZenviRen.UI
                 float childHeight = childRectTransform.rect.height;
                 float childPivotWidth = childWidth * childRectTransform.pivot.x;
                 float childPivotHeight = childHeight * (1 - childRectTransform.pivot.y);
-                // A child wider than the space left starts a new row. The first child also lands
-                // here when it is wider than the full rect width, which drops it one row down.
-                if (childWidth > horizontalRemainingSpace)
+                // A child wider than the space left, less the spacing before it, starts a new row.
+                // The first child also lands here when it is wider than the full rect width, which
+                // drops it one row down.
+                if (childWidth + (lineList.Count > 0 ? spacing.x : 0f) > horizontalRemainingSpace)
                 {
                     // The new row begins below the previous row's tallest child (xOffset) plus the
                     // vertical spacing.
@@ -107,7 +108,7 @@ namespace ZenviRen.UI
                         yPos - childPivotHeight, childRectTransform.transform.localPosition.z);
 
                     currentXPos = currentXPos + childWidth + spacing.x;
-                    yOffset = Mathf.Max(yOffset, childHeight);
+                    yOffset = Mathf.Max(yOffset, yOffset - xOffset + childHeight);
                 }
 
 
