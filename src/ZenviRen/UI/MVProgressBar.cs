@@ -73,7 +73,7 @@ namespace ZenviRen.UI
                             // The width never drops below the sprite's left and right borders, so
                             // a sliced frame does not collapse. A value of exactly 0 still hides
                             // the bar.
-                            float fPivotLimitValue = item.sprite.border.x + item.sprite.border.z;
+                            float fPivotLimitValue = item.sprite != null ? item.sprite.border.x + item.sprite.border.z : 0f;
                             // With maxWidth 200, padding 8 and value 0.5, the width is 108, capped
                             // at 200 and kept at least the border sum.
                             var value = Value * maxWidth + padding;
