@@ -281,6 +281,15 @@ namespace ZenviRen.UI
             for (int i = 0; i < slotCount - maxIndex && slotList.Count > 0; ++i)
             {
                 var slot = slotList[0];
+                ScrollItem slotItem = slot.GetComponentInChildren<ScrollItem>();
+                if (slotItem != null)
+                {
+                    slotItem.SetActive(false);
+                    slotItem.transform.SetParent(content);
+                    slotItem.Index = -1;
+                    itemList.Remove(slotItem);
+                    ItemPool.Enqueue(slotItem);
+                }
                 slotList.Remove(slot);
                 DestroyObject(slot);
             }
