@@ -40,9 +40,11 @@ namespace ZenviRen.UI
                 // Stored unclamped. Each child clamps against its own range.
                 this.value = value;
 
-                // Unlike SetValueAndRange, this does not skip a null array or destroyed entries.
+                // Like SetValueAndRange, this skips a null array and destroyed entries.
+                if (meters == null) return;
                 foreach (var meter in meters)
-                    meter.Value = value;
+                    if (meter)
+                        meter.Value = value;
             }
         }
         [ShowInInspector]
@@ -53,8 +55,10 @@ namespace ZenviRen.UI
             {
                 valueMin = value;
 
+                if (meters == null) return;
                 foreach (var meter in meters)
-                    meter.ValueMin = value;
+                    if (meter)
+                        meter.ValueMin = value;
             }
         }
         [ShowInInspector]
@@ -65,8 +69,10 @@ namespace ZenviRen.UI
             {
                 valueMax = value;
 
+                if (meters == null) return;
                 foreach (var meter in meters)
-                    meter.ValueMax = value;
+                    if (meter)
+                        meter.ValueMax = value;
             }
         }
         [ShowInInspector]
@@ -77,8 +83,10 @@ namespace ZenviRen.UI
             {
                 valueStep = value;
 
+                if (meters == null) return;
                 foreach (var meter in meters)
-                    meter.ValueStep = value;
+                    if (meter)
+                        meter.ValueStep = value;
             }
         }
         #endregion
