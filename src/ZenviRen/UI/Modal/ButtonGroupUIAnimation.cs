@@ -77,6 +77,14 @@ namespace ZenviRen.UI.Modal
                     seq.Join(tween);
                 }
                 
+                // If the sequence ends before every tween has started, make sure no button stays hidden.
+                var shown = showList.ToArray();
+                seq.OnKill(() =>
+                {
+                    foreach (var b in shown)
+                        b.SetActive(true);
+                });
+                
                 seq.Play();
                 ActiveTweenPool.Instance.Add(GetHashCode(), seq);
                 
