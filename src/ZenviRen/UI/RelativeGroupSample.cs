@@ -49,8 +49,7 @@ namespace ZenviRen.UI
                 obj.transform.SetParent(cardListContainer);
                 obj.transform.localPosition = Vector3.zero;
                 obj.transform.localScale = Vector3.one;
-                // This quaternion is all zeros rather than the identity.
-                obj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                obj.transform.localRotation = Quaternion.identity;
 
                 if (isGotCard)
                 {

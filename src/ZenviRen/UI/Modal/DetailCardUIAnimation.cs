@@ -72,8 +72,8 @@ namespace ZenviRen.UI.Modal
 			sequence.Join(card.DOLocalRotate(Vector3.zero, duration: MoveTime).SetEase(Ease.OutBack));
 			sequence.Join(card.DOLocalMove(defaultPosition, duration: MoveTime).SetEase(Ease.OutBack));
 			sequence.Join(card.DOScale(Vector3.one, duration: MoveTime * 0.9f).SetEase(Ease.OutBack));
-			// The all-zero quaternion is used as the final rotation once the tween completes.
-			sequence.OnComplete(() => card.localRotation = new Quaternion(0, 0, 0, 0));
+			// The identity quaternion is used as the final rotation once the tween completes.
+			sequence.OnComplete(() => card.localRotation = Quaternion.identity);
 			sequence.Play();
 			ActiveTweenPool.Instance.Add(this.GetHashCode(), sequence);
 			return sequence;
