@@ -156,11 +156,11 @@ namespace ZenviRen.UI.Modal
                 devTab.SetActive(false);
             }
 
-            // Each quality toggle applies its own level whenever its value changes, and the toggle
+            // Each quality toggle applies its own level when it is turned on, and the toggle
             // sound matches the new isOn.
             specificationLv1Toggle.onValueChanged.AddListener((bool isOn) =>
             {
-                SetGraphicsQuality(GraphicsConfigModule.QualityOption.LowQuality);
+                if (isOn) { SetGraphicsQuality(GraphicsConfigModule.QualityOption.LowQuality); }
 
                 if (!muteSound)
                 {
@@ -170,7 +170,7 @@ namespace ZenviRen.UI.Modal
 
             specificationLv2Toggle.onValueChanged.AddListener((bool isOn) =>
             {
-                SetGraphicsQuality(GraphicsConfigModule.QualityOption.NormalQuality);
+                if (isOn) { SetGraphicsQuality(GraphicsConfigModule.QualityOption.NormalQuality); }
 
                 if (!muteSound)
                 {
@@ -180,7 +180,7 @@ namespace ZenviRen.UI.Modal
 
             specificationLv3Toggle.onValueChanged.AddListener((bool isOn) =>
             {
-                SetGraphicsQuality(GraphicsConfigModule.QualityOption.HighQuality);
+                if (isOn) { SetGraphicsQuality(GraphicsConfigModule.QualityOption.HighQuality); }
 
                 if (!muteSound)
                 {
