@@ -73,9 +73,9 @@ namespace ZenviRen.UI.Modal.TestMenu
             if(OnClicked != null)
                 OnClicked();
 
-            // Yields the delegate itself; the delegate is never invoked here.
+            // Invokes the delegate and yields the routine it returns.
             if (OnClickedAsync != null)
-                yield return OnClickedAsync;
+                yield return OnClickedAsync();
 
             GameObject.GetComponent<Button>().enabled = true;
         }
