@@ -379,7 +379,7 @@ namespace ZenviRen.UI.Modal
 
             var count = tierData.Trophy;
 
-            if (rankStarCountDropdown.options.Count == count)
+            if (rankStarCountDropdown.options.Count == count + 1)
             {
               return;
             }
@@ -2145,6 +2145,8 @@ namespace ZenviRen.UI.Modal
         // 5 the objective type and 6 the target. These positions hold only while none of the
         // translated parts contains '*'.
         var splitName = questListDropdown.captionText.text.Split('*');
+
+        if (splitName.Length < 7) return;
 
         // An empty target is sent as null rather than as an empty string.
         var questName = splitName[6].IsNullOrEmpty() ? null : splitName[6];
