@@ -58,10 +58,10 @@ namespace ZenviRen.UI.PVP
             {
                 TopUsers.Add(new PVPUserData());
             }
-            // When the player's rank is unknown or not among the top rankers, the near list is the
+            // When the player's rank is unknown or among the top rankers, the near list is the
             // same list object as TopUsers, not a copy.
             if (!userRank.HasValue || topRankers == null ||
-                !topRankers.Any(item => item.rank == userRank.Value))
+                topRankers.Any(item => item.rank == userRank.Value))
             {
                 NearUsers = TopUsers;
                 return;
