@@ -586,9 +586,9 @@ namespace ZenviRen.UI
         {
             var cardGetData = PresentationDataRepository.Data.CardGetData;
 
-            // Only cardSlots are iterated, which after SetRewardCardList hold the cards that are
-            // not new; newCardSlots get no scene here.
-            foreach (var slot in cardSlots)
+            // Only newCardSlots are iterated, which after SetRewardCardList hold the cards that
+            // are new; cardSlots get no scene here.
+            foreach (var slot in newCardSlots)
             {
                 var currentSlot = slot;
 
