@@ -186,6 +186,9 @@ namespace ZenviRen.UI
         private void OpenBox()
         {
             Debug.Log("### Open");
+            if (!hitBox.interactable)
+                return;
+            hitBox.interactable = false;
             ShowCards();
         }
         
