@@ -22,12 +22,15 @@ namespace ZenviRen.UI.Rank
         private Button confirmButton;
         #endregion
 
+        private Action onCompleteCallback;
 
         protected override void Awake()
         {
             base.Awake();
             bgTrigger.AddListener(Close);
             confirmButton.onClick.AddListener(Close);
+            bgTrigger.AddListener(() => onCompleteCallback?.Invoke());
+            confirmButton.onClick.AddListener(() => onCompleteCallback?.Invoke());
         }
         
         /// <summary>
@@ -39,21 +42,13 @@ namespace ZenviRen.UI.Rank
         }
         
         /// <summary>
-        /// Listeners added here are never removed, so each call stacks another onComplete on the
-        /// background and the confirm button, and an earlier callback fires again on later closes.
+        /// Each call replaces the onComplete invoked by the background and the confirm button.
         /// </summary>
         public void Init(PVPTierData tier, bool isTierUp, Action onComplete = null)
         {
             Open();
 
-            if (onComplete != null)
-            {
-                bgTrigger.AddListener(onComplete);
-                confirmButton.onClick.AddListener(() =>
-                {
-                    onComplete();
-                });
-            }
+            onCompleteCallback = onComplete;
 
             // A null tier still leaves the popup open and the callbacks attached; only the icon
             // and text are skipped.
