@@ -88,6 +88,11 @@ namespace ZenviRen.UI.RankingArena
             // the scroll in rank order. Duplicate ranks in Top100RankList make ToDictionary throw.
             top100Ranks = new SortedDictionary<int, RankingArenaScrollData>(top100RankList);
 
+            if (top100Ranks.Count > 0)
+            {
+                top100ScrollRect.SetData(top100Ranks.Values.ToList());
+            }
+
             UIHistoryModule.PushHistory pushHistory = new UIHistoryModule.PushHistory();
             pushHistory.Name = "RankingArenaTopRank";
             pushHistory.NameKey = "Text/RankStanby/TopRankButton";
@@ -139,8 +144,8 @@ namespace ZenviRen.UI.RankingArena
             switch ((Tab) index)
             {
                 case Tab.Top100:
-                        // The ranking scroll is filled only on its first visit. After that, new
-                        // entries come through UpdateData in AddTop100List.
+                        // The ranking scroll is filled here only while it is empty; each Show
+                        // refills it. New entries come through UpdateData in AddTop100List.
                         if (top100ScrollRect.GetData().Count == 0)
                         {
                             top100ScrollRect.SetData(top100Ranks.Values.ToList());
