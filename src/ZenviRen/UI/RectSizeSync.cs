@@ -89,6 +89,10 @@ namespace ZenviRen.UI
             {
                 graphic.UnregisterDirtyVerticesCallback(UpdateSize);
             }
+		}
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
 			if(targetRaycastTarget != null)
 			{
 				// Only the helper Graphic added in OnEnable is destroyed; a Graphic that was
