@@ -140,6 +140,7 @@ namespace ZenviRen.UI
             Action<Texture2D> onComplete = (tex) =>
             {
 				NativeGallery.SaveImageToGallery(tex, "Gallenia Battle Lines", filename, null);
+				Destroy(tex);
 
 				ZenviRen.UI.MessagePopupModule.ShowToastMessagePopup toast;
 				toast = new ZenviRen.UI.MessagePopupModule.ShowToastMessagePopup ();
