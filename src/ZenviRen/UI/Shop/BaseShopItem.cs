@@ -226,6 +226,8 @@ namespace ZenviRen.UI.Shop
                     break;                
             }
 
+            priceText.SetActive(true);
+
             // Free and time-bonus items hide the price and reset the icon to the Cash state,
             // overriding the switch above.
             if (data.TimeBonus || isFreeProduct)
