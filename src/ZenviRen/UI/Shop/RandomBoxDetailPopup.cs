@@ -404,6 +404,8 @@ namespace ZenviRen.UI.Shop
             int availableCount;
             int count;
 
+            freeTimeNext = null;
+
             if (SellingType.TimeBonus == shopItemData.SellingType && shopItemData.Count > 0)
             {
                 freePurchaseText.gameObject.SetActive(true);
