@@ -201,7 +201,7 @@ namespace ZenviRen.UI.Shop
             tweener.OnComplete(() =>
             {
                 currentAngle = newAngle;
-                transform.localPosition = CalculatePosition(currentAngle);
+                transform.localPosition = CalculatePosition(currentAngle, yCorrection);
             });
 
             tweenKeeper.Add(tweener);
