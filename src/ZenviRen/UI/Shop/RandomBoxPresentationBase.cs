@@ -992,8 +992,8 @@ namespace ZenviRen.UI.Shop
                 // endLevel - 1 and at endLevel.
                 int beforeAtk = DuelCalculator.GetCharacterAttackByLevel(cardData.atk, CardLevelEnhanceDataRepository.EnhanceTable, endLevel - 1, cardData.rarity, 0);
                 int afterAtk  = DuelCalculator.GetCharacterAttackByLevel(cardData.atk, CardLevelEnhanceDataRepository.EnhanceTable, endLevel, cardData.rarity, 0);
-                int beforeHp  = DuelCalculator.GetCharacterHpByLevel    (cardData.atk, CardLevelEnhanceDataRepository.EnhanceTable, endLevel - 1, cardData.rarity, 0);
-                int afterHp   = DuelCalculator.GetCharacterHpByLevel    (cardData.atk, CardLevelEnhanceDataRepository.EnhanceTable, endLevel,     cardData.rarity, 0);
+                int beforeHp  = DuelCalculator.GetCharacterHpByLevel    (cardData.hp, CardLevelEnhanceDataRepository.EnhanceTable, endLevel - 1, cardData.rarity, 0);
+                int afterHp   = DuelCalculator.GetCharacterHpByLevel    (cardData.hp, CardLevelEnhanceDataRepository.EnhanceTable, endLevel,     cardData.rarity, 0);
 
                 upgradeTopIndicator.PlaySingleTextGroupAppear("LeftText", afterAtk - beforeAtk, "atk", color, false);
 
