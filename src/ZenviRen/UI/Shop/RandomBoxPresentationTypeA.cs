@@ -157,14 +157,8 @@ namespace ZenviRen.UI.Shop
             {
                 bool isFront = i == currentFront;
                 RandomBoxItemController comp = cardAnchorList[i];
+                // Every card turns by the full drag angle, the same offset OnDragRelease commits.
                 var offset = DistanceToAngle(MoveXDistance);
-                if (!isFront)
-                {
-                    // Cards other than the front one turn by half the drag angle while the finger
-                    // is down. This is only a preview, because OnDragRelease commits the full
-                    // offset to every card.
-                    offset /= 2f;
-                }
                 var position = comp.CalculatePosition(comp.CurrentAngle - offset, true);
                 if (isFront)
                 {
