@@ -446,6 +446,7 @@ namespace ZenviRen.UI.Shop
 				if (shopItemData.FundSettlementLaw())
 				{
 					fundSettlementLawButton.SetActive(true);
+					fundSettlementLawButton.onClick.RemoveAllListeners();
 					fundSettlementLawButton.onClick.AddListener(delegate
 					{
 						UnityEngine.Debug.LogWarning("fundSettlementLawButton");
@@ -464,6 +465,7 @@ namespace ZenviRen.UI.Shop
 				if (shopItemData.SpecifiedCommercialLaw())
 				{
 					specifiedCommericalLawButton.SetActive(true);
+					specifiedCommericalLawButton.onClick.RemoveAllListeners();
 					specifiedCommericalLawButton.onClick.AddListener(delegate
 					{
 						// The commercial-law page differs by platform. On a platform that is
