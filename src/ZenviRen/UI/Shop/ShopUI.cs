@@ -318,6 +318,7 @@ namespace ZenviRen.UI.Shop
 
 				if (target != null)
 				{
+					GameObject shopItem = target;
 					string path = "/" + target.name;
 					// The loop walks up to the scene root, building a path of the form
 					// "/Root/.../Item".
@@ -327,7 +328,7 @@ namespace ZenviRen.UI.Shop
 						path = "/" + target.name + path;
 					}
 
-					msg.Item = target;
+					msg.Item = shopItem;
 					msg.Path = path;
 
 					return true;
