@@ -689,6 +689,10 @@ namespace ZenviRen.UI.Shop
 				subText.SetActive(true);
 				subText.SetTextTranslator(msg.Data.ShopItemData.SubTextKey);
 			}
+			else
+			{
+				subText.SetActive(false);
+			}
 			backGroupStatusSelector.Set("Card");
 		}
 

@@ -177,6 +177,10 @@ namespace ZenviRen.UI.Shop
 				subText.SetActive(true);
 				TextTranslatorEx.SetTextTranslator(subText, msg.Data.ShopItemData.SubTextKey);
 			}
+			else
+			{
+				subText.SetActive(false);
+			}
 
 			// Store products are always enabled, since no in-game balance applies. Currency items
 			// need a non-null price no larger than the balance; for example, a price of 300 with a
@@ -381,6 +385,7 @@ namespace ZenviRen.UI.Shop
 				if(shopItemData.FundSettlementLaw())
 				{
 					fundSettlementLawButton.SetActive(true);
+					fundSettlementLawButton.onClick.RemoveAllListeners();
 					fundSettlementLawButton.onClick.AddListener( () => 
 					{
 						UnityEngine.Debug.LogWarning("fundSettlementLawButton");
@@ -401,6 +406,7 @@ namespace ZenviRen.UI.Shop
 				if(shopItemData.SpecifiedCommercialLaw())
 				{
 					specifiedCommericalLawButton.SetActive(true);
+					specifiedCommericalLawButton.onClick.RemoveAllListeners();
 					specifiedCommericalLawButton.onClick.AddListener( () =>
 					{
 						var url = string.Empty;
