@@ -89,6 +89,7 @@ namespace ZenviRen.UI.SpecialMission
             this.confirmButton.onClick.AddListener(() =>
             {
                 SoundModule.PlayUISound(UISound.Click, this.confirmButton.gameObject);
+                new ChangeInfoState() { State = InfoState.Sub }.Dispatch();
                 Close();
             });
 
