@@ -28,7 +28,7 @@ namespace ZenviRen.UI.SpecialMission
         private ScrollRectIntEvent _onIndexChanged;
 
         private int maxPageIndex;
-        private int minPageIndex;
+        private int minPageIndex = 1;
         private Tweener scrollTween;
         private int curPageIndex;
         private float curPositionX;
@@ -117,8 +117,7 @@ namespace ZenviRen.UI.SpecialMission
             // can be stored.
             PlayerPrefs.SetInt("SpecialMission_PreviousPageIndex", index);
 
-            // The upper bound grows by one per AddPage call; the lower bound is never assigned
-            // here, so it stays 0.
+            // The upper bound grows by one per AddPage call; the lower bound is the first page, 1.
             curPageIndex = Mathf.Clamp(index, minPageIndex, MaxPageIndex);
             // Page N is centred at -((N - 1) * width + width / 2); with width 720, page 1 sits at
             // -360 and page 2 at -1080. Page 0 lands at +360.
