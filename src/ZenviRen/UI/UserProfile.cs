@@ -232,8 +232,8 @@ namespace ZenviRen.UI
 
 			this.activityPointButton.onClick.AddListener(() =>
 			{
-				// Blocks repeat claims while a request is pending. Only the success callback
-				// clears the flag.
+				// Blocks repeat claims while a request is pending. The success and failure
+				// callbacks clear the flag.
 				if (this.isReceiveExtraExp !=false)
 				{
 					return;
@@ -241,7 +241,11 @@ namespace ZenviRen.UI
 
 				this.isReceiveExtraExp = true;
 				var rpc = Melvezo.GameSystem.FindModule<MVTCG.Network.RPCModule>();
-				rpc.Account.ReceiveExtraExpRewardAsync(ReceiveExtraExpReward, ReceiveExtraExpRewardFail);
+				rpc.Account.ReceiveExtraExpRewardAsync(ReceiveExtraExpReward, (error) =>
+				{
+					this.isReceiveExtraExp = false;
+					ReceiveExtraExpRewardFail(error);
+				});
 			});
 
 			// Init sets zeroed values before the panel is hidden, so the first Show message never
