@@ -68,6 +68,8 @@ namespace ZenviRen.UI
             if (movingDigits >= 2)
             {
                 animData[movingDigits].Stopable = true;
+                for (int i = movingDigits + 1; i < animData.Count; i++)
+                    animData[i].IsComplete = true;
 
                 for (int i = 0; i < movingDigits; i++)
                     RunAnimationUp(animData[i]);
@@ -77,9 +79,10 @@ namespace ZenviRen.UI
             {
                 if (movingDigits == 1)
                 {
-                    // In this branch and the next, indices 1 and 2 are used directly, so the list
-                    // must hold at least three digits, meaning End must be 100 or more.
-                    animData[2].IsComplete = true;
+                    // In this branch, every digit above index 1 is marked complete and index 1
+                    // gets the stop target.
+                    for (int i = 2; i < animData.Count; i++)
+                        animData[i].IsComplete = true;
                     animData[1].Stopable = true;
 
                     RunAnimationUp(animData[0]);
@@ -161,6 +164,7 @@ namespace ZenviRen.UI
 
             // Because the loop keeps overwriting, movingDigits ends up as the index of the highest
             // digit whose start differs from its target, and zero when no digit differs.
+            movingDigits = 0;
             foreach(var data in animData)
             {
                 if (data.From != data.Target)
@@ -279,7 +283,7 @@ namespace ZenviRen.UI
 			// Sliding up by one text height plus the spacing moves the Next text into the place
 			// where Previous stood. UpdateUI then swaps the texts and snaps the pair back, which
 			// makes the roll look endless.
-			data.Tween = data.Pair.DOAnchorPosY(data.Next.rectTransform.rect.height + spacing, data.SpeedRatio, false).OnComplete(() => OnSingleRunComplete(data));		
+			data.Tween = data.Pair.DOAnchorPosY(data.Next.rectTransform.rect.height + spacing, data.SpeedRatio, false).SetRelative(true).OnComplete(() => OnSingleRunComplete(data));		
         }
 
         void OnSingleRunComplete(AnimData data)
@@ -417,6 +421,8 @@ namespace ZenviRen.UI
             if(movingDigits >= 2)
             {
                 animData[movingDigits].Stopable = true;
+                for (int i = movingDigits + 1; i < animData.Count; i++)
+                    animData[i].IsComplete = true;
 
                 for (int i = 0; i < movingDigits; i++)
                     RunAnimationUp(animData[i]);
@@ -426,7 +432,8 @@ namespace ZenviRen.UI
             {
                 if(movingDigits == 1)
                 {
-                    animData[2].IsComplete = true;
+                    for (int i = 2; i < animData.Count; i++)
+                        animData[i].IsComplete = true;
                     animData[1].Stopable = true;
 
                     RunAnimationUp(animData[0]);
