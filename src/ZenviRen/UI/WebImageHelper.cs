@@ -297,7 +297,10 @@ namespace ZenviRen.UI
                 // A negative bias picks sharper mip levels.
                 tex.mipMapBias = -2.0f;
                 tex.hideFlags = HideFlags.HideAndDontSave;
-                File.SetLastAccessTimeUtc(localPath, DateTime.UtcNow);
+                if (!localPath.IsNullOrEmpty())
+                {
+                    File.SetLastAccessTimeUtc(localPath, DateTime.UtcNow);
+                }
 
                 Sprite oldSprite = null;
                 img = GetComponent<Image>();
@@ -327,7 +330,9 @@ namespace ZenviRen.UI
                 // never points at a destroyed sprite.
                 if (oldSprite != null)
                 {
+                    Texture2D oldTex = oldSprite.texture;
                     oldSprite.DestroySelf();
+                    oldTex.DestroySelf();
                 }
             }
             else if (defaultFallback != null)
