@@ -119,7 +119,7 @@ namespace ZenviRen.UI
 						// this frame.
 						this.remainWait = 0f;
 					}
-					this.remainWait -= Time.deltaTime * this.timeScale;
+					this.remainWait -= Time.deltaTime;
 					if (this.remainWait > 0f)
 					{
 						AnimatorStateInfo currentAnimatorStateInfo = this.animator.GetCurrentAnimatorStateInfo(0);
