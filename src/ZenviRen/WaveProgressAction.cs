@@ -57,11 +57,11 @@ namespace ZenviRen
                     break;
                 }
             }
-            // A lost wave queues EndWave with the win flag. A won wave queues only the return to
+            // An ended wave queues EndWave with the win flag. A won wave also queues the return to
             // TurnBeginPhase.
             if( isWinWave || isLoseWave )
             {
-                if (isLoseWave) list.Add(new EndWave(duel.Wave.No, isWinWave));
+                list.Add(new EndWave(duel.Wave.No, isWinWave));
                 if (isWinWave) list.Add(new SetPhase(duel.MyPlayerNo, Phase.TurnBeginPhase));
             }
             // Progress text is rebuilt only when some objective reported a change.
