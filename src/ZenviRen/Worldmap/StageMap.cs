@@ -115,10 +115,11 @@ namespace ZenviRen.Worldmap
 
 		void OnClickPrev()
 		{
+			var pageNo = Data.Page - 1;
 			Action action = () =>
 			{
 				var msg = new ChangeChapter();
-				msg.PageNo = Data.Page - 1;
+				msg.PageNo = pageNo;
 				msg.Dispatch();
 			};
 
@@ -137,10 +138,11 @@ namespace ZenviRen.Worldmap
 
 		void OnClickNext()
 		{
+			var pageNo = Data.Page + 1;
 			Action action = () =>
 			{
 				var msg = new ChangeChapter();
-				msg.PageNo = Data.Page + 1;
+				msg.PageNo = pageNo;
 				msg.Dispatch();
 			};
 
