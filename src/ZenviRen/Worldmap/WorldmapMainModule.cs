@@ -448,7 +448,10 @@ namespace ZenviRen.Worldmap
         private bool OnQuery(FindStageObjectQuery query)
         {
             // WorldmapMainModule may not be initialized.
-            Initialize(null);
+            if (currentStageMap == null)
+            {
+                Initialize(null);
+            }
 
             var obj = currentStageMap.FindStageItem(query.StageNumber);
             if (obj == null)
