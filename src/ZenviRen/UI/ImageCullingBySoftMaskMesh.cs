@@ -57,10 +57,6 @@ namespace ZenviRen.UI
         public override void ModifyMesh(VertexHelper vh)
         {
             #region 클리핑 영역 계산
-            // When disabled, the graphic's own mesh is left untouched.
-            if (!enabled)
-                return;
-
             float minU = 0f;
             float minV = 0f;
             float maxU = 1f;
@@ -71,15 +67,9 @@ namespace ZenviRen.UI
             float maxX = RectTm.rect.xMax;
             float maxY = RectTm.rect.yMax;
 
-            // This clears the mesh down to a single vertex with no triangles, so nothing is
-            // drawn; it is not reached while disabled.
+            // When disabled, the graphic's own mesh is left untouched.
             if (!enabled)
             {
-                Color32 color32 = GetComponent<Image>().color;
-
-                vh.Clear();
-                vh.AddVert(new Vector3(minX, minY, RectTm.localPosition.z), color32, new Vector2(minU, minV));
-
                 return;
             }
 
