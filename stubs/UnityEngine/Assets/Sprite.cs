@@ -86,10 +86,8 @@ namespace UnityEngine.Sprites
         public static Vector4 GetOuterUV(Sprite sprite)
         {
             if (sprite == null) return Vector4.zero;
-            Texture2D tex = sprite.texture;
-            float tw = tex != null ? tex.width : 1f, th = tex != null ? tex.height : 1f;
-            Rect r = sprite.textureRect;
-            return new Vector4(r.xMin / tw, r.yMin / th, r.xMax / tw, r.yMax / th);
+            Vector2[] uv = sprite.uv;
+            return new Vector4(uv[0].x, uv[0].y, uv[2].x, uv[2].y);
         }
     }
 }
