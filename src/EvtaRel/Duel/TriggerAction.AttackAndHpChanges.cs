@@ -16,11 +16,11 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> SwapController(Duel duel, List<TargetInfo> targets, int id, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            int? nullable = null;
+            List<IExecution> executions = new List<IExecution>();
+            int? duration = null;
             if (parameters.ContainsKey(ParamType.Duration.ToString()))
             {
-                nullable = new int?(int.Parse(parameters[ParamType.Duration.ToString()]));
+                duration = new int?(int.Parse(parameters[ParamType.Duration.ToString()]));
             }
             foreach (TargetInfo info in targets)
             {
@@ -30,22 +30,22 @@ namespace EvtaRel.Duel
                     // this on a character that is already swapped hands it back.
                     PlayerNo oppositePlayerNo = duel.FindCardDesc(info.CharacterId.Value).Controller.GetOppositePlayerNo();
                     int nextConditionId = duel.GetNextConditionId();
-                    list.Add(new RegisterConditionId(nextConditionId));
-                    ControlCondition condition = new ControlCondition(id, nextConditionId, nullable, oppositePlayerNo);
+                    executions.Add(new RegisterConditionId(nextConditionId));
+                    ControlCondition condition = new ControlCondition(id, nextConditionId, duration, oppositePlayerNo);
                     List<Condition> conditionList = duel.Battlefield.FindCharacter(info.CharacterId.Value).GetConditionList();
                     // Every existing ControlCondition is removed before the new one is set, so a
                     // character carries at most one control condition at a time.
-                    foreach (Condition condition2 in conditionList)
+                    foreach (Condition oldCondition in conditionList)
                     {
-                        if (condition2 is ControlCondition)
+                        if (oldCondition is ControlCondition)
                         {
-                            list.AddRange(ConditionFactory.CreateRemoveConditionExecution(duel, info.CharacterId.Value, condition2));
+                            executions.AddRange(ConditionFactory.CreateRemoveConditionExecution(duel, info.CharacterId.Value, oldCondition));
                         }
                     }
-                    list.AddRange(ConditionFactory.CreateSetConditionExecution(duel, info.CharacterId.Value, condition));
+                    executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, info.CharacterId.Value, condition));
                 }
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -54,13 +54,13 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> SetCharacterHpByRatio(Duel duel, List<TargetInfo> targets, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int ratio = int.Parse(parameters[ParamType.HpRatio.ToString()]);
             foreach (TargetInfo info in targets)
             {
-                list.AddRange(TriggerHelper.SetCharacterCurrentHpByRatio(duel, info.CharacterId.Value, ratio));
+                executions.AddRange(TriggerHelper.SetCharacterCurrentHpByRatio(duel, info.CharacterId.Value, ratio));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -71,11 +71,11 @@ namespace EvtaRel.Duel
         public static List<IExecution> DamageRandomHpByRatio(Duel duel, int id, List<TargetInfo> targets, Dictionary<string, string> parameters)
         {
             RandomRatioDamage damage = new RandomRatioDamage();
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             damage.minRatio = int.Parse(parameters[ParamType.RamdomMinRatio.ToString()]);
             damage.maxRatio = int.Parse(parameters[ParamType.RandomMaxRatio.ToString()]);
-            list.AddRange(TriggerHelper.ProcessDamageTrigger(duel, id, targets, new Func<Duel, TargetInfo, int>(damage.GetDamage)));
-            return list;
+            executions.AddRange(TriggerHelper.ProcessDamageTrigger(duel, id, targets, new Func<Duel, TargetInfo, int>(damage.GetDamage)));
+            return executions;
         }
 
         /// <summary>
@@ -86,9 +86,9 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> SetCharacterAttackAndHpByRatio(Duel duel, List<TargetInfo> targets, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int ratio = int.Parse(parameters[ParamType.HpRatio.ToString()]);
-            int num2 = int.Parse(parameters[ParamType.AttackRatio.ToString()]);
+            int attackRatio = int.Parse(parameters[ParamType.AttackRatio.ToString()]);
             foreach (TargetInfo info in targets)
             {
                 int cardId = info.CharacterId.Value;
@@ -96,18 +96,18 @@ namespace EvtaRel.Duel
                 int hp = character.GetHp();
                 // Dividing by 100M keeps the ratio in decimal. Plain int division would turn any
                 // ratio below 100 into 0.
-                int num4 = DuelCalculator.MultiplyDecimal(hp, ratio / 100M);
-                int num5 = hp - num4;
+                int keptHp = DuelCalculator.MultiplyDecimal(hp, ratio / 100M);
+                int hpLoss = hp - keptHp;
                 int attack = character.GetAttack();
-                int num6 = DuelCalculator.MultiplyDecimal(attack, num2 / 100M);
-                int num7 = attack - num6;
-                list.AddRange(DuelCalculator.CreateHpEnhanceExecutions(duel, cardId, -num5, false));
-                list.AddRange(DuelCalculator.CreateAttackEnhanceExecutions(duel, cardId, -num7, false));
+                int keptAttack = DuelCalculator.MultiplyDecimal(attack, attackRatio / 100M);
+                int attackLoss = attack - keptAttack;
+                executions.AddRange(DuelCalculator.CreateHpEnhanceExecutions(duel, cardId, -hpLoss, false));
+                executions.AddRange(DuelCalculator.CreateAttackEnhanceExecutions(duel, cardId, -attackLoss, false));
                 // The HP and attack changes are also sent together in one execution, after the
                 // separate HP and attack enhancement executions.
-                list.Add(new EnhanceAttackAndHpExecution(cardId, -num7, -num5));
+                executions.Add(new EnhanceAttackAndHpExecution(cardId, -attackLoss, -hpLoss));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -117,11 +117,11 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> MirrorImageAndEnhanceStatus(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            list.AddRange(TriggerHelper.CreateMirrorImage(duel, targets, sourceId, parameters, false));
-            list.AddRange(EnhanceAttack(duel, targets, sourceId, parameters));
-            list.AddRange(EnhanceHp(duel, targets, sourceId, parameters));
-            return list;
+            List<IExecution> executions = new List<IExecution>();
+            executions.AddRange(TriggerHelper.CreateMirrorImage(duel, targets, sourceId, parameters, false));
+            executions.AddRange(EnhanceAttack(duel, targets, sourceId, parameters));
+            executions.AddRange(EnhanceHp(duel, targets, sourceId, parameters));
+            return executions;
         }
 
         /// <summary>
@@ -132,15 +132,15 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> PunisherAction(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            int num = int.Parse(parameters[ParamType.Damage.ToString()]);
-            List<Slot> list2 = duel.Battlefield.FindSurroundCharacter(targets[0].CharacterId.Value);
-            if (list2.Count == 0)
+            List<IExecution> executions = new List<IExecution>();
+            int damage = int.Parse(parameters[ParamType.Damage.ToString()]);
+            List<Slot> surroundSlots = duel.Battlefield.FindSurroundCharacter(targets[0].CharacterId.Value);
+            if (surroundSlots.Count == 0)
             {
-                num = int.Parse(parameters[ParamType.AdditionalDamage.ToString()]);
+                damage = int.Parse(parameters[ParamType.AdditionalDamage.ToString()]);
             }
-            list.AddRange(TriggerHelper.ProcessDamage(duel, sourceId, targets, num));
-            return list;
+            executions.AddRange(TriggerHelper.ProcessDamage(duel, sourceId, targets, damage));
+            return executions;
         }
 
         /// <summary>
@@ -151,17 +151,17 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> GwenPoolAction(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters, PlayerNo pno)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             Player player = duel.GetPlayer(pno);
             int resourceCount = player.ResourceCount;
             if (resourceCount > 0)
             {
-                list.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, -resourceCount, sourceId));
+                executions.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, -resourceCount, sourceId));
                 int damageValue = int.Parse(parameters[ParamType.Damage.ToString()]);
                 damageValue *= resourceCount;
-                list.AddRange(TriggerHelper.ProcessDamage(duel, sourceId, targets, damageValue));
+                executions.AddRange(TriggerHelper.ProcessDamage(duel, sourceId, targets, damageValue));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -171,26 +171,26 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> ReduceAttack(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            int num = int.Parse(parameters[ParamType.AttackEnhance.ToString()]);
+            List<IExecution> executions = new List<IExecution>();
+            int reduceValue = int.Parse(parameters[ParamType.AttackEnhance.ToString()]);
             foreach (TargetInfo info in targets)
             {
                 int attack = duel.Battlefield.FindCharacter(info.CharacterId.Value).GetAttack();
                 // The applied change is returned alongside the new value, so it reports what was
                 // really removed rather than the requested amount.
-                int num3 = (attack < num) ? (attack * -1) : (num * -1);
-                int setVal = attack + num3;
-                list.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(num3)));
+                int appliedChange = (attack < reduceValue) ? (attack * -1) : (reduceValue * -1);
+                int setVal = attack + appliedChange;
+                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(appliedChange)));
             }
-            return list;
+            return executions;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> RandomReduceAttackEach(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            int num = int.Parse(parameters[ParamType.RandomMinAttackEnhance.ToString()]);
-            int num2 = int.Parse(parameters[ParamType.RandomMaxAttackEnhance.ToString()]);
+            List<IExecution> executions = new List<IExecution>();
+            int minReduce = int.Parse(parameters[ParamType.RandomMinAttackEnhance.ToString()]);
+            int maxReduce = int.Parse(parameters[ParamType.RandomMaxAttackEnhance.ToString()]);
             // A fresh Random is seeded from RANDOM (0 to 9999) once per call. Each target then
             // draws its own reduction from it.
             int seed = RANDOM.Next(0, 0x2710);
@@ -200,12 +200,12 @@ namespace EvtaRel.Duel
                 int attack = duel.Battlefield.FindCharacter(info.CharacterId.Value).GetAttack();
                 // Random.Next excludes its upper bound, hence the +1 so that the max value can be
                 // rolled. A max below the min makes Next throw.
-                int num5 = random.Next(num, num2 + 1);
-                int num6 = (attack < num5) ? (attack * -1) : (num5 * -1);
-                int setVal = attack + num6;
-                list.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(num6)));
+                int reduceValue = random.Next(minReduce, maxReduce + 1);
+                int appliedChange = (attack < reduceValue) ? (attack * -1) : (reduceValue * -1);
+                int setVal = attack + appliedChange;
+                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(appliedChange)));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -215,25 +215,25 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> EnhanceHp(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
-            int num = int.Parse(parameters[ParamType.HpEnhance.ToString()]);
+            List<IExecution> executions = new List<IExecution>();
+            int hpEnhance = int.Parse(parameters[ParamType.HpEnhance.ToString()]);
             foreach (TargetInfo info in targets)
             {
                 if (info.TargetType == TargetInfo.Type.Character)
                 {
                     int nextConditionId = duel.GetNextConditionId();
-                    list.Add(new RegisterConditionId(nextConditionId));
-                    HpEnhanceCondition condition = new HpEnhanceCondition(sourceId, nextConditionId, num, null);
-                    list.AddRange(ConditionFactory.CreateSetConditionExecution(duel, info.CharacterId.Value, condition));
+                    executions.Add(new RegisterConditionId(nextConditionId));
+                    HpEnhanceCondition condition = new HpEnhanceCondition(sourceId, nextConditionId, hpEnhance, null);
+                    executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, info.CharacterId.Value, condition));
                 }
                 else if (info.TargetType == TargetInfo.Type.Leader)
                 {
                     Player player = duel.GetPlayer(info.PlayerNo);
-                    int baseHp = player.HP + num;
-                    list.Add(new SetLeaderHp(info.PlayerNo, baseHp, num, true));
+                    int baseHp = player.HP + hpEnhance;
+                    executions.Add(new SetLeaderHp(info.PlayerNo, baseHp, hpEnhance, true));
                 }
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -243,13 +243,13 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> MistyKnightAction(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters, PlayerNo pno)
         {
-            List<IExecution> list = new List<IExecution>();
-            int num = int.Parse(parameters[ParamType.Count.ToString()]);
+            List<IExecution> executions = new List<IExecution>();
+            int count = int.Parse(parameters[ParamType.Count.ToString()]);
             if (targets.Count > 0)
             {
-                list.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, num, sourceId));
+                executions.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, count, sourceId));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -258,13 +258,13 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> EnhanceAttack(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int enhanceValue = int.Parse(parameters[ParamType.AttackEnhance.ToString()]);
             foreach (TargetInfo info in targets)
             {
-                list.AddRange(TriggerHelper.ProcessEnhanceAttack(duel, info, sourceId, enhanceValue, null));
+                executions.AddRange(TriggerHelper.ProcessEnhanceAttack(duel, info, sourceId, enhanceValue, null));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -274,14 +274,14 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> EnhanceRandomAttack(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int minValue = int.Parse(parameters[ParamType.RandomMinAttackEnhance.ToString()]);
             int maxValue = int.Parse(parameters[ParamType.RandomMaxAttackEnhance.ToString()]);
             foreach (TargetInfo info in targets)
             {
-                list.AddRange(TriggerHelper.ProcessEnhanceRandomAttack(duel, info, sourceId, minValue, maxValue, null));
+                executions.AddRange(TriggerHelper.ProcessEnhanceRandomAttack(duel, info, sourceId, minValue, maxValue, null));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> OccupyResourceByRatio(Duel duel, List<TargetInfo> targets, int sourceId, Dictionary<string, string> parameters, PlayerNo pno)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int probability = int.Parse(parameters[ParamType.TargetProbability.ToString()]);
             if (DuelCalculator.CalculateRandomByProbability(probability))
             {
@@ -305,19 +305,19 @@ namespace EvtaRel.Duel
                 // Only the first CosmicCubeCondition on the slot is used.
                 foreach (SlotCondition condition in slotConditions)
                 {
-                    CosmicCubeCondition condition2 = condition as CosmicCubeCondition;
-                    if (condition2 != null)
+                    CosmicCubeCondition cubeCondition = condition as CosmicCubeCondition;
+                    if (cubeCondition != null)
                     {
                         conditionId = condition.ConditionId;
-                        cubes = condition2.ShardCount;
+                        cubes = cubeCondition.ShardCount;
                         break;
                     }
                 }
-                list.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, cubes, sourceId));
-                list.Add(new RemoveSlotCondition(slotEnum, conditionId));
-                list.Add(new DropCosmicCube(slotEnum, cubes, DropCosmicCube.CubeState.Consumed, false));
+                executions.AddRange(TriggerHelper.ProcessAddPlayerResource(duel, pno, cubes, sourceId));
+                executions.Add(new RemoveSlotCondition(slotEnum, conditionId));
+                executions.Add(new DropCosmicCube(slotEnum, cubes, DropCosmicCube.CubeState.Consumed, false));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -327,22 +327,22 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> AbsorbHpAndTranslate(Duel duel, TriggerData trigger, Dictionary<string, string> parameters, List<TargetInfo> targets, int sourceId)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int damageValue = int.Parse(parameters[ParamType.Damage.ToString()]);
-            list.AddRange(AbsorbHpAndTranslate(duel, targets, sourceId, damageValue, trigger.Action));
-            return list;
+            executions.AddRange(AbsorbHpAndTranslate(duel, targets, sourceId, damageValue, trigger.Action));
+            return executions;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> AbsorbRandomHpAndTranslate(Duel duel, List<TargetInfo> targets, int id, TriggerData trigger, Dictionary<string, string> parameters)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int min = int.Parse(parameters[ParamType.RandomMinDamage.ToString()]);
             int max = int.Parse(parameters[ParamType.RandomMaxDamage.ToString()]);
             // The upper bound is raised by one so that the max damage can be rolled.
             int damageValue = RANDOM.Next(min, max + 1);
-            list.AddRange(AbsorbHpAndTranslate(duel, targets, id, damageValue, trigger.Action));
-            return list;
+            executions.AddRange(AbsorbHpAndTranslate(duel, targets, id, damageValue, trigger.Action));
+            return executions;
         }
 
         /// <summary>
@@ -353,24 +353,24 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<IExecution> AbsorbHpAndTranslate(Duel duel, List<TargetInfo> targets, int sourceId, int absorbValue, ActionType type)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             int absorbedValue = 0;
-            list.AddRange(TriggerHelper.ProcessAbsorbHp(duel, targets, absorbValue, ref absorbedValue));
+            executions.AddRange(TriggerHelper.ProcessAbsorbHp(duel, targets, absorbValue, ref absorbedValue));
             int nextConditionId = duel.GetNextConditionId();
-            list.Add(new RegisterConditionId(nextConditionId));
+            executions.Add(new RegisterConditionId(nextConditionId));
             // VenomAction and AbsorbRandomHp turn the absorbed amount into HP. BladeAction turns
             // it into attack.
             if (type == ActionType.VenomAction || type == ActionType.AbsorbRandomHp)
             {
                 HpEnhanceCondition condition = new HpEnhanceCondition(sourceId, nextConditionId, absorbedValue, null);
-                list.AddRange(ConditionFactory.CreateSetConditionExecution(duel, sourceId, condition));
+                executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, sourceId, condition));
             }
             else if (type == ActionType.BladeAction)
             {
-                AttackEnhanceCondition condition2 = new AttackEnhanceCondition(sourceId, nextConditionId, null, absorbedValue, true);
-                list.AddRange(ConditionFactory.CreateSetConditionExecution(duel, sourceId, condition2));
+                AttackEnhanceCondition attackCondition = new AttackEnhanceCondition(sourceId, nextConditionId, null, absorbedValue, true);
+                executions.AddRange(ConditionFactory.CreateSetConditionExecution(duel, sourceId, attackCondition));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -381,45 +381,45 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> ForcePincerAttack(Duel duel, List<TargetInfo> targets)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             Duel model = duel.Clone() as Duel;
-            List<CombatPerSlotCharacterResult> list2 = new List<CombatPerSlotCharacterResult>();
-            List<IExecution> list3 = new List<IExecution>();
+            List<CombatPerSlotCharacterResult> combatResults = new List<CombatPerSlotCharacterResult>();
+            List<IExecution> slotExecutions = new List<IExecution>();
             int cardId = targets[0].CharacterId.Value;
-            List<TargetInfo> list4 = targets.GetRange(1, targets.Count - 1);
+            List<TargetInfo> attackers = targets.GetRange(1, targets.Count - 1);
             Character character = duel.Battlefield.FindCharacter(cardId);
-            foreach (TargetInfo info in list4)
+            foreach (TargetInfo info in attackers)
             {
-                int credId = info.CharacterId.Value;
-                CombatPerSlotCharacterResult item = DuelCalculator.MoveCombatResult(model, credId, character.CardId, 0);
-                list2.Add(item);
-                foreach (IExecution execution2 in item.SlotExecutions)
+                int attackerId = info.CharacterId.Value;
+                CombatPerSlotCharacterResult item = DuelCalculator.MoveCombatResult(model, attackerId, character.CardId, 0);
+                combatResults.Add(item);
+                foreach (IExecution slotExecution in item.SlotExecutions)
                 {
                     // Each slot execution is applied to the clone right away, so the next
                     // attacker's combat result reflects it. The same execution is also kept so it
                     // can be replayed on the real duel.
-                    execution2.Execute(model);
-                    list3.Add(execution2);
+                    slotExecution.Execute(model);
+                    slotExecutions.Add(slotExecution);
                 }
             }
-            Character character2 = model.Battlefield.FindCharacter(cardId);
-            foreach (TargetInfo info2 in list4)
+            Character victimAfterAttacks = model.Battlefield.FindCharacter(cardId);
+            foreach (TargetInfo attackerInfo in attackers)
             {
                 // Attackers that no longer exist on the clone after the combat are skipped.
-                Character character3 = model.Battlefield.FindCharacter(info2.CharacterId.Value);
-                if (character3 != null)
+                Character attacker = model.Battlefield.FindCharacter(attackerInfo.CharacterId.Value);
+                if (attacker != null)
                 {
-                    CombatCharacterResult engageResult = character3.EngageResult;
+                    CombatCharacterResult engageResult = attacker.EngageResult;
                     // The engage result is rebuilt with the victim's HP after all attacks, so
                     // every attacker reports the same final HP.
-                    CombatCharacterResult newEngageResult = new CombatCharacterResult(engageResult.CardID, engageResult.CardName, engageResult.SlotEnum, engageResult.Damage, character2.GetHp());
-                    list3.Add(new SetCharacterEngageResult(info2.CharacterId.Value, newEngageResult));
+                    CombatCharacterResult newEngageResult = new CombatCharacterResult(engageResult.CardID, engageResult.CardName, engageResult.SlotEnum, engageResult.Damage, victimAfterAttacks.GetHp());
+                    slotExecutions.Add(new SetCharacterEngageResult(attackerInfo.CharacterId.Value, newEngageResult));
                 }
             }
             // PincerAttack goes before the slot executions that it summarises.
-            list.Add(new PincerAttack(list2));
-            list.AddRange(list3);
-            return list;
+            executions.Add(new PincerAttack(combatResults));
+            executions.AddRange(slotExecutions);
+            return executions;
         }
 
         /// <summary>
@@ -430,7 +430,7 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> MoveToRandomEmptySlot(Duel duel, List<TargetInfo> targets)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             Duel model = duel.Clone() as Duel;
             foreach (TargetInfo info in targets)
             {
@@ -440,11 +440,11 @@ namespace EvtaRel.Duel
                     break;
                 }
                 int index = RANDOM.Next(0, movableEmptySlots.Count);
-                MoveCharacter character = new MoveCharacter(info.CharacterId.Value, info.SlotEnum.Value, movableEmptySlots[index].SlotEnum, false, 0);
-                character.Execute(model);
-                list.Add(character);
+                MoveCharacter moveExecution = new MoveCharacter(info.CharacterId.Value, info.SlotEnum.Value, movableEmptySlots[index].SlotEnum, false, 0);
+                moveExecution.Execute(model);
+                executions.Add(moveExecution);
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -454,14 +454,14 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> KnockOut(Duel duel, List<TargetInfo> targets, int id, AttackedType attackedType = AttackedType.Battle)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             PlayerNo controller = duel.GetController(id);
             foreach (TargetInfo info in targets)
             {
-                list.Add(new SetCharacterHp(info.CharacterId.Value, 0, 0, false, false));
-                list.Add(new SetCharacterAttackedResult(info.CharacterId.Value, new CharacterAttackedResult(attackedType, id, 0x7fffffff, false), new PlayerNo?(controller)));
+                executions.Add(new SetCharacterHp(info.CharacterId.Value, 0, 0, false, false));
+                executions.Add(new SetCharacterAttackedResult(info.CharacterId.Value, new CharacterAttackedResult(attackedType, id, 0x7fffffff, false), new PlayerNo?(controller)));
             }
-            return list;
+            return executions;
         }
 
         /// <summary>
@@ -471,20 +471,20 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<IExecution> RecruitOpponentLastUseCharacter(Duel duel, PlayerNo usePlayerNo, List<TargetInfo> targets)
         {
-            List<IExecution> list = new List<IExecution>();
+            List<IExecution> executions = new List<IExecution>();
             foreach (TargetInfo info in targets)
             {
                 Player player = duel.GetPlayer(usePlayerNo.GetOppositePlayerNo());
                 Archive useCardRecords = player.UseCardRecords;
-                List<string> list2 = useCardRecords.GetList(new List<string> { UseCardEnum.CharacterCard.ToString() });
-                if (list2.Count > 0)
+                List<string> usedCharacterCards = useCardRecords.GetList(new List<string> { UseCardEnum.CharacterCard.ToString() });
+                if (usedCharacterCards.Count > 0)
                 {
                     // The last entry of the archive list is taken as the most recent card.
-                    string str = list2[list2.Count - 1];
-                    list.AddRange(TriggerHelper.RecruitTokenCharacters(duel, usePlayerNo, info, str, null, null, null, true));
+                    string lastCardName = usedCharacterCards[usedCharacterCards.Count - 1];
+                    executions.AddRange(TriggerHelper.RecruitTokenCharacters(duel, usePlayerNo, info, lastCardName, null, null, null, true));
                 }
             }
-            return list;
+            return executions;
         }
     }
 }
