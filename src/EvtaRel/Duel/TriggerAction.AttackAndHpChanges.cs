@@ -20,7 +20,7 @@ namespace EvtaRel.Duel
             int? duration = null;
             if (parameters.ContainsKey(ParamType.Duration.ToString()))
             {
-                duration = new int?(int.Parse(parameters[ParamType.Duration.ToString()]));
+                duration = int.Parse(parameters[ParamType.Duration.ToString()]);
             }
             foreach (TargetInfo info in targets)
             {
@@ -180,7 +180,7 @@ namespace EvtaRel.Duel
                 // really removed rather than the requested amount.
                 int appliedChange = (attack < reduceValue) ? (attack * -1) : (reduceValue * -1);
                 int setVal = attack + appliedChange;
-                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(appliedChange)));
+                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, appliedChange));
             }
             return executions;
         }
@@ -203,7 +203,7 @@ namespace EvtaRel.Duel
                 int reduceValue = random.Next(minReduce, maxReduce + 1);
                 int appliedChange = (attack < reduceValue) ? (attack * -1) : (reduceValue * -1);
                 int setVal = attack + appliedChange;
-                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, new int?(appliedChange)));
+                executions.Add(new SetCharacterAtk(info.CharacterId.Value, setVal, appliedChange));
             }
             return executions;
         }
@@ -459,7 +459,7 @@ namespace EvtaRel.Duel
             foreach (TargetInfo info in targets)
             {
                 executions.Add(new SetCharacterHp(info.CharacterId.Value, 0, 0, false, false));
-                executions.Add(new SetCharacterAttackedResult(info.CharacterId.Value, new CharacterAttackedResult(attackedType, id, 0x7fffffff, false), new PlayerNo?(controller)));
+                executions.Add(new SetCharacterAttackedResult(info.CharacterId.Value, new CharacterAttackedResult(attackedType, id, int.MaxValue, false), controller));
             }
             return executions;
         }
