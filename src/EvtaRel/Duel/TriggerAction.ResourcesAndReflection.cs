@@ -56,7 +56,7 @@ namespace EvtaRel.Duel
                 // unlocked one is drawn.
                 List<SlotEnum> randomSlots = Battlefield.GetSlotEnumList().ToList();
                 randomSlots.Remove(originSlot.SlotEnum);
-                var slot = (SlotEnum)randomSlots[RANDOM.Next(0, randomSlots.Count)];
+                var slot = randomSlots[RANDOM.Next(0, randomSlots.Count)];
                 Slot randomSlot = mockDuel.Battlefield.GetSlot(slot);
                 while (randomSlot.IsLocked())
                 {
@@ -533,8 +533,8 @@ namespace EvtaRel.Duel
                             Slot slot = duel.Battlefield.FindSlot(attackerId);
                             if (slot != null)
                             {
-                                var character2 = slot.GetCharacter();
-                                targetInfo = new TargetInfo(character2.Controller, slot.SlotEnum, character2.CardId, character2.Name);
+                                var attacker = slot.GetCharacter();
+                                targetInfo = new TargetInfo(attacker.Controller, slot.SlotEnum, attacker.CardId, attacker.Name);
                             }
                         }
                         else
@@ -561,16 +561,16 @@ namespace EvtaRel.Duel
                         var attackerSlot = duel.Battlefield.FindSlot(attackerId);
                         if (attackerSlot != null)
                         {
-                            var character2 = attackerSlot.GetCharacter();
-                            targetInfo = new TargetInfo(character2.Controller, attackerSlot.SlotEnum, character2.CardId, character2.Name);
+                            var attacker = attackerSlot.GetCharacter();
+                            targetInfo = new TargetInfo(attacker.Controller, attackerSlot.SlotEnum, attacker.CardId, attacker.Name);
                             targets.Add(targetInfo);
                             // The attacker is added first, then each allied character around it.
                             // All of them take the same reflected damage.
                             var sameLineCharacters = duel.Battlefield.FindSurroundAllyCharacter(attackerId);
                             foreach (var sameLineSlot in sameLineCharacters)
                             {
-                                var character3 = sameLineSlot.GetCharacter();
-                                targetInfo = new TargetInfo(character3.Controller, sameLineSlot.SlotEnum, character3.CardId, character3.Name);
+                                var neighbor = sameLineSlot.GetCharacter();
+                                targetInfo = new TargetInfo(neighbor.Controller, sameLineSlot.SlotEnum, neighbor.CardId, neighbor.Name);
                                 targets.Add(targetInfo);
                             }
                         }
@@ -593,11 +593,11 @@ namespace EvtaRel.Duel
             if(attackerId == null)
                 return executions;
             var attackerPNo = duel.GetController(attackerId.Value);
-            var tigger = character.AttackedResult.Type;
-            var act = EnumEx.Parse<AttackedType>(parameters[ParamType.AttackedType.ToString()], false);
+            var attackedType = character.AttackedResult.Type;
+            var configuredType = EnumEx.Parse<AttackedType>(parameters[ParamType.AttackedType.ToString()], false);
             // Damage is only forwarded when the attack type matches the configured one and the
             // attacker belongs to the other player. Hits from an ally never trigger it.
-            if (tigger == act && character.Controller != attackerPNo)
+            if (attackedType == configuredType && character.Controller != attackerPNo)
             {
                 // The first target is dropped so that the damage goes only to the remaining
                 // targets.
