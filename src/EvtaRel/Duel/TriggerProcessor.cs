@@ -1039,8 +1039,8 @@ namespace EvtaRel.Duel
                                             List<IExecution> triggerExecutions = TriggerProcessor.ProcessTriggerAction(duel, trigger, targets, pno, name, character.CardId);
                                             if (triggerExecutions.Count > 0)
                                             {
-                                                Dictionary<int, SlotEnum> info2 = GatherSlotInfo(duel);
-                                                TriggerExecution triggerExecution = new TriggerExecution(character.CardId, character.Name, trigger.Trigger, trigger.Action, targets, info2, triggerExecutions, pno, true);
+                                                Dictionary<int, SlotEnum> slotInfo = GatherSlotInfo(duel);
+                                                TriggerExecution triggerExecution = new TriggerExecution(character.CardId, character.Name, trigger.Trigger, trigger.Action, targets, slotInfo, triggerExecutions, pno, true);
                                                 copiedExecutions.Add(triggerExecution);
                                             }
                                         }
@@ -1465,11 +1465,11 @@ namespace EvtaRel.Duel
                         }
                         executions.Add(new RemoveCharacterMoveIndexFlag(updatedCharacter.CardId));
                         List<Slot> slots = duel.Battlefield.GetCharacterSlots();
-                        foreach (Slot _slotData in slots)
+                        foreach (Slot slot in slots)
                         {
-                            Character character2 = _slotData.GetCharacter();
+                            Character slotCharacter = slot.GetCharacter();
                             // This assumes every character slot holds a character.
-                            MoveMarkCondition movedCondition = character2.GetCondition<MoveMarkCondition>();
+                            MoveMarkCondition movedCondition = slotCharacter.GetCondition<MoveMarkCondition>();
                             if (movedCondition == null)
                             {
                                 continue;
