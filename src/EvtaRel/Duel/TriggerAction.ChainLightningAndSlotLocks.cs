@@ -220,16 +220,16 @@ namespace EvtaRel.Duel
         public static List<IExecution> ChainLightningEnemyTarget(Duel duel, Dictionary<string, string> parameters, List<TargetInfo> targets, int id, PlayerNo pno)
         {
             var targetPlayerNo = pno.GetOppositePlayerNo();
-            Func<Duel, List<Slot>> f = (x) => x.Battlefield.GetCharacterSlots(targetPlayerNo).Where(slot => !slot.HasFlag(SlotFlag.IceWall)).ToList();
+            Func<Duel, List<Slot>> getCandidateSlots = (x) => x.Battlefield.GetCharacterSlots(targetPlayerNo).Where(slot => !slot.HasFlag(SlotFlag.IceWall)).ToList();
 
-            return ChainLightning(duel, parameters, targets, id, f);
+            return ChainLightning(duel, parameters, targets, id, getCandidateSlots);
         }
 
         public static List<IExecution> ChainLightningAllTarget(Duel duel, Dictionary<string, string> parameters, List<TargetInfo> targets, int id)
         {
-            Func<Duel, List<Slot>> f = (x) => x.Battlefield.GetCharacterSlots().Where(slot => slot.GetCharacter().GetHp() > 0).ToList();
+            Func<Duel, List<Slot>> getCandidateSlots = (x) => x.Battlefield.GetCharacterSlots().Where(slot => slot.GetCharacter().GetHp() > 0).ToList();
 
-            return ChainLightning(duel, parameters, targets, id, f);
+            return ChainLightning(duel, parameters, targets, id, getCandidateSlots);
         }
 
         static List<IExecution> ChainLightning(Duel duel, Dictionary<string, string> parameters, List<TargetInfo> targets, int id, Func<Duel, List<Slot>> candidateFunc)
@@ -300,8 +300,7 @@ namespace EvtaRel.Duel
                     // reaches, so callers see all hit units after the call.
                     targets.Add(newTarget);
 
-                    var result = TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { newTarget }, damage);
-                    executions.AddRange(result);
+                    executions.AddRange(TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { newTarget }, damage));
                     damage -= decrement;
                 }
             }
@@ -321,17 +320,16 @@ namespace EvtaRel.Duel
             var sourcePlayer = duel.FindCardDesc(id).Controller;
             
             // まずは真ん中を打つ
-            var ret = TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { targets[0] }, damage);
-            executions.AddRange(ret);
+            executions.AddRange(TriggerHelper.ProcessDamage(duel, id, new List<TargetInfo>() { targets[0] }, damage));
 
-            // f damages the unit at a given line and lane of the board and lowers
+            // damageAt damages the unit at a given line and lane of the board and lowers
             // damage for the next hit; an empty list means no slot or no unit there, which ends
             // that direction.
-            Func<int, int, List<IExecution>> f = (ln, plane) =>
+            Func<int, int, List<IExecution>> damageAt = (targetLine, targetLane) =>
             {
                 var tmpExecutions = new List<IExecution>();
                 // そのスロットが無ければ次へ
-                var duelSlot = duel.Battlefield.GetSlots().Values.FirstOrDefault(ds => ds.GetLane() == plane && ds.GetLine() == ln);
+                var duelSlot = duel.Battlefield.GetSlots().Values.FirstOrDefault(ds => ds.GetLane() == targetLane && ds.GetLine() == targetLine);
                 if (duelSlot == null)
                 {
                     return tmpExecutions;
@@ -356,7 +354,7 @@ namespace EvtaRel.Duel
             // 右
             for (var i = line+1; i <= Battlefield.FourthLine; i++)
             {
-                var result = f(i, lane);
+                var result = damageAt(i, lane);
                 if (result.Count <= 0)
                 {
                     break;
@@ -367,7 +365,7 @@ namespace EvtaRel.Duel
             // 左
             for (var i = line-1; i >= Battlefield.FirstLine; i--)
             {
-                var result = f(i, lane);
+                var result = damageAt(i, lane);
                 if (result.Count <= 0)
                 {
                     break;
@@ -378,7 +376,7 @@ namespace EvtaRel.Duel
             // 上
             for (var i = lane+1; i <= Battlefield.RightLane; i++)
             {
-                var result = f(line, i);
+                var result = damageAt(line, i);
                 if (result.Count <= 0)
                 {
                     break;
@@ -389,7 +387,7 @@ namespace EvtaRel.Duel
             // 下
             for (var i = lane-1; i >= Battlefield.LeftLane; i--)
             {
-                var result = f(line, i);
+                var result = damageAt(line, i);
                 if (result.Count <= 0)
                 {
                     break;
