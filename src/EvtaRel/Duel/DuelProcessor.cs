@@ -33,24 +33,24 @@ namespace EvtaRel.Duel
 			{
 				return new List<EvtaRel.Duel.Execution.IExecution>();
 			}
-			bool flag = action.Validate(duel);
+			bool isValid = action.Validate(duel);
 			// A failed card play still yields steps: recruit and event-card actions get a step
 			// that returns the card to the hand, while any other failed action gives an empty
 			// list.
-			if (!flag)
+			if (!isValid)
 			{
-				List<EvtaRel.Duel.Execution.IExecution> list = new List<EvtaRel.Duel.Execution.IExecution>();
+				List<EvtaRel.Duel.Execution.IExecution> executions = new List<EvtaRel.Duel.Execution.IExecution>();
 				DuelActionRecruitCharacter duelActionRecruitCharacter = action as DuelActionRecruitCharacter;
 				if (duelActionRecruitCharacter != null)
 				{
-					list.Add(new RecoverHandWhenUseCardActionFail(duelActionRecruitCharacter.playerNo, duelActionRecruitCharacter.cardId));
+					executions.Add(new RecoverHandWhenUseCardActionFail(duelActionRecruitCharacter.playerNo, duelActionRecruitCharacter.cardId));
 				}
 				DuelActionUseActionCard duelActionUseActionCard = action as DuelActionUseActionCard;
 				if (duelActionUseActionCard != null)
 				{
-					list.Add(new RecoverHandWhenUseCardActionFail(duelActionUseActionCard.playerNo, duelActionUseActionCard.cardId));
+					executions.Add(new RecoverHandWhenUseCardActionFail(duelActionUseActionCard.playerNo, duelActionUseActionCard.cardId));
 				}
-				return list;
+				return executions;
 			}
 			return action.Process(duel);
 		}

@@ -62,7 +62,7 @@ namespace EvtaRel.Duel.Action
 
 
             var battlefield = duel.Battlefield;
-            var isAblereCruit = false;
+            var canRecruit = false;
             // The list is tried in order and the first slot that allows recruiting, holds no
             // character and has resource above zero wins; an empty list never validates.
             foreach (var slotEnum in slotEnums)
@@ -70,15 +70,15 @@ namespace EvtaRel.Duel.Action
                 var slot = battlefield.GetSlot(slotEnum);
                 var recruit = slot.AbleToRecruit();
                 var empty = slot.GetCharacter() == null;
-                var res = slot.GetResource() > 0;
-                if (recruit && empty && res)
+                var hasResource = slot.GetResource() > 0;
+                if (recruit && empty && hasResource)
                 {
-                    isAblereCruit = true;
+                    canRecruit = true;
                     break;
                 }
             }
 
-            return isAblereCruit;
+            return canRecruit;
         }
 
         public override List<IExecution> Process(Duel duel)
@@ -92,8 +92,8 @@ namespace EvtaRel.Duel.Action
                 var slot = battlefield.GetSlot(slotEnum);
                 var recruit = slot.AbleToRecruit();
                 var empty = slot.GetCharacter() == null;
-                var res = slot.GetResource() > 0;
-                if (recruit && empty && res)
+                var hasResource = slot.GetResource() > 0;
+                if (recruit && empty && hasResource)
                 {
                     var recruitOne = new DuelActionRecruitCharacterScript(
                         this.playerNo,
