@@ -79,8 +79,7 @@ namespace EvtaRel.Duel
         {
             // The copy is made by a constructor taking a PlayerRecords, which lives in another
             // part of this partial class.
-            var newObject = new PlayerRecords(this);
-            return newObject;
+            return new PlayerRecords(this);
         }
     }
 
@@ -189,8 +188,7 @@ namespace EvtaRel.Duel
         {
             // The copy is made by a constructor taking a Records, which lives in another part of
             // this partial class.
-            var newObject = new Records(this);
-            return newObject;
+            return new Records(this);
         }
     }
 }

@@ -100,9 +100,7 @@ namespace EvtaRel.Duel
 		}
 
 		public object Clone() {
-			DuelParameter self = new DuelParameter(this);
-
-			return self;
+			return new DuelParameter(this);
 		}
 
 		/// <summary>

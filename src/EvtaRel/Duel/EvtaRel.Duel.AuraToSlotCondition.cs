@@ -55,8 +55,7 @@ namespace EvtaRel.Duel
 		public override object Clone()
 		{
 			// The dictionary is shared with the clone, not copied.
-			AuraToSlotCondition c = new AuraToSlotCondition(this.SourceCardId, this.ConditionId, this.ConditionList);
-			return c;
+			return new AuraToSlotCondition(this.SourceCardId, this.ConditionId, this.ConditionList);
 		}
 	}
 }

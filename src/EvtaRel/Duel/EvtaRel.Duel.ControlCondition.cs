@@ -55,8 +55,7 @@ namespace EvtaRel.Duel
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object Clone()
 		{
-			ControlCondition c = new ControlCondition(this.SourceCardId, this.ConditionId, this.Duration, this.TargetController);
-			return c;
+			return new ControlCondition(this.SourceCardId, this.ConditionId, this.Duration, this.TargetController);
 		}
 	}
 }

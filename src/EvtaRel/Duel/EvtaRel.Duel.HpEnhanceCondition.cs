@@ -56,8 +56,7 @@ namespace EvtaRel.Duel
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object Clone()
 		{
-			HpEnhanceCondition c = new HpEnhanceCondition(this.SourceCardId, this.ConditionId, this.HpEnhance, this.Duration);
-			return c;
+			return new HpEnhanceCondition(this.SourceCardId, this.ConditionId, this.HpEnhance, this.Duration);
 		}
 	}
 }

@@ -18,8 +18,7 @@ namespace EvtaRel.Duel
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object Clone()
 		{
-			MirrorImageCondition c = new MirrorImageCondition(this.SourceCardId, this.ConditionId);
-			return c;
+			return new MirrorImageCondition(this.SourceCardId, this.ConditionId);
 		}
 	}
 }

@@ -48,8 +48,7 @@ namespace EvtaRel.Duel
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object Clone()
 		{
-			ParalysisCondition c = new ParalysisCondition(this.SourceCardId, this.ConditionId, this.Duration);
-			return c;
+			return new ParalysisCondition(this.SourceCardId, this.ConditionId, this.Duration);
 		}
 	}
 }

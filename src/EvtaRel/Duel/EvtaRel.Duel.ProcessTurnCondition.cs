@@ -24,8 +24,7 @@ namespace EvtaRel.Duel
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object Clone()
 		{
-			ProcessTurnCondition c = new ProcessTurnCondition(this.SourceCardId, this.ConditionId, this.ProcessTurn);
-			return c;
+			return new ProcessTurnCondition(this.SourceCardId, this.ConditionId, this.ProcessTurn);
 		}
 	}
 }

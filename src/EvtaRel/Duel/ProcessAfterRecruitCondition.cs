@@ -15,8 +15,7 @@ namespace EvtaRel.Duel {
         }
 
         public override object Clone() {
-            var c = new ProcessAfterRecruitCondition(SourceCardId, ConditionId, AblityProcessed);
-            return c;
+            return new ProcessAfterRecruitCondition(SourceCardId, ConditionId, AblityProcessed);
         }
     }
 

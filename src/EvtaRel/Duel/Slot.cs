@@ -210,8 +210,7 @@ namespace EvtaRel.Duel
 
         public object Clone()
         {
-            var target = new Slot(this);
-            return target;
+            return new Slot(this);
         }
 
         public bool HasSlotCondition<T>() where T : SlotCondition
@@ -248,8 +247,7 @@ namespace EvtaRel.Duel
             // The index runs row by row, so with Battlefield.Column of 3, line 1 and lane 2 give
             // index 5.
             int index = line * Battlefield.Column + lane;
-            SlotEnum slotEnum = index.ConvertIndexToSlotEnum();
-            return slotEnum;
+            return index.ConvertIndexToSlotEnum();
         }
 
         public bool IsNeighborSlot(Slot other)
