@@ -360,8 +360,7 @@ namespace EvtaRel.Duel
 			// Uses UTC, so DuelTimerStartTime needs to be in UTC as well for the added time to be
 			// correct.
 			var endDuelExecution = new Execution.EndDuel(winnerPlayerNo, DateTime.UtcNow, false, true);
-			var item = ProcessExecution(this, endDuelExecution);
-			result.Add(item);
+			result.Add(ProcessExecution(this, endDuelExecution));
 
 			return result;
 		}

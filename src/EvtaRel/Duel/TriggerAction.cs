@@ -189,8 +189,7 @@ namespace EvtaRel.Duel
             var value = card == null ? 1 : card.Level;
             foreach (var target in targets)
             {
-                var items = TriggerHelper.RecruitTokenCharacters(duel, pno, target, tokenName, baseAtkValue, baseHpValue, value, false);
-                executions.AddRange(items);
+                executions.AddRange(TriggerHelper.RecruitTokenCharacters(duel, pno, target, tokenName, baseAtkValue, baseHpValue, value, false));
             }
             return executions;
         }

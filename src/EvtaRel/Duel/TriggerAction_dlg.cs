@@ -108,15 +108,13 @@ namespace EvtaRel.Duel {
                 // ToList iterates over a copy of the slot's Condition entries rather than the live
                 // collection.
                 targetSlot.SlotConditions.OfType<Condition>().ToList().ForEach(condition => {
-                    var execution = condition.ProcessRemoveTriggerCondition(duel, targetId);
-                    executions.AddRange(execution);
+                    executions.AddRange(condition.ProcessRemoveTriggerCondition(duel, targetId));
                 });
             }
             // Only area conditions whose source card is the target id are processed.
             duel.Battlefield.AreaConditions.ForEach(areaCondition => {
                 if (areaCondition.SourceCardId == targetId) {
-                    var execution = areaCondition.ProcessRemoveTriggerCondition(duel);
-                    executions.AddRange(execution);
+                    executions.AddRange(areaCondition.ProcessRemoveTriggerCondition(duel));
                 }
             });
         }
