@@ -74,7 +74,7 @@ namespace EvtaRel.Duel
             List<IExecution> executions = new List<IExecution>();
             damage.minRatio = int.Parse(parameters[ParamType.RamdomMinRatio.ToString()]);
             damage.maxRatio = int.Parse(parameters[ParamType.RandomMaxRatio.ToString()]);
-            executions.AddRange(TriggerHelper.ProcessDamageTrigger(duel, id, targets, new Func<Duel, TargetInfo, int>(damage.GetDamage)));
+            executions.AddRange(TriggerHelper.ProcessDamageTrigger(duel, id, targets, damage.GetDamage));
             return executions;
         }
 
