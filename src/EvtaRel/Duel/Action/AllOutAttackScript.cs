@@ -29,9 +29,7 @@ namespace EvtaRel.Duel.Action
 
         public override System.Collections.Generic.List<Execution.IExecution> Process(global::EvtaRel.Duel.Duel duel)
         {
-            var yesOrNo = new AllOutAttackAction(this.playerNo);
-
-            return yesOrNo.Process(duel);
+            return new AllOutAttackAction(this.playerNo).Process(duel);
         }
     }
 }
