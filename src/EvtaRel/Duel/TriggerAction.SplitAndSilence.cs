@@ -38,18 +38,18 @@ namespace EvtaRel.Duel
             var anotherPlayerNo = playerNo.GetOppositePlayerNo();
             Func<PlayerNo, List<int>> getEmptySlotEnums = (pn) =>
             {
-                var cardIds = new List<int>();
+                var slotNumbers = new List<int>();
                 var slots = simulated.Battlefield.GetEmptySlots();
                 for (int i = 0; i < slots.Count; i++)
                 {
                     // The slot's SlotEnum is stored and later cast back.
                     if (slots[i].GetCharacter() == null)
-                        cardIds.Add((int)slots[i].SlotEnum);
+                        slotNumbers.Add((int)slots[i].SlotEnum);
                 }
-                return cardIds;
+                return slotNumbers;
             };
-            var myPlayerEmptyCardIds = getEmptySlotEnums(myPlayerNo);
-            var anotherPlayerEmptyCardIds = getEmptySlotEnums(anotherPlayerNo);
+            var myPlayerEmptySlotNumbers = getEmptySlotEnums(myPlayerNo);
+            var anotherPlayerEmptySlotNumbers = getEmptySlotEnums(anotherPlayerNo);
 
             var emptySlots = simulated.Battlefield.GetEmptySlots();
             // Each slot filled gets the TokenName token of the given player, recruited on the clone
@@ -66,59 +66,59 @@ namespace EvtaRel.Duel
             // Takes the first free slot from the given side and increments the running count. If
             // that side or the global empty list has nothing left, it places nothing and returns
             // the count unchanged.
-            Func<List<int>, List<Slot>, int, int> recruit = (emptyCardIds, emptySlotEnums, sum) =>
+            Func<List<int>, List<Slot>, int, int> recruit = (emptySlotNumbers, emptySlotEnums, sum) =>
             {
-                if (emptySlotEnums.Count > 0 && emptyCardIds.Count > 0)
+                if (emptySlotEnums.Count > 0 && emptySlotNumbers.Count > 0)
                 {
-                    var slotEnum = (SlotEnum)emptyCardIds[0];
-                    recruitAction(slotEnum, (int)(emptyCardIds == myPlayerEmptyCardIds ? myPlayerNo : anotherPlayerNo));
-                    myPlayerEmptyCardIds.Remove((int)slotEnum); anotherPlayerEmptyCardIds.Remove((int)slotEnum); emptySlotEnums.RemoveAll(slot => slot.SlotEnum == slotEnum);
+                    var slotEnum = (SlotEnum)emptySlotNumbers[0];
+                    recruitAction(slotEnum, (int)(emptySlotNumbers == myPlayerEmptySlotNumbers ? myPlayerNo : anotherPlayerNo));
+                    myPlayerEmptySlotNumbers.Remove((int)slotEnum); anotherPlayerEmptySlotNumbers.Remove((int)slotEnum); emptySlotEnums.RemoveAll(slot => slot.SlotEnum == slotEnum);
                     sum = ++sum;
                 }
                 return sum;
             };
             // Fills slots alternately, this player's side first and then the opponent's. It stops
             // when the requested count is reached or no free slot remains on either side.
-            while (emptySlots.Count > 0 && (recruitCount > total) && (anotherPlayerEmptyCardIds.Count > 0 || myPlayerEmptyCardIds.Count > 0))
+            while (emptySlots.Count > 0 && (recruitCount > total) && (anotherPlayerEmptySlotNumbers.Count > 0 || myPlayerEmptySlotNumbers.Count > 0))
             {
-                total = recruit(myPlayerEmptyCardIds, emptySlots, total);
+                total = recruit(myPlayerEmptySlotNumbers, emptySlots, total);
                 // Once one placement is left, it goes to whichever side still has room, or to a
                 // random side if both do. For example, with Count 3 the first goes to this side,
                 // the second to the opponent, and the third to either side at random. The return
                 // value is dropped because the loop ends here.
                 if (total == recruitCount - 1)
                 {
-                    if (myPlayerEmptyCardIds.Count == 0)
+                    if (myPlayerEmptySlotNumbers.Count == 0)
                     {
-                        recruit(anotherPlayerEmptyCardIds, emptySlots, total);
+                        recruit(anotherPlayerEmptySlotNumbers, emptySlots, total);
                     }
-                    else if (anotherPlayerEmptyCardIds.Count == 0)
+                    else if (anotherPlayerEmptySlotNumbers.Count == 0)
                     {
-                        recruit(myPlayerEmptyCardIds, emptySlots, total);
+                        recruit(myPlayerEmptySlotNumbers, emptySlots, total);
                     }
                     else
                     {
                         var randomNumber = RANDOM.Next(0, 2);
-                        recruit(randomNumber == 0 ? myPlayerEmptyCardIds : anotherPlayerEmptyCardIds, emptySlots, total);
+                        recruit(randomNumber == 0 ? myPlayerEmptySlotNumbers : anotherPlayerEmptySlotNumbers, emptySlots, total);
                     }
                     break;
                 }
                 // Same final-placement rule after the opponent's turn in the alternation.
-                total = recruit(anotherPlayerEmptyCardIds, emptySlots, total);
+                total = recruit(anotherPlayerEmptySlotNumbers, emptySlots, total);
                 if (total == recruitCount - 1)
                 {
-                    if (myPlayerEmptyCardIds.Count == 0)
+                    if (myPlayerEmptySlotNumbers.Count == 0)
                     {
-                        recruit(anotherPlayerEmptyCardIds, emptySlots, total);
+                        recruit(anotherPlayerEmptySlotNumbers, emptySlots, total);
                     }
-                    else if (anotherPlayerEmptyCardIds.Count == 0)
+                    else if (anotherPlayerEmptySlotNumbers.Count == 0)
                     {
-                        recruit(myPlayerEmptyCardIds, emptySlots, total);
+                        recruit(myPlayerEmptySlotNumbers, emptySlots, total);
                     }
                     else
                     {
                         var randomNumber = RANDOM.Next(0, 2);
-                        recruit(randomNumber == 0 ? myPlayerEmptyCardIds : anotherPlayerEmptyCardIds, emptySlots, total);
+                        recruit(randomNumber == 0 ? myPlayerEmptySlotNumbers : anotherPlayerEmptySlotNumbers, emptySlots, total);
                     }
                     break;
                 }
