@@ -84,12 +84,12 @@ namespace EvtaRel.Duel.Action
             {
                 int cardId = duel.GetNextTokenId(this.playerNo);
 
-                var l = level;
-                if(l <= 0) { l = 1; }
+                var tokenLevel = level;
+                if(tokenLevel <= 0) { tokenLevel = 1; }
 
                 var cardData = duel.CardFactory.GetCardData(cardName);
 
-                card = new CardDesc(cardName, cardId, l, this.playerNo, cardData.cost, isToken : true);
+                card = new CardDesc(cardName, cardId, tokenLevel, this.playerNo, cardData.cost, isToken : true);
                 executions.Add(new RegisterTokenCard(this.playerNo, card));
             }
 

@@ -118,10 +118,10 @@ namespace EvtaRel.Duel.Scenario
             var list = new List<PlayCutsceneScript>();
             foreach (var action in Actions)
             {
-                var a = action as PlayCutsceneScript;
-                if (a != null)
+                var cutscene = action as PlayCutsceneScript;
+                if (cutscene != null)
                 {
-                    list.Add(a);
+                    list.Add(cutscene);
                 }
             }
 

@@ -18,8 +18,8 @@ namespace EvtaRel.Duel.Scenario.Condition
         {
             var player = duel.GetPlayer(PlayerNo);
             List<string> list = new List<string> { "LeaderDamaged" };
-            var t= player.UseCardRecords.Get(list);
-            return t > Damage;
+            var leaderDamage= player.UseCardRecords.Get(list);
+            return leaderDamage > Damage;
         }
     }
 }
