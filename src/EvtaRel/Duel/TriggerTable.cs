@@ -113,8 +113,8 @@ namespace EvtaRel.Duel
                     // looks up "triggerValue1Level2".
                     var propStr = char.ToLowerInvariant(cardValue[0]) + cardValue.Substring(1);
 
-                    var ret = string.Format("{0}Level{1}",propStr, level);
-                    var propInfo = typeof(CardData).GetProperty(ret);
+                    var propertyName = string.Format("{0}Level{1}",propStr, level);
+                    var propInfo = typeof(CardData).GetProperty(propertyName);
                     // A placeholder with no matching property is dropped from the result instead
                     // of being copied, so the key is missing from that level's set.
                     if (propInfo != null)
