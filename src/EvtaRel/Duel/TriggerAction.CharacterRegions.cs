@@ -509,8 +509,8 @@ namespace EvtaRel.Duel
                 // enhance parameters are parsed only in that branch.
                 if (cardData.currentAlias.Contains(exceptionAlias))
                 {
-                    string copy = parameters[ParamType.TransformTargetName.ToString()];
-                    executions.AddRange(TriggerHelper.ProcessTransformCharacter(duel, pno, sourceId, targetId, copy));
+                    string transformName = parameters[ParamType.TransformTargetName.ToString()];
+                    executions.AddRange(TriggerHelper.ProcessTransformCharacter(duel, pno, sourceId, targetId, transformName));
                 }
                 else
                 {
