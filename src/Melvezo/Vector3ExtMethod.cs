@@ -91,9 +91,9 @@ using global::UnityEngine;
 		public static Vector3 XZVectorRotate(this Vector3 v, float angle)
 		{
 			// Unlike Vector2ExtMethod.Rotate, the angle here is in radians.
-			float num = Mathf.Sin(angle);
-			float num2 = Mathf.Cos(angle);
-			return new Vector3(v.x * num2 - v.z * num, 0f, v.x * num + v.z * num2);
+			float sin = Mathf.Sin(angle);
+			float cos = Mathf.Cos(angle);
+			return new Vector3(v.x * cos - v.z * sin, 0f, v.x * sin + v.z * cos);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
