@@ -26,22 +26,22 @@ using global::UnityEngine;
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static float GetDpi(float defaultValue = 160f)
 		{
-			float num = 0f;
+			float dpi = 0f;
 			if (Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				num = ScreenEx.CalculateSpecialIphoneDpi();
+				dpi = ScreenEx.CalculateSpecialIphoneDpi();
 			}
 			// Zero or negative means unknown, so it falls back to Screen.dpi and then to
 			// defaultValue.
-			if (num <= 0f)
+			if (dpi <= 0f)
 			{
-				num = Screen.dpi;
+				dpi = Screen.dpi;
 			}
-			if (num <= 0f)
+			if (dpi <= 0f)
 			{
 				return defaultValue;
 			}
-			return num;
+			return dpi;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,8 +49,8 @@ using global::UnityEngine;
 		{
 			// Diagonal in pixels over dpi; 1080x1920 at 440 dpi gives about 2203 / 440 ≈ 5.0
 			// inches.
-			float val = Mathf.Sqrt((float)(ScreenEx.NativeWidth * ScreenEx.NativeWidth + ScreenEx.NativeHeight * ScreenEx.NativeHeight));
-			return val / ScreenEx.GetDpi(defaultDpi);
+			float diagonal = Mathf.Sqrt((float)(ScreenEx.NativeWidth * ScreenEx.NativeWidth + ScreenEx.NativeHeight * ScreenEx.NativeHeight));
+			return diagonal / ScreenEx.GetDpi(defaultDpi);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -62,8 +62,8 @@ using global::UnityEngine;
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static float CalculateDpi(float inch)
 		{
-			float num = Mathf.Sqrt((float)(ScreenEx.NativeWidth * ScreenEx.NativeWidth + ScreenEx.NativeHeight * ScreenEx.NativeHeight));
-			return num / inch;
+			float diagonal = Mathf.Sqrt((float)(ScreenEx.NativeWidth * ScreenEx.NativeWidth + ScreenEx.NativeHeight * ScreenEx.NativeHeight));
+			return diagonal / inch;
 		}
 	}
 }
