@@ -50,9 +50,9 @@ namespace Melvezo
 		public override int GetHashCode()
 		{
 			// Folds the high and low 32 bits together, e.g. raw 0x1_00000002 hashes to 1 ^ 2 = 3.
-			int num = (int)(raw >> 32);
-			int num2 = (int)raw;
-			return num ^ num2;
+			int high = (int)(raw >> 32);
+			int low = (int)raw;
+			return high ^ low;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
