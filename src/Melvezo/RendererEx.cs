@@ -48,9 +48,9 @@ using global::UnityEngine;
 			}
 			// A missing renderer is not an error here; children are still visited, so empty group
 			// nodes pass through.
-			for (int num = 0; num < tr.childCount; num++)
+			for (int i = 0; i < tr.childCount; i++)
 			{
-				Transform child = tr.GetChild(num);
+				Transform child = tr.GetChild(i);
 				SetSharedMaterialRecursive(child, mat);
 			}
 		}
@@ -63,9 +63,9 @@ using global::UnityEngine;
 			{
 				renderer.sortingOrder = order;
 			}
-			for (int num = 0; num < tr.childCount; num++)
+			for (int i = 0; i < tr.childCount; i++)
 			{
-				Transform child = tr.GetChild(num);
+				Transform child = tr.GetChild(i);
 				SetOrderRecursive(child, order);
 			}
 		}
@@ -80,9 +80,9 @@ using global::UnityEngine;
 				// physics.
 				renderer.sortingLayerName = layerName;
 			}
-			for (int num = 0; num < tr.childCount; num++)
+			for (int i = 0; i < tr.childCount; i++)
 			{
-				Transform child = tr.GetChild(num);
+				Transform child = tr.GetChild(i);
 				SetLayerRecursive(child, layerName);
 			}
 		}
@@ -103,14 +103,14 @@ using global::UnityEngine;
 		public static void SetOrderFromZRecursive(Transform tr, float multiplier)
 		{
 			Renderer renderer = tr.GetComponent<Renderer>();
-			int num = 0;
+			int i = 0;
 			if (renderer != null)
 			{
 				renderer.sortingOrder = (int)(tr.position.z * multiplier);
 			}
-			for (; num < tr.childCount; num++)
+			for (; i < tr.childCount; i++)
 			{
-				Transform child = tr.GetChild(num);
+				Transform child = tr.GetChild(i);
 				RendererEx.SetOrderFromZRecursive(child, multiplier);
 			}
 		}
