@@ -33,60 +33,60 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Add(TKey1 k1, TKey2 k2, TKey3 k3, TValue value)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
-				dictionary = new Dictionary<TKey2, TKey3, TValue>();
-				Raw.Add(k1, dictionary);
+				inner = new Dictionary<TKey2, TKey3, TValue>();
+				Raw.Add(k1, inner);
 			}
 			// The returned flag comes from the nested table's AddOrUpdate.
-			return dictionary.Add(k2, k3, value);
+			return inner.Add(k2, k3, value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Remove(TKey1 k1, TKey2 k2, TKey3 k3)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return false;
 			}
 			// The nested table is kept after removal, even when empty.
-			return dictionary.Remove(k2, k3);
+			return inner.Remove(k2, k3);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Contains(TKey1 k1, TKey2 k2, TKey3 k3)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return false;
 			}
-			return dictionary.Contains(k2, k3);
+			return inner.Contains(k2, k3);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool TryGetValue(TKey1 k1, TKey2 k2, TKey3 k3, out TValue value)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				value = default(TValue);
 				return false;
 			}
-			return dictionary.TryGetValue(k2, k3, out value);
+			return inner.TryGetValue(k2, k3, out value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public TValue GetOrDefault(TKey1 k1, TKey2 k2, TKey3 k3)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return default(TValue);
 			}
-			return dictionary.GetOrDefault(k2, k3);
+			return inner.GetOrDefault(k2, k3);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -98,9 +98,9 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetCount(TKey1 k1)
 		{
-			Dictionary<TKey2, TKey3, TValue> dictionary = Raw.GetOrDefault(k1);
+			Dictionary<TKey2, TKey3, TValue> inner = Raw.GetOrDefault(k1);
 			// Gives the number of distinct second keys under k1, not the number of stored values.
-			return (dictionary != null) ? dictionary.Count : 0;
+			return (inner != null) ? inner.Count : 0;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

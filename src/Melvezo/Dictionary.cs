@@ -38,61 +38,61 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Add(TKey1 k1, TKey2 k2, TValue value)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
-				dictionary = new Dictionary<TKey2, TValue>(secondKeyComparer);
+				inner = new Dictionary<TKey2, TValue>(secondKeyComparer);
 				// Raw.Add is safe here because GetOrDefault just showed the key is absent.
-				Raw.Add(k1, dictionary);
+				Raw.Add(k1, inner);
 			}
-			return dictionary.AddOrUpdate(k2, value);
+			return inner.AddOrUpdate(k2, value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Remove(TKey1 k1, TKey2 k2)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return false;
 			}
 			// Leaves the inner map in Raw even when it becomes empty, so Count and enumeration
 			// still include this first key.
-			return dictionary.Remove(k2);
+			return inner.Remove(k2);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Contains(TKey1 k1, TKey2 k2)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return false;
 			}
-			return dictionary.ContainsKey(k2);
+			return inner.ContainsKey(k2);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool TryGetValue(TKey1 k1, TKey2 k2, out TValue value)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				value = default(TValue);
 				return false;
 			}
-			return dictionary.TryGetValue(k2, out value);
+			return inner.TryGetValue(k2, out value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public TValue GetOrDefault(TKey1 k1, TKey2 k2)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			if (dictionary == null)
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			if (inner == null)
 			{
 				return default(TValue);
 			}
-			return dictionary.GetOrDefault(k2);
+			return inner.GetOrDefault(k2);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -112,8 +112,8 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetCount(TKey1 k1)
 		{
-			Dictionary<TKey2, TValue> dictionary = Raw.GetOrDefault(k1);
-			return (dictionary != null) ? dictionary.Count : 0;
+			Dictionary<TKey2, TValue> inner = Raw.GetOrDefault(k1);
+			return (inner != null) ? inner.Count : 0;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
