@@ -135,8 +135,8 @@ namespace Melvezo {
 
 		private void ReplaceModules() {
 			while (true) {
-				Dictionary<string, Type> dictionary = this.Catalog.ImplementedTypes [typeof(IModule)];
-				foreach (var _kv in dictionary) {
+				Dictionary<string, Type> moduleTypes = this.Catalog.ImplementedTypes [typeof(IModule)];
+				foreach (var _kv in moduleTypes) {
 					Type type = _kv.Value;
 					while (true) {
 						// Only modules already registered under the type's full name are replaced;
