@@ -31,22 +31,22 @@ namespace Melvezo {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object Invoke<T1>(object obj, T1 arg1) => this.Method.Invoke(obj, new object[1]
     {
-      (object) arg1
+      arg1
     });
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object Invoke<T1, T2>(object obj, T1 arg1, T2 arg2) => this.Method.Invoke(obj, new object[2]
     {
-      (object) arg1,
-      (object) arg2
+      arg1,
+      arg2
     });
     
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object Invoke<T1, T2, T3>(object obj, T1 arg1, T2 arg2, T3 arg3) => this.Method.Invoke(obj, new object[3]
     {
-      (object) arg1,
-      (object) arg2,
-      (object) arg3
+      arg1,
+      arg2,
+      arg3
     });
   }
 }
