@@ -29,9 +29,9 @@ using global::UnityEngine;
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Approximately(this Vector2 lhs, Vector2 rhs, float epsilon)
 		{
-			Vector2 vector2 = lhs - rhs;
+			Vector2 difference = lhs - rhs;
 			// This is a per-axis box test, not a distance test; (eps, eps) still passes.
-			return -epsilon <= vector2.x && vector2.x <= epsilon && -epsilon <= vector2.y && vector2.y <= epsilon;
+			return -epsilon <= difference.x && difference.x <= epsilon && -epsilon <= difference.y && difference.y <= epsilon;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -59,9 +59,9 @@ using global::UnityEngine;
 			Vector2 result = default(Vector2);
 			// The angle is in degrees and a positive value turns counterclockwise; (1, 0) rotated
 			// 90 gives about (0, 1).
-			float angle2 = angle * ((float)Math.PI / 180f);
-			float sin = Mathf.Sin(angle2);
-			float cos = Mathf.Cos(angle2);
+			float radians = angle * ((float)Math.PI / 180f);
+			float sin = Mathf.Sin(radians);
+			float cos = Mathf.Cos(radians);
 			result.x = v.x * cos + v.y * (0f - sin);
 			result.y = v.x * sin + v.y * cos;
 			return result;
