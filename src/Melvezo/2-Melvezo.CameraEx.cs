@@ -9,23 +9,23 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Vector3 WorldToGuiPoint(this Camera camera, Vector3 position)
 		{
-			Vector3 pos3 = camera.WorldToScreenPoint(position);
+			Vector3 screenPoint = camera.WorldToScreenPoint(position);
 			// Screen y counts from the bottom and GUI y from the top. With height 1080, screen y
 			// 100 becomes 980. z is left as given.
-			pos3.y = Screen.height - pos3.y;
+			screenPoint.y = Screen.height - screenPoint.y;
 
-			return pos3;
+			return screenPoint;
 		}
 
 		//-1 ~ 1
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Vector3 WorldToExtendedViewportPoint(this Camera camera, Vector3 position)
 		{
-			Vector3 pos3 = camera.WorldToViewportPoint(position);
+			Vector3 viewportPoint = camera.WorldToViewportPoint(position);
 			// Maps viewport 0..1 to -1..1: 0.75 becomes 0.5. z is left as given.
-			pos3.x = pos3.x * 2.0f - 1.0f;
-			pos3.y = pos3.y * 2.0f - 1.0f;
-			return pos3;
+			viewportPoint.x = viewportPoint.x * 2.0f - 1.0f;
+			viewportPoint.y = viewportPoint.y * 2.0f - 1.0f;
+			return viewportPoint;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
