@@ -26,10 +26,10 @@ namespace Melvezo
             }
 
             // Outside the editor this is the only lookup.
-            EntityBase result2 = GameSystem.AssemblyCatalog.Create<EntityBase>(typeName);
-            if (result2 != null)
+            EntityBase entity = GameSystem.AssemblyCatalog.Create<EntityBase>(typeName);
+            if (entity != null)
             {
-                return result2;
+                return entity;
             }
 
             // A failed lookup is logged once here, so the overloads below return null without
