@@ -514,15 +514,15 @@ namespace Melvezo
 
       // Scene objects are never given a missing component; a missing one is logged and the member
       // is left unset.
-      var com2 = go.GetComponent(info.TargetType);
+      var component = go.GetComponent(info.TargetType);
 
-      if (com2 == null)
+      if (component == null)
       {
         Debug.LogError($"{nameof( AssetInjector )}.{nameof( InjectSceneObj )}(): Can't find the Component: {info.Member.DumpString()} / {info.Attr.Path}");
         return;
       }
 
-      SetValue(info, obj, com2);
+      SetValue(info, obj, component);
     }
 
 
