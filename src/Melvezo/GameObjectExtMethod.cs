@@ -211,8 +211,7 @@ namespace Melvezo
 
             // Returns null when the child exists but has no component of that type, so callers
             // cannot tell the two cases apart.
-            var component = child.GetComponent(type);
-            return component;
+            return child.GetComponent(type);
         }
 
         /// <summary>
@@ -240,8 +239,7 @@ namespace Melvezo
 
             // Same as above: a null result can mean either that the path is missing or that the
             // component is missing.
-            var component = child.GetComponent(type);
-            return component;
+            return child.GetComponent(type);
         }
 
         /// <summary>
