@@ -31,8 +31,7 @@ namespace Melvezo
 
             var contentLengthHeader = response.GetFirstHeaderValue("content-length");
             // -1 means unknown: null response, missing header, or a value that does not parse.
-            var contentLength = contentLengthHeader.ToInt(-1);
-            return contentLength;
+            return contentLengthHeader.ToInt(-1);
         }
 
         public static bool StatusCodeOK([CanBeNull] this HTTPResponse response)
