@@ -9,8 +9,7 @@ namespace Melvezo
 		public static int FromByte(byte b3, byte b2, byte b1, byte b0)
 		{
 			// b3 lands in the sign bit, so b3 of 0x80 or more gives a negative int.
-			int hex = (b3 << 24) | (b2 << 16) | (b1 << 8) | (b0 << 0);
-			return hex;
+			return (b3 << 24) | (b2 << 16) | (b1 << 8) | (b0 << 0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -22,8 +21,7 @@ namespace Melvezo
 				throw new System.Exception("buf.Length should be 4: " + buf.Length);
 			}
 
-			int len = ((buf[3] << 24) | (buf[2] << 16) | (buf[1] << 8) | (buf[0]));
-			return len;
+			return ((buf[3] << 24) | (buf[2] << 16) | (buf[1] << 8) | (buf[0]));
 		}
 
 		/// <summary>
@@ -38,8 +36,7 @@ namespace Melvezo
 			}
 
 			// buf[offset] is the lowest byte: {0x78,0x56,0x34,0x12} gives 0x12345678.
-			int len = ((buf[offset + 3] << 24) | (buf[offset + 2] << 16) | (buf[offset + 1] << 8) | (buf[offset + 0]));
-			return len;
+			return ((buf[offset + 3] << 24) | (buf[offset + 2] << 16) | (buf[offset + 1] << 8) | (buf[offset + 0]));
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace Melvezo
 		public static uint FromByte(byte b3, byte b2, byte b1, byte b0)
 		{
 			// The uint cast keeps all 32 bits, so b3 of 0x80 or more stays positive.
-			uint hex = (uint)((b3 << 24) | (b2 << 16) | (b1 << 8) | (b0 << 0));
-			return hex;
+			return (uint)((b3 << 24) | (b2 << 16) | (b1 << 8) | (b0 << 0));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
