@@ -194,8 +194,7 @@ namespace Melvezo
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Entry Spawn()
 		{
-			Entry ret = (pool.Count > 0) ? pool.RemoveLast() : new Entry();
-			return ret;
+			return (pool.Count > 0) ? pool.RemoveLast() : new Entry();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -99,8 +99,7 @@ namespace Melvezo
             if (pool.Count == 0)
                 return Activator.CreateInstance(t);
 
-            object obj = pool.RemoveLast<object>();
-            return obj;
+            return pool.RemoveLast<object>();
         }
 
         //! Despawn object and push it into the Pool
