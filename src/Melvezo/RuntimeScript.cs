@@ -201,8 +201,7 @@ namespace Melvezo
 		{
 			Assembly assembly = GameSystem.RuntimeAssembly.Catalog.Assembly;
 			// GetType with false returns null instead of throwing when the name is absent.
-			var type = assembly.GetType(typeName, false);
-			return type;
+			return assembly.GetType(typeName, false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
