@@ -48,7 +48,7 @@ namespace Melvezo
                 uint org = bitPacks[int_index];
                 // Clears the target bit, then ORs in the new value, so no other bit in the pack
                 // changes.
-                uint bit = (uint)0x80000000 >> (int)(index & PACK_MODMASK);
+                uint bit = 0x80000000 >> (int)(index & PACK_MODMASK);
                 uint mask_reset = ~bit;
                 uint mask_value = value ? 0xFFFFFFFF : 0;
 
@@ -86,21 +86,21 @@ namespace Melvezo
         public bool Get(int i)
         {
             uint val = bitPacks[i >> PACK_SHIFT];
-            uint bit = (uint)0x80000000 >> (int)(i & PACK_MODMASK);
+            uint bit = 0x80000000 >> (int)(i & PACK_MODMASK);
             return 0 != (val & bit);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Set(int i)
         {
-            uint bit = (uint)0x80000000 >> (i & (int)PACK_MODMASK);
+            uint bit = 0x80000000 >> (i & (int)PACK_MODMASK);
             bitPacks[i >> PACK_SHIFT] |= bit;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Reset(int i)
         {
-            uint bit = (uint)0x80000000 >> (i & (int)PACK_MODMASK);
+            uint bit = 0x80000000 >> (i & (int)PACK_MODMASK);
             bitPacks[i >> PACK_SHIFT] &= ~bit;
         }
 
@@ -108,7 +108,7 @@ namespace Melvezo
         public bool Toggle(int i)
         {
             int barrIndex = i >> PACK_SHIFT;
-            uint bit = (uint)0x80000000 >> (i & (int)PACK_MODMASK);
+            uint bit = 0x80000000 >> (i & (int)PACK_MODMASK);
             bitPacks[barrIndex] ^= bit;
 
             // Returns the bit's state after it has been flipped.
