@@ -362,7 +362,7 @@ namespace Melvezo {
 						LocalPath = file.FullPath,
 						OnProgress = OnProgress,
 					};
-					loadReq.TimeoutSecond = Mathf.Max(60, file.Size / (30 * 1024));
+					loadReq.TimeoutSecond = Mathf.Max(60, file.Size / (30 * Constant.KILO));
 					yield return WaitFor.Reply(loadReq);
 					if (!loadReq.Success) {
 						Debug.LogError($"LoadingChore.DownloadContents(): Connection Failed: {file.FullPath}");
