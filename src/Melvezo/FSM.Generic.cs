@@ -232,7 +232,7 @@ namespace Melvezo
 			// treating the chain as a loop, and still returns true.
 			for (var i = 0; this.reservedStateInt != this.nextStateInt; )
 			{
-				if (++i > 100)
+				if (++i > MAX_CONT_SWITCHING)
 				{
 					Debug.LogError("FSM.CheckNextState(): Infinite switching detected.");
 					return true; //Fail.
