@@ -49,7 +49,7 @@ namespace Melvezo
                 value = Number.Clamp(
                     0,
                     value,
-                    10000
+                    (int)HandlerPriority.Last
                 );
                 this.SetInt(Flag.PriorityMask, value, 0);
             }
