@@ -182,7 +182,7 @@ namespace Melvezo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool RegisterAxis(JoystickAxisRaw axisRaw, JoystickAxis axis, JoystickButton positive = JoystickButton.None, JoystickButton negative = JoystickButton.None, float deadZone = 0.19f) // Axes
+        public bool RegisterAxis(JoystickAxisRaw axisRaw, JoystickAxis axis, JoystickButton positive = JoystickButton.None, JoystickButton negative = JoystickButton.None, float deadZone = DEAD_ZONE_DEFAULT) // Axes
         {
             AxisInfo info = FindAxis(axis);
 
