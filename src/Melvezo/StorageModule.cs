@@ -43,7 +43,7 @@ namespace Melvezo {
 		public T Storage { get; private set; }
 
 		public const float DEFAULT_SAVE_LINGER_TIME = 3f;
-		public float SaveLingerTime = 3f;
+		public float SaveLingerTime = DEFAULT_SAVE_LINGER_TIME;
 		
 		private bool saveRequested;
 		private float saveRequestTime;
