@@ -43,9 +43,9 @@ namespace Melvezo {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Set(T value) {
       if (!this.IsConcreteDelegate) {
-        this.MemberInfo.SetValue(this.Target, (object) value);
+        this.MemberInfo.SetValue(this.Target, value);
       } else {
-        object obj = DelegateEx.Convert(this.MemberType, (object) value);
+        object obj = DelegateEx.Convert(this.MemberType, value);
         this.MemberInfo.SetValue(this.Target, obj);
       }
     }
@@ -59,10 +59,10 @@ namespace Melvezo {
       // Accepted bodies are a plain member access, or a Convert wrapping a method call. Any other
       // shape throws.
       if (body.NodeType == ExpressionType.MemberAccess) {
-        this.SetExpression((object) body as MemberExpression);
+        this.SetExpression(body as MemberExpression);
       } else {
         if (body.NodeType != ExpressionType.Convert) {
-          throw new Exception("Invalid Expression: " + (object) body.NodeType);
+          throw new Exception("Invalid Expression: " + body.NodeType);
         }
 
         this.ParseConvert(body);
