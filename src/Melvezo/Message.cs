@@ -182,13 +182,13 @@ namespace Melvezo {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedDispatch(float delay, object filter = null)
         {
-            DelayedQueue.EnqueueDispatch(delay, (object)null, this, filter);
+            DelayedQueue.EnqueueDispatch(delay, null, this, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedDispatch(DateTime targetTime, object filter = null)
         {
-            DelayedQueue.EnqueueDispatch(targetTime, (object)null, this, filter);
+            DelayedQueue.EnqueueDispatch(targetTime, null, this, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -233,14 +233,14 @@ namespace Melvezo {
         public void DelayedDispatchResult(bool success, float delay, object filter = null)
         {
             Success = success;
-            DelayedQueue.EnqueueDispatch(delay, (object)null, (MessageBase)this, filter);
+            DelayedQueue.EnqueueDispatch(delay, null, this, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedDispatchResult(bool success, DateTime targetTime, object filter = null)
         {
             Success = success;
-            DelayedQueue.EnqueueDispatch(targetTime, (object)null, (MessageBase)this, filter);
+            DelayedQueue.EnqueueDispatch(targetTime, null, this, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -311,25 +311,25 @@ namespace Melvezo {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedRequest<T>(float delay, Action<T> replyHandler, object filter = null) where T : RequestBase
         {
-            DelayedQueue.EnqueueRequestWithHandler(delay, (object)null, this, (Delegate)replyHandler, filter);
+            DelayedQueue.EnqueueRequestWithHandler(delay, null, this, replyHandler, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedRequest(float delay, object replayAs, object filter = null)
         {
-            DelayedQueue.EnqueueRequest(delay, (object)null, this, replayAs, filter);
+            DelayedQueue.EnqueueRequest(delay, null, this, replayAs, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedRequest<T>(DateTime targetTime, Action<T> replyHandler, object filter = null) where T : RequestBase
         {
-            DelayedQueue.EnqueueRequestWithHandler(targetTime, (object)null, this, (Delegate)replyHandler, filter);
+            DelayedQueue.EnqueueRequestWithHandler(targetTime, null, this, replyHandler, filter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedRequest(DateTime targetTime, object replyAs, object filter = null)
         {
-            DelayedQueue.EnqueueRequest(targetTime, (object)null, this, replyAs, filter);
+            DelayedQueue.EnqueueRequest(targetTime, null, this, replyAs, filter);
         }
 
         /// <summary>
