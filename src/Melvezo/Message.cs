@@ -377,14 +377,14 @@ namespace Melvezo {
         public void DelayedReplyResult(bool success, float delay)
         {
             Success = success;
-            DelayedQueue.EnqueueReply(delay, (RequestBase)this);
+            DelayedQueue.EnqueueReply(delay, this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DelayedReplyResult(bool success, DateTime targetTime)
         {
             Success = success;
-            DelayedQueue.EnqueueReply(targetTime, (RequestBase)this);
+            DelayedQueue.EnqueueReply(targetTime, this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
