@@ -100,10 +100,10 @@ namespace Melvezo
 				}
 
 				// 세부 차이 발생?
-				var _rslt = lhs.Parts[i].CompareTo(rhs.Parts[i]);
-				if (_rslt != 0)
+				var comparison = lhs.Parts[i].CompareTo(rhs.Parts[i]);
+				if (comparison != 0)
 				{
-					return _rslt;
+					return comparison;
 				}
 			}
 
@@ -158,10 +158,10 @@ namespace Melvezo
 				}
 
 				// 세부 차이 발생?
-				var _rslt = lhs.Numbers[i].CompareTo(rhs.Numbers[i]);
-				if (_rslt != 0)
+				var comparison = lhs.Numbers[i].CompareTo(rhs.Numbers[i]);
+				if (comparison != 0)
 				{
-					return _rslt;
+					return comparison;
 				}
 			}
 
