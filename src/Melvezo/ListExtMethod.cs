@@ -25,9 +25,9 @@ namespace Melvezo
         }
 		public static T RemoveLast<T>(this List<T> list)
 		{
-			T rslt = list[list.Count - 1];
+			T last = list[list.Count - 1];
 			list.RemoveAt(list.Count - 1);
-			return rslt;
+			return last;
 		}
 
 		/// <summary>
