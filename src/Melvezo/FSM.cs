@@ -195,7 +195,7 @@ namespace Melvezo
                 for (int i = 0; i < methods.Length; ++i)
                 {
                     var methodInfo = methods[i];
-                    var attrs = RetrieveFSMAttrbute(methodInfo);
+                    var attrs = RetrieveFSMAttribute(methodInfo);
                     if (attrs == null || attrs.Length == 0)  // is FSM Handler Method?
                         continue;
 
@@ -318,7 +318,7 @@ namespace Melvezo
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        FSMAttribute[] RetrieveFSMAttrbute(MethodInfo methodInfo)
+        FSMAttribute[] RetrieveFSMAttribute(MethodInfo methodInfo)
         {
             var attrs = methodInfo.GetCustomAttributes(typeof(FSMAttribute), false) as FSMAttribute[];
             if (attrs.Length == 0)
