@@ -118,16 +118,16 @@ namespace Melvezo
 			var gameObj = FindTarget();
 			if (gameObj != null)
 			{
-				var r = gameObj.transform;
-				var t = transform;
+				var newParent = gameObj.transform;
+				var tr = transform;
 				// Iterates backwards because each SetParent removes the child from this transform
 				// and shifts the indices of later children.
-				for (int i = t.childCount - 1; i >= 0; i--)
+				for (int i = tr.childCount - 1; i >= 0; i--)
 				{
-					var childTr = t.GetChild(i);
+					var childTr = tr.GetChild(i);
 					// worldPositionStays is false, so children keep their local position, rotation
 					// and scale relative to the new parent.
-					childTr.SetParent(r, false);
+					childTr.SetParent(newParent, false);
 				}
 			}
 			else
