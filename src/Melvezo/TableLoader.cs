@@ -115,12 +115,12 @@ namespace Melvezo
 
         protected List<string> ReadStringList(string value)
         {
-            var arrays = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
-            var list = new List<string>(arrays.Length);
-            for (int i = 0; i < arrays.Length; ++i)
+            var tokens = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+            var list = new List<string>(tokens.Length);
+            for (int i = 0; i < tokens.Length; ++i)
             {
-                var array = arrays[i];
-                list.Add(array.Trim());
+                var token = tokens[i];
+                list.Add(token.Trim());
             }
 
             return list;
@@ -128,12 +128,12 @@ namespace Melvezo
 
         protected HashSet<string> ReadStringSet(string value)
         {
-            var arrays = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+            var tokens = value.Split(Separator.BAR_SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
             var set = new HashSet<string>();
-            for (int i = 0; i < arrays.Length; ++i)
+            for (int i = 0; i < tokens.Length; ++i)
             {
-                var array = arrays[i];
-                set.Add(array.Trim());
+                var token = tokens[i];
+                set.Add(token.Trim());
             }
 
             return set;
