@@ -11,7 +11,7 @@ namespace Melvezo
 		public static bool CordAwareDispatch;
 
 		[DebuggerBrowsable (DebuggerBrowsableState.Never)]
-		static bool oku;
+		static bool debugMode;
 
 		/// <summary>
 		/// DebugMode is set once, when the type is first used, and stays false unless SUF_DEBUG is
@@ -28,13 +28,13 @@ namespace Melvezo
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			get
 			{
-				return oku;
+				return debugMode;
 			}
 
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			private set
 			{
-				oku = value;
+				debugMode = value;
 			}
 		}
 
