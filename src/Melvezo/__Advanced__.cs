@@ -269,11 +269,11 @@ namespace Melvezo
 		/// </summary>
 		public Type Type
 		{
-			get { return obs; }
-			private set { obs = value; }
+			get { return valueType; }
+			private set { valueType = value; }
 		}
 		[DebuggerBrowsable( DebuggerBrowsableState.Never )]
-		private Type obs;
+		private Type valueType;
 		
 		public bool IsEnum { get { return Type.IsEnum; } }
 		
