@@ -71,7 +71,7 @@ namespace Melvezo
 		/// True only while EndState is being routed during a switch. It lets Cleanup skip sending a
 		/// second EndState.
 		/// </summary>
-		private bool isSwtichingInEndState;
+		private bool isSwitchingInEndState;
 		private Dictionary<Type, StateHandler> eventToStateHandler = new Dictionary<Type, StateHandler>();
 		private Dictionary<int, Func<Updating, IEnumerator>> stateIntToFactory = new Dictionary<int, Func<Updating, IEnumerator>>();
 		private Dictionary<int, List<DispatcherHandler>> stateIntToHandlers = new Dictionary<int, List<DispatcherHandler>>();
@@ -121,7 +121,7 @@ namespace Melvezo
 
 			// The condition is false only while a switch is inside EndState routing. Cleanup
 			// called from an EndState handler therefore does not route EndState again.
-			if (this.isSwitching == false || isSwtichingInEndState == false)
+			if (this.isSwitching == false || isSwitchingInEndState == false)
 			{
 				if (advanceToEndState)
 					Route(Singleton<EndState>.Single);
@@ -267,7 +267,7 @@ namespace Melvezo
 				isSwitching = true;
 
 				//END CURRENT STATE
-				isSwtichingInEndState = true;
+				isSwitchingInEndState = true;
 				Route(Singleton<EndState>.Single);
 				if (IsInitialized == false)
 					break;
@@ -287,7 +287,7 @@ namespace Melvezo
 				if (doUnregRegNot == false)
 					Register();
 				ResetStateBeginTime();
-				isSwtichingInEndState = false;
+				isSwitchingInEndState = false;
 				Route(Singleton<BeginState>.Single);
 
 				//SWITCH COMPLETED
