@@ -550,28 +550,28 @@ namespace Melvezo
                 return false;
             }
 
-            var v = this.signalMap.GetOrDefault(signal);
-            if (v == null)
+            var waiters = this.signalMap.GetOrDefault(signal);
+            if (waiters == null)
             {
                 return false;
             }
 
-            bool r = v.Remove(chore);
+            bool removed = waiters.Remove(chore);
             // When the last waiter leaves a non-sharable signal, the signal itself is cancelled;
             // the now-empty list stays in signalMap.
-            if (v.Count == 0 && !signal.IsSharable)
+            if (waiters.Count == 0 && !signal.IsSharable)
             {
                 signal.Cancel();
             }
 
-            return r;
+            return removed;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool RemoveFromSyncSignalMap(Chore chore)
         {
             bool ret = false;
-            ChoreSignal hasSignalMap = null;
+            ChoreSignal signalToCancel = null;
 
             var signal = chore.Signal;
             lock (this.lockObj)
@@ -581,24 +581,24 @@ namespace Melvezo
                     return this.syncedChores.Remove(chore);
                 }
 
-                var v = this.syncSignalMap.GetOrDefault(signal);
-                if (v == null)
+                var waiters = this.syncSignalMap.GetOrDefault(signal);
+                if (waiters == null)
                 {
                     return this.syncedChores.Remove(chore);
                 }
 
-                ret = v.Remove(chore);
-                if (v.Count == 0 && !signal.IsSharable)
+                ret = waiters.Remove(chore);
+                if (waiters.Count == 0 && !signal.IsSharable)
                 {
                     // The signal is only recorded inside the lock and cancelled after it is
                     // released, so Cancel never runs while lockObj is held.
-                    hasSignalMap = signal;
+                    signalToCancel = signal;
                 }
             }
 
-            if (hasSignalMap != null)
+            if (signalToCancel != null)
             {
-                hasSignalMap.Cancel();
+                signalToCancel.Cancel();
             }
 
             return ret;
