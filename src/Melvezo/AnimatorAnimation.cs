@@ -1552,9 +1552,9 @@ namespace Melvezo
 				{
 					// Fade-out starts at Length minus FadeOutRange. Example: Length 3 and
 					// FadeOutRange 1 start at 2, and a CurrentTime of 2.5 gives a factor of 0.5.
-					var st = Length - FadeOutRange;
-					if (st <= CurrentTime)
-						return 1 - Mathf.Clamp01((CurrentTime - st) / FadeOutRange);
+					var fadeOutStart = Length - FadeOutRange;
+					if (fadeOutStart <= CurrentTime)
+						return 1 - Mathf.Clamp01((CurrentTime - fadeOutStart) / FadeOutRange);
 				}
 
 				// 判断是否目标权重
