@@ -63,7 +63,7 @@ namespace Melvezo
             trackerIdLock = new object();
             trackerIdUsed = new List<bool>();
             // The list is filled to 16 slots, and AcquireTrackerId never grows it past that.
-            trackerIdUsed.Fill(16);
+            trackerIdUsed.Fill(MessageCore.TRACKER_ID_COUNT);
 
             // 0 is reserved for uninitialized channels
             trackerIdUsed[0] = true;
