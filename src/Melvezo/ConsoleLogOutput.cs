@@ -264,7 +264,7 @@ namespace Melvezo
 				return;
 			}
 
-			Win32.ShowWindow(consoleHandle, 5);
+			Win32.ShowWindow(consoleHandle, Win32.SW_SHOW);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
