@@ -67,8 +67,7 @@ namespace ZenviRen.DuelScene
                 // Created lazily. It sits right after the OpponentDetailCardShow sibling in the
                 // front layers, so drawn dummy cards draw above that object. It copies this hand's
                 // local transform so the dummies share the hand's coordinate frame.
-                bool flag = this.handDrawRoot == null;
-                if (flag)
+                if (this.handDrawRoot == null)
                 {
                     GameObject gameObject = new GameObject("HandDrawRoot", new Type[]
                     {
@@ -122,35 +121,30 @@ namespace ZenviRen.DuelScene
 
         private void Update()
         {
-            bool flag = !DB.IsInitialized;
-            if (!flag)
+            if (DB.IsInitialized)
             {
                 this.CurrentGlowTime += Time.deltaTime;
                 // GlowTime is one half-cycle. Each time the elapsed time passes it, the time wraps
                 // and IsAtBackCycle flips, so the flag alternates once per GlowTime.
-                bool flag2 = this.CurrentGlowTime / PresentationDataRepository.Data.PlayerHand.GlowTime > 1f;
-                if (flag2)
+                if (this.CurrentGlowTime / PresentationDataRepository.Data.PlayerHand.GlowTime > 1f)
                 {
                     this.CurrentGlowTime %= PresentationDataRepository.Data.PlayerHand.GlowTime;
                     this.IsAtBackCycle = !this.IsAtBackCycle;
                 }
                 // Draws are spaced AddMyHandCardDuration apart. The delay is only set when more
                 // draws are still queued, so a draw into an empty queue starts on the next frame.
-                bool flag3 = this.drawDelay > 0f;
-                if (flag3)
+                if (this.drawDelay > 0f)
                 {
                     this.drawDelay -= Time.deltaTime;
                 }
                 else
                 {
-                    bool flag4 = this.drawCardQueue.Count > 0;
-                    if (flag4)
+                    if (this.drawCardQueue.Count > 0)
                     {
                         MyPlayerHandBehaviour.DrawParameter drawParameter = this.drawCardQueue.Dequeue();
                         // Hidden cards in observe mode use the face-down path, unless the observer
                         // is allowed to see the hand.
-                        bool flag5 = this.Module.IsObserveMode && !drawParameter.CardDesc.IsVisible && !this.Module.IsObserveModeShowHand;
-                        if (flag5)
+                        if (this.Module.IsObserveMode && !drawParameter.CardDesc.IsVisible && !this.Module.IsObserveModeShowHand)
                         {
                             this.DrawCardObserve(drawParameter.CardDesc, drawParameter.LibraryCount, drawParameter.Index, drawParameter.AddedCard, drawParameter.Sound);
                         }
@@ -158,8 +152,7 @@ namespace ZenviRen.DuelScene
                         {
                             this.DrawCardInternal(drawParameter.CardDesc, drawParameter.LibraryCount, drawParameter.Index, drawParameter.AddedCard, drawParameter.Sound);
                         }
-                        bool flag6 = this.drawCardQueue.Count > 0;
-                        if (flag6)
+                        if (this.drawCardQueue.Count > 0)
                         {
                             this.drawDelay = PresentationDataRepository.Data.PlayerHand.AddMyHandCardDuration;
                         }
@@ -209,8 +202,7 @@ namespace ZenviRen.DuelScene
             this.cards.Add(behaviour);
             float cardScale = PresentationDataRepository.Data.PlayerHand.CardScale;
             Vector3 vector = this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null);
-            bool flag2 = showAnimation;
-            if (flag2)
+            if (showAnimation)
             {
                 // With animation, the card starts a quarter of the screen height below its slot
                 // and then rises into it.
@@ -227,8 +219,7 @@ namespace ZenviRen.DuelScene
                 DuelFlag = DuelFlag.UseHandCardEffect
             };
             // If the flag query fails, the card shows its info normally.
-            bool flag = askFlag.Query(null) && askFlag.HasFlag;
-            if (flag)
+            if (askFlag.Query(null) && askFlag.HasFlag)
             {
                 componentInChildren.SetVisibleCardInfo(false);
                 GameObject gameObject2 = EffectPrefabPool.Spawn("Prefabs/FX/Fx_Handcard_Mask_001", componentInChildren.gameObject.FindChild("temporary").transform, null);
@@ -238,8 +229,7 @@ namespace ZenviRen.DuelScene
             }
             // The new card is excluded here because it has its own tween to the same slot.
             this.RearrangeAll(behaviour, null);
-            bool flag3 = showAnimation;
-            if (flag3)
+            if (showAnimation)
             {
                 Sequence sequence = DOTween.Sequence();
                 Tweener tweener = gameObject.transform.DOLocalMove(vector, PresentationDataRepository.Data.PlayerHand.NoLibraryDuration, false).SetEase(PresentationDataRepository.Data.PlayerHand.NoLibraryEase);
@@ -289,8 +279,7 @@ namespace ZenviRen.DuelScene
             gameObject.SetActive(false);
             // onInit is called twice, first with the holder and then with the dummy, so callers
             // must accept either object.
-            bool flag = onInit != null;
-            if (flag)
+            if (onInit != null)
             {
                 onInit(holder);
             }
@@ -302,8 +291,7 @@ namespace ZenviRen.DuelScene
             dummy.transform.SetAsFirstSibling();
             CardView dummyCardView = this.CreateDummyCard(cardDesc, cardData, dummy.transform);
             dummy.SetActive(false);
-            bool flag2 = onInit != null;
-            if (flag2)
+            if (onInit != null)
             {
                 onInit(dummy);
             }
@@ -322,15 +310,13 @@ namespace ZenviRen.DuelScene
             sequence.AppendIntervalFix(removeDelay.HasValue ? removeDelay.Value : 1f);
             sequence.AppendCallbackFix(delegate()
             {
-                bool flag6 = onComplete != null;
-                if (flag6)
+                if (onComplete != null)
                 {
                     onComplete();
                 }
                 UnityEngine.Object.Destroy(dummy);
                 UnityEngine.Object.Destroy(holder);
-                bool flag7 = isRemove;
-                if (flag7)
+                if (isRemove)
                 {
                     PlayableDirectorHelper playableDirectorHelper = DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_CardDestroy", this.frontLayersCanvas.transform, null, null, true);
                     RectTransform orAddComponent = playableDirectorHelper.GetOrAddComponent<RectTransform>();
@@ -350,8 +336,7 @@ namespace ZenviRen.DuelScene
         {
             foreach (HandCardBehaviour handCardBehaviour in this.cards)
             {
-                bool flag = handCardBehaviour.CardId == cardId;
-                if (flag)
+                if (handCardBehaviour.CardId == cardId)
                 {
                     return handCardBehaviour.IsAboveHand;
                 }
@@ -363,8 +348,7 @@ namespace ZenviRen.DuelScene
         {
             foreach (HandCardBehaviour handCardBehaviour in this.cards)
             {
-                bool flag = handCardBehaviour.CardId == cardId;
-                if (flag)
+                if (handCardBehaviour.CardId == cardId)
                 {
                     return handCardBehaviour;
                 }
@@ -376,8 +360,7 @@ namespace ZenviRen.DuelScene
         {
             foreach (HandCardBehaviour handCardBehaviour in this.cards)
             {
-                bool flag = handCardBehaviour.CardId == cardId;
-                if (flag)
+                if (handCardBehaviour.CardId == cardId)
                 {
                     return handCardBehaviour.gameObject;
                 }
@@ -458,11 +441,9 @@ namespace ZenviRen.DuelScene
             bool changeDone = false;
             seq.OnUpdate(delegate()
             {
-                bool flag6 = seq.ElapsedPercentage(true) > PresentationDataRepository.Data.PlayerHand.ChangeToHandCardTiming;
-                if (flag6)
+                if (seq.ElapsedPercentage(true) > PresentationDataRepository.Data.PlayerHand.ChangeToHandCardTiming)
                 {
-                    bool flag7 = !changeDone;
-                    if (flag7)
+                    if (!changeDone)
                     {
                         GameObject detailObj = detailView.gameObject;
                         changeDone = true;
@@ -470,8 +451,7 @@ namespace ZenviRen.DuelScene
                         {
                             // The detail card may already be gone by the time the effect finishes.
                             // Despawning is skipped in that case.
-                            bool flag8 = detailObj != null;
-                            if (flag8)
+                            if (detailObj != null)
                             {
                                 this.cardPool.DespawnCard(detailView.gameObject.name, detailView);
                             }
@@ -491,8 +471,7 @@ namespace ZenviRen.DuelScene
                 behaviour.Collider.enabled = true;
                 behaviour.SetNeutral();
                 MyPlayerHandModule playerHandModule = playerHand;
-                bool flag6 = playerHandModule != null;
-                if (flag6)
+                if (playerHandModule != null)
                 {
                     playerHandModule.UpdateDisable();
                 }
@@ -552,8 +531,7 @@ namespace ZenviRen.DuelScene
                 behaviour.Collider.enabled = true;
                 behaviour.SetNeutral();
                 MyPlayerHandModule playerHandModule = playerHand;
-                bool flag = playerHandModule != null;
-                if (flag)
+                if (playerHandModule != null)
                 {
                     playerHandModule.UpdateDisable();
                 }
@@ -566,8 +544,7 @@ namespace ZenviRen.DuelScene
         {
             // Returns null after logging when any argument is missing or the pool is unset.
             // Callers use the result directly.
-            bool flag = cardDesc == null || cardData == null || card == null;
-            if (flag)
+            if (cardDesc == null || cardData == null || card == null)
             {
                 Trace.Error(string.Concat(new object[]
                 {
@@ -580,8 +557,7 @@ namespace ZenviRen.DuelScene
                 }));
                 return null;
             }
-            bool flag2 = this.cardPool == null;
-            if (flag2)
+            if (this.cardPool == null)
             {
                 Trace.Error("카드풀이 없습니다");
                 return null;
@@ -599,8 +575,7 @@ namespace ZenviRen.DuelScene
             CardView cardView = this.cardPool.SpawnCard(cardDesc.Name, cardDesc.Level, cardData, MyPlayerHandModule.CardUsage.Hand, gameObject.transform);
             // The watch marker is only set when watching is visualised, either in PvP or when the
             // observer may see the hand.
-            bool flag3 = this.isWatchVisualized || this.Module.IsObserveModeShowHand;
-            if (flag3)
+            if (this.isWatchVisualized || this.Module.IsObserveModeShowHand)
             {
                 cardView.VisibleWatchMarker = cardDesc.IsVisible;
             }
@@ -650,14 +625,11 @@ namespace ZenviRen.DuelScene
             {
                 // Cards being drawn or dragged are skipped, so a rearrange never pulls a card out
                 // of its own animation or away from the pointer.
-                bool flag = handCardBehaviour == exception;
-                if (!flag)
+                if (!(handCardBehaviour == exception))
                 {
-                    bool flag2 = handCardBehaviour.IsDrawing();
-                    if (!flag2)
+                    if (!handCardBehaviour.IsDrawing())
                     {
-                        bool flag3 = handCardBehaviour.IsDragging();
-                        if (!flag3)
+                        if (!handCardBehaviour.IsDragging())
                         {
                             Tween tween = this.Rearrange(handCardBehaviour, overrideHandCount);
                             sequence.Join(tween);
@@ -720,8 +692,7 @@ namespace ZenviRen.DuelScene
             {
                 DuelFlag = DuelFlag.DisableDiscardSound
             };
-            bool flag = askFlag.Query(null) && !askFlag.HasFlag;
-            if (flag)
+            if (askFlag.Query(null) && !askFlag.HasFlag)
             {
                 SoundModule.PlaySoundGroup("Bf_Card_Throw", 1f, null, 0f, null, null, false, false);
             }
@@ -735,8 +706,7 @@ namespace ZenviRen.DuelScene
             };
             // A swap runs only when no discard is in progress, the flag query succeeds, and card
             // swapping is not disabled.
-            bool flag = this.isDiscardingSomething || !(askFlag.Query(null) && !askFlag.HasFlag);
-            if (!flag)
+            if (!(this.isDiscardingSomething || !(askFlag.Query(null) && !askFlag.HasFlag)))
             {
                 Ray ray = this.gameCamera.ScreenPointToRay(Input.mousePosition);
                 RaycastHit[] array = Physics.RaycastAll(ray, 100f);
@@ -745,8 +715,7 @@ namespace ZenviRen.DuelScene
                     RaycastHit raycastHit = array[i];
                     HandCardBehaviour component = raycastHit.transform.GetComponent<HandCardBehaviour>();
                     // Hits on non-card colliders and on the dragged card itself are ignored.
-                    bool flag2 = component == null || holder.CardId == component.CardId;
-                    if (!flag2)
+                    if (!(component == null || holder.CardId == component.CardId))
                     {
                         BoxCollider boxCollider = component.Collider;
                         // The passed card's collider stays off for 70% of the rearrange time.
@@ -782,8 +751,7 @@ namespace ZenviRen.DuelScene
         {
             // The guard keeps hide and show in pairs. Both moves are relative 500-unit shifts, so
             // a repeated message would otherwise push the hand further each time.
-            bool flag = this.isHide;
-            if (!flag)
+            if (!this.isHide)
             {
                 this.isHide = true;
                 Tweener tween = base.transform.DOLocalMoveY(-500f, PresentationTimingConstants.HudAppearDuration, false);
@@ -795,8 +763,7 @@ namespace ZenviRen.DuelScene
         [Handler]
         private void OnHandle(ShowMyHand msg)
         {
-            bool flag = !this.isHide;
-            if (!flag)
+            if (this.isHide)
             {
                 this.isHide = false;
                 Tweener tween = base.transform.DOLocalMoveY(500f, PresentationTimingConstants.HudAppearDuration, false);
@@ -829,8 +796,7 @@ namespace ZenviRen.DuelScene
         private void OnHandle(UseCard msg)
         {
             HandCardBehaviour card = this.GetCard(msg.CardID);
-            bool flag = card == null;
-            if (!flag)
+            if (!(card == null))
             {
                 // Dictionary.Add throws if this id is already cached. DrawCard and PutCard remove
                 // the entry when the card comes back.
@@ -850,12 +816,10 @@ namespace ZenviRen.DuelScene
             // The card is removed from the list before the null check. Removing null from the list
             // just returns false.
             this.cards.Remove(card);
-            bool flag = card == null;
-            if (!flag)
+            if (!(card == null))
             {
                 this.releasedPositionCache.Add(card.CardId, card.ReleasedPoint);
-                bool flag2 = card.IsDrawing();
-                if (flag2)
+                if (card.IsDrawing())
                 {
                     // A card removed mid-draw is recovered and never discarded, because its draw
                     // animation is not finished.
