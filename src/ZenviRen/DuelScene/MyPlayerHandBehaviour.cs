@@ -78,10 +78,10 @@ namespace ZenviRen.DuelScene
                     this.handDrawRoot = gameObject.GetComponent<RectTransform>();
                     this.handDrawRoot.SetParent(transform.parent);
                     this.handDrawRoot.SetSiblingIndex(transform.GetSiblingIndex() + 1);
-                    RectTransform component = base.gameObject.GetComponent<RectTransform>();
-                    this.handDrawRoot.localPosition = component.localPosition;
-                    this.handDrawRoot.localRotation = component.localRotation;
-                    this.handDrawRoot.localScale = component.localScale;
+                    RectTransform handRect = base.gameObject.GetComponent<RectTransform>();
+                    this.handDrawRoot.localPosition = handRect.localPosition;
+                    this.handDrawRoot.localRotation = handRect.localRotation;
+                    this.handDrawRoot.localScale = handRect.localScale;
                 }
                 return this.handDrawRoot;
             }
@@ -197,20 +197,20 @@ namespace ZenviRen.DuelScene
             // animation.
             this.releasedPositionCache.Remove(cardDesc.CardId);
             GameObject gameObject = this.CreateHandCard(cardDesc, cardData, handCard);
-            CardView componentInChildren = gameObject.GetComponentInChildren<CardView>();
+            CardView cardView = gameObject.GetComponentInChildren<CardView>();
             HandCardBehaviour behaviour = gameObject.GetComponent<HandCardBehaviour>();
             this.cards.Add(behaviour);
             float cardScale = PresentationDataRepository.Data.PlayerHand.CardScale;
-            Vector3 vector = this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null);
+            Vector3 slotPosition = this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null);
             if (showAnimation)
             {
                 // With animation, the card starts a quarter of the screen height below its slot
                 // and then rises into it.
-                gameObject.transform.localPosition = vector - new Vector3(0f, (float)Screen.height / 4f, 0f);
+                gameObject.transform.localPosition = slotPosition - new Vector3(0f, (float)Screen.height / 4f, 0f);
             }
             else
             {
-                gameObject.transform.localPosition = vector;
+                gameObject.transform.localPosition = slotPosition;
             }
             gameObject.transform.localRotation = Quaternion.identity;
             gameObject.transform.localScale = new Vector3(cardScale, cardScale, 1f);
@@ -221,18 +221,18 @@ namespace ZenviRen.DuelScene
             // If the flag query fails, the card shows its info normally.
             if (askFlag.Query(null) && askFlag.HasFlag)
             {
-                componentInChildren.SetVisibleCardInfo(false);
-                GameObject gameObject2 = EffectPrefabPool.Spawn("Prefabs/FX/Fx_Handcard_Mask_001", componentInChildren.gameObject.FindChild("temporary").transform, null);
-                gameObject2.transform.localPosition = Vector3.zero;
-                gameObject2.transform.localRotation = Quaternion.identity;
-                gameObject2.transform.localScale = Vector3.one;
+                cardView.SetVisibleCardInfo(false);
+                GameObject maskEffect = EffectPrefabPool.Spawn("Prefabs/FX/Fx_Handcard_Mask_001", cardView.gameObject.FindChild("temporary").transform, null);
+                maskEffect.transform.localPosition = Vector3.zero;
+                maskEffect.transform.localRotation = Quaternion.identity;
+                maskEffect.transform.localScale = Vector3.one;
             }
             // The new card is excluded here because it has its own tween to the same slot.
             this.RearrangeAll(behaviour, null);
             if (showAnimation)
             {
                 Sequence sequence = DOTween.Sequence();
-                Tweener tweener = gameObject.transform.DOLocalMove(vector, PresentationDataRepository.Data.PlayerHand.NoLibraryDuration, false).SetEase(PresentationDataRepository.Data.PlayerHand.NoLibraryEase);
+                Tweener tweener = gameObject.transform.DOLocalMove(slotPosition, PresentationDataRepository.Data.PlayerHand.NoLibraryDuration, false).SetEase(PresentationDataRepository.Data.PlayerHand.NoLibraryEase);
                 sequence.Join(tweener);
                 sequence.OnComplete(delegate()
                 {
@@ -258,8 +258,8 @@ namespace ZenviRen.DuelScene
             transform.localRotation = Quaternion.identity;
             transform.Rotate(0f, -180f, 0f);
             UnityEngine.Object.Destroy(card.gameObject);
-            MVUIAssistant component = cardView.transform.FindChildByPath<MVUIAssistant>("HitBox");
-            UnityEngine.Object.Destroy(component);
+            MVUIAssistant hitBox = cardView.transform.FindChildByPath<MVUIAssistant>("HitBox");
+            UnityEngine.Object.Destroy(hitBox);
             Sequence sequence = HandSequence.HandToCenter(transform);
             global::ZenviRen.Presentation.Holder.Add(sequence);
         }
@@ -418,8 +418,8 @@ namespace ZenviRen.DuelScene
             // The card becomes the last child before its target is computed, so it flies to the
             // rightmost slot.
             gameObject.transform.SetAsLastSibling();
-            Sequence sequence2 = HandSequence.CenterToMyHand(gameObject.transform, dummy.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
-            sequence2.OnComplete(delegate()
+            Sequence toHandSequence = HandSequence.CenterToMyHand(gameObject.transform, dummy.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
+            toHandSequence.OnComplete(delegate()
             {
                 this.cardPool.DespawnCard(dummyCardView.gameObject.name, dummyCardView);
                 UnityEngine.Object.Destroy(dummy.gameObject);
@@ -435,7 +435,7 @@ namespace ZenviRen.DuelScene
             });
             // Join after an appended callback runs CenterToMyHand in parallel with the hold
             // interval, starting once LibraryToCenter ends.
-            seq.Join(sequence2);
+            seq.Join(toHandSequence);
             // OnUpdate fires every frame, so this flag makes the detail-to-hand swap effect start
             // only once, after ChangeToHandCardTiming of the sequence has passed.
             bool changeDone = false;
@@ -509,9 +509,9 @@ namespace ZenviRen.DuelScene
             this.cards.Add(behaviour);
             // Unlike DrawCardInternal, the slot is computed before the card is moved to the last
             // sibling, so it uses the card's current child index.
-            Sequence sequence2 = HandSequence.LibraryToHand(gameObject.transform, dummy.transform, base.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
+            Sequence toHandSequence = HandSequence.LibraryToHand(gameObject.transform, dummy.transform, base.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
             gameObject.transform.SetAsLastSibling();
-            sequence2.OnComplete(delegate()
+            toHandSequence.OnComplete(delegate()
             {
                 this.cardPool.DespawnCard(dummyCardView.gameObject.name, dummyCardView);
                 UnityEngine.Object.Destroy(dummy.gameObject);
@@ -520,7 +520,7 @@ namespace ZenviRen.DuelScene
             {
                 this.RearrangeAll(behaviour, new int?(index + 1));
             });
-            sequence.Join(sequence2);
+            sequence.Join(toHandSequence);
             MyPlayerHandModule playerHand = this.Module;
             sequence.OnComplete(delegate()
             {
@@ -598,22 +598,22 @@ namespace ZenviRen.DuelScene
         {
             // The count defaults to the number of children under this transform. Those children
             // include cards that are still animating in, and any other object parented here.
-            int num = overrideHandCount ?? this.Count;
+            int handCount = overrideHandCount ?? this.Count;
             // Unit vector tilted by CardAngle degrees (0.017453292 is pi/180). Each card steps
             // CardGap along this vector, so the hand lies on a slanted line, not a horizontal one.
-            Vector3 vector = new Vector3(1f, Mathf.Tan(PresentationDataRepository.Data.PlayerHand.CardAngle * 0.017453292f), 0f);
-            vector.Normalize();
+            Vector3 direction = new Vector3(1f, Mathf.Tan(PresentationDataRepository.Data.PlayerHand.CardAngle * 0.017453292f), 0f);
+            direction.Normalize();
             // Offset from the middle of the hand. For 5 cards the indices 0..4 give offsets -2,
             // -1, 0, 1, 2, and for 4 cards they give -1.5, -0.5, 0.5, 1.5, so the hand stays
             // centred on CenterPosition for both odd and even counts.
-            float num2 = (float)index - ((float)num - 1f) / 2f;
-            return PresentationDataRepository.Data.PlayerHand.CenterPosition + PresentationDataRepository.Data.PlayerHand.CardGap * vector * num2;
+            float offsetFromCenter = (float)index - ((float)handCount - 1f) / 2f;
+            return PresentationDataRepository.Data.PlayerHand.CenterPosition + PresentationDataRepository.Data.PlayerHand.CardGap * direction * offsetFromCenter;
         }
 
         private Tween Rearrange(HandCardBehaviour target, int? overrideHandCount = null)
         {
-            Vector3 vector = this.CalculatePosition(target.transform.GetSiblingIndex(), overrideHandCount);
-            Tweener tweener = target.transform.DOLocalMove(vector, PresentationDataRepository.Data.PlayerHand.OtherCardsMoveDuration, false);
+            Vector3 targetPosition = this.CalculatePosition(target.transform.GetSiblingIndex(), overrideHandCount);
+            Tweener tweener = target.transform.DOLocalMove(targetPosition, PresentationDataRepository.Data.PlayerHand.OtherCardsMoveDuration, false);
             tweener.SetEase(PresentationDataRepository.Data.PlayerHand.OtherCardsMoveEase);
             return tweener;
         }
@@ -709,20 +709,20 @@ namespace ZenviRen.DuelScene
             if (!(this.isDiscardingSomething || !(askFlag.Query(null) && !askFlag.HasFlag)))
             {
                 Ray ray = this.gameCamera.ScreenPointToRay(Input.mousePosition);
-                RaycastHit[] array = Physics.RaycastAll(ray, 100f);
-                for (int i = 0; i < array.Length; i++)
+                RaycastHit[] hits = Physics.RaycastAll(ray, 100f);
+                for (int i = 0; i < hits.Length; i++)
                 {
-                    RaycastHit raycastHit = array[i];
-                    HandCardBehaviour component = raycastHit.transform.GetComponent<HandCardBehaviour>();
+                    RaycastHit raycastHit = hits[i];
+                    HandCardBehaviour hitCard = raycastHit.transform.GetComponent<HandCardBehaviour>();
                     // Hits on non-card colliders and on the dragged card itself are ignored.
-                    if (!(component == null || holder.CardId == component.CardId))
+                    if (!(hitCard == null || holder.CardId == hitCard.CardId))
                     {
-                        BoxCollider boxCollider = component.Collider;
+                        BoxCollider boxCollider = hitCard.Collider;
                         // The passed card's collider stays off for 70% of the rearrange time.
                         // While it slides into its new slot, the same drag ray cannot hit it again
                         // and swap it straight back.
                         boxCollider.enabled = false;
-                        int siblingIndex = component.transform.GetSiblingIndex();
+                        int siblingIndex = hitCard.transform.GetSiblingIndex();
                         // The dragged card takes the hit card's child index, and the rearrange
                         // then shifts the others around it.
                         holder.transform.SetSiblingIndex(siblingIndex);
