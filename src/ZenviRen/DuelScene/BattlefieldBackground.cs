@@ -396,17 +396,17 @@ namespace ZenviRen.DuelScene
             // component is turned off so the previous map is not left applied.
             if (SystemInfo.supports3DTextures)
             {
-                ColorGradingCamera component = gameCamera.GetOrAddComponent<ColorGradingCamera>();
-                component.SetColorMap(
+                ColorGradingCamera colorGrading = gameCamera.GetOrAddComponent<ColorGradingCamera>();
+                colorGrading.SetColorMap(
                     BundleResources.Load<Texture2D>(data.colorMapPath),
                     data.gradient, data.gradientStrength);
             }
             else
             {
-                ColorGradingCamera component = gameCamera.GetComponent<ColorGradingCamera>();
-                if (component != null)
+                ColorGradingCamera colorGrading = gameCamera.GetComponent<ColorGradingCamera>();
+                if (colorGrading != null)
                 {
-                    component.enabled = false;
+                    colorGrading.enabled = false;
                 }
                 Debug.LogWarning("The device does not support 3D texture.");
             }
@@ -670,17 +670,17 @@ namespace ZenviRen.DuelScene
 
             if (SystemInfo.supports3DTextures)
             {
-                ColorGradingCamera component = gameCamera.GetOrAddComponent<ColorGradingCamera>();
-                component.SetColorMap(
+                ColorGradingCamera colorGrading = gameCamera.GetOrAddComponent<ColorGradingCamera>();
+                colorGrading.SetColorMap(
                     BundleResources.Load<Texture2D>(data.colorMapPath),
                     data.gradient, data.gradientStrength);
             }
             else
             {
-                ColorGradingCamera component = gameCamera.GetComponent<ColorGradingCamera>();
-                if (component != null)
+                ColorGradingCamera colorGrading = gameCamera.GetComponent<ColorGradingCamera>();
+                if (colorGrading != null)
                 {
-                    component.SetActive(false);
+                    colorGrading.SetActive(false);
                 }
                 Debug.LogWarning("The device does not support 3D texture.");
             }
