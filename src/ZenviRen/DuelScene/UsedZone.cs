@@ -126,9 +126,9 @@ namespace ZenviRen.DuelScene
         {
             CardDesc cardDesc = DuelModule.Duel.FindCardDesc(cardID);
             GameObject gameObject = UnityEngine.Object.Instantiate(cardSprite, base.gameObject.transform);
-            CardView component = gameObject.GetComponent<CardView>();
+            CardView cardView = gameObject.GetComponent<CardView>();
             CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
-            component.Set(cardData, cardDesc.Level);
+            cardView.Set(cardData, cardDesc.Level);
             SoundModule.PlaySoundGroup("Card_Gotolibrary");
             Drop(gameObject);
             UsedZoneHolder item = new UsedZoneHolder
@@ -154,20 +154,20 @@ namespace ZenviRen.DuelScene
             // An unknown card ID leaves the pile and list untouched.
             if (!(usedZoneHolder == null))
             {
-                GameObject @object = usedZoneHolder.Object;
+                GameObject removedObject = usedZoneHolder.Object;
                 cardGOList.Remove(usedZoneHolder);
                 Sequence sequence = DOTween.Sequence();
                 // Computed after the removal, so the total removal time is split over the cards
                 // that remain. With one card left before removal the count is zero and the float
                 // division gives infinity.
-                float num = removeTweenDuration / (float)cardGOList.Count;
-                UnityEngine.Object.Destroy(@object);
+                float stepDuration = removeTweenDuration / (float)cardGOList.Count;
+                UnityEngine.Object.Destroy(removedObject);
                 // Each remaining card is re-stacked to offset times its new list index, closing
                 // the gap left by the removed card.
-                for (int num2 = 0; num2 < cardGOList.Count; num2++)
+                for (int i = 0; i < cardGOList.Count; i++)
                 {
-                    GameObject @object2 = cardGOList[num2].Object;
-                    sequence.Join(@object2.transform.DOLocalMoveZ(offset * (float)num2, num).SetEase(removeEase));
+                    GameObject cardObject = cardGOList[i].Object;
+                    sequence.Join(cardObject.transform.DOLocalMoveZ(offset * (float)i, stepDuration).SetEase(removeEase));
                 }
                 Holder.Add(sequence);
             }
@@ -199,11 +199,11 @@ namespace ZenviRen.DuelScene
             // moving card's parent, and reads its local transform. This gives the end pose in the
             // moving card's own space; the copy is then destroyed.
             Vector3 localPosition = new Vector3(0f, 0f, offset * (float)index);
-            Vector3 vector = new Vector3(scale, scale, scale);
+            Vector3 uniformScale = new Vector3(scale, scale, scale);
             GameObject gameObject = UnityEngine.Object.Instantiate(obj, base.transform);
             gameObject.transform.localPosition = localPosition;
             gameObject.transform.localRotation = Quaternion.identity;
-            gameObject.transform.localScale = vector;
+            gameObject.transform.localScale = uniformScale;
             gameObject.transform.SetParent(transform.parent);
             endPosition = gameObject.transform.localPosition;
             // A face-down card ends turned 180 degrees on Y at the root, while the inner card is
@@ -254,12 +254,12 @@ namespace ZenviRen.DuelScene
         {
             // The landing height is computed before the card joins the list, so the new card sits
             // one offset above the current top.
-            float num = offset * (float)cardGOList.Count;
+            float stackHeight = offset * (float)cardGOList.Count;
             // Z scale starts at zero and is not tweened back here.
             obj.transform.localScale = new Vector3(scale, scale, 0f);
             obj.transform.localRotation = Quaternion.identity;
-            obj.transform.localPosition = new Vector3(0f, 0f, startHeight + num);
-            Tweener item = obj.transform.DOLocalMoveZ(num, dropTweenDuration).SetEase(dropEase);
+            obj.transform.localPosition = new Vector3(0f, 0f, startHeight + stackHeight);
+            Tweener item = obj.transform.DOLocalMoveZ(stackHeight, dropTweenDuration).SetEase(dropEase);
             Holder.Add(item);
         }
 
