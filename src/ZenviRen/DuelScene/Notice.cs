@@ -49,25 +49,25 @@ namespace ZenviRen.DuelScene
             // share of the slot size; figureImage must already have its sprite so its corners are
             // current.
             Vector2 size = Slot.GetSize();
-            Vector3[] array = new Vector3[4];
-            figureImage.rectTransform.GetWorldCorners(array);
+            Vector3[] corners = new Vector3[4];
+            figureImage.rectTransform.GetWorldCorners(corners);
             // Corners 0 and 1 are the bottom-left and top-left, so this is the figure's world
             // height.
-            Vector3 vector = array[1] - array[0];
-            float num = vector.magnitude;
+            Vector3 leftEdge = corners[1] - corners[0];
+            float figureHeight = leftEdge.magnitude;
             if (gameCamera == null)
             {
                 gameCamera = GameObjectEx.Find<Camera>("Root/GameCamera");
             }
             billboardTransform.transform.LookAt(billboardTransform.transform.position + gameCamera.transform.forward, gameCamera.transform.up);
-            billboardTransform.transform.Translate(new Vector3(0f, num * 0.5f));
+            billboardTransform.transform.Translate(new Vector3(0f, figureHeight * 0.5f));
             billboardTransform.transform.Translate(new Vector3(size.x / 10f, 0f, (0f - size.y) * 4f / 10f));
             // Creates a marker at the figure's bottom edge, half the height below its centre.
             figureBottomTransform = new GameObject("Figure Bottom Transform").transform;
             figureBottomTransform.SetParent(figureTransform.transform);
             figureBottomTransform.position = figureTransform.transform.position;
             figureBottomTransform.rotation = figureTransform.transform.rotation;
-            figureBottomTransform.Translate(0f, (0f - num) * 0.5f, 0f);
+            figureBottomTransform.Translate(0f, (0f - figureHeight) * 0.5f, 0f);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -79,17 +79,17 @@ namespace ZenviRen.DuelScene
             slotObject = slot.gameObject.FindChildByName("Back2");
             slotObject.SetActive(true);
             Image img = slotObject.GetComponentInChildren<Image>();
-            float num = 0.5f;
+            float fadeDuration = 0.5f;
             Card = card;
             if (!isEtb)
             {
-                num = 1f;
+                fadeDuration = 1f;
             }
             NoticeCount.color = GetPlayerColor(isEtb);
             img.color = GetPlayerColor(isEtb);
             // Starts fully clear so the looping yoyo fade moves between 0 and 1 alpha.
             img.color = new Color(img.color.r, img.color.g, img.color.b, 0f);
-            Tweener tweener = img.DOFade(1f, num);
+            Tweener tweener = img.DOFade(1f, fadeDuration);
             tweener.SetLoops(-1, LoopType.Yoyo);
             tweener.SetEase(Ease.InOutQuad);
             // Keyed by this object's hash code so UpdateCount can kill the endless loop before the
