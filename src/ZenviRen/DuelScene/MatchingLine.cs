@@ -34,21 +34,21 @@ namespace ZenviRen.DuelScene
         public MatchingLine SetLine(List<SlotEnum> line, BattlefieldModule battlefield, MatchingLineModule.LineState state)
         {
             slots = line;
-            SlotEnum key = line[0];
-            RectTransform component = battlefield.GetSlot(key).GetComponent<RectTransform>();
-            SlotEnum key2 = line.LastElement();
-            RectTransform component2 = battlefield.GetSlot(key2).GetComponent<RectTransform>();
-            Vector2 anchoredPosition = (component.anchoredPosition + component2.anchoredPosition) / 2f;
-            Vector2 normalized = (component.anchoredPosition - component2.anchoredPosition).normalized;
+            SlotEnum firstSlot = line[0];
+            RectTransform firstSlotRect = battlefield.GetSlot(firstSlot).GetComponent<RectTransform>();
+            SlotEnum lastSlot = line.LastElement();
+            RectTransform lastSlotRect = battlefield.GetSlot(lastSlot).GetComponent<RectTransform>();
+            Vector2 anchoredPosition = (firstSlotRect.anchoredPosition + lastSlotRect.anchoredPosition) / 2f;
+            Vector2 normalized = (firstSlotRect.anchoredPosition - lastSlotRect.anchoredPosition).normalized;
             // Atan2 gives the angle from the x axis; the 90 degrees is added because the line
             // graphic is drawn along its local Y.
-            float num = Mathf.Atan2(normalized.y, normalized.x) * 180f / (float)Math.PI + 90f;
+            float angle = Mathf.Atan2(normalized.y, normalized.x) * 180f / (float)Math.PI + 90f;
             // Lengthens the gap past the end slots: 2 slots give 1.3 + 2 = 3.3 times the distance,
             // 3 slots give 1.3 + 1 = 2.3 times.
-            float y = Vector2.Distance(component.anchoredPosition, component2.anchoredPosition) * (1.3f + 2f / (float)(line.Count - 1));
-            actualLine.sizeDelta = new Vector2(actualLine.rect.width, y * 100f);
+            float lineLength = Vector2.Distance(firstSlotRect.anchoredPosition, lastSlotRect.anchoredPosition) * (1.3f + 2f / (float)(line.Count - 1));
+            actualLine.sizeDelta = new Vector2(actualLine.rect.width, lineLength * 100f);
             GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
-            base.transform.localRotation = Quaternion.Euler(0f, 0f, num);
+            base.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
             statusSelector.Set(state.ToString());
             ReservedDespawn = false;
             return this;
