@@ -110,11 +110,11 @@ namespace ZenviRen.DuelScene
 
 		private void PlayEntranceVoice(float duration)
 		{
-			float num = VoiceHelper.PlayVoice(Battlefield.MyLeader.Name, VoiceHelper.VoiceType.MatchingScene, 0, 0f);
+			float voiceLength = VoiceHelper.PlayVoice(Battlefield.MyLeader.Name, VoiceHelper.VoiceType.MatchingScene, 0, 0f);
 			// A zero or negative length means no voice played, so nothing resumes the entrance.
-			if (num > 0f)
+			if (voiceLength > 0f)
 			{
-				voiceTracker = DOVirtualEx.DelayedCallFix(num, delegate
+				voiceTracker = DOVirtualEx.DelayedCallFix(voiceLength, delegate
 				{
 					if (vsEntranceDirectorHelper.IsPaused)
 					{

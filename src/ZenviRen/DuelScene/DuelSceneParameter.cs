@@ -138,9 +138,9 @@ namespace ZenviRen.DuelScene
             // message per Type, the newest one added last. Throws if the list is null.
             for (int i = SetObjectiveControllerMessages.Count - 1; 0 <= i; i--)
             {
-                var val = SetObjectiveControllerMessages[i];
+                var message = SetObjectiveControllerMessages[i];
 
-                if (val.Type == t)
+                if (message.Type == t)
                 {
                     SetObjectiveControllerMessages.RemoveAt(i);
                 }

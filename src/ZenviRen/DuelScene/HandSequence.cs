@@ -185,9 +185,9 @@ namespace ZenviRen.DuelScene
             sequence.Join(tween);
             sequence.Join(tweener);
             // The CanvasGroup is added if missing so that the whole card can fade as one.
-            UnityEngine.CanvasGroup component = holder.GetOrAddComponent<UnityEngine.CanvasGroup>();
+            UnityEngine.CanvasGroup canvasGroup = holder.GetOrAddComponent<UnityEngine.CanvasGroup>();
             sequence.AppendIntervalFix(PresentationDataRepository.Data.Common.ShowCenterCardWaitDuration);
-            sequence.Append(ShortcutExtensions46.DOFade(component, 0f, PresentationDataRepository.Data.Common.ShowCenterCardFadeOutDuration));
+            sequence.Append(ShortcutExtensions46.DOFade(canvasGroup, 0f, PresentationDataRepository.Data.Common.ShowCenterCardFadeOutDuration));
             return sequence.OnComplete(() =>
             {
                 // The holder is destroyed once the fade completes, so the transform must not be

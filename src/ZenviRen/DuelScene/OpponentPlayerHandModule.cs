@@ -748,10 +748,10 @@ namespace ZenviRen.DuelScene
 
         private Vector3 CalculatePosition(int handIndex)
         {
-            Vector3 vector3 = new Vector3(1, Mathf.Tan(this.OpponentPlayerHand_.CardAngle * Mathf.Deg2Rad), 0);
-            vector3.Normalize();
-            float value = -(handIndex - (transform_.childCount - 1) / 2f);
-            return this.OpponentPlayerHand_.CenterPosition + this.OpponentPlayerHand_.CardGap * vector3 * value;
+            Vector3 direction = new Vector3(1, Mathf.Tan(this.OpponentPlayerHand_.CardAngle * Mathf.Deg2Rad), 0);
+            direction.Normalize();
+            float offsetFromCenter = -(handIndex - (transform_.childCount - 1) / 2f);
+            return this.OpponentPlayerHand_.CenterPosition + this.OpponentPlayerHand_.CardGap * direction * offsetFromCenter;
         }
 
         public void ShowCenterCardFromLibrary(

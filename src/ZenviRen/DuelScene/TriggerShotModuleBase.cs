@@ -113,9 +113,9 @@ namespace ZenviRen.DuelScene
             // goes straight back to the pool. The prefab's own offset is therefore included in the
             // pivot that is returned.
             var ob = EffectPrefabPool.Spawn(prefabPath, transform, null);
-            var vector = ob.transform.position;
+            var pivotPosition = ob.transform.position;
             EffectPrefabPool.Despawn(ob, true);
-            return vector;
+            return pivotPosition;
         }
 
         #endregion
