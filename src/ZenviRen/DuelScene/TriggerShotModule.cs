@@ -30,11 +30,11 @@ namespace ZenviRen.DuelScene {
 
       var angle = inversCos * Mathf.Rad2Deg;
 
-      var corss = Vector3.Cross( start, end.normalized );
-      var num = corss.normalized;
+      var cross = Vector3.Cross( start, end.normalized );
+      var crossDirection = cross.normalized;
       // Acos alone only covers 0..180, so a negative Y in the cross product flips the angle into
       // the 180..360 half.
-      if( num.y < 0 ) {
+      if( crossDirection.y < 0 ) {
         angle = 360f - angle;
       }
 
