@@ -1337,18 +1337,18 @@ namespace ZenviRen.DuelScene
             
             // 카드, 트리거에 대한 프리젠테이션 조사
             var cardData = CardDataRepository.GetCardPresentationData(sourceName);
-            var triggerData1 = cardData.GetTriggerData(triggerType.Value);
-            var triggerData2 = CardDataRepository.GetTriggerPresentationData(triggerData1.GetPresentationName());
+            var triggerData = cardData.GetTriggerData(triggerType.Value);
+            var triggerPresentation = CardDataRepository.GetTriggerPresentationData(triggerData.GetPresentationName());
             // Cards without trigger presentation data also fall back to the default motion.
-            if (triggerData2 == null)
+            if (triggerPresentation == null)
             {
                 return defaultAction;
             }
 
             // The trigger data for the matched sources must contain the keys "SwapDuration" and
             // "SwapEasing". The lookup happens when the tween is built.
-            var timingDict = triggerData2.TriggerTiming;
-            var easingDict = triggerData2.TriggerEasing;
+            var timingDict = triggerPresentation.TriggerTiming;
+            var easingDict = triggerPresentation.TriggerEasing;
 
             Tween TransferAction(Transform target, Vector3 position)
             {
