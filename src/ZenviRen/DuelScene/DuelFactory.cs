@@ -893,8 +893,8 @@ namespace ZenviRen.DuelScene
                     case DuelParameter.DuelType.Roguelike:
                         {
                             dialoguesDataSource = DialougeFactory.DialoguesJsonParse(duel.StageID);
-                            var stageData2 = RoguelikeDataRepository.GetStageData(duel.StageID);
-                            scenario = StageScenarioFactory.JsonParse(duel.StageID, stageData2.Number, duel.MyPlayerNo);
+                            var stageData = RoguelikeDataRepository.GetStageData(duel.StageID);
+                            scenario = StageScenarioFactory.JsonParse(duel.StageID, stageData.Number, duel.MyPlayerNo);
                             scenarioModule.Scenario = scenario;
                             duel.Dialogues = dialoguesDataSource;
                             break;
