@@ -300,8 +300,8 @@ namespace ZenviRen.DuelScene
 				OpponentPlayerHUD.SetTurnEffect(true);
 			}
 			
-			var data2 = PresentationDataRepository.Data.BattlefieldRadar;
-			Holder.Add(DOVirtualEx.DelayedCallFix(data2.TurnSideEffectDelay, () =>
+			var radarData = PresentationDataRepository.Data.BattlefieldRadar;
+			Holder.Add(DOVirtualEx.DelayedCallFix(radarData.TurnSideEffectDelay, () =>
 			{
 
 			}));

@@ -68,10 +68,10 @@ namespace ZenviRen.DuelScene
 				else
 				{
 					GetValidatedSlotList(cardId, out List<Slot> greenSlots, out List<Slot> redSlots);
-					var cardType1 = detailCardModule.GetCardType();
+					var cardType = detailCardModule.GetCardType();
 					// Event and ranged character cards mark invalid slots with their own recruit
 					// state rather than the plain cannot-target glow.
-					bool isAction = cardType1 == CardType.EventCard || cardType1 == CardType.RangeCharacterCard;
+					bool isAction = cardType == CardType.EventCard || cardType == CardType.RangeCharacterCard;
 
 					foreach (Slot slot in greenSlots)
 					{
@@ -112,8 +112,8 @@ namespace ZenviRen.DuelScene
 			{
 				// Discard mode turns straight into a replace action for the one selected card,
 				// then leaves the mode at once so it fires only once.
-				var action1 = new ReplaceCard(MyPlayerNo, new List<int> { detailCardModule.GetCardId() });
-				AddAction(action1, false);
+				var replaceAction = new ReplaceCard(MyPlayerNo, new List<int> { detailCardModule.GetCardId() });
+				AddAction(replaceAction, false);
 				detailCardModule.ResetMode();
 			}
 		}
