@@ -310,9 +310,9 @@ namespace ZenviRen.DuelScene
             var rotationHelper = shoot.GetComponentInChildren<ZenviRen.Presentation.EffectRotationHelper>();
             if (rotationHelper != null)
             {
-                var position2 = leader.BillboardTransform.transform.position;
-                rotationHelper.Process(position, position2);
-                var dir = position2 - position;
+                var leaderPosition = leader.BillboardTransform.transform.position;
+                rotationHelper.Process(position, leaderPosition);
+                var dir = leaderPosition - position;
                 var dist = dir.magnitude;
                 var size = Slot.GetSize();
                 // Stretches the shot along its local Y so that one slot height spans the whole
