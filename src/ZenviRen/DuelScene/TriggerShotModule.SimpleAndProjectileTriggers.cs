@@ -372,7 +372,7 @@ namespace ZenviRen.DuelScene
             Dictionary<string,TriggerPrefab> prefab = msg.Trigger.TriggerPrefab;
             // The car spawns six units above the first target's slot and falls onto it over half a
             // second with an InQuart ease.
-            Vector3 carPosition = ((MonoBehaviour)msg.Targets[0]).transform.position + new Vector3(0, 6, 0);
+            Vector3 carPosition = msg.Targets[0].transform.position + new Vector3(0, 6, 0);
             CharacterHitData hitData = msg.Trigger.HitData;
 
             GameObject carObject = EffectPrefabPool.Spawn(prefab["Car"].Prefab);
@@ -384,7 +384,7 @@ namespace ZenviRen.DuelScene
             Slot firstTarget = msg.Targets[0];
             Vector3 firstTargetPos;
 
-            firstTargetPos = ((MonoBehaviour)firstTarget).transform.position;
+            firstTargetPos = firstTarget.transform.position;
             Tweener moveTween = carObject.transform.DOMove(firstTargetPos, 0.5f).SetEase(Ease.InQuart);
             // The explosion is tied to the move's completion, so it fires when the car lands, not
             // on a fixed timer.
