@@ -168,8 +168,7 @@ namespace ZenviRen.DuelScene
         static string TranslateName(string cardName)
         {
             CardData card = GetCardData(cardName);
-            string cardAliasName = TranslateText(card.currentAliasKey);
-            return cardAliasName;
+            return TranslateText(card.currentAliasKey);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -183,8 +182,7 @@ namespace ZenviRen.DuelScene
                 if (first.TargetType == TargetInfo.Type.Character) // 타겟이 캐릭터이면
                 {
                     CardData targetCard = CardDataRepository.GetCardData(first.TargetName);
-                    string cardName = LocalizationDataRepository.TranslateText(targetCard.currentAliasKey);
-                    return cardName;
+                    return LocalizationDataRepository.TranslateText(targetCard.currentAliasKey);
                 }
             }
 

@@ -228,14 +228,12 @@ namespace ZenviRen.DuelScene
 
         private EvtaRel.Duel.Action.IDuelAction CreateUseCardAction(HandCard card, Slot targetSlot)
         {
-            EvtaRel.Duel.Action.IDuelAction action = EvtaRel.Duel.DuelProcessor.CreateUseCardAction(MyPlayerNo, card.CardId, targetSlot.SlotEnum, card.CardType);
-            return action;
+            return EvtaRel.Duel.DuelProcessor.CreateUseCardAction(MyPlayerNo, card.CardId, targetSlot.SlotEnum, card.CardType);
         }
 
         private EvtaRel.Duel.Action.IDuelAction CreateUseNonTargettingAction(HandCard card)
         {
-            EvtaRel.Duel.Action.IDuelAction action = EvtaRel.Duel.DuelProcessor.CreateUseCardAction(MyPlayerNo, card.CardId, null, card.CardType);
-            return action;
+            return EvtaRel.Duel.DuelProcessor.CreateUseCardAction(MyPlayerNo, card.CardId, null, card.CardType);
         }
 
         /// <summary>
