@@ -69,15 +69,15 @@ namespace ZenviRen.DuelScene
                 // local transform so the dummies share the hand's coordinate frame.
                 if (this.handDrawRoot == null)
                 {
-                    GameObject gameObject = new GameObject("HandDrawRoot", new Type[]
+                    GameObject rootObject = new GameObject("HandDrawRoot", new Type[]
                     {
                         typeof(RectTransform)
                     });
                     DuelSceneMainModule duelSceneMainModule = GameSystem.FindModule<DuelSceneMainModule>();
-                    Transform transform = duelSceneMainModule.FrontLayersTransform.FindChildByName("OpponentDetailCardShow");
-                    this.handDrawRoot = gameObject.GetComponent<RectTransform>();
-                    this.handDrawRoot.SetParent(transform.parent);
-                    this.handDrawRoot.SetSiblingIndex(transform.GetSiblingIndex() + 1);
+                    Transform detailCardShow = duelSceneMainModule.FrontLayersTransform.FindChildByName("OpponentDetailCardShow");
+                    this.handDrawRoot = rootObject.GetComponent<RectTransform>();
+                    this.handDrawRoot.SetParent(detailCardShow.parent);
+                    this.handDrawRoot.SetSiblingIndex(detailCardShow.GetSiblingIndex() + 1);
                     RectTransform handRect = base.gameObject.GetComponent<RectTransform>();
                     this.handDrawRoot.localPosition = handRect.localPosition;
                     this.handDrawRoot.localRotation = handRect.localRotation;
@@ -165,10 +165,10 @@ namespace ZenviRen.DuelScene
         {
             this.cardPool = pool;
             this.isWatchVisualized = isPvp;
-            Transform transform = GameObjectEx.Find<Transform>("Root/MyPlayerHandLayer");
+            Transform handLayer = GameObjectEx.Find<Transform>("Root/MyPlayerHandLayer");
             // The ready-state particle effect and its CanvasGroup are created once here and passed
             // to every hand card made later, so Initialize must run before any draw or put.
-            this.cardInReadyEffect = EffectPrefabPool.Instantiate("Prefabs/FX/Fx_Handcard_loop", transform, null).GetComponent<ParticleSystem>();
+            this.cardInReadyEffect = EffectPrefabPool.Instantiate("Prefabs/FX/Fx_Handcard_loop", handLayer, null).GetComponent<ParticleSystem>();
             this.cardInReadyCanvasGroup = this.cardInReadyEffect.GetOrAddComponent<CanvasGroup>();
             this.cardInReadyEffect.gameObject.SetActive(false);
             this.handler = base.GetComponent<DetailCardDragHandler>();
@@ -196,24 +196,24 @@ namespace ZenviRen.DuelScene
             // Same cache cleanup as in DrawCard, for cards that are placed without the draw
             // animation.
             this.releasedPositionCache.Remove(cardDesc.CardId);
-            GameObject gameObject = this.CreateHandCard(cardDesc, cardData, handCard);
-            CardView cardView = gameObject.GetComponentInChildren<CardView>();
-            HandCardBehaviour behaviour = gameObject.GetComponent<HandCardBehaviour>();
+            GameObject cardObject = this.CreateHandCard(cardDesc, cardData, handCard);
+            CardView cardView = cardObject.GetComponentInChildren<CardView>();
+            HandCardBehaviour behaviour = cardObject.GetComponent<HandCardBehaviour>();
             this.cards.Add(behaviour);
             float cardScale = PresentationDataRepository.Data.PlayerHand.CardScale;
-            Vector3 slotPosition = this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null);
+            Vector3 slotPosition = this.CalculatePosition(cardObject.transform.GetSiblingIndex(), null);
             if (showAnimation)
             {
                 // With animation, the card starts a quarter of the screen height below its slot
                 // and then rises into it.
-                gameObject.transform.localPosition = slotPosition - new Vector3(0f, (float)Screen.height / 4f, 0f);
+                cardObject.transform.localPosition = slotPosition - new Vector3(0f, (float)Screen.height / 4f, 0f);
             }
             else
             {
-                gameObject.transform.localPosition = slotPosition;
+                cardObject.transform.localPosition = slotPosition;
             }
-            gameObject.transform.localRotation = Quaternion.identity;
-            gameObject.transform.localScale = new Vector3(cardScale, cardScale, 1f);
+            cardObject.transform.localRotation = Quaternion.identity;
+            cardObject.transform.localScale = new Vector3(cardScale, cardScale, 1f);
             AskFlag askFlag = new AskFlag
             {
                 DuelFlag = DuelFlag.UseHandCardEffect
@@ -232,7 +232,7 @@ namespace ZenviRen.DuelScene
             if (showAnimation)
             {
                 Sequence sequence = DOTween.Sequence();
-                Tweener tweener = gameObject.transform.DOLocalMove(slotPosition, PresentationDataRepository.Data.PlayerHand.NoLibraryDuration, false).SetEase(PresentationDataRepository.Data.PlayerHand.NoLibraryEase);
+                Tweener tweener = cardObject.transform.DOLocalMove(slotPosition, PresentationDataRepository.Data.PlayerHand.NoLibraryDuration, false).SetEase(PresentationDataRepository.Data.PlayerHand.NoLibraryEase);
                 sequence.Join(tweener);
                 sequence.OnComplete(delegate()
                 {
@@ -252,15 +252,15 @@ namespace ZenviRen.DuelScene
             HandCardBehaviour card = this.GetCard(cardDesc.CardId);
             CardData cardData = CardDataRepository.GetCardData(cardDesc);
             CardView cardView = this.CreateDetailCard(cardDesc, cardData, base.transform);
-            Transform transform = cardView.transform;
-            transform.localScale = Vector3.one * PresentationTimingConstants.FitDetailToHandScale;
-            transform.position = card.transform.position;
-            transform.localRotation = Quaternion.identity;
-            transform.Rotate(0f, -180f, 0f);
+            Transform detailTransform = cardView.transform;
+            detailTransform.localScale = Vector3.one * PresentationTimingConstants.FitDetailToHandScale;
+            detailTransform.position = card.transform.position;
+            detailTransform.localRotation = Quaternion.identity;
+            detailTransform.Rotate(0f, -180f, 0f);
             UnityEngine.Object.Destroy(card.gameObject);
             MVUIAssistant hitBox = cardView.transform.FindChildByPath<MVUIAssistant>("HitBox");
             UnityEngine.Object.Destroy(hitBox);
-            Sequence sequence = HandSequence.HandToCenter(transform);
+            Sequence sequence = HandSequence.HandToCenter(detailTransform);
             global::ZenviRen.Presentation.Holder.Add(sequence);
         }
 
@@ -272,11 +272,11 @@ namespace ZenviRen.DuelScene
             CardView detail = this.CreateDetailCard(cardDesc, cardData, holder.transform);
             detail.transform.localScale = Vector3.one * PresentationTimingConstants.FitDetailToHandScale;
             detail.SetActive(false);
-            GameObject gameObject = EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", holder.transform, null);
-            gameObject.transform.localPosition = Vector3.zero;
-            gameObject.transform.localRotation = Quaternion.identity;
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.SetActive(false);
+            GameObject handcardEffect = EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", holder.transform, null);
+            handcardEffect.transform.localPosition = Vector3.zero;
+            handcardEffect.transform.localRotation = Quaternion.identity;
+            handcardEffect.transform.localScale = Vector3.one;
+            handcardEffect.SetActive(false);
             // onInit is called twice, first with the holder and then with the dummy, so callers
             // must accept either object.
             if (onInit != null)
@@ -376,16 +376,16 @@ namespace ZenviRen.DuelScene
         private void DrawCardInternal(CardDesc cardDesc, int libraryCount, int index, HandCard addedCard, DrawSound sound)
         {
             CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
-            GameObject gameObject = this.CreateHandCard(cardDesc, cardData, addedCard);
-            CardView handView = gameObject.GetComponentInChildren<CardView>();
-            HandCardBehaviour behaviour = gameObject.GetComponent<HandCardBehaviour>();
+            GameObject cardObject = this.CreateHandCard(cardDesc, cardData, addedCard);
+            CardView handView = cardObject.GetComponentInChildren<CardView>();
+            HandCardBehaviour behaviour = cardObject.GetComponent<HandCardBehaviour>();
             // The card stays inactive until LibraryToCenter shows it. Its collider stays off until
             // the whole sequence completes, so it cannot be dragged or swapped while it moves.
-            gameObject.SetActive(false);
-            CardView detailView = this.CreateDetailCard(cardDesc, cardData, gameObject.transform);
+            cardObject.SetActive(false);
+            CardView detailView = this.CreateDetailCard(cardDesc, cardData, cardObject.transform);
             detailView.transform.localScale = Vector3.one * PresentationTimingConstants.FitDetailToHandScale;
             Melvezo.ComponentExtMethod.SetActive(detailView, false);
-            GameObject effectObj = EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", gameObject.transform, null);
+            GameObject effectObj = EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", cardObject.transform, null);
             effectObj.transform.localPosition = Vector3.zero;
             effectObj.transform.localRotation = Quaternion.identity;
             effectObj.transform.localScale = Vector3.one;
@@ -404,7 +404,7 @@ namespace ZenviRen.DuelScene
             float holdDuration = PresentationDataRepository.Data.PlayerHand.HoldDuration;
             Sequence seq = DOTween.Sequence();
             List<MVUIAssistant> uiAssistants = new List<MVUIAssistant>();
-            uiAssistants.Add(gameObject.transform.FindChildByPath<MVUIAssistant>("HitBox"));
+            uiAssistants.Add(cardObject.transform.FindChildByPath<MVUIAssistant>("HitBox"));
             uiAssistants.Add(detailView.transform.FindChildByPath<MVUIAssistant>("HitBox"));
             uiAssistants.Add(dummyCardView.transform.FindChildByPath<MVUIAssistant>("HitBox"));
             foreach (MVUIAssistant mvuiassistant in uiAssistants)
@@ -414,11 +414,11 @@ namespace ZenviRen.DuelScene
             // The card is added to the list before the animation ends, so GetCard and RemoveCard
             // can find it while it is still being drawn.
             this.cards.Add(behaviour);
-            Sequence sequence = HandSequence.LibraryToCenter(gameObject.transform, dummy.transform, base.transform);
+            Sequence sequence = HandSequence.LibraryToCenter(cardObject.transform, dummy.transform, base.transform);
             // The card becomes the last child before its target is computed, so it flies to the
             // rightmost slot.
-            gameObject.transform.SetAsLastSibling();
-            Sequence toHandSequence = HandSequence.CenterToMyHand(gameObject.transform, dummy.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
+            cardObject.transform.SetAsLastSibling();
+            Sequence toHandSequence = HandSequence.CenterToMyHand(cardObject.transform, dummy.transform, this.CalculatePosition(cardObject.transform.GetSiblingIndex(), null));
             toHandSequence.OnComplete(delegate()
             {
                 this.cardPool.DespawnCard(dummyCardView.gameObject.name, dummyCardView);
@@ -483,9 +483,9 @@ namespace ZenviRen.DuelScene
         private void DrawCardObserve(CardDesc cardDesc, int libraryCount, int index, HandCard addedCard, DrawSound sound)
         {
             CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
-            GameObject gameObject = this.CreateHandCard(cardDesc, cardData, addedCard);
-            HandCardBehaviour behaviour = gameObject.GetComponent<HandCardBehaviour>();
-            gameObject.SetActive(false);
+            GameObject cardObject = this.CreateHandCard(cardDesc, cardData, addedCard);
+            HandCardBehaviour behaviour = cardObject.GetComponent<HandCardBehaviour>();
+            cardObject.SetActive(false);
             GameObject dummy = new GameObject("Dummy: " + cardDesc.Name, new Type[]
             {
                 typeof(RectTransform)
@@ -500,7 +500,7 @@ namespace ZenviRen.DuelScene
             behaviour.isFlipped = true;
             Sequence sequence = DOTween.Sequence();
             List<MVUIAssistant> uiAssistants = new List<MVUIAssistant>();
-            uiAssistants.Add(gameObject.transform.FindChildByPath<MVUIAssistant>("HitBox"));
+            uiAssistants.Add(cardObject.transform.FindChildByPath<MVUIAssistant>("HitBox"));
             uiAssistants.Add(dummyCardView.transform.FindChildByPath<MVUIAssistant>("HitBox"));
             foreach (MVUIAssistant mvuiassistant in uiAssistants)
             {
@@ -509,8 +509,8 @@ namespace ZenviRen.DuelScene
             this.cards.Add(behaviour);
             // Unlike DrawCardInternal, the slot is computed before the card is moved to the last
             // sibling, so it uses the card's current child index.
-            Sequence toHandSequence = HandSequence.LibraryToHand(gameObject.transform, dummy.transform, base.transform, this.CalculatePosition(gameObject.transform.GetSiblingIndex(), null));
-            gameObject.transform.SetAsLastSibling();
+            Sequence toHandSequence = HandSequence.LibraryToHand(cardObject.transform, dummy.transform, base.transform, this.CalculatePosition(cardObject.transform.GetSiblingIndex(), null));
+            cardObject.transform.SetAsLastSibling();
             toHandSequence.OnComplete(delegate()
             {
                 this.cardPool.DespawnCard(dummyCardView.gameObject.name, dummyCardView);
@@ -562,26 +562,26 @@ namespace ZenviRen.DuelScene
                 Trace.Error("카드풀이 없습니다");
                 return null;
             }
-            GameObject gameObject = new GameObject("CardSprite: " + cardDesc.Name, new Type[]
+            GameObject cardObject = new GameObject("CardSprite: " + cardDesc.Name, new Type[]
             {
                 typeof(RectTransform)
             });
-            gameObject.transform.SetParent(base.transform);
-            BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+            cardObject.transform.SetParent(base.transform);
+            BoxCollider boxCollider = cardObject.AddComponent<BoxCollider>();
             // The collider is the drag-swap raycast target in Collide. It starts disabled and is
             // enabled only when a draw sequence completes.
             boxCollider.size = new Vector3(130f, 230f, 1f);
             boxCollider.enabled = false;
-            CardView cardView = this.cardPool.SpawnCard(cardDesc.Name, cardDesc.Level, cardData, MyPlayerHandModule.CardUsage.Hand, gameObject.transform);
+            CardView cardView = this.cardPool.SpawnCard(cardDesc.Name, cardDesc.Level, cardData, MyPlayerHandModule.CardUsage.Hand, cardObject.transform);
             // The watch marker is only set when watching is visualised, either in PvP or when the
             // observer may see the hand.
             if (this.isWatchVisualized || this.Module.IsObserveModeShowHand)
             {
                 cardView.VisibleWatchMarker = cardDesc.IsVisible;
             }
-            HandCardBehaviour handCardBehaviour = gameObject.AddComponent<HandCardBehaviour>();
+            HandCardBehaviour handCardBehaviour = cardObject.AddComponent<HandCardBehaviour>();
             handCardBehaviour.Initialize(card, this.cardInReadyEffect, this.cardInReadyCanvasGroup);
-            return gameObject;
+            return cardObject;
         }
 
         private CardView CreateDetailCard(CardDesc cardDesc, CardData cardData, Transform holder)
