@@ -127,13 +127,13 @@ namespace ZenviRen.DuelScene
             for (int i = 0; i < addCount; i++)
             {
                 float height = offset * libraryCards.Count;
-                GameObject gameObject = CreateNewCard();
-                gameObject.transform.localPosition = new Vector3(0f, 0f, startHeight + height);
+                GameObject cardBack = CreateNewCard();
+                cardBack.transform.localPosition = new Vector3(0f, 0f, startHeight + height);
                 // Each new back starts startHeight above its slot and drops into place; the shared
                 // duration is split by addCount, so 4 cards with a duration of 0.8 take 0.2 each,
                 // all joined to start together.
-                sequence.Join(gameObject.transform.DOLocalMoveZ(height, dropTweenDuration / addCount, false));
-                libraryCards.Add(gameObject);
+                sequence.Join(cardBack.transform.DOLocalMoveZ(height, dropTweenDuration / addCount, false));
+                libraryCards.Add(cardBack);
             }
             Holder.Add(sequence);
             SoundModule.PlaySoundGroup("Card_Gotolibrary");
@@ -142,8 +142,7 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveLibraryCard()
         {
-            GameObject gameObject = libraryCards.RemoveLast();
-            UnityEngine.Object.Destroy(gameObject);
+            UnityEngine.Object.Destroy(libraryCards.RemoveLast());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

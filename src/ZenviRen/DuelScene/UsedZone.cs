@@ -125,15 +125,15 @@ namespace ZenviRen.DuelScene
         public void AddUsedCard(int cardID)
         {
             CardDesc cardDesc = DuelModule.Duel.FindCardDesc(cardID);
-            GameObject gameObject = UnityEngine.Object.Instantiate(cardSprite, base.gameObject.transform);
-            CardView cardView = gameObject.GetComponent<CardView>();
+            GameObject cardObject = UnityEngine.Object.Instantiate(cardSprite, base.gameObject.transform);
+            CardView cardView = cardObject.GetComponent<CardView>();
             CardData cardData = CardDataRepository.GetCardData(cardDesc.Name);
             cardView.Set(cardData, cardDesc.Level);
             SoundModule.PlaySoundGroup("Card_Gotolibrary");
-            Drop(gameObject);
+            Drop(cardObject);
             UsedZoneHolder item = new UsedZoneHolder
             {
-                Object = gameObject,
+                Object = cardObject,
                 CardID = cardID
             };
             cardGOList.Add(item);
@@ -184,13 +184,13 @@ namespace ZenviRen.DuelScene
 
         public void Move(GameObject obj, int index, int cardID)
         {
-            Transform transform = null;
+            Transform movingTransform = null;
             CardView cardView = null;
             GameObject cardObj = null;
             Vector3 endPosition = default(Vector3);
             Quaternion endRotation = default(Quaternion);
             Vector3 endScale = default(Vector3);
-            transform = obj.transform;
+            movingTransform = obj.transform;
             cardView = obj.GetComponentInChildren<CardView>();
             cardObj = cardView.gameObject;
             Transform cardTr = cardObj.transform;
@@ -200,17 +200,17 @@ namespace ZenviRen.DuelScene
             // moving card's own space; the copy is then destroyed.
             Vector3 localPosition = new Vector3(0f, 0f, offset * (float)index);
             Vector3 uniformScale = new Vector3(scale, scale, scale);
-            GameObject gameObject = UnityEngine.Object.Instantiate(obj, base.transform);
-            gameObject.transform.localPosition = localPosition;
-            gameObject.transform.localRotation = Quaternion.identity;
-            gameObject.transform.localScale = uniformScale;
-            gameObject.transform.SetParent(transform.parent);
-            endPosition = gameObject.transform.localPosition;
+            GameObject endPoseCopy = UnityEngine.Object.Instantiate(obj, base.transform);
+            endPoseCopy.transform.localPosition = localPosition;
+            endPoseCopy.transform.localRotation = Quaternion.identity;
+            endPoseCopy.transform.localScale = uniformScale;
+            endPoseCopy.transform.SetParent(movingTransform.parent);
+            endPosition = endPoseCopy.transform.localPosition;
             // A face-down card ends turned 180 degrees on Y at the root, while the inner card is
             // flipped back by -180, so the face shows on arrival.
-            endRotation = gameObject.transform.localRotation * ((!cardView.IsBackSide) ? Quaternion.identity : Quaternion.Euler(0f, 180f, 0f));
-            endScale = gameObject.transform.localScale;
-            UnityEngine.Object.Destroy(gameObject);
+            endRotation = endPoseCopy.transform.localRotation * ((!cardView.IsBackSide) ? Quaternion.identity : Quaternion.Euler(0f, 180f, 0f));
+            endScale = endPoseCopy.transform.localScale;
+            UnityEngine.Object.Destroy(endPoseCopy);
             Sequence sequence = DOTween.Sequence();
             // Zero-length interval, then a callback, so glow and grayscale clear at the start
             // before the joined tweens run.
@@ -220,11 +220,11 @@ namespace ZenviRen.DuelScene
                 cardView.IsGrayscale = false;
                 cardView.VisibleGlow = false;
             });
-            sequence.Join(transform.DOLocalMoveX(endPosition.x, moveTweenDuration.x).SetEase(moveEaseX).SetDelay(moveTweenDelay.x));
-            sequence.Join(transform.DOLocalMoveY(endPosition.y, moveTweenDuration.y).SetEase(moveEaseY).SetDelay(moveTweenDelay.y));
-            sequence.Join(transform.DOLocalMoveZ(endPosition.z, moveTweenDuration.z).SetEase(moveEaseZ).SetDelay(moveTweenDelay.z));
-            sequence.Join(transform.DOScale(endScale, scaleDuration).SetEase(scaleEase).SetDelay(scaleDelay));
-            sequence.Join(transform.DOLocalRotate(endRotation.eulerAngles, rotationTweenDuration).SetEase(rotationEase).SetDelay(rotationDelay));
+            sequence.Join(movingTransform.DOLocalMoveX(endPosition.x, moveTweenDuration.x).SetEase(moveEaseX).SetDelay(moveTweenDelay.x));
+            sequence.Join(movingTransform.DOLocalMoveY(endPosition.y, moveTweenDuration.y).SetEase(moveEaseY).SetDelay(moveTweenDelay.y));
+            sequence.Join(movingTransform.DOLocalMoveZ(endPosition.z, moveTweenDuration.z).SetEase(moveEaseZ).SetDelay(moveTweenDelay.z));
+            sequence.Join(movingTransform.DOScale(endScale, scaleDuration).SetEase(scaleEase).SetDelay(scaleDelay));
+            sequence.Join(movingTransform.DOLocalRotate(endRotation.eulerAngles, rotationTweenDuration).SetEase(rotationEase).SetDelay(rotationDelay));
             if (cardView.IsBackSide)
             {
                 sequence.Join(cardTr.DOLocalRotate(new Vector3(0f, -180f, 0f), flipDuration, RotateMode.LocalAxisAdd).SetEase(flipEase).SetDelay(flipDelay));
