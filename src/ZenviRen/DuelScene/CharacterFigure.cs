@@ -284,18 +284,18 @@ namespace ZenviRen.DuelScene
 
             {
                 var glowImage = Billboard.FindChildByName("Glow");
-                var transform = Instantiate(glowImage, Transform);
+                var glowCopy = Instantiate(glowImage, Transform);
 
-                var image = transform.GetComponent<Image>();
+                var image = glowCopy.GetComponent<Image>();
                 image.color = image.color.OverrideAlpha(0);
                 image.DOFade(1, 1);
 
                 // The glow copy goes first so it draws behind the figure; the Character owns it
                 // and the effect for cleanup.
-                transform.SetAsFirstSibling();
-                transform.SetActive(true);
+                glowCopy.SetAsFirstSibling();
+                glowCopy.SetActive(true);
                 this.Character.AddDespawnObject(director.gameObject);
-                this.Character.AddDestroyObject(transform.gameObject);
+                this.Character.AddDestroyObject(glowCopy.gameObject);
             }
         }
 

@@ -402,8 +402,8 @@ namespace ZenviRen.DuelScene
 			if (hit != null)
 			{
 				var h = hit.Value;
-				var transform = h.transform;
-				s = transform.GetComponentInChildren<Slot>();
+				var hitTransform = h.transform;
+				s = hitTransform.GetComponentInChildren<Slot>();
 			}
 			// The glow refresh is marked only when the chosen slot changes, including when it
 			// changes to none.

@@ -231,8 +231,8 @@ namespace ZenviRen.DuelScene
                 return;
 
             for ( int i = 0 ; i < numberOfPivots ; i++ ) {
-                var transform = shieldStartPositions.transform.GetChild( i );
-                shieldPivotsPos.Add( transform.transform.position );
+                var shieldPivot = shieldStartPositions.transform.GetChild( i );
+                shieldPivotsPos.Add( shieldPivot.transform.position );
             }
             // The pivot prefab is used only to read the child world positions, so it is returned
             // to the pool as soon as they are copied.

@@ -36,7 +36,7 @@ using DG.Tweening;
                 // not added to the holder.
                 if (to.Character == null) continue;
 
-                var transform = to.Character.CharacterCenterTransform;
+                var centerTransform = to.Character.CharacterCenterTransform;
                 var character = to.Character;
 
                 // Read inside the loop, so every target waits the same "Delay" before its web
@@ -52,10 +52,10 @@ using DG.Tweening;
                     projectile.Transform.SetParent(fromBillboard);
                     // The target's center transform is read once here; the projectile does not
                     // track a target that moves after firing.
-                    projectile.Fire(fromBillboard.position, transform.position, () =>
+                    projectile.Fire(fromBillboard.position, centerTransform.position, () =>
                     {
                         PlayTriggerPrefab(to, prefab["Web"], null);
-                        EffectTool.PlayOnce(prefab["WebHit"].Prefab, transform, true, null, () =>
+                        EffectTool.PlayOnce(prefab["WebHit"].Prefab, centerTransform, true, null, () =>
                         {
                         }, false);
                     });

@@ -440,9 +440,9 @@ namespace ZenviRen.DuelScene
                 getEuler(angle, z));
 
             TriggerPrefab topPresData =  prefab["Slash"];
-            GameObject gameObject = PlayTriggerPrefab(msg.From, topPresData);
-            gameObject.transform.position = GetPivotPositionAt(msg.From.Character, prefab["Pivot"]);
-            GameObject slashGo = gameObject.FindChildByName("Slash_Pivot");
+            GameObject slashEffect = PlayTriggerPrefab(msg.From, topPresData);
+            slashEffect.transform.position = GetPivotPositionAt(msg.From.Character, prefab["Pivot"]);
+            GameObject slashGo = slashEffect.FindChildByName("Slash_Pivot");
             slashGo.transform.localPosition = offset;
 
             // The offset and the rotation are both set on the Slash_Pivot child, so the outer
