@@ -22,14 +22,14 @@ namespace ZenviRen.DuelScene
 				// by -1.7 in X, the opponent's by +1.7, then returns to the anchored origin.
 				Vector3 outVector3 = (!msg.LeaderTarget.IsOpponent) ? new Vector3(-1.7f, 0f, 0f) : new Vector3(1.7f, 0f, 0f);
 				Image figureImage = msg.LeaderTarget.FigureImage;
-				RectTransform component = figureImage.GetComponent<RectTransform>();
-				Tweener tweener = component.DOAnchoredMove(outVector3, this.timing["LeaderOutDuration"], false).SetEase(this.easing["LeaderOutEasing"]);
-				Tweener tweener2 = component.DOAnchoredMove(new Vector3(0f, 0f, 0f), this.timing["LeaderInDuration"], false).SetEase(this.easing["LeaderInEasing"]);
+				RectTransform figureRect = figureImage.GetComponent<RectTransform>();
+				Tweener outTween = figureRect.DOAnchoredMove(outVector3, this.timing["LeaderOutDuration"], false).SetEase(this.easing["LeaderOutEasing"]);
+				Tweener returnTween = figureRect.DOAnchoredMove(new Vector3(0f, 0f, 0f), this.timing["LeaderInDuration"], false).SetEase(this.easing["LeaderInEasing"]);
 				// The two tweens are appended so the return starts only after the outward move
 				// ends; total time is LeaderOutDuration plus LeaderInDuration.
 				Sequence sequence = DOTween.Sequence();
-				sequence.Append(tweener);
-				sequence.Append(tweener2);
+				sequence.Append(outTween);
+				sequence.Append(returnTween);
 			}, delegate
 			{
 				// Swaps the leader figure to the additional-effect card art, which the later noise
@@ -38,12 +38,12 @@ namespace ZenviRen.DuelScene
 			}, delegate
 			{
 				GameObject gameObject = base.PlayTriggerPrefab(msg.LeaderTarget, this.prefab["NoiseLeader"], null);
-				MainTextureTargetContainer component = gameObject.GetComponent<MainTextureTargetContainer>();
+				MainTextureTargetContainer textureTarget = gameObject.GetComponent<MainTextureTargetContainer>();
 				// Prefabs without a MainTextureTargetContainer still play; they just get no card
 				// texture.
-				if (component != null)
+				if (textureTarget != null)
 				{
-					component.Apply(AssetBundleManager.LoadCardAsset<Sprite>(cardName, "character"));
+					textureTarget.Apply(AssetBundleManager.LoadCardAsset<Sprite>(cardName, "character"));
 				}
 			});
 		}
@@ -56,10 +56,10 @@ namespace ZenviRen.DuelScene
 			}, delegate
 			{
 				GameObject gameObject = base.PlayTriggerPrefab(msg.From, this.prefab["NoiseCharacter"], null);
-				MainTextureTargetContainer component = gameObject.GetComponent<MainTextureTargetContainer>();
-				if (component != null)
+				MainTextureTargetContainer textureTarget = gameObject.GetComponent<MainTextureTargetContainer>();
+				if (textureTarget != null)
 				{
-					component.Apply(AssetBundleManager.LoadCardAsset<Sprite>(this.cardName, "billboard"));
+					textureTarget.Apply(AssetBundleManager.LoadCardAsset<Sprite>(this.cardName, "billboard"));
 				}
 				base.PlayTriggerPrefab(msg.From, this.prefab["Dust"], null);
 			}, delegate
@@ -75,21 +75,21 @@ namespace ZenviRen.DuelScene
 			}, delegate
 			{
 				GameObject gameObject = base.PlayTriggerPrefab(msg.LeaderTarget, this.prefab["NoiseLeader"], null);
-				MainTextureTargetContainer component = gameObject.GetComponent<MainTextureTargetContainer>();
-				if (component != null)
+				MainTextureTargetContainer textureTarget = gameObject.GetComponent<MainTextureTargetContainer>();
+				if (textureTarget != null)
 				{
-					component.Apply(AssetBundleManager.LoadCardAsset<Sprite>(msg.LeaderTarget.Name, "character"));
+					textureTarget.Apply(AssetBundleManager.LoadCardAsset<Sprite>(msg.LeaderTarget.Name, "character"));
 				}
 			}, delegate
 			{
 				Vector3 outVector3 = (!msg.LeaderTarget.IsOpponent) ? new Vector3(-1.7f, 0f, 0f) : new Vector3(1.7f, 0f, 0f);
 				Image figureImage = msg.LeaderTarget.FigureImage;
-				RectTransform component = figureImage.GetComponent<RectTransform>();
-				Tweener tweener = component.DOAnchoredMove(outVector3, this.timing["LeaderOutDuration"], false).SetEase(this.easing["LeaderOutEasing"]);
-				Tweener tweener2 = component.DOAnchoredMove(new Vector3(0f, 0f, 0f), this.timing["LeaderInDuration"], false).SetEase(this.easing["LeaderInEasing"]);
+				RectTransform figureRect = figureImage.GetComponent<RectTransform>();
+				Tweener outTween = figureRect.DOAnchoredMove(outVector3, this.timing["LeaderOutDuration"], false).SetEase(this.easing["LeaderOutEasing"]);
+				Tweener returnTween = figureRect.DOAnchoredMove(new Vector3(0f, 0f, 0f), this.timing["LeaderInDuration"], false).SetEase(this.easing["LeaderInEasing"]);
 				Sequence sequence = DOTween.Sequence();
-				sequence.Append(tweener);
-				sequence.Append(tweener2);
+				sequence.Append(outTween);
+				sequence.Append(returnTween);
 			}, delegate
 			{
 				// The damage reaction comes last, after the leader shake.
@@ -171,15 +171,15 @@ namespace ZenviRen.DuelScene
 			}, delegate
 			{
 				GameObject gameObject = base.PlayTriggerPrefab(msg.From, this.prefab["Front"], null);
-				MainTextureTargetContainer component = gameObject.GetComponent<MainTextureTargetContainer>();
-				if (component != null)
+				MainTextureTargetContainer textureTarget = gameObject.GetComponent<MainTextureTargetContainer>();
+				if (textureTarget != null)
 				{
-					component.Apply(AssetBundleManager.LoadCardAsset<Sprite>(character.Card.Name, "billboard"));
+					textureTarget.Apply(AssetBundleManager.LoadCardAsset<Sprite>(character.Card.Name, "billboard"));
 				}
-				GameObject gameObject2 = base.PlayTriggerPrefab(msg.From, this.prefab["Back"], null);
+				GameObject backEffect = base.PlayTriggerPrefab(msg.From, this.prefab["Back"], null);
 				// Moving the back layer to first sibling makes it render beneath the front
 				// billboard and slot effects spawned in the same step.
-				gameObject2.transform.SetAsFirstSibling();
+				backEffect.transform.SetAsFirstSibling();
 				base.PlayTriggerPrefab(msg.From, this.prefab["Slot"], null);
 			}, delegate
 			{
@@ -246,12 +246,12 @@ namespace ZenviRen.DuelScene
 				// has no "LeaderCommonEffect" entry, so the effect plays even without a
 				// card-specific override.
 				GameObject gameObject = base.PlayTriggerPrefab(msg.Leader, (!this.prefab.ContainsKey("LeaderCommonEffect")) ? this.originPrefab["LeaderCommonEffect"] : this.prefab["LeaderCommonEffect"], null);
-				MainTextureTargetContainer component = gameObject.GetComponent<MainTextureTargetContainer>();
-				if (component != null)
+				MainTextureTargetContainer textureTarget = gameObject.GetComponent<MainTextureTargetContainer>();
+				if (textureTarget != null)
 				{
 					Image figureImage = msg.Leader.FigureImage;
-					component.Apply(figureImage.sprite);
-					foreach (UiParticles.UiParticles particlesProxy in component.UiParticleTargets)
+					textureTarget.Apply(figureImage.sprite);
+					foreach (UiParticles.UiParticles particlesProxy in textureTarget.UiParticleTargets)
 					{
 						// The particle size is taken from the leader figure's rect, so each
 						// particle covers the figure image; Z is fixed at 1 because the effect is
