@@ -56,13 +56,13 @@ namespace ZenviRen.DuelScene
 		{
 			internal void PlaySlotDirector()
 			{
-				PlayableDirectorHelper component = this.eff.GetComponent<PlayableDirectorHelper>();
-				if (component != null)
+				PlayableDirectorHelper directorHelper = this.eff.GetComponent<PlayableDirectorHelper>();
+				if (directorHelper != null)
 				{
 					// The timeline object is switched off before Play so the director starts from
 					// its own activation rather than a prior visible state.
-					component.SetActiveTimelineObject(false);
-					component.Play();
+					directorHelper.SetActiveTimelineObject(false);
+					directorHelper.Play();
 				}
 			}
 		}
@@ -116,11 +116,11 @@ namespace ZenviRen.DuelScene
 
 				internal void PlaySlotBackDirector()
 				{
-					PlayableDirectorHelper component = this.eff.GetComponent<PlayableDirectorHelper>();
-					if (component != null)
+					PlayableDirectorHelper directorHelper = this.eff.GetComponent<PlayableDirectorHelper>();
+					if (directorHelper != null)
 					{
-						component.SetActiveTimelineObject(false);
-						component.Play();
+						directorHelper.SetActiveTimelineObject(false);
+						directorHelper.Play();
 					}
 				}
 			}
@@ -205,10 +205,10 @@ namespace ZenviRen.DuelScene
 			internal void ShakeCard()
 			{
 				Sequence sequence = DOTween.Sequence();
-				RectTransform component = this.msg.CardHolder.GetComponent<RectTransform>();
+				RectTransform cardRect = this.msg.CardHolder.GetComponent<RectTransform>();
 				// Without a RectTransform there is no anchored position to shake, so nothing is
 				// played.
-				if (component == null)
+				if (cardRect == null)
 				{
 					return;
 				}
@@ -218,7 +218,7 @@ namespace ZenviRen.DuelScene
 				{
 					// Each shake is followed by ShakeInterval, so the total length is ShakeTimes ×
 					// (ShakeDuration + ShakeInterval); e.g. 3 × (0.2 + 0.1) = 0.9 s.
-					sequence.Append(component.DOShakeAnchorPos(this.timing["ShakeDuration"], this.timing["ShakeStrength"], (int)this.timing["ShakeVibrato"], 90f, false, true));
+					sequence.Append(cardRect.DOShakeAnchorPos(this.timing["ShakeDuration"], this.timing["ShakeStrength"], (int)this.timing["ShakeVibrato"], 90f, false, true));
 					DOTweenEx.AppendIntervalFix(sequence, this.timing["ShakeInterval"]);
 				}
 			}
@@ -228,11 +228,11 @@ namespace ZenviRen.DuelScene
 				// Played on the front layer canvas rather than the card holder, so the destroy
 				// timeline draws above the board.
 				PlayableDirectorHelper director = DirectorTool.PlayOnce(this.prefab["Destroy"].Prefab, this.owner.FrontLayerCanvas.transform, (Action<GameObject>)null, (Action)null, true);
-				RectTransform component2 = director.GetOrAddComponent<RectTransform>();
+				RectTransform directorRect = director.GetOrAddComponent<RectTransform>();
 				// Fixed placement and triple scale on the front layer; these numbers are tied to
 				// that canvas layout.
-				component2.anchoredPosition = new Vector2(0f, 91f);
-				((Transform)component2).localScale = Vector3.one * 3f;
+				directorRect.anchoredPosition = new Vector2(0f, 91f);
+				directorRect.localScale = Vector3.one * 3f;
 			}
 
 			internal sealed class MaskFadeScope
