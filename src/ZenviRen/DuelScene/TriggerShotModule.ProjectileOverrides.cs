@@ -110,7 +110,7 @@ namespace ZenviRen.DuelScene
         {
             Dictionary<string, TriggerPrefab> prefab = msg.Prefab.Prefab;
             Dictionary<string, float> timing = msg.Trigger.Timing;
-            Sequence val = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
             RectTransform fromBillboard = msg.From.Character.BillboardTransform;
             ProjectileBaseData presData = msg.Trigger.ProjectileBaseData;
             TriggerPresentationData trigger = msg.Trigger;
@@ -128,7 +128,7 @@ namespace ZenviRen.DuelScene
                     GameObject point = PlayTriggerPrefab(msg.From, prefab["Start"], null);
                     point.transform.position = fromPos;
                 }
-                IxmeZa.DOTweenEx.AppendCallbackFix(val, delegate
+                IxmeZa.DOTweenEx.AppendCallbackFix(seq, delegate
                 {
                     BaseProjectile projectile = ProjectileFactory.CreateProjectile(ProjectileType.Beam, prefab["Beam"].Prefab, presData);
                     projectile.Fire(fromPos, transform.position, delegate
@@ -136,11 +136,11 @@ namespace ZenviRen.DuelScene
                         CharacterPlayDamaged(to.Character, trigger.HitData, prefab["HitEffect"]);
                     });
                 });
-                IxmeZa.DOTweenEx.AppendIntervalFix(val, timing["EachTargetDelay"]);
+                IxmeZa.DOTweenEx.AppendIntervalFix(seq, timing["EachTargetDelay"]);
             }
             // Added to the presentation holder so the sequence is tracked for the duration of the
             // trigger.
-            Presentation.Holder.Add(val);
+            Presentation.Holder.Add(seq);
         }
 
         public override void Loudin(MissileToCharacterMessage msg)
@@ -278,17 +278,17 @@ namespace ZenviRen.DuelScene
             Dictionary<string, float> timing = msg.Trigger.Timing;
             List<Slot> targets = msg.Targets;
             Slot firstTarget = targets[0];
-            Sequence val = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence();
             // The first target's slash plays at time zero of the sequence, before any wave. The
             // first target is damaged here and again when its own wave arrives.
-            IxmeZa.DOTweenEx.AppendCallbackFix(val, delegate
+            IxmeZa.DOTweenEx.AppendCallbackFix(seq, delegate
             {
                 CharacterPlayDamaged(firstTarget.Character, msg.Trigger.HitData);
                 EffectTool.PlayOnce(prefab["Slash1"].Prefab, firstTarget.Character.BillboardTransform, true, null, null, false);
-                GameObject gameObject3 = EffectTool.PlayOnce(prefab["Slash2"].Prefab, firstTarget.Character.BillboardTransform, true, null, null, false);
+                GameObject secondSlash = EffectTool.PlayOnce(prefab["Slash2"].Prefab, firstTarget.Character.BillboardTransform, true, null, null, false);
                 // Sets the second slash's Y rotation to 180 so it mirrors the first slash on the
                 // same billboard.
-                gameObject3.transform.localEulerAngles = Vector3ExtMethod.OverrideY(gameObject3.transform.localEulerAngles, 180f);
+                secondSlash.transform.localEulerAngles = Vector3ExtMethod.OverrideY(secondSlash.transform.localEulerAngles, 180f);
             });
             bool isLeft = false;
             foreach (Slot target in targets)
@@ -300,8 +300,8 @@ namespace ZenviRen.DuelScene
                 bool isLeftInternal = isLeft;
                 // Each target waits EachTargetDelay after the previous callback, so target n is
                 // hit n times EachTargetDelay after the first slash.
-                IxmeZa.DOTweenEx.AppendIntervalFix(val, timing["EachTargetDelay"]);
-                IxmeZa.DOTweenEx.AppendCallbackFix(val, delegate
+                IxmeZa.DOTweenEx.AppendIntervalFix(seq, timing["EachTargetDelay"]);
+                IxmeZa.DOTweenEx.AppendCallbackFix(seq, delegate
                 {
                     GameObject gameObject = EffectTool.PlayOnce(prefab["SlashWave"].Prefab, fromCharacter.BillboardTransform, true, null, null, false);
                     // Flips the wave's X scale on every other target, so the waves alternate left
