@@ -181,7 +181,7 @@ namespace ZenviRen.DuelScene
         [Handler]
         private IEnumerator OnHandle(ShowDuelResultMessage msg)
         {
-            return _RunDuelResone(msg);
+            return RunDuelResult(msg);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

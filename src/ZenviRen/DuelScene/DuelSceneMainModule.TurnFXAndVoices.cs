@@ -39,7 +39,7 @@ namespace ZenviRen.DuelScene
 				}, null);
 		}
 
-		private IEnumerator _RunDuelResone(ShowDuelResultMessage msg)
+		private IEnumerator RunDuelResult(ShowDuelResultMessage msg)
 		{
 			MainUIModule mainUIModule = GameSystem.FindModule<MainUIModule>();
 			
