@@ -121,36 +121,36 @@ namespace ZenviRen.DuelScene
         /// </summary>
         private void ProcessShotGroup(List<PresentationShotBase> list)
         {
-            Dictionary<string,List<PresentationShotBase>> dictionary = new Dictionary<string, List<PresentationShotBase>>();
+            Dictionary<string,List<PresentationShotBase>> groups = new Dictionary<string, List<PresentationShotBase>>();
             foreach (var shot in list)
             {
                 string group = shot.ShotGroupName;
                 if(group.IsNullOrEmpty())
                     continue;
-                if (!dictionary.ContainsKey(group))
+                if (!groups.ContainsKey(group))
                 {
-                    dictionary[group] = new List<PresentationShotBase>();
+                    groups[group] = new List<PresentationShotBase>();
                 }
-                dictionary[@group].Add(shot);
+                groups[@group].Add(shot);
             }
 
-            foreach (var l in dictionary.Values)
+            foreach (var groupShots in groups.Values)
             {
                 // Only the first member's group type decides how the whole group is handled.
-                if (l[0].ShotGroupType == ShotGroupType.PlayParallel)
+                if (groupShots[0].ShotGroupType == ShotGroupType.PlayParallel)
                 {
                     // The index is taken once; later members always come after the first in the
                     // list, so removing them never shifts it.
-                    var idx = list.IndexOf(l[0]);
-                    for (int i = 1; i < l.Count; i++)
+                    var idx = list.IndexOf(groupShots[0]);
+                    for (int i = 1; i < groupShots.Count; i++)
                     {
                         // Later members lose their own duration so the queue does not wait on
                         // them, and they start alongside the first member.
-                        l[i].RemoveDuration();
-                        list.Remove(l[i]);
+                        groupShots[i].RemoveDuration();
+                        list.Remove(groupShots[i]);
                         // Each member goes in at the first member's old slot, so the group ends up
                         // reversed ahead of it. Example: [A1, x, A2, A3] becomes [A3, A2, A1, x].
-                        list.Insert(idx, l[i]);
+                        list.Insert(idx, groupShots[i]);
                     }
                 }
                 
