@@ -356,13 +356,13 @@ namespace ZenviRen.DuelScene
 
         public void UpdateSlotGlowForForceCharacter()
         {
-            var list = new List<PlayerNo>();
-            list.Add(PlayerNo.Player1);
-            list.Add(PlayerNo.Player2);
+            var players = new List<PlayerNo>();
+            players.Add(PlayerNo.Player1);
+            players.Add(PlayerNo.Player2);
 
             // The loop variable is not used: ForEachSlot is called once per entry, so every slot
             // is marked twice with the same value.
-            foreach (var i in list)
+            foreach (var i in players)
             {
                 Battlefield.ForEachSlot(x =>
                 {
@@ -373,13 +373,13 @@ namespace ZenviRen.DuelScene
 
         public void UpdateSlotGlowForForceRemoveCharacter()
         {
-            var list = new List<PlayerNo>();
-            list.Add(PlayerNo.Player1);
-            list.Add(PlayerNo.Player2);
+            var players = new List<PlayerNo>();
+            players.Add(PlayerNo.Player1);
+            players.Add(PlayerNo.Player2);
 
             // As in UpdateSlotGlowForForceCharacter, the player list only repeats the same pass
             // over all slots.
-            foreach (var i in list)
+            foreach (var i in players)
             {
                 Battlefield.ForEachSlot(x =>
                 {

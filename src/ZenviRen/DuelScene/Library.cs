@@ -27,14 +27,14 @@ namespace ZenviRen.DuelScene
         public void Initialize(PlayerNo playerNo)
         {
             player = playerNo;
-            Transform[] componentsInChildren = base.transform.GetComponentsInChildren<Transform>();
-            foreach (Transform transform in componentsInChildren)
+            Transform[] children = base.transform.GetComponentsInChildren<Transform>();
+            foreach (Transform child in children)
             {
-                if (transform != base.transform)
+                if (child != base.transform)
                 {
                     // Destroy is deferred to frame end, so the old children still exist while the
                     // new stack is being built.
-                    UnityEngine.Object.Destroy(transform.gameObject);
+                    UnityEngine.Object.Destroy(child.gameObject);
                 }
             }
             libraryCards = new List<GameObject>();

@@ -827,11 +827,11 @@ namespace ZenviRen.DuelScene
                     msg.IsDiscard = false;
                 }
                 // Raycast targets are turned off so the leaving card no longer takes input.
-                RaycastTarget[] componentsInChildren = card.GetComponentsInChildren<RaycastTarget>();
+                RaycastTarget[] raycastTargets = card.GetComponentsInChildren<RaycastTarget>();
                 int i = 0;
-                while (i < componentsInChildren.Length)
+                while (i < raycastTargets.Length)
                 {
-                    RaycastTarget raycastTarget = componentsInChildren[i];
+                    RaycastTarget raycastTarget = raycastTargets[i];
                     raycastTarget.gameObject.SetActive(false);
                     i++;
                 }
