@@ -319,11 +319,11 @@ namespace ZenviRen.DuelScene
                 if (isRemove)
                 {
                     PlayableDirectorHelper playableDirectorHelper = DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_CardDestroy", this.frontLayersCanvas.transform, null, null, true);
-                    RectTransform orAddComponent = playableDirectorHelper.GetOrAddComponent<RectTransform>();
+                    RectTransform effectRect = playableDirectorHelper.GetOrAddComponent<RectTransform>();
                     // Fixed position and scale for the destroy effect on the front canvas, not
                     // tied to where the card was.
-                    orAddComponent.anchoredPosition = new Vector2(0f, 91f);
-                    orAddComponent.localScale = Vector3.one * 3f;
+                    effectRect.anchoredPosition = new Vector2(0f, 91f);
+                    effectRect.localScale = Vector3.one * 3f;
                 }
             });
             // The holder is moved to the last sibling after the sequence is built, so it draws
@@ -835,8 +835,7 @@ namespace ZenviRen.DuelScene
                     raycastTarget.gameObject.SetActive(false);
                     i++;
                 }
-                bool isDiscard = msg.IsDiscard;
-                if (isDiscard)
+                if (msg.IsDiscard)
                 {
                     this.Discard(card);
                 }
@@ -853,11 +852,10 @@ namespace ZenviRen.DuelScene
         [Handler("CardSprite")]
         private void OnHandle(MVUIDrag msg)
         {
-            bool isObserveMode = this.Module.IsObserveMode;
-            if (!isObserveMode)
+            if (!this.Module.IsObserveMode)
             {
-                HandCardBehaviour componentInParent = msg.GameObject.GetComponentInParent<HandCardBehaviour>();
-                this.Collide(componentInParent);
+                HandCardBehaviour draggedCard = msg.GameObject.GetComponentInParent<HandCardBehaviour>();
+                this.Collide(draggedCard);
             }
         }
 
@@ -870,11 +868,11 @@ namespace ZenviRen.DuelScene
         private void OnHandle(PlayDisappearCard msg)
         {
             PlayableDirectorHelper playableDirectorHelper = DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_CardDestroy", this.removeRoot, null, null, true);
-            RectTransform orAddComponent = playableDirectorHelper.GetOrAddComponent<RectTransform>();
-            orAddComponent.anchoredPosition = this.GetReleasedPoint(msg.CardId);
+            RectTransform effectRect = playableDirectorHelper.GetOrAddComponent<RectTransform>();
+            effectRect.anchoredPosition = this.GetReleasedPoint(msg.CardId);
             // The 1.05 factor and SelectCardScale size the effect to a selected card. The effect
             // sits at the point where the card was released.
-            orAddComponent.localScale = Vector3.one * 1.05f * PresentationDataRepository.Data.PlayerHand.SelectCardScale;
+            effectRect.localScale = Vector3.one * 1.05f * PresentationDataRepository.Data.PlayerHand.SelectCardScale;
         }
 
         [Handler]
