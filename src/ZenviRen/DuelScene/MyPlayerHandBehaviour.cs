@@ -599,9 +599,9 @@ namespace ZenviRen.DuelScene
             // The count defaults to the number of children under this transform. Those children
             // include cards that are still animating in, and any other object parented here.
             int handCount = overrideHandCount ?? this.Count;
-            // Unit vector tilted by CardAngle degrees (0.017453292 is pi/180). Each card steps
+            // Unit vector tilted by CardAngle degrees. Each card steps
             // CardGap along this vector, so the hand lies on a slanted line, not a horizontal one.
-            Vector3 direction = new Vector3(1f, Mathf.Tan(PresentationDataRepository.Data.PlayerHand.CardAngle * 0.017453292f), 0f);
+            Vector3 direction = new Vector3(1f, Mathf.Tan(PresentationDataRepository.Data.PlayerHand.CardAngle * Mathf.Deg2Rad), 0f);
             direction.Normalize();
             // Offset from the middle of the hand. For 5 cards the indices 0..4 give offsets -2,
             // -1, 0, 1, 2, and for 4 cards they give -1.5, -0.5, 0.5, 1.5, so the hand stays
