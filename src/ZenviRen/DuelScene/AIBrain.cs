@@ -342,14 +342,14 @@ namespace ZenviRen.DuelScene
                     {
                         if (DB.CardRepository.cardTable[aiPlayer.HandCards[i].cardId].GetCardType() == CardType.Character)
                         {
-                            var buffs = character.characterBuffs;
+                            var characterBuffs1 = character.characterBuffs;
                             {
-                                for (int characterBuffsCount = buffs.Count; characterBuffsCount > 0; characterBuffsCount--)
+                                for (int characterBuffsCount = characterBuffs1.Count; characterBuffsCount > 0; characterBuffsCount--)
                                 {
                                     // A StopBuilduperBrain buff ends the whole coroutine, not just
                                     // this character, so no moves are scored for any later
                                     // characters.
-                                    if (buffs[characterBuffsCount - 1].buffType == EvtaRel.Data.BuildupType.StopBuilduperBrain) yield break;
+                                    if (characterBuffs1[characterBuffsCount - 1].buffType == EvtaRel.Data.BuildupType.StopBuilduperBrain) yield break;
                                 }
                             }
 
