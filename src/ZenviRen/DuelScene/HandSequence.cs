@@ -160,18 +160,18 @@ namespace ZenviRen.DuelScene
             float scaleDuration = PresentationDataRepository.Data.PlayerHand.HandScaleDuration;
             Ease scaleEase = PresentationDataRepository.Data.PlayerHand.HandScaleEase;
 
-            var t1 = holder.DOLocalMoveX(targetPosition.x, xDuration);
-            var t2 = holder.DOLocalMoveY(targetPosition.y, yDuration);
-            var t3 = holder.DOLocalMoveZ(targetPosition.z, zDuration);
-            var rt1 = holder.DOLocalRotate(new UnityEngine.Vector3(0, 180, 0), rotationDuration);
-            var rt2 = face.DOLocalRotate(new UnityEngine.Vector3(0, 0, 0), rotationDuration);
-            var s = holder.DOScale(new UnityEngine.Vector3(cardScale, cardScale, 1), scaleDuration).SetEase(scaleEase);
-            seq.Join(t1);
-            seq.Join(t2);
-            seq.Join(t3);
-            seq.Join(rt1);
-            seq.Join(rt2);
-            seq.Join(s);
+            var moveX = holder.DOLocalMoveX(targetPosition.x, xDuration);
+            var moveY = holder.DOLocalMoveY(targetPosition.y, yDuration);
+            var moveZ = holder.DOLocalMoveZ(targetPosition.z, zDuration);
+            var rotateHolder = holder.DOLocalRotate(new UnityEngine.Vector3(0, 180, 0), rotationDuration);
+            var rotateFace = face.DOLocalRotate(new UnityEngine.Vector3(0, 0, 0), rotationDuration);
+            var scaleTween = holder.DOScale(new UnityEngine.Vector3(cardScale, cardScale, 1), scaleDuration).SetEase(scaleEase);
+            seq.Join(moveX);
+            seq.Join(moveY);
+            seq.Join(moveZ);
+            seq.Join(rotateHolder);
+            seq.Join(rotateFace);
+            seq.Join(scaleTween);
             return seq;
         }
 
