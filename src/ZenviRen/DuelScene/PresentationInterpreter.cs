@@ -65,7 +65,7 @@ namespace ZenviRen.DuelScene
                 }
             }
             {
-                List<PresentationShotBase> shots2= new List<PresentationShotBase>();
+                List<PresentationShotBase> batchShots= new List<PresentationShotBase>();
                 foreach (var execution in executions)
                 {
                     if (execution == null)
@@ -76,7 +76,7 @@ namespace ZenviRen.DuelScene
 
                     var query = new PresentationShotFactoryBase.QueryShot(execution, duelScene.Duel);
                     if (query.Query())
-                        shots2.Add(query.Shot);
+                        batchShots.Add(query.Shot);
                     // Child shots follow the trigger's own shot, so a trigger plays before the
                     // effects it caused.
                     if(execution is global::EvtaRel.Duel.Execution.TriggerExecution triggerExecution)
@@ -85,15 +85,15 @@ namespace ZenviRen.DuelScene
                         {
                             // When a trigger shot set exists, it is added at each trigger
                             // execution met in this loop.
-                            shots2.AddRange(shots);
+                            batchShots.AddRange(shots);
                         }
 
-                        AddChildPresentation(triggerExecution,shots2);
+                        AddChildPresentation(triggerExecution,batchShots);
                     }
 
                 }
-                ProcessShotGroup(shots2);
-                foreach (var shot in shots2)
+                ProcessShotGroup(batchShots);
+                foreach (var shot in batchShots)
                 {
                     Scheduler.Add(shot);
                 }
