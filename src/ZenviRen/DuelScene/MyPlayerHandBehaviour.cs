@@ -787,9 +787,9 @@ namespace ZenviRen.DuelScene
             // The card is placed 300 units beyond its slot, on the side it is currently on, and
             // later rearranges bring it back in. If it already sits exactly at the slot, the
             // direction is zero and it stays there.
-            Vector3 normalized = (targetPosition - localPosition).normalized;
-            Vector3 normalized2 = -normalized.normalized;
-            cardObject.transform.localPosition = targetPosition + normalized2 * 300f;
+            Vector3 toSlot = (targetPosition - localPosition).normalized;
+            Vector3 awayFromSlot = -toSlot.normalized;
+            cardObject.transform.localPosition = targetPosition + awayFromSlot * 300f;
         }
 
         [Handler]
