@@ -119,14 +119,14 @@ namespace ZenviRen.DuelScene
 
                     var bursts = new ParticleSystem.Burst[emission.burstCount];
                     emission.GetBursts(bursts);
-                    for (int i2 = 0; i2 < bursts.Length; i2++)
+                    for (int burstIndex = 0; burstIndex < bursts.Length; burstIndex++)
                     {
                         // Bursts that were zero originally stay zero; others never drop below one
                         // particle, so a small multiplier cannot silence them.
-                        if (prevEffectProperties[i].Bursts[i2].maxCount != 0)
+                        if (prevEffectProperties[i].Bursts[burstIndex].maxCount != 0)
                         {
-                            bursts[i2].minCount = (short)Mathf.Max(1, bursts[i2].minCount * burstMultiplier);
-                            bursts[i2].maxCount = (short)Mathf.Max(1, bursts[i2].maxCount * burstMultiplier);
+                            bursts[burstIndex].minCount = (short)Mathf.Max(1, bursts[burstIndex].minCount * burstMultiplier);
+                            bursts[burstIndex].maxCount = (short)Mathf.Max(1, bursts[burstIndex].maxCount * burstMultiplier);
                         }
                     }
 
