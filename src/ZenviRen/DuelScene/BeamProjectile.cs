@@ -22,7 +22,7 @@ namespace ZenviRen.DuelScene
         {
             while (true)
             {
-                var transform = obj.transform;
+                var beamTransform = obj.transform;
                 var from = fromPosition;
                 var to = toPosition;
 
@@ -30,8 +30,8 @@ namespace ZenviRen.DuelScene
                 // Fixed sorting order so the beam draws in a set layer relative to other sprites.
                 sort.sortingOrder = 4;
 
-                transform.position = from;
-                transform.LookAt(to);
+                beamTransform.position = from;
+                beamTransform.LookAt(to);
 
                 var seq = DOTween.Sequence();
                 var ease1 = ProjectileData.EaseData["EaseFunc1"];
@@ -42,21 +42,21 @@ namespace ZenviRen.DuelScene
                 var func1Ratio = ProjectileData.FloatData["Func1Ratio"];
                 var remainingRatio = 1.0f - func1Ratio;
 
-                var tweener = transform
+                var firstMove = beamTransform
                     .DOMove(to, duration * func1Ratio)
                     .SetEase(ease1);
 
-                var tweener2 = transform
+                var secondMove = beamTransform
                     .DOMove(to, duration * remainingRatio)
                     .SetEase(ease2);
 
-                tweener.OnComplete(() =>
+                firstMove.OnComplete(() =>
                 {
                     onArrive?.Invoke();
                 });
 
-                seq.Append(tweener);
-                seq.Append(tweener2);
+                seq.Append(firstMove);
+                seq.Append(secondMove);
 
                 ZenviRen.Presentation.Holder.Add(seq);
                 break;
