@@ -398,8 +398,8 @@ namespace ZenviRen.UI.Shop
 				// the won sign, presumably because the chosen font may lack that glyph.
 				if (Application.systemLanguage == SystemLanguage.Korean && LocalizationDataRepository.TargetLanguage != Language.Korean)
 				{
-					Text text2 = FontManager.CheckDefaultFont(priceText);
-					text2.text = priceText.text.Replace("₩", "KRW");
+					Text priceLabel = FontManager.CheckDefaultFont(priceText);
+					priceLabel.text = priceText.text.Replace("₩", "KRW");
 				}
 				// The withdrawal notice is shown only in Korea and only for paid store items,
 				// never when the item is free through a time bonus.
@@ -511,63 +511,63 @@ namespace ZenviRen.UI.Shop
 			UpdataMoney();
 			// The card comes from the first parcel entry tagged "card". Index 1 holds the card
 			// name and index 2 holds the amount shown.
-			string[] array = msg.Data.ShopItem.parcelInput.Data.FirstOrDefault((string[] x) => x[0] == "card");
-			if (array == null)
+			string[] cardEntry = msg.Data.ShopItem.parcelInput.Data.FirstOrDefault((string[] x) => x[0] == "card");
+			if (cardEntry == null)
 			{
 				UnityEngine.Debug.LogError("<UI> 카드가 없는 상품을 ShopItem_card에 넣었습니다. Name: " + msg.Data.ShopItemData.Name);
 				return;
 			}
-			string text = array[1];
-			string text2 = array[2];
-			CardData cardData = CardDataRepository.GetCardData(text);
-			int num = 1;
-			int num2 = 0;
-			int num3 = CardLevelUpRepository.GetRequiredCount(cardData.rarity, num);
+			string cardName = cardEntry[1];
+			string amountText = cardEntry[2];
+			CardData cardData = CardDataRepository.GetCardData(cardName);
+			int cardLevel = 1;
+			int heldCount = 0;
+			int requiredCount = CardLevelUpRepository.GetRequiredCount(cardData.rarity, cardLevel);
 			CardModule cardModule = Melvezo.GameSystem.FindModule<CardModule>();
 			if (cardModule != null)
 			{
-				CardRow cardRow = cardModule.GetCard(text);
+				CardRow cardRow = cardModule.GetCard(cardName);
 				if (cardRow != null)
 				{
-					num = cardRow.level;
-					num2 = cardRow.extra;
-					num3 = CardLevelUpRepository.GetRequiredCount(cardData.rarity, num);
+					cardLevel = cardRow.level;
+					heldCount = cardRow.extra;
+					requiredCount = CardLevelUpRepository.GetRequiredCount(cardData.rarity, cardLevel);
 					// At level 1 both the held count and the requirement are raised by one, so a
 					// single owned copy still reaches the "not held" test below with a non-zero
 					// count. Example: extra 0 and requirement 2 become 1 and 3.
-					if (num == 1)
+					if (cardLevel == 1)
 					{
-						num2++;
-						num3++;
+						heldCount++;
+						requiredCount++;
 					}
 				}
 			}
 			// Level 1 with a count of zero means the player does not own the card, so the gauge is
 			// emptied and a "not held" label replaces the count.
-			if (num == 1 && num2 == 0)
+			if (cardLevel == 1 && heldCount == 0)
 			{
 				upgradeSelector.Set("UnUpgradeable");
 				upgradeSelector.Set("HideGaugeText");
 				FontManager.CheckDefaultFont(upgradeCountText).text = LocalizationDataRepository.TranslateText("Text/NotHolding");
 				progressBar.Value = 0f;
 			}
-			else if (num3 > 1)
+			else if (requiredCount > 1)
 			{
-				bool flag = num2 >= num3;
-				upgradeSelector.Set(flag ? "Upgradeable" : "UnUpgradeable");
+				bool upgradeable = heldCount >= requiredCount;
+				upgradeSelector.Set(upgradeable ? "Upgradeable" : "UnUpgradeable");
 				upgradeSelector.Set("ShowGaugeText");
-				FontManager.CheckDefaultFont(upgradeCountText).text = (num2 + "/" + num3);
-				progressBar.Value = (float)num2 / (float)num3;
+				FontManager.CheckDefaultFont(upgradeCountText).text = (heldCount + "/" + requiredCount);
+				progressBar.Value = (float)heldCount / (float)requiredCount;
 			}
 			else
 			{
 				upgradeSelector.Set("UnUpgradeable");
 				upgradeSelector.Set("ShowGaugeText");
-				FontManager.CheckDefaultFont(upgradeCountText).text = ((num2 > 0) ? "+" : string.Empty) + num2;
-				progressBar.Value = num2;
+				FontManager.CheckDefaultFont(upgradeCountText).text = ((heldCount > 0) ? "+" : string.Empty) + heldCount;
+				progressBar.Value = heldCount;
 			}
-			card.Set(cardData, num, 0);
-			FontManager.CheckDefaultFont(countText).text = text2.ToString();
+			card.Set(cardData, cardLevel, 0);
+			FontManager.CheckDefaultFont(countText).text = amountText.ToString();
 			if (!shopItemData.DescriptionKey.IsNullOrEmpty())
 			{
 				commentText.SetActive(true);
@@ -609,23 +609,23 @@ namespace ZenviRen.UI.Shop
 			SampleDeckData sampleDeckData = InitialDeckDataRepository.Get(msg.DeckName);
 			deckNameText.SetTextTranslator(sampleDeckData.DisplayNameKey);
 			List<CardData> list = Enumerable.ToList(Enumerable.Select(sampleDeckData.Cards, (string x) => CardDataRepository.GetCardData(x)));
-			int num = 0;
+			int cardIndex = 0;
 			int count = list.Count;
 			using (List<CardViewImage>.Enumerator enumerator = deckCardList.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					CardViewImage current = enumerator.Current;
-					if (num < count)
+					if (cardIndex < count)
 					{
 						current.SetActive(true);
-						current.Set(list[num], 1, 0);
+						current.Set(list[cardIndex], 1, 0);
 					}
 					else
 					{
 						current.SetActive(false);
 					}
-					num++;
+					cardIndex++;
 				}
 			}
 			closeButton.interactable = true;
@@ -744,15 +744,15 @@ namespace ZenviRen.UI.Shop
 			// 100 plus a 20 bonus shows "120". Japan lists the bonus separately.
 			if (!ZenviRen.UI.Shop.ShopHelper.IsJapan())
 			{
-				int num = first.Count;
+				int totalCount = first.Count;
 				if (productData != null)
 				{
-					num += productData.Count;
+					totalCount += productData.Count;
 				}
-				if (num > 0)
+				if (totalCount > 0)
 				{
 					productCountText.gameObject.SetActive(true);
-					FontManager.CheckDefaultFont(productCountText).text = num.ToString();
+					FontManager.CheckDefaultFont(productCountText).text = totalCount.ToString();
 				}
 				else
 				{
@@ -922,8 +922,8 @@ namespace ZenviRen.UI.Shop
 			// the matching cash product below.
 			for (int i = 0; i < spOffersProductGroup.childCount; i++)
 			{
-				Transform val = spOffersProductGroup.GetChild(i);
-				val.SetActive(false);
+				Transform slot = spOffersProductGroup.GetChild(i);
+				slot.SetActive(false);
 				if (i >= products.Count)
 				{
 					continue;
@@ -935,49 +935,49 @@ namespace ZenviRen.UI.Shop
 				}
 				string productNameText = GetProductNameText(products[i], msg.Data.ShopItemData.DisplayNameKey);
 				string image = products[i].Image;
-				val.SetActive(true);
-				FontManager.CheckDefaultFont(val.Find("Text_ProductName").GetComponent<Text>()).text = productNameText;
-				FontManager.CheckDefaultFont(val.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count}";
-				Image component = val.Find("ItemIcon").GetComponent<Image>();
-				CardView component2 = val.Find("CARD_Compact_RT").GetComponent<CardView>();
+				slot.SetActive(true);
+				FontManager.CheckDefaultFont(slot.Find("Text_ProductName").GetComponent<Text>()).text = productNameText;
+				FontManager.CheckDefaultFont(slot.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count}";
+				Image itemIcon = slot.Find("ItemIcon").GetComponent<Image>();
+				CardView cardView = slot.Find("CARD_Compact_RT").GetComponent<CardView>();
 				switch (productType)
 				{
 				case ProductType.Card:
-					component.SetActive(false);
-					component2.SetActive(true);
+					itemIcon.SetActive(false);
+					cardView.SetActive(true);
 					CardData cardData = CardDataRepository.GetCardData(products[i].Name);
 					ZenviRen.CardModule.GetCardLevel getCardLevel = new ZenviRen.CardModule.GetCardLevel
 					{
 						CardName = cardData.name
 					};
 					getCardLevel.Query();
-					component2.Set(cardData, getCardLevel.Level, 0);
+					cardView.Set(cardData, getCardLevel.Level, 0);
 					break;
 				default:
-					component2.SetActive(false);
-					component.SetActive(true);
-					component.sprite = BundleResources.Load<Sprite>(image);
+					cardView.SetActive(false);
+					itemIcon.SetActive(true);
+					itemIcon.sprite = BundleResources.Load<Sprite>(image);
 					break;
 				}
-				Text text = val.FindChildByName("Text_Bonus").GetComponent<Text>();
-				text.SetActive(false);
+				Text bonusText = slot.FindChildByName("Text_Bonus").GetComponent<Text>();
+				bonusText.SetActive(false);
 				if (products[i].Type == ProductType.Cash)
 				{
-					bool flag = ZenviRen.UI.Shop.ShopHelper.IsJapan();
+					bool isJapan = ZenviRen.UI.Shop.ShopHelper.IsJapan();
 					// A currency product is matched to this cash product when its name is
 					// contained in the cash product's name. In Japan it is shown as a separate
 					// bonus; elsewhere it is added into the bundle count.
 					ProductData productData4 = products.Find((ProductData product) => product.Type == ProductType.Money && products[i].Name.Contains(product.Name));
-					int num = ((productData4 != null) ? productData4.Count : 0);
-					if (flag && num > 0)
+					int bonusCount = ((productData4 != null) ? productData4.Count : 0);
+					if (isJapan && bonusCount > 0)
 					{
-						FontManager.CheckDefaultFont(val.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count}";
-						text.SetActive(true);
-						FontManager.CheckDefaultFont(text).text = $"+ {LocalizationDataRepository.TranslateText("Text/ShopScene/Bonus")} {num}";
+						FontManager.CheckDefaultFont(slot.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count}";
+						bonusText.SetActive(true);
+						FontManager.CheckDefaultFont(bonusText).text = $"+ {LocalizationDataRepository.TranslateText("Text/ShopScene/Bonus")} {bonusCount}";
 					}
 					else
 					{
-						FontManager.CheckDefaultFont(val.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count + num}";
+						FontManager.CheckDefaultFont(slot.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count + bonusCount}";
 					}
 				}
 			}
