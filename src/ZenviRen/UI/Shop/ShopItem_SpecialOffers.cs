@@ -114,8 +114,8 @@ namespace ZenviRen.UI.Shop
 			base.SetData(data);
 			SellingType sellingType = data.ShopItemData.SellingType;
 			TextTranslatorEx.SetTextTranslator(nameText, data.ShopItemData.DisplayNameKey);
-			bool flag = data.ShopItemData.Name == "LevelUpBundle" || data.ShopItemData.Name == "NewcomerBundle";
-			if (flag)
+			bool isNamedBundle = data.ShopItemData.Name == "LevelUpBundle" || data.ShopItemData.Name == "NewcomerBundle";
+			if (isNamedBundle)
 			{
 				mainComment.SetActive(value: true);
 				subComment.SetActive(value: false);
@@ -151,11 +151,11 @@ namespace ZenviRen.UI.Shop
 			// The two named bundles show only the first slot with the bundle image and hide its
 			// name, and return before the per-product loop, so the other slots keep the hidden
 			// state set in Awake.
-			if (flag)
+			if (isNamedBundle)
 			{
 				productViewList[0].Root.SetActive(value: true);
 				productViewList[0].IconImage.sprite = BundleResources.Load<Sprite>(data.ShopItemData.GetFirst().Image);
-				productViewList[0].NameText.SetActive(!flag);
+				productViewList[0].NameText.SetActive(!isNamedBundle);
 				return;
 			}
 			List<ProductData> products = data.ShopItemData.ProductDatas;
@@ -179,23 +179,23 @@ namespace ZenviRen.UI.Shop
 				productView.BonusText.SetActive(value: false);
 				if (products[i].Type == ProductType.Cash)
 				{
-					bool flag2 = ShopHelper.IsJapan();
+					bool isJapan = ShopHelper.IsJapan();
 					// A Money entry is this Cash entry's bonus when the Cash name contains the
 					// Money name; if several match, Find returns the first in list order.
 					ProductData productData = products.Find((ProductData product) => product.Type == ProductType.Money && products[i].Name.Contains(product.Name));
-					int num = products[i].Count;
-					int num2 = ((productData != null) ? productData.Count : 0);
+					int baseCount = products[i].Count;
+					int bonusCount = ((productData != null) ? productData.Count : 0);
 					// In Japan a bonus is shown on its own line next to the base count; elsewhere,
 					// or with no bonus, the two are summed, e.g. 100 plus a 20 bonus shows "x120".
-					if (flag2 && num2 > 0)
+					if (isJapan && bonusCount > 0)
 					{
 						FontManager.CheckDefaultFont(productView.CountText).text = $"x{products[i].Count}";
 						productView.BonusText.SetActive(value: true);
-						FontManager.CheckDefaultFont(productView.BonusText).text = $"+ {LocalizationDataRepository.TranslateText("Text/ShopScene/Bonus")} {num2}";
+						FontManager.CheckDefaultFont(productView.BonusText).text = $"+ {LocalizationDataRepository.TranslateText("Text/ShopScene/Bonus")} {bonusCount}";
 					}
 					else
 					{
-						FontManager.CheckDefaultFont(productView.CountText).text = $"x{num + num2}";
+						FontManager.CheckDefaultFont(productView.CountText).text = $"x{baseCount + bonusCount}";
 					}
 				}
 			}
