@@ -63,18 +63,18 @@ namespace ZenviRen.UI
 
         private Vector3 GetAdjustedScreenPosition(Vector3 position)
         {
-			RectTransform component = popup.GetComponent<RectTransform>();
+			RectTransform popupRect = popup.GetComponent<RectTransform>();
 			// Extent from the pivot to the lower-left edge, in canvas units.
-			Vector3 vector = Vector3.Scale(component.rect.size, component.pivot);
+			Vector3 pivotExtent = Vector3.Scale(popupRect.rect.size, popupRect.pivot);
 			Rect rect = base.transform.root.GetComponentInChildren<Canvas>().GetComponent<RectTransform>().rect;
 			// Converts screen pixels to canvas units. Example: a canvas 1080 wide on a 2160-pixel
 			// screen gives 0.5.
-			float num = rect.width / (float)Screen.width;
-			Vector3 vector2 = position * num;
+			float canvasScale = rect.width / (float)Screen.width;
+			Vector3 canvasPosition = position * canvasScale;
 			// The clamp keeps the whole rect, plus the margin, inside the canvas. Subtracting half
 			// the canvas converts to a centre-origin local position.
-			float x = Mathf.Clamp(vector2.x, (float)margin + vector.x, rect.width - (float)margin - vector.x) - rect.width * 0.5f;
-			float y = Mathf.Clamp(vector2.y + (float)offsetY, (float)margin + vector.y, rect.height - (float)margin - vector.y) - rect.height * 0.5f;
+			float x = Mathf.Clamp(canvasPosition.x, (float)margin + pivotExtent.x, rect.width - (float)margin - pivotExtent.x) - rect.width * 0.5f;
+			float y = Mathf.Clamp(canvasPosition.y + (float)offsetY, (float)margin + pivotExtent.y, rect.height - (float)margin - pivotExtent.y) - rect.height * 0.5f;
 			return new Vector3(x, y);
 		}
 	}
