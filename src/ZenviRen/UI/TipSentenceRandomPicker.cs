@@ -58,17 +58,17 @@ namespace ZenviRen.UI
 		/// </summary>
 		private List<string> Shuffle(List<string> shuffleTarget)
 		{
-			string[] array = shuffleTarget.ToArray();
-			int i = array.Length;
+			string[] keys = shuffleTarget.ToArray();
+			int i = keys.Length;
 			while (i > 1)
 			{
 				i--;
-				int num = random.Next(i + 1);
-				string text = array[num];
-				array[num] = array[i];
-				array[i] = text;
+				int swapIndex = random.Next(i + 1);
+				string swapped = keys[swapIndex];
+				keys[swapIndex] = keys[i];
+				keys[i] = swapped;
 			}
-			return new List<string>(array);
+			return new List<string>(keys);
 		}
 	}
 }
