@@ -70,18 +70,18 @@ namespace ZenviRen.UI.Guild
 				int requiredCount = CardLevelUpRepository.GetRequiredCount(cardData.rarity, cardRow.level);
 				// At level 1 both owned and required counts are raised by one, e.g. extra 2 with 4
 				// required shows 3/5.
-				int num = ((cardRow.level != 1) ? cardRow.extra : (cardRow.extra + 1));
-				int num2 = ((cardRow.level != 1) ? requiredCount : (requiredCount + 1));
+				int ownedCount = ((cardRow.level != 1) ? cardRow.extra : (cardRow.extra + 1));
+				int targetCount = ((cardRow.level != 1) ? requiredCount : (requiredCount + 1));
 				cardViewList[i].Set(cardData, cardRow.level);
 				// Reaching the required count shows the upgradable state without a count text.
-				if (num >= num2)
+				if (ownedCount >= targetCount)
 				{
 					selectorList[i].Set("Status_Upgradable");
 				}
 				else
 				{
 					selectorList[i].Set("Status_Progress");
-					countTextList[i].text = $"{num}/{num2}";
+					countTextList[i].text = $"{ownedCount}/{targetCount}";
 				}
 				buttonList[i].SetActive(true);
 			}
