@@ -203,10 +203,10 @@ namespace ZenviRen.UI.Guild
 					gameObject.FindChildByName<global::UnityEngine.UI.Text>("Text").text = cardRequestData.Count.ToString();
 					continue;
 				}
-				GameObject gameObject2 = global::UnityEngine.Object.Instantiate<GameObject>(cardItemLast, requestCardGroup);
-				gameObject2.SetActive(true);
-				gameObject2.GetComponent<StateSelector_V3>().Set(cardRequestData.CardRarity.ToString());
-				gameObject2.FindChildByName<global::UnityEngine.UI.Text>("Text").text = cardRequestData.Count.ToString();
+				GameObject lastItem = global::UnityEngine.Object.Instantiate<GameObject>(cardItemLast, requestCardGroup);
+				lastItem.SetActive(true);
+				lastItem.GetComponent<StateSelector_V3>().Set(cardRequestData.CardRarity.ToString());
+				lastItem.FindChildByName<global::UnityEngine.UI.Text>("Text").text = cardRequestData.Count.ToString();
 			}
 		}
 
