@@ -227,20 +227,20 @@ public class CardListHelper
                     .CompareTo(EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(a.atk, CardLevelEnhanceDataRepository.EnhanceTable, alv2, a.rarity));
                     break;
                 case SortType.Hp:
-                    var x1 = module.GetCard(a.name);
-                    var y2 = module.GetCard(b.name);
+                    var hpRowA = module.GetCard(a.name);
+                    var hpRowB = module.GetCard(b.name);
                     // Hp is scaled through the same level function as attack, with the same rarity
                     // and level.
-                    var alv3 = (useLevel && x1 != null) ? x1.level : 1;
-                    var blv3 = (useLevel && y2 != null) ? y2.level : 1;
+                    var alv3 = (useLevel && hpRowA != null) ? hpRowA.level : 1;
+                    var blv3 = (useLevel && hpRowB != null) ? hpRowB.level : 1;
                     res = (EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(b.hp, CardLevelEnhanceDataRepository.EnhanceTable, blv3, b.rarity))
                     .CompareTo(EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(a.hp, CardLevelEnhanceDataRepository.EnhanceTable, alv3, a.rarity));
                     break;
                 case SortType.AtkHp:
-                    var x4 = module.GetCard(a.name);
-                    var y4 = module.GetCard(b.name);
-                    var alv4 = (useLevel && x4 != null) ? x4.level : 1;
-                    var blv4 = (useLevel && y4 != null) ? y4.level : 1;
+                    var sumRowA = module.GetCard(a.name);
+                    var sumRowB = module.GetCard(b.name);
+                    var alv4 = (useLevel && sumRowA != null) ? sumRowA.level : 1;
+                    var blv4 = (useLevel && sumRowB != null) ? sumRowB.level : 1;
                     // AtkHp ranks by the sum of scaled attack and scaled hp at each card's level.
                     var acah = EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(a.atk, CardLevelEnhanceDataRepository.EnhanceTable, alv4, a.rarity) + EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(a.hp, CardLevelEnhanceDataRepository.EnhanceTable, alv4, a.rarity);
                     var bcah = EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(b.atk, CardLevelEnhanceDataRepository.EnhanceTable, blv4, b.rarity) + EvtaRel.Duel.DuelCalculator.GetCharacterAttackByLevel(b.hp, CardLevelEnhanceDataRepository.EnhanceTable, blv4, b.rarity);
