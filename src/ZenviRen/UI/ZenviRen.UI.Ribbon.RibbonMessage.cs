@@ -171,9 +171,9 @@ namespace ZenviRen.UI
 					}
 					else
 					{
-						foreach (GameObject gameObject2 in ribbonObj.objectList)
+						foreach (GameObject hiddenObject in ribbonObj.objectList)
 						{
-							gameObject2.SetActive(false);
+							hiddenObject.SetActive(false);
 						}
 					}
 				}
