@@ -236,8 +236,8 @@ namespace ZenviRen.UI
 
         private void SetScrollItem()
         {
-            int num3 = scrollItemList.Count;
-            for (int i = scrollDataList.Count; i < num3; i++)
+            int poolCount = scrollItemList.Count;
+            for (int i = scrollDataList.Count; i < poolCount; i++)
             {
                 scrollItemList[i].SetActive(false);
             }
@@ -247,7 +247,7 @@ namespace ZenviRen.UI
             // to the data index.
             for (int j = 0; j < scrollDataList.Count; j++)
             {
-                if (j < num3)
+                if (j < poolCount)
                 {
                     scrollItemList[j].SetActive(true);
                     scrollItemList[j].SetData(scrollDataList[j]);
