@@ -79,9 +79,9 @@ namespace ZenviRen.UI.Shop
 
         public void SetCardCountText(int current, int total)
         {
-            var component = CardCountText.CheckDefaultFont();
+            var countLabel = CardCountText.CheckDefaultFont();
             // Example: the third card of ten shows "3/10".
-            component.text = current + "/" + total;
+            countLabel.text = current + "/" + total;
         }
 
 
