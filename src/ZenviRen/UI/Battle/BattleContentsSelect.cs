@@ -103,8 +103,8 @@ namespace ZenviRen.UI.Battle
 
             for (int i = 0; i < components.Length; ++i)
             {
-                var component = components[i];
-                component.PlayTween(counter * delay);
+                var item = components[i];
+                item.PlayTween(counter * delay);
                 counter++;
             }
         }
