@@ -47,9 +47,9 @@ namespace ZenviRen.UI.ArenaPreparation
             {
                 // Platinum levels 1, 2 and 3 map to top 4, 7 and 10 percent; a number outside 1 to
                 // 3 also shows 10.
-                int num = tierData.Icon.Replace("Platinum", string.Empty).ToInt(3);
+                int platinumLevel = tierData.Icon.Replace("Platinum", string.Empty).ToInt(3);
                 int rank = 10;
-                switch (num)
+                switch (platinumLevel)
                 {
                     case 1:
                         rank = 4;
