@@ -213,19 +213,19 @@ namespace ZenviRen.UI.Shop
 			{
 				return;
 			}
-			Timestamp timestamp = freeTimeNext.Value;
-			Timestamp timestamp2 = Timestamp.FromDateTime(DateTime.UtcNow, Timezone.UTC);
+			Timestamp freeTime = freeTimeNext.Value;
+			Timestamp now = Timestamp.FromDateTime(DateTime.UtcNow, Timezone.UTC);
 			// Once the next free time has passed, the label keeps the last text it was given and
 			// is not refreshed again.
-			if (!(timestamp >= timestamp2))
+			if (!(freeTime >= now))
 			{
 				return;
 			}
-			TimeSpan timeSpan = timestamp - timestamp2;
+			TimeSpan timeSpan = freeTime - now;
 			// Hours appear only when at least one whole hour remains. Example: 1h 5m 9s gives
 			// "01:05:09" and 4m 3s gives "04:03". Whole days are not included in either form.
-			string text = ((timeSpan.Hours > 0) ? $"{timeSpan.Hours:d2}:{timeSpan.Minutes:d2}:{timeSpan.Seconds:d2}" : $"{timeSpan.Minutes:d2}:{timeSpan.Seconds:d2}");
-			FontManager.CheckDefaultFont(freePurchaseText).text = string.Format(LocalizationDataRepository.TranslateText(FreePurchaseTime), text);
+			string remainingText = ((timeSpan.Hours > 0) ? $"{timeSpan.Hours:d2}:{timeSpan.Minutes:d2}:{timeSpan.Seconds:d2}" : $"{timeSpan.Minutes:d2}:{timeSpan.Seconds:d2}");
+			FontManager.CheckDefaultFont(freePurchaseText).text = string.Format(LocalizationDataRepository.TranslateText(FreePurchaseTime), remainingText);
 		}
 
 		private void InitializeValue(ShopItemUIData data)
@@ -239,10 +239,10 @@ namespace ZenviRen.UI.Shop
 		/// </summary>
 		private void UpdataMoney()
 		{
-			string text = shopItemData.ShopPriceType;
+			string priceType = shopItemData.ShopPriceType;
 			if (shopItemData.ToyProductId.IsNullOrEmpty())
 			{
-				if (text == "None")
+				if (priceType == "None")
 				{
 					return;
 				}
@@ -251,7 +251,7 @@ namespace ZenviRen.UI.Shop
 			{
 				return;
 			}
-			MoneyModule.GetMoneyQuery getMoneyQuery = new MoneyModule.GetMoneyQuery(text);
+			MoneyModule.GetMoneyQuery getMoneyQuery = new MoneyModule.GetMoneyQuery(priceType);
 			if (getMoneyQuery.Query())
 			{
 				money = getMoneyQuery.Money;
@@ -262,8 +262,8 @@ namespace ZenviRen.UI.Shop
 					// decides the state again afterwards anyway.
 					UpdateButtonState(money >= shopItemData.ShopPrice);
 				}
-				moneyIconSelector.Set(text);
-				priceIconSelector.Set(text);
+				moneyIconSelector.Set(priceType);
+				priceIconSelector.Set(priceType);
 			}
 		}
 
@@ -289,14 +289,14 @@ namespace ZenviRen.UI.Shop
 			moneyIcon.SetActive(true);
 			moneyIcon2.SetActive(false);
 			moneyIconBG.SetActive(true);
-			string text = shopItemData.ShopPriceType;
+			string priceType = shopItemData.ShopPriceType;
 			bool isMoneyType = false;
-			if (text != null)
+			if (priceType != null)
 			{
 				// Only the value matters: 0 marks an in-game currency whose own icon is shown, 1
 				// marks a real-money code that falls back to the shared "Cash" icon. A type absent
 				// from the table also falls back to "Cash".
-				Dictionary<string, int> dictionary = new Dictionary<string, int>(13)
+				Dictionary<string, int> moneyKindByType = new Dictionary<string, int>(13)
 				{
 					{
 						"Gold",
@@ -352,7 +352,7 @@ namespace ZenviRen.UI.Shop
 					}
 				};
 				int value;
-				isMoneyType = dictionary.TryGetValue(text, out value) && value == 0;
+				isMoneyType = moneyKindByType.TryGetValue(priceType, out value) && value == 0;
 			}
 			if (isMoneyType)
 			{
