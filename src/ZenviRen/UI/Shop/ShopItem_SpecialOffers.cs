@@ -76,30 +76,30 @@ namespace ZenviRen.UI.Shop
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Update()
 		{
-			string text = string.Empty;
+			string countdownText = string.Empty;
 			if (nextDay.HasValue)
 			{
-				DateTime value = nextDay.Value;
+				DateTime target = nextDay.Value;
 				DateTime utcNow = DateTime.UtcNow;
-				if (value >= utcNow)
+				if (target >= utcNow)
 				{
-					TimeSpan timeSpan = value - utcNow;
+					TimeSpan timeSpan = target - utcNow;
 					// Only Hours and Minutes are read, so with 2h 5m left the text shows 2 and 5,
 					// and under one hour only minutes show; once the target has passed, the text
 					// stays empty and the label is hidden.
 					if (timeSpan.Hours > 0)
 					{
-						text = string.Format(LocalizationDataRepository.TranslateText("Text/ShopScene/Root/ShopCanvas/CloseTimeCountHHMM/C6E8B0BD"), timeSpan.Hours, timeSpan.Minutes);
+						countdownText = string.Format(LocalizationDataRepository.TranslateText("Text/ShopScene/Root/ShopCanvas/CloseTimeCountHHMM/C6E8B0BD"), timeSpan.Hours, timeSpan.Minutes);
 					}
 					else
 					{
-						text = string.Format(LocalizationDataRepository.TranslateText("Text/ShopScene/Root/ShopCanvas/CloseTimeCountMM/51654A7A"), timeSpan.Minutes);
+						countdownText = string.Format(LocalizationDataRepository.TranslateText("Text/ShopScene/Root/ShopCanvas/CloseTimeCountMM/51654A7A"), timeSpan.Minutes);
 					}
 				}
 			}
-			if (!text.IsNullOrEmpty())
+			if (!countdownText.IsNullOrEmpty())
 			{
-				FontManager.CheckDefaultFont(remainTimeText).text = text;
+				FontManager.CheckDefaultFont(remainTimeText).text = countdownText;
 				FontManager.CheckDefaultFont(remainTimeText).SetActive(value: true);
 			}
 			else
