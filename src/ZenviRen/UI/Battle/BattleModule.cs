@@ -339,10 +339,10 @@ namespace ZenviRen.UI.Battle
 			// every click.
 			if (indicatorModule.GetContentStatus(IndicatorData.Challenge))
 			{
-				var munsg = new ReddotMessage.UpdateIndicatorMessage();
-				munsg.Type = IndicatorData.Challenge;
-				munsg.IsIndicate = false;
-				munsg.Dispatch();
+				var indicatorMessage = new ReddotMessage.UpdateIndicatorMessage();
+				indicatorMessage.Type = IndicatorData.Challenge;
+				indicatorMessage.IsIndicate = false;
+				indicatorMessage.Dispatch();
 			}
 			new MVStateModule.SwitchToState(MVStateModule.State.Operation).Dispatch();
 
