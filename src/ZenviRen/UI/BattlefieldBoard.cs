@@ -501,8 +501,8 @@ namespace ZenviRen.UI
 
 				DOVirtualEx.DelayedCallFix(delay, () =>
 				{
-					var prag = sample.Count > indexInfo.index ? (float?) sample[indexInfo.index] : null;
-					FireResourceToBoard(fromPosition, indexInfo.isLeftSide, prag);
+					var magnitude = sample.Count > indexInfo.index ? (float?) sample[indexInfo.index] : null;
+					FireResourceToBoard(fromPosition, indexInfo.isLeftSide, magnitude);
 				});
 			}
 		}
