@@ -364,9 +364,9 @@ namespace ZenviRen.UI
             // The complete gauge measures only the cards left after the repeat gauges. For max 25,
             // i = 2 and period 10, this is the owned count minus 20, over 5.
             var calculPercentProgressGauge = (float)calculPercentProgress / ((float)data.Rewards.max - (float)(i * period));
-            var collectionMo = GameSystem.FindModule<CollectionModule>();
+            var collectionModule = GameSystem.FindModule<CollectionModule>();
             if (progressRewardRow != null) {
-                if (progressRewardRow.lastReward >= data.Rewards.max && !collectionMo.IsAcquirable(progressRewardRow, data.Rewards, currentCompleteCount)) {
+                if (progressRewardRow.lastReward >= data.Rewards.max && !collectionModule.IsAcquirable(progressRewardRow, data.Rewards, currentCompleteCount)) {
                     completeRewardState = CollectionRewardItem.RewardState.Received;
                 } else {
                     if (rewardId >= data.Rewards.max && calculPercentProgressGauge >= 1f && !currentReward) {
