@@ -251,8 +251,8 @@ namespace ZenviRen.UI.Modal
                 return;
             // When the CardLevelUp feature is disabled, the level-up popup opens instead of a
             // direct request. Both paths close this popup first.
-            var featuer = Melvezo.FeatureMatrix.Get("CardLevelUp");
-            switch (featuer)
+            var levelUpOption = Melvezo.FeatureMatrix.Get("CardLevelUp");
+            switch (levelUpOption)
             {
                 case FeatureOption.Disabled:
                     QuickClose();
