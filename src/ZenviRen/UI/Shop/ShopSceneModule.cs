@@ -401,8 +401,8 @@ namespace ZenviRen.UI.Shop
         {
             var row = shopModule.GetShop(qry.ShopName);
             var remoteTime = row.startDate;
-            var mzModule = GameSystem.FindModule<ServerDataModule>();
-            var userOffset = mzModule.User.Account.TryRead().timezoneOffset;
+            var serverDataModule = GameSystem.FindModule<ServerDataModule>();
+            var userOffset = serverDataModule.User.Account.TryRead().timezoneOffset;
             Timestamp nowtimestamp = Timestamp.FromDateTime(DateTime.UtcNow, Timezone.UTC);
 
             // The shop's startDate is compared against today's shop-day, worked out from the
