@@ -80,19 +80,19 @@ namespace ZenviRen.UI.SpecialMission
 
                 slot_.SetData(new ProductData(product, reward.ProductName, reward.Count));
 
-                var de = slot_.transform.FindChildByName<ShowDetailCardPointerHandler>("CARD_Compact_RT");
+                var detailHandler = slot_.transform.FindChildByName<ShowDetailCardPointerHandler>("CARD_Compact_RT");
                 // Replaces rather than adds the handler, so a reused slot never fires a detail
                 // popup for a previous reward.
-                de.OnClick = (cardView) =>
+                detailHandler.OnClick = (cardView) =>
                 {
                     var info = cardView.GetCardInfo();
                     var cardData = CardDataRepository.GetCardData(info.CardName);
 
-                    var ppp = new ModalModule.OpenDetailCardPopup();
-                    ppp.CardData = cardData;
-                    ppp.Level = info.Level;
-                    ppp.SetupUpgrade = true;
-                    ppp.Dispatch();
+                    var openDetail = new ModalModule.OpenDetailCardPopup();
+                    openDetail.CardData = cardData;
+                    openDetail.Level = info.Level;
+                    openDetail.SetupUpgrade = true;
+                    openDetail.Dispatch();
                 };
             }
 
