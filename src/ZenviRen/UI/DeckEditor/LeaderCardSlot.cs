@@ -45,7 +45,7 @@ namespace ZenviRen.UI.DeckEditor
 
             foreach (var card in leaderCardQueue)
             {
-                ((Component)card).transform.localPosition = ((Component)card).transform.localPosition.OverrideX(outPossitionX);
+                card.transform.localPosition = card.transform.localPosition.OverrideX(outPossitionX);
                 card.GetOrAddComponent<CanvasGroup>().alpha = 0;
             }
         }
@@ -58,7 +58,7 @@ namespace ZenviRen.UI.DeckEditor
         {
             var card = leaderCardQueue.Peek();
             card.Set(data, 1, 0);
-            ((Component)card).transform.localPosition = ((Component)card).transform.localPosition.OverrideX(0);
+            card.transform.localPosition = card.transform.localPosition.OverrideX(0);
             card.GetOrAddComponent<CanvasGroup>().alpha = 1;
         }
 
