@@ -77,12 +77,12 @@ namespace ZenviRen.UI.DeckEditor
             // Left 2 and Right 5.
             for (int i = (int)doubleSlider.minValue; i <= doubleSlider.maxValue; i++)
             {
-                if (allTrue && (filter & (1 << (int) i)) > 0)
+                if (allTrue && (filter & (1 << i)) > 0)
                 {
                     allTrue = false;
                     doubleSlider.LeftValue = i;
                 }
-                else if(!allTrue && (filter & (1 << (int) i)) == 0)
+                else if(!allTrue && (filter & (1 << i)) == 0)
                 {
                     doubleSlider.RightValue = i - 1;
                     break;
