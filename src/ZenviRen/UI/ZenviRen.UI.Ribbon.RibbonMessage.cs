@@ -179,7 +179,7 @@ namespace ZenviRen.UI
 				}
 				// When more messages are waiting, the shorter fastDelay is used to move through
 				// the backlog.
-				this.remainWait = (float)((this.messageQueue.Count > 0) ? this.fastDelay : this.defaultDelay) / this.timeScale;
+				this.remainWait = ((this.messageQueue.Count > 0) ? this.fastDelay : this.defaultDelay) / this.timeScale;
 				this.animator.Play("Show");
 				this.state = RibbonMessage.State.Show;
 			}
