@@ -1013,7 +1013,7 @@ namespace ZenviRen.UI.Shop
                 this.Root.UpgradeStatus.Set(beforeCount < needCount ? "UnUpgradeable" : "Upgradeable");
 
                 var maxValue = (float)needCount;
-                this.Root.UpgradeGauge.Value = (float)beforeCount / (float)maxValue;
+                this.Root.UpgradeGauge.Value = (float)beforeCount / maxValue;
             };
 
             LocalUpdate();
