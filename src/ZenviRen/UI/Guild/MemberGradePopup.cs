@@ -69,9 +69,9 @@ namespace ZenviRen.UI.Guild
             // buttons need a grade value of 3 or higher.
             leaderButton.SetActive(msg.MyData.Grade == Grade.Leader);
             coLeaderButton.SetActive(msg.MyData.Grade == Grade.Leader);
-            elderButton.SetActive((int)msg.MyData.Grade >= 3);
-            memberButton.SetActive((int)msg.MyData.Grade >= 3);
-            kickButton.SetActive((int)msg.MyData.Grade >= 3);
+            elderButton.SetActive(msg.MyData.Grade >= Grade.CoLeader);
+            memberButton.SetActive(msg.MyData.Grade >= Grade.CoLeader);
+            kickButton.SetActive(msg.MyData.Grade >= Grade.CoLeader);
             canvasGroup.alpha = 1;
             Open();
         }
