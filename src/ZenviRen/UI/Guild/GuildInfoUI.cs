@@ -125,7 +125,7 @@ namespace ZenviRen.UI.Guild
 
             // The menu badge follows Guild_State[1]; the same expression is used when the join
             // request badge update message arrives.
-            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[1] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[GUILD_STATE.GUILD_UI_ETC] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
 
             var evt = new CreateTapjoyPlacement();
             evt.placementID = "EnterGuildinfo";
@@ -144,7 +144,7 @@ namespace ZenviRen.UI.Guild
         [Handler]
         private void OnHandler(GuildMessage.UpdateJoinRequestReddotUI msg)
         {
-            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[1] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[GUILD_STATE.GUILD_UI_ETC] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
         }
     }
 }

@@ -112,7 +112,7 @@ namespace ZenviRen.UI.Guild
 
             // Index 1 of Guild_State drives the new-mark on the etc button; the same check runs
             // again when join-request red dots update.
-            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[1] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[GUILD_STATE.GUILD_UI_ETC] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
 
             // A Tapjoy placement is dispatched on every Show, not only on the first one.
             var message = new Melvezo.ToyModule.CreateTapjoyPlacement();
@@ -129,7 +129,7 @@ namespace ZenviRen.UI.Guild
         [Handler]
         private void OnHandler(UpdateJoinRequestReddotUI msg)
         {
-            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[1] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+            etcButton.GetComponent<StatusSelector>().Set(GuildModule.Guild_State[GUILD_STATE.GUILD_UI_ETC] ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
         }
 
         /// <summary>
