@@ -27,14 +27,14 @@ namespace ZenviRen.UI
             set
             {
                 dividerCount = value;
-                UdpateDivider();
+                UpdateDivider();
             }
         }
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            UdpateDivider();
+            UpdateDivider();
         }
 
         protected override void OnDisable()
@@ -43,7 +43,7 @@ namespace ZenviRen.UI
             tracker.Clear();
         }
 
-        private void UdpateDivider()
+        private void UpdateDivider()
         {
             // The template divider is required; with no child named Divider nothing happens.
             var divider = transform.FindChildByName<RectTransform>("Divider");
