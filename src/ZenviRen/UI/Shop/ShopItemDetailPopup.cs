@@ -237,7 +237,7 @@ namespace ZenviRen.UI.Shop
 		/// Reads the player's balance only for items paid in game currency. Store-billed items, and
 		/// items with a price type of "None", leave money at its previous value.
 		/// </summary>
-		private void UpdataMoney()
+		private void UpdateMoney()
 		{
 			string priceType = shopItemData.ShopPriceType;
 			if (shopItemData.ToyProductId.IsNullOrEmpty())
@@ -508,7 +508,7 @@ namespace ZenviRen.UI.Shop
 				base.gameObject.SetActive(false);
 			});
 			InitializeValue(msg.Data);
-			UpdataMoney();
+			UpdateMoney();
 			// The card comes from the first parcel entry tagged "card". Index 1 holds the card
 			// name and index 2 holds the amount shown.
 			string[] cardEntry = msg.Data.ShopItem.parcelInput.Data.FirstOrDefault((string[] x) => x[0] == "card");
@@ -603,7 +603,7 @@ namespace ZenviRen.UI.Shop
 			selector.Set("Show");
 			Open();
 			InitializeValue(msg.Data);
-			UpdataMoney();
+			UpdateMoney();
 			// Deck slots fill in order at level 1. Slots beyond the deck's size are hidden, and
 			// cards beyond the slot count are not shown.
 			SampleDeckData sampleDeckData = InitialDeckDataRepository.Get(msg.DeckName);
@@ -705,7 +705,7 @@ namespace ZenviRen.UI.Shop
 			selector.Set("Show");
 			Open();
 			InitializeValue(msg.Data);
-			UpdataMoney();
+			UpdateMoney();
 			ProductData first = shopItemData.GetFirst();
 			// A second product is treated as the bonus only when there are exactly two products.
 			ProductData productData = ((shopItemData.ProductDatas.Count != 2) ? null : shopItemData.ProductDatas[1]);
@@ -815,7 +815,7 @@ namespace ZenviRen.UI.Shop
 			selector.Set("Show");
 			Open();
 			InitializeValue(msg.Data);
-			UpdataMoney();
+			UpdateMoney();
 			ProductData first = shopItemData.GetFirst();
 			boxNameText.SetTextTranslator(shopItemData.DisplayNameKey);
 			boxImage.sprite = BundleResources.Load<Sprite>(first.Image);
@@ -884,7 +884,7 @@ namespace ZenviRen.UI.Shop
 			selector.Set("Show");
 			Open();
 			InitializeValue(msg.Data);
-			UpdataMoney();
+			UpdateMoney();
 			spOffersNameText.SetTextTranslator(shopItemData.DisplayNameKey);
 			spOffersSubText.SetTextTranslator(shopItemData.SubTextKey);
 			closeButton.interactable = true;

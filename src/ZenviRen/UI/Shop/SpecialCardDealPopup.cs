@@ -81,9 +81,9 @@ namespace ZenviRen.UI.Shop
 			selector.Set("Show");
 
 			Open();
-			// shopItemData must be set before UpdataMoney, which reads it.
+			// shopItemData must be set before UpdateMoney, which reads it.
 			shopItemData = msg.Data.ShopItemData;
-			UpdataMoney();
+			UpdateMoney();
 			TextTranslatorEx.SetTextTranslator(deckNameText, shopItemData.DisplayNameKey);
 
 			var cardDatas = new List<CardData>();
@@ -230,7 +230,7 @@ namespace ZenviRen.UI.Shop
 			return seq;
 		}
 
-		void UpdataMoney()
+		void UpdateMoney()
 		{
 			string moneyType = null;
 
