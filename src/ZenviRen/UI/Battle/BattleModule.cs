@@ -230,12 +230,12 @@ namespace ZenviRen.UI.Battle
 			{
 				case StageState.ToClear:
 				{
-					UnlockMessage.IsAvailableProgressQuery msg3
+					UnlockMessage.IsAvailableProgressQuery unlockQuery
 						= new UnlockMessage.IsAvailableProgressQuery("SpecialMission");
 					// Entry is blocked only when the query is answered and reports unavailable. An
 					// unanswered query lets the player through; the same rule applies in the AI
 					// practice and quick battle handlers.
-					if (msg3.Query() && msg3.IsAvailable == false)
+					if (unlockQuery.Query() && unlockQuery.IsAvailable == false)
 					{
 						return;
 					}
@@ -243,10 +243,10 @@ namespace ZenviRen.UI.Battle
 					// The new mark is cleared only when it is on, so no update is sent otherwise.
 					if (indicatorModule.GetContentStatus(IndicatorData.SpecialMission))
 					{
-						var msg2 = new ReddotMessage.UpdateIndicatorMessage();
-						msg2.Type = IndicatorData.SpecialMission;
-						msg2.IsIndicate = false;
-						msg2.Dispatch();
+						var indicatorMessage = new ReddotMessage.UpdateIndicatorMessage();
+						indicatorMessage.Type = IndicatorData.SpecialMission;
+						indicatorMessage.IsIndicate = false;
+						indicatorMessage.Dispatch();
 					}
 					
 					new MVStateModule.SwitchToSpecialMissionIntro()
@@ -269,10 +269,10 @@ namespace ZenviRen.UI.Battle
 				{
 					if (indicatorModule.GetContentStatus(IndicatorData.SpecialMission))
 					{
-						var msg2 = new ReddotMessage.UpdateIndicatorMessage();
-						msg2.Type = IndicatorData.SpecialMission;
-						msg2.IsIndicate = false;
-						msg2.Dispatch();
+						var indicatorMessage = new ReddotMessage.UpdateIndicatorMessage();
+						indicatorMessage.Type = IndicatorData.SpecialMission;
+						indicatorMessage.IsIndicate = false;
+						indicatorMessage.Dispatch();
 					}
 
 					new MVStateModule.SwitchToSpecialMission()
