@@ -47,11 +47,11 @@ namespace ZenviRen.UI
 			RibbonMessage ribbonMessage = null;
 			// Unlike Get, this loop keeps the last matching ribbon, so when several ribbons share
 			// a bit the most recently registered one gets the message.
-			foreach (RibbonMessage ribbonMessage2 in RibbonMessage.ribbonMessageList)
+			foreach (RibbonMessage candidate in RibbonMessage.ribbonMessageList)
 			{
-				if ((ribbonMessage2.type & type) > (RibbonMessage.Type)0)
+				if ((candidate.type & type) > (RibbonMessage.Type)0)
 				{
-					ribbonMessage = ribbonMessage2;
+					ribbonMessage = candidate;
 				}
 			}
 			if (ribbonMessage == null)
