@@ -967,8 +967,8 @@ namespace ZenviRen.UI.Shop
 					// A currency product is matched to this cash product when its name is
 					// contained in the cash product's name. In Japan it is shown as a separate
 					// bonus; elsewhere it is added into the bundle count.
-					ProductData productData4 = products.Find((ProductData product) => product.Type == ProductType.Money && products[i].Name.Contains(product.Name));
-					int bonusCount = ((productData4 != null) ? productData4.Count : 0);
+					ProductData bonusProduct = products.Find((ProductData product) => product.Type == ProductType.Money && products[i].Name.Contains(product.Name));
+					int bonusCount = ((bonusProduct != null) ? bonusProduct.Count : 0);
 					if (isJapan && bonusCount > 0)
 					{
 						FontManager.CheckDefaultFont(slot.Find("Text_Bundle").GetComponent<Text>()).text = $"x{products[i].Count}";
