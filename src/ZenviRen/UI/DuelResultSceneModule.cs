@@ -301,8 +301,8 @@ namespace ZenviRen.UI
                     // ready, or any other value, go to the main menu.
                     if (playerPrefsModule != null && playerPrefsModule.PlayerPrefsReady())
                     {
-                        string str = this.playerPrefsModule.GetString("StartBattlePractices");
-                        if (str == "RankStandby")
+                        string practiceOrigin = this.playerPrefsModule.GetString("StartBattlePractices");
+                        if (practiceOrigin == "RankStandby")
                         {
                             Dispatch<MVStateModule.SwitchToState>(
                                 new MVStateModule.SwitchToState(MVStateModule.State.RankStandby));
@@ -320,10 +320,10 @@ namespace ZenviRen.UI
 
                     break;
                 case DuelParameter.DuelType.SpecialMission:
-                    var msg2 = new MVStateModule.SwitchToSpecialMission();
+                    var switchToMission = new MVStateModule.SwitchToSpecialMission();
                     // A null StageId opens the special mission screen without selecting a stage.
-                    msg2.StageId = null;
-                    msg2.Dispatch();
+                    switchToMission.StageId = null;
+                    switchToMission.Dispatch();
                     break;
                 case DuelParameter.DuelType.CampaignStage:
                     // The switch waits for ShowDownloadScreenIfNeed, which is why this handler is
@@ -416,13 +416,13 @@ namespace ZenviRen.UI
                     if (eventStageData.ID != EventModeDataRepository.GetLastStageId(eventStageData.StageGroupId))
                         openPopupStageId = EventModeDataRepository.GetNextStageId(this.stageData.ID);
 
-                    var msg2 = new MVStateModule.SwitchToEventMode
+                    var switchToEventMode = new MVStateModule.SwitchToEventMode
                     {
                         StageGroupId = eventStageData.StageGroupId,
                         OpenPopupStageId = openPopupStageId,
                         IsDailyEvent = eventStageGroupData.IsDailyEvent()
                     };
-                    msg2.Dispatch();
+                    switchToEventMode.Dispatch();
                     break;
                 default:
                     new MVStateModule.SwitchToState(MVStateModule.State.MainMenu).Dispatch();
@@ -471,10 +471,10 @@ namespace ZenviRen.UI
                     break;
 
                 case DuelParameter.DuelType.SpecialMission:
-                    var msg2 = new MVStateModule.SwitchToSpecialMission();
-                    msg2.StageId = stageData.ID;
-                    msg2.isOpenPopup = true;
-                    msg2.Dispatch();
+                    var switchToMission = new MVStateModule.SwitchToSpecialMission();
+                    switchToMission.StageId = stageData.ID;
+                    switchToMission.isOpenPopup = true;
+                    switchToMission.Dispatch();
                     break;
 
                 case DuelParameter.DuelType.CampaignStage:
@@ -518,9 +518,9 @@ namespace ZenviRen.UI
             // stageData and never unlock anything.
             if (isWin && stageData != null)
             {
-                var msg2 = new UnlockMessage.ClearStageCall();
-                msg2.StageID = stageData.ID;
-                msg2.Dispatch();
+                var clearStageCall = new UnlockMessage.ClearStageCall();
+                clearStageCall.StageID = stageData.ID;
+                clearStageCall.Dispatch();
             }
 
             var duelType = GetDuelType();
@@ -641,8 +641,8 @@ namespace ZenviRen.UI
                     // through to the Battle entry below.
                     if (playerPrefsModule != null && playerPrefsModule.PlayerPrefsReady())
                     {
-                        string str2 = this.playerPrefsModule.GetString("StartBattlePractices");
-                        if (str2 == "RankStandby")
+                        string practiceOrigin = this.playerPrefsModule.GetString("StartBattlePractices");
+                        if (practiceOrigin == "RankStandby")
                         {
                             var history = new UIHistoryModule.PushHistory();
                             history.Name = "Rank";
@@ -655,12 +655,12 @@ namespace ZenviRen.UI
                         }
                     }
 
-                    var history2 = new UIHistoryModule.PushHistory();
-                    history2.Name = "Battle";
-                    history2.NameKey = "Text/UIHistory/UIHistoryData/Name/Battle";
-                    history2.OnBack = () => Dispatch<MVStateModule.SwitchToState>(
+                    var battleHistory = new UIHistoryModule.PushHistory();
+                    battleHistory.Name = "Battle";
+                    battleHistory.NameKey = "Text/UIHistory/UIHistoryData/Name/Battle";
+                    battleHistory.OnBack = () => Dispatch<MVStateModule.SwitchToState>(
                         new MVStateModule.SwitchToState(MVStateModule.State.MainMenu));
-                    history2.Dispatch();
+                    battleHistory.Dispatch();
                     break;
                 }
                 default:
