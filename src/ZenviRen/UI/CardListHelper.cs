@@ -205,10 +205,10 @@ public class CardListHelper
                     res = b.rarity.CompareTo(a.rarity);
                     break;
                 case SortType.Star:
-                    var star = module.GetCard(a.name);
-                    var star2 = module.GetCard(b.name);
-                    var lv = star is null ? 1 : star.level;
-                    var lv2 = star2 is null ? 1 : star2.level;
+                    var starRowA = module.GetCard(a.name);
+                    var starRowB = module.GetCard(b.name);
+                    var lv = starRowA is null ? 1 : starRowA.level;
+                    var lv2 = starRowB is null ? 1 : starRowB.level;
                     // The star value is level plus the rarity's int value. For example, level 3 at
                     // rarity 2 gives 5.
                     res = (lv2 + (int)b.rarity).CompareTo(lv + (int)a.rarity);
@@ -252,12 +252,12 @@ public class CardListHelper
                     res = season2.CompareTo(season);
                     break;
                 case SortType.GetTime:
-                    var c2 = module.GetCard(a.name);
-                    var c22 = module.GetCard(b.name);
+                    var timeRowA = module.GetCard(a.name);
+                    var timeRowB = module.GetCard(b.name);
                     // An unowned card gets time 0, so it sorts after every owned card.
-                    var time2 = c2 == null ? 0 : c2.lastUpdatedAt.RawValue;
-                    var time22 = c22 == null ? 0 : c22.lastUpdatedAt.RawValue;
-                    res = time22.CompareTo(time2);
+                    var timeA = timeRowA == null ? 0 : timeRowA.lastUpdatedAt.RawValue;
+                    var timeB = timeRowB == null ? 0 : timeRowB.lastUpdatedAt.RawValue;
+                    res = timeB.CompareTo(timeA);
                     break;
                 case SortType.Upradeable:
                     var co1 = module.GetCard(a.name);
