@@ -197,10 +197,10 @@ namespace ZenviRen.UI.Guild
 				// requestable, no item uses that prefab.
 				if (i != guildLevelData.CardRequestList.Count - 1)
 				{
-					GameObject gameObject = global::UnityEngine.Object.Instantiate<GameObject>(cardItem, requestCardGroup);
-					gameObject.SetActive(true);
-					gameObject.GetComponent<StateSelector_V3>().Set(cardRequestData.CardRarity.ToString());
-					gameObject.FindChildByName<global::UnityEngine.UI.Text>("Text").text = cardRequestData.Count.ToString();
+					GameObject item = global::UnityEngine.Object.Instantiate<GameObject>(cardItem, requestCardGroup);
+					item.SetActive(true);
+					item.GetComponent<StateSelector_V3>().Set(cardRequestData.CardRarity.ToString());
+					item.FindChildByName<global::UnityEngine.UI.Text>("Text").text = cardRequestData.Count.ToString();
 					continue;
 				}
 				GameObject lastItem = global::UnityEngine.Object.Instantiate<GameObject>(cardItemLast, requestCardGroup);
