@@ -164,9 +164,9 @@ namespace ZenviRen.UI
 					if (ribbonObj.type == messageInfo.type)
 					{
 						FontManager.CheckDefaultFont(ribbonObj.text).text = messageInfo.text;
-						foreach (GameObject gameObject in ribbonObj.objectList)
+						foreach (GameObject shownObject in ribbonObj.objectList)
 						{
-							gameObject.SetActive(true);
+							shownObject.SetActive(true);
 						}
 					}
 					else
