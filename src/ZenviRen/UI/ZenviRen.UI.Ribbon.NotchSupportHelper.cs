@@ -54,18 +54,16 @@ namespace ZenviRen.UI
 					this.rectTransform.anchoredPosition3D = Vector3.zero;
 					this.rectTransform.pivot = Vector2.one * 0.5f;
 					this.rectTransform.sizeDelta = Vector2.zero;
-					RectTransform rectTransform = this.rectTransform;
 					// The margins are negated and swapped, left/top against right/bottom, so the
 					// panel grows past the safe area to cover the notch. For example, with
 					// MarginRight 40, MarginBottom 20 and ratio 0.5, offsetMin becomes (-20,-10)
 					// plus (left,bottom).
-					Vector2 a = -new Vector2(notchSupport.MarginRight, notchSupport.MarginBottom) * notchSupport.MarginRatio;
-					Vector2 b = new Vector2(this.left, this.bottom);
-					rectTransform.offsetMin = a + b;
-					RectTransform rectTransform2 = this.rectTransform;
-					a = new Vector2(notchSupport.MarginLeft, notchSupport.MarginTop) * notchSupport.MarginRatio;
-					b = new Vector2(this.right, this.top);
-					rectTransform2.offsetMax = a + b;
+					Vector2 notchMargin = -new Vector2(notchSupport.MarginRight, notchSupport.MarginBottom) * notchSupport.MarginRatio;
+					Vector2 inset = new Vector2(this.left, this.bottom);
+					this.rectTransform.offsetMin = notchMargin + inset;
+					notchMargin = new Vector2(notchSupport.MarginLeft, notchSupport.MarginTop) * notchSupport.MarginRatio;
+					inset = new Vector2(this.right, this.top);
+					this.rectTransform.offsetMax = notchMargin + inset;
 					return;
 				}
 			}
