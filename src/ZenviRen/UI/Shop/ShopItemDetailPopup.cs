@@ -184,13 +184,13 @@ namespace ZenviRen.UI.Shop
 				NPAccount.Instance.ShowWeb(string.Empty, "http://m.publisher.example/terms/60");
 			});
 			deckCardList = new List<CardViewImage>(cardListRoot.GetComponentsInChildren<CardViewImage>());
-			CardView[] componentsInChildren = spOffersProductGroup.GetComponentsInChildren<CardView>();
+			CardView[] offerCardViews = spOffersProductGroup.GetComponentsInChildren<CardView>();
 			// Each special-offer card gets its own click handler when the popup is created, so it
 			// opens that card's detail with its upgrade view.
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			for (int i = 0; i < offerCardViews.Length; i++)
 			{
-				CardView _cardView = componentsInChildren[i];
-				_cardView.GetComponent<ShowDetailCardPointerHandler>().OnClick = delegate (CardView clickedCardView)
+				CardView offerCardView = offerCardViews[i];
+				offerCardView.GetComponent<ShowDetailCardPointerHandler>().OnClick = delegate (CardView clickedCardView)
 				{
 					CardInfo cardInfo = clickedCardView.GetCardInfo();
 					ZenviRen.UI.Modal.ModalModule.OpenDetailCardPopup openDetailCardPopup = new ZenviRen.UI.Modal.ModalModule.OpenDetailCardPopup();
