@@ -148,11 +148,11 @@ namespace ZenviRen.UI
                         }
                     case 1:
                         {
-                            var  templateMsgData2 = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
+                            var  shopTemplateMsg = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
                             // The itemName key is required: a template without it throws
                             // KeyNotFoundException, and if no shop item matches, the Get call
                             // yields null.
-                            var itemName     = templateMsgData2.TemplateArgs["itemName"].ToString();
+                            var itemName     = shopTemplateMsg.TemplateArgs["itemName"].ToString();
                             var itemText     = DB.LocalizationDataRepository.TranslateText(DB.ShopItemDataRepository.Get(itemName)!.DisplayNameKey);
                             var titleText    = DB.LocalizationDataRepository.TranslateText("Text/Mail/ShopMail_Title");
                             var displayName  = MakeDisplayName();
@@ -176,8 +176,8 @@ namespace ZenviRen.UI
                         }
                     case 2:
                         {
-                            var  templateMsgData3 = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
-                            var mailConditionKey     = templateMsgData3.TemplateArgs [ "rankingName" ].ToString();
+                            var  challengeTemplateMsg = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
+                            var mailConditionKey     = challengeTemplateMsg.TemplateArgs [ "rankingName" ].ToString();
 
                             var serverData = GameSystem.FindModule<ServerDataModule>();
                             // The season rank is read from the client's cached user record, not
@@ -204,10 +204,10 @@ namespace ZenviRen.UI
                         }
                     case 4:
                         {
-                            var  templateMsgData5 = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
-                                Dictionary<string, object> templateArgs5   = templateMsgData5.TemplateArgs;
-                            var subscriptionKey = templateArgs5 [ "subscriptionKey" ].ToString();
-                            var level           = templateArgs5 [ "level" ].ToString();
+                            var  levelUpTemplateMsg = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
+                                Dictionary<string, object> levelUpArgs   = levelUpTemplateMsg.TemplateArgs;
+                            var subscriptionKey = levelUpArgs [ "subscriptionKey" ].ToString();
+                            var level           = levelUpArgs [ "level" ].ToString();
 
                             // The first package whose products include the subscription key
                             // supplies the title. If none matches, Title stays null.
@@ -231,9 +231,9 @@ namespace ZenviRen.UI
                         }
                     case 5:
                     {
-                            var  templateMsgData6 = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
-                            Dictionary<string, object> templateArgs6   = templateMsgData6.TemplateArgs;
-                            var  arenaTierKey  = templateArgs6 [ "tier" ].ToString();
+                            var  advancedArenaTemplateMsg = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
+                            Dictionary<string, object> advancedArenaArgs   = advancedArenaTemplateMsg.TemplateArgs;
+                            var  arenaTierKey  = advancedArenaArgs [ "tier" ].ToString();
                             // The tier key from the mail looks up the advanced arena tier, and its
                             // DisplayName is put into the detail text.
                             var  arenaTierData= DB.AdvancedArenaDataRepository.GetTierData(arenaTierKey);
@@ -245,9 +245,9 @@ namespace ZenviRen.UI
                     }
                     case 6:
                     {
-                            var  templateMsgData7 = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
-                            Dictionary<string, object> templateArgs7   = templateMsgData7.TemplateArgs;
-                            var  arenaTierKey  = templateArgs7 [ "tier" ].ToString();
+                            var  competitiveArenaTemplateMsg = JsonConvert.DeserializeObject<MailTemplateMsg>(row.templateMsg);
+                            Dictionary<string, object> competitiveArenaArgs   = competitiveArenaTemplateMsg.TemplateArgs;
+                            var  arenaTierKey  = competitiveArenaArgs [ "tier" ].ToString();
                             // Same as case 5 but uses the competitive arena repository. Each
                             // repository is queried only with its own mail type's tier key.
                             var  arenaTierData= DB.CompetitiveArenaDataRepository.Find(arenaTierKey);
