@@ -71,16 +71,16 @@ namespace ZenviRen.UI.DeckEditor
             // The outgoing card leaves the queue here, so the following Peek returns a different
             // card. This throws if there is only one child.
             CardViewLayout outCard = leaderCardQueue.Dequeue();
-            var canvasGroup1 = outCard.GetComponent<CanvasGroup>();
+            var outCanvasGroup = outCard.GetComponent<CanvasGroup>();
             var outSequence = DOTween.Sequence();
             outSequence.Append(outCard.transform.DOLocalMoveX(outPossitionX, duration).SetEase(outEase));
-            outSequence.Join(DOTween.To(() =>canvasGroup1.alpha ,x => canvasGroup1.alpha = x, 0, duration).SetEase(outEase));
+            outSequence.Join(DOTween.To(() =>outCanvasGroup.alpha ,x => outCanvasGroup.alpha = x, 0, duration).SetEase(outEase));
 
             CardViewLayout inCard = leaderCardQueue.Peek();
-            var canvasGroup2 = inCard.GetComponent<CanvasGroup>();
+            var inCanvasGroup = inCard.GetComponent<CanvasGroup>();
             var inSequence = DOTween.Sequence();
             inSequence.Append(inCard.transform.DOLocalMoveX(inPossitionX, duration).SetEase(inEase));
-            inSequence.Join(DOTween.To(() =>canvasGroup2.alpha ,x => canvasGroup2.alpha = x, 1, duration).SetEase(inEase));
+            inSequence.Join(DOTween.To(() =>inCanvasGroup.alpha ,x => inCanvasGroup.alpha = x, 1, duration).SetEase(inEase));
 
             var sequence = DOTween.Sequence();
             sequence.Append(outSequence);
