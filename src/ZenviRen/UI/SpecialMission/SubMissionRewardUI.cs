@@ -117,10 +117,10 @@ namespace ZenviRen.UI.SpecialMission
 
       // 수집 요소 보상
       {
-        var divider2 = msg.Rewards.period ?? msg.Rewards.max;
+        var repeatPeriod = msg.Rewards.period ?? msg.Rewards.max;
 
         // Clears already counted by the repeat gauges; e.g. 3 repeat gauges with step 10 use 30.
-        int CollectionTotal = ((starCollectionGaugeList.Count - 1) * divider2);
+        int CollectionTotal = ((starCollectionGaugeList.Count - 1) * repeatPeriod);
         int CollectionCount = Mathf.Max(count - CollectionTotal, 0);
         // Fill over the remaining span up to max; e.g. max 40, 35 clears gives 5/10 = 0.5. Max
         // equal to the repeat total divides by zero.
