@@ -71,7 +71,7 @@ namespace ZenviRen.UI
         private Image eventImage;
 
         // Members
-        private Chore reaminTimeChore;
+        private Chore remainTimeChore;
 
         private EventModeScrollData eventModeScrollData;
         private EventNewsScrollData eventNewsScrollData;
@@ -88,12 +88,12 @@ namespace ZenviRen.UI
             base.OnDestroy();
             // The countdown is stopped here and on disable, so the coroutine never keeps writing
             // to a destroyed or hidden item.
-            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            if (remainTimeChore != null) remainTimeChore.Cancel();
         }
 
         protected override void OnDisable()
         {
-            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            if (remainTimeChore != null) remainTimeChore.Cancel();
         }
 
         [Handler]
@@ -132,7 +132,7 @@ namespace ZenviRen.UI
         private void SetData(EventModeScrollData eventModeScrollData)
         {
             this.eventModeScrollData = eventModeScrollData;
-            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            if (remainTimeChore != null) remainTimeChore.Cancel();
             startButton.interactable = true;
             remainTimeText.SetActive(true);
 
@@ -179,7 +179,7 @@ namespace ZenviRen.UI
                     reaminTimeSelector.SetActive(true);
                     // The countdown runs only when an end time exists. Events without one show the
                     // "Empty" progress state instead.
-                    reaminTimeChore = Chore.Execute(RemainTimeChore(endTimeNullable.Value));
+                    remainTimeChore = Chore.Execute(RemainTimeChore(endTimeNullable.Value));
                 }
                 else
                 {
@@ -194,7 +194,7 @@ namespace ZenviRen.UI
         private void SetData(EventNewsScrollData eventNewsScrollData)
         {
             this.eventNewsScrollData = eventNewsScrollData;
-            if (reaminTimeChore != null) reaminTimeChore.Cancel();
+            if (remainTimeChore != null) remainTimeChore.Cancel();
             startButton.interactable = true;
             remainTimeText.SetActive(true);
 
@@ -228,7 +228,7 @@ namespace ZenviRen.UI
             SetDateText(endDateText, endTime);
 
             reaminTimeSelector.SetActive(true);
-            reaminTimeChore = Chore.Execute(RemainTimeChore(endTime));
+            remainTimeChore = Chore.Execute(RemainTimeChore(endTime));
 
             startButtonSelector.Set(eventNewsScrollData.IsNewMark ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
         }
