@@ -35,9 +35,9 @@ namespace ZenviRen.UI.ArenaPreparation
                 {
                     // Sibling index, not array position, picks the panel, so toggles must be
                     // direct siblings in panel order.
-                    int sibilingIndex = toggle.transform.GetSiblingIndex();
-                    if (isOn && currentIndex != sibilingIndex)
-                        ChangeContent(sibilingIndex);
+                    int siblingIndex = toggle.transform.GetSiblingIndex();
+                    if (isOn && currentIndex != siblingIndex)
+                        ChangeContent(siblingIndex);
 
                     // Clicks play only for a toggle turning on and only when not muted.
                     if (isOn && !muteSound)
