@@ -41,7 +41,7 @@ namespace IxmeZa
             yield return returnHandle;
         }
 
-#if BUNDLE_RESOURCES_FIRST_LOADASYNC // Left out: the second copy of LoadAsync; BundleResources.2.cs holds the one built.
+#if BUNDLE_RESOURCES_FIRST_LOADASYNC // Left out: the second copy of LoadAsync; BundleResources.LoadAsync.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerator<ChoreReturn<T>> LoadAsync<T>(string assetPath) where T : Object
         {
