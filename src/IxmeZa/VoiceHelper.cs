@@ -62,14 +62,14 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static float PlayVoice(string targetLeaderName, VoiceHelper.VoiceType voiceType, int index = 0, float delay = 0f)
 		{
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
 			SoundModule soundModule = Melvezo.GameSystem.FindModule<SoundModule>();
-			if (!soundModule.HasLeaderVoice(text))
+			if (!soundModule.HasLeaderVoice(originalLeaderName))
 			{
 				return -1f;
 			}
 			// Group names follow "<leader>_<VoiceType>", for example "Name_StartOfTurn".
-			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(text + "_" + voiceType, true);
+			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
 			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
 			{
 				return -1f;
@@ -78,7 +78,7 @@ namespace IxmeZa
 			// variation itself, and the length reported is that of the variation it chose.
 			if (index < 0 || index >= masterAudioGroup.groupVariations.Count)
 			{
-				PlaySoundResult playSoundResult = MasterAudio.PlaySound(text + "_" + voiceType, 1f, null, delay);
+				PlaySoundResult playSoundResult = MasterAudio.PlaySound(originalLeaderName + "_" + voiceType, 1f, null, delay);
 				if ((UnityEngine.Object)(object)playSoundResult.ActingVariation.VarAudio.clip == (UnityEngine.Object)null)
 				{
 					return -1f;
@@ -105,22 +105,22 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static float PlayVoiceAnywhere(string targetLeaderName, VoiceHelper.VoiceType voiceType, int index = 0, float delay = 0f)
 		{
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
 			SoundModule soundModule = Melvezo.GameSystem.FindModule<SoundModule>();
-			if (!soundModule.HasLeaderVoice(text))
+			if (!soundModule.HasLeaderVoice(originalLeaderName))
 			{
 				return -1f;
 			}
-			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(text + "_" + voiceType, false);
+			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, false);
 			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
 			{
 				// After a preload the group is grabbed again; it returns -1 only if it is still
 				// missing.
 				soundModule.PreloadVoices(new List<string>
 				{
-					text
+					originalLeaderName
 				});
-				masterAudioGroup = MasterAudio.GrabGroup(text + "_" + voiceType, true);
+				masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
 				if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
 				{
 					return -1f;
@@ -138,7 +138,7 @@ namespace IxmeZa
 				soundModule.PlayVoiceAndTrack(((UnityEngine.Object)(object)masterAudioGroup).name, soundGroupVariationName, delay);
 				return result;
 			}
-			PlaySoundResult playSoundResult = soundModule.PlayVoiceAndTrack(text + "_" + voiceType, null, delay);
+			PlaySoundResult playSoundResult = soundModule.PlayVoiceAndTrack(originalLeaderName + "_" + voiceType, null, delay);
 			if ((UnityEngine.Object)(object)playSoundResult.ActingVariation.VarAudio.clip == (UnityEngine.Object)null)
 			{
 				return -1f;
@@ -153,13 +153,13 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static float GetVoiceLength(string targetLeaderName, VoiceHelper.VoiceType voiceType, int index = 0)
 		{
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
 			SoundModule soundModule = Melvezo.GameSystem.FindModule<SoundModule>();
-			if (!soundModule.HasLeaderVoice(text))
+			if (!soundModule.HasLeaderVoice(originalLeaderName))
 			{
 				return -1f;
 			}
-			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(text + "_" + voiceType, true);
+			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
 			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
 			{
 				return -1f;
@@ -182,37 +182,37 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static VoiceHelper.SelectedVoice SelectFromVoicePool(string targetLeaderName)
 		{
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
-			LeaderSpeechData value;
-			if (!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(text, out value))
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			LeaderSpeechData speechData;
+			if (!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out speechData))
 			{
 				return null;
 			}
 			// Each character in ", " is a separator, so "A, B,C" yields three entries. An empty
 			// list has no entries, and Random.Range(0, 0) then gives index 0, which is out of
 			// range.
-			string[] array = value.SelectionVoiceTypes.Split(", ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-			string text2 = array[UnityEngine.Random.Range(0, array.Length)];
+			string[] voiceEntries = speechData.SelectionVoiceTypes.Split(", ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+			string voiceTypeName = voiceEntries[UnityEngine.Random.Range(0, voiceEntries.Length)];
 			// An entry such as "ShardObtainA_2" carries a 1-based variation number after the
 			// underscore, which becomes VoiceIndex 1. Without a suffix the index stays 0.
-			int num2 = text2.IndexOf('_');
-			int num4 = 0;
-			if (num2 != -1)
+			int underscoreIndex = voiceTypeName.IndexOf('_');
+			int voiceIndex = 0;
+			if (underscoreIndex != -1)
 			{
-				string text3 = text2.Substring(num2 + 1);
+				string variationNumber = voiceTypeName.Substring(underscoreIndex + 1);
 				// A suffix that fails to parse is read as 1, and so gives index 0.
-				num4 = text3.ToInt(1) - 1;
-				text2 = text2.Substring(0, num2);
+				voiceIndex = variationNumber.ToInt(1) - 1;
+				voiceTypeName = voiceTypeName.Substring(0, underscoreIndex);
 			}
 			VoiceHelper.SelectedVoice selectedVoice = new VoiceHelper.SelectedVoice();
-			selectedVoice.LeaderName = text;
-			selectedVoice.VoiceIndex = num4;
-			if (Enum.IsDefined(typeof(VoiceHelper.VoiceType), text2))
+			selectedVoice.LeaderName = originalLeaderName;
+			selectedVoice.VoiceIndex = voiceIndex;
+			if (Enum.IsDefined(typeof(VoiceHelper.VoiceType), voiceTypeName))
 			{
-				selectedVoice.VoiceType = (VoiceHelper.VoiceType)Enum.Parse(typeof(VoiceHelper.VoiceType), text2);
+				selectedVoice.VoiceType = (VoiceHelper.VoiceType)Enum.Parse(typeof(VoiceHelper.VoiceType), voiceTypeName);
 				return selectedVoice;
 			}
-			Debug.LogErrorFormat("Reflection error: {0} not found.", text2);
+			Debug.LogErrorFormat("Reflection error: {0} not found.", voiceTypeName);
 			return null;
 		}
 
@@ -224,17 +224,17 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetVoiceScript(string targetLeaderName, bool isMyLeader, VoiceHelper.VoiceType voiceType, DuelParameter.DuelType duelType, ref int soundIndex)
 		{
-			int num2 = soundIndex;
+			int requestedIndex = soundIndex;
 			soundIndex = -1;
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
-			LeaderSpeechData value;
-			if (!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(text, out value))
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			LeaderSpeechData speechData;
+			if (!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out speechData))
 			{
 				return string.Empty;
 			}
 			// The leader's OptionKey names a template that holds an Allow<VoiceType> flag for each
 			// voice type.
-			if (!CheckSpeechAvailability(voiceType, value.OptionKey))
+			if (!CheckSpeechAvailability(voiceType, speechData.OptionKey))
 			{
 				return string.Empty;
 			}
@@ -243,16 +243,16 @@ namespace IxmeZa
 			{
 				return string.Empty;
 			}
-			string[] array = GetScript(text, voiceType);
-			if (array == null)
+			string[] scripts = GetScript(originalLeaderName, voiceType);
+			if (scripts == null)
 			{
 				return string.Empty;
 			}
 			// An empty script array makes the modulo divide by zero, and a random pick would be
 			// out of range.
-			int num3 = ((num2 >= 0) ? (num2 % array.Length) : UnityEngine.Random.Range(0, array.Length));
-			string result = array[num3];
-			soundIndex = num3;
+			int scriptIndex = ((requestedIndex >= 0) ? (requestedIndex % scripts.Length) : UnityEngine.Random.Range(0, scripts.Length));
+			string result = scripts[scriptIndex];
+			soundIndex = scriptIndex;
 			return result;
 		}
 
@@ -263,13 +263,13 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetExactVoiceScript(string targetLeaderName, VoiceHelper.VoiceType voiceType, int soundIndex)
 		{
-			string text = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
-			string[] array = GetScript(text, voiceType);
-			if (array == null)
+			string originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
+			string[] scripts = GetScript(originalLeaderName, voiceType);
+			if (scripts == null)
 			{
 				return null;
 			}
-			return array[soundIndex];
+			return scripts[soundIndex];
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -309,7 +309,7 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool CheckModeAvailability(DuelParameter.DuelType duelType, bool isMyLeader)
 		{
-			Dictionary<string, StageOptionData> dictionary = LeaderSpeechDataRepository.StageOptionData;
+			Dictionary<string, StageOptionData> stageOptionData = LeaderSpeechDataRepository.StageOptionData;
 			string key;
 			switch (duelType)
 			{
@@ -332,9 +332,9 @@ namespace IxmeZa
 			}
 			if (!isMyLeader)
 			{
-				return dictionary[key].Opponent;
+				return stageOptionData[key].Opponent;
 			}
-			return dictionary[key].My;
+			return stageOptionData[key].My;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
