@@ -70,7 +70,7 @@ namespace IxmeZa
 			}
 			// Group names follow "<leader>_<VoiceType>", for example "Name_StartOfTurn".
 			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
-			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
+			if (masterAudioGroup == null)
 			{
 				return -1f;
 			}
@@ -79,7 +79,7 @@ namespace IxmeZa
 			if (index < 0 || index >= masterAudioGroup.groupVariations.Count)
 			{
 				PlaySoundResult playSoundResult = MasterAudio.PlaySound(originalLeaderName + "_" + voiceType, 1f, null, delay);
-				if ((UnityEngine.Object)(object)playSoundResult.ActingVariation.VarAudio.clip == (UnityEngine.Object)null)
+				if (playSoundResult.ActingVariation.VarAudio.clip == null)
 				{
 					return -1f;
 				}
@@ -87,13 +87,13 @@ namespace IxmeZa
 			}
 			// The variation name is read before playing so that exactly the variation at this
 			// index is played.
-			string soundGroupVariationName = ((UnityEngine.Object)masterAudioGroup.groupVariations[index]).name;
-			if ((UnityEngine.Object)(object)masterAudioGroup.groupVariations[index].VarAudio.clip == (UnityEngine.Object)null)
+			string soundGroupVariationName = masterAudioGroup.groupVariations[index].name;
+			if (masterAudioGroup.groupVariations[index].VarAudio.clip == null)
 			{
 				return -1f;
 			}
 			float result = masterAudioGroup.groupVariations[index].VarAudio.clip.length;
-			MasterAudio.PlaySound(((UnityEngine.Object)(object)masterAudioGroup).name, 1f, null, delay, soundGroupVariationName);
+			MasterAudio.PlaySound(masterAudioGroup.name, 1f, null, delay, soundGroupVariationName);
 			return result;
 		}
 
@@ -112,7 +112,7 @@ namespace IxmeZa
 				return -1f;
 			}
 			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, false);
-			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
+			if (masterAudioGroup == null)
 			{
 				// After a preload the group is grabbed again; it returns -1 only if it is still
 				// missing.
@@ -121,7 +121,7 @@ namespace IxmeZa
 					originalLeaderName
 				});
 				masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
-				if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
+				if (masterAudioGroup == null)
 				{
 					return -1f;
 				}
@@ -129,17 +129,17 @@ namespace IxmeZa
 			soundModule.StopLastVoice();
 			if (index >= 0 && index < masterAudioGroup.groupVariations.Count)
 			{
-				string soundGroupVariationName = ((UnityEngine.Object)masterAudioGroup.groupVariations[index]).name;
-				if ((UnityEngine.Object)(object)masterAudioGroup.groupVariations[index].VarAudio.clip == (UnityEngine.Object)null)
+				string soundGroupVariationName = masterAudioGroup.groupVariations[index].name;
+				if (masterAudioGroup.groupVariations[index].VarAudio.clip == null)
 				{
 					return -1f;
 				}
 				float result = masterAudioGroup.groupVariations[index].VarAudio.clip.length;
-				soundModule.PlayVoiceAndTrack(((UnityEngine.Object)(object)masterAudioGroup).name, soundGroupVariationName, delay);
+				soundModule.PlayVoiceAndTrack(masterAudioGroup.name, soundGroupVariationName, delay);
 				return result;
 			}
 			PlaySoundResult playSoundResult = soundModule.PlayVoiceAndTrack(originalLeaderName + "_" + voiceType, null, delay);
-			if ((UnityEngine.Object)(object)playSoundResult.ActingVariation.VarAudio.clip == (UnityEngine.Object)null)
+			if (playSoundResult.ActingVariation.VarAudio.clip == null)
 			{
 				return -1f;
 			}
@@ -160,7 +160,7 @@ namespace IxmeZa
 				return -1f;
 			}
 			MasterAudioGroup masterAudioGroup = MasterAudio.GrabGroup(originalLeaderName + "_" + voiceType, true);
-			if ((UnityEngine.Object)(object)masterAudioGroup == (UnityEngine.Object)null)
+			if (masterAudioGroup == null)
 			{
 				return -1f;
 			}
@@ -168,7 +168,7 @@ namespace IxmeZa
 			{
 				return -1f;
 			}
-			if ((UnityEngine.Object)(object)masterAudioGroup.groupVariations[index].VarAudio.clip == (UnityEngine.Object)null)
+			if (masterAudioGroup.groupVariations[index].VarAudio.clip == null)
 			{
 				return -1f;
 			}
@@ -238,8 +238,7 @@ namespace IxmeZa
 			{
 				return string.Empty;
 			}
-			bool flag = CheckModeAvailability(duelType, isMyLeader);
-			if (!flag)
+			if (!CheckModeAvailability(duelType, isMyLeader))
 			{
 				return string.Empty;
 			}
@@ -275,8 +274,7 @@ namespace IxmeZa
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string[] GetScript(string originalLeaderName, VoiceHelper.VoiceType voiceType)
 		{
-			string voiceType2 = voiceType.ToString();
-			return GetScript(originalLeaderName, voiceType2);
+			return GetScript(originalLeaderName, voiceType.ToString());
 		}
 
 		/// <summary>
@@ -297,7 +295,7 @@ namespace IxmeZa
 			}
 			catch (Exception message)
 			{
-				Debug.LogError((object)message);
+				Debug.LogError(message);
 				return null;
 			}
 		}
