@@ -230,72 +230,71 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 			centerPoint.x += this.CenterAnchorOffset.x / localScale.x;
 			centerPoint.y += this.CenterAnchorOffset.y / localScale.y;
 		}
-		Rect rect = this.rectTransform.rect;
-		Vector2 size = rect.size;
-		bool flag = false;
+		Vector2 size = this.rectTransform.rect.size;
+		bool resized = false;
 		if (this.LeftAnchorTarget && this.RightAnchorTarget)
 		{
-			float num = rightPoint.x - leftPoint.x;
-			if (!Mathf.Approximately(size.x, num))
+			float width = rightPoint.x - leftPoint.x;
+			if (!Mathf.Approximately(size.x, width))
 			{
-				size.x = num;
-				flag = true;
+				size.x = width;
+				resized = true;
 			}
 		}
 		if (this.TopAnchorTarget && this.BottomAnchorTarget)
 		{
-			float num2 = topPoint.y - bottomPoint.y;
-			if (!Mathf.Approximately(size.y, num2))
+			float height = topPoint.y - bottomPoint.y;
+			if (!Mathf.Approximately(size.y, height))
 			{
-				size.y = num2;
-				flag = true;
+				size.y = height;
+				resized = true;
 			}
 		}
 		// Rect min and max relative to the pivot for the new size. Example: width 100, pivot x 0.5
 		// gives -50 and 50.
-		Vector2 vector = -Vector2.Scale(size, this.rectTransform.pivot);
-		Vector2 vector2 = vector + size;
-		Vector3 lhs = Vector3.zero;
+		Vector2 rectMin = -Vector2.Scale(size, this.rectTransform.pivot);
+		Vector2 rectMax = rectMin + size;
+		Vector3 correction = Vector3.zero;
 		// Left takes priority over right, and bottom over top; when both are set, the size change
 		// already makes the other edge fit.
 		if (this.LeftAnchorTarget)
 		{
-			lhs.x = leftPoint.x - vector.x;
+			correction.x = leftPoint.x - rectMin.x;
 		}
 		else if (this.RightAnchorTarget)
 		{
-			lhs.x = rightPoint.x - vector2.x;
+			correction.x = rightPoint.x - rectMax.x;
 		}
 		else if (this.CenterAnchorTarget)
 		{
-			lhs.x = centerPoint.x - (vector.x + vector2.x) * 0.5f;
+			correction.x = centerPoint.x - (rectMin.x + rectMax.x) * 0.5f;
 		}
 		if (this.BottomAnchorTarget)
 		{
-			lhs.y = bottomPoint.y - vector.y;
+			correction.y = bottomPoint.y - rectMin.y;
 		}
 		else if (this.TopAnchorTarget)
 		{
-			lhs.y = topPoint.y - vector2.y;
+			correction.y = topPoint.y - rectMax.y;
 		}
 		else if (this.CenterAnchorTarget)
 		{
-			lhs.y = centerPoint.y - (vector.y + vector2.y) * 0.5f;
+			correction.y = centerPoint.y - (rectMin.y + rectMax.y) * 0.5f;
 		}
-		bool moved = !Vector3ExtMethod.Approximately(lhs, Vector3.zero);
+		bool moved = !Vector3ExtMethod.Approximately(correction, Vector3.zero);
 		if (moved)
 		{
 			// The correction is in local units, so it is scaled back to parent units before it is
 			// added to localPosition.
-			lhs.Scale(localScale);
-			this.rectTransform.localPosition = this.rectTransform.localPosition + lhs;
+			correction.Scale(localScale);
+			this.rectTransform.localPosition = this.rectTransform.localPosition + correction;
 			this.reservedPosition = this.rectTransform.localPosition;
 		}
-		if (flag)
+		if (resized)
 		{
 			this.rectTransform.SetSizeWithCurrentAnchors(size);
 		}
-		if (!moved && !flag)
+		if (!moved && !resized)
 		{
 			return;
 		}
