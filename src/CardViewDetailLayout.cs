@@ -116,10 +116,10 @@ public class CardViewDetailLayout : CardViewLayout
 	{
 		base.Awake();
 		rectTransform = (RectTransform)base.transform;
-		Canvas componentInParent = ((Component)base.transform).GetComponentInParent<Canvas>();
-		if (componentInParent != null)
+		Canvas parentCanvas = base.transform.GetComponentInParent<Canvas>();
+		if (parentCanvas != null)
 		{
-			worldCamera = componentInParent.worldCamera;
+			worldCamera = parentCanvas.worldCamera;
 		}
 		GameSystem.RegisterObject(this);
 	}
@@ -147,8 +147,8 @@ public class CardViewDetailLayout : CardViewLayout
 		rectTransform.GetWorldCorners(corners);
 		Vector3 rhs = corners[1] - corners[0];
 		Vector3 lhs = corners[2] - corners[0];
-		Vector3 vector = Vector3.Cross(rhs, lhs);
-		if (Vector3.Dot(((Component)worldCamera).transform.forward, vector) > 0f)
+		Vector3 faceNormal = Vector3.Cross(rhs, lhs);
+		if (Vector3.Dot(worldCamera.transform.forward, faceNormal) > 0f)
 		{
 			// The setter is only called on a change, because setting IsBackSide also toggles the
 			// groups object.
@@ -204,37 +204,37 @@ public class CardViewDetailLayout : CardViewLayout
 			selector.Set("Off");
 		}
 		descriptionText.enabled = true;
-		bool flag = data.cardType.IsCharacterCard();
+		bool isCharacterCard = data.cardType.IsCharacterCard();
 		// Attack and health exist only for character cards; other card types hide both texts and
 		// leave them empty.
-		global::Melvezo.ComponentExtMethod.SetActive(powerText, flag);
-		Text text2 = FontManager.CheckDefaultFont(powerText);
-		string text3;
-		if (flag)
+		global::Melvezo.ComponentExtMethod.SetActive(powerText, isCharacterCard);
+		Text powerLabel = FontManager.CheckDefaultFont(powerText);
+		string powerValue;
+		if (isCharacterCard)
 		{
 			// The displayed attack and health come from base stats scaled by level, rarity and the
 			// enhance table, plus the penalty ratio that defaults to zero.
 			int i = DuelCalculator.GetCharacterAttackByLevel(data.atk, DB.CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
-			text3 = i.ToString();
+			powerValue = i.ToString();
 		}
 		else
 		{
-			text3 = string.Empty;
+			powerValue = string.Empty;
 		}
-		text2.text = text3;
-		global::Melvezo.ComponentExtMethod.SetActive(lifeText, flag);
-		Text text4 = FontManager.CheckDefaultFont(lifeText);
-		string text5;
-		if (flag)
+		powerLabel.text = powerValue;
+		global::Melvezo.ComponentExtMethod.SetActive(lifeText, isCharacterCard);
+		Text lifeLabel = FontManager.CheckDefaultFont(lifeText);
+		string lifeValue;
+		if (isCharacterCard)
 		{
 			int i = DuelCalculator.GetCharacterHpByLevel(data.hp, DB.CardLevelEnhanceDataRepository.EnhanceTable, level, data.rarity, aIPenaltyAddStatRatio);
-			text5 = i.ToString();
+			lifeValue = i.ToString();
 		}
 		else
 		{
-			text5 = string.Empty;
+			lifeValue = string.Empty;
 		}
-		text4.text = text5;
+		lifeLabel.text = lifeValue;
 		FontManager.CheckDefaultFont(levelText).text = level.ToString();
 		FontManager.CheckDefaultFont(levelText).text = level.ToString();
 		// The cost label is hidden when the cost is zero or below, though its text is still
@@ -256,18 +256,18 @@ public class CardViewDetailLayout : CardViewLayout
 		{
 			lastBgMaterial = BackgroundImage.material;
 		}
-		bool result = GraphicsConfig.GetConfigValue(GraphicsConfigModule.ConfigType.CardViewDetailReflection).GetValueBool();
+		bool isReflectionOn = GraphicsConfig.GetConfigValue(GraphicsConfigModule.ConfigType.CardViewDetailReflection).GetValueBool();
 		// The reflective background material is used only for cards with a nonzero cost and only
 		// when the reflection graphics option is on.
-		if (data.cost != 0 && result)
+		if (data.cost != 0 && isReflectionOn)
 		{
 			BackgroundImage.material = lastBgMaterial;
-			((Component)BackgroundImage).GetComponent<UICardBGSpecularReflectionSupports>().enabled = true;
+			BackgroundImage.GetComponent<UICardBGSpecularReflectionSupports>().enabled = true;
 		}
 		else
 		{
 			BackgroundImage.material = null;
-			((Component)BackgroundImage).GetComponent<UICardBGSpecularReflectionSupports>().enabled = false;
+			BackgroundImage.GetComponent<UICardBGSpecularReflectionSupports>().enabled = false;
 		}
 	}
 
@@ -279,7 +279,7 @@ public class CardViewDetailLayout : CardViewLayout
 		if (lastBgMaterial != null)
 		{
 			BackgroundImage.material = lastBgMaterial;
-			((Component)BackgroundImage).GetComponent<UICardBGSpecularReflectionSupports>().enabled = true;
+			BackgroundImage.GetComponent<UICardBGSpecularReflectionSupports>().enabled = true;
 		}
 		// Each effect is detached before destruction so the child count drops at once and the loop
 		// ends.
@@ -287,7 +287,7 @@ public class CardViewDetailLayout : CardViewLayout
 		{
 			Transform child = FxRoot.GetChild(0);
 			child.parent = null;
-			((Component)child).gameObject.DestroySelf();
+			child.gameObject.DestroySelf();
 		}
 	}
 
@@ -323,7 +323,7 @@ public class CardViewDetailLayout : CardViewLayout
 		{
 			obj.transform.SetAsFirstSibling();
 		});
-		var backHelper = DirectorTool.PlayLoop("Prefabs/FX/Fx_UI_DetailCard_Lightning_Back", ((Component)groups).transform, delegate(GameObject obj)
+		var backHelper = DirectorTool.PlayLoop("Prefabs/FX/Fx_UI_DetailCard_Lightning_Back", groups.transform, delegate(GameObject obj)
 		{
 			// The back lightning sits just above BackGroup and the front lightning just above
 			// CharacterGroup, placing each between layers of the card.
@@ -336,7 +336,7 @@ public class CardViewDetailLayout : CardViewLayout
 			backHelper.Reset();
 			5f.DelayedCallFix(backHelper.Play);
 		});
-		var frontHelper = DirectorTool.PlayLoop("Prefabs/FX/Fx_UI_DetailCard_Lightning_Front", ((Component)groups).transform, delegate(GameObject obj)
+		var frontHelper = DirectorTool.PlayLoop("Prefabs/FX/Fx_UI_DetailCard_Lightning_Front", groups.transform, delegate(GameObject obj)
 		{
 			int siblingIndex = groups.FindChildByName("CharacterGroup").GetSiblingIndex();
 			obj.transform.SetSiblingIndex(siblingIndex + 1);
