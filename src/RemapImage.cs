@@ -138,19 +138,19 @@ public class RemapImage : ResizableImage
 				vh.Clear();
 				Vector2 size = rectTransform.rect.size;
 				// Places the quad's corner so the pivot lands at the local origin.
-				Vector3 vector = -Vector3.Scale(size, rectTransform.pivot);
+				Vector3 quadOrigin = -Vector3.Scale(size, rectTransform.pivot);
 				if (useCropEdge)
 				{
 					size = Vector2.Scale(scale, image.overrideSprite.rect.size);
 					// A cropped quad takes the scaled sprite size, with the pivot shift reduced by
 					// twice the offset.
-					vector = -Vector3.Scale(size - offset * 2f, rectTransform.pivot);
+					quadOrigin = -Vector3.Scale(size - offset * 2f, rectTransform.pivot);
 				}
 				// Quad UVs span 0 to 1 so ProcessRemap can rescale them uniformly.
-				vh.AddVert(vector + new Vector3(0, 0), image.color, new Vector2(0f, 0f));
-				vh.AddVert(vector + new Vector3(0, size.y), image.color, new Vector2(0f, 1f));
-				vh.AddVert(vector + new Vector3(size.x, size.y), image.color, new Vector2(1f, 1f));
-				vh.AddVert(vector + new Vector3(size.x, 0), image.color, new Vector2(1f, 0f));
+				vh.AddVert(quadOrigin + new Vector3(0, 0), image.color, new Vector2(0f, 0f));
+				vh.AddVert(quadOrigin + new Vector3(0, size.y), image.color, new Vector2(0f, 1f));
+				vh.AddVert(quadOrigin + new Vector3(size.x, size.y), image.color, new Vector2(1f, 1f));
+				vh.AddVert(quadOrigin + new Vector3(size.x, 0), image.color, new Vector2(1f, 0f));
 				vh.AddTriangle(0, 1, 2);
 				vh.AddTriangle(2, 3, 0);
 			}
@@ -186,7 +186,7 @@ public class RemapImage : ResizableImage
 
 	private void ProcessRemap()
 	{
-		Vector2 arg = image.overrideSprite.rect.size;
+		Vector2 spriteSize = image.overrideSprite.rect.size;
 		Vector2 size;
 		if (useCustomViewSize)
 		{
@@ -194,40 +194,38 @@ public class RemapImage : ResizableImage
 		}
 		else
 		{
-			Rect rect = rectTransform.rect;
-			size = rect.size;
+			size = rectTransform.rect.size;
 		}
 		// A scale component of zero yields infinity here and corrupts every UV.
-		Vector2 vector = new Vector2(1f / scale.x, 1f / scale.y);
+		Vector2 uvScale = new Vector2(1f / scale.x, 1f / scale.y);
 		// Centres the scaled sprite. Example: sprite 100, scale 2 gives -(200-100)/2 = -50.
-		Vector2 vector2 = -(Vector2.Scale(arg, scale) - arg) / 2f;
+		Vector2 pixelOffset = -(Vector2.Scale(spriteSize, scale) - spriteSize) / 2f;
 		if (SystemInfo.npotSupport == NPOTSupport.Restricted && image.overrideSprite.texture.mipmapCount > 1)
 		{
-			Vector2 potRatio = GetPotRatio(arg);
-			vector.Scale(potRatio);
+			uvScale.Scale(GetPotRatio(spriteSize));
 		}
 		if (useCropEdge)
 		{
 			size = Vector2.Scale(scale, image.overrideSprite.rect.size);
-			vector2 = -(Vector2.Scale(arg, scale) - arg + offset * 2f) / 2f;
+			pixelOffset = -(Vector2.Scale(spriteSize, scale) - spriteSize + offset * 2f) / 2f;
 		}
 		// Native size widens the sampled region by view/sprite ratio and recentres it. Example:
 		// sprite 100 wide, view 200 gives a factor of 2 and shifts by 50.
-		if (useNativeSize && !arg.Approximately(size))
+		if (useNativeSize && !spriteSize.Approximately(size))
 		{
-			vector.Scale(new Vector2(size.x / arg.x, size.y / arg.y));
-			vector2 += (size - arg) / 2f;
+			uvScale.Scale(new Vector2(size.x / spriteSize.x, size.y / spriteSize.y));
+			pixelOffset += (size - spriteSize) / 2f;
 		}
 		// Converts the pixel offset into UV units per view pixel, negated so a positive offset
 		// moves the image rather than the sampling window.
-		Vector2 vector3 = -new Vector2(vector.x / size.x, vector.y / size.y);
-		Vector2 b = Vector2.Scale(vector3, offset + vector2);
+		Vector2 uvPerPixel = -new Vector2(uvScale.x / size.x, uvScale.y / size.y);
+		Vector2 uvOffset = Vector2.Scale(uvPerPixel, offset + pixelOffset);
 		for (int i = 0; i < verts.Count; i++)
 		{
-			UIVertex value = verts[i];
-			value.uv0.Scale(vector);
-			value.uv0 += b;
-			verts[i] = value;
+			UIVertex vertex = verts[i];
+			vertex.uv0.Scale(uvScale);
+			vertex.uv0 += uvOffset;
+			verts[i] = vertex;
 		}
 	}
 
