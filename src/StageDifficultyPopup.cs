@@ -87,10 +87,10 @@ public class StageDifficultyPopup : BasePopup
 					// The change runs once here, and the same delegate goes into the "SelectMode"
 					// history entry, so replaying that entry applies the same difficulty again.
 					action();
-					MVStateModule.AddHistory obj = new MVStateModule.AddHistory();
-					obj.Name = "SelectMode";
-					obj.Action = action;
-					obj.Dispatch(null);
+					MVStateModule.AddHistory addHistory = new MVStateModule.AddHistory();
+					addHistory.Name = "SelectMode";
+					addHistory.Action = action;
+					addHistory.Dispatch(null);
 					SoundModule.PlayUISound(UISound.Click, NormalButton);
 					Close();
 				}
@@ -116,10 +116,10 @@ public class StageDifficultyPopup : BasePopup
 						changeDifficulty.Dispatch(null);
 					};
 					action();
-					MVStateModule.AddHistory obj = new MVStateModule.AddHistory();
-					obj.Name = "SelectMode";
-					obj.Action = action;
-					obj.Dispatch(null);
+					MVStateModule.AddHistory addHistory = new MVStateModule.AddHistory();
+					addHistory.Name = "SelectMode";
+					addHistory.Action = action;
+					addHistory.Dispatch(null);
 					SoundModule.PlayUISound(UISound.Click, HardButton);
 					Close();
 				}
@@ -145,10 +145,10 @@ public class StageDifficultyPopup : BasePopup
 						changeDifficulty.Dispatch(null);
 					};
 					action();
-					MVStateModule.AddHistory obj2 = new MVStateModule.AddHistory();
-					obj2.Name = "SelectMode";
-					obj2.Action = action;
-					obj2.Dispatch(null);
+					MVStateModule.AddHistory addHistory = new MVStateModule.AddHistory();
+					addHistory.Name = "SelectMode";
+					addHistory.Action = action;
+					addHistory.Dispatch(null);
 					SoundModule.PlayUISound(UISound.Click, HardButton);
 					Close();
 				}
@@ -172,10 +172,10 @@ public class StageDifficultyPopup : BasePopup
 						changeDifficulty.Dispatch(null);
 					};
 					action();
-					MVStateModule.AddHistory obj = new MVStateModule.AddHistory();
-					obj.Name = "SelectMode";
-					obj.Action = action;
-					obj.Dispatch(null);
+					MVStateModule.AddHistory addHistory = new MVStateModule.AddHistory();
+					addHistory.Name = "SelectMode";
+					addHistory.Action = action;
+					addHistory.Dispatch(null);
 					SoundModule.PlayUISound(UISound.Click, VeryHardButton);
 					Close();
 				}
@@ -200,10 +200,10 @@ public class StageDifficultyPopup : BasePopup
 						changeDifficulty.Dispatch(null);
 					};
 					action();
-					MVStateModule.AddHistory obj = new MVStateModule.AddHistory();
-					obj.Name = "SelectMode";
-					obj.Action = action;
-					obj.Dispatch(null);
+					MVStateModule.AddHistory addHistory = new MVStateModule.AddHistory();
+					addHistory.Name = "SelectMode";
+					addHistory.Action = action;
+					addHistory.Dispatch(null);
 					SoundModule.PlayUISound(UISound.Click, VeryHardButton);
 					Close();
 				}
@@ -264,12 +264,12 @@ public class StageDifficultyPopup : BasePopup
 	/// </summary>
 	private void UpdateReddot()
 	{
-		CollectionModule obj = GameSystem.FindModule<CollectionModule>();
-		bool flag = obj.HasNotReceivedSpecialMissionReward(StageDifficulty.Normal);
-		bool flag2 = obj.HasNotReceivedSpecialMissionReward(StageDifficulty.Hard);
-		bool flag3 = obj.HasNotReceivedSpecialMissionReward(StageDifficulty.VeryHard);
-		NormalSelector.Set(flag ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
-		HardSelector.Set(flag2 ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
-		VeryHardSelector.Set(flag3 ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+		CollectionModule collectionModule = GameSystem.FindModule<CollectionModule>();
+		bool hasUnclaimedNormalReward = collectionModule.HasNotReceivedSpecialMissionReward(StageDifficulty.Normal);
+		bool hasUnclaimedHardReward = collectionModule.HasNotReceivedSpecialMissionReward(StageDifficulty.Hard);
+		bool hasUnclaimedVeryHardReward = collectionModule.HasNotReceivedSpecialMissionReward(StageDifficulty.VeryHard);
+		NormalSelector.Set(hasUnclaimedNormalReward ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+		HardSelector.Set(hasUnclaimedHardReward ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
+		VeryHardSelector.Set(hasUnclaimedVeryHardReward ? ReddotIndicatorModule.NEW_MARK_ON : ReddotIndicatorModule.NEW_MARK_OFF);
 	}
 }
