@@ -20,18 +20,17 @@ public static class DeckCodeHelper
     {
         if (CheckEncodingRules(deck) == false) return null;
 
-        var array = new char[deck.Count];
+        var idChars = new char[deck.Count];
         for (var i = 0; i < deck.Count; i++)
         {
             // Each card id becomes one UTF-16 char, and Decode widens it back to the same int.
-            array[i] = (char)deck[i].uniqueId;
+            idChars[i] = (char)deck[i].uniqueId;
         }
 
         // UTF-8 keeps ids below 128 at one byte each, so twelve such ids give 12 bytes and a
         // 16-character code.
-        var bytes = System.Text.Encoding.UTF8.GetBytes(array);
-        var encoded = Convert.ToBase64String(bytes);
-        return encoded;
+        var bytes = System.Text.Encoding.UTF8.GetBytes(idChars);
+        return Convert.ToBase64String(bytes);
     }
 
     /// <summary>
@@ -45,11 +44,11 @@ public static class DeckCodeHelper
         byte[] bytes;
         try { bytes = Convert.FromBase64String(encoded); }
         catch (FormatException) { return null; }
-        var array = System.Text.Encoding.UTF8.GetChars(bytes);
+        var idChars = System.Text.Encoding.UTF8.GetChars(bytes);
         var decoded = new List<int>();
-        for (var i = 0; i < array.Length; i++)
+        for (var i = 0; i < idChars.Length; i++)
         {
-            decoded.Add(array[i]);
+            decoded.Add(idChars[i]);
         }
 
         if (CheckDecodedRules(decoded) == false) return null;
