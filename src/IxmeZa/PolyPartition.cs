@@ -381,7 +381,7 @@ namespace IxmeZa
                 // triangles. Example: a pentagon clips two ears and emits three triangles.
                 for (int i = 0; i < n - 3; i++)
                 {
-                    var flag = false;
+                    var earFound = false;
                     int j = 0;
                     for (j = 0; j < n; ++j)
                     {
@@ -396,9 +396,9 @@ namespace IxmeZa
                         }
                         // Picks the active ear with the largest angle, which is the sharpest
                         // corner. On ties the first in index order wins.
-                        if (!flag)
+                        if (!earFound)
                         {
-                            flag = true;
+                            earFound = true;
                             ear = vertices[j];
                         }
                         else if (vertices[j].angle > ear.angle)
@@ -407,7 +407,7 @@ namespace IxmeZa
                         }
                     }
 
-                    if (!flag)
+                    if (!earFound)
                     {
                         // With no ear, triangles keeps whatever was already added. A clockwise
                         // convex polygon ends here on the first pass because none of its corners
