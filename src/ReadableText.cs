@@ -597,10 +597,9 @@ public partial class ReadableText : UIBehaviour, ILayoutSelfController
         /// </summary>
         private bool IsNumber(string str)
         {
-            var array = str;
-            for (var i = 0; i < array.Length; i++)
+            for (var i = 0; i < str.Length; i++)
             {
-                var c = array[i];
+                var c = str[i];
                 if ('0' <= c && c <= '9')
                 {
                     return true;
