@@ -33,7 +33,7 @@ namespace IxmeZa
             var poly = new Poly(points);
             
             // 执行凸多边形分割
-            var b = Partition.ConvexPartition(poly, polys);
+            var partitioned = Partition.ConvexPartition(poly, polys);
 
             // 遍历分割后的每个多边形，并添加到结果集合中
             foreach (var p in polys)
@@ -43,7 +43,7 @@ namespace IxmeZa
                 parts.Add(p.Points);
             }
 
-            return b;
+            return partitioned;
         }
 
         /// <summary>
