@@ -371,8 +371,8 @@ public abstract class CardViewLayout : CardView
 		// The list is created lazily; FxCount reads zero until the first effect is added.
 		fxList = fxList ?? new List<CardViewFx>();
 
-		var obj = Instantiate(FxPrefab, FxRoot, false);
-		var fx = obj.GetComponent<CardViewFx>();
+		var fxObject = Instantiate(FxPrefab, FxRoot, false);
+		var fx = fxObject.GetComponent<CardViewFx>();
 
 		if (fx != null)
 		{
