@@ -54,8 +54,8 @@ public partial class NewEntranceModule : Module
     /// </summary>
     public override void OnRegistered()
     {
-        var obj = BundleResources.Load<GameObject>("Prefabs/Cutscene/PVPEntrance/PVP_EntranceRoot");
-        root = UnityEngine.Object.Instantiate(obj);
+        var entrancePrefab = BundleResources.Load<GameObject>("Prefabs/Cutscene/PVPEntrance/PVP_EntranceRoot");
+        root = UnityEngine.Object.Instantiate(entrancePrefab);
         root.name = "EntranceRoot";
         root.transform.SetAsLastSibling();
 
