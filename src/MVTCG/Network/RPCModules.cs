@@ -315,7 +315,7 @@ namespace MVTCG.Network
 			public void DispatchChangeTable()
 			{
 				foreach (var changedInfo in changedTable) {
-					var dictionary = changedInfo.Key;
+					var filterName = changedInfo.Key;
 					var changes = changedInfo.Value;
 					if (changes != null && changes.Any()) {
 						// The same message object and change dictionary are reused, so listeners
@@ -325,7 +325,7 @@ namespace MVTCG.Network
 						tableUpdatedMessage.Changes = new Dictionary<string, object[]>();
 					}
 					// The filter name selects the listeners, such as "update_money".
-					tableUpdatedMessage.Dispatch(dictionary);
+					tableUpdatedMessage.Dispatch(filterName);
 				}
 
 				// Clears everything collected so the next patch starts empty.
