@@ -47,7 +47,7 @@ public class DevEnvironmentModule : Module
 		options.Repeat = ZenviRen.AniGifOptions.Repeat;
 		// In mode 0 the margins are fractions of the screen; for example left 0.1 and right 0.1 on
 		// a 1920-wide screen give a width of 0.8 × 1920 = 1536.
-		if ((int)ZenviRen.AniGifOptions.CaptureMode == 0)
+		if (ZenviRen.AniGifOptions.CaptureMode == GifCaptureMode.Ratio)
 		{
 			options.Area = new RectF(ZenviRen.AniGifOptions.MarginLeft, ZenviRen.AniGifOptions.MarginTop, 1f - ZenviRen.AniGifOptions.MarginRight, 1f - ZenviRen.AniGifOptions.MarginBottom);
 			widthRatio = 1f - ZenviRen.AniGifOptions.MarginLeft - ZenviRen.AniGifOptions.MarginRight;
