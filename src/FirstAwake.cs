@@ -7,16 +7,16 @@ public class FirstAwake : MonoBehaviour
 	{
 		// Creates the bootstrap object only if none is already in the scene, so repeated loads
 		// don't duplicate it.
-		GameObject gameObject = GameObject.Find("Execution");
-		if (gameObject == null)
+		GameObject execution = GameObject.Find("Execution");
+		if (execution == null)
 		{
-			gameObject = new GameObject("Execution");
+			execution = new GameObject("Execution");
 			// Kept inactive until BootstrapName is set, so the component's Awake sees the name.
-			gameObject.SetActive(false);
-			InitialExecution initialExecution = gameObject.AddComponent<InitialExecution>();
+			execution.SetActive(false);
+			InitialExecution initialExecution = execution.AddComponent<InitialExecution>();
 			initialExecution.BootstrapName = "MVEditorBootstrap";
-			gameObject.AddComponent<LastExecution>();
-			gameObject.SetActive(true);
+			execution.AddComponent<LastExecution>();
+			execution.SetActive(true);
 		}
 	}
 }
