@@ -178,11 +178,11 @@ public class IllustPopup : MVUIPartBehaviour
         this.illustView.Set(cardData);
 
         var parent = (RectTransform)this.transform;
-        var transform = (RectTransform)this.illustView.transform;
+        var illustRect = (RectTransform)this.illustView.transform;
 
         // Fit-to-height start: scale so the illustration height matches the popup height, e.g.
         // popup 1080 tall and illustration 540 tall gives scale 2.
-        float scale = parent.rect.size.y / transform.rect.size.y;
+        float scale = parent.rect.size.y / illustRect.rect.size.y;
 
         this.illustView.transform.localScale = new Vector3(scale, scale, 1.0f);
         this.illustView.transform.localPosition = Vector3.zero;
@@ -234,20 +234,20 @@ public class IllustPopup : MVUIPartBehaviour
 
         float parentRate, targetRate;
         RectTransform parent = (RectTransform)this.transform;
-        RectTransform transform = (RectTransform)this.illustView.transform;
+        RectTransform illustRect = (RectTransform)this.illustView.transform;
 
         // Toggle on means fit-to-width; off means fit-to-height, the same scale Set uses.
         if (viewModeToggle.isOn)
         {
-            parentRate = parent.rect.size.x / transform.rect.size.x;
+            parentRate = parent.rect.size.x / illustRect.rect.size.x;
         }
         else
         {
-            parentRate = parent.rect.size.y / transform.rect.size.y;
+            parentRate = parent.rect.size.y / illustRect.rect.size.y;
         }
 
         targetRate = parentRate;
-        Vector3 before = transform.localScale;
+        Vector3 before = illustRect.localScale;
         Vector3 after = new Vector3(targetRate, targetRate, 1.0f);
 
         TimeTracker timeTracker = TimeTracker.Create(0.25f, ClockType.DateTime);
@@ -257,7 +257,7 @@ public class IllustPopup : MVUIPartBehaviour
             yield return WaitFor.Update();
 
             float rate = Easing.CubicOut(timeTracker.IntervalRate01);
-            transform.localScale = Vector3.Lerp(before, after, rate);
+            illustRect.localScale = Vector3.Lerp(before, after, rate);
         }
     }
 
