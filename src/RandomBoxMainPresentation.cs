@@ -318,18 +318,17 @@ public partial class RandomBoxMainPresentation : MonoBehaviour
     private Tween FadeOverlayImage(float startAlpha, float targetAlpha, float duration = 0.2f)
     {
         boxComponent.OverlayImage.color = boxComponent.OverlayImage.color.OverrideAlpha(startAlpha);
-        Tween tween = boxComponent.OverlayImage.DOFade(targetAlpha, duration).SetEase(Ease.Linear);
-        return tween;
+        return boxComponent.OverlayImage.DOFade(targetAlpha, duration).SetEase(Ease.Linear);
     }
 
     private ParticleSystem GetLensFlareInParticle()
     {
         // The flare is attached to the presentation camera and placed 100 units in front of it,
         // scaled to 0.01.
-        GameObject gameObject = EffectTool.PlayOnce("Prefabs/Cutscene/RandomBox/Fx_RandomBox_FrontLensFlareIn", boxComponent.MainCamera.transform, true, null, null, false);
-        gameObject.transform.localPosition = new Vector3(0f, 0f, 100f);
-        gameObject.transform.localScale = Vector3.one * 0.01f;
-        return gameObject.GetComponent<ParticleSystem>();
+        GameObject lensFlareIn = EffectTool.PlayOnce("Prefabs/Cutscene/RandomBox/Fx_RandomBox_FrontLensFlareIn", boxComponent.MainCamera.transform, true, null, null, false);
+        lensFlareIn.transform.localPosition = new Vector3(0f, 0f, 100f);
+        lensFlareIn.transform.localScale = Vector3.one * 0.01f;
+        return lensFlareIn.GetComponent<ParticleSystem>();
     }
 
     #endregion -- Initialize --
