@@ -49,8 +49,7 @@ namespace MVTCG.UI
         {
             // The hand index is the sibling order, so reparenting or reordering children changes
             // it.
-            var siblingIndex = transform.GetSiblingIndex();
-            return siblingIndex;
+            return transform.GetSiblingIndex();
         }
 
         /// <summary>
