@@ -33,10 +33,10 @@ namespace CientMV.Cutscene
 				if(asset == null)
 					return false;
 
-				var bs = new GetDeviceUsableStorageByteSize();
+				var usableStorage = new GetDeviceUsableStorageByteSize();
 				// Requires free space above 110% of the video size. Example: a 100 MB video needs
 				// more than 110 MB free. If the query fails, the write is attempted anyway.
-				if( bs.Query(null) && bs.DeviceFreeSpaceSize <= (ulong)(asset.bytes.Length * 1.1f))
+				if( usableStorage.Query(null) && usableStorage.DeviceFreeSpaceSize <= (ulong)(asset.bytes.Length * 1.1f))
 				{
 					// The asset is unloaded on both the failure path and the success path.
 					Resources.UnloadAsset(asset);
