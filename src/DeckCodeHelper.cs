@@ -60,7 +60,7 @@ public static class DeckCodeHelper
     {
         if (deck == null) return false;
         // A deck must hold exactly twelve cards.
-        if (deck.Count != 12) return false;
+        if (deck.Count != EvtaRel.Duel.Deck.MaxCardCount) return false;
 
         var characterCount = 0;
         // A free character card is a character-type card with cost 0, and at least three are
