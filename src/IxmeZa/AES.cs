@@ -40,11 +40,10 @@ namespace IxmeZa
                 var rijDecryptor = rij.CreateDecryptor();
                 using (var outerStream = new CryptoStream(innerStream, rijDecryptor, CryptoStreamMode.Read))
                 {
-                    byte[] count = new byte[fromB64string.Length];
-                    int count1 = 0, read;
-                    while ((read = outerStream.Read(count, count1, count.Length - count1)) > 0) count1 += read;
-                    var result = Encoding.Unicode.GetString(count, 0, count1);
-                    finalString = result;
+                    byte[] buffer = new byte[fromB64string.Length];
+                    int totalRead = 0, read;
+                    while ((read = outerStream.Read(buffer, totalRead, buffer.Length - totalRead)) > 0) totalRead += read;
+                    finalString = Encoding.Unicode.GetString(buffer, 0, totalRead);
                 }
             }
             
