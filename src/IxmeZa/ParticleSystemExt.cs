@@ -65,9 +65,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = curveKeyframes[i];
+                        var keyframe = curveKeyframes[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
 
@@ -86,9 +86,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = keyframesMin[i];
+                        var keyframe = keyframesMin[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
                     var keyframesMax = ps.main.startDelay.curveMax.keys;
@@ -96,9 +96,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = keyframesMax[i];
+                        var keyframe = keyframesMax[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startDelay.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startDelay.curveMultiplier);
 
                     }
 
@@ -155,9 +155,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = curveKeyframes[i];
+                        var keyframe = curveKeyframes[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
 
@@ -172,9 +172,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = keyframesMin[i];
+                        var keyframe = keyframesMin[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
                     var keyframesMax = ps.main.startLifetime.curveMax.keys;
@@ -182,9 +182,9 @@ namespace IxmeZa
 
                     {
 
-                        var kerframe = keyframesMax[i];
+                        var keyframe = keyframesMax[i];
 
-                        max = Mathf.Max(max, kerframe.value * ps.main.startLifetime.curveMultiplier);
+                        max = Mathf.Max(max, keyframe.value * ps.main.startLifetime.curveMultiplier);
 
                     }
 
