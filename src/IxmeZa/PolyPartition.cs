@@ -603,61 +603,61 @@ namespace IxmeZa
                             continue;
                         }
 
-                        Vector2 tmpNewPloyPoint1 = poly1.Points[j];
-                        int tmpNewPloyPoint2;
+                        Vector2 joinPoint = poly1.Points[j];
+                        int poly1NeighbourIndex;
                         if (j == 0)
                         {
-                            tmpNewPloyPoint2 = poly1.Points.Count - 1;
+                            poly1NeighbourIndex = poly1.Points.Count - 1;
                         }
                         else
                         {
-                            tmpNewPloyPoint2 = j - 1;
+                            poly1NeighbourIndex = j - 1;
                         }
-                        int tmpNewPloyPoint3;
-                        Vector2 p3 = poly1.Points[tmpNewPloyPoint2];
+                        int poly2NeighbourIndex;
+                        Vector2 p3 = poly1.Points[poly1NeighbourIndex];
                         if (t2 == poly2.Points.Count - 1)
                         {
-                            tmpNewPloyPoint3 = 0;
+                            poly2NeighbourIndex = 0;
                         }
                         else
                         {
-                            tmpNewPloyPoint3 = t2 + 1;
+                            poly2NeighbourIndex = t2 + 1;
                         }
-                        Vector2 p4 = poly2.Points[tmpNewPloyPoint3];
+                        Vector2 p4 = poly2.Points[poly2NeighbourIndex];
 
                         // Corner at p1 after the merge is poly1's vertex before p1, then p1, then
                         // poly2's vertex after p1. Other corners keep their angles, so checking
                         // the two joined ends keeps the result convex. Collinear joins are
                         // rejected.
-                        if (!IsConvex(p3, tmpNewPloyPoint1, p4))
+                        if (!IsConvex(p3, joinPoint, p4))
                         {
                             continue;
                         }
 
-                        tmpNewPloyPoint1 = poly1.Points[i2];
+                        joinPoint = poly1.Points[i2];
                         if (i2 == poly1.Points.Count - 1)
                         {
 
-                            tmpNewPloyPoint2 = 0;
+                            poly1NeighbourIndex = 0;
                         }
                         else
                         {
-                            tmpNewPloyPoint2 = i2 + 1;
+                            poly1NeighbourIndex = i2 + 1;
                         }
-                        p4 = poly1.Points[tmpNewPloyPoint2];
+                        p4 = poly1.Points[poly1NeighbourIndex];
                         if (t1 == 0)
                         {
 
-                            tmpNewPloyPoint3 = poly2.Points.Count - 1;
+                            poly2NeighbourIndex = poly2.Points.Count - 1;
                         }
                         else
                         {
-                            tmpNewPloyPoint3 = t1 - 1;
+                            poly2NeighbourIndex = t1 - 1;
                         }
-                        p3 = poly2.Points[tmpNewPloyPoint3];
+                        p3 = poly2.Points[poly2NeighbourIndex];
                         // Corner at p2 after the merge is poly2's vertex before p2, then p2, then
                         // poly1's vertex after p2.
-                        if (!IsConvex(p3, tmpNewPloyPoint1, p4))
+                        if (!IsConvex(p3, joinPoint, p4))
                         {
                             continue;
                         }
