@@ -447,9 +447,9 @@ public partial class MVStateModule : Module
                     else if (prevState != State.EventMode && homeState == State.EventModeDaily)
                     {
                         useHistory = true;
-                        var msg2 = new SwitchToEventMode();
-                        msg2.IsDailyEvent = true;
-                        msg2.Dispatch();
+                        var switchToDailyEvent = new SwitchToEventMode();
+                        switchToDailyEvent.IsDailyEvent = true;
+                        switchToDailyEvent.Dispatch();
 
                         return;
                     }
