@@ -276,10 +276,10 @@ public abstract class CardViewLayout : CardView
 		}
 		else
 		{
-			var loader2 = AssetBundleManager.LoadDefaultResolutionCardAsset<Sprite>(cardName, assetName);
-			if (loader2 != null)
+			var loadedSprite = AssetBundleManager.LoadDefaultResolutionCardAsset<Sprite>(cardName, assetName);
+			if (loadedSprite != null)
 			{
-				targetImage.sprite = loader2;
+				targetImage.sprite = loadedSprite;
 			}
 			else
 			{
