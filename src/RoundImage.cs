@@ -245,8 +245,8 @@ public class RoundImage : BaseMeshEffect
 
         var tempVec = Vector3.left * roundSize;
         cornerOutside.Add(tempVec);
-        var tempVec2 = Vector3.right * fadeDistance;
-        cornerInside.Add(tempVec + tempVec2);
+        var fadeOffset = Vector3.right * fadeDistance;
+        cornerInside.Add(tempVec + fadeOffset);
 
         // Density d splits 90 degrees into d+1 steps; d = 5 gives 15 degree steps and 7 points per
         // arc.
@@ -254,9 +254,9 @@ public class RoundImage : BaseMeshEffect
         for (var i = 0; i < cornerDensity; i++)
         {
             tempVec  = rotOne * tempVec;
-            tempVec2 = rotOne * tempVec2;
+            fadeOffset = rotOne * fadeOffset;
             cornerOutside.Add(tempVec);
-            cornerInside.Add(tempVec + tempVec2);
+            cornerInside.Add(tempVec + fadeOffset);
         }
 
         tempVec = Vector3.up * roundSize;
