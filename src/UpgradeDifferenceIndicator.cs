@@ -45,16 +45,16 @@ public partial class UpgradeDifferenceIndicator : MonoBehaviour
         var targetGo = this.gameObject.FindChild(childName);
         // Number and Unit are looked up under the chosen group, so every group must carry both
         // children and a Text component on each.
-        var tagetValueGo = targetGo.FindChild("Number");
-        var tagetValueText = tagetValueGo.GetComponent<Text>();
+        var targetValueGo = targetGo.FindChild("Number");
+        var targetValueText = targetValueGo.GetComponent<Text>();
         // Only a plus sign is prefixed, so a negative value shows as "+-5".
-        FontManager.CheckDefaultFont(tagetValueText).text = "+" + value;
-        tagetValueText.color = color;
+        FontManager.CheckDefaultFont(targetValueText).text = "+" + value;
+        targetValueText.color = color;
 
-        var tagetUnitGo = targetGo.FindChildByName("Unit");
-        var tagetUnitText = tagetUnitGo.GetComponent<Text>();
-        FontManager.CheckDefaultFont(tagetUnitText).text = unitName;
-        tagetUnitText.color = color;
+        var targetUnitGo = targetGo.FindChildByName("Unit");
+        var targetUnitText = targetUnitGo.GetComponent<Text>();
+        FontManager.CheckDefaultFont(targetUnitText).text = unitName;
+        targetUnitText.color = color;
 
         // 放大
         var enlargedGo = Instantiate(targetGo, this.transform);
@@ -98,10 +98,10 @@ public partial class UpgradeDifferenceIndicator : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ResetCanvasGroupAlpha()
     {
-        var cgs = this.gameObject.GetComponentsInChildren<CanvasGroup>();
-        foreach (var temcg in cgs)
+        var canvasGroups = this.gameObject.GetComponentsInChildren<CanvasGroup>();
+        foreach (var canvasGroup in canvasGroups)
         {
-            temcg.alpha = 1f;
+            canvasGroup.alpha = 1f;
         }
     }
 
