@@ -43,8 +43,8 @@ public class MVBootstrap : Bootstrap
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public override void InitializeSystem()
 	{
-		GameObject obj = GameObject.Find("Execution");
-		UnityEngine.Object.DontDestroyOnLoad(obj);
+		GameObject execution = GameObject.Find("Execution");
+		UnityEngine.Object.DontDestroyOnLoad(execution);
 		Platform.Initialize();
 
 		GameSystem.Initialize();
@@ -325,8 +325,8 @@ public class MVBootstrap : Bootstrap
 
 		if (GameSystem.IsConfigOn("EnableFileLog"))
 		{
-			bool timestapmName = GameSystem.IsConfigOn("UseFileLogTimestampName");
-			FileLogOutput.Register(UnityPath.ProjectToFullPath("Logs/Log.txt"), true, timestapmName);
+			bool useTimestampName = GameSystem.IsConfigOn("UseFileLogTimestampName");
+			FileLogOutput.Register(UnityPath.ProjectToFullPath("Logs/Log.txt"), true, useTimestampName);
 		}
 
 		// Release builds only log errors unless "DebugLogForceOn" is true.
@@ -353,13 +353,13 @@ public class MVBootstrap : Bootstrap
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void ConfigureRuntimeScript()
 	{
-        string strowner = GameSystem.Config.Get("MinSourceModTime");
+        string minSourceModTimeText = GameSystem.Config.Get("MinSourceModTime");
 		DateTime minDllModTime;
-		if (strowner.IsNullOrEmpty() == false)
+		if (minSourceModTimeText.IsNullOrEmpty() == false)
 		{
 			// The config value is a DateTime.ToBinary long; a non-numeric value makes long.Parse
 			// throw.
-			minDllModTime = DateTime.FromBinary(long.Parse(strowner));
+			minDllModTime = DateTime.FromBinary(long.Parse(minSourceModTimeText));
 			GameSystem.RuntimeAssembly.MinInputModTime = minDllModTime;
 		}
 
