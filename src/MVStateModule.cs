@@ -324,7 +324,7 @@ public partial class MVStateModule : Module
         {
             // Names are unique keys: adding an existing name replaces its action in place rather
             // than appending a duplicate.
-            bool findFlag = false;
+            bool replaced = false;
 
             for (int idx = 0; idx < historyActions.Count; ++idx)
             {
@@ -333,12 +333,12 @@ public partial class MVStateModule : Module
                 if (pair.Key == msg.Name)
                 {
                     historyActions[idx] = new KeyValuePair<string, System.Action>(msg.Name, msg.Action);
-                    findFlag = true;
+                    replaced = true;
                     break;
                 }
             }
 
-            if (findFlag == false)
+            if (replaced == false)
             {
                 historyActions.Add(new KeyValuePair<string, System.Action>(msg.Name, msg.Action));
             }
