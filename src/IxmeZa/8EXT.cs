@@ -86,13 +86,13 @@ namespace IxmeZa {
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsCollide(this RectTransform a, RectTransform b) {
-			var sab = a.GetEdgePositions();
-			var sbb = b.GetEdgePositions();
+			var edgesA = a.GetEdgePositions();
+			var edgesB = b.GetEdgePositions();
 
 			// This is the separating-axis test on axis-aligned edges. Rectangles that only touch
 			// count as colliding, because the comparisons are strict. Both transforms need the
 			// same parent for the edges to be comparable.
-			return !(sab.w < sbb.z || sab.z > sbb.w || sab.x > sbb.y || sab.y < sbb.x);
+			return !(edgesA.w < edgesB.z || edgesA.z > edgesB.w || edgesA.x > edgesB.y || edgesA.y < edgesB.x);
 		}
 		#endregion /IsCollide
 
