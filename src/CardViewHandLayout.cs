@@ -142,8 +142,8 @@ public class CardViewHandLayout : CardViewLayout
         descriptionText.enabled = false;
         if (DB.LocalizationDataRepository.Contains(data.textKey))
         {
-            var tvs = TriggerDataRepository.GetTriggerValueByLevel(Data, level);
-            SetTranslate(descriptionText, data.textKey, tvs.ToArray());
+            var triggerValueByLevel = TriggerDataRepository.GetTriggerValueByLevel(Data, level);
+            SetTranslate(descriptionText, data.textKey, triggerValueByLevel.ToArray());
 
             // Appended after translation, so it appears even when the key exists but the trigger
             // has no implementation.
