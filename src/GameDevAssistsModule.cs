@@ -78,10 +78,10 @@ public class GameDevAssistsModule : Module
         lastState = msg.State;
         // "StartFrom" picks the shortcut; a missing or unknown value falls through and returns
         // false.
-        string s = GameSystem.Config.Get("StartFrom");
-        if (s != null)
+        string startFrom = GameSystem.Config.Get("StartFrom");
+        if (startFrom != null)
         {
-            switch (s)
+            switch (startFrom)
             {
                 case "AIPractice":
                     ZenviRen.DuelScene.DuelFactory.CreateDuel(false);
