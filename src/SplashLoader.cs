@@ -40,8 +40,8 @@ public partial class SplashLoader : MonoBehaviour {
             var newImage = Resources.Load<Sprite>("Seasonal/Images/splash_image");
 
             if (newImage != null) {
-                GameObject obj = startSceneCanvas.FindChild("Contents/Background/Image");
-                obj.GetComponent<UnityEngine.UI.Image>().sprite = newImage;
+                GameObject backgroundImageObject = startSceneCanvas.FindChild("Contents/Background/Image");
+                backgroundImageObject.GetComponent<UnityEngine.UI.Image>().sprite = newImage;
             }
         }
         return;
