@@ -570,7 +570,7 @@ public partial class MVStateModule : Module
 
         // Menu buttons are updated before the transition starts, and again after load by
         // SwitchMainUI.
-        SwithButtonState(msg.State);
+        SwitchButtonState(msg.State);
 
         // Out
         {
@@ -844,10 +844,10 @@ public partial class MVStateModule : Module
                 break;
         }
 
-        SwithButtonState(state);
+        SwitchButtonState(state);
     }
 
-    private void SwithButtonState(State state)
+    private void SwitchButtonState(State state)
     {
         var modUI = GameSystem.FindModule<MainUIModule>();
         if (modUI == null)
