@@ -45,7 +45,7 @@ namespace IxmeZa
         /// each new vertex takes its uv and colour interpolated along the cut edge.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        MeshPart ClipByInifiteLine(MeshPart meshPart, Vector2 dirLine, Vector2 pointOnLine, bool flip)
+        MeshPart ClipByInfiniteLine(MeshPart meshPart, Vector2 dirLine, Vector2 pointOnLine, bool flip)
         {
 
             List<Vector2> vertices = meshPart.vertices;
@@ -244,7 +244,7 @@ namespace IxmeZa
 
                     // The direction is negated so that, with flip false, the kept side falls to
                     // the left of each polygon edge.
-                    current = this.ClipByInifiteLine(current, -dirLine, points[j], flip);
+                    current = this.ClipByInfiniteLine(current, -dirLine, points[j], flip);
                 }
 
                 clippedMesh.Merge(current);
@@ -262,7 +262,7 @@ namespace IxmeZa
                 var dirLine = (convexPoints[(j + 1) % convexPoints.Count] - convexPoints[j]);
                 dirLine.Normalize();
 
-                current = this.ClipByInifiteLine(current, -dirLine, convexPoints[j], flip);
+                current = this.ClipByInfiniteLine(current, -dirLine, convexPoints[j], flip);
             }
 
             original = current;
