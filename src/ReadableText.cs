@@ -480,9 +480,9 @@ public partial class ReadableText : UIBehaviour, ILayoutSelfController
                     // characters of either end are kept whole and only broken before or after.
                     var isTooShort = str.Length < 4;
                     var isNumber = IsNumber(str);
-                    var isInbalance = IsUnBalance(str, i, generator.characters, width, stride);
+                    var isUnbalanced = IsUnBalance(str, i, generator.characters, width, stride);
 
-                    if (isTooShort || isNumber || isInbalance)
+                    if (isTooShort || isNumber || isUnbalanced)
                     {
                         for (; i < generator.characterCount && i < final.Length && index < str.Length; i++, index++)
                         {
