@@ -125,10 +125,10 @@ namespace ZenviRen.AssetBundle
 
 		public void LoadData()
 		{
-			Dictionary<CardDataImageResolution, float> dictionary = IxmeZa.BundleResources.LoadJson<Dictionary<CardDataImageResolution, float>>(dataAssetPath);
-			if (dictionary != null)
+			Dictionary<CardDataImageResolution, float> loadedScales = IxmeZa.BundleResources.LoadJson<Dictionary<CardDataImageResolution, float>>(dataAssetPath);
+			if (loadedScales != null)
 			{
-				using (Dictionary<CardDataImageResolution, float>.Enumerator enumerator = dictionary.GetEnumerator())
+				using (Dictionary<CardDataImageResolution, float>.Enumerator enumerator = loadedScales.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -170,13 +170,13 @@ namespace ZenviRen.AssetBundle
 				return;
 			}
 			// When HQ bundles are not ready, turning the setting on still leaves Low.
-			bool flag = (assetBundleModule.IsHQReady ? msg.ConfigValue.GetValueBool() : false);
-			if (flag != isHQEnabled)
+			bool useHQ = (assetBundleModule.IsHQReady ? msg.ConfigValue.GetValueBool() : false);
+			if (useHQ != isHQEnabled)
 			{
 				// The message is dispatched before the resolution changes, so handlers still read
 				// the old value.
 				new CardDataImageResolutionChangedMessage().Dispatch();
-				isHQEnabled = flag;
+				isHQEnabled = useHQ;
 				CurrentImageResolution = ((!isHQEnabled) ? CardDataImageResolution.Low : CardDataImageResolution.High);
 				global::UnityEngine.Debug.Log("Current Card Data Image Resolution : " + CurrentImageResolution);
 			}
