@@ -129,9 +129,9 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 
         void Shuffle(ref IEnumerable<string> shuffleTarget)
         {
-            string[] array = shuffleTarget.ToArray();
+            string[] shuffled = shuffleTarget.ToArray();
 
-            var rest = array.Length;
+            var rest = shuffled.Length;
 
             while (rest > 1)
             {
@@ -141,14 +141,14 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
                 // inclusive.
                 var swapIndex = random.Next(rest + 1);
 
-                var value = array[swapIndex];
+                var value = shuffled[swapIndex];
 
-                array[swapIndex] = array[rest];
+                shuffled[swapIndex] = shuffled[rest];
 
-                array[rest] = value;
+                shuffled[rest] = value;
             }
 
-            shuffleTarget = new List<string>(array);
+            shuffleTarget = new List<string>(shuffled);
         }
     }
 }
