@@ -62,9 +62,9 @@ namespace ZenviRen.Data
         {
             // A missing match yields a default pair whose Key is null, which is how absence is
             // detected here.
-            var temp = data.FirstOrDefault(x=> x.Value.Category == category && x.Value.Index == index);
-            if (temp.Key != null)
-                return temp.Value;
+            var match = data.FirstOrDefault(x=> x.Value.Category == category && x.Value.Index == index);
+            if (match.Key != null)
+                return match.Value;
             return null;
         }        
      
