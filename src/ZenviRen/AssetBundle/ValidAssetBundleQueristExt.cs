@@ -17,8 +17,7 @@ namespace ZenviRen.AssetBundle
             if (query.Query(null))
             {
                 // Copied into a new list so callers own the result.
-                var validBundles = query.ValidAssetBundleNames.ToList();
-                return validBundles;
+                return query.ValidAssetBundleNames.ToList();
             }
             else
                 return new List<string>();

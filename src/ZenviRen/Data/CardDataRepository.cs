@@ -538,8 +538,7 @@ namespace ZenviRen.Data
         public BattleLineAttackCutOffset FindBattleLineAttackCutOffset(string name, int cutIndex)
         {
             var battleLineAttackOffsetData = FindBattleLineAttackOffsetData(name);
-            var result = battleLineAttackOffsetData.GetResultOffset(cutIndex);
-            return result;
+            return battleLineAttackOffsetData.GetResultOffset(cutIndex);
         }
 
         // 해당 이름의 Card Template가 존재하는지 유무

@@ -213,8 +213,7 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
         {
             // NOTE : 진행 처리 메서드를 사용하지 않을 경우,
             // 이 함수를 이용해서 진행 처리를 보류할 상태를 초기화합니다.
-            Action action = () => {};
-            return action;
+            return () => {};
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
