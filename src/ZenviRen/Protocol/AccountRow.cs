@@ -284,7 +284,7 @@ namespace ZenviRen.Protocol
                 case 12:
                     // The default 1 declared here must match the fallback in
                     // BuildFieldFrom_INTERNAL and the field initializer.
-                    return new SilvervineServerEngine.DBFieldInfo("userVersion", typeof(int), ((object)(1)));
+                    return new SilvervineServerEngine.DBFieldInfo("userVersion", typeof(int), 1);
                 case 13:
                     return new SilvervineServerEngine.DBFieldInfo("timezoneOffset", typeof(EvtaRel.TimezoneOffset));
                 default:

@@ -87,7 +87,7 @@ namespace ZenviRen.Protocol
             {
                 // Indices 0..3 must match the case order in GetFieldInfo and the slot order in
                 // ExportFieldList_INTERNAL. Reordering any one of the three shifts every column.
-                shopName = (string)reader.GetClassOrThrow<string>(0);
+                shopName = reader.GetClassOrThrow<string>(0);
                 // The column holds the raw string form of ParcelInput, so it is read as a string
                 // and converted. ExportFieldList_INTERNAL writes parcelInput.RawValue back to
                 // index 1, and the two conversions must stay in step.
@@ -264,7 +264,7 @@ namespace ZenviRen.Protocol
             {
                 // Index 0 is status and index 1 is time, the same order as GetFieldInfo and the
                 // export array.
-                status = (string)reader.GetClassOrThrow<string>(0);
+                status = reader.GetClassOrThrow<string>(0);
                 // The nullable column is read as long? and not as a Timestamp, because the reader
                 // method has to match the stored raw type.
                 long? __time = reader.GetNullableStruct<long>(1);     // reader.GetStructOrThrow<Nullable<Timestamp>>() 으로 할 수 없음(ColumnAttribute의 타입에 따라 다른 함수 사용해야 함)
@@ -414,7 +414,7 @@ namespace ZenviRen.Protocol
             userId = long.Parse(key);
             if (reader != null)
             {
-                status = (string)reader.GetClassOrThrow<string>(0);
+                status = reader.GetClassOrThrow<string>(0);
                 long? __time = reader.GetNullableStruct<long>(1);     // reader.GetStructOrThrow<Nullable<Timestamp>>() 으로 할 수 없음(ColumnAttribute의 타입에 따라 다른 함수 사용해야 함)
                 // Same rule as the request row: a null raw value keeps time null, and any other
                 // value goes through Timestamp.FromRawValue.

@@ -39,7 +39,7 @@ namespace ZenviRen.AssetBundle.DownloadPresentation {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         float ScreenAspectRatio() {
-            return (float)Screen.width / (float)Screen.height;
+            return (float)Screen.width / Screen.height;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
