@@ -5,9 +5,9 @@ using Melvezo;
 namespace ZenviRen.AssetBundle
 {
     /// <summary>
-    /// The members the other pieces call whose first-commit copies (AssetBundleModule.2.cs and .cs)
+    /// The members the other pieces call whose first-commit copies (AssetBundleModule.LoadingSteps.cs and .cs)
     /// are written against another engine and are left out; built here on this module's own
-    /// pieces (.4 bundle lists, .5 downloads, .7 manifest and waiting screen, .9 additional download).
+    /// pieces (.BundleLists, .FileDownloads, .LocalBundlesAndWaitingScreen, .EnumsAndDownloadAdditional).
     /// </summary>
     public partial class AssetBundleModule : Module
     {
@@ -36,7 +36,7 @@ namespace ZenviRen.AssetBundle
         /// <summary>
         /// One Bundle entry per bundle file, without dependencies yet (LoadAssetBundleManifest
         /// fills them). Does all its work at once and never yields (the compiled original is
-        /// class bh of the left-out .6).
+        /// class bh of the left-out .CompiledIterators).
         /// </summary>
         IEnumerator FillBundleDataWithoutDependency()
         {
@@ -55,7 +55,7 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// The bundle entries, then their dependencies from the platform's manifest bundle (LoadBundleFromLocal, .7).
+        /// The bundle entries, then their dependencies from the platform's manifest bundle (LoadBundleFromLocal, .LocalBundlesAndWaitingScreen).
         /// </summary>
         IEnumerator LoadAssetBundleManifest()
         {
@@ -83,7 +83,7 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// The additional (high-quality) level download; DownloadAdditional (.9) marks the HQ images
+        /// The additional (high-quality) level download; DownloadAdditional (.EnumsAndDownloadAdditional) marks the HQ images
         /// and sounds ready and reports completion.
         /// </summary>
         IEnumerator DownloadAdditionalInternal(bool backgroundDownload)
