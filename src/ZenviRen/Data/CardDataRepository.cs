@@ -273,37 +273,37 @@ namespace ZenviRen.Data
                 characterCardDataTable[cardData.Key.RawValue] = cardData.Value;
             }
 
-            var list = new List<string>(characterCardDataTable.Keys);
+            var cardTitles = new List<string>(characterCardDataTable.Keys);
             // With an int range this excludes the upper bound, so the last card in the list is
             // never chosen. It throws when there are no matching cards.
-            var cost = Random.Range(0, list.Count - 1);
-            var cardTitle = list[cost];
+            var titleIndex = Random.Range(0, cardTitles.Count - 1);
+            var cardTitle = cardTitles[titleIndex];
 
             return new CardDesc(cardTitle, cardID, level, playerNo, characterCardDataTable[cardTitle].cost);
         }
 
         public CardDesc CreateRandomActionCard_Dev(PlayerNo playerNo, int cardID = 0, int level = 0)
         {
-            var characterCardDataTable = new Dictionary<string, CardData>();
+            var eventCardDataTable = new Dictionary<string, CardData>();
             foreach (var cardData in cardDataTable)
             {
                 if (cardData.Value.cardType != CardType.EventCard)
                     continue;
                 
-                characterCardDataTable[cardData.Key.RawValue] = cardData.Value;
+                eventCardDataTable[cardData.Key.RawValue] = cardData.Value;
             }
 
-            var list = new List<string>(characterCardDataTable.Keys);
+            var cardTitles = new List<string>(eventCardDataTable.Keys);
 
-            var cost = Random.Range(0, list.Count - 1);
-            var cardTitle = list[cost];
+            var titleIndex = Random.Range(0, cardTitles.Count - 1);
+            var cardTitle = cardTitles[titleIndex];
 
-            return new CardDesc(cardTitle, cardID, level, playerNo, characterCardDataTable[cardTitle].cost);
+            return new CardDesc(cardTitle, cardID, level, playerNo, eventCardDataTable[cardTitle].cost);
         }
 
         public CardDesc CreateRandomCard_Dev(PlayerNo playerNo, int cardID = 0, int level = 0)
         {
-            var characterCardDataTable = new Dictionary<string, CardData>();
+            var candidateCardDataTable = new Dictionary<string, CardData>();
 
             foreach (var cardData in cardDataTable)
             {
@@ -312,14 +312,14 @@ namespace ZenviRen.Data
                 if (cardData.Value.cardType == CardType.LeaderCard)
                     continue;
                 
-                characterCardDataTable[cardData.Key.RawValue] = cardData.Value;
+                candidateCardDataTable[cardData.Key.RawValue] = cardData.Value;
             }
 
-            var list = new List<string>(characterCardDataTable.Keys);
-            var cost = Random.Range(0, list.Count - 1);
-            var cardTitle = list[cost];
+            var cardTitles = new List<string>(candidateCardDataTable.Keys);
+            var titleIndex = Random.Range(0, cardTitles.Count - 1);
+            var cardTitle = cardTitles[titleIndex];
 
-            return new CardDesc(cardTitle, cardID, level, playerNo, characterCardDataTable[cardTitle].cost);
+            return new CardDesc(cardTitle, cardID, level, playerNo, candidateCardDataTable[cardTitle].cost);
         }
 
         public CardData GetCardData(string name)
