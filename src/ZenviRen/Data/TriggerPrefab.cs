@@ -75,15 +75,15 @@ namespace ZenviRen.Data
         /// </summary>
         private void SetDefaultColor()
         {
-            var hash = new Dictionary<string, Color>();
-            var obj = string.IsNullOrEmpty(Prefab) ? null : BundleResources.Load<GameObject>(Prefab);
+            var colorsByName = new Dictionary<string, Color>();
+            var prefabAsset = string.IsNullOrEmpty(Prefab) ? null : BundleResources.Load<GameObject>(Prefab);
 
-            if (obj == null)
+            if (prefabAsset == null)
             {
                 return;
             }
 
-            var model = Object.Instantiate(obj, null);
+            var model = Object.Instantiate(prefabAsset, null);
             var colorSelector = model.GetComponent<ColorSelector>();
 
             if (colorSelector != null)
@@ -108,19 +108,19 @@ namespace ZenviRen.Data
 
                     // Duplicate names overwrite earlier entries, so the last particle system with
                     // a name wins.
-                    hash[name] = ps.main.startColor.colorMax;
+                    colorsByName[name] = ps.main.startColor.colorMax;
 
                     // A separate "_MIN" key is stored only when the minimum start colour is not
                     // fully transparent, e.g. "Spark" and "Spark_MIN".
                     if (ps.main.startColor.colorMin != Color.clear)
                     {
-                        hash[name + "_MIN"] = ps.main.startColor.colorMin;
+                        colorsByName[name + "_MIN"] = ps.main.startColor.colorMin;
                     }
                 }
 
 
                 ColorSetName = null;
-                ColorVariation = hash;
+                ColorVariation = colorsByName;
             }
 
             // Destroy is deferred and only valid in play mode; edit mode needs DestroyImmediate.
