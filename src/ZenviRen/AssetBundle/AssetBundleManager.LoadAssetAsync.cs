@@ -43,8 +43,8 @@ public static partial class AssetBundleManager
 		}
 		if (wait.Value == null)
 		{
-			string cardName2 = ((ZenviRen.Data.DB.CardDataRepository.GetCardData(cardName).cardType == CardType.EventCard) ? "ActionTbdDummy" : "Dummy");
-			wait = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(cardName2, assetName, showErrorLog));
+			string placeholderCardName = ((ZenviRen.Data.DB.CardDataRepository.GetCardData(cardName).cardType == CardType.EventCard) ? "ActionTbdDummy" : "Dummy");
+			wait = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(placeholderCardName, assetName, showErrorLog));
 			yield return (ChoreReturn<T>)ChoreReturn.Control(wait);
 		}
 		yield return ChoreReturn.Return<T>(wait.Value);
