@@ -32,10 +32,10 @@ namespace ZenviRen.AssetBundle.DownloadPresentation {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ReposeCurrentImage() {
-            float scale = 1.0f;
+            float textureScale = 1.0f;
             // Textures are normalized to baseTextureSize height: a 2048-high texture against a
             // base of 1024 gives 0.5.
-            if (currentPortraitImage.Sprite != null) scale = baseTextureSize.y / currentPortraitImage.Sprite.texture.height;
+            if (currentPortraitImage.Sprite != null) textureScale = baseTextureSize.y / currentPortraitImage.Sprite.texture.height;
             // Per-card offset data is looked up by bundle name, so every shown card needs an
             // entry.
             CardOffsetSetterTransform offsetData = this.CardOffsetSetter.GetOffsetDataByCardAssetBundleName(currentPortraitImage.CardAssetBundleName).Transform;
@@ -43,14 +43,14 @@ namespace ZenviRen.AssetBundle.DownloadPresentation {
             // The offset is negated and multiplied by this component's Scale, the same factor
             // applied to the image scale.
             Vector2 offset = offsetData.Offset * Scale * -1;
-            float imageScale2 = offsetData.Scale * Scale * scale;
+            float imageScale = offsetData.Scale * Scale * textureScale;
             // Reverse mirrors the image horizontally by negating only the x scale.
-            Vector2 scale2 = new Vector2(offsetData.Reverse ? -imageScale2 : imageScale2, imageScale2);
+            Vector2 mirroredScale = new Vector2(offsetData.Reverse ? -imageScale : imageScale, imageScale);
             // Rotation is negated around the z axis.
             Quaternion rotation = Quaternion.Euler(0, 0, -offsetData.Rotation);
 
             currentPortraitImage.Rotation = rotation;
-            currentPortraitImage.ResizeWith(offset, scale2);
+            currentPortraitImage.ResizeWith(offset, mirroredScale);
         }
     }
 }
