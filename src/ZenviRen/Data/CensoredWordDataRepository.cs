@@ -90,13 +90,13 @@ namespace ZenviRen.Data
 			// An empty or null name counts as banned, so it is never accepted.
 			if (name.IsNullOrEmpty()) return true;
 
-			var text = ReplaceUpperWord(name);
+			var normalizedName = ReplaceUpperWord(name);
 			// Nick words match as substrings across every language, not just the player's.
 			foreach (var item in CensoredNickDictionary)
 			{
 				foreach (var censored in item.Value)
 				{
-					if (text.Contains(censored))
+					if (normalizedName.Contains(censored))
 					{
 						return true;
 					}
@@ -106,7 +106,7 @@ namespace ZenviRen.Data
 			// Character names must match the whole normalized name, unlike nick words.
 			foreach (var item in CensoredCharacterDictionary)
 			{
-				if (item.Value.Contains(text)) return true;
+				if (item.Value.Contains(normalizedName)) return true;
 			}
 
 			// Every card's alias and real name in every language is split and normalized the same
@@ -122,7 +122,7 @@ namespace ZenviRen.Data
 					{
 						foreach (var split in SplitCharacterWord(alias))
 						{
-							if (ReplaceUpperWord(split).Equals(text)) return true;
+							if (ReplaceUpperWord(split).Equals(normalizedName)) return true;
 						}
 					}
 					var unique = DB.LocalizationDataRepository.TranslateText(cardData.realNameKey, language);
@@ -130,7 +130,7 @@ namespace ZenviRen.Data
 					{
 						foreach (var split in SplitCharacterWord(unique))
 						{
-							if (ReplaceUpperWord(split).Equals(text)) return true;
+							if (ReplaceUpperWord(split).Equals(normalizedName)) return true;
 						}
 					}
 				}
