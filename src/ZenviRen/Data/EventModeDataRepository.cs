@@ -35,11 +35,11 @@ namespace ZenviRen.Data
             if (stageGroupDataTable != null && !force)
                 return;
 
-            var dple = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EventModeStageGroupData.RawData>>("Data/EventModeStageGroupData");
+            var rawGroups = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EventModeStageGroupData.RawData>>("Data/EventModeStageGroupData");
 
             // 인덱스는 PostProcess()에서 결정한다.
-            stageGroupDataTable = new Dictionary<string, EventModeStageGroupData>(dple.Count);
-            foreach (var row in dple)
+            stageGroupDataTable = new Dictionary<string, EventModeStageGroupData>(rawGroups.Count);
+            foreach (var row in rawGroups)
                 stageGroupDataTable.Add(row.Key, new EventModeStageGroupData(row.Value));
             // Reloading groups reruns the numbering, so stage numbers follow the new group lists.
             PostProcess();
@@ -51,10 +51,10 @@ namespace ZenviRen.Data
             if (decorationDataTable != null && !force)
                 return;
 
-            var dple = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EventModeDecorationData.RawData>>("Data/EventModeDecorationData");
+            var rawDecorations = IxmeZa.BundleResources.LoadEncodedJson<Dictionary<string, EventModeDecorationData.RawData>>("Data/EventModeDecorationData");
 
-            decorationDataTable = new Dictionary<string, EventModeDecorationData>(dple.Count);
-            foreach (var row in dple)
+            decorationDataTable = new Dictionary<string, EventModeDecorationData>(rawDecorations.Count);
+            foreach (var row in rawDecorations)
                 decorationDataTable.Add(row.Key, new EventModeDecorationData(row.Value));
         }
 
