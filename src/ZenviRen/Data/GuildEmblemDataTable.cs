@@ -20,13 +20,13 @@ namespace ZenviRen.Data
             // up.
             if (emblemList == null)
             {
-                var emblemList1 = AssetBundleManager.LoadAllAssets<Sprite>("images/guild/emblem@bundle", true);
-                var emblemList2 = AssetBundleManager.LoadAllAssets<Sprite>("images/guild/emblem@app", true);
+                var bundleEmblems = AssetBundleManager.LoadAllAssets<Sprite>("images/guild/emblem@bundle", true);
+                var appEmblems = AssetBundleManager.LoadAllAssets<Sprite>("images/guild/emblem@app", true);
                 emblemList = new List<Sprite>();
                 // Bundle sprites come before app sprites, so on a duplicate name GetEmblem returns
                 // the bundle sprite.
-                emblemList.AddRange(emblemList1);
-                emblemList.AddRange(emblemList2);
+                emblemList.AddRange(bundleEmblems);
+                emblemList.AddRange(appEmblems);
             }
         }
 
