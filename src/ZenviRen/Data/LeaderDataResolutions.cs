@@ -87,19 +87,19 @@ namespace ZenviRen.Data
             var numResolutions = GetNumResolutions();
             // Start value larger than any possible difference, so the first candidate that passes
             // the filter always wins.
-            var closestRes = 100.0f;
+            var closestDifference = 100.0f;
 
             // Search
             for (var i = (int)ScreenResolution.Res_Properly + 1; i < numResolutions; i++) // Let's skip Res_Properly. Ignore it!
             {
                 var key = (ScreenResolution)i;
-                var res = GetAspectRatio(key);
+                var candidateAspectRatio = GetAspectRatio(key);
 
                 // Differences must be strictly smaller, so on a tie the earlier enum entry is
                 // kept.
-                if (behaviour(res, aspectRatio, closestRes))
+                if (behaviour(candidateAspectRatio, aspectRatio, closestDifference))
                 {
-                    closestRes = Math.Abs(res - aspectRatio);
+                    closestDifference = Math.Abs(candidateAspectRatio - aspectRatio);
                     result = key;
                 }
             }
@@ -118,7 +118,7 @@ namespace ZenviRen.Data
                 case ResolutionSearchProtocol.Wider:
 
                     if (WiderSearch == null) // Singleton
-                        WiderSearch = (aspectRatio, compareAspectRatio, closestResolution) =>
+                        WiderSearch = (aspectRatio, compareAspectRatio, closestDifference) =>
                         {
                             // Wider keeps only ratios at or above the device ratio; for a device
                             // at 0.55 this gives Res_9X16 (0.5625).
@@ -127,7 +127,7 @@ namespace ZenviRen.Data
 
                             var difference = Math.Abs(aspectRatio - compareAspectRatio);
 
-                            if (difference < closestResolution)
+                            if (difference < closestDifference)
                                 return true;
 
                             return false;
@@ -139,7 +139,7 @@ namespace ZenviRen.Data
                 case ResolutionSearchProtocol.Narrower:
 
                     if (NarrowerSearch == null) // Singleton
-                        NarrowerSearch = (aspectRatio, compareAspectRatio, closestResolution) =>
+                        NarrowerSearch = (aspectRatio, compareAspectRatio, closestDifference) =>
                         {
                             // Narrower keeps only ratios at or below the device ratio; for a
                             // device at 0.55 this gives Res_9X18 (0.5).
@@ -148,7 +148,7 @@ namespace ZenviRen.Data
 
                             var difference = Math.Abs(aspectRatio - compareAspectRatio);
 
-                            if (difference < closestResolution)
+                            if (difference < closestDifference)
                                 return true;
 
                             return false;
@@ -160,11 +160,11 @@ namespace ZenviRen.Data
                 case ResolutionSearchProtocol.All:
                 default:
                     if (GeneralSearch == null) // Singleton
-                        GeneralSearch = (aspectRatio, compareAspectRatio, closestResolution) =>
+                        GeneralSearch = (aspectRatio, compareAspectRatio, closestDifference) =>
                         {
                             var difference = Math.Abs(aspectRatio - compareAspectRatio);
 
-                            if (difference < closestResolution)
+                            if (difference < closestDifference)
                                 return true;
 
                             return false;
