@@ -98,9 +98,9 @@ namespace ZenviRen.Data
         {
             var all = new List<string>();
 
-            foreach (string syener in rawData.Keys)
+            foreach (string synergyName in rawData.Keys)
             {
-                all.Add(syener);
+                all.Add(synergyName);
             }
 
             return all;
@@ -111,18 +111,18 @@ namespace ZenviRen.Data
         {
             var all = new List<UnityEngine.Sprite>();
 
-            foreach (string syener in rawData.Keys)
+            foreach (string synergyName in rawData.Keys)
             {
                 // Shares the battle-field cache with GetSprite, so sprites loaded here are reused
                 // there.
-                if (!battleFieldSpriteData.ContainsKey(syener))
+                if (!battleFieldSpriteData.ContainsKey(synergyName))
                 {
-                    string path = iconImagePath + rawData[syener];
+                    string path = iconImagePath + rawData[synergyName];
                     UnityEngine.Sprite spr = BundleResources.Load<UnityEngine.Sprite>(path);
-                    battleFieldSpriteData[syener] = spr;
+                    battleFieldSpriteData[synergyName] = spr;
                     
                 }
-                all.Add(battleFieldSpriteData[syener]);
+                all.Add(battleFieldSpriteData[synergyName]);
             }
 
             return all;
@@ -193,11 +193,11 @@ namespace ZenviRen.Data
                     if (battleFieldSpriteData.ContainsKey(synergyName))
                         return battleFieldSpriteData[synergyName];
 
-                    string nullPath = iconImagePath + rawData[synergyName];
-                    UnityEngine.Sprite nullSprite = BundleResources.Load<UnityEngine.Sprite>(nullPath);
-                    battleFieldSpriteData[synergyName] = nullSprite;
+                    string fallbackPath = iconImagePath + rawData[synergyName];
+                    UnityEngine.Sprite fallbackSprite = BundleResources.Load<UnityEngine.Sprite>(fallbackPath);
+                    battleFieldSpriteData[synergyName] = fallbackSprite;
                     
-                    return nullSprite;
+                    return fallbackSprite;
             }
         }
 
