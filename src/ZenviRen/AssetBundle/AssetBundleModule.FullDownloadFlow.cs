@@ -225,11 +225,11 @@ namespace ZenviRen.AssetBundle
         {
             new LoadingCompleteMessage().Dispatch();
             
-            int cancleCount = 5;
+            int pollCount = 5;
             float waitTimeTotal = 1f;
-            float timePerCancle = waitTimeTotal / cancleCount;
+            float pollInterval = waitTimeTotal / pollCount;
                 
-            while (cancleCount-- > 0)
+            while (pollCount-- > 0)
             {
                 AllowToGoAfterLoadingStepQuery query = new AllowToGoAfterLoadingStepQuery();
                 if (query.Query() == false)
@@ -237,7 +237,7 @@ namespace ZenviRen.AssetBundle
 
                 if (query.IsAllowed == false)
                 {
-                    yield return WaitFor.Seconds(timePerCancle);
+                    yield return WaitFor.Seconds(pollInterval);
                     continue;
                 }
 
