@@ -62,15 +62,15 @@ namespace ZenviRen.AssetBundle
             DLCDef def = new DLCDef();
             def.Path = LocalBundleFullPath;
             DLCMetaFile metaFile = new DLCMetaFile(def);
-            foreach (KeyValuePair<string, BundleFile> j in this.bundleFiles)
+            foreach (KeyValuePair<string, BundleFile> entry in this.bundleFiles)
             {
                 // Packs not marked valid are left out, so the saved list holds only packs that
                 // were copied or downloaded completely.
-                if (!j.Value.Valid)
+                if (!entry.Value.Valid)
                 {
                     continue;
                 }
-                metaFile.Files.Add(j.Value.Content);
+                metaFile.Files.Add(entry.Value.Content);
             }
 
             FileEx.WriteAllText(LocalBundleListPath, metaFile.ProduceContent());
@@ -92,15 +92,15 @@ namespace ZenviRen.AssetBundle
             }
 
             // 다운로드된 번들들 파일들 덮어쓰기
-            foreach (KeyValuePair<string, string> i in files)
+            foreach (KeyValuePair<string, string> fileCopy in files)
             {
-                string fromPath = Melvezo.UnityPath.Combine(this.StreamingAssetsPath, i.Value);
-                string toPath = Melvezo.UnityPath.Combine(LocalBundleFullPath, i.Key);
+                string fromPath = Melvezo.UnityPath.Combine(this.StreamingAssetsPath, fileCopy.Value);
+                string toPath = Melvezo.UnityPath.Combine(LocalBundleFullPath, fileCopy.Key);
 
-                string abDir = Path.GetDirectoryName(toPath);
-                if (!Directory.Exists(abDir))
+                string targetDirectory = Path.GetDirectoryName(toPath);
+                if (!Directory.Exists(targetDirectory))
                 {
-                    Directory.CreateDirectory(abDir);
+                    Directory.CreateDirectory(targetDirectory);
                 }
 
                 yield return CopyBundleFile(fromPath, toPath);
@@ -133,14 +133,14 @@ namespace ZenviRen.AssetBundle
         {
             downloadProgressMsg.TotalSize = totalSize;
 
-            long size = alreadyDownloadedSize;
+            long downloadedSize = alreadyDownloadedSize;
 
             LocalBundleListWriter localListWriter = new LocalBundleListWriter();
 
             string serverRootPath = ServerBundlePath;
             for (int i = 0; i < files.Count; ++i)
             {
-                downloadProgressMsg.DownloadedSize = size;
+                downloadProgressMsg.DownloadedSize = downloadedSize;
                 downloadProgressMsg.Dispatch(null);
 
                 DLCMetaFile.ContentFile content = files[i].Content;
@@ -154,7 +154,7 @@ namespace ZenviRen.AssetBundle
                 // Capture the byte count before this file starts, so progress reads as earlier
                 // files plus the bytes of this one, not a running sum that grows with each
                 // callback.
-                long currentSize = size;
+                long currentSize = downloadedSize;
                 request.OnProgress = (r, downloaded, fileSize) =>
                 {
                     this.downloadProgressMsg.DownloadedSize = currentSize + downloaded;
@@ -190,7 +190,7 @@ namespace ZenviRen.AssetBundle
                     continue;
                 }
 
-                size += request.Size;
+                downloadedSize += request.Size;
 
                 files[i].Valid = true;
 
