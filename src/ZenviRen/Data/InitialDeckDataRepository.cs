@@ -62,7 +62,7 @@ namespace ZenviRen.Data
 
 		public DeckInfo GetAIPracticeDeck(string leaderName)
 		{
-			var sample = new List<EvtaRel.Data.SampleDeckData>();
+			var sampleDecks = new List<EvtaRel.Data.SampleDeckData>();
 
 			// Probes only SampleDeck1 to SampleDeck4 through DB, skipping any that are missing.
 			for (int i = 1; i <= 4; i++)
@@ -70,27 +70,27 @@ namespace ZenviRen.Data
 				var sampleDeck = DB.InitialDeckDataRepository.Get("SampleDeck" + i);
 				if (sampleDeck == null)
 					continue;
-				sample.Add(sampleDeck);
+				sampleDecks.Add(sampleDeck);
 			}
 
-			var whereLeader = new List<EvtaRel.Data.SampleDeckData>();
+			var sameLeaderDecks = new List<EvtaRel.Data.SampleDeckData>();
 
-			foreach (var deck in sample)
+			foreach (var deck in sampleDecks)
 			{
 				if (deck.LeaderCard == leaderName)
 				{
-					whereLeader.Add(deck);
+					sameLeaderDecks.Add(deck);
 				}
 			}
 
 			// Prefers a random deck with the same leader, else any sample; if none of the four
 			// loaded, Next(0) returns 0 and indexing the empty list throws.
-			if (whereLeader.Any())
+			if (sameLeaderDecks.Any())
 			{
-				return (DeckInfo)whereLeader[new Random().Next(whereLeader.Count)];
+				return (DeckInfo)sameLeaderDecks[new Random().Next(sameLeaderDecks.Count)];
 			}
 
-			return (DeckInfo)sample[new Random().Next(sample.Count)];
+			return (DeckInfo)sampleDecks[new Random().Next(sampleDecks.Count)];
 		}
 	}
 }
