@@ -353,9 +353,9 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
         [MethodImpl( MethodImplOptions.NoInlining )]
         private float FadeTimeOfLastProcess()
         {
-            var lastProcess = portraits.LastOrDefault();
+            var lastPortrait = portraits.LastOrDefault();
             // With an empty list this returns 0, so the wave length becomes 0 as well.
-            return !lastProcess ? 0f : lastProcess.Parameter.FadeDuration;
+            return !lastPortrait ? 0f : lastPortrait.Parameter.FadeDuration;
         }
     }
         
