@@ -95,21 +95,21 @@ namespace ZenviRen.Data
                     x.Value.RelationCharacters));
 
             // Hash 값 계산
-            foreach (var kv in cardDataTable.Values)
+            foreach (var cardData in cardDataTable.Values)
             {
                 // The hash is taken over the card after its detail data has been merged in, so a
                 // change to either JSON file changes it. string.GetHashCode is only comparable
                 // within one process run, so the value must not be stored across runs.
-                kv.Hash = JsonConvert.SerializeObject(kv).GetHashCode();
+                cardData.Hash = JsonConvert.SerializeObject(cardData).GetHashCode();
             }            
         }
 
         // 테이블을 다시 참조해서 번역이 다시 가능하도록
         public void UpdateTranslateHash()
         {
-            foreach (var kv in cardDataTable.Values)
+            foreach (var cardData in cardDataTable.Values)
             {
-                kv.TranslateHash = GetTranslateHash(kv);
+                cardData.TranslateHash = GetTranslateHash(cardData);
             }
         }
 
@@ -161,9 +161,9 @@ namespace ZenviRen.Data
         public List<string> GetAllCardNames()
         {
             var result = new List<string>();
-            foreach (var kv in cardDataTable.Keys)
+            foreach (var cardName in cardDataTable.Keys)
             {
-                result.Add(kv.RawValue);
+                result.Add(cardName.RawValue);
             }
 
             return result;
@@ -202,9 +202,8 @@ namespace ZenviRen.Data
         {
             // Story-only cards are excluded. The result holds each card's name field, not the
             // dictionary key.
-            var result = cardDataTable.Values.Where(x => !x.storyOnly && x.progress == progress)
+            return cardDataTable.Values.Where(x => !x.storyOnly && x.progress == progress)
                 .Select(x => x.name).ToList();
-            return result;
         }
 
         public List<string> GetAllLocalizedCardNames()
@@ -436,11 +435,11 @@ namespace ZenviRen.Data
                 viewDataCache[name] = views;
 
                 // Hash 값 계산
-                foreach (var kv in views.Keys)
+                foreach (var viewType in views.Keys)
                 {
                     // View hashes are computed once, when a card's views are first loaded. Edits
                     // to a cached CardViewData afterwards do not update its Hash.
-                    views[kv].Hash = JsonConvert.SerializeObject(views[kv]).GetHashCode();
+                    views[viewType].Hash = JsonConvert.SerializeObject(views[viewType]).GetHashCode();
                 }
             }
 
