@@ -76,8 +76,7 @@ namespace ZenviRen.Data
         /// </summary>
         public List<AdvancedArenaTierData> GetAllTierData()
         {
-            Dictionary<string, AdvancedArenaTierData>.ValueCollection values = tierData.Values;
-            return values.OrderBy(x => x.Index).ToList();
+            return tierData.Values.OrderBy(x => x.Index).ToList();
         }
 
         /// <summary>

@@ -274,8 +274,7 @@ namespace ZenviRen.Data
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetChapterNumByStageID(int stageID)
 		{
-			CampaignStageGroupData groupData = this.GetStageGroupDataByStageID(stageID);
-			return groupData.ChapterNum;
+			return this.GetStageGroupDataByStageID(stageID).ChapterNum;
 		}
 
 		/// <summary>

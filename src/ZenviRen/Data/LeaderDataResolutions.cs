@@ -69,8 +69,7 @@ namespace ZenviRen.Data
 
         public float GetAspectRatio(ScreenResolution resolution)
         {
-            var value = (int)resolution;
-            return aspectRatios[value];
+            return aspectRatios[(int)resolution];
         }
 
         /** Search Functions **/

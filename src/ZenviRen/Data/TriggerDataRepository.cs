@@ -57,14 +57,11 @@ namespace ZenviRen.Data
             }
             else
             {
-                string triggerText1 = $"triggerValue1Level{level - 1}";
-                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText1));
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, $"triggerValue1Level{level - 1}"));
 
-                string triggerText2 = $"triggerValue2Level{level - 1}";
-                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText2));
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, $"triggerValue2Level{level - 1}"));
 
-                string triggerText3 = $"triggerValue3Level{level - 1}";
-                triggerValueList.Add(GetCardDataPropertyByName(cardData, triggerText3));
+                triggerValueList.Add(GetCardDataPropertyByName(cardData, $"triggerValue3Level{level - 1}"));
             }
             return triggerValueList;
         }
