@@ -107,8 +107,7 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
 
         private IEnumerator LoadSpriteAsyncChore()
         {
-            var checkAssetValidDefaultValue = AssetBundleManager.CheckAppAssetValid;
-            if (asyncLoadsInFlight++ == 0) savedCheckAssetValid = checkAssetValidDefaultValue;
+            if (asyncLoadsInFlight++ == 0) savedCheckAssetValid = AssetBundleManager.CheckAppAssetValid;
             // The global flag stays off across the yield, so other loads running during this frame
             // also skip the validity check until it is restored.
             AssetBundleManager.CheckAppAssetValid = false;
