@@ -225,14 +225,14 @@ namespace ZenviRen.Data
 		{
 			// Keeps the last Cleared ID seen, returned only when every stage is Cleared; 0
 			// if the table is empty.
-			int notClearStageID = 0;
+			int lastClearedStageID = 0;
 
 			foreach (KeyValuePair<int, CampaignStageData> pair in this.stageDataTable)
 			{
 				CampaignStageData stageData = pair.Value;
 				if (stageData.ClearData.State == StageState.Cleared)
 				{
-					notClearStageID = stageData.ID;
+					lastClearedStageID = stageData.ID;
 					continue;
 				}
 
@@ -241,7 +241,7 @@ namespace ZenviRen.Data
 				return stageData.ID;
 			}
 
-			return notClearStageID;
+			return lastClearedStageID;
 		}
 
 		/// <summary>
