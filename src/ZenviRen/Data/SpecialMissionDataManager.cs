@@ -248,15 +248,15 @@ namespace ZenviRen.Data {
 
             // The -1 defaults make a stage Cleared only when history exists and ToClear only when
             // a next stage is found.
-            var lastID = -1;
-            var firstID = -1;
+            var lastClearedID = -1;
+            var toClearID = -1;
             var difficulty = GetStageDifficultyByID (stageId);
 
             {
                 var query = new StoryHistoryModule.GetMaxFinishedQuery (EvtaRel.Duel.DuelParameter.DuelType.SpecialMission, difficulty);
 
                 if (query.Query ()) {
-                    lastID = query.LastID;
+                    lastClearedID = query.LastID;
 
                     var lastMission = TryGetMissionDataByID (query.LastID);
 
@@ -266,19 +266,19 @@ namespace ZenviRen.Data {
                         var nextMission = TryGetMissionDataByID (lastMission.NextStageID.Value);
 
                         if (nextMission != null) {
-                            firstID = nextMission.ID;
+                            toClearID = nextMission.ID;
                         }
                     }
                 }
                 else {
-                    firstID = GetFirstStageID (difficulty);
+                    toClearID = GetFirstStageID (difficulty);
                 }
             }
 
-            if (stageId <= lastID) {
+            if (stageId <= lastClearedID) {
                 return StageState.Cleared;
             }
-            else if (stageId == firstID) {
+            else if (stageId == toClearID) {
                 return StageState.ToClear;
             }
 
@@ -289,9 +289,9 @@ namespace ZenviRen.Data {
         [Melvezo.Handler("update_story")]
         private void OnHandler(MVTCG.Network.ServerDataModule.TableUpdated msg) {
             // Progress is recomputed only when some changed key starts with "special".
-            List<string> list = msg.Changes.Keys.ToList();
+            List<string> changedKeys = msg.Changes.Keys.ToList();
 
-            if(list.Exists(x => x.StartsWith("special"))) {
+            if(changedKeys.Exists(x => x.StartsWith("special"))) {
                 LoadProgress();
             }
         }
