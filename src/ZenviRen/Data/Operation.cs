@@ -145,7 +145,7 @@ namespace ZenviRen.Data
             var serverDataModule = Melvezo.GameSystem.FindModule<MVTCG.Network.ServerDataModule>();
             var timezoneOffset = serverDataModule.User.Account.TryRead().timezoneOffset;
 
-            System.Action serverResetDate = () =>
+            System.Action applyOperationInfo = () =>
             {
                 TrialRow resetRow = storyModule.GetOperationInfo();
                 operationDecks = JsonConvert.DeserializeObject<List<TrialOpponent>>(resetRow.opponentDecks);
@@ -156,9 +156,9 @@ namespace ZenviRen.Data
                 LoadProgress();
             };
 
-            // Delegate combination runs serverResetDate before callback, so state is loaded before
+            // Delegate combination runs applyOperationInfo before callback, so state is loaded before
             // the caller is notified.
-            var clientResetDate = serverResetDate + callback;
+            var onOperationReset = applyOperationInfo + callback;
             
             TrialRow row = storyModule.GetOperationInfo();
             
@@ -176,7 +176,7 @@ namespace ZenviRen.Data
             }
             else
             {
-                storyModule.ResetOperation(clientResetDate);
+                storyModule.ResetOperation(onOperationReset);
             }
         }
 
@@ -188,7 +188,7 @@ namespace ZenviRen.Data
             var storyModule = Melvezo.GameSystem.FindModule<StoryModule>();
             // Always requests a server reset, then reloads decks, reset date and progress before
             // invoking callback.
-            System.Action serverResetDate = () =>
+            System.Action applyOperationInfo = () =>
             {
                 TrialRow row = storyModule.GetOperationInfo();
                 operationDecks = JsonConvert.DeserializeObject<List<TrialOpponent>>(row.opponentDecks);
@@ -197,11 +197,11 @@ namespace ZenviRen.Data
                 LoadProgress();
             };
             
-            // serverResetDate runs first in the combined delegate, so callback sees refreshed
+            // applyOperationInfo runs first in the combined delegate, so callback sees refreshed
             // data.
-            var clientResetDate = serverResetDate + callback;
+            var onOperationReset = applyOperationInfo + callback;
             
-            storyModule.ResetOperation(clientResetDate);
+            storyModule.ResetOperation(onOperationReset);
         }
     }
 }
