@@ -192,19 +192,18 @@ namespace ZenviRen.Data
                 LeaderDataResolutions resolutions = new LeaderDataResolutions();
 
                 float deviceAspectRatio = resolutions.GetDeviceAspectRatio();
-                LeaderDataResolutions.ScreenResolution low = resolutions.GetClosestWiderResolution((deviceAspectRatio));
-                LeaderDataResolutions.ScreenResolution high = resolutions.GetClosestNarrowerResolution((deviceAspectRatio));
+                LeaderDataResolutions.ScreenResolution widerResolution = resolutions.GetClosestWiderResolution(deviceAspectRatio);
+                LeaderDataResolutions.ScreenResolution narrowerResolution = resolutions.GetClosestNarrowerResolution(deviceAspectRatio);
 
-                // The variable names are swapped: lowResolution is read from the narrower key
-                // (high) and highResolution from the wider key (low). The argument order to
-                // GetLerpedOffsetData matches these reads, so the weighting stays consistent.
-                LeaderOffsetData lowResolution =
-                    this.GetOffsetDataFromDB(name + "_" + high.ToString()); // 비율이 클수록 더 타이트한 해상도.
-                LeaderOffsetData highResolution = this.GetOffsetDataFromDB(name + "_" + low.ToString());
+                // The argument order to GetLerpedOffsetData matches these reads, so the weighting
+                // stays consistent.
+                LeaderOffsetData narrowerOffsetData =
+                    this.GetOffsetDataFromDB(name + "_" + narrowerResolution.ToString()); // 비율이 클수록 더 타이트한 해상도.
+                LeaderOffsetData widerOffsetData = this.GetOffsetDataFromDB(name + "_" + widerResolution.ToString());
 
                 // Any key that has no entry yet is created with default values by
                 // GetOffsetDataFromDB, so both inputs are never null here.
-                result = GetLerpedOffsetData(lowResolution, highResolution, high, low, deviceAspectRatio);
+                result = GetLerpedOffsetData(narrowerOffsetData, widerOffsetData, narrowerResolution, widerResolution, deviceAspectRatio);
             }
 
             return result;
@@ -215,13 +214,9 @@ namespace ZenviRen.Data
         /// </summary>
         public LeaderOffsetData GetCommonOffsetData()
         {
-            LeaderOffsetData result;
-
             // "COMMON" is stored in the same dictionary as the per-leader entries, so it must not
             // be used as a leader key.
-            result = GetOffsetDataFromDB("COMMON");
-
-            return result;
+            return GetOffsetDataFromDB("COMMON");
         }
 
         /// <summary>
@@ -311,16 +306,16 @@ namespace ZenviRen.Data
         /// </summary>
         public List<string> GetAllLeaderNames()
         {
-            List<string> lists = new List<string>();
+            List<string> leaderNames = new List<string>();
 
             // Variant leaders were added to this.data during Load, so their names are included in
             // this list too.
             foreach (var data in this.data)
             {
-                lists.Add(data.Key.RawValue);
+                leaderNames.Add(data.Key.RawValue);
             }
 
-            return lists;
+            return leaderNames;
         }
 
         /// <summary>
