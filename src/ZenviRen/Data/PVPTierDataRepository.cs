@@ -51,10 +51,10 @@ namespace ZenviRen.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PVPTierData Find(string name)
         {
-            PVPTierData data;
+            PVPTierData tier;
 
-            this.data.TryGetValue(name, out data);
-            return data;
+            this.data.TryGetValue(name, out tier);
+            return tier;
         }  
  
         [MethodImpl(MethodImplOptions.NoInlining)]
