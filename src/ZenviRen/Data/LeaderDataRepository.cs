@@ -310,9 +310,9 @@ namespace ZenviRen.Data
 
             // Variant leaders were added to this.data during Load, so their names are included in
             // this list too.
-            foreach (var data in this.data)
+            foreach (var entry in this.data)
             {
-                leaderNames.Add(data.Key.RawValue);
+                leaderNames.Add(entry.Key.RawValue);
             }
 
             return leaderNames;
@@ -379,19 +379,19 @@ namespace ZenviRen.Data
             Dictionary<string, string> parameters = null)
         {
             string originalLeaderName = null;
-            List<VariantLeaderRawData> datas = GetVariantLeaderRawDatas();
+            List<VariantLeaderRawData> variantRawDatas = GetVariantLeaderRawDatas();
 
             // The original name is looked up in the raw variant list, so a variant is found even
             // when its original leader was missing at load time. For a non-variant leader it stays
             // null.
-            foreach (var data in datas)
+            foreach (var variantRawData in variantRawDatas)
             {
-                if (data.Name != name)
+                if (variantRawData.Name != name)
                 {
                     continue;
                 }
 
-                originalLeaderName = data.OriginalLeader;
+                originalLeaderName = variantRawData.OriginalLeader;
                 break;
             }
 
