@@ -53,31 +53,31 @@ namespace ZenviRen.Data
             [MethodImpl(MethodImplOptions.NoInlining)]
             public List<int> CreateStageIdList()
             {
-                var charList = new char[] { ' ', ',' };
+                var separators = new char[] { ' ', ',' };
                 var result = new List<int>();
                 var errorMessage = $"EventModeStageGroupData.Stages 형식이 잘못되었습니다: {stages}";
 
                 // Throws on a null string; an empty one gives an empty list.
-                foreach (var v in stages.Split(charList, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var token in stages.Split(separators, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    var hyphenIndex = v.IndexOf('-');
+                    var hyphenIndex = token.IndexOf('-');
 
                     if (hyphenIndex != -1)
                     {
                         // A range whose start is above its end adds nothing. A leading minus sign
                         // is read as the range separator, so negative ids fail to parse.
-                        if (int.TryParse(v.Substring(0, hyphenIndex), out int start) && int.TryParse(v.Substring(hyphenIndex + 1), out int last))
+                        if (int.TryParse(token.Substring(0, hyphenIndex), out int start) && int.TryParse(token.Substring(hyphenIndex + 1), out int last))
                         {
-                            for (var t = start; t <= last; ++t)
-                                result.Add(t);
+                            for (var stageId = start; stageId <= last; ++stageId)
+                                result.Add(stageId);
                         }
                         else
                             throw new InvalidOperationException(errorMessage);
                     }
                     else
                     {
-                        if (int.TryParse(v, out int temp))
-                            result.Add(temp);
+                        if (int.TryParse(token, out int stageId))
+                            result.Add(stageId);
                         else
                             throw new InvalidOperationException(errorMessage);
                     }
