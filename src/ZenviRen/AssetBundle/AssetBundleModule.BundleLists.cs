@@ -133,9 +133,9 @@ namespace ZenviRen.AssetBundle
             {
                 // Parsed against the local bundle root, so each entry's full path points to where
                 // the bundle would be stored after download.
-                DLCMetaFile localBundleFile = new DLCMetaFile(new DLCDef { Path = AssetBundleModule.LocalBundleFullPath });
-                localBundleFile.Parse(loadRequest.UTF8StringData);
-                foreach (var f in localBundleFile.Files)
+                DLCMetaFile serverBundleFile = new DLCMetaFile(new DLCDef { Path = AssetBundleModule.LocalBundleFullPath });
+                serverBundleFile.Parse(loadRequest.UTF8StringData);
+                foreach (var f in serverBundleFile.Files)
                 {
                     // Server entries are not checked on disk; they describe what should exist, not
                     // what does.
@@ -211,9 +211,9 @@ namespace ZenviRen.AssetBundle
                 {
                     // Entries resolve against the local bundle root even though the text comes
                     // from the package list path.
-                    DLCMetaFile localBundleFile = new DLCMetaFile(new DLCDef { Path = AssetBundleModule.LocalBundleFullPath });
-                    localBundleFile.Parse(bundleListText);
-                    foreach (var f in localBundleFile.Files)
+                    DLCMetaFile serverBundleFile = new DLCMetaFile(new DLCDef { Path = AssetBundleModule.LocalBundleFullPath });
+                    serverBundleFile.Parse(bundleListText);
+                    foreach (var f in serverBundleFile.Files)
                     {
                         if (UnityEngine.Application.platform == RuntimePlatform.Android)
                         {
