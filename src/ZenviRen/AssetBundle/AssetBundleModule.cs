@@ -455,8 +455,7 @@ namespace ZenviRen.AssetBundle
 						needToCopyFiles.Add(new KeyValuePair<string, string>(path, appContent.Path));
 						needToCopySize += appContent.Size;
 
-						var cloneContent = serverContent;
-						bundleFiles.Add(path, new BundleFile() { Valid = true, Level = GetBundleLevelFromPath(path), Content = cloneContent });
+						bundleFiles.Add(path, new BundleFile() { Valid = true, Level = GetBundleLevelFromPath(path), Content = serverContent });
 
 						continue;
 					}
