@@ -261,9 +261,7 @@ namespace ZenviRen.AssetBundle
             var hqBundleName = BundleNameOfHQCardData(cardName);
             // Error logging is off because a missing high quality asset is expected and the caller
             // falls back.
-            var character = LoadAsset<T>(hqBundleName, HQCardAssetPrefix + assetName, false);
-
-            return character;
+            return LoadAsset<T>(hqBundleName, HQCardAssetPrefix + assetName, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -275,9 +273,7 @@ namespace ZenviRen.AssetBundle
             }
             
             var bundleName = BundleNameOfCardData(cardName);
-            var character = LoadAsset<T>(bundleName, assetName, false);
-
-            return character;
+            return LoadAsset<T>(bundleName, assetName, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
