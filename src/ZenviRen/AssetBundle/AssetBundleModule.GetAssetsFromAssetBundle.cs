@@ -27,17 +27,17 @@ namespace ZenviRen.AssetBundle
 
             T[] value = null;
 
-            Bundle job;
-            if(bundles.TryGetValue(bundleName, out job))
+            Bundle bundle;
+            if(bundles.TryGetValue(bundleName, out bundle))
             {
                 // The bundle's async load must be settled before its AssetBundle is used, so an
-                // unsettled job is forced to finish here.
-                if(!job.IsSettled)
+                // unsettled bundle is forced to finish here.
+                if(!bundle.IsSettled)
                 {
                     SettleAssetBundle(bundleName);
                 }
             
-                AssetBundleRequest request = job.AssetBundle.LoadAllAssetsAsync<T>();
+                AssetBundleRequest request = bundle.AssetBundle.LoadAllAssetsAsync<T>();
 
                 yield return (ChoreReturn<T[]>)ChoreReturn.Control(WaitFor.Async(request));
 
