@@ -190,7 +190,7 @@ namespace ZenviRen.AssetBundle
                 //일단 번들 루프 돌면서, 로딩이 완료 된 것을 제거하고, 프로그래스 진행 상태를 보여줄 것.
                 foreach (KeyValuePair<string, AssetBundleCreateRequest> pair in asyncRequestMap)
                 {
-                    string duplicatedID = pair.Key;
+                    string bundleName = pair.Key;
                     AssetBundleCreateRequest request = pair.Value;
 
                     //아래의 로딩 진행도를 체크하는 과정에서, false의 상태가 포착된 것은 아직 로딩이 완료되지 않은 상태이므로 스킵.
@@ -199,10 +199,10 @@ namespace ZenviRen.AssetBundle
 
                     // Each bundle gets its AssetBundle and asset names only once its request is
                     // done; a request that yields no bundle still stores null here.
-                    bundles[duplicatedID].AssetBundle = request.assetBundle;
+                    bundles[bundleName].AssetBundle = request.assetBundle;
 
-                    bundles[duplicatedID].UpdateAssetNames();
-                    removedKeys.Add(duplicatedID);
+                    bundles[bundleName].UpdateAssetNames();
+                    removedKeys.Add(bundleName);
                 }
 
                 foreach (string key in removedKeys)
