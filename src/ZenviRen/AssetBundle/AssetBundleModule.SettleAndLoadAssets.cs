@@ -71,9 +71,9 @@ namespace ZenviRen.AssetBundle
 			{
 				// Dependencies are settled before the bundle itself, so their AssetBundles are
 				// already loaded when the bundle's own load resolves references to them.
-				foreach (var uDependent in bundle.AllDependencyList)
+				foreach (var dependencyName in bundle.AllDependencyList)
 				{
-					this.bundles[uDependent].Settle();
+					this.bundles[dependencyName].Settle();
 				}
 
 				bundle.Settle();
@@ -95,9 +95,9 @@ namespace ZenviRen.AssetBundle
 				// fall to zero and be unloaded while they still use it.
 				int unsettleCount = force ? bundle.ReferenceCount : 1;
 
-				foreach (var uDependent in bundle.AllDependencyList)
+				foreach (var dependencyName in bundle.AllDependencyList)
 				{
-					this.bundles[uDependent].Unsettle(unsettleCount);
+					this.bundles[dependencyName].Unsettle(unsettleCount);
 				}
 
 				// The bundle is released after its dependencies, which reverses the settle order.
@@ -243,8 +243,8 @@ namespace ZenviRen.AssetBundle
 			{
                 if(!bundle.IsSettled)
                 {
-                    foreach (var uDependent in bundle.AllDependencyList)
-                        yield return ChoreReturn.Wait(this.bundles[uDependent].SettleAsync());
+                    foreach (var dependencyName in bundle.AllDependencyList)
+                        yield return ChoreReturn.Wait(this.bundles[dependencyName].SettleAsync());
 				    yield return ChoreReturn.Wait(bundle.SettleAsync());
                 }
 
@@ -328,8 +328,8 @@ namespace ZenviRen.AssetBundle
 			{
                 if (!bundle.IsSettled)
                 {
-                    foreach (var uDependent in bundle.AllDependencyList)
-                        yield return ChoreReturn.Wait(this.bundles[uDependent].SettleAsync());
+                    foreach (var dependencyName in bundle.AllDependencyList)
+                        yield return ChoreReturn.Wait(this.bundles[dependencyName].SettleAsync());
 					yield return ChoreReturn.Wait(bundle.SettleAsync());
                 }
 
@@ -444,27 +444,27 @@ namespace ZenviRen.AssetBundle
 		}
 
         [MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private bool IsAssetInBundle(string bundleName_, string assetName_)
+        private bool IsAssetInBundle(string bundleName, string assetName)
 		{
-			if (!this.IsAssetBundleExists(bundleName_))
+			if (!this.IsAssetBundleExists(bundleName))
 				return false;
 
-			if (!this.bundles.TryGetValue(bundleName_, out Bundle bundle))
+			if (!this.bundles.TryGetValue(bundleName, out Bundle bundle))
 				return false;
 
 			if (!bundle.File.Valid)
 				return false;
 
 			if (!bundle.IsSettled)
-				this.SettleAssetBundle(bundleName_);
+				this.SettleAssetBundle(bundleName);
 
 			if (bundle.AssetBundle == null)
 				return false;
 
-			if (assetName_.IsNullOrEmpty())
+			if (assetName.IsNullOrEmpty())
 				return false;
 
-			return bundle.AssetNames.Contains(assetName_);
+			return bundle.AssetNames.Contains(assetName);
 		}
 
 		public class BundleFile // downloaded bundles
@@ -506,7 +506,7 @@ namespace ZenviRen.AssetBundle
             public void UpdateAssetNames()
 			{
 				// Names are stored as the lower-case file name with no folder or extension. For
-				// example, "Assets/UI/Icon.png" becomes "icon". IsAssetInBundle matches assetName_
+				// example, "Assets/UI/Icon.png" becomes "icon". IsAssetInBundle matches assetName
 				// against these names exactly, so callers must pass the same lower-case form.
 				AssetNames.Clear();
 
