@@ -20,8 +20,7 @@ namespace ZenviRen.AssetBundle
         /// </summary>
         public CardOffsetSetterData GetOffsetData(string cardName)
         {
-            string _cardName = cardName;
-            CardOffsetSetterData data = dataArray.FirstOrDefault(data => data.CardName == _cardName);
+            CardOffsetSetterData data = dataArray.FirstOrDefault(data => data.CardName == cardName);
 
             // The fallback entry is not added to the array, so changes to it are lost.
             return data ?? new CardOffsetSetterData();
@@ -29,9 +28,8 @@ namespace ZenviRen.AssetBundle
 
         public CardOffsetSetterData GetOffsetDataByCardAssetBundleName(string cardAssetBundleName)
         {
-            string _cardAssetBundleName = cardAssetBundleName;
             CardOffsetSetterData data = dataArray.FirstOrDefault(
-                data => data.CardAssetBundleName == _cardAssetBundleName);
+                data => data.CardAssetBundleName == cardAssetBundleName);
 
             return data ?? new CardOffsetSetterData();
         }
