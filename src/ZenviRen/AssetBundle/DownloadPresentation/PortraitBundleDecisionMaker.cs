@@ -65,11 +65,9 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
         {
             var candidates = validAssetBundleNames.Intersect(portrait.WhiteList.SelectedCardAssetBundleNames);
 
-            var exceptedCandidates = candidates.Except(ListWithoutCurrentlyShown());
+            var exceptedCandidates = candidates.Except(CurrentlyShownCardBundleNames());
 
-            var isNotCorrect = !exceptedCandidates.Any();
-
-            if (isNotCorrect)
+            if (!exceptedCandidates.Any())
             {
                 exceptedCandidates = candidates.Except(new[]
                 {
@@ -82,9 +80,9 @@ namespace ZenviRen.AssetBundle.DownloadPresentation
             return exceptedCandidates.Any() ? exceptedCandidates : candidates;
         }
 
-        IEnumerable<string> ListWithoutCurrentlyShown()
+        IEnumerable<string> CurrentlyShownCardBundleNames()
         {
-            return portraits.Select(process => CurrentlyShownCardBundleNameOf(process));
+            return portraits.Select(portrait => CurrentlyShownCardBundleNameOf(portrait));
         }
 
         string CurrentlyShownCardBundleNameOf(SwappablePortrait portrait)
