@@ -98,13 +98,13 @@ namespace ZenviRen.Data
 
 		public void Save()
 		{
-			JsonSerializerSettings sett = new JsonSerializerSettings();
-			sett.Formatting = Formatting.Indented;
+			JsonSerializerSettings settings = new JsonSerializerSettings();
+			settings.Formatting = Formatting.Indented;
 			// Sections left null are omitted from the file rather than written as null.
-			sett.NullValueHandling = NullValueHandling.Ignore;
+			settings.NullValueHandling = NullValueHandling.Ignore;
 			// Colors go through a dedicated converter so they round-trip with the loader.
-			sett.Converters.Add(new ColorJsonConverter());
-			var text = JsonConvert.SerializeObject(Data, sett);
+			settings.Converters.Add(new ColorJsonConverter());
+			var text = JsonConvert.SerializeObject(Data, settings);
 			ResourcesEx.SaveTextFile(dataHddPath, text);
 		}
 
