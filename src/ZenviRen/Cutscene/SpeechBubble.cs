@@ -188,8 +188,8 @@ namespace ZenviRen.Cutscene
                 text.color = Color.black;
             var setting = FontSetting.GetTemplate(language);
             text.SetText(language, setting.FontEnum, setting.FontStyle, setting.FontSize, setting.LineSpacing);
-            var comp = text.GetOrAddComponent<TextAnimation>();
-            comp.SetDurationPerCharacter(durationPerCharacter);
+            var textAnimation = text.GetOrAddComponent<TextAnimation>();
+            textAnimation.SetDurationPerCharacter(durationPerCharacter);
             tokens = Tokenize(text.text);
             // Text made only of delimiters has no tokens, so the bubble shrinks to its minimum and
             // is left empty.
@@ -219,11 +219,11 @@ namespace ZenviRen.Cutscene
             {
                 while (str.Length >= desiredLength * 2)
                 {
-                    var num = str.Length - desiredLength;
-                    while (num - 1 > 0 && (char.IsNumber(str[num - 1]) || Array.IndexOf(CONTINUOUS_MARKS, str[num - 1]) != -1))
-                        num--;
-                    stack.Push(str.Substring(num));
-                    str = str.Remove(num);
+                    var cutIndex = str.Length - desiredLength;
+                    while (cutIndex - 1 > 0 && (char.IsNumber(str[cutIndex - 1]) || Array.IndexOf(CONTINUOUS_MARKS, str[cutIndex - 1]) != -1))
+                        cutIndex--;
+                    stack.Push(str.Substring(cutIndex));
+                    str = str.Remove(cutIndex);
                 }
                 stack.Push(str);
                 while (stack.Count > 0)
@@ -241,38 +241,38 @@ namespace ZenviRen.Cutscene
         private string[] Tokenize(string text_)
         {
             text_ = text_.Replace("\n", "\n" + '\u200B');
-            var array = text_.Split(DELIMITERS, StringSplitOptions.RemoveEmptyEntries);
+            var segments = text_.Split(DELIMITERS, StringSplitOptions.RemoveEmptyEntries);
             // Languages without word spacing are cut again: after each run of punctuation marks,
             // then into short chunks. A segment that ends in n punctuation marks uses a minimum
             // chunk length of n+2, and text with no punctuation uses 4.
             if (!LocalizationDataRepository.TargetLanguage.IsWordSpacingLanguage())
             {
-                var list = new List<string>(array.Length);
-                for (var i = 0; i < array.Length; i++)
+                var list = new List<string>(segments.Length);
+                for (var i = 0; i < segments.Length; i++)
                 {
-                    var text = array[i];
-                    var num2 = 4;
-                    var num = text.IndexOfAny(PUNCTUATION_MARKS);
-                    while (num != -1)
+                    var text = segments[i];
+                    var minChunkLength = 4;
+                    var punctuationIndex = text.IndexOfAny(PUNCTUATION_MARKS);
+                    while (punctuationIndex != -1)
                     {
-                        num2 = 3;
-                        while (num + 1 < text.Length && Array.IndexOf(PUNCTUATION_MARKS, text[num + 1]) != -1)
+                        minChunkLength = 3;
+                        while (punctuationIndex + 1 < text.Length && Array.IndexOf(PUNCTUATION_MARKS, text[punctuationIndex + 1]) != -1)
                         {
-                            num++;
-                            num2++;
+                            punctuationIndex++;
+                            minChunkLength++;
                         }
-                        list.AddRange(Split(text.Substring(0, num + 1), num2));
-                        text = text.Substring(num + 1);
-                        num = text.IndexOfAny(PUNCTUATION_MARKS);
+                        list.AddRange(Split(text.Substring(0, punctuationIndex + 1), minChunkLength));
+                        text = text.Substring(punctuationIndex + 1);
+                        punctuationIndex = text.IndexOfAny(PUNCTUATION_MARKS);
                     }
-                    list.AddRange(Split(text, num2));
+                    list.AddRange(Split(text, minChunkLength));
                 }
                 // Split pushes the empty string left when a segment ends exactly at punctuation,
                 // so empty tokens are removed here.
                 list.RemoveAll(StringExtMethod.IsNullOrEmpty);
                 return list.ToArray();
             }
-            return array;
+            return segments;
         }
 
         /// <summary>
@@ -298,22 +298,22 @@ namespace ZenviRen.Cutscene
                 var targetSize = DeltaSize;
                 var currentSize = Size;
                 var currentText = text.text;
-                var num = 1;
+                var maxLineCount = 1;
                 while (true)
                 {
                     Size += targetSize;
-                    var num2 = AdjustTextInternal(out newText, textInfo, num);
+                    var adjustResult = AdjustTextInternal(out newText, textInfo, maxLineCount);
                     // Too many lines for the current limit: the growth step is undone and one more
                     // line is allowed, so the same size is tried again with a looser limit.
-                    if (num2 == int.MaxValue)
+                    if (adjustResult == int.MaxValue)
                     {
                         Size -= targetSize;
-                        num++;
+                        maxLineCount++;
                     }
                     else
                     {
-                        num = 1;
-                        if (num2 == 0)
+                        maxLineCount = 1;
+                        if (adjustResult == 0)
                         {
                             text.CheckDefaultFont().text = newText;
                             return;
@@ -321,7 +321,7 @@ namespace ZenviRen.Cutscene
                         // Spare lines mean the box is too big. This size is kept as the fallback,
                         // and the step turns negative and smaller: 20% of DeltaSize.x wide and a
                         // tenth of the current y step tall.
-                        if (num2 < 0)
+                        if (adjustResult < 0)
                         {
                             currentSize = Size;
                             currentText = newText;
@@ -358,58 +358,58 @@ namespace ZenviRen.Cutscene
             // Any line whose characters don't fit the whole area can never fit, so it fails early
             // without wrapping tokens: lines that fit the height times the box width must reach
             // the estimated text width.
-            var num = (int)(text.rectTransform.sizeDelta.y / (textInfo.LineHeight + textInfo.Leading));
+            var fittingLineCount = (int)(text.rectTransform.sizeDelta.y / (textInfo.LineHeight + textInfo.Leading));
             newText = string.Empty;
-            if (num * text.rectTransform.sizeDelta.x < textInfo.EstimatedTextWidth)
+            if (fittingLineCount * text.rectTransform.sizeDelta.x < textInfo.EstimatedTextWidth)
                 return 1;
-            var num2 = 0;
-            var num3 = 0;
-            var num4 = 0f;
+            var charIndex = 0;
+            var lineCount = 0;
+            var lineWidth = 0f;
             var linkedList = new LinkedList<string>(tokens);
             while (linkedList.Count > 0)
             {
-                if (num3 > maxLineCount)
+                if (lineCount > maxLineCount)
                     return int.MaxValue;
                 var token = linkedList.First.Value;
-                var num5 = textInfo.GetWidth(num2, num2 + token.Length);
-                // The block of maxLineCount lines is centred vertically, so the top of line num3
-                // is half the block height minus num3 line pitches. With LineHeight 20, Leading 4
+                var tokenWidth = textInfo.GetWidth(charIndex, charIndex + token.Length);
+                // The block of maxLineCount lines is centred vertically, so the top of line lineCount
+                // is half the block height minus lineCount line pitches. With LineHeight 20, Leading 4
                 // and 3 lines, the block is 68 high and line 0 starts at 34, line 1 at 10.
                 var rectTop = maxLineCount * textInfo.LineHeight + (maxLineCount - 1) * textInfo.Leading;
                 rectTop *= 0.5f;
-                rectTop -= num3 * (textInfo.LineHeight + textInfo.Leading);
-                if (ValidateLineRect(rectTop, num4 + num5, textInfo.LineHeight))
+                rectTop -= lineCount * (textInfo.LineHeight + textInfo.Leading);
+                if (ValidateLineRect(rectTop, lineWidth + tokenWidth, textInfo.LineHeight))
                 {
                     newText = newText + token + textInfo.SpaceCharacter;
-                    num2 += token.Length;
+                    charIndex += token.Length;
                     if (token.EndsWith("\n"))
                     {
-                        num3++;
-                        num4 = 0f;
+                        lineCount++;
+                        lineWidth = 0f;
                     }
                     else
-                        num4 += num5 + textInfo.SpaceWidth;
+                        lineWidth += tokenWidth + textInfo.SpaceWidth;
                     linkedList.RemoveFirst();
                     continue;
                 }
-                var text2 = token.Replace("\n", string.Empty);
-                var num6 = Hyphenate(text2);
-                if (num6 != -1)
+                var bareToken = token.Replace("\n", string.Empty);
+                var hyphenIndex = Hyphenate(bareToken);
+                if (hyphenIndex != -1)
                 {
-                    var num7 = textInfo.GetWidth(num2, num2 + num6);
+                    var hyphenatedWidth = textInfo.GetWidth(charIndex, charIndex + hyphenIndex);
                     var rectTop2 = maxLineCount * textInfo.LineHeight + (maxLineCount - 1) * textInfo.Leading;
                     rectTop2 *= 0.5f;
-                    rectTop2 -= num3 * (textInfo.LineHeight + textInfo.Leading);
-                    if (ValidateLineRect(rectTop2, num4 + num7, textInfo.LineHeight))
+                    rectTop2 -= lineCount * (textInfo.LineHeight + textInfo.Leading);
+                    if (ValidateLineRect(rectTop2, lineWidth + hyphenatedWidth, textInfo.LineHeight))
                     {
                         // Only the part before the first hyphenation point is placed, with a
                         // hyphen and a break. The rest stays at the head of the list and is
                         // wrapped like a new token.
-                        newText = newText + token.Substring(0, num6) + "-\n";
-                        num2 += num6;
-                        linkedList.First.Value = token.Substring(num6);
-                        num3++;
-                        num4 = 0f;
+                        newText = newText + token.Substring(0, hyphenIndex) + "-\n";
+                        charIndex += hyphenIndex;
+                        linkedList.First.Value = token.Substring(hyphenIndex);
+                        lineCount++;
+                        lineWidth = 0f;
                         continue;
                     }
                 }
@@ -419,8 +419,8 @@ namespace ZenviRen.Cutscene
                 if (!newText.IsNullOrEmpty() && !newText.EndsWith("\n"))
                 {
                     newText = newText.Substring(0, newText.Length - 1) + '\n';
-                    num3++;
-                    num4 = 0f;
+                    lineCount++;
+                    lineWidth = 0f;
                 }
                 else
                 {
@@ -432,14 +432,13 @@ namespace ZenviRen.Cutscene
             if (newText.Length > 0 && newText[newText.Length - 1] == textInfo.SpaceCharacter)
             {
                 newText = newText.Remove(newText.Length - 1);
-                num3++;
+                lineCount++;
             }
-            if (num3 > maxLineCount)
+            if (lineCount > maxLineCount)
                 return int.MaxValue;
-            if (num3 == num)
+            if (lineCount == fittingLineCount)
                 return 0;
-            var num8 = num - num3;
-            return -num8;
+            return -(fittingLineCount - lineCount);
         }
 
         /// <summary>
@@ -470,10 +469,10 @@ namespace ZenviRen.Cutscene
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsInbound(Vector2 localPosition)
         {
-            var num = localPosition.x / Size.x + 0.5f;
-            var num2 = localPosition.y / Size.y + 0.5f;
-            var x = num * TextureSize.x;
-            var y = num2 * TextureSize.y;
+            var normalizedX = localPosition.x / Size.x + 0.5f;
+            var normalizedY = localPosition.y / Size.y + 0.5f;
+            var x = normalizedX * TextureSize.x;
+            var y = normalizedY * TextureSize.y;
             var pixel = bubbleTexture.GetPixel((int)x, (int)y);
             return pixel.a > 0.5f;
         }
@@ -485,16 +484,16 @@ namespace ZenviRen.Cutscene
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ValidateLineRect(float rectTop, float rectWidth, float rectHeight)
         {
-            var array = new[]
+            var corners = new[]
                 {
                     new Vector2(-rectWidth/2f, rectTop),					//! 왼쪽 위
                     new Vector2(-rectWidth/2f, rectTop - rectHeight),		//! 왼쪽 아래
                     new Vector2(+rectWidth/2f, rectTop),					//! 오른쪽 위
                     new Vector2(+rectWidth/2f, rectTop - rectHeight),		//! 오른쪽 아래
                 };
-            foreach (var vector in array)
+            foreach (var corner in corners)
             {
-                if (!IsInbound(vector))
+                if (!IsInbound(corner))
                     return false;
             }
             return true;
@@ -510,11 +509,11 @@ namespace ZenviRen.Cutscene
         {
             tailImage.rectTransform.anchoredPosition = Vector2.zero;
             tailImage.rectTransform.localRotation = Quaternion.identity;
-            Vector2 vector = MainCamera.WorldToScreenPointAndResolveIfReversed(targetPosition);
-            Vector2 vector2 = MainCamera.WorldToScreenPointAndResolveIfReversed(tailImage.rectTransform.position);
-            var vector3 = vector - vector2;
-            var magnitude = vector3.magnitude;
-            Vector3 normalized = vector3.normalized;
+            Vector2 targetScreenPoint = MainCamera.WorldToScreenPointAndResolveIfReversed(targetPosition);
+            Vector2 tailScreenPoint = MainCamera.WorldToScreenPointAndResolveIfReversed(tailImage.rectTransform.position);
+            var toTarget = targetScreenPoint - tailScreenPoint;
+            var magnitude = toTarget.magnitude;
+            Vector3 normalized = toTarget.normalized;
             // A target at the tail's own screen point gives no direction, so the tail is hidden.
             if (normalized == Vector3.zero)
             {
@@ -523,48 +522,46 @@ namespace ZenviRen.Cutscene
             }
             tailImage.SetActive(true);
             tailImage.SetNativeSize();
-            var vector4 = Vector3.up * -1f;
-            tailImage.rectTransform.localRotation = Quaternion.FromToRotation(vector4, normalized);
-            var array = new Vector3[4];
-            tailImage.rectTransform.GetWorldCorners(array);
-            array[1] = transform.InverseTransformPoint(array[1]);
-            array[2] = transform.InverseTransformPoint(array[2]);
+            tailImage.rectTransform.localRotation = Quaternion.FromToRotation(Vector3.up * -1f, normalized);
+            var corners = new Vector3[4];
+            tailImage.rectTransform.GetWorldCorners(corners);
+            corners[1] = transform.InverseTransformPoint(corners[1]);
+            corners[2] = transform.InverseTransformPoint(corners[2]);
             var height = tailImage.sprite.rect.height;
-            var num = height / 6f;
-            var num2 = 0;
-            var magnitude2 = Size.magnitude;
-            var magnitude3 = magnitude2 / 2f;
+            var step = height / 6f;
+            var stepCount = 0;
+            var halfDiagonal = Size.magnitude / 2f;
             while (true)
             {
-                if (num2 * num > magnitude3)
+                if (stepCount * step > halfDiagonal)
                 {
                     Debug.LogError("무한 루프 감지: 말풍선 꼬리를 초기화 할 수 없습니다.");
                     break;
                 }
-                if (!IsInbound(array[1] + normalized * num * (num2 + 1)) || !IsInbound(array[2] + normalized * num * (num2 + 1)))
+                if (!IsInbound(corners[1] + normalized * step * (stepCount + 1)) || !IsInbound(corners[2] + normalized * step * (stepCount + 1)))
                     break;
-                num2++;
+                stepCount++;
             }
-            var num3 = num * num2;
-            var num4 = num3 + height;
+            var slide = step * stepCount;
+            var tailReach = slide + height;
             // When the target is nearer than the extended tail, the tail is pulled back and cut
             // with fillAmount so its tip stops at the target. With height 60, slide 30 and
             // distance 50, the tail moves back to 10 and the fill becomes 70/60.
-            if (magnitude < num4)
+            if (magnitude < tailReach)
             {
-                num3 -= num4 - magnitude;
-                tailImage.fillAmount = (height + num3) / height;
+                slide -= tailReach - magnitude;
+                tailImage.fillAmount = (height + slide) / height;
             }
-            var num5 = height * (1f - tailImage.rectTransform.pivot.y);
-            tailImage.rectTransform.anchoredPosition = normalized * (num3 - num5);
+            var pivotOffset = height * (1f - tailImage.rectTransform.pivot.y);
+            tailImage.rectTransform.anchoredPosition = normalized * (slide - pivotOffset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CompleteTextAnimation()
         {
-            var component = text.GetComponent<TextAnimation>();
-            if (component != null)
-                component.Complete();
+            var textAnimation = text.GetComponent<TextAnimation>();
+            if (textAnimation != null)
+                textAnimation.Complete();
         }
 
         /// <summary>
@@ -582,8 +579,8 @@ namespace ZenviRen.Cutscene
             tween.OnComplete(CutsceneController.DecreasePlayingShotCount);
             ActiveTweenPool.Instance.Add(transform.GetHashCode(), tween);
             CutsceneController.IncreasePlayingShotCount();
-            var comp = text.GetOrAddComponent<TextAnimation>();
-            comp.Play(CutsceneController.DecreasePlayingShotCount);
+            var textAnimation = text.GetOrAddComponent<TextAnimation>();
+            textAnimation.Play(CutsceneController.DecreasePlayingShotCount);
             if (hasSound)
                 SoundModule.PlaySoundGroup("UI_Dialogue");
         }
@@ -596,8 +593,8 @@ namespace ZenviRen.Cutscene
             transform.localScale = new Vector3(0f, 0f, 1f);
             var tween = transform.DOScale(1f, duration).SetEase(ease);
             ActiveTweenPool.Instance.Add(transform.GetHashCode(), tween);
-            var comp = text.GetOrAddComponent<TextAnimation>();
-            comp.Play();
+            var textAnimation = text.GetOrAddComponent<TextAnimation>();
+            textAnimation.Play();
             
             if (hasSound)
                 SoundModule.PlaySoundGroup("UI_Dialogue");
@@ -629,8 +626,8 @@ namespace ZenviRen.Cutscene
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SkipTextAnimation()
         {
-            var comp = text.GetOrAddComponent<TextAnimation>();
-            comp.Skip();
+            var textAnimation = text.GetOrAddComponent<TextAnimation>();
+            textAnimation.Skip();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -639,22 +636,22 @@ namespace ZenviRen.Cutscene
             SoundModule.PlaySoundGroup("UI_Dialogue");
             var duration = CutsceneDataRepository.PresentationData.SpeechBubbleScaleDuration;
             var ease = CutsceneDataRepository.PresentationData.SpeechBubbleScaleUpEase;
-            var ease2 = CutsceneDataRepository.PresentationData.SpeechBubbleScaleDownEase;
+            var scaleDownEase = CutsceneDataRepository.PresentationData.SpeechBubbleScaleDownEase;
             var tweens = DOTween.Sequence();
             transform.localScale = Vector3.zero;
-            var desc = transform.DOScale(1f, duration).SetEase(ease);
-            tweens.Append(desc);
-            var comp = text.GetOrAddComponent<TextAnimation>();
-            comp.Play();
+            var scaleUp = transform.DOScale(1f, duration).SetEase(ease);
+            tweens.Append(scaleUp);
+            var textAnimation = text.GetOrAddComponent<TextAnimation>();
+            textAnimation.Play();
             
             // A negative hold leaves the bubble on screen. Otherwise it scales down after the hold
             // and destroys itself.
             if (holdDuration >= 0f)
             {
                 tweens.AppendIntervalFix(holdDuration);
-                var desc2 = transform.DOScale(Vector3.zero, duration).SetEase(ease2);
-                desc2.OnComplete(() => { Destroy(gameObject); });
-                tweens.Append(desc2);
+                var scaleDown = transform.DOScale(Vector3.zero, duration).SetEase(scaleDownEase);
+                scaleDown.OnComplete(() => { Destroy(gameObject); });
+                tweens.Append(scaleDown);
             }
             ActiveTweenPool.Instance.Add(transform.GetHashCode(), tweens);
         }
@@ -716,15 +713,15 @@ namespace ZenviRen.Cutscene
             var main = Camera.main;
             if (main == null)
                 main = Camera.allCameras[0];
-            var vector = main.WorldToViewportPoint(wordTo);
-            vector -= new Vector3(0.5f, 0.5f);
+            var viewportPoint = main.WorldToViewportPoint(wordTo);
+            viewportPoint -= new Vector3(0.5f, 0.5f);
             float holdDuration;
             SpeechBubbleType type;
             ParseAndTrimOption(ref speech, out type, out holdDuration);
             var speechBubbleOffset = PresentationDataRepository.Data.Common.SpeechBubbleOffset;
-            var vector2 = -new Vector2(Mathf.Sign(vector.x), Mathf.Sign(vector.y));
+            var direction = -new Vector2(Mathf.Sign(viewportPoint.x), Mathf.Sign(viewportPoint.y));
             var speechBubble = Object.Instantiate(original, parent);
-            speechBubble.transform.localPosition = Vector2.Scale(vector2, speechBubbleOffset);
+            speechBubble.transform.localPosition = Vector2.Scale(direction, speechBubbleOffset);
             speechBubble.transform.localRotation = Quaternion.identity;
             speechBubble.transform.localScale = Vector3.one;
             speechBubble.Initialize(type, cardName, speech, wordTo);
@@ -746,25 +743,25 @@ namespace ZenviRen.Cutscene
         {
             type = SpeechBubbleType.Auto;
             holdDuration = 2f;
-            var num = speech.IndexOf('[') + 1;
-            var num2 = speech.IndexOf(']');
+            var optionStart = speech.IndexOf('[') + 1;
+            var optionEnd = speech.IndexOf(']');
             // Applies only when a '[' comes before the first ']' and the brackets are not empty.
-            if (num < num2 && num > 0)
+            if (optionStart < optionEnd && optionStart > 0)
             {
-                var text = speech.Substring(num, num2 - num);
-                var array = Array.FindAll(Regex.Split(text, "[，？！、。・,?!]|(?<!\\d)[．.]|[．.](?!\\d)"), s => s.Length > 0);
-                for (var i = 0; i < array.Length; i++)
+                var text = speech.Substring(optionStart, optionEnd - optionStart);
+                var options = Array.FindAll(Regex.Split(text, "[，？！、。・,?!]|(?<!\\d)[．.]|[．.](?!\\d)"), s => s.Length > 0);
+                for (var i = 0; i < options.Length; i++)
                 {
-                    var text2 = array[i];
+                    var option = options[i];
                     float parsedDuration;
-                    if (float.TryParse(text2, out parsedDuration))
+                    if (float.TryParse(option, out parsedDuration))
                         holdDuration = parsedDuration;
                     else
                     {
-                        type = EnumEx.Parse<SpeechBubbleType>(text2, false);
+                        type = EnumEx.Parse<SpeechBubbleType>(option, false);
                     }
                 }
-                speech = speech.Substring(num2 + 1);
+                speech = speech.Substring(optionEnd + 1);
             }
         }
 
@@ -808,10 +805,10 @@ namespace ZenviRen.Cutscene
             [MethodImpl(MethodImplOptions.NoInlining)]
             public float GetWidth(int begin, int end)
             {
-                var num = 0f;
+                var width = 0f;
                 for (var i = begin; i < end; i++)
-                    num += characterWidths[i];
-                return num;
+                    width += characterWidths[i];
+                return width;
             }
 
             public float EstimatedTextWidth
