@@ -143,61 +143,61 @@ namespace ZenviRen.Cutscene
 
 		void GeneratePlanePositions(out Vector3[] positions, Vector3 origin, Vector3 unitVector, int vertexPerEdge)
 		{
-			int num = vertexPerEdge * vertexPerEdge;
-			positions = new Vector3[num];
+			int vertexCount = vertexPerEdge * vertexPerEdge;
+			positions = new Vector3[vertexCount];
 			for (int j = 0; j < vertexPerEdge; j++)
 			{
 				for (int k = 0; k < vertexPerEdge; k++)
 				{
-					int num2 = k + vertexPerEdge * j;
+					int index = k + vertexPerEdge * j;
 					float x = origin.x + (float)k * unitVector.x;
 					float y = origin.y + (float)j * unitVector.y;
 					// Projecting onto the step vector: with an in-plane step (zero z) this is
 					// always 0, so the grid starts flat.
 					float z = Vector3.Project(new Vector3(x, y, 0f), unitVector).z;
-					positions[num2] = new Vector3(x, y, z);
+					positions[index] = new Vector3(x, y, z);
 				}
 			}
 		}
 
 		void GeneratePlaneUVs(out Vector2[] uvs, Vector3 unitVector, int vertexPerEdge)
 		{
-			int num = vertexPerEdge * vertexPerEdge;
-			uvs = new Vector2[num];
+			int vertexCount = vertexPerEdge * vertexPerEdge;
+			uvs = new Vector2[vertexCount];
 			for (int j = 0; j < vertexPerEdge; j++)
 			{
 				// UVs run from 0 to 1 across each edge regardless of the page's size.
-				float num2 = (float)j / (float)(vertexPerEdge - 1);
+				float v = (float)j / (float)(vertexPerEdge - 1);
 				for (int k = 0; k < vertexPerEdge; k++)
 				{
-					float num3 = (float)k / (float)(vertexPerEdge - 1);
-					int num4 = k + vertexPerEdge * j;
-					uvs[num4] = new Vector2(num3, num2);
+					float u = (float)k / (float)(vertexPerEdge - 1);
+					int index = k + vertexPerEdge * j;
+					uvs[index] = new Vector2(u, v);
 				}
 			}
 		}
 
 		void GeneratePlaneIndices(out int[] indices, int vertexPerEdge)
 		{
-			int num = (vertexPerEdge - 1) * (vertexPerEdge - 1) * 6;
-			indices = new int[num];
+			int indexCount = (vertexPerEdge - 1) * (vertexPerEdge - 1) * 6;
+			indices = new int[indexCount];
 			for (int j = 0; j < vertexPerEdge - 1; j++)
 			{
 				for (int k = 0; k < vertexPerEdge - 1; k++)
 				{
-					int num2 = k + vertexPerEdge * j;
-					int num3 = num2 + 1;
-					int num4 = k + vertexPerEdge * (j + 1);
-					int num5 = num4 + 1;
+					int bottomLeft = k + vertexPerEdge * j;
+					int bottomRight = bottomLeft + 1;
+					int topLeft = k + vertexPerEdge * (j + 1);
+					int topRight = topLeft + 1;
 					// Six indices per cell, cells numbered row-major over (VertexPerEdge - 1)
 					// cells per row.
-					int num6 = (k + j * (vertexPerEdge - 1)) * 6;
-					indices[num6] = num2;
-					indices[num6 + 1] = num4;
-					indices[num6 + 2] = num5;
-					indices[num6 + 3] = num5;
-					indices[num6 + 4] = num3;
-					indices[num6 + 5] = num2;
+					int cellStart = (k + j * (vertexPerEdge - 1)) * 6;
+					indices[cellStart] = bottomLeft;
+					indices[cellStart + 1] = topLeft;
+					indices[cellStart + 2] = topRight;
+					indices[cellStart + 3] = topRight;
+					indices[cellStart + 4] = bottomRight;
+					indices[cellStart + 5] = bottomLeft;
 				}
 			}
 		}
