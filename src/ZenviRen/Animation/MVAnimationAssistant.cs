@@ -28,7 +28,7 @@ public partial class MVAnimationAssistant : MonoBehaviour
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void PrintMessageFilter()
 	{
-		Debug.Log((object)("FullPath: " + transform.GetFullName() + " / MessageFilter: " + messageFilter));
+		Debug.Log("FullPath: " + transform.GetFullName() + " / MessageFilter: " + messageFilter);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -64,27 +64,25 @@ public partial class MVAnimationAssistant : MonoBehaviour
 			{
 				// Events at 0 and at the clip's length report every clip's start and end;
 				// DontRequireReceiver allows a missing handler.
-				AnimationEvent animationEvent = new AnimationEvent
+				AnimationEvent beginEvent = new AnimationEvent
 				{
 					time = 0f,
 					functionName = "OnBegin",
 					messageOptions = SendMessageOptions.DontRequireReceiver
 				};
-				AnimationEvent item = animationEvent;
-				AnimationEvent animationEvent2 = new AnimationEvent
+				AnimationEvent endEvent = new AnimationEvent
 				{
 					time = animationClip.length,
 					functionName = "OnEnd",
 					messageOptions = SendMessageOptions.DontRequireReceiver
 				};
-				AnimationEvent item2 = animationEvent2;
 				if (!HasEvent(animationClip, "OnBegin"))
 				{
-					animationClip.AddEvent(item);
+					animationClip.AddEvent(beginEvent);
 				}
 				if (!HasEvent(animationClip, "OnEnd"))
 				{
-					animationClip.AddEvent(item2);
+					animationClip.AddEvent(endEvent);
 				}
 			}
 		}
@@ -106,18 +104,18 @@ public partial class MVAnimationAssistant : MonoBehaviour
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private string BuildMessageFilter()
 	{
-		string value = "/";
+		string separator = "/";
 		StringBuilder stringBuilder = new StringBuilder();
 		stringBuilder.Append(base.gameObject.name);
-		GameObject gameObject = gameObj;
+		GameObject current = gameObj;
 		// Prefixes each parent's name and a slash up to the root: "Card" under "Board" under
 		// "Root" gives "Root/Board/Card".
-		while (gameObject.transform.parent != null)
+		while (current.transform.parent != null)
 		{
-			string value2 = gameObject.transform.parent.gameObject.name;
-			stringBuilder.Insert(0, value2);
-			stringBuilder.Insert(value2.Length, value);
-			gameObject = gameObject.transform.parent.gameObject;
+			string parentName = current.transform.parent.gameObject.name;
+			stringBuilder.Insert(0, parentName);
+			stringBuilder.Insert(parentName.Length, separator);
+			current = current.transform.parent.gameObject;
 		}
 		return stringBuilder.ToString();
 	}
