@@ -105,10 +105,10 @@ namespace ZenviRen.Cutscene
         {
             // Both shaders must load for PageCurl to be kept; either one missing causes the
             // fallback.
-            var man1 = BundleResources.Load<Shader>("Shaders/ComicsPageCurlShadow");
-            var man2 = BundleResources.Load<Shader>("Shaders/ComicsPageCurlEffect");
+            var shadowShader = BundleResources.Load<Shader>("Shaders/ComicsPageCurlShadow");
+            var effectShader = BundleResources.Load<Shader>("Shaders/ComicsPageCurlEffect");
 
-            return man1 != null && man2 != null;
+            return shadowShader != null && effectShader != null;
         }
 
         /// <summary>
