@@ -97,8 +97,7 @@ namespace ZenviRen.Cutscene
             takes.Add(new End());
             for (int i = 0; i < takes.Count - 1; ++i)
             {
-                var t1 = takes[i];
-                adjusted.Add(t1);
+                adjusted.Add(takes[i]);
             }
 
             // The closing End carries the dim flag. The End appended to the input list does not.
