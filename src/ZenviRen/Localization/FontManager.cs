@@ -269,11 +269,10 @@ namespace ZenviRen.Localization
             if (lang.GetValueOrDefault() != Language.English || fontPurpose != FontPurpose.Comics)
                 return text;
 
-            string text2 = text.Replace('I', 'i').Replace('\u2019', '\'');
+            string normalized = text.Replace('I', 'i').Replace('\u2019', '\'');
             string pattern = "(^[iI](()|([<].+[>]))[ '])|([>\\\"\\'\\(\\[\\{ \\t\\r\\n][iI](()|([<].+[>]))[ '\\t\\r\\n])";
             MatchEvaluator matchPattern = (Match m) => m.Value.ToUpperInvariant();
-            string result = Regex.Replace(text2, pattern, matchPattern);
-            return result;
+            return Regex.Replace(normalized, pattern, matchPattern);
         }
 
         /// <summary>
