@@ -730,7 +730,7 @@ namespace ZenviRen.DebugMenu
             // As Player1, my side runs the named AI and the opponent is disabled. Otherwise my
             // side is disabled and the opponent uses OpponentAIMode from config.
             var myAIMode = myPlayerNo == PlayerNo.Player1? AIMode.GamerCheckingBithmush : AIMode.Disable;
-            var oppoAIMode2 = myPlayerNo == PlayerNo.Player1 ? AIMode.Disable : oppoAIMode;
+            var opponentAIMode = myPlayerNo == PlayerNo.Player1 ? AIMode.Disable : oppoAIMode;
             var initParameter = new DuelSceneParameter();
             
             // Every array is ordered Player1 then Player2, matching the leaders and sample decks
@@ -742,8 +742,8 @@ namespace ZenviRen.DebugMenu
                 new int[] { leaderHp, leaderHp },
                 new DeckInfo[] { Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName1),
                  Data.DB.InitialDeckDataRepository.Get(ZenviRen.Data.InitialDeckDataRepository.SampleDeckName2) },
-                new AIMode[] { myAIMode, oppoAIMode2 },
-                new AIScore[] { Data.DB.AIDataRepository.GetAIScore(myAIMode), Data.DB.AIDataRepository.GetAIScore(oppoAIMode2) },
+                new AIMode[] { myAIMode, opponentAIMode },
+                new AIScore[] { Data.DB.AIDataRepository.GetAIScore(myAIMode), Data.DB.AIDataRepository.GetAIScore(opponentAIMode) },
                 0, new[] { 1, 1 }, 2 // no AI penalty; 1 resource each and 2 on the field, as DuelFactory starts its PVE duels
             );
             DuelFactory.InitDuel(param, initParameter);
