@@ -508,9 +508,7 @@ namespace ZenviRen.Sound
                 return null;
             }
 
-            var component = creator.GetComponent<DynamicSoundGroupCreator>();
-
-            return component;
+            return creator.GetComponent<DynamicSoundGroupCreator>();
         }
 
         /// <summary>
@@ -1706,8 +1704,8 @@ namespace ZenviRen.Sound
 
                 // With SpeakerAngle at 30, the direction is (0.5, 0, 0.866) and Left is (-0.5, 0,
                 // 0.866).
-                var vector = AngleToVector(angle);
-                var normalized = vector.normalized;
+                var direction = AngleToVector(angle);
+                var normalized = direction.normalized;
                 var reflected = new Vector3(-normalized.x, 0f, normalized.z);
 
                 switch (lane)
@@ -1786,8 +1784,8 @@ namespace ZenviRen.Sound
 
                 var angle = SpeakerAngle;
 
-                var vector = AngleToVector(angle);
-                var normalized = vector.normalized;
+                var direction = AngleToVector(angle);
+                var normalized = direction.normalized;
                 var reflected = new Vector3(-normalized.x, 0f, normalized.z);
                 
                 switch (lane)
