@@ -153,12 +153,12 @@ namespace ZenviRen.CardLevelUpScene
                         userActivityPointProgressBar.Value = 0;
                         // This ratio is not capped, so the text may pass 100% while the bar stays
                         // full.
-                        var tween2 = DOTweenEx.ToFloat(0, (float)toValue / toMaxValue, .2f, (f) =>
+                        var activityPointTween = DOTweenEx.ToFloat(0, (float)toValue / toMaxValue, .2f, (f) =>
                         {
                             userActivityPointText.CheckDefaultFont().text = $"{Mathf.Floor(f * 100)}%";
                             userActivityPointProgressBar.Value = Mathf.Min(1, f);
                         });
-                        ActiveTweenPool.Instance.Add(userActivityPointProgressBar.GetHashCode(), tween2);
+                        ActiveTweenPool.Instance.Add(userActivityPointProgressBar.GetHashCode(), activityPointTween);
                     }
                     else
                     {
@@ -168,12 +168,12 @@ namespace ZenviRen.CardLevelUpScene
                         userExpProgressBar.Value = 0;
                         // Also uncapped: a toValue above toMaxValue shows text above 100% on the
                         // experience bar.
-                        var tween3 = DOTweenEx.ToFloat(0, (float)toValue / toMaxValue, .2f, (f) =>
+                        var expTween = DOTweenEx.ToFloat(0, (float)toValue / toMaxValue, .2f, (f) =>
                         {
                             userExpProgressBar.Value = Mathf.Min(1, f);
                             userExpPercentageText.CheckDefaultFont().text = $"{(int)(f * 100)}%";
                         });
-                        ActiveTweenPool.Instance.Add(userExpProgressBar.GetHashCode(), tween3);
+                        ActiveTweenPool.Instance.Add(userExpProgressBar.GetHashCode(), expTween);
                     }
                 });
                 ActiveTweenPool.Instance.Add(userExpProgressBar.GetHashCode(), tween);
