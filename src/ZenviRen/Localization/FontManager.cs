@@ -254,12 +254,11 @@ namespace ZenviRen.Localization
             if (fontName != FontEnum.AnimeAce2)
                 return text;
 
-            string a = text.Replace('I', 'i').Replace('\u2019', '\'');
+            string normalized = text.Replace('I', 'i').Replace('\u2019', '\'');
             string pattern = @"(^[iI](()|([<].+[>]))[ '])|([>\""\'\(\[\{ \t\r\n][iI](()|([<].+[>]))[ '\t\r\n])";
 
             MatchEvaluator matchPattern = (Match m) => m.Value.ToUpperInvariant();
-            string b = Regex.Replace(a, pattern, matchPattern);
-            return b;
+            return Regex.Replace(normalized, pattern, matchPattern);
         }
 
         public static string Fix(string text, FontPurpose fontPurpose, Language? lang = null)
