@@ -724,8 +724,7 @@ namespace ZenviRen.Cutscene
 
         private Sprite LoadDefaultBGSpriteFrom(BattlefieldBackground.TextureData bgTextureData)
         {
-            Sprite bgImage = BundleResources.Load<Sprite>(bgTextureData.defaultCharacterBoxBackgroundPath);
-            return bgImage;
+            return BundleResources.Load<Sprite>(bgTextureData.defaultCharacterBoxBackgroundPath);
         }
 
         private void AlignBGAnchorAsPlacement()

@@ -358,8 +358,7 @@ namespace ZenviRen.Cutscene
 
         private Material GenerateMaterialWithPageCurlShader()
         {
-            Material material = new Material(BundleResources.Load<Shader>("Shaders/ComicsPageCurlEffect"));
-            return material;
+            return new Material(BundleResources.Load<Shader>("Shaders/ComicsPageCurlEffect"));
         }
 
         private PageShadow CreatePageShadowtAt(Transform parent)

@@ -22,8 +22,7 @@ namespace ZenviRen.Cutscene
         {
             // TypeHandlingConverter lets the JSON hold concrete take types behind the TakeBase
             // element type.
-            var takes = BundleResources.LoadJson<List<TakeBase>>(jsonPath, new TypeHandlingConverter<TakeBase>());
-            return takes;
+            return BundleResources.LoadJson<List<TakeBase>>(jsonPath, new TypeHandlingConverter<TakeBase>());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -45,8 +44,7 @@ namespace ZenviRen.Cutscene
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static List<TakeBase> CreateTakesWithJsonString(string jsonString)
         {
-            var takes = JsonConvert.DeserializeObject<List<TakeBase>>(jsonString, new TypeHandlingConverter<TakeBase>());
-            return takes;
+            return JsonConvert.DeserializeObject<List<TakeBase>>(jsonString, new TypeHandlingConverter<TakeBase>());
         }
 
         /// <summary>
@@ -67,8 +65,7 @@ namespace ZenviRen.Cutscene
         {
             // Null fields are left out, so fields that were never set do not bloat the saved file.
             var settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-            var jsonString = JsonConvert.SerializeObject(takes, Formatting.None, new TypeHandlingConverter<TakeBase>(settings));
-            return jsonString;
+            return JsonConvert.SerializeObject(takes, Formatting.None, new TypeHandlingConverter<TakeBase>(settings));
         }
 
         /// <summary>
