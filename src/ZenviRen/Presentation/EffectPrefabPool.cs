@@ -839,9 +839,7 @@ namespace ZenviRen.Presentation
         [MethodImpl(MethodImplOptions.NoInlining)]
         static Pool FindPool(string name)
         {
-            var pool = pools.GetOrDefault(name);
-
-            return pool;
+            return pools.GetOrDefault(name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -364,8 +364,7 @@ namespace ZenviRen.Presentation
         static EffectData MakePageCurl()
         {
             var bookCurlEffectDataFactory = new ComicsPageCurlEffectDataFactory();
-            var data = bookCurlEffectDataFactory.Create();
-            return data;
+            return bookCurlEffectDataFactory.Create();
         }
     }
 }

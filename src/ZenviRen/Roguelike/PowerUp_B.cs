@@ -15,8 +15,7 @@ namespace ZenviRen.Roguelike
 			// extra resource is withheld.
 			var lastDuelEventCut = roguelikeModule.FindLastEventCut() as DuelEventCut;
 
-			var result = (lastDuelEventCut != null) ? lastDuelEventCut.HasReward : false;
-			return result;
+			return (lastDuelEventCut != null) ? lastDuelEventCut.HasReward : false;
 		}
 
 		public override IPower[] CreatePowers()

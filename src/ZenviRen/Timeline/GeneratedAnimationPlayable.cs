@@ -20,8 +20,7 @@ namespace ZenviRen.Timeline
         /// </summary>
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            var playable = default(Playable);
-            return playable;
+            return default(Playable);
         }
     }
 }
