@@ -352,8 +352,7 @@ namespace ZenviRen
             var availableGroups = rewardSheet.Values.Where(x => IsAvailableRewardGroup(x, todayDateTime));
             // When periods overlap, the group with the latest StartDate wins; null if none covers
             // today.
-            var latestGroup = availableGroups.OrderBy(x => x.StartDate).LastOrDefault();
-            return latestGroup;
+            return availableGroups.OrderBy(x => x.StartDate).LastOrDefault();
         }
 
         private static bool IsNextRewardAvailbale(AttendanceRewardRow row, Data.AttendanceRewardGroupData group)

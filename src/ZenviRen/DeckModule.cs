@@ -198,9 +198,7 @@ namespace ZenviRen
                 if (!ZenviRen.Data.DB.CardDataRepository.Contains(leaderCardEnum.ToString()))
                     leaderCardEnum = LeaderName.SpiderManPeterParker;
 
-                var deckInfo = new DeckInfo(deckData.deckName, leaderCardEnum.ToString(), cardInfos);
-
-                return deckInfo;
+                return new DeckInfo(deckData.deckName, leaderCardEnum.ToString(), cardInfos);
             }
 
             return null;
@@ -230,9 +228,7 @@ namespace ZenviRen
             // Unknown cards become null entries in this list.
             var cardList = deckInfo.Cards.Select(cardInfo => cardModule.GetCard(cardInfo.CardName)).ToList();
 
-            var jsonString = SerializeAllFields.ConvertToJson(cardList, true);
-
-            return jsonString;
+            return SerializeAllFields.ConvertToJson(cardList, true);
         }
 
         public void CheckDeckValidity(List<CardElement> deckList)

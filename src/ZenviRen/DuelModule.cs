@@ -50,8 +50,7 @@ namespace ZenviRen
         {
             // The check is made against the current Duel state, so it must run before the action
             // is added.
-            bool isValid = DuelProcessor.ValidateAction(Duel, action);
-            return isValid;
+            return DuelProcessor.ValidateAction(Duel, action);
         }
 
         public List<Slot> GetValidatedSlotList(PlayerNo pno, int cardId)

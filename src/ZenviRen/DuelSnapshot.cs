@@ -376,9 +376,7 @@ namespace ZenviRen
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects
             };
 
-            var deserializedResult = JsonConvert.DeserializeObject<T>(jsonString, serializer);
-
-            return deserializedResult;
+            return JsonConvert.DeserializeObject<T>(jsonString, serializer);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -393,9 +391,7 @@ namespace ZenviRen
                 TypeNameHandling = TypeNameHandling.All,
             };
 
-            var deserializedResult = serializer.Deserialize<T>(reader);
-
-            return deserializedResult;
+            return serializer.Deserialize<T>(reader);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

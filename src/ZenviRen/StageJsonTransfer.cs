@@ -77,9 +77,7 @@ namespace ZenviRen
             // reader or yields null, and then scenario.Instructions throws later.
             string json = IxmeZa.BundleResources.LoadText("Data/Scenario/Stage/" + stageID);
 
-            EvtaRel.Duel.Scenario.Scenario copy = JsonConvert.DeserializeObject<EvtaRel.Duel.Scenario.Scenario>(json);
-
-            return copy;
+            return JsonConvert.DeserializeObject<EvtaRel.Duel.Scenario.Scenario>(json);
         }
 
         /// <summary>

@@ -115,8 +115,7 @@ namespace ZenviRen
             var row = GetSubQuestInfo(stageID);
             // Counts each of the three star flags that is true, giving 0 to 3.
             var clearData = new[] { row.star1, row.star2, row.star3 };
-            var clearCount = clearData.Count(x => x);
-            return clearCount;
+            return clearData.Count(x => x);
         }
 
         public Dictionary<int, int> GetMaxFinishedInfo()
