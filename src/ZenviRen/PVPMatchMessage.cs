@@ -15,17 +15,17 @@ namespace ZenviRen
         {
             // The message is a JSON array whose first element names the type, for example
             // ["start", roomInfo, executions].
-            var array = JArray.Parse(msg);
-            var str = array[0].Value<string>();
+            var elements = JArray.Parse(msg);
+            var type = elements[0].Value<string>();
 
-            switch (str)
+            switch (type)
             {
                 case "start":
                     {
                         // A "start" message must carry room info at index 1 and executions at
                         // index 2, or indexing throws.
-                        var serializedRoomInfo = array[1];
-                        var serializedExecutions = array[2];
+                        var serializedRoomInfo = elements[1];
+                        var serializedExecutions = elements[2];
                         var roomInfo = serializedRoomInfo.ToObject<Protocol.PVPRoomInfo>();
 
                         // Executions are kept as raw JSON text for later deserialization.
@@ -43,7 +43,7 @@ namespace ZenviRen
 
             // Any unknown type string throws instead of returning null, so callers must handle the
             // exception.
-            throw new Exception($"알 수 없는 메시지 타입: {str}");
+            throw new Exception($"알 수 없는 메시지 타입: {type}");
         }
     }
 

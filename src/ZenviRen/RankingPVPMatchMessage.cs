@@ -14,8 +14,8 @@ namespace ZenviRen
         public static RankingPVPMatchMessage Parse(string msg)
         {
             // The message is expected to be a JSON array whose first element names the type.
-            var array = JArray.Parse(msg);
-            var type = array[0].Value<string>();
+            var elements = JArray.Parse(msg);
+            var type = elements[0].Value<string>();
 
             switch (type)
             {
@@ -29,8 +29,8 @@ namespace ZenviRen
                     // Only "start" carries a payload: room info at index 1 and the serialized duel
                     // at index 2.
                     return new RankingPVPMatchStartMessage(
-                        array[1].ToObject<PVPRoomInfo>(),
-                        array[2].ToObject<string>()
+                        elements[1].ToObject<PVPRoomInfo>(),
+                        elements[2].ToObject<string>()
                     );
                 case "opponent_rejected":
                     return new RankingPVPMatchOpponentRejectMessage();
