@@ -45,12 +45,12 @@ namespace ZenviRen.Localization
         /// </summary>
         Dict MakeDB()
         {
-            var temp = new Dict();
+            var tables = new Dict();
 
             foreach (Language language in Enum.GetValues(typeof(Language)) )
-                temp[language] = new Dictionary<string, string>();
+                tables[language] = new Dictionary<string, string>();
 
-            return temp;
+            return tables;
         }
 
         /// <summary>

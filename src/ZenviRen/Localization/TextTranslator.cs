@@ -78,13 +78,13 @@ namespace ZenviRen.Localization
             // indexing. Existing entries keep their slots.
             if ( fontData.Length <= (int)language )
             {
-                var temp = new TextData[ LanguageEx.Count ];
+                var grown = new TextData[ LanguageEx.Count ];
                 for ( var i = 0; i < fontData.Length; i++ )
                 {
                     // Guards the copy in case the stored array is longer than the new one.
-                    if ( i < temp.Length ) temp[ i ] = fontData[ i ];
+                    if ( i < grown.Length ) grown[ i ] = fontData[ i ];
                 }
-                fontData = temp;
+                fontData = grown;
             }
         }
         
