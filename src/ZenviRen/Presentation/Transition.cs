@@ -244,9 +244,9 @@ namespace ZenviRen.Presentation
                     var bottom = calcBottom == null ? 0 : calcBottom(progress);
 
                     //forward 장치 추가
-                    var tmp = (corners[1].y - corners[0].y) * (1 - progress) + corners[0].y;
-                    corners[0].y = tmp;
-                    corners[3].y = tmp;
+                    var bottomY = (corners[1].y - corners[0].y) * (1 - progress) + corners[0].y;
+                    corners[0].y = bottomY;
+                    corners[3].y = bottomY;
 
 
                     vh.AddVert(new Vector3(left * w + minX, bottom * h + minY, z), Color.white, new Vector2(left, bottom));

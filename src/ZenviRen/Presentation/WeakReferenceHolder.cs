@@ -109,11 +109,11 @@ namespace ZenviRen.Presentation
                 }
                 else
                 {
-                    var tmp = node;
+                    var deadNode = node;
                     node = node.Next;
                     // The next node is saved before removal so the walk can continue past the
                     // unlinked node.
-                    values.Remove(tmp);
+                    values.Remove(deadNode);
                 }
             }
 
