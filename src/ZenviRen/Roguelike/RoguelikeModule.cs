@@ -93,7 +93,7 @@ namespace ZenviRen.Roguelike
             [MethodImpl(MethodImplOptions.NoInlining)]
             public string[] Dispense(List<CardInfo> exclude)
             {
-                var res = new List<string>();
+                var picked = new List<string>();
 
                 for (int i = 0; i < RoguelikeModule.MAX_REVISABLE_CARD_COUNT; ++i)
                 {
@@ -109,14 +109,14 @@ namespace ZenviRen.Roguelike
                         pick = disp.Pop();
                         isSelected = false;
                         // |= keeps scanning every entry instead of stopping at the first match.
-                        foreach (var pickedCardName in res) isSelected |= pickedCardName == pick;
+                        foreach (var pickedCardName in picked) isSelected |= pickedCardName == pick;
                         foreach (var info in exclude) isSelected |= info.CardName == pick;
                     } while (isSelected && disp.Count > 0);
 
-                    res.Add(pick);
+                    picked.Add(pick);
                 }
 
-                return res.ToArray();
+                return picked.ToArray();
             }
         }
 
