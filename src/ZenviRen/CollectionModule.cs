@@ -290,10 +290,10 @@ namespace ZenviRen
             if (value == null) yield break;
             var intValue = (int) value;
             
-            int temp = intValue;
-            if (temp >= max) yield break;
-            yield return temp;
-            while (false == ((temp += intValue) >= max)) yield return temp;
+            int multiple = intValue;
+            if (multiple >= max) yield break;
+            yield return multiple;
+            while (false == ((multiple += intValue) >= max)) yield return multiple;
         }
 
         private int CountStar(StoryHistoryRow row)
