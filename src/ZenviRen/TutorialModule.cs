@@ -196,8 +196,8 @@ namespace ZenviRen
 					break;
 
 				SaveProgress(currentTutorial.Key);
-				foreach (string str in currentTutorial.FunnelMessages)
-					SendFunnel(str);
+				foreach (string funnelMessage in currentTutorial.FunnelMessages)
+					SendFunnel(funnelMessage);
 
 				if(currentTutorial.OpenRatingPopup)
 					OpenRatingPopup();

@@ -253,9 +253,9 @@ namespace ZenviRen.Unlock
                             // number as the last piece, e.g. "SpecialMissionHard3" gives "3"; a
                             // piece that is not a number falls back to chapter 1.
                             var splitStr = data.Value.Feature.Split(new[] { SPECIAL_MISSION_FEATURE, HARD_FEATURE }, StringSplitOptions.None);
-                            var str = splitStr.Last();
+                            var chapterText = splitStr.Last();
 
-                            if (!int.TryParse(str, out var chapter))
+                            if (!int.TryParse(chapterText, out var chapter))
                             {
                                 chapter = 1;
                             }
