@@ -15,7 +15,7 @@ namespace ZenviRen.Roguelike
         /// Fixed at eight pages; page 0 opens with a normal duel, pages 1-5 hold up to three cuts
         /// each, page 6 is rest plus one non-duel cut, page 7 is the boss.
         /// </summary>
-        List<EventPage> pageList = new List<EventPage>(8);
+        List<EventPage> pageList = new List<EventPage>(RoguelikeModule.CHAPTER_LENGTH);
         /// <summary>
         /// Starts at -1 so the first SetupNextPage lands on page 0; GetCurrentPage before that call
         /// indexes -1 and throws.
@@ -25,7 +25,7 @@ namespace ZenviRen.Roguelike
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventChapter(bool isMainBoss, ShuffledDispensor<PowerUpBase> powerUpDispensor)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < RoguelikeModule.CHAPTER_LENGTH; ++i)
             {
                 pageList.Add(new EventPage(i + 1));
             }
@@ -60,13 +60,13 @@ namespace ZenviRen.Roguelike
                 // A full page is skipped without popping, so the loop just retries until a page
                 // with room is rolled.
                 int idx = UnityEngine.Random.Range(1, 6);
-                if (pageList[idx].Count < 3) pageList[idx].Add(normalDis.Pop());
+                if (pageList[idx].Count < RoguelikeModule.MAX_CUT_COUNT) pageList[idx].Add(normalDis.Pop());
             }
 
             // Tops every page 1-5 up to exactly three cuts with normal duels, so duelNormalDis
             // must hold enough entries for the start page, the fillers and this padding.
             for (int i = 1; i < 6; ++i)
-                while (pageList[i].Count < 3) pageList[i].Add(RoguelikeEventType.DuelNormal, duelNormalDis.Pop());   // 한방컷 더미에서 뽑기.
+                while (pageList[i].Count < RoguelikeModule.MAX_CUT_COUNT) pageList[i].Add(RoguelikeEventType.DuelNormal, duelNormalDis.Pop());   // 한방컷 더미에서 뽑기.
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -14,7 +14,7 @@ namespace ZenviRen.Roguelike
 		public override void Process(RoguelikeModule roguelikeModule)
 		{
 			// A fixed 1000 HP goes through AddHp, so an active duel also receives the new HP.
-			roguelikeModule.UserStatus.ProcessPowers(new IPower[] { new AddHp(1000) });
+			roguelikeModule.UserStatus.ProcessPowers(new IPower[] { new AddHp(RoguelikeModule.REST_HP_RECOVERY_AMOUNT) });
 		}
 	}
 }
