@@ -139,7 +139,7 @@ public class JoinBattleLineModule : Melvezo.Module
                                         new MVStateModule.SwitchToWorldmap
                                         {
                                             InitialStageID = 100001,
-                                            AutoStartStageID = 100002,
+                                            AutoStartStageID = TUTORIAL_CAMPAIGN_ID,
                                         }.Dispatch();
                                     }
                                 }.Dispatch();

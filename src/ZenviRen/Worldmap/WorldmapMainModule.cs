@@ -216,7 +216,7 @@ namespace ZenviRen.Worldmap
         {
             // During the tutorial this stage switches to registration instead of starting the
             // stage.
-            if(stageID == 100002 && JoinBattleLineModule.IsTutorial)
+            if(stageID == JoinBattleLineModule.TUTORIAL_CAMPAIGN_ID && JoinBattleLineModule.IsTutorial)
             {
                 GameSystem.Dispatch(new MVStateModule.SwitchToState(
                     MVStateModule.State.Registration));
