@@ -1304,10 +1304,10 @@ namespace ZenviRen.Cutscene
 
         public void PlayWorldmapTransition(string path)
         {
-            var gameObject = new GameObject("WorldmapTransition");
-            gameObject.transform.SetParent(transform);
+            var transitionObject = new GameObject("WorldmapTransition");
+            transitionObject.transform.SetParent(transform);
 
-            var worldmapTransition = gameObject.AddComponent<Worldmap.WorldmapTransition>();
+            var worldmapTransition = transitionObject.AddComponent<Worldmap.WorldmapTransition>();
 
             // Counted under the transition's name; it is released with the same name when the
             // transition ends.

@@ -71,7 +71,7 @@ namespace ZenviRen.Cutscene
 
 		GameObject CreateMeshedShadowGameObject(string name)
 		{
-			GameObject gameObject = new GameObject(name, new System.Type[]
+			GameObject shadowObject = new GameObject(name, new System.Type[]
 			{
 				typeof(MeshFilter),
 				typeof(MeshRenderer)
@@ -81,9 +81,9 @@ namespace ZenviRen.Cutscene
 			Shader shader = BundleResources.Load<Shader>("Shaders/ComicsPageCurlShadow");
 			material = new Material(shader);
 
-			gameObject.GetComponent<MeshFilter>().mesh = mesh;
-			gameObject.GetComponent<MeshRenderer>().material = material;
-			return gameObject;
+			shadowObject.GetComponent<MeshFilter>().mesh = mesh;
+			shadowObject.GetComponent<MeshRenderer>().material = material;
+			return shadowObject;
 		}
 	}
 }
