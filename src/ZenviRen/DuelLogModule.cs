@@ -119,10 +119,10 @@ namespace ZenviRen
             scrollView.SetActive(true);
 
             // BugFix : 로그 박스가 리셋되지 않아 최신 내용을 보는 데 어려움이 있음
-            var component = scrollView.GetComponent<ScrollRect>();
+            var scrollRect = scrollView.GetComponent<ScrollRect>();
             // A value of 1 is the top of the scrollbar, which is where the newest entry sits,
             // because new rows are inserted at index 0.
-            component.verticalScrollbar.value = 1.0f;
+            scrollRect.verticalScrollbar.value = 1.0f;
         }
 
         void AddLogText(PlayerNo playerNo, string text)
@@ -139,12 +139,12 @@ namespace ZenviRen
         {
             // The row is cloned from a template and then switched on, so the template can stay
             // inactive.
-            var gameObject = Object.Instantiate(textGameObject, content);
+            var logRow = Object.Instantiate(textGameObject, content);
             // Each new row goes first, so the newest log entry appears at the top.
-            gameObject.transform.SetSiblingIndex(0);
+            logRow.transform.SetSiblingIndex(0);
 
-            gameObject.GetComponent<Text>().text = text;
-            gameObject.SetActive(true);
+            logRow.GetComponent<Text>().text = text;
+            logRow.SetActive(true);
         }
 
         /// <summary>
