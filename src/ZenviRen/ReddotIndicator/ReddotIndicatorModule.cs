@@ -513,8 +513,8 @@ namespace ZenviRen.ReddotIndicator
                     // ?.진행중 퀘스트 개수
                     for (int i = 0; i < totalObjectiveCount; i++)
                     {
-                        var key2 = new QuestKey(QuestType.Mission, eventQuestData.Name, i);
-                        var targetRowData = serverData.User.Quest.ReadByKey(key2);
+                        var missionKey = new QuestKey(QuestType.Mission, eventQuestData.Name, i);
+                        var targetRowData = serverData.User.Quest.ReadByKey(missionKey);
 
                         if (targetRowData != null && targetRowData.progress >= targetRowData.limit)
                         {
@@ -532,8 +532,8 @@ namespace ZenviRen.ReddotIndicator
                     }
 
                     // ?.그룹 관련 알림
-                    var key3 = new QuestKey(QuestType.Quest, eventQuestData.Name, 0);
-                    var questRowData = this.serverData.User.Quest.ReadByKey(key3);
+                    var questKey = new QuestKey(QuestType.Quest, eventQuestData.Name, 0);
+                    var questRowData = this.serverData.User.Quest.ReadByKey(questKey);
 
                     // A finished quest that has no row or is already rewarded is skipped, and the
                     // scan moves on to the next quest in the group.
@@ -559,8 +559,8 @@ namespace ZenviRen.ReddotIndicator
                 if (eventQuestGroupData.ProductDatas.Any())
                 {
                     //패키지 보상
-                    var key2 = new QuestKey(QuestType.QuestGroup, key, 0);
-                    var questRowData = this.serverData.User.Quest.ReadByKey(key2);
+                    var groupKey = new QuestKey(QuestType.QuestGroup, key, 0);
+                    var questRowData = this.serverData.User.Quest.ReadByKey(groupKey);
                     var reset = questRowData != null && questRowData.progress >= questRowData.limit && !questRowData.rewarded;
 
                     if (reset)
