@@ -116,16 +116,16 @@ namespace ZenviRen
             }
 
             var hand = member.GetHand();
-            foreach (var cardId2 in hand.CardIdList)
+            foreach (var handCardId in hand.CardIdList)
             {
-                var cardName = Duel.FindCardDesc(cardId2);
+                var cardDesc = Duel.FindCardDesc(handCardId);
                 // Cards in hand are checked as well as the deck; Contains keeps the same ID from
                 // being added twice.
-                if (cardName.Name == Duel.checkCardName)
+                if (cardDesc.Name == Duel.checkCardName)
                 {
-                    if (!validCardIds.Contains(cardName.CardId))
+                    if (!validCardIds.Contains(cardDesc.CardId))
                     {
-                        validCardIds.Add(cardName.CardId);
+                        validCardIds.Add(cardDesc.CardId);
                     }
                 }
             }
