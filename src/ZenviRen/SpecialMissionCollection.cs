@@ -89,8 +89,8 @@ namespace ZenviRen
 			}
 
 			var key = chapterData.Difficulty + "Star_" + chapterData.ChapterNumber;
-			var data2 = DB.CollectionDataRepository.CollectionDictionary[key];
-			var rewards = data2.Rewards;
+			var collectionData = DB.CollectionDataRepository.CollectionDictionary[key];
+			var rewards = collectionData.Rewards;
 			var collectionRow = this.serverData.User.ProgressRewardRow.ReadByKey(key);
 
 			var eff = new SubMissionRewardUI.Initialize();
@@ -101,7 +101,7 @@ namespace ZenviRen
 			eff.TotalCount = totalCount;
 			eff.Rewards = rewards;
 			eff.CollectionRow = collectionRow;
-			eff.RewardImage = data2.CompleteProductImage;
+			eff.RewardImage = collectionData.CompleteProductImage;
 			eff.Dispatch();
 		}
 

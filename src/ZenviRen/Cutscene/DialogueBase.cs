@@ -1013,8 +1013,8 @@ namespace ZenviRen.Cutscene
                 float longestLength = 0.0f;
                 foreach (var info in groupInfosOfSoundName)
                 {
-                    var length2 = info.Source.clip.length;
-                    longestLength = longestLength > length2 ? longestLength : length2;
+                    var clipLength = info.Source.clip.length;
+                    longestLength = longestLength > clipLength ? longestLength : clipLength;
                 }
                 length = longestLength + delay;
             }
