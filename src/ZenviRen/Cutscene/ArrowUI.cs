@@ -113,8 +113,8 @@ namespace ZenviRen.Cutscene
 
                 // Infinite yoyo loop between the current alpha and 0.5, so it never completes on
                 // its own; it is stored by the arrow's hash so HideTargetingArrow can kill it.
-                Tweener fadeInTweener2 = canvasGroup.DOFade(0.5f, FLASH_DURATION).SetEase(FLASH_EASE).SetLoops(-1, LoopType.Yoyo);
-                ActiveTweenPool.Instance.Add(targetingArrow.GetHashCode(), fadeInTweener2);
+                Tweener flashTweener = canvasGroup.DOFade(0.5f, FLASH_DURATION).SetEase(FLASH_EASE).SetLoops(-1, LoopType.Yoyo);
+                ActiveTweenPool.Instance.Add(targetingArrow.GetHashCode(), flashTweener);
             });
 
             // 화살표 사운드 체크!

@@ -72,11 +72,11 @@ namespace ZenviRen.Cutscene
         {
             // The textures are created in OnRegistered, so both casts normally succeed; the null
             // checks cover a texture replaced by another type.
-            RenderTexture rt1 = prevRT.texture as RenderTexture;
-            RenderTexture rt2 = nextRT.texture as RenderTexture;
+            RenderTexture prevTexture = prevRT.texture as RenderTexture;
+            RenderTexture nextTexture = nextRT.texture as RenderTexture;
 
-            if (rt1 != null) rt1.Release();
-            if (rt2 != null) rt2.Release();
+            if (prevTexture != null) prevTexture.Release();
+            if (nextTexture != null) nextTexture.Release();
         }
 
         

@@ -84,10 +84,10 @@ namespace ZenviRen.Cutscene
             CutsceneController.EasyAddToTweenKeeper(tweener);
             CanvasGroup canvasGroup = gameObject.GetOrAddComponent<CanvasGroup>();
             canvasGroup.alpha = 1;
-            Tweener tweener2 = canvasGroup.DOFade(0, duration / 2);
+            Tweener fadeTweener = canvasGroup.DOFade(0, duration / 2);
             // The fade-out waits for the first half of the slide and finishes together with the
             // move.
-            tweener2.SetDelay(duration / 2);
+            fadeTweener.SetDelay(duration / 2);
         }
     }
 }
