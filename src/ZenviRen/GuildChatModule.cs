@@ -22,8 +22,8 @@ namespace ZenviRen
         /// </summary>
         public static GuildChatMessage Parse(string msg)
         {
-            var array = JArray.Parse(msg);
-            var notification = array[0].ToObject<ChatNotification>();
+            var elements = JArray.Parse(msg);
+            var notification = elements[0].ToObject<ChatNotification>();
             return new GuildChatMessage(notification);
         }
     }

@@ -39,25 +39,25 @@ namespace ZenviRen
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<MailRewardData> Distinct(IEnumerable<MailRewardData> rewardDataList)
         {
-            var dictionary = new Dictionary<string, MailRewardData>();
+            var rewardsByProductName = new Dictionary<string, MailRewardData>();
             foreach (var rewardData in rewardDataList)
             {
                 var productName = rewardData.ProductName;
-                if (dictionary.ContainsKey(productName))
+                if (rewardsByProductName.ContainsKey(productName))
                 {
                     // Merging adds into the first entry seen, so that object is mutated and the
                     // later duplicates are dropped. Rewards with the same name but a different
                     // type or random name still merge into one.
-                    dictionary[productName].Count += rewardData.Count;
+                    rewardsByProductName[productName].Count += rewardData.Count;
                 }
                 else
                 {
-                    dictionary.Add(productName, rewardData);
+                    rewardsByProductName.Add(productName, rewardData);
                 }
             }
             // Order follows first appearance only by dictionary enumeration, which is not
             // guaranteed; call Sort afterwards when display order matters.
-            return dictionary.Values;
+            return rewardsByProductName.Values;
         }
 
 

@@ -15,9 +15,9 @@ namespace ZenviRen.Sound
 		public void ChangeVoices()
 		{
 			var count = 0;
-			var array = transform.GetComponentsInChildren<DynamicSoundGroup>();
+			var childGroups = transform.GetComponentsInChildren<DynamicSoundGroup>();
 			var groups = new List<DynamicSoundGroup>();
-			groups.AddRange(array);
+			groups.AddRange(childGroups);
 			// Only groups with a single variation are changed; groups with several variations keep
 			// their weights.
 			foreach (var group in groups)
