@@ -468,14 +468,14 @@ namespace ZenviRen.Cutscene
             if (charBoxField != null)
             {
                 var charBoxComponents = charBoxField.GetComponentsInChildren<ZenviRen.Cutscene.CharacterBox>();
-                foreach (var component in charBoxComponents)
+                foreach (var candidateBox in charBoxComponents)
                 {
-                    if (component.Name != cardName)
+                    if (candidateBox.Name != cardName)
                     {
                         continue;
                     }
 
-                    charBox = component;
+                    charBox = candidateBox;
                     break;
                 }
             }

@@ -37,12 +37,12 @@ namespace ZenviRen.Cutscene.Take
             string text = GetTranslatedText(speech.LocalizeKey, controller.GetUserName());
             // Each '|' in the translated text starts a new page, so "A|B" gives two open, hold,
             // close cycles on the same bubble.
-            string[] array = text.Split('|');
-            foreach (var str in array)
+            string[] pages = text.Split('|');
+            foreach (var page in pages)
             {
-                // Each page gets its own copy of str, so every shot shows its own page. The second
+                // Each lambda captures its own copy of page, so every shot shows its own page. The second
                 // action skips the text animation.
-                controller.AddShot(() => { dialogue.OpenSpeechBubble(speech.Speaker, str); }, () => { dialogue.SkipTextAnimation(speech.Speaker); });
+                controller.AddShot(() => { dialogue.OpenSpeechBubble(speech.Speaker, page); }, () => { dialogue.SkipTextAnimation(speech.Speaker); });
 
                 // A zero or negative Duration waits for the player via a hold; a positive one
                 // holds the bubble that many seconds.
