@@ -95,12 +95,12 @@ namespace ZenviRen {
             }
 
             // A scene name holding "!" never matches by itself: the first branch cannot return,
-            // since flag is already true.
+            // since isNegated is already true.
             foreach (var scene in this.StartingScenes) {
-                bool flag = false;
+                bool isNegated = false;
                 if(scene.Scene.Contains("!")) {
-                    flag = true;
-                    if(scene.Scene.Trim('!') == sceneName && !flag) {
+                    isNegated = true;
+                    if(scene.Scene.Trim('!') == sceneName && !isNegated) {
                         return true;
                     }
                     else if(scene.Scene.Trim('!') != sceneName) {

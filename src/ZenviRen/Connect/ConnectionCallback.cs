@@ -34,9 +34,9 @@ namespace ZenviRen.Connect
         {
             // Detail pairs are flattened to "key=value, key=value" for the log line; an empty
             // dictionary yields an empty string.
-            var det = detail.Select(x => string.Format("{0}={1}", x.Key, x.Value)).ToArray();
-            var str = string.Join(", ", det);
-            StampDebugLog("Connection: KickedByServer. reason={0} details={1}", reason.ToString(), str);
+            var detailPairs = detail.Select(x => string.Format("{0}={1}", x.Key, x.Value)).ToArray();
+            var detailText = string.Join(", ", detailPairs);
+            StampDebugLog("Connection: KickedByServer. reason={0} details={1}", reason.ToString(), detailText);
             connection.OnError(ConnectionError.KickedByServer, (int)reason);
         }
 

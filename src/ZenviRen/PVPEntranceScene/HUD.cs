@@ -23,7 +23,7 @@ namespace ZenviRen.PVPEntranceScene
 			}
 			myPlayerHUD = GameObjectEx.Find("HUD_MyPlayer");
 			opponentPlayerHUD = GameObjectEx.Find("HUD_OpponentPlayer");
-			int num = 0;
+			int outputIndex = 0;
 			myPlayerHUD.AddComponent<Animator>();
 			opponentPlayerHUD.AddComponent<Animator>();
 			TimelineAsset timeline = director.playableAsset as TimelineAsset;
@@ -31,7 +31,7 @@ namespace ZenviRen.PVPEntranceScene
 			{
 				// The first timeline output is bound to the player's HUD and every later output to
 				// the opponent's.
-				director.SetGenericBinding(item.sourceObject, (num++ != 0) ? opponentPlayerHUD : myPlayerHUD);
+				director.SetGenericBinding(item.sourceObject, (outputIndex++ != 0) ? opponentPlayerHUD : myPlayerHUD);
 			}
 			myPlayerHUD.SetActive(false);
 			opponentPlayerHUD.SetActive(false);
