@@ -244,7 +244,7 @@ namespace ZenviRen
             UIHistoryModule.SetBackButton setBackData = new UIHistoryModule.SetBackButton { LockSceneTranslate = true };
             setBackData.Dispatch();
 
-            System.Action temp = this.foundCallback;
+            System.Action callback = this.foundCallback;
             foundCallback = null;
             cancelCallback = null;
 
@@ -254,7 +254,7 @@ namespace ZenviRen
             // The callback runs before Confirm, and the fields are cleared first. So if the
             // callback calls Wait or Cancel, it starts from a reset state and cannot run itself
             // again.
-            if (temp != null) temp();
+            if (callback != null) callback();
             // Confirm runs after isConfirmed was reset above, so it does not throw for a
             // duplicate. If a cancel is in progress, Confirm returns without confirming.
             Confirm();
@@ -266,14 +266,14 @@ namespace ZenviRen
             UnityEngine.Debug.Log("RankingPVP Cancel");
             // The callback is saved before the fields are cleared so that it runs exactly once.
             // The switch back to the lobby happens after it.
-            System.Action temp = this.cancelCallback;
+            System.Action callback = this.cancelCallback;
             cancelCallback = null;
             foundCallback = null;
 
             isWaiting = false;
             isConfirmed = false;
 
-            if (temp != null) temp();
+            if (callback != null) callback();
             new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch();
         }
 
@@ -283,16 +283,16 @@ namespace ZenviRen
             UnityEngine.Debug.Log("RankingPVP OpponentCancel");
             UIHistoryModule.SetBackButton setBackData = new UIHistoryModule.SetBackButton { LockSceneTranslate = false };
             setBackData.Dispatch();
-            System.Action temp = this.cancelCallback;
+            System.Action callback = this.cancelCallback;
             foundCallback = null;
             cancelCallback = null;
 
             isWaiting = false;
             isConfirmed = false;
 
-            if (temp != null)
+            if (callback != null)
             {
-                temp();
+                callback();
             }
             new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch();
         }

@@ -112,22 +112,22 @@ namespace ZenviRen
                 // The instruction is rebuilt through AddCondition and AddAction instead of reusing
                 // the deserialized object. The conditions and actions themselves are shared
                 // references.
-                Instruction temp = new Instruction();
+                Instruction rebuilt = new Instruction();
 
                 foreach (ICondition condition in copy.Conditions)
                 {
-                    temp.AddCondition(condition);
+                    rebuilt.AddCondition(condition);
                 }
 
                 foreach (IDuelAction action in copy.Actions)
                 {
-                    temp.AddAction(action);
+                    rebuilt.AddAction(action);
                 }
 
-                temp.PlayerNo = copy.PlayerNo;
-                temp.Phase = copy.Phase;
+                rebuilt.PlayerNo = copy.PlayerNo;
+                rebuilt.Phase = copy.Phase;
 
-                wavePlan.ScenarioPlanData.Instructions.Add(temp);
+                wavePlan.ScenarioPlanData.Instructions.Add(rebuilt);
                 newSpecialMissionScenario.Add(wavePlan);
             }
             return newSpecialMissionScenario;
