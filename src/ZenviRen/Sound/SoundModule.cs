@@ -1818,9 +1818,9 @@ namespace ZenviRen.Sound
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Vector3 AngleToVector(float angle)
         {
-            var r = (0.017453292f) * angle;
+            var radians = Mathf.Deg2Rad * angle;
 
-            return new Vector3(Mathf.Sin(r), 0, Mathf.Cos(r));
+            return new Vector3(Mathf.Sin(radians), 0, Mathf.Cos(radians));
         }
 
         /// <summary>
