@@ -144,22 +144,22 @@ namespace ZenviRen
                 var log = output.Entries.GetLine(i);
 
                 // Stored lines carry no stacktrace, so they always render as one row.
-                var e = default(LogEntry);
-                e.Log = log.Log;
-                e.Important = (log.Level >= LogLevel.Error);
+                var entry = default(LogEntry);
+                entry.Log = log.Log;
+                entry.Important = (log.Level >= LogLevel.Error);
 
-                AddLine(e);
+                AddLine(entry);
             }
         }
 
         private void QueueLog(string log, bool important, string stacktrace = null)
         {
-            var e = default(LogEntry);
-            e.Log = log;
-            e.Stacktrace = stacktrace;
-            e.Important = important;
+            var entry = default(LogEntry);
+            entry.Log = log;
+            entry.Stacktrace = stacktrace;
+            entry.Important = important;
 
-            logQueue.Add(e);
+            logQueue.Add(entry);
         }
 
         /// <summary>

@@ -52,9 +52,9 @@ namespace ZenviRen.CardLevelUpScene
 
             // Ratio of this level's experience; maxExp of zero gives infinity or NaN here. Capped
             // at 1 so the bar and text never pass full, e.g. 150/120 shows 100%.
-            float f = (float)userExp / (float)maxExp;
-            f = Mathf.Min(1, f);
-            int expPercentage = (int)(f * 100);
+            float ratio = (float)userExp / (float)maxExp;
+            ratio = Mathf.Min(1, ratio);
+            int expPercentage = (int)(ratio * 100);
 
             currentLevel = userLevel;
             this.maxLevel = maxLevel;
@@ -67,7 +67,7 @@ namespace ZenviRen.CardLevelUpScene
                 activityPointGroup.SetActive(true);
                 TrailEndPivot = activityPointGroup.FindChildByName("TrailEndPivot");
                 userActivityPointText.CheckDefaultFont().text = $"{expPercentage}%";
-                userActivityPointProgressBar.Value = f;
+                userActivityPointProgressBar.Value = ratio;
             }
             else
             {
@@ -75,7 +75,7 @@ namespace ZenviRen.CardLevelUpScene
                 activityPointGroup.SetActive(false);
                 TrailEndPivot = expGroup.FindChildByName("TrailEndPivot");
                 userExpPercentageText.CheckDefaultFont().text = $"{expPercentage}%";
-                userExpProgressBar.Value = f;
+                userExpProgressBar.Value = ratio;
             }
 
             userLevelText.CheckDefaultFont().text = "Lv." + userLevel;
