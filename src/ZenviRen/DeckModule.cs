@@ -237,13 +237,13 @@ namespace ZenviRen
             var cardCount = deckList.FindAll(card => card != null).Count;
 
             // With fewer than 12 cards only IsNotFull is sent; the character check does not run.
-            if (cardCount < 12)
+            if (cardCount < EvtaRel.Duel.Deck.MaxCardCount)
             {
                 new UpdateDeckValid
                 {
                     Type = DeckValidType.IsNotFull,
                     CurrentCount = cardCount,
-                    ValidCount = 12
+                    ValidCount = EvtaRel.Duel.Deck.MaxCardCount
                 }.Dispatch();
             }
             else

@@ -147,7 +147,7 @@ namespace ZenviRen.DeckEditor
             }
 
             // Only a complete 12-card deck is sent. Partial decks stay local and are never saved.
-            if (deckList.Count == 12)
+            if (deckList.Count == EvtaRel.Duel.Deck.MaxCardCount)
             {
                 if (isNewDeck == true)
                 {
@@ -311,7 +311,7 @@ namespace ZenviRen.DeckEditor
         void Handler(DeckEditorDetailCardPopup.ClickedAddToDeck msg)
         {
             // 덱안의 카드 갯수 확인 (12 제한)
-            if (deckCardList.FindAll(card => card != null).Count == 12)
+            if (deckCardList.FindAll(card => card != null).Count == EvtaRel.Duel.Deck.MaxCardCount)
             {
                 var message = new DeckEditorMessage.ShowCardAddToDeckPopup();
                 message.CardElement = msg.CardElement;
@@ -515,7 +515,7 @@ namespace ZenviRen.DeckEditor
                 // is owned.
                 leaderName = serverData.User.Leader.ReadAll()[0].leaderName.RawValue;
 
-                for(int i = 0; i < 12; ++i)
+                for(int i = 0; i < EvtaRel.Duel.Deck.MaxCardCount; ++i)
                 {
                     list.Add(null);
                 }
@@ -700,7 +700,7 @@ namespace ZenviRen.DeckEditor
                     deckList.Add(elem.CardData.name);
             }
 
-            if (deckList.Count == 12)
+            if (deckList.Count == EvtaRel.Duel.Deck.MaxCardCount)
             {
                 if (isNewDeck == true)
                 {
