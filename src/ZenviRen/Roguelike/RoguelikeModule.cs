@@ -48,7 +48,7 @@ namespace ZenviRen.Roguelike
         /// <summary>
         /// Must be assigned before SetupNextEventPage runs, since IsCleared is called on it there.
         /// </summary>
-        EventChapter eventChaper;
+        EventChapter eventChapter;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void InitializeDeck(out DeckInfo deckInfo)
@@ -182,23 +182,23 @@ namespace ZenviRen.Roguelike
         {
             {// 다음 챕터.
              // 현재 챕터가 끝났으면 챕터 하나 초기화.
-                if (this.eventChaper.IsCleared())
+                if (this.eventChapter.IsCleared())
                 {
                     // Later chapters are always minor-boss chapters and keep drawing from the same
                     // power-up dispenser.
-                    eventChaper = new EventChapter(false, powerUpDispensor);
+                    eventChapter = new EventChapter(false, powerUpDispensor);
                 }
             }
 
             // Runs after any chapter swap, so a new chapter's index moves from -1 to 0.
-            this.eventChaper.SetupNextPage();
+            this.eventChapter.SetupNextPage();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public EventPage GetCurrentEventPage() { return this.eventChaper.GetCurrentPage(); }
+        public EventPage GetCurrentEventPage() { return this.eventChapter.GetCurrentPage(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public EventPage FindLastEventPage() { return this.eventChaper.FindLastPage(); }
+        public EventPage FindLastEventPage() { return this.eventChapter.FindLastPage(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventCut FindLastEventCut()
