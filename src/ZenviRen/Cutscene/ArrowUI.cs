@@ -72,8 +72,8 @@ namespace ZenviRen.Cutscene
             }
 
             float fadeInDuration = CutsceneDataRepository.PresentationData.TargetingArrowFadeInDuration;
-            float arrowStrecthDuration = CutsceneDataRepository.PresentationData.TargetingArrowStretchDuration;
-            Ease arrowStrechEase = CutsceneDataRepository.PresentationData.TargetingArrowStrechEase;
+            float arrowStretchDuration = CutsceneDataRepository.PresentationData.TargetingArrowStretchDuration;
+            Ease arrowStretchEase = CutsceneDataRepository.PresentationData.TargetingArrowStrechEase;
 
             float FLASH_DURATION = CutsceneDataRepository.PresentationData.TargetingArrowFlashDuration;
             Ease FLASH_EASE = CutsceneDataRepository.PresentationData.TargetingArrowFlashEase;
@@ -106,7 +106,7 @@ namespace ZenviRen.Cutscene
             float width = deltaPosition.magnitude;
             Sequence arrowTweener = DOTween.Sequence();
             // Only the width animates; the height keeps the prefab value read in Initialize.
-            arrowTweener.Append(targetingArrow.DOSizeDelta(new Vector2(width, targetingArrow.sizeDelta.y), arrowStrecthDuration, false).SetEase(arrowStrechEase));
+            arrowTweener.Append(targetingArrow.DOSizeDelta(new Vector2(width, targetingArrow.sizeDelta.y), arrowStretchDuration, false).SetEase(arrowStretchEase));
             arrowTweener.OnComplete(() =>
             {
                 CutsceneController.DecreasePlayingShotCount();
