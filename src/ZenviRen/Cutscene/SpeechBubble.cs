@@ -250,22 +250,22 @@ namespace ZenviRen.Cutscene
                 var list = new List<string>(segments.Length);
                 for (var i = 0; i < segments.Length; i++)
                 {
-                    var text = segments[i];
+                    var segment = segments[i];
                     var minChunkLength = 4;
-                    var punctuationIndex = text.IndexOfAny(PUNCTUATION_MARKS);
+                    var punctuationIndex = segment.IndexOfAny(PUNCTUATION_MARKS);
                     while (punctuationIndex != -1)
                     {
                         minChunkLength = 3;
-                        while (punctuationIndex + 1 < text.Length && Array.IndexOf(PUNCTUATION_MARKS, text[punctuationIndex + 1]) != -1)
+                        while (punctuationIndex + 1 < segment.Length && Array.IndexOf(PUNCTUATION_MARKS, segment[punctuationIndex + 1]) != -1)
                         {
                             punctuationIndex++;
                             minChunkLength++;
                         }
-                        list.AddRange(Split(text.Substring(0, punctuationIndex + 1), minChunkLength));
-                        text = text.Substring(punctuationIndex + 1);
-                        punctuationIndex = text.IndexOfAny(PUNCTUATION_MARKS);
+                        list.AddRange(Split(segment.Substring(0, punctuationIndex + 1), minChunkLength));
+                        segment = segment.Substring(punctuationIndex + 1);
+                        punctuationIndex = segment.IndexOfAny(PUNCTUATION_MARKS);
                     }
-                    list.AddRange(Split(text, minChunkLength));
+                    list.AddRange(Split(segment, minChunkLength));
                 }
                 // Split pushes the empty string left when a segment ends exactly at punctuation,
                 // so empty tokens are removed here.
