@@ -111,7 +111,7 @@ namespace ZenviRen.CardLevelUpScene
 			}
 
 			GameObject cardDetail = BundleResources.Load<GameObject> ("Prefabs/UI/Card/CARD_Detail");
-			GameObject upgradeTopIndicator = BundleResources.Load<GameObject> ("Prefabs/UI/UpgradeTop");
+			GameObject upgradeTopPrefab = BundleResources.Load<GameObject> ("Prefabs/UI/UpgradeTop");
 			GameObject expIndicatorObject = BundleResources.Load<GameObject> ("Prefabs/UI/SimpleUserExpIndicator");
 
 			Transform rtTransform = cardCanvas.transform.Find ("RT");
@@ -133,7 +133,7 @@ namespace ZenviRen.CardLevelUpScene
 			Canvas canvas = uiLayer.GetComponent<Canvas> ();
 			canvas.sortingOrder = 250;
 
-			this.upgradeTop = Instantiate<GameObject> (upgradeTopIndicator, detailCard.transform);
+			this.upgradeTop = Instantiate<GameObject> (upgradeTopPrefab, detailCard.transform);
 			this.upgradeTop.transform.SetAsLastSibling ();
 			this.upgradeTop.name = "UpgradeTop";
 

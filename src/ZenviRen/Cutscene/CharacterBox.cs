@@ -325,8 +325,8 @@ namespace ZenviRen.Cutscene
             if(this.Background.BackgroundType() == CharacterBoxBackgroundType.Color)
                 this.Background.Image.ImageComponent.DOColor((Color)characterBoxOffsetData.BackgroundColor, changeImageDuration).SetEase(Ease.Linear);
                 
-            string nameText = DB.LocalizationDataRepository.TranslateText(cardData.currentAliasKey);
-            this.nameText.DOText(nameText, changeImageDuration)
+            string translatedName = DB.LocalizationDataRepository.TranslateText(cardData.currentAliasKey);
+            this.nameText.DOText(translatedName, changeImageDuration)
                          .SetEase(Ease.Linear);
                          
             this.FacePivot.localPosition = DB.CardDataRepository.FindCardViewFaceData(this.Name).FacePosition.ToVector2() * MagicNumbers.OLDTOCARD_RATIO;

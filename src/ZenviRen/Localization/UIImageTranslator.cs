@@ -76,11 +76,11 @@ namespace ZenviRen.Localization
         /// </summary>
         void Reset()
         {
-            var image = GetComponent<Image>().sprite;
+            var sprite = GetComponent<Image>().sprite;
             sprites = new Sprite[LanguageEx.Count];
             foreach (var language in LanguageEx.Values)
             {
-                sprites[(int)language] = image;
+                sprites[(int)language] = sprite;
             }
         }
 
