@@ -300,13 +300,13 @@ namespace ZenviRen.Cutscene
 
                     var effectCamera = effect.GetComponentInChildren<Camera>();
 
-                    var screenRaectTransform = CreateScreen();
-                    var screenRawImage = screenRaectTransform.GetComponent<RawImage>();
-                    var canvas = screenRaectTransform.GetComponentInParent<Canvas>();
+                    var screenRectTransform = CreateScreen();
+                    var screenRawImage = screenRectTransform.GetComponent<RawImage>();
+                    var canvas = screenRectTransform.GetComponentInParent<Canvas>();
 
                     // The screen is sized to the root canvas, since its anchors are centered
                     // rather than stretched.
-                    screenRaectTransform.sizeDelta = canvas.rootCanvas.GetSize();
+                    screenRectTransform.sizeDelta = canvas.rootCanvas.GetSize();
 
                     var cameraPostEffect = effectCamera.GetOrAddComponent<CameraPostEffect.RenderTargetCamera>();
                     cameraPostEffect.SetTarget(screenRawImage);
@@ -402,11 +402,11 @@ namespace ZenviRen.Cutscene
 
                     var timelineCamera = timeline.GetComponentInChildren<Camera>();
 
-                    var screenRaectTransform = CreateScreen();
-                    var screenRawImage = screenRaectTransform.GetComponent<RawImage>();
-                    var canvas = screenRaectTransform.GetComponentInParent<Canvas>();
+                    var screenRectTransform = CreateScreen();
+                    var screenRawImage = screenRectTransform.GetComponent<RawImage>();
+                    var canvas = screenRectTransform.GetComponentInParent<Canvas>();
 
-                    screenRaectTransform.sizeDelta = canvas.rootCanvas.GetSize();
+                    screenRectTransform.sizeDelta = canvas.rootCanvas.GetSize();
                    
                     var cameraPostEffect = timelineCamera.GetOrAddComponent<CameraPostEffect.RenderTargetCamera>();
                     cameraPostEffect.SetTarget(screenRawImage);
