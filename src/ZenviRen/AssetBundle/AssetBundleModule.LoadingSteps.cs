@@ -247,7 +247,7 @@ namespace ZenviRen.AssetBundle
             yield return ChoreReturn.Return(0);
         }
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator FillBundleDataWithoutDependency()
         {
@@ -339,7 +339,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator LoadAssetBundleManifest()
         {
@@ -416,7 +416,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator SettleBundles(BundleLevel maxBundleLevel,
             BundleLoadingType loadingType = BundleLoadingType.Static) // level 이하를 Settle
@@ -528,7 +528,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator ShowWaitingScreen(bool skipFade = false)
         {
@@ -551,7 +551,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator DropDownWaitingScreenOrder()
         {
@@ -562,7 +562,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator HideWaitingScreen()
         {
@@ -587,7 +587,7 @@ namespace ZenviRen.AssetBundle
             Chore.Execute(CloseWaitingScreen());
         }
         
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         void CloseWaitingScreen()
         {
@@ -607,7 +607,7 @@ namespace ZenviRen.AssetBundle
             yield return new WaitForSeconds(0.1f);//겉으로 보기에 뜨는 것처럼 보이도록 대기
         }
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator HideWaitingIndicator()
         {
@@ -673,7 +673,7 @@ namespace ZenviRen.AssetBundle
             }
         }
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator Initialize(String bundleServerAddress_, bool isTutorialEnd)
         {
@@ -681,7 +681,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator DeactivatePlayButton()
         {
@@ -693,7 +693,7 @@ namespace ZenviRen.AssetBundle
         }
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerator Initialize_FullDownload()
         {
@@ -735,7 +735,7 @@ namespace ZenviRen.AssetBundle
                 yield return WaitFor.Seconds(0.01f);
         }
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.7.cs/.8.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.LocalBundlesAndWaitingScreen.cs/.FullDownloadFlow.cs hold the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator WaitAfterLoadingComplete()
         {
@@ -864,7 +864,7 @@ namespace ZenviRen.AssetBundle
             }
         }
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another engine's API (StatusIndicator, GameString, Waiting, Cri, BattleServiceProxy, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
         [MethodImpl(MethodImplOptions.NoInlining)]
         IEnumerator DownloadAdditionalInternal(bool backgroundDownload)
         {

@@ -267,7 +267,7 @@ namespace ZenviRen.AssetBundle
 			Debug.Log("AssetBundleManager.Module = null");
 		}
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator ShowErrorDialogForRetry(ErrorSituation error)
 		{
@@ -281,7 +281,7 @@ namespace ZenviRen.AssetBundle
 		}
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadAppBundleList(Dictionary<string, DLCMetaFile.ContentFile> appBundleFiles)
 		{
@@ -292,7 +292,7 @@ namespace ZenviRen.AssetBundle
 		}
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadLocalBundleList(Dictionary<string, DLCMetaFile.ContentFile> localBundleFiles)
 		{
@@ -306,7 +306,7 @@ namespace ZenviRen.AssetBundle
 		}
 #endif
 		
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator LoadServerBundleList(Dictionary<string, DLCMetaFile.ContentFile> serverBundleFiles)
 		{
@@ -465,7 +465,7 @@ namespace ZenviRen.AssetBundle
 			}
 		}
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator MoveIncludedAssetBundleFiles(List<KeyValuePair<string, string>> files)
 		{
@@ -476,7 +476,7 @@ namespace ZenviRen.AssetBundle
 		}
 #endif
 
-#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.4.cs/.5.cs hold the one built.
+#if ASSETBUNDLEMODULE_REPEATS // Left out: a second copy; AssetBundleModule.BundleLists.cs/.FileDownloads.cs hold the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator SaveBundleFilesDataToLocalBundleList()
 		{
@@ -524,7 +524,7 @@ namespace ZenviRen.AssetBundle
 			}
 		}
 
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator DownloadFiles_Native(long totalSize, List<BundleFile> files)
 		{
@@ -624,7 +624,7 @@ namespace ZenviRen.AssetBundle
 			return DownloadTaskPriority.Default;
 		}
 		
-#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.11.cs holds the one built.
+#if ASSETBUNDLEMODULE_OTHER_ENGINE // Left out: written against another downloader's API (ANetGlobal, AssetBundleDownloader, WaitingModule, ...); AssetBundleModule.ReplacedMembers.cs holds the one built.
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		IEnumerator DownloadFiles_Default(long totalSize, List<BundleFile> files)
 		{
