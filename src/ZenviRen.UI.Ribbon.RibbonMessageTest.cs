@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 public partial class RibbonMessageTest : MonoBehaviour
 {
-	// Token: 0x06001E2E RID: 7726 RVA: 0x00042598 File Offset: 0x00040798
 	private void Awake()
 	{
 		List<string> list = new List<string>();
@@ -21,7 +20,6 @@ public partial class RibbonMessageTest : MonoBehaviour
 		this.SkipButton.onClick.AddListener(new UnityAction(this.OnRibbonSkip));
 	}
 
-	// Token: 0x06001E2F RID: 7727 RVA: 0x00189001 File Offset: 0x00187201
 	public void OnRibbonShow()
 	{
 		// Index 0 maps to 1<<0, index 1 to 1<<1, and so on, so each option selects a single-bit
@@ -29,7 +27,6 @@ public partial class RibbonMessageTest : MonoBehaviour
 		RibbonMessage.Show(this.inputField.text, (RibbonMessage.Type)(1 << this.dropDown.value), null);
 	}
 
-	// Token: 0x06001E30 RID: 7728 RVA: 0x0013B685 File Offset: 0x00139885
 	private void OnRibbonSkip()
 	{
 		// Get returns null when no ribbon has that bit, and the JumpTime call then throws.

@@ -2,7 +2,6 @@ using Melvezo;
 using UnityEngine;
 namespace ZenviRen.UI
 {
-	// Token: 0x02000389 RID: 905
 	[ExecuteInEditMode]
 	public partial class NotchSupportHelper : MonoBehaviour
 	{
@@ -12,8 +11,6 @@ namespace ZenviRen.UI
 		[SerializeField] private float bottom;
 		[SerializeField] private bool useCover;
 		private RectTransform rectTm;
-		// Token: 0x170004F6 RID: 1270
-		// (get) Token: 0x0600247B RID: 9339 RVA: 0x0018E8C2 File Offset: 0x0018CAC2
 		private RectTransform rectTransform
 		{
 			get
@@ -28,13 +25,11 @@ namespace ZenviRen.UI
 			}
 		}
 
-		// Token: 0x0600247D RID: 9341 RVA: 0x00029EB3 File Offset: 0x000280B3
 		public void Refresh()
 		{
 			this.UpdateCoverMode();
 		}
 
-		// Token: 0x0600247E RID: 9342 RVA: 0x00041E84 File Offset: 0x00040084
 		private void UpdateCoverMode()
 		{
 			// Cover mode applies only when a parent NotchSupport exists and NotchSupport.Enabled
@@ -79,14 +74,12 @@ namespace ZenviRen.UI
 			this.rectTransform.offsetMax = new Vector2(this.right, this.top);
 		}
 
-		// Token: 0x0600247F RID: 9343 RVA: 0x0018E8E8 File Offset: 0x0018CAE8
 		[UnityHandler]
 		private void Start()
 		{
 			this.Refresh();
 		}
 
-		// Token: 0x04001C22 RID: 7202
 		private DrivenRectTransformTracker tracker;
 	}
 }

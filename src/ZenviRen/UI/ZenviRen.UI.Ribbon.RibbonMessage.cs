@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 namespace ZenviRen.UI
 {
-	// Token: 0x0200038A RID: 906
 	public partial class RibbonMessage : MonoBehaviour, IHolderable
 	{
 		[Flags]
@@ -26,7 +25,6 @@ namespace ZenviRen.UI
 		private float remainWait;
 		private float timeScale = 1f;
 
-		// Token: 0x06002480 RID: 9344 RVA: 0x00041FBC File Offset: 0x000401BC
 		public static RibbonMessage Get(RibbonMessage.Type type)
 		{
 			foreach (RibbonMessage ribbonMessage in RibbonMessage.ribbonMessageList)
@@ -41,7 +39,6 @@ namespace ZenviRen.UI
 			return null;
 		}
 
-		// Token: 0x06002481 RID: 9345 RVA: 0x00042018 File Offset: 0x00040218
 		public static void Show(string text, RibbonMessage.Type type, IEnumerator showComplete = null)
 		{
 			RibbonMessage ribbonMessage = null;
@@ -65,7 +62,6 @@ namespace ZenviRen.UI
 			ribbonMessage.gameObject.SetActive(true);
 		}
 
-		// Token: 0x06002482 RID: 9346 RVA: 0x000420E4 File Offset: 0x000402E4
 		public static bool IsShown()
 		{
 			foreach (RibbonMessage ribbonMessage in RibbonMessage.ribbonMessageList)
@@ -78,7 +74,6 @@ namespace ZenviRen.UI
 			return false;
 		}
 
-		// Token: 0x06002483 RID: 9347 RVA: 0x00042148 File Offset: 0x00040348
 		private void Awake()
 		{
 			using (List<RibbonMessage.RibbonObj>.Enumerator enumerator = this.ribbonObjList.GetEnumerator())
@@ -99,13 +94,11 @@ namespace ZenviRen.UI
 			Holder.Add(this);
 		}
 
-		// Token: 0x06002484 RID: 9348 RVA: 0x000421CC File Offset: 0x000403CC
 		private void OnDestroy()
 		{
 			RibbonMessage.ribbonMessageList.Remove(this);
 		}
 
-		// Token: 0x06002485 RID: 9349 RVA: 0x000421DC File Offset: 0x000403DC
 		private void Update()
 		{
 			RibbonMessage.State state = this.state;
@@ -185,7 +178,6 @@ namespace ZenviRen.UI
 			}
 		}
 
-		// Token: 0x06002486 RID: 9350 RVA: 0x0004243C File Offset: 0x0004063C
 		public void JumpTime(float seconds)
 		{
 			// Seconds are divided by timeScale, so the animation jump and the wait reduction
@@ -194,35 +186,29 @@ namespace ZenviRen.UI
 			this.remainWait -= seconds / this.timeScale;
 		}
 
-		// Token: 0x06002487 RID: 9351 RVA: 0x0004246C File Offset: 0x0004066C
 		public void SetTimeScale(float scale)
 		{
 			this.timeScale = scale;
 			this.animator.speed = scale;
 		}
 
-		// Token: 0x06002488 RID: 9352 RVA: 0x00008BF4 File Offset: 0x00006DF4
 		public bool IsComplete()
 		{
 			return false;
 		}
 
-		// Token: 0x06002489 RID: 9353 RVA: 0x00042481 File Offset: 0x00040681
 		public void ShowRibbon()
 		{
 			base.transform.FindChildByName("Ribbon").SetActive(true);
 		}
 
-		// Token: 0x0600248A RID: 9354 RVA: 0x00042499 File Offset: 0x00040699
 		public void HideRibbon()
 		{
 			base.transform.FindChildByName("Ribbon").SetActive(false);
 		}
 
-		// Token: 0x04001C25 RID: 7205
 		private static List<RibbonMessage> ribbonMessageList = new List<RibbonMessage>();
 
-		// Token: 0x0200038B RID: 907
 		[Serializable]
 		public partial class RibbonObj
 		{
@@ -231,7 +217,6 @@ namespace ZenviRen.UI
 			public List<GameObject> objectList = new List<GameObject>();
 		}
 
-		// Token: 0x0200038C RID: 908
 		public partial class MessageInfo
 		{
 			public readonly string text;
