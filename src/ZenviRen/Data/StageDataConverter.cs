@@ -44,7 +44,7 @@ namespace ZenviRen.Data {
                 }
                 int? cardLevel = (int?)jsonObject["OpponentCardLevel" + index];
                 // A missing level defaults to 1.
-                cardLevel = new int?(!cardLevel.HasValue ? 1 : cardLevel.Value);
+                cardLevel = !cardLevel.HasValue ? 1 : cardLevel.Value;
                 CardData cardData = DB.CardDataRepository.GetCardData(cardName);
 
                 // Unknown cards and levels above the card's maximum are logged and left out of the

@@ -431,7 +431,7 @@ namespace ZenviRen.DuelScene
                 Melvezo.ComponentExtMethod.SetActive(detailView, true);
                 // The other cards are laid out as if the hand held index + 1 cards. This leaves
                 // room for the new card before its own tween lands.
-                this.RearrangeAll(behaviour, new int?(index + 1));
+                this.RearrangeAll(behaviour, index + 1);
             });
             // Join after an appended callback runs CenterToMyHand in parallel with the hold
             // interval, starting once LibraryToCenter ends.
@@ -518,7 +518,7 @@ namespace ZenviRen.DuelScene
             });
             sequence.AppendCallbackFix(delegate()
             {
-                this.RearrangeAll(behaviour, new int?(index + 1));
+                this.RearrangeAll(behaviour, index + 1);
             });
             sequence.Join(toHandSequence);
             MyPlayerHandModule playerHand = this.Module;

@@ -397,7 +397,7 @@ namespace ZenviRen.UI
                     // The worldmap opens centred on the stage just played and auto-starts the next
                     // one. A null NextStageID starts nothing.
                     int? nextStageId = csd.NextStageID;
-                    int? initialStageId = new int?(this.stageData.ID);
+                    int? initialStageId = this.stageData.ID;
                     yield return ShowDownloadScreenIfNeed();
                     Dispatch(new MVStateModule.SwitchToWorldmap()
                     {
@@ -480,7 +480,7 @@ namespace ZenviRen.UI
                 case DuelParameter.DuelType.CampaignStage:
                     // Setting both the initial and the auto-start stage to the current ID restarts
                     // the same campaign stage from the worldmap.
-                    int? stageId = new int?(this.stageData.ID);
+                    int? stageId = this.stageData.ID;
                     Dispatch(new MVStateModule.SwitchToWorldmap
                     {
                         InitialStageID = stageId,
