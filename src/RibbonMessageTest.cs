@@ -16,8 +16,8 @@ public partial class RibbonMessageTest : MonoBehaviour
 		list.Add(RibbonMessage.Type.RibbonC_1.ToString());
 		this.dropDown.ClearOptions();
 		this.dropDown.AddOptions(list);
-		this.showButton.onClick.AddListener(new UnityAction(this.OnRibbonShow));
-		this.SkipButton.onClick.AddListener(new UnityAction(this.OnRibbonSkip));
+		this.showButton.onClick.AddListener(this.OnRibbonShow);
+		this.SkipButton.onClick.AddListener(this.OnRibbonSkip);
 	}
 
 	public void OnRibbonShow()
