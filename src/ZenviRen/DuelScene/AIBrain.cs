@@ -24,7 +24,7 @@ namespace ZenviRen.DuelScene
         public IDuelAction SelectedAction { get; private set; }
 
         /// <summary>
-        /// Not in the first commit: the constructor that AIModule calls. availableActions are the seat's actions in this
+        /// The constructor that AIModule calls. availableActions are the seat's actions in this
         /// engine (each hand card on each slot, an event card also without a target, each move, the all-out attack);
         /// ChooseBestAction keeps those that validate.
         /// </summary>
@@ -1211,7 +1211,7 @@ namespace ZenviRen.DuelScene
 #endif
 
         /// <summary>
-        /// Not in the first commit: the dispatch of the AITask list that Think runs, until a task has chosen. Tasks whose
+        /// The dispatch of the AITask list that Think runs, until a task has chosen. Tasks whose
         /// methods are left out above do nothing; the others use AICalculator. No choice ends the main phase.
         /// </summary>
         public IEnumerator ThinkDifferent(List<AITask> processes)
