@@ -62,8 +62,8 @@ namespace Melvezo
 			// Delay 0 or negative fires on the first Update call.
 			if (TimeElapsed >= Delay)
 			{
-				Action.Invoke();
 				Executed = true;
+				Action.Invoke();
 			}
 		}
 
@@ -76,8 +76,8 @@ namespace Melvezo
 
 			if (currentTime - BaseTime >= Delay)
 			{
-				Action.Invoke();
 				Executed = true;
+				Action.Invoke();
 			}
 		}
 	}
