@@ -157,6 +157,9 @@ namespace Melvezo
                 // the pass.
                 if (item.TargetTime > now)
                     break;
+                // Taken off before dispatch, so a handler that cancels its own message or enqueues
+                // an entry due earlier cannot make the removal hit a different entry.
+                queue.Dequeue();
                 try
                 {
                     switch (item.Kind)
@@ -184,9 +187,6 @@ namespace Melvezo
                 }
                 finally
                 {
-                    // The entry is dequeued only after dispatch, in finally, so a throwing handler
-                    // cannot leave it at the head and stall the queue.
-                    queue.Dequeue();
                     item.Reset();
                     GameSystem.Pool.Despawn(item);
                 }

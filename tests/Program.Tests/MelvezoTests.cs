@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Melvezo;
 using Xunit;
 
@@ -6,6 +8,10 @@ namespace Program.Tests
     /// <summary>The framework's timers and delayed messages, on their own.</summary>
     public class MelvezoTests
     {
+        public class Ping : MessageBase
+        {
+        }
+
         [Fact]
         public void ALingeredUpdateThatRearmsItselfFromItsActionFiresAgain()
         {
@@ -17,6 +23,23 @@ namespace Program.Tests
             update.Update(1f);
 
             Assert.Equal(2, fired);
+        }
+
+        [Fact]
+        public void ADelayedMessageWhoseHandlerCancelsItDoesNotTakeTheNextDueMessageWithIt()
+        {
+            var dispatcher = new Dispatcher();
+            dispatcher.Initialize();
+            var queue = new DelayedMessageQueue();
+            var seen = new List<Ping>();
+            dispatcher.RegisterHandler<Ping>(msg => { seen.Add(msg); queue.Cancel(msg); });
+            var (first, second) = (new Ping(), new Ping());
+            queue.EnqueueDispatch(DateTime.Now.AddSeconds(-1), null, first);
+            queue.EnqueueDispatch(DateTime.Now.AddSeconds(-1), null, second);
+
+            queue.DispatchAll(dispatcher);
+
+            Assert.Equal(new[] { first, second }, seen);
         }
     }
 }
