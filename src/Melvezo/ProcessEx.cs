@@ -12,9 +12,19 @@ namespace Melvezo
             var processes = Process.GetProcesses();
             foreach(var p in processes)
             {
-                // Reading Modules of another process can throw for access or bitness reasons, and
-                // one failure ends the whole search.
-                foreach(ProcessModule m in p.Modules)
+                // Reading Modules of another process can throw for access or bitness reasons; such a
+                // process is skipped and the search goes on.
+                ProcessModuleCollection modules;
+                try
+                {
+                    modules = p.Modules;
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+
+                foreach(ProcessModule m in modules)
                 {
                     // Full paths are compared ignoring case, and any loaded module counts, not
                     // just the main executable.
