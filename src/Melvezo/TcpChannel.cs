@@ -27,6 +27,8 @@ namespace Melvezo
 
         public const float DEFAULT_HEARTBEAT_PERIOD = 3.0f;
         public const float DEFAULT_HEARTBEAT_THRESHOLD = 9.0f;
+        // Largest body a header may announce; a longer one closes the channel, as a negative one does.
+        public const int MAX_PACKET_LENGTH = 16 * Constant.MEGA;
 
         private static byte[] closeSignalBytes = BitConverter.GetBytes((int)Signal.Close);
         private static byte[] heartBeatSignalBytes = BitConverter.GetBytes((int)Signal.HeartBeat);
@@ -311,7 +313,7 @@ namespace Melvezo
                         return;
                     }
 
-                    if (headerValue < 0)
+                    if (headerValue < 0 || headerValue > MAX_PACKET_LENGTH)
                     {
                         curState = State.Closing;
                         RecordCloseReason("Invalid packet length: " + headerValue);
