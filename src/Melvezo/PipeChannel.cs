@@ -274,6 +274,13 @@ namespace Melvezo
                         return;
                     }
 
+                    if (this.headerValue < 0 || this.headerValue > TcpChannel.MAX_PACKET_LENGTH)
+                    {
+                        this.curState = State.Closing;
+                        this.RecordCloseReason("Invalid packet length: " + this.headerValue);
+                        return;
+                    }
+
                     this.ReadBody();
                 }
                 catch (Exception e)
