@@ -22,6 +22,8 @@ namespace Melvezo
         
         public override void OnRegistered()
         {   
+            // The game is the client end: the server's gate opens the version check.
+            gate.Initialize(new EditorCommandProtocol(), MessageDirection.ClientToServer);
         }
 
         public override void OnUnregistering()
