@@ -81,10 +81,10 @@ public class UIEffect : UIBehaviour {
     protected override void OnEnable() {
         base.OnEnable();
         InitGraphic();
-        SetMaterial();
         // Reapplies the effect whenever the graphic marks its material dirty, so another writer
         // cannot leave a different material in place.
         graphic.RegisterDirtyMaterialCallback(SetMaterial);
+        SetMaterial();
     }
 
     protected override void OnDisable() {
