@@ -972,10 +972,7 @@ namespace ZenviRen.AssetBundle
                     }
                 }
 
-                bundleFiles.Clear();
-
                 downloadLevel = BundleLevel.Additional;
-                bundleFiles = null;
                 LoadAssetBundleManifest().Doing();
 
                 BundleLevel maxBundleLevel = BundleLevel.Additional;
@@ -1047,7 +1044,6 @@ namespace ZenviRen.AssetBundle
                 downloadLevel = BundleLevel.Patch;
 
                 ZenviRen.Data.DB.SaveFilesLoadManager.Instance.Initialize();
-                bundles = null;
 
                 if (isInitializeRelatedModulesAfterLoadingComplete)
                 {
