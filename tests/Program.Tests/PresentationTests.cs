@@ -28,5 +28,13 @@ namespace Program.Tests
             image.material = material;
             Assert.Same(material, image.material);
         }
+
+        [Fact]
+        public void UnknownCardNameGetsTheDefaultOffsetTransform()
+        {
+            var data = new CardOffsetSetter().GetOffsetData("NoSuchCard");
+            Assert.Equal(1f, data.Transform.Scale);
+            Assert.Equal(Vector2.zero, data.Transform.Offset);
+        }
     }
 }

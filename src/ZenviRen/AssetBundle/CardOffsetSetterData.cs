@@ -11,7 +11,7 @@ namespace ZenviRen.AssetBundle
 		/// </summary>
 		public string CardName;
 		public string CardAssetBundleName;
-		public CardOffsetSetterTransform Transform;
+		public CardOffsetSetterTransform Transform = new CardOffsetSetterTransform();
 
 		#endregion
 	}
