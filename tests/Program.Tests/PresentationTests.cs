@@ -36,5 +36,30 @@ namespace Program.Tests
             Assert.Equal(1f, data.Transform.Scale);
             Assert.Equal(Vector2.zero, data.Transform.Offset);
         }
+
+        /// <summary>Supplies to Resources, under its name, an inactive prefab with the given components.</summary>
+        static GameObject Prefab(string path, params Type[] components)
+        {
+            var prefab = new GameObject(path, components);
+            prefab.SetActive(false);
+            ResourceProviders.Add((p, type) => p == path ? prefab : null);
+            return prefab;
+        }
+
+        [Fact]
+        public void DelayedEffectsDestroyedDuringTheirDelayStayInThePool()
+        {
+            Engine.Reset();
+            GameSystem.Initialize();
+            var timelinePrefab = Prefab("Test/DestroyedDelayedTimeline", typeof(PlayableDirector));
+            timelinePrefab.GetComponent<PlayableDirector>().playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+            var effect = EffectTool.PlayOnceDelayed(Prefab("Test/DestroyedDelayedFx").name, 0.1f);
+            var timeline = DirectorTool.PlayOnceDelayed(timelinePrefab.name, null, 0.1f).gameObject;
+            EffectTool.Destroy(effect);
+            DirectorTool.Destroy(timeline);
+            Engine.RunFrames(30);
+            Assert.False(effect.activeSelf);
+            Assert.False(timeline.activeSelf);
+        }
     }
 }

@@ -137,7 +137,7 @@ namespace ZenviRen.CommonTools
                 {
                     obj.SetActive(true);
                     helper.Play();
-                });
+                }).SetTarget(obj);
             }
             else
             {
@@ -169,6 +169,7 @@ namespace ZenviRen.CommonTools
             PlayableDirectorHelper helper = timelineObj.GetComponent<PlayableDirectorHelper>();
 
             Holder.Remove(helper);
+            DOTween.Kill(timelineObj);
             
             PrefabTag prefabTag = timelineObj.GetComponent<PrefabTag>();
 

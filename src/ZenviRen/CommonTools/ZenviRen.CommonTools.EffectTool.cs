@@ -50,7 +50,7 @@ namespace ZenviRen.CommonTools
 			{
 				// Kept hidden until the delay passes, but already registered in Holder and
 				// returned to the caller at once, so the caller can keep or destroy it during the
-				// delay.
+				// delay; the delayed call targets the object, so Destroy and Despawn cancel it.
 				effectObject.SetActive(false);
 				DOVirtualEx.DelayedCallFix(delay, () =>
 				{
@@ -68,7 +68,7 @@ namespace ZenviRen.CommonTools
 						soundTag.PlaySoundGroup(SoundType.Particle, lane);
 						soundTag.PlaySoundGroup(SoundType.ParticleLoop, lane);
 					}
-				}, false);
+				}, false).SetTarget(effectObject);
 
 				return effectObject;
 			}
@@ -96,6 +96,7 @@ namespace ZenviRen.CommonTools
 		{
 			// 생성된 이펙트를 홀더에서 제거
 			Holder.Remove(effectObj.GetComponent<EffectController>());
+			DOTween.Kill(effectObj);
 
 			var soundTag = effectObj.GetComponent<SoundTag>();
 			if (soundTag != null) soundTag.StopLoop();
@@ -122,6 +123,7 @@ namespace ZenviRen.CommonTools
 		public static void Despawn(GameObject effectObj, bool wash = true)
 		{
 			Holder.Remove(effectObj.GetComponent<EffectController>());
+			DOTween.Kill(effectObj);
 
 			var soundTag = effectObj.GetComponent<SoundTag>();
 			if (soundTag != null) soundTag.StopLoop();
