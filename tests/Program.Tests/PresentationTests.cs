@@ -61,5 +61,16 @@ namespace Program.Tests
             Assert.False(effect.activeSelf);
             Assert.False(timeline.activeSelf);
         }
+
+        [Fact]
+        public void DelayedEffectCallsItsOnCompleteAfterPlaying()
+        {
+            Engine.Reset();
+            GameSystem.Initialize();
+            bool completed = false;
+            EffectTool.PlayOnceDelayed(Prefab("Test/CompletedDelayedFx").name, 0.1f, onComplete: () => completed = true);
+            Engine.RunFrames(30);
+            Assert.True(completed);
+        }
     }
 }

@@ -55,6 +55,8 @@ namespace ZenviRen.CommonTools
 				DOVirtualEx.DelayedCallFix(delay, () =>
 				{
 					effectObject.SetActive(true);
+					// Enabling the controller cleared its completion callback, so it is set again.
+					effectController.OnComplete = onComplete;
 
 					// In the delayed path initAction and sounds run only when the delay fires, not
 					// at call time.
