@@ -72,5 +72,23 @@ namespace Program.Tests
             Engine.RunFrames(30);
             Assert.True(completed);
         }
+
+        [Fact]
+        public void TranslatorShowsTheTextOnATextMeshAndWithASizeOnlyLanguageSetting()
+        {
+            Engine.Reset();
+            DB.PreAssetBundleInit();
+            DB.LocalizationDataRepository.RegisterText("Test/Greeting", "Hello", Language.English);
+
+            var textMesh = new GameObject("Mesh", typeof(TextMesh)).GetComponent<TextMesh>();
+            textMesh.gameObject.AddComponent<TextTranslator>().SetTextTranslator(null, "Test/Greeting");
+            Assert.Equal("Hello", textMesh.text);
+
+            var text = new GameObject("Text", typeof(Text)).GetComponent<Text>();
+            var translator = text.gameObject.AddComponent<TextTranslator>();
+            translator.SetTextData(Language.English, new TextData { fontSize = 30 });
+            translator.SetTextTranslator(text, "Test/Greeting");
+            Assert.Equal("Hello", text.text);
+        }
     }
 }

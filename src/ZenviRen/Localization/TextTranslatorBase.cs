@@ -198,7 +198,7 @@ namespace ZenviRen.Localization
 
 
             var textUI = GetComponent<Text>();
-            var fontName = textData.font.name;
+            var fontName = textData?.GetFontName();
             var fontEnum = FontManager.FindFontEnum(fontName);
             if (textUI != null)
             {
