@@ -33,9 +33,8 @@ namespace ZenviRen.Cutscene.Take
 	{
 		public override void CreateShots(CutsceneController controller, DialogueBase dialogue)
 		{
+			// Adds no hold: the cutscene moves on once the text has faded out, as other hide takes do.
 			controller.AddShot(dialogue.HideText);
-			// Holds just as ShowText does, so removing the text also pauses the cutscene.
-			controller.AddHold();
 		}
 	}
 
