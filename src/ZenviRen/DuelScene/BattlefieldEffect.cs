@@ -88,16 +88,14 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         void OnHandle(HideFlameBattlefieldMessage msg)
         {
-            // Only despawn when flame is the active type, so a hide-flame message never removes a
-            // frost effect that replaced it.
+            // Only despawn and clear the type when flame is the active type, so a hide-flame
+            // message never removes a frost effect that replaced it, nor the type that lets a later
+            // hide-frost message remove it.
             if (currentEffectType == BattlefieldEffectType.FlameGround)
             {
                 DespawnExistingEffects();
+                currentEffectType = BattlefieldEffectType.None;
             }
-
-            // The type is cleared even if another effect was showing, so a later graphics toggle
-            // will not respawn anything.
-            currentEffectType = BattlefieldEffectType.None;
         }
 
         /// <summary>
@@ -127,12 +125,12 @@ namespace ZenviRen.DuelScene
         [MethodImpl(MethodImplOptions.NoInlining)]
         void OnHandle(HideFrozenBattlefieldMesage msg)
         {
-            // Despawn only when frost is active; the type is reset to None either way.
+            // Despawn and reset the type to None only when frost is active, as for flame.
             if (currentEffectType == BattlefieldEffectType.FrozenGround)
             {
                 DespawnExistingEffects();
+                currentEffectType = BattlefieldEffectType.None;
             }
-            currentEffectType = BattlefieldEffectType.None;
         }
 
         /// <summary>
