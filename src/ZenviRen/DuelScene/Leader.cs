@@ -715,10 +715,6 @@ namespace ZenviRen.DuelScene
         [Handler]
         private void OnHandleCutsceneSpeech(LeaderCutsceneSpeech msg)
         {
-            // The flag is set before the target check, so a cutscene line for the other leader
-            // also mutes this leader's normal speech until SpeakEnd clears the flag.
-            isCutsceneSpeech = true;
-
             var target = IsOpponent ? SpeechTarget.Opponent : SpeechTarget.My;
             bool canSpeak = msg.SpeechTarget == target || msg.SpeechTarget == SpeechTarget.Both;
             if (!canSpeak)
@@ -738,6 +734,9 @@ namespace ZenviRen.DuelScene
             lastNormalSpeechMsg = null;
             lastCursceneSpeechMsg = msg;
 
+            // The flag is set only when this leader speaks the line, so SpeakEnd clears it; it
+            // mutes this leader's normal speech until then.
+            isCutsceneSpeech = true;
             isSpeakingInQueue = true;
 
             var sequence = DOTween.Sequence();
