@@ -857,9 +857,9 @@ namespace ZenviRen.DuelScene
         {
             // The transform card is looked up here. The target's slot is passed on as its
             // SlotEnum.
-            var targetCharacter = BattlefieldModule.GetSlot((SlotEnum)execution.TargetCharacterId);
-            // The id is cast to SlotEnum and used to find a slot. If no slot is found, nothing is
-            // shown.
+            var targetCharacter = BattlefieldModule.GetSlot(execution.TargetCharacterId);
+            // The slot is found by the target character's card id. If no slot holds it, nothing
+            // is shown.
             if (targetCharacter == null)
                 return null;
                 
