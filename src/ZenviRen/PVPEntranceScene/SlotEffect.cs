@@ -40,12 +40,11 @@ namespace ZenviRen.PVPEntranceScene
         
         public void Play()
         {
-            // Calling Play before Initialize only logs and returns. It also sets the flag, which
-            // makes a later Initialize call skip the bindings.
+            // Calling Play before Initialize only logs and returns; a later Initialize still
+            // sets the bindings.
             if (!isInitialized)
             {
                 UnityEngine.Debug.LogError("SlotEffect 초기화 이전에 Play를 호출합니다");
-                isInitialized = true;
                 return;
             }
 
