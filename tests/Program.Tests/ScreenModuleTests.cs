@@ -31,5 +31,28 @@ namespace Program.Tests
             }
             finally { GameSystem.Cleanup(); }
         }
+
+        [Fact]
+        public void TransitionWithTheNoneEffectRunsTheCallersCallbacksOnceTheSceneIsLoaded()
+        {
+            Engine.Reset();
+            try
+            {
+                StartScene.Build();
+                Engine.RunFrames(90);
+                bool loaded = false, transited = false;
+                new ZenviRen.Presentation.SceneTransition.TransitSceneMessage
+                {
+                    NextSceneName = "MainMenuScene",
+                    TransitionType = ZenviRen.Presentation.Transition.EffectType.None,
+                    OnLoadComplete = () => loaded = true,
+                    OnTransitComplete = () => transited = true,
+                }.Dispatch();
+                Engine.RunFrames(30);
+                Assert.Equal("MainMenuScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.True(loaded && transited);
+            }
+            finally { Engine.Quit(); }
+        }
     }
 }

@@ -99,7 +99,7 @@ namespace ZenviRen.Presentation
             }
             
             // Injected fields are filled per transition and cleared again when the coroutine
-            // finishes, or right away for the None effect.
+            // finishes, or when the load completes for the None effect.
             injectionHelper.Fill(this);
             sceneTransition.SetActive(false);
             // The overlay must survive the scene load, since it keeps covering the screen while
@@ -149,7 +149,6 @@ namespace ZenviRen.Presentation
             if (msg.TransitionType == Transition.EffectType.None)
             {
                 NoneTransit(msg.NextSceneName, msg.OnLoadComplete, msg.OnTransitComplete);
-                injectionHelper.Clear(this);
                 return;
             }
             
@@ -231,6 +230,9 @@ namespace ZenviRen.Presentation
 
                 if (onTransitComplete != null)
                     onTransitComplete();
+
+                // The canvas is released only now: the load callback has just updated its camera.
+                injectionHelper.Clear(this);
             });
 
             // These are reset right after the load starts, not when it ends, so a new request may
