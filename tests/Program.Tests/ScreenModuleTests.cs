@@ -54,5 +54,31 @@ namespace Program.Tests
             }
             finally { Engine.Quit(); }
         }
+
+        [Fact]
+        public void CreatingAGuildWhileAJoinRequestIsPendingRepliesWhenThePlayerPasses()
+        {
+            using var server = new GameServerStandIn.StandInGameServer();
+            var token = System.Guid.NewGuid().ToString();
+            var user = server.CreateUser(token, "Tester", "profile_01");
+            user.Account.guildAccount = "OtherGuild"; // asked to join, not yet in
+            user.Document.ReadByKey<ZenviRen.Protocol.MoneyRow>("Gold").free = 100000;
+            LoginFlowTests.RunStart(server, token, () => GameSystem.FindModule("MainMenuModule") != null, () =>
+            {
+                for (int i = 0; i < 300 && GameSystem.FindModule<ZenviRen.Presentation.SceneTransition>().InTransition(); i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); }
+                new MVStateModule.SwitchToState(MVStateModule.State.Guild).Dispatch();
+                for (int i = 0; i < 300 && GameSystem.FindModule("GuildSceneModule") == null; i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); }
+                ModalModule.OpenDialogueMessage dialogue = null;
+                GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenDialogueMessage>(msg => dialogue = msg);
+                GuildMessage.CreateGuild replied = null;
+                new GuildMessage.CreateGuild { GuildName = "Avengers" }.Request<GuildMessage.CreateGuild>(r => replied = r);
+
+                // The dialogue offers to withdraw the join request first; the player presses its Pass button.
+                Assert.NotNull(dialogue);
+                dialogue.OnCancelAction?.Invoke();
+                Assert.NotNull(replied);
+                Assert.False(replied.IsSuccess);
+            });
+        }
     }
 }

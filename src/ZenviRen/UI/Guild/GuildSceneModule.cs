@@ -410,7 +410,8 @@ namespace ZenviRen.UI.Guild
 
                     OnConfirmAction = () => { guildModule.CancelRequestJoin(
                     success: () => createGuild(),
-                    fail: failReason => ShowErrorPopup(failReason)); }
+                    fail: failReason => { ShowErrorPopup(failReason); msg.IsSuccess = false; msg.Reply(); }); },
+                    OnCancelAction = () => { msg.IsSuccess = false; msg.Reply(); }
                 }.Dispatch();
 
                 return;
