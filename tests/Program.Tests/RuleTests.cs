@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
+using EvtaRel.Duel.Objective;
 using Melvezo;
 using Xunit;
 using static EvtaRel.SlotEnum;
@@ -142,6 +144,26 @@ namespace Program.Tests
             var executions = TriggerAction.MoveToRandomSlot(duel, new List<TargetInfo> { new TargetInfo(P1, Slot1, character.CardId, "") });
             Assert.Empty(executions);
             Assert.Equal(character.CardId, At(duel, Slot1).CardId);
+        }
+
+        [Fact]
+        public void AnAllOutAttackGoalCountsTheWavesAttacksAcrossChecksAndKeepsThePlayersOtherRecords()
+        {
+            var duel = Started();
+            var goal = (GreaterObjectiveBase)Activator.CreateInstance(typeof(Duel).Assembly.GetType("EvtaRel.Duel.Objective.AllOutAttackCount"), true);
+            goal.SetBase(P1, "{0}/{1}", 2, 0);
+            duel.Wave = new Wave(Wave.Number.First, duel.Turn);
+            goal.Update(duel); // shows the goal
+            goal.Update(duel); // the first count clears what came before the goal
+            var defeat = new List<string> { "Defeat", "Knight" };
+            duel.ProcessDuelExecution(new CombatRecord(P1, defeat));
+            for (int i = 0; i < 2; i++)
+            {
+                duel.ProcessDuelExecution(new CombatRecord(P1, new List<string> { "AllOutAttack" }));
+                goal.Update(duel); // WaveProgressAction checks the goal after each action
+            }
+            Assert.Equal((2, true), (goal.Current, goal.IsCompleted()));
+            Assert.Equal(1, duel.Wave.Records[P1].Get(defeat));
         }
 
         [Fact]

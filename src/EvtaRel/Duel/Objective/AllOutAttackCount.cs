@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 namespace EvtaRel.Duel.Objective
 {
     /// <summary>
-    /// Counts all-out attacks by one player, reading and then clearing the record each time.
+    /// Counts all-out attacks by one player, clearing the record once on first use.
     /// </summary>
     internal class AllOutAttackCount : GreaterObjectiveBase
     {
@@ -73,9 +73,6 @@ namespace EvtaRel.Duel.Objective
             targets.Add("AllOutAttack");
             var current = duel.Wave.Records[this.PlayerNo].Get(targets);
 
-            // Clearing after each read means the return value is attacks since the last call, not
-            // a running total.
-            duel.Wave.Records[this.PlayerNo].Reset();
             return current;
         }
     }
