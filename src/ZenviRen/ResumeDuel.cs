@@ -238,6 +238,7 @@ namespace ZenviRen
             {
                 TypeNameHandling = TypeNameHandling.All,
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+                SerializationBinder = new Duel.DuelSerializationBinder(),
             };
 
             json = json.Replace("EvtaRel]", "Assembly-CSharp]");

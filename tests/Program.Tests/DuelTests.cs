@@ -78,6 +78,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ADuelAsTheServerSerializesItIsResumedWithItsBoard()
+        {
+            Melvezo.RandomEx.Random = new System.Random(1);
+            var duel = NewDuel(out var factory);
+            duel.ExecuteAction(new DuelActionStartDuel(PlayerNo.Player1));
+            for (int steps = 0; steps < 40; steps++)
+                duel.ExecuteAction(duel.Phase != Phase.MainPhase ? Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase, false) : Choose(duel, duel.TurnSide));
+            // The server's text names the engine's own assemblies, which DeserializeServerDuel maps to Assembly-CSharp.
+            var text = duel.Serialize().Replace("Assembly-CSharp", "EvtaRel");
+            var resume = typeof(Duel).Assembly.GetType("ZenviRen.ResumeDuel").GetMethod("DeserializeServerDuel");
+            var resumed = (Duel)resume.Invoke(null, new object[] { text, factory, duel.TriggerTable, duel.CardEnhanceTable });
+            string Board(Duel d) => string.Join(",", d.Battlefield.GetCharacterSlots(PlayerNo.Player1).Concat(d.Battlefield.GetCharacterSlots(PlayerNo.Player2))
+                .Select(s => s.SlotEnum + ":" + s.GetCharacter().CardData.name + "/" + s.GetCharacter().GetHp()));
+            Assert.NotEmpty(duel.Battlefield.GetCharacterSlots(PlayerNo.Player1));
+            Assert.Equal((duel.Turn, duel.Phase, duel.GetPlayer(PlayerNo.Player2).HP, Board(duel)), (resumed.Turn, resumed.Phase, resumed.GetPlayer(PlayerNo.Player2).HP, Board(resumed)));
+        }
+
+        [Fact]
         public void CrossIsAnyDiagonalWhileCrossNeighborIsTheAdjacentOne()
         {
             Assert.True(SlotEnum.Slot1.IsCross(SlotEnum.Slot9));

@@ -684,7 +684,7 @@ namespace EvtaRel.Duel
         /// also passes. Any other name throws JsonSerializationException, which matters because
         /// TypeNameHandling.All lets the input choose types.
         /// </summary>
-        private class DuelSerializationBinder : DefaultSerializationBinder
+        internal class DuelSerializationBinder : DefaultSerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
