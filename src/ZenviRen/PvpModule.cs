@@ -181,12 +181,11 @@ namespace ZenviRen
 
                     if (Duel.IsDuelEnd) return;
 
-                    // The first result after an ignored action only clears the flag; its
-                    // executions are dropped unprocessed.
+                    // The first result after an ignored action clears the flag; its
+                    // executions are processed like any other.
                     if (ignoreDuelAction)
                     {
                         ignoreDuelAction = false;
-                        return;
                     }
                     ProcessExecution(result.executions);
 

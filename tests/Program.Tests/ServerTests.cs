@@ -10,7 +10,7 @@ using ZenviRen.Protocol;
 
 namespace Program.Tests
 {
-    /// <summary>The calls of the start, from the client's own RPCModule and SilvervineConnection to the stand-in game server.</summary>
+    /// <summary>The calls of the start and of a PvP duel, from the client's own RPCModule and SilvervineConnection to the stand-in game server.</summary>
     public class ServerTests
     {
         static readonly Assembly Game = typeof(SilvervineRPC).Assembly;
@@ -57,6 +57,46 @@ namespace Program.Tests
                 var row = user.Account.TryRead();
                 Assert.Equal(("Tester", "profile_01", "+09:00"), (row.userName, row.profileImage, row.timezoneOffset.RawValue));
                 Assert.NotNull(user.Money.ReadByKey(MoneyType.Gold));
+            }
+            finally
+            {
+                GameSystem.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void TheServersExecutionsOfAFinalActionAreAppliedToThePvpDuel()
+        {
+            using var server = new StandInGameServer();
+            server.Start();
+            Engine.Reset();
+            GameSystem.Initialize();
+            try
+            {
+                GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
+                var rpcType = Game.GetType("MVTCG.Network.RPCModule");
+                rpcType.GetMethod("SetServerEndpoint").Invoke(null, new object[] { "127.0.0.1:" + server.Port });
+                var rpc = (SilvervineRPC)Activator.CreateInstance(rpcType);
+                GameSystem.RegisterModule((IModule)rpc);
+                Pump(rpc, () => Equals(rpcType.GetProperty("State").GetValue(rpc), SilvervineServerEngine.Connection.State.Idle));
+
+                RandomEx.Random = new Random(1);
+                var duel = DuelTests.NewDuel(out _);
+                duel.ExecuteAction(new EvtaRel.Duel.Action.DuelActionStartDuel(PlayerNo.Player1));
+                while (duel.Phase != Phase.MainPhase)
+                    duel.ExecuteAction(EvtaRel.Duel.Duel.CreateEndPhaseAction(duel.TurnSide, duel.Phase));
+                var pvp = (ZenviRen.DuelModule)Activator.CreateInstance(Game.GetType("ZenviRen.RandomPvpModule"), true);
+                GameSystem.RegisterModule(pvp);
+                pvp.RecoverDuel(duel);
+                // The turn timer runs out (TurnMarkerController.EndTurnByTimeout): the server plays the end of the phase and tells the client.
+                var timeout = duel.CreateEndPhaseAction(true);
+                var played = ((EvtaRel.Duel.Duel)duel.Clone()).ExecuteAction(timeout.GetType().Name, Newtonsoft.Json.JsonConvert.SerializeObject(timeout));
+                server.Host.Register("PVPRoom_GetDuelExecution", (s, a) => new { executions = played });
+                pvp.GetType().GetMethod("AddDuelActionAndIgnoreOtherAction").Invoke(pvp, new object[] { timeout });
+                ((MessageBase)Game.GetType("ZenviRen.DuelMessage").GetMethod("Parse").Invoke(null, new object[] { "[\"new_execution\",1]" })).Dispatch();
+                var ignoring = pvp.GetType().BaseType.GetField("ignoreDuelAction", BindingFlags.NonPublic | BindingFlags.Instance);
+                Pump(rpc, () => !(bool)ignoring.GetValue(pvp));
+                Assert.NotEqual(Phase.MainPhase, duel.Phase);
             }
             finally
             {
