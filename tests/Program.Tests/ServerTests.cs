@@ -24,15 +24,9 @@ namespace Program.Tests
             GameSystem.Initialize();
             try
             {
-                GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
-                // ConnectRPC of StartSceneModule: the endpoint, a new RPCModule, frames until the handshake is done.
-                var rpcType = Game.GetType("MVTCG.Network.RPCModule");
-                rpcType.GetMethod("SetServerEndpoint").Invoke(null, new object[] { "127.0.0.1:" + server.Port });
-                var rpc = (SilvervineRPC)Activator.CreateInstance(rpcType);
+                var rpc = Connect(server);
                 var serverData = (IModule)Activator.CreateInstance(Game.GetType("MVTCG.Network.ServerDataModule"), true);
-                GameSystem.RegisterModule((IModule)rpc);
                 GameSystem.RegisterModule(serverData);
-                Pump(rpc, () => Equals(rpcType.GetProperty("State").GetValue(rpc), SilvervineServerEngine.Connection.State.Idle));
 
                 var version = new VersionInfo(2, 7);
                 Assert.True(Call<Anonymous_IsAvailableVersion.Ret>(rpc, (ok, err) => rpc.Anonymous.IsAvailableVersionAsync(version, ok, err)).isAvailable);
@@ -73,12 +67,7 @@ namespace Program.Tests
             GameSystem.Initialize();
             try
             {
-                GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
-                var rpcType = Game.GetType("MVTCG.Network.RPCModule");
-                rpcType.GetMethod("SetServerEndpoint").Invoke(null, new object[] { "127.0.0.1:" + server.Port });
-                var rpc = (SilvervineRPC)Activator.CreateInstance(rpcType);
-                GameSystem.RegisterModule((IModule)rpc);
-                Pump(rpc, () => Equals(rpcType.GetProperty("State").GetValue(rpc), SilvervineServerEngine.Connection.State.Idle));
+                var rpc = Connect(server);
 
                 RandomEx.Random = new Random(1);
                 var duel = DuelTests.NewDuel(out _);
@@ -102,6 +91,18 @@ namespace Program.Tests
             {
                 GameSystem.Cleanup();
             }
+        }
+
+        // ConnectRPC of StartSceneModule: the endpoint, a new RPCModule, frames until the handshake is done.
+        static SilvervineRPC Connect(StandInGameServer server)
+        {
+            GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
+            var rpcType = Game.GetType("MVTCG.Network.RPCModule");
+            rpcType.GetMethod("SetServerEndpoint").Invoke(null, new object[] { "127.0.0.1:" + server.Port });
+            var rpc = (SilvervineRPC)Activator.CreateInstance(rpcType);
+            GameSystem.RegisterModule((IModule)rpc);
+            Pump(rpc, () => Equals(rpcType.GetProperty("State").GetValue(rpc), SilvervineServerEngine.Connection.State.Idle));
+            return rpc;
         }
 
         static void Pump(SilvervineRPC rpc, Func<bool> done)
