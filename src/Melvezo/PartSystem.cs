@@ -123,6 +123,9 @@ public class PartCatalog
 		var classInfo = new ClassInfo();
 
 		classInfo.Type = type;
+		// Cached before the parts are walked, so a part of this type (or one leading back to it)
+		// finds this entry instead of building it again without end.
+		classInfoes.Add(classInfo.Type, classInfo);
 		if (!type.IsAbstract)
 		{
 			// Abstract types get no constructor, so their parts can never be auto constructed.
@@ -159,8 +162,7 @@ public class PartCatalog
 
 				var part = new ClassInfo.Part();
 				part.Field = field;
-				// Recurses into the part's own type; a type containing a part of its own type
-				// would recurse without end, as the entry is added only after the walk.
+				// Recurses into the part's own type unless it is cached already.
 				part.Class = classInfoes.GetOrDefault(field.FieldType) ?? CreateClassInfo(field.FieldType);
 				part.Attribute = attr;
 
@@ -169,9 +171,6 @@ public class PartCatalog
 
 			type = type.BaseType;
 		}
-		
-		// Added last, so a failure part way through leaves nothing cached.
-		classInfoes.Add(classInfo.Type, classInfo);
 
 		return classInfo;
 	}

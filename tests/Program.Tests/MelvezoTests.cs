@@ -12,6 +12,15 @@ namespace Program.Tests
         {
         }
 
+        private class Chain : EntityBase
+        {
+            [Part] public Chain Next;
+
+            protected override void OnCleanup()
+            {
+            }
+        }
+
         [Fact]
         public void ALingeredUpdateThatRearmsItselfFromItsActionFiresAgain()
         {
@@ -40,6 +49,16 @@ namespace Program.Tests
             queue.DispatchAll(dispatcher);
 
             Assert.Equal(new[] { first, second }, seen);
+        }
+
+        [Fact]
+        public void AnEntityWithAPartOfItsOwnTypeGetsThatPartConstructed()
+        {
+            var chain = new Chain();
+
+            new PartCatalog().Inject(chain);
+
+            Assert.NotNull(chain.Next);
         }
     }
 }
