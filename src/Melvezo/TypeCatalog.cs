@@ -87,6 +87,10 @@ namespace Melvezo
       var type = obj.GetType();
       var info = GetOrCreateClassInfo(type);
 
+      // The type becomes reachable by full name even when every slot was already taken, and
+      // before PostInject, so members waiting for it by type name find it there.
+      typeNameToType.AddOrUpdate(type.FullName, type);
+
       bool result = false;
       foreach (var t in info.Types)
       {
@@ -107,9 +111,6 @@ namespace Melvezo
       {
         result |= AddToTypemap(t, name, obj);
       }
-
-      // The type becomes reachable by full name even when every slot was already taken.
-      typeNameToType.AddOrUpdate(type.FullName, type);
 
       return result;
     }

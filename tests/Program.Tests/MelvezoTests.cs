@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Melvezo;
 using Xunit;
 
@@ -19,6 +20,15 @@ namespace Program.Tests
             protected override void OnCleanup()
             {
             }
+        }
+
+        private class Target
+        {
+        }
+
+        private class Waiter
+        {
+            [Injection(PostInject = true, TypeName = "Program.Tests.MelvezoTests+Target")] public object Found;
         }
 
         [Fact]
@@ -59,6 +69,20 @@ namespace Program.Tests
             new PartCatalog().Inject(chain);
 
             Assert.NotNull(chain.Next);
+        }
+
+        [Fact]
+        public void AMemberWaitingForATypeByNameIsFilledWhenThatTypeIsFirstRegistered()
+        {
+            var dispatcher = new Dispatcher();
+            dispatcher.Initialize();
+            var catalog = new TypeCatalog();
+            catalog.Initialize(dispatcher);
+            var (waiter, target) = (new Waiter(), new Target());
+            catalog.Inject(waiter);
+
+            Assert.True(Task.Run(() => catalog.Register(target)).Wait(TimeSpan.FromSeconds(5)));
+            Assert.Same(target, waiter.Found);
         }
     }
 }
