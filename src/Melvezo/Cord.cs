@@ -522,9 +522,9 @@ namespace Melvezo
 						Thread.Sleep(SleepInterval);
 					continue;
 				}
-				// A non-polling Cord blocks here until something signals its queue event, so a
-				// Cord with no incoming messages stays parked, along with its chores and module
-				// updates.
+				// A non-polling Cord blocks here until something signals its queue event or its
+				// next delayed message is due; otherwise it stays parked, along with its chores and
+				// module updates.
 				WaitMessage();
 			}
 
@@ -753,9 +753,10 @@ namespace Melvezo
 				queuedEvent = new AutoResetEvent(true);
 				Queue.SetQueueEvent(queuedEvent);
 			}
-			// A timeout of -1 waits with no limit. Only the queue signalling the event, for
-			// example when Stop enqueues a StopCall, wakes the thread.
-			Queue.WaitQueueEvent(-1);
+			// The wait ends when the queue signals the event, for example when Stop enqueues a
+			// StopCall, or when the earliest delayed message is due; with none delayed it has no
+			// limit (-1).
+			Queue.WaitQueueEvent(DelayedMessageQueue.MillisecondsUntilNext());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -193,6 +193,19 @@ namespace Melvezo
             }
         }
 
+        /// <summary>
+        /// Milliseconds until the earliest entry is due (0 when it is due already), or -1 when the
+        /// queue is empty.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public int MillisecondsUntilNext()
+        {
+            if (queue.Count == 0)
+                return -1;
+            var ms = Math.Ceiling((queue.PeekKey() - DateTime.Now).TotalMilliseconds);
+            return (int)Math.Min(Math.Max(ms, 0), int.MaxValue);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Clear()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Melvezo;
 using Xunit;
@@ -11,6 +12,17 @@ namespace Program.Tests
     {
         public class Ping : MessageBase
         {
+        }
+
+        private class SelfPingingCord : Cord
+        {
+            public readonly ManualResetEventSlim Pinged = new ManualResetEventSlim();
+
+            protected override void OnInitialize()
+            {
+                Dispatcher.RegisterHandler<Ping>(_ => Pinged.Set());
+                DelayedDispatch(0.1f, new Ping());
+            }
         }
 
         private class Chain : EntityBase
@@ -59,6 +71,16 @@ namespace Program.Tests
             queue.DispatchAll(dispatcher);
 
             Assert.Equal(new[] { first, second }, seen);
+        }
+
+        [Fact]
+        public void ACordThatWaitsForMessagesDispatchesItsOwnDelayedMessageWhenItIsDue()
+        {
+            var cord = new SelfPingingCord();
+            cord.Run();
+
+            Assert.True(cord.Pinged.Wait(TimeSpan.FromSeconds(5)));
+            cord.Stop();
         }
 
         [Fact]
