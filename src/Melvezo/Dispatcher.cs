@@ -224,8 +224,8 @@ namespace Melvezo
         {
             var desc = HandlerDesc.From(priority, scheme, kind, once);
             var dg = DispatcherRegistry.CreateHandler(obj, methodInfo);
-            // The group key is obj.GetType(), the receiver's type, not a message type.
-            return DoRegister(obj.GetType(), dg, filter, desc);
+            // The group key is the method's message (parameter) type, as RegisterMethods files it.
+            return DoRegister(methodInfo.GetParameters()[0].ParameterType, dg, filter, desc);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,14 +307,15 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// The key is obj.GetType(), mirroring the object-and-MethodInfo Register overload.
+        /// The key is the method's message (parameter) type, mirroring the object-and-MethodInfo
+        /// Register overload.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Unregister(object obj, MethodInfo methodInfo, object filter, int priority = 3000, ChoreScheme scheme = ChoreScheme.MultipleManaged, DispatchKind kind = DispatchKind.Dispatch)
         {
             var dgInfo = new DelegateInfo(obj, methodInfo);
             var desc = HandlerDesc.From(priority, scheme, kind);
-            return DoUnregister(obj.GetType(), dgInfo, filter, desc);
+            return DoUnregister(methodInfo.GetParameters()[0].ParameterType, dgInfo, filter, desc);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -14,6 +14,13 @@ namespace Program.Tests
         {
         }
 
+        private class PingReceiver
+        {
+            public int Count;
+
+            public void OnPing(Ping msg) => ++Count;
+        }
+
         private class SelfPingingCord : Cord
         {
             public readonly ManualResetEventSlim Pinged = new ManualResetEventSlim();
@@ -81,6 +88,22 @@ namespace Program.Tests
 
             Assert.True(cord.Pinged.Wait(TimeSpan.FromSeconds(5)));
             cord.Stop();
+        }
+
+        [Fact]
+        public void AHandlerRegisteredByItsMethodReceivesItsMessageUntilUnregistered()
+        {
+            var dispatcher = new Dispatcher();
+            dispatcher.Initialize();
+            var receiver = new PingReceiver();
+            var method = typeof(PingReceiver).GetMethod(nameof(PingReceiver.OnPing));
+
+            dispatcher.Register(receiver, method, null);
+            dispatcher.Dispatch(null, new Ping());
+            Assert.True(dispatcher.Unregister(receiver, method, null));
+            dispatcher.Dispatch(null, new Ping());
+
+            Assert.Equal(1, receiver.Count);
         }
 
         [Fact]
