@@ -187,5 +187,22 @@ namespace Program.Tests
             duel.ExecuteAction(new DuelActionEndMainPhase(P1));
             Assert.Equal((true, P2), (duel.IsDuelEnd, duel.Winner)); // the side with HP left, not the turn side
         }
+
+        [Fact]
+        public void AHealingFloorHealsItsOccupantEachTurnUntilItsDurationRunsOut()
+        {
+            var duel = Started();
+            var knight = Recruit(duel, P1, Slot1);
+            Apply(duel, DuelCalculator.CreateDamageExecutions(duel, null, knight.CardId, knight.GetHp() - 50, false, AttackedType.Trigger));
+            Apply(duel, SlotConditionFactory.CreateSetSlotConditionExecution(duel, Slot1, new HealOverTimeSlotCondition(0, duel.GetNextConditionId(), 3, 10)));
+            var hps = new List<int>();
+            foreach (var pno in new[] { P2, P1, P2 })
+            {
+                ToMain(duel, pno);
+                hps.Add(At(duel, Slot1).GetHp());
+            }
+            Assert.Equal(new[] { 60, 70, 70 }, hps); // healed at the start of each turn, then gone
+            Assert.Empty(duel.Battlefield.GetSlot(Slot1).SlotConditions);
+        }
     }
 }

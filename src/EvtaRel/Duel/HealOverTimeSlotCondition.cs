@@ -57,10 +57,11 @@ namespace EvtaRel.Duel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override object Clone()
         {
-            // The clone carries ProcessTurn but not ElapsedTurn, so the copy's elapsed count
-            // starts from whatever the constructor sets.
+            // The base constructor resets ProcessTurn and ElapsedTurn, so both are copied to keep
+            // the heal timing and the expiry.
             HealOverTimeSlotCondition clone = new HealOverTimeSlotCondition(this.SourceId, this.ConditionId, this.Duration, this.Heal);
             clone.ProcessTurn = this.ProcessTurn;
+            clone.ElapsedTurn = this.ElapsedTurn;
             return clone;
         }
     }
