@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
+using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
@@ -203,6 +204,15 @@ namespace Program.Tests
             }
             Assert.Equal(new[] { 60, 70, 70 }, hps); // healed at the start of each turn, then gone
             Assert.Empty(duel.Battlefield.GetSlot(Slot1).SlotConditions);
+        }
+
+        [Fact]
+        public void ACalamitousPortalOfCountOneRecruitsOneToken()
+        {
+            var duel = Started();
+            var parameters = new Dictionary<string, string> { { ParamType.Count.ToString(), "1" }, { ParamType.TokenName.ToString(), "Knight" } };
+            Apply(duel, TriggerAction.CalamitousPortalAction(duel, P1, Duel.GetLeaderId(P1), new List<TargetInfo>(), parameters));
+            Assert.Single(duel.Battlefield.GetCharacterSlots());
         }
     }
 }

@@ -81,11 +81,11 @@ namespace EvtaRel.Duel
             // when the requested count is reached or no free slot remains on either side.
             while (emptySlots.Count > 0 && (recruitCount > total) && (anotherPlayerEmptySlotNumbers.Count > 0 || myPlayerEmptySlotNumbers.Count > 0))
             {
-                total = recruit(myPlayerEmptySlotNumbers, emptySlots, total);
-                // Once one placement is left, it goes to whichever side still has room, or to a
-                // random side if both do. For example, with Count 3 the first goes to this side,
-                // the second to the opponent, and the third to either side at random. The return
-                // value is dropped because the loop ends here.
+                if (total < recruitCount - 1) total = recruit(myPlayerEmptySlotNumbers, emptySlots, total);
+                // Once one placement is left (from the start with Count 1), it goes to whichever
+                // side still has room, or to a random side if both do. For example, with Count 3
+                // the first goes to this side, the second to the opponent, and the third to either
+                // side at random. The return value is dropped because the loop ends here.
                 if (total == recruitCount - 1)
                 {
                     if (myPlayerEmptySlotNumbers.Count == 0)
