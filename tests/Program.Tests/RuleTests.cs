@@ -214,5 +214,19 @@ namespace Program.Tests
             Apply(duel, TriggerAction.CalamitousPortalAction(duel, P1, Duel.GetLeaderId(P1), new List<TargetInfo>(), parameters));
             Assert.Single(duel.Battlefield.GetCharacterSlots());
         }
+
+        [Fact]
+        public void EachReflectionConditionReflectsItsStoredDamageOnlyOntoItsOwnAttacker()
+        {
+            var duel = Started();
+            var holder = Recruit(duel, P1, Slot1);
+            var (first, second) = (Recruit(duel, P2, Slot2), Recruit(duel, P2, Slot3));
+            var (firstHp, secondHp) = (first.GetHp(), second.GetHp());
+            foreach (var (attacker, stored) in new[] { (first, 20), (second, 30) })
+                holder.SetConditon(new ReflectionCondition(holder.CardId, duel.GetNextConditionId(), AttackedType.Trigger, 100, "Both", "Attacker", attacker.CardId, stored));
+            var targets = new List<TargetInfo>();
+            Apply(duel, TriggerAction.Reflection(duel, ref targets, new Dictionary<string, string>(), holder.CardId));
+            Assert.Equal((firstHp - 20, secondHp - 30), (At(duel, Slot2).GetHp(), At(duel, Slot3).GetHp()));
+        }
     }
 }

@@ -500,8 +500,8 @@ namespace EvtaRel.Duel
             targets.Clear();
             var character = duel.Battlefield.FindCharacter(id);
             var conditions = character.GetConditionList();
-            // Targets are added to this one list and never cleared between conditions. A later
-            // reflection condition therefore also damages the targets gathered by earlier ones.
+            // Targets are added to this one list and never cleared between conditions. Each
+            // reflection condition damages only the targets it added itself.
             foreach (var condition in conditions)
             {
                 if(!(condition is ReflectionCondition))
@@ -522,8 +522,9 @@ namespace EvtaRel.Duel
                 string reflectTargetType = reflectionCondition.ReflectTargetType;
                 int attackerId = reflectionCondition.AttackerId.Value;
                 TargetInfo targetInfo = null;
-                // Any reflect type other than these two cases adds no target, but the damage below
-                // is still processed with the list as it stands.
+                int firstTarget = targets.Count;
+                // Any reflect type other than these two cases adds no target, so the damage below
+                // hits no one.
                 switch (reflectTargetType)
                 {
                     case "Attacker":
@@ -579,7 +580,7 @@ namespace EvtaRel.Duel
                 }
 
                 int damage = reflectionCondition.ReflectDamage();
-                executions.AddRange(TriggerHelper.ProcessDamage(duel, id, targets, damage));
+                executions.AddRange(TriggerHelper.ProcessDamage(duel, id, targets.GetRange(firstTarget, targets.Count - firstTarget), damage));
             }
             return executions;
         }
