@@ -120,7 +120,7 @@ namespace ZenviRen
 		public void MakeDeck()
 		{
 			// Fills every empty slot: queued picks first, then free characters, then any character
-			// left among the candidates.
+			// left among the candidates; slots stay empty once no character is left.
 			var deckIdx = deckList.FindIndex(card => card == null);
 			while (deckIdx != -1) {
 				// 추천 카드 집어넣기
@@ -147,7 +147,9 @@ namespace ZenviRen
 					}
 				} else {
 					// 낼 수 있는 카드일 경우
-					var card = candidatedList.First(x => x.CardData.cardType.IsCharacterCard());
+					var card = candidatedList.FirstOrDefault(x => x.CardData.cardType.IsCharacterCard());
+					if (card == null)
+						break;
 					var charCard = binderList[card.Index];
 					if (charCard.IsInDeck) {
 						candidatedList.Remove(card);

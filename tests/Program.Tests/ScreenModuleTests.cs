@@ -1,3 +1,4 @@
+using System.Linq;
 using Melvezo;
 using UnityEngine;
 using UnityStandIn;
@@ -7,7 +8,7 @@ using ZenviRen.UI.Modal;
 
 namespace Program.Tests
 {
-    /// <summary>Screens' modules: the entrance's slot effect, the scene transition, the guild scene's requests.</summary>
+    /// <summary>Screens' modules: the entrance's slot effect, the scene transition, the deck editor's auto-complete, the guild scene's requests.</summary>
     public class ScreenModuleTests
     {
         [Fact]
@@ -30,6 +31,23 @@ namespace Program.Tests
                 Assert.True(slots.activeSelf);
             }
             finally { GameSystem.Cleanup(); }
+        }
+
+        [Fact]
+        public void AutoCompletingADeckWithFewerCharactersThanSlotsFillsWhatItCanAndLeavesTheRestEmpty()
+        {
+            // The deck editor's AutoCompleteDeck: two characters and two events owned, six empty slots.
+            var cards = Newtonsoft.Json.JsonConvert.DeserializeObject<EvtaRel.Data.CardData[]>(@"[
+ {'name':'Knight','cardType':'MeleeCharacterCard','rarity':'Common','cost':0,'hp':300,'atk':100},
+ {'name':'Archer','cardType':'RangeCharacterCard','rarity':'Rare','cost':1,'hp':200,'atk':150},
+ {'name':'Bolt','cardType':'EventCard','rarity':'Common','cost':1},
+ {'name':'Shield','cardType':'EventCard','rarity':'Rare','cost':2}]");
+            var binder = cards.Select((c, i) => new ZenviRen.DeckEditor.CardElement(i, c, 1, 0, 0, false, 0)).ToList();
+            var deck = new System.Collections.Generic.List<ZenviRen.DeckEditor.CardElement>(new ZenviRen.DeckEditor.CardElement[6]);
+            var helper = new ZenviRen.DeckAutoCompleteHelper();
+            helper.ChoiceCardList(binder, deck);
+            helper.MakeDeck();
+            Assert.Equal(new[] { "Archer", "Knight", "Shield" }, deck.Where(c => c != null).Select(c => c.CardData.name).OrderBy(n => n));
         }
 
         [Fact]
