@@ -166,12 +166,12 @@ namespace ZenviRen
         }
 
         /// <summary>
-        /// Unlike UpdateReadChatIndex, this sets the marker unconditionally and does not persist
-        /// it, so it can move backwards.
+        /// Keeps the newest chat index that was announced; the read marker moves only when the
+        /// items are read.
         /// </summary>
         public void UpdateNewChatIndex(long newChatIndex)
         {
-            LastReadChatIndex = newChatIndex;
+            LastChatIndex = newChatIndex;
         }
 
         [Handler]

@@ -8,7 +8,7 @@ using ZenviRen.UI.Modal;
 
 namespace Program.Tests
 {
-    /// <summary>Screens' modules: the entrance's slot effect, the scene transition, the deck editor's auto-complete, the guild scene's requests.</summary>
+    /// <summary>Screens' modules: the entrance's slot effect, the scene transition, the deck editor's auto-complete, the guild scene's requests and chat.</summary>
     public class ScreenModuleTests
     {
         [Fact]
@@ -71,6 +71,35 @@ namespace Program.Tests
                 Assert.True(loaded && transited);
             }
             finally { Engine.Quit(); }
+        }
+
+        [Fact]
+        public void GuildChatReadAfterANewChatNoticeStoresTheReadMarker()
+        {
+            using var server = new GameServerStandIn.StandInGameServer();
+            server.Start();
+            Engine.Reset();
+            GameSystem.Initialize();
+            try
+            {
+                var rpc = ServerTests.Connect(server);
+                var game = typeof(ZenviRen.DeckAutoCompleteHelper).Assembly;
+                var prefs = (IModule)System.Activator.CreateInstance(game.GetType("ZenviRen.PlayerPrefsModule"), true);
+                var chat = (IModule)System.Activator.CreateInstance(game.GetType("ZenviRen.GuildChatModule"), true);
+                GameSystem.RegisterModule(prefs);
+                GameSystem.RegisterModule(chat);
+                var item = new EvtaRel.ChatItem("message", default, new[] { "10001", "Tester", "hi" }) { Index = 7 };
+                server.Host.Register("GuildChat_ReadRecentChatItems", (s, a) => new { items = new[] { EvtaRel.GuildChatItem.Cast(item) } });
+
+                // The chat notice of item 7 (GuildChatMessage's handler), then the chat screen reads it.
+                chat.GetType().GetMethod("UpdateNewChatIndex").Invoke(chat, new object[] { 7L });
+                bool read = false;
+                chat.GetType().GetMethod("ReadRecentChatItems").Invoke(chat, new object[] { null,
+                    (System.Action<System.Collections.Generic.List<EvtaRel.GuildChatItem>>)(items => read = true), (System.Action<string>)(err => { }) });
+                ServerTests.Pump(rpc, () => read);
+                Assert.Equal(7, prefs.GetType().GetMethod("GetInt", new[] { typeof(string) }).Invoke(prefs, new object[] { "guild_last_chat_id" }));
+            }
+            finally { GameSystem.Cleanup(); }
         }
 
         [Fact]

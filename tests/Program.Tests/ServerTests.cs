@@ -94,7 +94,7 @@ namespace Program.Tests
         }
 
         // ConnectRPC of StartSceneModule: the endpoint, a new RPCModule, frames until the handshake is done.
-        static SilvervineRPC Connect(StandInGameServer server)
+        internal static SilvervineRPC Connect(StandInGameServer server)
         {
             GameSystem.Config.Load(UnityEngine.Resources.Load<ConfigAsset>("CommonConfig"));
             var rpcType = Game.GetType("MVTCG.Network.RPCModule");
@@ -105,7 +105,7 @@ namespace Program.Tests
             return rpc;
         }
 
-        static void Pump(SilvervineRPC rpc, Func<bool> done)
+        internal static void Pump(SilvervineRPC rpc, Func<bool> done)
         {
             for (int frame = 0; !done(); frame++)
             {
