@@ -177,7 +177,7 @@ namespace ZenviRen
                         break;
                     case DuelType.Challenge:
                         var challengeRecord = DuelEx.CreateFinishRecord(duel);
-                        rpc.Challenge.FinishDuelAsync(ChallengeType.Advanced, PVPResult.Win, challengeRecord, res =>
+                        rpc.Challenge.FinishDuelAsync(ChallengeType.Advanced, PVPResult.Concede, challengeRecord, res =>
                         {
                             return;
                         }, res =>

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The duel rules engine: a duel from its own decks, played by the AI seat on both sides.</summary>
+    /// <summary>The duel rules engine: a duel from its own decks, played by the AI seat on both sides; a suspended duel resumed or cancelled.</summary>
     public class DuelTests
     {
         internal class CardFactory : ICardFactory
@@ -93,6 +93,38 @@ namespace Program.Tests
                 .Select(s => s.SlotEnum + ":" + s.GetCharacter().CardData.name + "/" + s.GetCharacter().GetHp()));
             Assert.NotEmpty(duel.Battlefield.GetCharacterSlots(PlayerNo.Player1));
             Assert.Equal((duel.Turn, duel.Phase, duel.GetPlayer(PlayerNo.Player2).HP, Board(duel)), (resumed.Turn, resumed.Phase, resumed.GetPlayer(PlayerNo.Player2).HP, Board(resumed)));
+        }
+
+        [Fact]
+        public void CancellingASuspendedChallengeDuelReportsItConceded()
+        {
+            using var server = new GameServerStandIn.StandInGameServer();
+            server.Start();
+            UnityStandIn.Engine.Reset();
+            Melvezo.GameSystem.Initialize();
+            try
+            {
+                var rpc = ServerTests.Connect(server);
+                ZenviRen.Data.DB.PreAssetBundleInit();
+                ZenviRen.Data.DB.PostAssetBundleInit();
+                var duel = NewDuel(out _);
+                duel.ExecuteAction(new DuelActionStartDuel(PlayerNo.Player1));
+                var room = new ZenviRen.Protocol.PVPRoomInfo { duelType = ZenviRen.Protocol.DuelType.Challenge };
+                server.Host.Register("PVPRoom_GetPVPRoomBasicInfo", (s, a) => new { roomInfo = room });
+                server.Host.Register("PVPRoom_ResumeDuel", (s, a) => new { roomInfo = room, serializedDuel = duel.Serialize().Replace("Assembly-CSharp", "EvtaRel") });
+                ZenviRen.Protocol.PVPResult? reported = null;
+                server.Host.Register("Challenge_FinishDuel", (s, a) => { reported = a["result"].ToObject<ZenviRen.Protocol.PVPResult>(); return new { }; });
+                ZenviRen.UI.Modal.ModalModule.OpenDialogueMessage dialogue = null;
+                Melvezo.GameSystem.Dispatcher.RegisterHandler<ZenviRen.UI.Modal.ModalModule.OpenDialogueMessage>(msg => dialogue = msg);
+
+                // The start offers the suspended duel; the player presses Cancel, which concedes it.
+                typeof(Duel).Assembly.GetType("ZenviRen.ResumeDuel").GetMethod("ShowResumeServerDuelModal").Invoke(null, null);
+                ServerTests.Pump(rpc, () => dialogue != null);
+                dialogue.OnCancelAction();
+                ServerTests.Pump(rpc, () => reported != null);
+                Assert.Equal(ZenviRen.Protocol.PVPResult.Concede, reported);
+            }
+            finally { Melvezo.GameSystem.Cleanup(); }
         }
 
         [Fact]
