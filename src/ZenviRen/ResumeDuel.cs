@@ -59,6 +59,7 @@ namespace ZenviRen
                 openMessage.Dispatch();
             }, result =>
             {
+                SwitchToMainMenu();
             });
         }
 

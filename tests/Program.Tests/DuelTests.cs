@@ -128,6 +128,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASuspendedServerDuelWhoseRoomCannotBeReadLeavesTheStartForTheMainMenu()
+        {
+            using var server = new GameServerStandIn.StandInGameServer();
+            server.Start();
+            UnityStandIn.Engine.Reset();
+            Melvezo.GameSystem.Initialize();
+            try
+            {
+                var rpc = ServerTests.Connect(server);
+                server.Host.Register("PVPRoom_GetPVPRoomBasicInfo", (s, a) => throw new SilvervineServerEngine.Server.LogicErrorException("NO_ROOM"));
+                MVStateModule.SwitchToState switched = null;
+                Melvezo.GameSystem.Dispatcher.RegisterHandler<MVStateModule.SwitchToState>(msg => switched = msg);
+                typeof(Duel).Assembly.GetType("ZenviRen.ResumeDuel").GetMethod("ShowResumeServerDuelModal").Invoke(null, null);
+                ServerTests.Pump(rpc, () => switched != null);
+                Assert.Equal(MVStateModule.State.MainMenu, switched.State);
+            }
+            finally { Melvezo.GameSystem.Cleanup(); }
+        }
+
+        [Fact]
         public void CrossIsAnyDiagonalWhileCrossNeighborIsTheAdjacentOne()
         {
             Assert.True(SlotEnum.Slot1.IsCross(SlotEnum.Slot9));
