@@ -7,9 +7,18 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>A press and release of the pointer on a screen's button, through the EventSystem, reaches its module's [Handler].</summary>
+    /// <summary>A press and release of the pointer on a screen's button, through the EventSystem, reaches its module's [Handler];
+    /// screens' items show the data they are given.</summary>
     public class UiClickTests
     {
+        /// <summary>A child object of a view, by the name that the view's [SceneObject] paths look for.</summary>
+        static GameObject Child(string name, Transform parent, params System.Type[] components)
+        {
+            var child = new GameObject(name, components);
+            child.transform.SetParent(parent, false);
+            return child;
+        }
+
         /// <summary>The pointer device the input module reads: the left button, over the middle of the screen.</summary>
         class Pointer : BaseInput
         {
@@ -49,6 +58,45 @@ namespace Program.Tests
                 Assert.Equal(MVStateModule.State.Battle, asked);
             }
             finally { Engine.Quit(); }
+        }
+
+        [Fact]
+        public void RecycledMailItemShowsTheRewardOfARewardedMail()
+        {
+            Engine.Reset();
+            GameSystem.Initialize();
+            ZenviRen.Data.DB.PreAssetBundleInit();
+            try
+            {
+                // A mail row of the box, as MailBoxPopup lists it, with or without a parcel.
+                ZenviRen.UI.MailBoxScrollData Mail(params string[][] parcels)
+                {
+                    var row = new ZenviRen.Protocol.MailRow { customMsg = "Hello", creationTime = SilvervineServerEngine.Timestamp.Now };
+                    ((SilvervineServerEngine.IRow)row).RegisterToDocument_INTERNAL(1, parcels.Length + 1);
+                    return new ZenviRen.UI.MailBoxScrollData { MailUIData = new ZenviRen.UI.MailUIData(row, new System.Collections.Generic.List<string[]>(parcels)) };
+                }
+                var item = new GameObject("MailItem");
+                item.SetActive(false);
+                foreach (var text in new[] { "TitleText", "DescriptionText", "RemainTimeText", "ValueText" })
+                    Child(text, item.transform, typeof(Text));
+                var button = Child("RewardButton", item.transform, typeof(Image), typeof(Button));
+                Child("RewardText", button.transform, typeof(Text));
+                Child("RewardTextDisable", button.transform, typeof(Text));
+                var icon = Child("RewardIcon", item.transform, typeof(ZenviRen.UI.StateSelector.StateSelector_V3), typeof(ZenviRen.UI.RewardIcon));
+                // The icon's states come from the prefab: none here.
+                var states = typeof(ZenviRen.UI.StateSelector.StateSelector_V3).GetField("stateList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                states.SetValue(icon.GetComponent<ZenviRen.UI.StateSelector.StateSelector_V3>(), System.Activator.CreateInstance(states.FieldType));
+                var scrollItem = item.AddComponent<ZenviRen.UI.MailBoxScrollItem>();
+                item.SetActive(true);
+
+                scrollItem.SetData(Mail());
+                Assert.False(icon.activeSelf);
+                scrollItem.SetData(Mail(new[] { "cashGem", "10" }));
+                Assert.True(icon.activeSelf);
+                Assert.True(item.transform.Find("ValueText").gameObject.activeSelf);
+                Assert.Equal("10", item.transform.Find("ValueText").GetComponent<Text>().text);
+            }
+            finally { GameSystem.Cleanup(); }
         }
     }
 }

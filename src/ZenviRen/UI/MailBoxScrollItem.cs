@@ -75,8 +75,8 @@ namespace ZenviRen.UI
                 remainTimeText.CheckDefaultFont().text = string.Format("{0:00}:{1:00}", minText, secText);
             }
 
-            // A mail without rewards shows a confirm label and hides the icon and count. The else
-            // branch never turns them back on, so a reused item stays hidden.
+            // A mail without rewards shows a confirm label and hides the icon and count; a mail
+            // with rewards turns them back on, as the item may be reused.
             if (mailUIData.RewardData.Any() == false)
             {
                 Text rewardText = rewardButton.gameObject.FindChildByName<Text>("RewardText");
@@ -91,6 +91,8 @@ namespace ZenviRen.UI
             else
             {
                 // Only the first product is shown even when a mail holds several rewards.
+                rewardIcon.SetActive(true);
+                countText.SetActive(true);
                 rewardIcon.SetData(mailUIData.FirstProductType, mailUIData.FirstProductName, null);
                 countText.CheckDefaultFont().text = mailUIData.FirstProductCount.ToString();
             }
