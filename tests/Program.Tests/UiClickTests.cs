@@ -60,6 +60,50 @@ namespace Program.Tests
             finally { Engine.Quit(); }
         }
 
+        /// <summary>A guild chat row's view: keeps the chat it is given.</summary>
+        class ChatView : ZenviRen.UI.ScrollItem
+        {
+            public ZenviRen.UI.Guild.IChatData Shown;
+            public override void SetData(ZenviRen.UI.IScrollItemData scrollData) => Shown = (ZenviRen.UI.Guild.IChatData)scrollData;
+        }
+
+        /// <summary>The guild screen's chat list: a 100x100 viewport, its content, and the slot sample that rows are made from.</summary>
+        static RectTransform ChatContent()
+        {
+            var root = new GameObject("ChatScrollRect", typeof(RectTransform));
+            root.SetActive(false);
+            var viewport = (RectTransform)Child("Viewport", root.transform, typeof(RectTransform)).transform;
+            viewport.sizeDelta = new Vector2(100, 100);
+            var content = (RectTransform)Child("Content", viewport, typeof(RectTransform)).transform;
+            var sample = Child("SlotSample", root.transform, typeof(RectTransform), typeof(ChatView));
+            ((RectTransform)sample.transform).sizeDelta = new Vector2(100, 20);
+            sample.SetActive(false);
+            var scroll = root.AddComponent<ZenviRen.UI.Guild.GuildChatScrollRect>();
+            scroll.viewport = viewport;
+            scroll.content = content;
+            scroll.movementType = ScrollRect.MovementType.Unrestricted;
+            root.SetActive(true);
+            return content;
+        }
+
+        [Fact]
+        public void ChatSlotWhoseChatIsNotListedIsRemovedOnScroll()
+        {
+            Engine.Reset();
+            GameSystem.Initialize();
+            try
+            {
+                var content = ChatContent();
+                var slot = Child("7", content, typeof(RectTransform));
+                ((RectTransform)slot.transform).sizeDelta = new Vector2(100, 20);
+                content.anchoredPosition = new Vector2(0, 5); // the player scrolls
+                Engine.Frame();
+                Engine.Frame();
+                Assert.True(slot == null);
+            }
+            finally { GameSystem.Cleanup(); }
+        }
+
         [Fact]
         public void RecycledMailItemShowsTheRewardOfARewardedMail()
         {

@@ -196,7 +196,7 @@ namespace ZenviRen.UI.Guild
 
                 if (data == null)
                 {
-                    Destroy(child);
+                    Destroy(child.gameObject);
                     continue;
                 }
                 
