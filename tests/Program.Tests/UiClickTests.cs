@@ -105,6 +105,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ChatListShowsEachChatInTheSlotMadeForIt()
+        {
+            Engine.Reset();
+            try
+            {
+                StartScene.Build();
+                Engine.RunFrames(90);
+                var content = ChatContent();
+                // The chat module's answer: the recent chats, oldest first.
+                GameSystem.Dispatcher.RegisterHandler<ZenviRen.UI.Guild.GuildMessage.RequestChatDataList>(msg =>
+                {
+                    msg.ChatDataList = new System.Collections.Generic.List<ZenviRen.UI.Guild.IChatData>
+                    {
+                        new ZenviRen.UI.Guild.ChatData_Chat { ChatIndex = 1 },
+                        new ZenviRen.UI.Guild.ChatData_Chat { ChatIndex = 2 },
+                    };
+                    msg.Reply();
+                }, kind: DispatchKind.Request);
+                new ZenviRen.UI.Guild.GuildMessage.JoiningGuild { IsJoin = true }.Dispatch();
+                Engine.RunFrames(3);
+
+                Assert.Equal(2, content.childCount);
+                for (int i = 0; i < content.childCount; i++)
+                    Assert.Equal(content.GetChild(i).name, content.GetChild(i).GetComponent<ChatView>().Shown.ChatIndex.ToString());
+            }
+            finally { Engine.Quit(); }
+        }
+
+        [Fact]
         public void RecycledMailItemShowsTheRewardOfARewardedMail()
         {
             Engine.Reset();

@@ -275,8 +275,10 @@ namespace ZenviRen.UI.Guild
                     }
                 }
                 
-                // This reverses the list that came with the message in place. It is not a copy.
-                createData.DataList.Reverse();
+                // An insert batch came newest first (see its reply handler); this reverses it back
+                // in place, not a copy. Other batches already match childList's order.
+                if (createData.Insert)
+                    createData.DataList.Reverse();
                 foreach (var data in createData.DataList)
                 {
                     //viewpoint 밖에 있으면 무시.
