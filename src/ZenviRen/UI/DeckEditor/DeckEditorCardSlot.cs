@@ -105,13 +105,17 @@ namespace ZenviRen.UI.DeckEditor
 		}
 
 		/// <summary>
-		/// This overload does not store index, data or level, so cardindex keeps its previous value
-		/// and clicks depend on it.
+		/// A card info carries no element or index: the slot keeps no element, so a click opens no
+		/// details, and cardindex keeps its previous value.
 		/// </summary>
 		public void SetCard(EvtaRel.CardInfo cardInfo, CardData cardData)
 		{			
 			state = SlotState.Card;
 			slotStateSelector.Set(state.ToString());
+
+			cardElement					= null;
+			this.cardData				= cardData;
+			level						= cardInfo.Level;
 												
 			cardView.SetActive(true);
 			cardView.transform.eulerAngles	= Vector3.zero;
