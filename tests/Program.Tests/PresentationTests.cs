@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -6,6 +7,7 @@ using UnityEngine.Timeline;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
+using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
@@ -89,6 +91,34 @@ namespace Program.Tests
             translator.SetTextData(Language.English, new TextData { fontSize = 30 });
             translator.SetTextTranslator(text, "Test/Greeting");
             Assert.Equal("Hello", text.text);
+        }
+
+        /// <summary>Notes the card image resolution that a listener of its change reads.</summary>
+        class ResolutionListener
+        {
+            public CardDataImageResolution? Read;
+            [Handler] void OnMessage(CardDataImageResolutionChangedMessage msg) => Read = CardDataImageInfo.CurrentImageResolution;
+        }
+
+        [Fact]
+        public void CardImageResolutionListenersReadTheNewResolution()
+        {
+            Engine.Reset();
+            GameSystem.Initialize();
+            CardDataImageInfo.Destroy();
+            var bundles = new AssetBundleModule();
+            GameSystem.RegisterModule(bundles);
+            typeof(AssetBundleModule).GetMethod("SetHQCardImagesReady", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bundles, null);
+            Assert.Equal(CardDataImageResolution.High, CardDataImageInfo.CurrentImageResolution);
+
+            var listener = new ResolutionListener();
+            GameSystem.RegisterObject(listener);
+            new GraphicsConfigModule.GraphicsConfigChangedBroadcast
+            {
+                ConfigType = GraphicsConfigModule.ConfigType.UseHQTexture,
+                ConfigValue = new GraphicsConfigModule.ConfigValue("false")
+            }.Dispatch();
+            Assert.Equal(CardDataImageResolution.Low, listener.Read);
         }
     }
 }

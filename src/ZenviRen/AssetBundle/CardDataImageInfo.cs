@@ -173,11 +173,11 @@ namespace ZenviRen.AssetBundle
 			bool useHQ = (assetBundleModule.IsHQReady ? msg.ConfigValue.GetValueBool() : false);
 			if (useHQ != isHQEnabled)
 			{
-				// The message is dispatched before the resolution changes, so handlers still read
-				// the old value.
-				new CardDataImageResolutionChangedMessage().Dispatch();
 				isHQEnabled = useHQ;
 				CurrentImageResolution = ((!isHQEnabled) ? CardDataImageResolution.Low : CardDataImageResolution.High);
+				// The message is dispatched after the resolution changes, so handlers read the new
+				// value.
+				new CardDataImageResolutionChangedMessage().Dispatch();
 				global::UnityEngine.Debug.Log("Current Card Data Image Resolution : " + CurrentImageResolution);
 			}
 		}
