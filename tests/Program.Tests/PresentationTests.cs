@@ -12,6 +12,7 @@ using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.Localization;
+using ZenviRen.Presentation;
 
 namespace Program.Tests
 {
@@ -119,6 +120,26 @@ namespace Program.Tests
                 ConfigValue = new GraphicsConfigModule.ConfigValue("false")
             }.Dispatch();
             Assert.Equal(CardDataImageResolution.Low, listener.Read);
+        }
+
+        [Fact]
+        public void HolderableAnimatorJumpAdvancesItsClipBySeconds()
+        {
+            Engine.Reset();
+            var clip = new AnimationClip { name = "Spin", wrapMode = WrapMode.Loop };
+            clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, 2f, 1f));
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Spin", clip);
+            var animator = new GameObject("Shard", typeof(Animator)).GetComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            var holder = animator.gameObject.AddComponent<HolderableAnimator>();
+
+            holder.JumpTime(0.5f);
+            animator.Update(0f);
+            Assert.Equal(0.25f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
+            holder.JumpTime(0.5f);
+            animator.Update(0f);
+            Assert.Equal(0.5f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
         }
     }
 }

@@ -54,13 +54,13 @@ namespace ZenviRen.Presentation {
       isComplete = false;
     }
     /// <summary>
-    /// The value is passed as normalized time of the current state, not seconds; nothing happens
-    /// when no clip matches layer 0's state.
+    /// Advances the current state by the seconds, as a fraction of its clip's length; nothing
+    /// happens when no clip matches layer 0's state.
     /// </summary>
     public void JumpTime(float seconds) {
       var curClip = GetCurrentAnimationClip();
       if (curClip != null) {
-        animator.Play(curClip.name, 0, seconds);
+        animator.Play(curClip.name, 0, animator.GetCurrentAnimatorStateInfo(0).normalizedTime + seconds / curClip.length);
       }
     }
     public void SetTimeScale(float scale) {
