@@ -94,6 +94,16 @@ namespace Program.Tests
             Assert.Equal("Hello", text.text);
         }
 
+        [Fact]
+        public void TextDataWithAKoreanEnglishFontGivesThaiTextTheThaiFont()
+        {
+            Engine.Reset();
+            ResourceProviders.Add((path, type) => path == "Fonts/RSU_BOLD" ? new Font("RSU_BOLD") : null);
+            var text = new GameObject("Text", typeof(Text)).GetComponent<Text>();
+            new TextData { font = new Font("BMDOHYEON_ttf") }.SetText(text, Language.Thai);
+            Assert.Equal("RSU_BOLD", text.font.name);
+        }
+
         /// <summary>Notes the card image resolution that a listener of its change reads.</summary>
         class ResolutionListener
         {

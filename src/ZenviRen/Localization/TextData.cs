@@ -43,14 +43,14 @@ namespace ZenviRen.Localization
             {
                 var fontEnum = FontManager.FindFontEnum(font.name);
                 // A font without a registered enum (FindFontEnum gives Default for it) is replaced by
-                // the language's default font, while a registered font is applied as it is.
+                // the language's default font, and a registered font by its font for the language.
                 if (fontEnum == FontEnum.Default)
                 {
                     text.font = FontManager.FindFont(fontEnum, language);
                 }
                 else
                 {
-                    text.font = font;
+                    text.font = FontManager.FindFont(fontEnum, language);
                 }
             }
         }
