@@ -715,8 +715,8 @@ namespace ZenviRen
                                 {
                                     new Vector3(0.03f, -0.05f, 0),
                                     new Vector3(0.044f, -0.012f, 0),
-                                    timing["SquirrelDuration"] * new Vector3(0, 0, 1.264f),
-                                }, 1, PathType.CatmullRom, PathMode.Ignore);
+                                    new Vector3(0, 0, 1.264f),
+                                }, timing["SquirrelDuration"], PathType.CatmullRom, PathMode.Ignore);
                             }, currentPivotName);
                         }
                     );
