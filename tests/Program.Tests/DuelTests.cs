@@ -98,13 +98,8 @@ namespace Program.Tests
         [Fact]
         public void CancellingASuspendedChallengeDuelReportsItConceded()
         {
-            using var server = new GameServerStandIn.StandInGameServer();
-            server.Start();
-            UnityStandIn.Engine.Reset();
-            Melvezo.GameSystem.Initialize();
-            try
+            ServerTests.WithServer((server, rpc) =>
             {
-                var rpc = ServerTests.Connect(server);
                 ZenviRen.Data.DB.PreAssetBundleInit();
                 ZenviRen.Data.DB.PostAssetBundleInit();
                 var duel = NewDuel(out _);
@@ -123,28 +118,21 @@ namespace Program.Tests
                 dialogue.OnCancelAction();
                 ServerTests.Pump(rpc, () => reported != null);
                 Assert.Equal(ZenviRen.Protocol.PVPResult.Concede, reported);
-            }
-            finally { Melvezo.GameSystem.Cleanup(); }
+            });
         }
 
         [Fact]
         public void ASuspendedServerDuelWhoseRoomCannotBeReadLeavesTheStartForTheMainMenu()
         {
-            using var server = new GameServerStandIn.StandInGameServer();
-            server.Start();
-            UnityStandIn.Engine.Reset();
-            Melvezo.GameSystem.Initialize();
-            try
+            ServerTests.WithServer((server, rpc) =>
             {
-                var rpc = ServerTests.Connect(server);
                 server.Host.Register("PVPRoom_GetPVPRoomBasicInfo", (s, a) => throw new SilvervineServerEngine.Server.LogicErrorException("NO_ROOM"));
                 MVStateModule.SwitchToState switched = null;
                 Melvezo.GameSystem.Dispatcher.RegisterHandler<MVStateModule.SwitchToState>(msg => switched = msg);
                 typeof(Duel).Assembly.GetType("ZenviRen.ResumeDuel").GetMethod("ShowResumeServerDuelModal").Invoke(null, null);
                 ServerTests.Pump(rpc, () => switched != null);
                 Assert.Equal(MVStateModule.State.MainMenu, switched.State);
-            }
-            finally { Melvezo.GameSystem.Cleanup(); }
+            });
         }
 
         [Fact]

@@ -76,13 +76,8 @@ namespace Program.Tests
         [Fact]
         public void GuildChatReadAfterANewChatNoticeStoresTheReadMarker()
         {
-            using var server = new GameServerStandIn.StandInGameServer();
-            server.Start();
-            Engine.Reset();
-            GameSystem.Initialize();
-            try
+            ServerTests.WithServer((server, rpc) =>
             {
-                var rpc = ServerTests.Connect(server);
                 var game = typeof(ZenviRen.DeckAutoCompleteHelper).Assembly;
                 var prefs = (IModule)System.Activator.CreateInstance(game.GetType("ZenviRen.PlayerPrefsModule"), true);
                 var chat = (IModule)System.Activator.CreateInstance(game.GetType("ZenviRen.GuildChatModule"), true);
@@ -98,8 +93,7 @@ namespace Program.Tests
                     (System.Action<System.Collections.Generic.List<EvtaRel.GuildChatItem>>)(items => read = true), (System.Action<string>)(err => { }) });
                 ServerTests.Pump(rpc, () => read);
                 Assert.Equal(7, prefs.GetType().GetMethod("GetInt", new[] { typeof(string) }).Invoke(prefs, new object[] { "guild_last_chat_id" }));
-            }
-            finally { GameSystem.Cleanup(); }
+            });
         }
 
         [Fact]

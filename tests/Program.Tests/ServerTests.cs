@@ -18,13 +18,8 @@ namespace Program.Tests
         [Fact]
         public void LoginCallsOfTheStartReachTheStandInServer()
         {
-            using var server = new StandInGameServer();
-            server.Start();
-            Engine.Reset();
-            GameSystem.Initialize();
-            try
+            WithServer((server, rpc) =>
             {
-                var rpc = Connect(server);
                 var serverData = (IModule)Activator.CreateInstance(Game.GetType("MVTCG.Network.ServerDataModule"), true);
                 GameSystem.RegisterModule(serverData);
 
@@ -51,23 +46,14 @@ namespace Program.Tests
                 var row = user.Account.TryRead();
                 Assert.Equal(("Tester", "profile_01", "+09:00"), (row.userName, row.profileImage, row.timezoneOffset.RawValue));
                 Assert.NotNull(user.Money.ReadByKey(MoneyType.Gold));
-            }
-            finally
-            {
-                GameSystem.Cleanup();
-            }
+            });
         }
 
         [Fact]
         public void TheServersExecutionsOfAFinalActionAreAppliedToThePvpDuel()
         {
-            using var server = new StandInGameServer();
-            server.Start();
-            Engine.Reset();
-            GameSystem.Initialize();
-            try
+            WithServer((server, rpc) =>
             {
-                var rpc = Connect(server);
 
                 RandomEx.Random = new Random(1);
                 var duel = DuelTests.NewDuel(out _);
@@ -86,11 +72,18 @@ namespace Program.Tests
                 var ignoring = pvp.GetType().BaseType.GetField("ignoreDuelAction", BindingFlags.NonPublic | BindingFlags.Instance);
                 Pump(rpc, () => !(bool)ignoring.GetValue(pvp));
                 Assert.NotEqual(Phase.MainPhase, duel.Phase);
-            }
-            finally
-            {
-                GameSystem.Cleanup();
-            }
+            });
+        }
+
+        /// <summary>The body with a started stand-in server and, on a fresh game system, an RPC module connected to it.</summary>
+        internal static void WithServer(Action<StandInGameServer, SilvervineRPC> body)
+        {
+            using var server = new StandInGameServer();
+            server.Start();
+            Engine.Reset();
+            GameSystem.Initialize();
+            try { body(server, Connect(server)); }
+            finally { GameSystem.Cleanup(); }
         }
 
         // ConnectRPC of StartSceneModule: the endpoint, a new RPCModule, frames until the handshake is done.
