@@ -44,14 +44,7 @@ namespace ZenviRen.Localization
                 var fontEnum = FontManager.FindFontEnum(font.name);
                 // A font without a registered enum (FindFontEnum gives Default for it) is replaced by
                 // the language's default font, and a registered font by its font for the language.
-                if (fontEnum == FontEnum.Default)
-                {
-                    text.font = FontManager.FindFont(fontEnum, language);
-                }
-                else
-                {
-                    text.font = FontManager.FindFont(fontEnum, language);
-                }
+                text.font = FontManager.FindFont(fontEnum, language);
             }
         }
 
