@@ -106,9 +106,10 @@ namespace Program.Tests
             user.Document.ReadByKey<ZenviRen.Protocol.MoneyRow>("Gold").free = 100000;
             LoginFlowTests.RunStart(server, token, () => GameSystem.FindModule("MainMenuModule") != null, () =>
             {
-                for (int i = 0; i < 300 && GameSystem.FindModule<ZenviRen.Presentation.SceneTransition>().InTransition(); i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); }
+                void FramesWhile(System.Func<bool> waiting) { for (int i = 0; i < 300 && waiting(); i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); } }
+                FramesWhile(() => GameSystem.FindModule<ZenviRen.Presentation.SceneTransition>().InTransition());
                 new MVStateModule.SwitchToState(MVStateModule.State.Guild).Dispatch();
-                for (int i = 0; i < 300 && GameSystem.FindModule("GuildSceneModule") == null; i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); }
+                FramesWhile(() => GameSystem.FindModule("GuildSceneModule") == null);
                 ModalModule.OpenDialogueMessage dialogue = null;
                 GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenDialogueMessage>(msg => dialogue = msg);
                 GuildMessage.CreateGuild replied = null;

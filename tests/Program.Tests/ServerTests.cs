@@ -54,7 +54,6 @@ namespace Program.Tests
         {
             WithServer((server, rpc) =>
             {
-
                 RandomEx.Random = new Random(1);
                 var duel = DuelTests.NewDuel(out _);
                 duel.ExecuteAction(new EvtaRel.Duel.Action.DuelActionStartDuel(PlayerNo.Player1));
