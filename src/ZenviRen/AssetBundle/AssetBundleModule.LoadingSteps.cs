@@ -239,9 +239,17 @@ namespace ZenviRen.AssetBundle
             if (totalSize != 0)
             {
                 if (isTutorialEnd)
-                    StartCoroutine(CheckFreeSpace(totalSize));
+                    yield return (ChoreReturn<int>)ChoreReturn.Wait(CheckFreeSpace(totalSize));
                 else
-                    StartCoroutine(ConfirmPlayWithDownloading(totalSize));
+                {
+                    var confirm = WaitFor.Return(ConfirmPlayWithDownloading(totalSize));
+                    yield return (ChoreReturn<int>)ChoreReturn.Control(confirm);
+                    if (confirm.Value == false)
+                    {
+                        yield return new ChoreReturn<int>(1);
+                        yield break;
+                    }
+                }
             }
 #endif
             yield return ChoreReturn.Return(0);
@@ -962,7 +970,13 @@ namespace ZenviRen.AssetBundle
 
                             if (downloadSize > 0)
                             {
-                                yield return CheckDownloadingPossible(downloadSize, wifi);
+                                var possible = WaitFor.Return(CheckDownloadingPossible(downloadSize, wifi));
+                                yield return possible;
+                                if (possible.Value != 0)
+                                {
+                                    downloadAdditionalChore = null;
+                                    yield break;
+                                }
                             }
                             else
                             {
