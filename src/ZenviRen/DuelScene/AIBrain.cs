@@ -1082,7 +1082,7 @@ namespace ZenviRen.DuelScene
         {
             foreach (var slot in duel.player[playerNo].slot.Values)
             {
-                if (slot.hand == Hand.B) continue;            
+                if (slot.hand == Hand.B || slot.card == null) continue;            
 
                 foreach (var card in aiPlayer.HandCards)
                 {
@@ -1092,8 +1092,7 @@ namespace ZenviRen.DuelScene
                     {
                         case CardType.TacticCard:
                             var enabled = false;
-                            // slot.card is read without a null check. Every non-B slot must hold a
-                            // card.
+                            // A slot with no card was skipped above, so slot.card is set here.
                             for (int i = 0; i < slot.card.EffectGroup_ActionCard.Count; i++)
                             {
                                 if (slot.card.EffectGroup_ActionCard[i].ActionCards.Length > 0)
